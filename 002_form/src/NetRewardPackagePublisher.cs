@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class NetRewardPackagePublisher : EventManager.Publisher
+{
+    public static string NAME = "NetRewardPackage";
+
+    public override string Name
+    {
+        get
+        {
+            return NAME;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using java.lang;
+using bririlin.common.cfg;
+using bririlin.unity.ui;
+using bririlin.unity.form;
+using bririlin.unity.gdx.game;
+using bririlin.unity.io;
+using bririlin.unity.surface;
+using bririlin.unity.ui;
+using bririlin.unity.util;
+using bririlin.unity.form;
+using main;
+using system;
+namespace form
+{
+	public partial class RaceForm : MyFormBase
+	{
+		private sealed class SecondValueDescending
+		{
+			/// <summary>
+			/// Orders int pairs by their second element, largest first: {7,50} sorts before {3,20},
+			/// because Compare returns 20 - 50 = -30.
+			/// </summary>
+			private static long Compare(int[] x, int[] y)
+			{
+				return y[1] - x[1];
+			}
+		}
+	}
+}
