@@ -1,0 +1,25 @@
+using System.Text;
+
+namespace java.lang
+{
+	public static class JString
+	{
+		public static string ValueOf(object value)
+		{
+			return (value == null) ? "null" : value.ToString();
+		}
+
+		public static string ValueOf(bool value)
+		{
+			return value ? "true" : "false";
+		}
+
+		/// <summary>
+		/// A string from UTF-8 bytes, as new String(bytes) reads them.
+		/// </summary>
+		public static string New(byte[] bytes)
+		{
+			return Encoding.UTF8.GetString(bytes);
+		}
+	}
+}
