@@ -1,7 +1,7 @@
 #if FW_SERVER && FW_OBFUSCATION
 namespace Net.Server
 #else
-namespace bririlin.common.util
+namespace bririlin.unity.util
 #endif
 {
     /// <summary>

@@ -4,7 +4,7 @@ using java;
 #if FW_SERVER && FW_OBFUSCATION
 namespace Net.Server
 #else
-namespace bririlin.common.util
+namespace bririlin.unity.util
 #endif
 {
     /// <summary>

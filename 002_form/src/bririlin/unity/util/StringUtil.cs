@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Text;
+
+namespace bririlin.unity.util
+{
+	public static class StringUtil
+	{
+		/// <summary>
+		/// Splits at every separator; empty pieces are kept.
+		/// </summary>
+		public static string[] Split(string src, string separator)
+		{
+			return src.Split(new string[] { separator }, System.StringSplitOptions.None);
+		}
+
+		public static string Replace(string src, string from, string to)
+		{
+			return src.Replace(from, to);
+		}
+
+		/// <summary>
+		/// Fills the placeholders &lt;0&gt;, &lt;1&gt;, ... with the tab-separated pieces of args.
+		/// </summary>
+		public static string Replace(string src, string args)
+		{
+			if (src == null || string.IsNullOrEmpty(args)) return src;
+			string[] values = Split(args, "\t");
+			for (int i = 0; i < values.Length; i++)
+			{
+				src = src.Replace("<" + i + ">", values[i]);
+			}
+			return src;
+		}
+
+		/// <summary>
+		/// Pads the text on the left to the given width.
+		/// </summary>
+		public static string FormatString(string src, int width, char pad = ' ')
+		{
+			return src.PadLeft(width, pad);
+		}
+
+		/// <summary>
+		/// UTF-8 text; a leading byte order mark is dropped. Null gives null.
+		/// </summary>
+		public static string GetString(byte[] data)
+		{
+			if (data == null) return null;
+			string s = Encoding.UTF8.GetString(data);
+			if (s.Length > 0 && s[0] == '\uFEFF') s = s.Substring(1);
+			return s;
+		}
+
+		/// <summary>
+		/// The lines of a text file in the pack, without line ends; empty lines are left out.
+		/// </summary>
+		public static string[] LoadStringArray(JarInflater jar, string name)
+		{
+			string text = GetString(jar.GetData(name));
+			List<string> lines = new List<string>();
+			foreach (string line in text.Replace("\r", string.Empty).Split('\n'))
+			{
+				if (line.Length > 0) lines.Add(line);
+			}
+			return lines.ToArray();
+		}
+
+		/// <summary>
+		/// The tab-separated values of a string handed back by the device plug-in.
+		/// </summary>
+		public static string[] GetStrArray(string src)
+		{
+			if (src == null) return null;
+			return Split(src, "\t");
+		}
+	}
+}
