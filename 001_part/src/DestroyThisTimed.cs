@@ -4,6 +4,7 @@ using UnityEngine;
 [Serializable]
 public partial class destroyThisTimed: MonoBehaviour
 {
+    public float destroyTime;
     public destroyThisTimed() { destroyTime = 5; }
     /// <summary>
     /// Countdown begins at Start, not Awake; changing destroyTime afterwards has no effect.

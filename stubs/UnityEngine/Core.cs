@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -104,6 +105,7 @@ namespace UnityEngine
             foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
+        public T[] GetComponents<T>() where T : class => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public void SendMessage(string methodName)
         {
             foreach (var c in components.ToArray())
@@ -111,6 +113,12 @@ namespace UnityEngine
         }
         public static GameObject Find(string name) => Engine.Objects.Find(o => o.name == name && !o.destroyed);
         public static GameObject FindWithTag(string tag) => Engine.Objects.Find(o => o.tag == tag && !o.destroyed);
+    }
+
+    /// <summary>The camera the code looks up as Camera.main; it renders nothing.</summary>
+    public sealed partial class Camera : Behaviour
+    {
+        public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>();
     }
 
     public partial class YieldInstruction { }

@@ -98,7 +98,7 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly List<Touch> touches = new List<Touch>();
-        static bool mouseHeld, mouseDown, mouseUp, releaseMouse;
+        static bool mouseHeld, mouseDown, mouseUp;
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; }
         public static IMECompositionMode imeCompositionMode { get; set; }
