@@ -1993,7 +1993,7 @@ namespace ext.util
                 return string.Empty;
             }
 
-            if (Config.LANGUAGE != Config.LANG_JP)
+            if (Config.LANGUAGE != Language.JAPANESE)
             {
                 return str;
             }

@@ -1,7 +1,6 @@
 using System;
 using bririlin.common.cfg;
 using bririlin.unity.util;
-using kryonet.util;
 using java.lang;
 
 namespace ext.util

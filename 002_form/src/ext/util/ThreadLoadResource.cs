@@ -3,7 +3,6 @@ using System.Threading;
 using bririlin.unity.io;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using kryonet.util;
 
 namespace ext.util
 {

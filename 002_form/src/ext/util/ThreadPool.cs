@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using bririlin.common.cfg;
 using bririlin.unity.util;
-using kryonet.util;
 
 namespace ext.util
 {

@@ -21,5 +21,10 @@ namespace java.lang
 		{
 			return Encoding.UTF8.GetString(bytes);
 		}
+
+		public static string New(byte[] bytes, string charsetName)
+		{
+			return Encoding.GetEncoding(charsetName).GetString(bytes);
+		}
 	}
 }

@@ -8,45 +8,45 @@ namespace java.lang
 	/// </summary>
 	public static class StringEx
 	{
-		public static int Length(string s)
+		public static int Length(this string s)
 		{
 			return s.Length;
 		}
 
-		public static char CharAt(string s, int index)
+		public static char CharAt(this string s, int index)
 		{
 			return s[index];
 		}
 
 		/// <summary>Java substring(begin): from begin to the end.</summary>
-		public static string SubstringJ(string s, int begin)
+		public static string SubstringJ(this string s, int begin)
 		{
 			return s.Substring(begin);
 		}
 
 		/// <summary>Java substring(begin, end): end is exclusive.</summary>
-		public static string SubstringJ(string s, int begin, int end)
+		public static string SubstringJ(this string s, int begin, int end)
 		{
 			return s.Substring(begin, end - begin);
 		}
 
-		public static bool StartsWith(string s, string prefix, int offset)
+		public static bool StartsWith(this string s, string prefix, int offset)
 		{
 			if (offset < 0 || offset > s.Length - prefix.Length) return false;
 			return string.CompareOrdinal(s, offset, prefix, 0, prefix.Length) == 0;
 		}
 
-		public static byte[] GetBytes(string s)
+		public static byte[] GetBytes(this string s)
 		{
 			return Encoding.UTF8.GetBytes(s);
 		}
 
-		public static string ToLowerCase(string s)
+		public static string ToLowerCase(this string s)
 		{
 			return s.ToLowerInvariant();
 		}
 
-		public static bool EqualsIgnoreCase(string s, string other)
+		public static bool EqualsIgnoreCase(this string s, string other)
 		{
 			return string.Equals(s, other, StringComparison.OrdinalIgnoreCase);
 		}

@@ -25,6 +25,16 @@ namespace bririlin.unity.io
 		public const int ACCESS_UIM = 0x0001;
 		public const int SHARE_APPLICATION = 0x0008;
 		public const int SHARE_CONTENTS_PROVIDER = 0x0010;
+		/// <summary>The application's read-only assets.</summary>
+		public const int ASSETS = MEDIA_RESOURCE;
+		/// <summary>The application's own writable files.</summary>
+		public const int MAIN = MEDIA_DATAFOLDER;
+		/// <summary>The media the record store reads and writes.</summary>
+		public static class Flag
+		{
+			public const int READ = MEDIA_RESOURCE;
+			public const int READ_WRITE = MEDIA_RECORDSTORE;
+		}
 		//--------------------------------------------------------------------
 		protected static int access_ = 0;
 		protected static int share_ = 0;

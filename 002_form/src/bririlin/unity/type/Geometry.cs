@@ -130,32 +130,4 @@ namespace bririlin.unity.type
 			Height = height;
 		}
 	}
-
-	/// <summary>
-	/// A string kept as its own type in saved data, so a reader can tell it from other fields.
-	/// </summary>
-	public class XString
-	{
-		private readonly string value_;
-
-		private XString(string value)
-		{
-			value_ = value;
-		}
-
-		public static XString ValueOf(string value)
-		{
-			return (value == null) ? null : new XString(value);
-		}
-
-		public static implicit operator string(XString s)
-		{
-			return (s == null) ? null : s.value_;
-		}
-
-		public override string ToString()
-		{
-			return value_;
-		}
-	}
 }

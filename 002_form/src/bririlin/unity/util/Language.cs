@@ -18,6 +18,8 @@ namespace bririlin.unity.util {
     public class Language {
         public const int JAPANESE = 0;
         public const int ENGLISH = 1;
+        /// <summary>Config.LANGUAGE for a build that follows the device language.</summary>
+        public const int MULTI = -1;
 
         protected static int language_ = -1;
 

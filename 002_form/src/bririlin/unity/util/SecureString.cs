@@ -19,6 +19,11 @@ namespace bririlin.unity.util
             return Encoding.UTF8.GetString(value_.Get());
         }
 
+        public bool EndsWith(string value)
+        {
+            return Get().EndsWith(value, System.StringComparison.Ordinal);
+        }
+
         public int Length()
         {
             return Get().Length;

@@ -13,6 +13,27 @@ namespace bririlin.unity.util
 			return src.Split(new string[] { separator }, System.StringSplitOptions.None);
 		}
 
+		/// <summary>
+		/// Splits at every separator: each piece trimmed when trim is set, empty pieces left out
+		/// when removeEmpty is set, the separator matched in any case when ignoreCase is set.
+		/// </summary>
+		public static string[] Split(string src, string separator, bool trim, bool removeEmpty, bool ignoreCase)
+		{
+			List<string> ret = new List<string>();
+			int start = 0;
+			System.StringComparison cmp = ignoreCase ? System.StringComparison.OrdinalIgnoreCase : System.StringComparison.Ordinal;
+			while (true)
+			{
+				int pos = src.IndexOf(separator, start, cmp);
+				string piece = (pos < 0) ? src.Substring(start) : src.Substring(start, pos - start);
+				if (trim) piece = piece.Trim();
+				if (!removeEmpty || piece.Length > 0) ret.Add(piece);
+				if (pos < 0) break;
+				start = pos + separator.Length;
+			}
+			return ret.ToArray();
+		}
+
 		public static string Replace(string src, string from, string to)
 		{
 			return src.Replace(from, to);
@@ -33,11 +54,11 @@ namespace bririlin.unity.util
 		}
 
 		/// <summary>
-		/// Pads the text on the left to the given width.
+		/// Pads the text to the given width: on the left, or on the right when leftAlign is set.
 		/// </summary>
-		public static string FormatString(string src, int width, char pad = ' ')
+		public static string FormatString(string src, int width, char pad = ' ', bool leftAlign = false)
 		{
-			return src.PadLeft(width, pad);
+			return leftAlign ? src.PadRight(width, pad) : src.PadLeft(width, pad);
 		}
 
 		/// <summary>
