@@ -18,8 +18,6 @@ using bririlin.unity.graphic;
 using bririlin.unity.purchasing;
 using UnityEngine;
 using Store = bririlin.unity.device.Store;
-using Duration = bririlin.unity.util.Duration;
-using Random = bririlin.unity.util.Random;
 using Text = bririlin.unity.ui.Text;
 using Graphics = bririlin.unity.ui.Graphics;
 using Util = main.Util;

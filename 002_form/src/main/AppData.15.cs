@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using U = bririlin.unity.util.Util;
-using Util_ = bririlin.unity.util.Util;
+using U = main.Util;
+using Util_ = main.Util;
 using JTool = java.util.JTool;
-using Util = bririlin.unity.util.Util;
+using Util = main.Util;
 using Property = bririlin.unity.util.Property;
 using system.serial;
 

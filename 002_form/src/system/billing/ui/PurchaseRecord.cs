@@ -9,7 +9,7 @@ namespace system.billing.ui
 	using OutputStream = java.io.OutputStream;
 	using InputStream = java.io.InputStream;
 	using IllegalArgumentException = java.lang.IllegalArgumentException;
-	using StringBuilder = java.lang.StringBuilder;
+	using StringBuilder = System.Text.StringBuilder;
 
 	public class PurchaseRecord
 	{
