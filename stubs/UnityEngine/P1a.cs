@@ -136,3 +136,11 @@ namespace UnityEngine
         public byte[] data => Encoding.UTF8.GetBytes(body.ToString());
     }
 }
+
+namespace UnityEngine
+{
+    public static partial class Debug
+    {
+        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
+    }
+}
