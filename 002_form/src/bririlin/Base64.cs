@@ -1,5 +1,4 @@
 using System;
-using java.nio;
 namespace bririlin
 {
 namespace unity
