@@ -1,14 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using Assets.MonkeyScript;
-using Assets.Scripts.analytics;
 using Assets.Scripts.data;
-using com.tendcloud.tenddata;
-using ext.welmelia.ucenter;
 using bririlin.common.cfg;
-using bririlin.unity.core;
 using bririlin.unity.io;
-using bririlin.unity.jleu;
 using bririlin.unity.util;
 using main;
 

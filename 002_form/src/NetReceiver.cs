@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using assets.scripts.place.union.ui;
 using Assets.MonkeyScript;
 using Assets.Scripts.data;
 using java.lang;

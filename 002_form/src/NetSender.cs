@@ -24,7 +24,7 @@ public class NetSender
     {
         Packet packet = new Packet();
         rennotia.C2GS_Heartbeat_Req req = new rennotia.C2GS_Heartbeat_Req();
-        req.roleId = (long)6;
+        req.roleId = 6;
         packet.m_object = req;
         packet.m_packetType = PacketOpcode.C2GS_HEARTBEAT_REQ;
 

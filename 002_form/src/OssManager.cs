@@ -10,8 +10,6 @@ using bririlin.unity.ui;
 using System.Collections.Generic;
 using Assets.MonkeyScript;
 using Assets.Scripts.data;
-using Assets.Scripts.Space.FsmJustForPlayer;
-using Assets.Scripts.Space.FsmJustForPlayer.status_change_mgr;
 
 
 public class OssManager : MonoBehaviour

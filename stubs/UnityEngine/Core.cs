@@ -228,6 +228,7 @@ namespace UnityEngine
             Time.time += dt;
             Time.frameCount++;
             foreach (var mb in Behaviours()) if (!mb.started) { mb.started = true; Call(mb, "Start"); }
+            foreach (var mb in Behaviours()) Call(mb, "FixedUpdate");
             foreach (var mb in Behaviours()) Call(mb, "Update");
             foreach (var co in coroutines.ToArray()) { if (co.done || co.owner.destroyed) { coroutines.Remove(co); continue; } Advance(co); if (co.done) coroutines.Remove(co); }
             foreach (var mb in Behaviours()) Call(mb, "LateUpdate");

@@ -7,6 +7,15 @@ namespace rennotia
     [global::System.Serializable, global::ProtoBuf.ProtoContract(Name=@"GS2C_Pay_Send_Status_Notify_Res")]
     public class GS2C_Pay_Send_Status_Notify_Res
     {
+        /// <summary>
+        /// How the delivery of the order ended, in payStatus.
+        /// </summary>
+        public enum PayStatus
+        {
+            SUCCESS = 1,
+            FAIL = 2,
+        }
+
         private int _errorCode;
         [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"errorCode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
         public int errorCode

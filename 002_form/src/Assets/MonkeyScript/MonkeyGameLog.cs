@@ -1,10 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Util;
 using Assets.MonkeyScript;
-using Common;
-using StoreKit;
 
 namespace Assets.MonkeyScript
 {

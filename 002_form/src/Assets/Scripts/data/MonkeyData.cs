@@ -2,25 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using com.tendcloud.tenddata;
-using ext.welmelia.ucenter;
 using java.io;
 using bririlin.common.cfg;
-using bririlin.common.msg;
-using bririlin.common.msg.impl.session;
-using bririlin.unity.core;
-using bririlin.unity.jleu;
 using UnityEngine;
 using bririlin.unity.io;
-using bririlin.unity.net;
-using bririlin.common.io;
 using Assets.MonkeyScript;
-using Welmelia;
-using go.file;
 using bririlin.unity.util;
 using game;
-using Assets.Scripts.analytics;
-using extra;
 
 namespace Assets.Scripts.data
 {

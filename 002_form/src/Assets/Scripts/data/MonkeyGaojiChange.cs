@@ -1,4 +1,3 @@
-using Assets.Scripts.Account;
 using Assets.Scripts.data;
 using Aliyun.OSS;
 
