@@ -1,12 +1,6 @@
 using java.lang;
 using bririlin.unity.util;
 using bririlin.unity.io;
-using bririlin.unity.m2d4.mesh;
-using bririlin.unity.m2d4.sprite;
-using bririlin.unity.m2d4.texture;
-using bririlin.unity.m3d4.loader;
-using bririlin.unity.m3d4.mesh;
-using bririlin.unity.m3d4.texture;
 using bririlin.unity.graph;
 using main;
 using System.Collections.Generic;

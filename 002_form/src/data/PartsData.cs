@@ -8,7 +8,6 @@ using bririlin.unity.graph;
 using bririlin.unity.util;
 using main;
 using form;
-using main.scene;
 using game;
 
 namespace data {

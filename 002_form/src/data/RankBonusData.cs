@@ -9,7 +9,6 @@ using bririlin;
 using bririlin.unity;
 using bririlin.unity.form;
 using bririlin.unity.graph;
-using bririlin.unity.score;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;

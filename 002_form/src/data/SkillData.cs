@@ -10,15 +10,12 @@ using bririlin;
 using bririlin.unity;
 using bririlin.unity.form;
 using bririlin.unity.graph;
-using bririlin.unity.score;
 using bririlin.unity.ui;
 using bririlin.unity.component;
 using bririlin.unity.util;
 using main;
 using UnityEngine;
-using game.sight.util;
 using bririlin.unity.system;
-using game.sight;
 namespace data
 {
 	/// <summary>

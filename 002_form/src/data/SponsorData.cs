@@ -8,7 +8,6 @@ using game.map;
 using bririlin;
 using bririlin.unity;
 using bririlin.unity.form;
-using bririlin.unity.score;
 using bririlin.unity.util;
 using main;
 using UnityEngine;

@@ -7,7 +7,6 @@ using game;
 using bririlin;
 using bririlin.unity;
 using bririlin.unity.form;
-using bririlin.unity.score;
 using bririlin.unity.util;
 using main;
 using UnityEngine;

@@ -2,12 +2,10 @@ using System;
 using System.Text.RegularExpressions;
 using main;
 using bririlin;
-using bririlin.util;
 using bririlin.unity.util;
 using java.io;
 using java.lang;
 using JString = java.lang.JString;
-using game.store;
 using data;
 
 namespace game

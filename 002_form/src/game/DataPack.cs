@@ -8,7 +8,6 @@ using JString = java.lang.JString;
 using java.util;
 using Vec2 = bririlin.Vec2;
 using system.billing.ui;
-using game.store;
 using bririlin.unity.util;
 
 namespace game

@@ -2,17 +2,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using Stores;
 using bririlin;
 using bririlin.unity;
 using bririlin.unity.util;
 using game;
-using game.mini;
 using game.map;
-using game.main;
-using game.option;
-using game.sns;
-using game.view;
 using data;
 
 namespace game

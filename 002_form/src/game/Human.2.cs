@@ -3,8 +3,6 @@ using UnityEngine;
 using java.util;
 using java.lang;
 using dalviren;
-using dalviren.math;
-using dalviren.graph;
 using dalviren.bsp;
 using game.map;
 using form;
@@ -14,7 +12,6 @@ using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;
 using main;
 using game;
-using game.data;
 
 namespace game {
 	public partial class Human : IBspObject {

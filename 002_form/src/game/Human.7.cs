@@ -7,9 +7,7 @@ using java.util;
 using main;
 using game.map;
 using data;
-using dalviren.sound;
 using dalviren.bsp;
-using music;
 using UnityEngine;
 using bririlin.unity.m3d4;
 

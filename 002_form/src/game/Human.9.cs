@@ -2,13 +2,11 @@ namespace game
 {
 	using System;
 	using bririlin.unity;
-	using asset;
 	using java.util;
 	using java.io;
 
 	using bririlin.unity.ui;
 	using bririlin.unity.graph;
-	using bririlin.unity.m3d4.forEDIT;
 	
 	public partial class Human : dalviren.bsp.IBspObject
 	{

@@ -1,5 +1,4 @@
 using bririlin.unity.m3d4.util3d;
-using game.data;
 using bririlin.unity.math;
 using java.util;
 using java.lang;
@@ -945,7 +944,7 @@ namespace game
             int[] geoData = null;
             if (geo != -1)
             {
-                geoData = game.data.ChipModel.GEOLOGYPARAMS[geo];
+                geoData = data.ChipModel.GEOLOGYPARAMS[geo];
             }
             int backupFrame = geoFrame_;
             if (GetH() <= 1 && geoData != null)

@@ -2,7 +2,6 @@ namespace game
 {
 	using System;
 	using bririlin.unity;
-	using asset;
 	using java.util;
 	using java.io;
 	using bririlin.unity.ui;

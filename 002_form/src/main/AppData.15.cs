@@ -6,7 +6,6 @@ using Util_ = bririlin.unity.util.Util;
 using JTool = java.util.JTool;
 using Util = bririlin.unity.util.Util;
 using Property = bririlin.unity.util.Property;
-using system.serial;
 
 using bririlin.unity.ui;
 using bririlin.unity.io;
@@ -24,9 +23,7 @@ using Tjx_TableTextGroup = system.tjx.Tjx_TableTextGroup;
 
 using Painter = bririlin.unity.ui.Ui.Painter;
 
-using system.net;
 using system.friend;
-using system.friend.log;
 using System.Linq;
 using java.lang;
 using java.util;

@@ -5,28 +5,17 @@ using bririlin.unity.ui;
 using bririlin.unity.util;
 using java.lang;
 using form;
-using sound;
-using bririlin.unity.sound;
 using data;
-using userdata;
 using system;
 using surface;
-using mapchip;
 using bririlin.unity.system;
-using net;
 using bririlin.unity.graph;
 using bririlin.unity.form;
-using extract;
-using bririlin.unity.element;
 using java.util;
-using mapchip.battle;
 using game.multiplay;
-using game.supermatch;
 using bririlin.unity.surface;
-using game.tournament;
 using bririlin.common.cfg;
 using bririlin.common.util;
-using cloak.common;
 
 namespace main
 {

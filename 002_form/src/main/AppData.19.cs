@@ -10,9 +10,6 @@ using bririlin.unity.util;
 using system;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using data_sp;
-using glb_sp;
-using game_sp;
 
 namespace main
 {

@@ -14,8 +14,6 @@ namespace main
 {
     public partial class AppData : SaveRecorder
     {
-        public data.EntryData[] mainGrandprix_;
-
         public void LoadGame(byte[] data = null)
         {
             bririlin.unity.io.RecordStore rs = null;

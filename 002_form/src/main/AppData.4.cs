@@ -10,9 +10,7 @@ using game.paint;
 using cfg;
 using java.io;
 using form;
-using game.horse;
 using bririlin.unity.util;
-using data.dao;
 
 namespace main{	
 	public partial class AppData : SaveRecorder

@@ -5,21 +5,12 @@ namespace main
 	using bririlin.unity.ui;
 	using bririlin.unity.util;
 	using data;
-	using option;
 	using form;
 	using surface;
 	using game;
 	using game.paint;
-	using game.relay;
-	using game.menu;
-	using shop;
-	using talk;
-	using menu;
-	using demo;
-	using garage;
 
 	using bririlin.common.cfg;
-	using bririlin.unity.sound;
 	using bririlin.unity.math;
 
 	public partial class AppData : SaveRecorder

@@ -1,30 +1,17 @@
 using System;
 using bririlin.unity.ui;
-using bririlin.common.res;
 using bririlin.unity.io;
 using game;
-using game.menu.world;
 using ResCom = resource.ResCommon;
 using bririlin.unity.util;
 using Vector = java.util.Vector;
-using game.menu.world.freerun;
-using game.menu.world.garage;
-using game.menu.world.championship;
-using game.db;
-using java.awt;
 using java.util;
-using java.util.zip;
-using jp.wellania.sts.common.unity.util;
 using Locale = resource.Locale;
 using bririlin.unity.form;
 using bririlin.unity.graph;
 using bririlin.unity.graphics;
 using main;
-using game.menu.world.team;
-using game.menu.world.freerun_sanfrancisco;
-using game.menu.world.rpg.colony;
 using bririlin.common.cfg;
-using game.menu.world.tuning;
 using bririlin.unity;
 
 namespace main

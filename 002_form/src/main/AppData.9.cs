@@ -1,10 +1,8 @@
 using System;using System.Linq;using game;using main;using bririlin.unity;using bririlin.unity.ui;
 using bririlin.unity.util;using bririlin.unity.graph;using bririlin.unity.math;
 using bririlin.unity.graphics;
-using data;using form;using game.paint;using bririlin.unity.audio;
-using game.map;using game.content;using bririlin.unity.geom;
-using bririlin.unity.storage;
-using bririlin.unity.net;
+using data;using form;using game.paint;
+using game.map;
 
 namespace main
 {

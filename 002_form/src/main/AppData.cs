@@ -2670,6 +2670,6 @@ namespace main
 
 		protected static List<MeasurementSystem> neasurementSystemTable_;
 		private long lastSynchronizedCheatTime_;
-		public static Collabos[] CollaboList;
+		public static Collabos[] CollaboList = { Collabos.Funya, Collabos.Gumball };
 	}
 }

@@ -6,7 +6,6 @@ using bririlin.unity.util;
 using form;
 using analytics;
 using UnityEngine;
-using selectSer;
 using Assets.Scripts.data;
 using data;
 using Assets.MonkeyScript;

@@ -6,17 +6,12 @@ using bririlin.unity.ui;
 using bririlin.unity.native;
 using bririlin.unity.graph;
 using bririlin.unity.ad;
-using bririlin.unity.scene;
 using bririlin.unity.util;
-using bririlin.unity.sound;
 using data;
 using form;
 using surface;
-using animation;
 using game;
 using game.multiplay;
-using purchase;
-using emotion;
 
 namespace main
 {

@@ -1,4 +1,3 @@
-using game.data;
 
 namespace game.map {
     using data;

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
-using game.data;
 using bririlin.unity.graph;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;
 using game.factory;
-using game.frm;
 using game.ui;
 using bririlin.unity.form;
-using game.form;
-using game.human;
 using java.io;
 
 using java.lang;

@@ -1,7 +1,3 @@
-using bririlin.unity.m3d4.math;
-using bririlin.unity.m3d4.modeldata;
-using bririlin.unity.m3d4.render;
-using bririlin.unity.m3d4.util;
 using bririlin.unity.m3d4.util3d;
 
 namespace game.map

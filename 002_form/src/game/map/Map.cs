@@ -7,11 +7,9 @@ using bririlin.unity.math;
 using java.io;
 using bririlin.unity.util;
 using bririlin.unity.graph;
-using game.data;
 using main;
 using java.util;
 using System.Collections.Generic;
-using game.character;
 using System.Linq;
 using dalviren.bsp;
 

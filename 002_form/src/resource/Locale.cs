@@ -1,0 +1,9 @@
+namespace resource
+{
+	/// <summary>
+	/// Named by main/AppData.8.cs through a using alias; nothing calls a member of it.
+	/// </summary>
+	public class Locale
+	{
+	}
+}
