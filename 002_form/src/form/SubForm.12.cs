@@ -10,77 +10,8 @@ using System.Collections.Generic;
 
 namespace form
 {
-	public class SubForm : MyFormBase, java.lang.JRunnable
+	public partial class SubForm : MyFormBase, java.lang.JRunnable
 	{
-		public const int TYPE_TRAINING = 40;
-
-		public const int TYPE_MACINE_MENU = 43;
-
-		public const int TYPE_RESEARCH_GROUP = 45;
-
-		public const int TYPE_TUNEUP_GROUP = 47;
-
-		public const int TYPE_EMPROY_GROUP = 48;
-
-		public const int TYPE_SALE_CAR = 55;
-
-		public const int TYPE_MEMBER = 57;
-
-		public const int TYPE_OFFER = 60;
-
-		public const int TYPE_ENTRY_MENU = 62;
-
-		public const int TYPE_DEVELOPED_PARTS = 68;
-
-		public const int TYPE_TUNEUPD_MACHINE = 70;
-
-		public const int TYPE_DUMMY5 = 75;
-
-		public const int TYPE_COMPOSE_EXECUTE = 80;
-
-		public const int TYPE_GIFT = 90;
-
-		public const int TYPE_PAWN_SHOP = 95;
-
-		public const int TYPE_PARTS_INFO = 120;
-
-		public const int TYPE_MATCHRACE_ENTRY = 127;
-
-		public const int TYPE_MATCHRACE_RESULT = 128;
-
-		public const int TYPE_ANALYSIS_GROUP = 131;
-
-		public const int TYPE_RACE_READY_RETRY = 132;
-
-		public const int TYPE_STATUS_HINT = 134;
-
-		public const int TYPE_USE_TOOL = 138;
-
-		public const int TYPE_FRIENDAUB_EDIT = 153;
-
-		public const int TYPE_LT_002 = 176;
-
-		public const int TYPE_CAREER_CHANGE = 180;
-
-		public const int TYPE_ACTIVITY = 184;
-
-		public int type_;
-
-		public int page_;
-
-		public data.ItemData itemData_;
-
-		public data.EntryData entry_;
-
-		public data.CircuitData circuit_;
-
-		public data.TeamData team_;
-
-		public int[] list1_;
-
-		public int[][] qlist1_;
-
-		public bool ltCheck_;
 
 		private void TYPE_RACE_READY_Draw(Graphics g)
 		{

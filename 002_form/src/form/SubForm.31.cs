@@ -18,61 +18,7 @@ using component = bririlin.unity.component;
 using Graphics = bririlin.unity.ui.Graphics;
 
 namespace form {
-public class SubForm : MyFormBase, java.lang.JRunnable {
-	public const int TYPE_ENTRY_GRANDPRIX = 39;
-	public const int TYPE_TALENT_MENU = 44;
-	public const int TYPE_RESEARCH_GROUP = 45;//講義を行動ボタンから表示
-	public const int TYPE_DEVCAR_GROUP = 46;
-	public const int TYPE_EVOLUTION_GROUP = 49;
-	public const int TYPE_RACE_MACHINE = 51; // レース設定
-	public const int TYPE_GARAGE = 53;
-	public const int TYPE_SCRAP = 54;
-	public const int TYPE_MEMBERLIST = 56;
-	public const int TYPE_OFFER = 60;
-	public const int TYPE_LAYOFF = 61; // リストラ
-	public const int TYPE_DUMMY1 = 66; // ダミー
-	public const int TYPE_DEVELOPED_PARTS = 68; // 開発部品一覧
-	public const int TYPE_TUNEUPD_PARTS = 69; // 整備部品一覧
-	public const int TYPE_TUNEUPD_MACHINE = 70; // 整備車両一覧
-	public const int TYPE_LEVELUP_MACHINE_PARTS = 71; // レベルアップ車両左メニュー
-	public const int TYPE_RECONTRACT = 73; // 契約更新
-	public const int TYPE_DUMMY2 = 74; //ダミー２
-	public const int TYPE_COMPOSE_PARTS_SELECT = 78; // 合成部品選択
-	public const int TYPE_COMPOSE_MATERIAL = 79; // 合成素材選択
-	public const int TYPE_COMPOSE_EXECUTE = 80; // 合成実行
-	public const int TYPE_STORE = 86; // 倉庫
-	public const int TYPE_GIFT = 90;
-	public const int TYPE_TREASURE_SHOP = 94;
-	public const int TYPE_GARAGE_LIST = 98; // ガレージ選択
-	public const int TYPE_PARTS_INFO = 120; // 部品情報
-	public const int TYPE_MATCHRACE_RESULT = 128; // タイムアタックリザルト
-	public const int TYPE_CAR_COLOR_SELECT = 133; // カラーセレクト
-	public const int TYPE_BUILD_LIST = 135; // 造る一覧
-	public const int TYPE_EVOLUTION_SELECT = 139; // エボリューション選択
-	public const int TYPE_BUILD_UPGRADE = 145; // アップグレード
-	public const int TYPE_RIVALRACE_ENTRY = 149; // ライバルレースエントリー
-	public const int TYPE_RIVALRACE_RESULT = 150; // ライバルレースリザルト
-	public const int TYPE_LVUP_RACE = 156; // レースレベルアップ
-	public const int TYPE_RECEIVED_MARKET = 163;
-	public const int TYPE_RECEIVED_INSTALLBONUS = 164;
-	public const int TYPE_KIYAKU = 166; // 規約
-	public const int TYPE_PARKING_SELECT = 168;
-	public const int TYPE_LT_003 = 177;
-	public const int TYPE_LT_004 = 178;
-	public const int TYPE_CAREER_CHANGE = 180; // 別のキャリアニ切り替え
-
-	public int type_;
-	/** スクロールの値 */
-	int scrollValue_;
-	public int select_;
-	int frame_;
-	public  int mode_;
-	public  int page_;
-	public Store store_;
-	public game.ui.SwipeBox swipeBox_;
-	int buildCategory_;
-	int[][][] buildList_;
-	public List<game.map.DataTable> dataTable_;
+public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// 造る一覧描画
 	void TYPE_BUILD_Draw(Graphics g) {

@@ -19,39 +19,8 @@ namespace form
 	/// Sub-window that draws the laboratory list and the sponsor contract panel. Layout values come
 	/// from the int[] that DrawWindow returns.
 	/// </summary>
-	public class SubForm : MyFormBase, JRunnable
+	public partial class SubForm : MyFormBase, JRunnable
 	{
-		public const int TYPE_TUNE_MACHINE = 37;
-		public const int TYPE_TRAINING = 40;
-		public const int TYPE_GROUPINFO = 42;
-		public const int TYPE_RESEARCH_GROUP = 45;
-		public const int TYPE_MEMBER_MENU = 58;
-		public const int TYPE_OFFER = 60;
-		public const int TYPE_DUMMY6 = 63;
-		public const int TYPE_DUMMY1 = 66;
-		public const int TYPE_TUNEUPD_MACHINE = 70;
-		public const int TYPE_DUMMY3 = 81;
-		public const int TYPE_PARTS_INFO = 120;
-		public const int TYPE_MATCHRACE_ENTRY = 127;
-		public const int TYPE_EVOLUTION_SELECT = 139;
-		public const int TYPE_FRIENDAUB_EDIT = 153;
-
-		public int type_;
-
-		int scrollValue_;
-
-		// MyFormで利用しているメンバ変数
-		// 一部のSubFormでselectしか使っていないものもあるので、ここでselectを定義しておく。
-		public int select_;
-		public int page_;
-
-		public data.ItemData itemData_;
-		public data.CarData carData_;
-
-		public game.map.Building building_;
-
-		public int[] list1_;
-		public int[] list2_;
 
 		void TYPE_LABORATORY_Draw(Graphics g)
 		{

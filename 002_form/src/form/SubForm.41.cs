@@ -609,8 +609,6 @@ namespace form
             apdat_.ClearTouchGuide((int)MainForm.TGuide.TS_ITEM);
         }
 
-        public System.Collections.Generic.List<game.map.DataTable> dataTable_;
-
         // 画像表示テーブル
         private void TYPE_CREATE_CAR_Init()
         {

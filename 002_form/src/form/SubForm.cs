@@ -474,7 +474,7 @@ namespace form
         private int[] eventIds_;
         private int[] eventAnim_;
         private string[] eventTexts_;
-        private int jingle_;
+        private int jingle_ = -1;
         /// <summary>
         /// Resource slot indices. Each group indexes its own resEvents_ entry, so the same number
         /// can mean different slots in different groups.
