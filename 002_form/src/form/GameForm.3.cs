@@ -25,7 +25,6 @@ using game.util;
 
 using jp.co.cysarex.tapjoy;
 using jp.co.cysarex.gameapp;
-using Values = game.util.Value;
 using https.img;
 using game.constant.id;
 using bririlin.common;

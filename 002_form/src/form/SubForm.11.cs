@@ -24,7 +24,6 @@ using java.lang;
 
 using UnityEngine;
 
-using Random = com.colorful.unity.RandomExtend;
 using Graphics = bririlin.unity.ui.Graphics;
 
 #pragma warning disable 0162, 0219, 0649, 1717, 0414

@@ -17,13 +17,12 @@ using bririlin.unity.device;
 using bririlin.unity.graphic;
 using bririlin.unity.purchasing;
 using UnityEngine;
-using Store = bririlin.unity.device.Store;
+using Store = game.Store;
 using Duration = bririlin.unity.util.Duration;
 using Random = bririlin.unity.util.Random;
 using Text = bririlin.unity.ui.Text;
 using Graphics = bririlin.unity.ui.Graphics;
 using Util = main.Util;
-using Message = game.ui.Message;
 using Vector = System.Collections.ArrayList;
 
 namespace form{

@@ -25,10 +25,9 @@ namespace form
     using multiplay;
     using system.billing.ui;
     using system;
-    using __MyForm = main.MyForm;
-    using __MySaveData = main.MySaveData;
-    using ErrorStrings = main.ErrorStrings;
-    using DebugUtil = main.DebugUtil;
+    using __MyForm = MyFormBase;
+    using __MySaveData = main.AppData;
+    using DebugUtil = game.Debug;
     using system.serialNum;
     using data;
     using data.test;
