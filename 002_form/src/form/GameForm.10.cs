@@ -3,20 +3,14 @@ using System.Collections.Generic;
 
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using bririlin.unity.util.coordinates;
-using bririlin.unity.util.network;
 
 using main;
 using game;
 
-using file;
-using file.formation;
 using system;
 using system.billing;
 using system.billing.ui;
 using system.form;
-using system.file;
-using system.network;
 using system.notification;
 
 using cfg;
@@ -25,10 +19,7 @@ using UnityEngine;
 
 using java.io;
 using java.lang;
-using java.lang.reflect;
-using java.net;
 
-using itv2d;
 
 using bririlin.unity.surface;
 using bririlin.unity.form;

@@ -1,8 +1,6 @@
 using System;
 using game;
 using game.ui;
-using game.ui.tutorial;
-using java.awt;
 using java.lang;
 using java.util;
 using bririlin.unity.form;
@@ -12,23 +10,11 @@ using game.map;
 using cfg;
 using main;
 using bririlin.common.cfg;
-using game.ui.mail;
-using game.ui.weeklymission;
-using bririlin.unity.data.com;
 using system.billing;
 using system.billing.ui;
 using system.tapjoy;
 using system.form;
-using game.ui.loginstamp;
-using com.adjust.sdk;
-using bririlin.common.form;
-using game.ui.promotecode;
-using game.ui.cmn;
-using bririlin.unity.data;
 using data;
-using game.ui.collabo;
-using game.ui.gacha;
-using game.ui.oneday;
 
 namespace form
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using bririlin.unity.graph;
-using bririlin.common.etc;
 
 using bririlin;
 using data;
@@ -15,25 +14,10 @@ using game.map;
 using game.friend;
 using main;
 using util;
-using gconstants;
-using game.racer;
-using game.ability;
-using fff;
-using game.constant;
-using game.history;
-using game.util;
 
-using jp.co.cysarex.tapjoy;
-using jp.co.cysarex.gameapp;
-using https.img;
-using game.constant.id;
 using bririlin.common;
-using url;
-using cmap;
-using pl;
 using surface;
 
-using CS2Java;
 
 using JInteger = java.lang.JInteger;
 using JRunnable = java.lang.JRunnable;

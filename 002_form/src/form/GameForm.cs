@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using javax.microedition.khronos.opengles;
 
 using cfg;
 using game;
@@ -11,17 +10,14 @@ using surface;
 using bririlin.unity;
 using bririlin.unity.io;
 using bririlin.unity.math;
-using bririlin.unity.math.round;
 using bririlin.unity.util;
 using bririlin.unity.ui;
 using bririlin.unity.graphics;
 using bririlin.unity.m3d4.util3d;
 using dalviren.bsp;
 using System.Threading;
-using Assets.Codes.io;
 using bririlin.unity;
 using Assets.Scripts;
-using bririlin.unity.ui.layout;
 
 namespace form
 {

@@ -7,7 +7,6 @@ using bririlin.unity.surface;
 
 using game;
 using main;
-using file;
 
 using system;
 using system.billing;
@@ -17,8 +16,6 @@ using cfg;
 
 using java.util;
 using java.lang;
-using java.lang.reflect;
-using itv2d;
 
 using bririlin.unity.form;
 namespace form {

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using bririlin.unity.io;
-using bririlin.unity.m3d;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.math;
-using bririlin.unity.paint;
 using bririlin.unity.graph;
 using data;
 using game;
@@ -12,7 +10,6 @@ using java.util;
 using main;
 using System;
 using bririlin.unity.m3d4;
-using bririlin.unity.m3d4.util3d.bokkuri;
 
 namespace form
 {

@@ -1,9 +1,7 @@
 using System;
 
-using bririlin.android;
 using bririlin.common;
 using bririlin.common.cfg;
-using bririlin.unity.app;
 using bririlin.unity.form;
 using bririlin.unity.graph;
 using bririlin.unity.ui;

@@ -8,7 +8,6 @@ using bririlin.unity;
 using bririlin.unity.graph;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.math;
-using bririlin.unity.sound;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;

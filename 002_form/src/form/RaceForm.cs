@@ -8,12 +8,10 @@ using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;
-using main.data;
 using panel;
 using java.lang;
 using java.util;
 using data;
-using data.race;
 namespace form {
 
 	/// <summary>

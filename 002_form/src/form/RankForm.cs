@@ -3,7 +3,6 @@ using java.lang;
 using bririlin.common.cfg;
 using bririlin.unity.ui;
 using bririlin.unity.form;
-using bririlin.unity.gdx.game;
 using bririlin.unity.form;
 using bririlin.unity.io;
 using bririlin.unity.surface;

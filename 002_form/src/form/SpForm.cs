@@ -3,7 +3,6 @@ namespace form
 	using java;
 	using java.io;
 	using java.lang;
-	using java.net;
 	using java.util;
 	using bririlin;
 	using bririlin.common;

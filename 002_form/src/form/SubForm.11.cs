@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 
 using bririlin.unity.ui;
-using bririlin.csharp.extension;
 
 using surface;
 

@@ -1,36 +1,19 @@
 using System;
 using java.lang;
-using java.lang.reflect;
 using java.util;
-using bririlin.unity.appframework;
 using bririlin.unity.form;
-using bririlin.unity.net;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using Aliyun.OSS;
-using Aliyun.OSS.Util;
 using main;
-using apdat;
 using game;
 
-using platform;
 using System.IO;
-using bririlin.unity.game.bowling;
 using data;
 using System.Xml.Serialization;
 
-using stream;
-using game.rival;
-using game.util;
-using sound;
-using data.detaillabo;
-using bririlin.unity.game.poker;
-using bririlin.unity.game.poker.data;
 using game.paint;
-using scene;
-using data.car;
-using data.cutin;
 
 namespace form {
 	public partial class SubForm : MyFormBase, JRunnable {

@@ -1,33 +1,17 @@
-using Assets.MonkeyScript.MonkeyStorage;
-using Assets.MonkeyScript.MonkeyGame;
-using Assets.MonkeyScript.system.form;
-using Assets.MonkeyScript.MonkeyAssets;
-using Assets.MonkeyScript.MonkeyDateTime;
-using Assets.MonkeyScript.sakigake;
-using Assets.MonkeyScript.system.main;
 using System.Collections.Generic;
 using System;
 using data;
-using data.content;
 using game;
-using game.system;
 using bririlin.unity.form;
 using bririlin.unity.io;
-using bririlin.unity.sound;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;
-using system.main;
 using UnityEngine;
-using java.applet;
-using java.awt;
-using java.awt.@event;
-using java.awt.image;
 using java.io;
 using java.lang;
 using java.util;
-using form.content;
 namespace form
 {
 	public partial class SubForm : MyFormBase, java.lang.JRunnable

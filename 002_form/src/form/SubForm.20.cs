@@ -1,4 +1,3 @@
-using bririlin.unity.concurrent;
 using bririlin.unity.form;
 using bririlin.unity.graph;
 using bririlin.unity.m3d4.util3d;
@@ -7,11 +6,8 @@ using bririlin.unity.ui;
 using bririlin.unity.surface;
 using java.lang;
 using game;
-using game.konbini;
 using data;
-using jp;
 using main;
-using myapplication;
 namespace form
 {
     public partial class SubForm : MyFormBase, JRunnable

@@ -9,12 +9,6 @@ using game.map;
 using UnityEngine;
 using game.paint;
 using main;
-using game.card;
-using ppam.native;
-using game.villager;
-using game.path;
-using bririlin.unity.sound;
-using game.direct;
 namespace form
 {
 	public partial class SubForm : MyFormBase, java.lang.JRunnable

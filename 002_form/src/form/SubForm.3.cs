@@ -2,23 +2,16 @@ using System;
 using main;
 using bririlin.unity;
 using bririlin.unity.form;
-using bririlin.unity.data;
 using bririlin.unity.graph;
-using bririlin.unity.sound;
-using bririlin.unity.sound.game;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using game;
 using game.paint;
 using data;
-using data.events;
-using RacingReport;
 using system.form;
-using system.network;
 using util;
 using system;
-using connect;
 
 namespace form
 {

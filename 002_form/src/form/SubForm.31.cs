@@ -8,11 +8,8 @@ using bririlin.unity.ui;
 using game;
 using staticData = data;
 using main;
-using js.common;
 using UnityEngine.SceneManagement;
 
-using language;
-using temp;
 
 using component = bririlin.unity.component;
 using Graphics = bririlin.unity.ui.Graphics;

@@ -10,7 +10,6 @@ using bririlin.unity.surface;
 using main;
 using data;
 using game;
-using model;
 using surface;
 
 namespace form

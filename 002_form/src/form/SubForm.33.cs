@@ -4,25 +4,13 @@ using data;
 using game;
 using game.ui;
 using game.paint;
-using game.record;
-using game.slot;
-using game.tournament;
 using java.lang;
-using java.net;
 using bririlin.unity;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;
 using bririlin.unity.surface;
 using bririlin.unity.util;
 using bririlin.unity.graph;
-using bririlin.unity.debug;
-using bririlin.unity.asset;
-using Network.API.Request;
-using Network.API.Responce;
-using Network.API.Data;
-using Network.API.Info;
-using Network.DataManager;
-using bririlin.unity.xml;
 
 namespace form
 {

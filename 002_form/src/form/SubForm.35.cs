@@ -4,12 +4,10 @@ using java.util;
 using bririlin.unity.ui;
 using bririlin.unity.surface;
 using bririlin.unity.graph;
-using bririlin.unity.sound;
 
 using data;
 using main;
 using game.paint;
-using game.gui;
 using resource;
 
 namespace form

@@ -1,22 +1,13 @@
 using System;
 using System.Linq;
 using bririlin.unity.ui;
-using dat;
 using bririlin.unity;
 using surface;
 using game;
-using game.chip;
 using data;
 using bririlin.unity.util;
 using bririlin.common;
-using bririlin.unity.snd;
-using bririlin.common.sns;
-using bririlin.common.gfx;
 using main;
-using bririlin.common.noval;
-using main.image;
-using bririlin.common.res;
-using game.view;
 using game.race;
 	
 namespace form

@@ -13,7 +13,6 @@ namespace form {
 	using bririlin.unity.util;
 	using bririlin.unity.math;
 	using bririlin.unity.system;
-	using bririlin.unity.display;
 	using bririlin.unity.graph;
 	using java.io;
 	using game.multiplay;

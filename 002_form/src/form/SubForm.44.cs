@@ -3,8 +3,6 @@ using bririlin.unity.ui;
 using bririlin.unity.graph;
 using bririlin.unity.util;
 
-using bririlin.unity.game;
-using bririlin.common.res;
 using java.lang;
 using bririlin.common.cfg;
 

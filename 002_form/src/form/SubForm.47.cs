@@ -1,14 +1,8 @@
-using jp.ne.paokeitai.accountservice;
-using kagura.naichilab;
 using main;
-using navigation;
-using paradise.navigation;
 using system.billing.ui;
 using System;
 using System.Collections.Generic;
-using UI.Panel;
 using UnityEngine;
-using XUI;
 namespace form
 {
 	public partial class SubForm : MyFormBase, java.lang.JRunnable

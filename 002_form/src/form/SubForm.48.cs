@@ -1,6 +1,5 @@
 using System;
 using java.lang;
-using android.view;
 using bririlin.unity.ui;
 using main;
 

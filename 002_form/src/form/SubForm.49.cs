@@ -4,16 +4,12 @@ using System.Collections.Generic;
 
 using bririlin.common.cfg;
 using bririlin.unity.io;
-using bririlin.unity.sound;
 using bririlin.unity.graph;
-using bririlin.unity.resource;
 
 using main;
 using data;
 using form;
-using form.friend;
 using system;
-using system.friend.data;
 using game;
 using game.map;
 using game.multiplay;

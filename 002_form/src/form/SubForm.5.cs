@@ -8,17 +8,10 @@ using java.util;
 
 using Color = UnityEngine.Color;
 
-using bririlin.unityengine;
-using bririlin.unityengine.graphics;
-using bririlin.unityengine.script;
-using bririlin.unity.gallop;
 using bririlin.unity.util;
-using bririlin.unity.script;
 using bririlin.unity.system;
 
 using Assets.MonkeyScript;
-using Assets.MonkeyScript.Event;
-using bririlin.unity.data;
 
 
 namespace form {

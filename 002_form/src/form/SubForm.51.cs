@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using bririlin.common.cfg;
-using bririlin.platform;
 using bririlin.unity;
 using bririlin.unity.form;
 using bririlin.unity.ui;

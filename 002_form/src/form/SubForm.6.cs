@@ -9,8 +9,6 @@ namespace form
     using bririlin.unity.ui;
     using bririlin.unity.util;
     using main;
-    using network;
-    using network.thirdPartyPlatforms;
     using surface;
     using system;
     using system.form;

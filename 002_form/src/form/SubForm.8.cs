@@ -6,17 +6,14 @@ using game.map;
 using data;
 using system;
 using main;
-using mapplus;
 using surface;
 using ui;
 using system.form;
 using bririlin.unity.form;
 using bririlin.unity.ui;
 using bririlin.unity.graph;
-using bririlin.unity.input;
 using bririlin.unity.io;
 using bririlin.unity.surface;
-using bririlin.unity.media;
 
 namespace form
 {

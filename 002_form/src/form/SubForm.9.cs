@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using bririlin.unity.ui;
 using bririlin.unity.graph;
-using bririlin.unityEngine;
-using bririlin.common.net;
 using analytics;
 using data;
-using form.ui;
 using game;
 using game.map;
 using game.paint;
 using game.ui;
 using main;
-using unityutil;
 using Vector = java.util.Vector;
 using JRunnable = java.lang.JRunnable;
 

@@ -4,37 +4,24 @@ namespace form
     using game;
     using game.map;
     using game.multiplay;
-    using game.multiplay.prota;
     using game.ui;
-    using game.util;
     using java.io;
     using java.lang;
     using java.util;
-    using bririlin.clash;
     using bririlin.unity.system;
     using bririlin.unity.system.lineup;
     using bririlin.unity.system.lineup.ui;
     using bririlin.unity.ui;
     using bririlin.unity.util;
-    using bririlin.unity.util.json;
-    using bririlin.unity.util.json.ext;
     using dalviren;
-    using dalviren.detail;
     using dalviren.panel;
     using main;
-    using multiplay;
     using system.billing.ui;
     using system;
     using __MyForm = MyFormBase;
     using __MySaveData = main.AppData;
     using DebugUtil = game.Debug;
-    using system.serialNum;
     using data;
-    using data.test;
-    using system.version;
-    using system.share;
-    using dalviren.panel.list;
-    using system.collabo;
 
     public partial class SubForm : MyFormBase, java.lang.JRunnable
     {

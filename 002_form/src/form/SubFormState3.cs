@@ -10,7 +10,6 @@ using game.factory;
 using game.ui;
 using System.Collections.Generic;
 using main;
-using common;
 using game.map;
 using data;
 

@@ -9,7 +9,6 @@ using main;
 using data;
 using game;
 using game.ui;
-using sys;
 
 namespace form {
 	public partial class SubForm : MyFormBase, java.lang.JRunnable {

@@ -5,7 +5,6 @@ using bririlin;
 using bririlin.unity.form;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using bririlin.unity.ui.control;
 using Math = System.Math;
 using bririlin.unity.graph;
 using bririlin.unity.surface;
