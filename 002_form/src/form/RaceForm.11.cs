@@ -18,6 +18,8 @@ namespace form
 	{
 		private sealed partial class bq
 		{
+			internal RaceForm azp;
+			internal int initErr;
 			/// <summary>
 			/// Builds the whole race state; the racer, team and grid tables below are filled in a
 			/// fixed order because later steps index earlier ones (racerInfo_[n][2] points into

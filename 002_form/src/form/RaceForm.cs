@@ -847,7 +847,9 @@ namespace form {
 			apdat_.save_.ints[147] = -1;
 			
 			// キャラクターを表現する画像をロードするUIスレッドを行うハンドラ
+			bq race = new bq { azp = this };
 			app.RunOnUiThread(delegate {
+				race.azr();
 			}, true);
 			
 			// WCHAMPION用のウィンドウに進む

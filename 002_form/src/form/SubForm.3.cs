@@ -16,6 +16,15 @@ using system;
 namespace form
 {
 public partial class SubForm : MyFormBase, java.lang.JRunnable {
+    // Window types that only this draw chain names; no caller opens them, and their codes
+    // follow TYPE_CONECTERROR so that they stay apart from the others.
+    public const int TYPE_ERROR = 186;
+    public const int TYPE_ADD_SUBSPECK = 187;
+    public const int TYPE_CREDIT = 188;
+    public const int TYPE_HELP = 189;
+    public const int TYPE_MAKE_COMPANY = 190;
+    public const int TYPE_SCRAPPING_GROUP = 191;
+    public const int TYPE_SPONSORSHOP = 192;
     void _draw(Graphics g) {
         if(!forceDraw_) {
             try {
@@ -106,7 +115,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             TYPE_RACE_MENU_Draw(g);
         }else if(type_ == TYPE_OFFICE_MENU) {
             TYPE_OFFICE_MENU_Draw(g);
-        }else if(type_ == TYPE_GRAND_PRIX_MENU) {
+        }else if(type_ == TYPE_GRANDPRIX_MENU) {
             TYPE_GRANDPRIX_MENU_Draw(g);
         }else if(type_ == TYPE_MEMBER_MENU) {
             TYPE_MEMBER_MENU_Draw(g);
@@ -141,7 +150,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             TYPE_MAKE_TEAM_Draw(g);
         }else if(type_ == TYPE_CIRCUIT_INFO) {
             TYPE_CIRCUIT_INFO_Draw(g);
-        }else if(type_ == TYPE_RACE_READY || type_ == TYPE_READY_CONFIRM || type_ == TYPE_RACE_READY_RETRY) {
+        }else if(type_ == TYPE_RACE_READY || type_ == TYPE_ENTRY_MACHINE || type_ == TYPE_RACE_READY_RETRY) {
             TYPE_RACE_READY_Draw(g);
         }else if(type_ == TYPE_ENTRY_GRANDPRIX) {
             TYPE_ENTRY_GRANDPRIX_Draw(g);
@@ -165,7 +174,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             TYPE_MEMBERLIST_Draw(g);
         }else if(type_ == TYPE_OFFER || type_ == TYPE_LAYOFF || type_ == TYPE_MEMBER || 
                  type_ == TYPE_RECONTRACT || type_ == TYPE_DESIGNER_SELECT || 
-                 type_ == TYPE_RESEARCHER_SELECT || type_ == TYPE_TUNER_SELECT ||
+                 type_ == TYPE_EXPERIMENTER_SELECT || type_ == TYPE_TESTER_SELECT ||
                  type_ == TYPE_USE_TOOL_CHARA || type_ == TYPE_USE_CHARA_TOOL) {
             TYPE_OFFER_Draw(g);
         }else if(type_ == TYPE_SETUP) {
@@ -336,9 +345,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             TYPE_LOTTERY_Draw(g);
         }else if(type_ == TYPE_GARAGE_LIST) {
             TYPE_GARAGE_LIST_Draw(g);
-        }else if(type_ == TYPE_DESIGN || type_ == TYPE_MODECOPY || type_ == TYPE_TUNEDLKCOPY) {
+        }else if(type_ == TYPE_DESIGN || type_ == TYPE_EXPERIMENT || type_ == TYPE_TEST) {
             TYPE_DESIGN_Draw(g);
-        }else if(type_ == TYPE_CHARGE_NITRO) {
+        }else if(type_ == TYPE_NITRO_CHARGE) {
             TYPE_NITRO_CHARGE_Draw(g);
         }else if(type_ == TYPE_TECHNOLOGY) {
             TYPE_TECHNOLOGY_Draw(g);
@@ -367,7 +376,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             TYPE_LOGIN_NEWS_Draw(g);
         }else if(type_ == TYPE_MATCHRACE_LOG) {
             TYPE_MATCHRACE_LOG_Draw(g);
-        }else if(type_ == TYPE_MEC_ACTION) {
+        }else if(type_ == TYPE_TUNE_MACHINE_LIST) {
             TYPE_TUNE_MACHINE_LIST_Draw(g);
         }else if(type_ == TYPE_TUNE_MACHINE) {
             TYPE_TUNE_MACHINE_Draw(g);

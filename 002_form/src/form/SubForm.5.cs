@@ -119,10 +119,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                                 if (data == null) continue;
                                 if (data.id_ == mindex) {
                                     int i = -1;
-                                    if (mindex == MyFormBase.TYPE_CAR_SHOP) {
-                                    } else if (mindex >= 50 && mindex <= MyFormBase.TYPE_COMPOSE_MATERIAL) {
+                                    if (mindex == TYPE_CAR_SHOP) {
+                                    } else if (mindex >= 50 && mindex <= TYPE_COMPOSE_MATERIAL) {
                                         i = 1;
-                                    } else if (mindex >= MyFormBase.TYPE_ITEM_SHOP && mindex <= MyFormBase.TYPE_BUILD_UPGRADE) {
+                                    } else if (mindex >= TYPE_ITEM_SHOP && mindex <= TYPE_BUILD_UPGRADE) {
                                         i = 1;
                                     } else if (mindex >= 214 && mindex <= 232) {
                                         i = 1;
@@ -198,19 +198,19 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
         if (type_ == 6) return TYPE_OFFICE_MENU_Update();    // オフィスメニュー
         if (type_ == 7) return TYPE_GRANDPRIX_MENU_Update();
         if (type_ == 4) return TYPE_SYSTEM_MENU_Update();    // システムメニュー
-        if (type_ == MyFormBase.TYPE_MEMBER_MENU) return TYPE_MEMBER_MENU_Update();
-        if (type_ == MyFormBase.TYPE_MACINE_MENU) return TYPE_MACINE_MENU_Update();     // マシンメニュー
-        if (type_ == MyFormBase.TYPE_TALENT_MENU) return TYPE_TALENT_MENU_Update();
+        if (type_ == TYPE_MEMBER_MENU) return TYPE_MEMBER_MENU_Update();
+        if (type_ == TYPE_MACINE_MENU) return TYPE_MACINE_MENU_Update();     // マシンメニュー
+        if (type_ == TYPE_TALENT_MENU) return TYPE_TALENT_MENU_Update();
         if (type_ == 22) return TYPE_TEAMINFO_Update();      // チーム情報
         if (type_ == 17) return TYPE_SAVE_MENU_Update();
         if (type_ == 0) return TYPE_TALK_Update();           // 会話
         if (type_ == 30) return TYPE_CREATE_CAR_Update();
         if (type_ == 8) return TYPE_EVENT_Update();
-        if (type_ == MyFormBase.TYPE_LAYOFF) return TYPE_LAYOFF_Update();
-        if (type_ == MyFormBase.TYPE_GROUPINFO) return TYPE_GROUPINFO_Update();
+        if (type_ == TYPE_LAYOFF) return TYPE_LAYOFF_Update();
+        if (type_ == TYPE_GROUPINFO) return TYPE_GROUPINFO_Update();
         if (type_ == 64) return TYPE_SETUP_Update();
-        if (type_ == MyFormBase.TYPE_GETITEM) return TYPE_GETITEM_Update();
-        if (type_ == MyFormBase.TYPE_NEW_ENTRY) return TYPE_GETITEM_Update();
+        if (type_ == TYPE_GETITEM) return TYPE_GETITEM_Update();
+        if (type_ == TYPE_NEW_ENTRY) return TYPE_GETITEM_Update();
         if (type_ == 9) return TYPE_CONFIG_Update();          // 設定
         // The credits screen has no input handling and only keeps the frame alive.
         if (type_ == 10) return true;          // クレジット
@@ -218,99 +218,99 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
         if (type_ == 12) return TYPE_NEWS_Update();          // ニュース
         if (type_ == 13) return TYPE_WAIT_Update();          // ウエイト
         if (type_ == 14) return TYPE_CLEARPOINT_Update();    // クリアポイント表示
-        if (type_ == MyFormBase.TYPE_GARAGE || type_ == MyFormBase.TYPE_RACE_MACHINE || type_ == MyFormBase.TYPE_FAME_CAR_SELECT) return TYPE_GARAGE_Update();  //车库
-        if (type_ == MyFormBase.TYPE_PARKING_SELECT) return TYPE_PARKING_SELECT_Update();    // ガレージ
+        if (type_ == TYPE_GARAGE || type_ == TYPE_RACE_MACHINE || type_ == TYPE_FAME_CAR_SELECT) return TYPE_GARAGE_Update();  //车库
+        if (type_ == TYPE_PARKING_SELECT) return TYPE_PARKING_SELECT_Update();    // ガレージ
         if (type_ == 18) return TYPE_MAKE_TEAM_Update();     // チーム編成
-        if (type_ == 20 || type_ == 111 || type_ == MyFormBase.TYPE_RACE_READY_RETRY) return TYPE_RACE_READY_Update();     // レース準備
-        if (type_ == MyFormBase.TYPE_ENTRY_RACE || type_ == MyFormBase.TYPE_ENTRY_GRANDPRIX || type_ == MyFormBase.TYPE_MATCHRACE_ENTRY || type_ == MyFormBase.TYPE_MATCHRACE_REVANGE || type_ == MyFormBase.TYPE_RIVALRACE_ENTRY || type_ == MyFormBase.TYPE_LVUP_RACE) return TYPE_ENTRY_RACE_Update();// エントリー
-        if (type_ == MyFormBase.TYPE_REPAIR_CAR) return TYPE_REPAIR_CAR_Update();   // 耐久度回復
-        if (type_ == MyFormBase.TYPE_TRAINING || type_ == MyFormBase.TYPE_LEVELUP) return TYPE_TRAINING_Update();      // トレーニング
-        if (type_ == MyFormBase.TYPE_RECONTRACT) return TYPE_RECONTRACT_Update();     // 再契約
-        if (type_ == MyFormBase.TYPE_OFFER) return TYPE_OFFER_Update();   // スカウト
-        if (type_ == MyFormBase.TYPE_MEMBER) return TYPE_MEMBER_Update();   // メンバー
-        if (type_ == MyFormBase.TYPE_ACTIVITY) return TYPE_ACTIVITY_Update();   // 活動方針
-        if (type_ == MyFormBase.TYPE_USE_TOOL_CHARA || type_ == MyFormBase.TYPE_USE_CHARA_TOOL) return TYPE_USE_TOOL_CHARA_Update();
-        if (type_ == MyFormBase.TYPE_MEMBERLIST || type_ == MyFormBase.TYPE_OFFERLIST || type_ == MyFormBase.TYPE_MEC_TRAINING_MEMBER || type_ == MyFormBase.TYPE_ASSIGN_CHANGE) return TYPE_MEMBERLIST_Update();
+        if (type_ == 20 || type_ == 111 || type_ == TYPE_RACE_READY_RETRY) return TYPE_RACE_READY_Update();     // レース準備
+        if (type_ == TYPE_ENTRY_RACE || type_ == TYPE_ENTRY_GRANDPRIX || type_ == TYPE_MATCHRACE_ENTRY || type_ == TYPE_MATCHRACE_REVANGE || type_ == TYPE_RIVALRACE_ENTRY || type_ == TYPE_LVUP_RACE) return TYPE_ENTRY_RACE_Update();// エントリー
+        if (type_ == TYPE_REPAIR_CAR) return TYPE_REPAIR_CAR_Update();   // 耐久度回復
+        if (type_ == TYPE_TRAINING || type_ == TYPE_LEVELUP) return TYPE_TRAINING_Update();      // トレーニング
+        if (type_ == TYPE_RECONTRACT) return TYPE_RECONTRACT_Update();     // 再契約
+        if (type_ == TYPE_OFFER) return TYPE_OFFER_Update();   // スカウト
+        if (type_ == TYPE_MEMBER) return TYPE_MEMBER_Update();   // メンバー
+        if (type_ == TYPE_ACTIVITY) return TYPE_ACTIVITY_Update();   // 活動方針
+        if (type_ == TYPE_USE_TOOL_CHARA || type_ == TYPE_USE_CHARA_TOOL) return TYPE_USE_TOOL_CHARA_Update();
+        if (type_ == TYPE_MEMBERLIST || type_ == TYPE_OFFERLIST || type_ == TYPE_MEC_TRAINING_MEMBER || type_ == TYPE_ASSIGN_CHANGE) return TYPE_MEMBERLIST_Update();
         if (type_ == 27) return TYPE_SPONSOR_CONTRACT_Update();
         if (type_ == 28) return TYPE_SPONSOR_INFO_Update();
         if (type_ == 19) return TYPE_CIRCUIT_INFO_Update();
         if (type_ == 29) return TYPE_LABORATORY_Update();
         if (type_ == 34) return TYPE_TUNE_PARTS_LIST_Update();
         if (type_ == 36) return TYPE_TUNE_MACHINE_LIST_Update();
-        if (type_ == MyFormBase.TYPE_RESEARCH_GROUP || type_ == MyFormBase.TYPE_DEVCAR_GROUP || type_ == MyFormBase.TYPE_TUNEUP_GROUP || type_ == MyFormBase.TYPE_EVOLUTION_GROUP || type_ == MyFormBase.TYPE_ANALYSIS_GROUP) return TYPE_RESEARCH_GROUP_Update();
+        if (type_ == TYPE_RESEARCH_GROUP || type_ == TYPE_DEVCAR_GROUP || type_ == TYPE_TUNEUP_GROUP || type_ == TYPE_EVOLUTION_GROUP || type_ == TYPE_ANALYSIS_GROUP) return TYPE_RESEARCH_GROUP_Update();
         if (type_ == 50) return TYPE_RACE_GROUP_Update();
-        if (type_ == MyFormBase.TYPE_EMPROY_GROUP) return TYPE_EMPROY_GROUP_Update();
-        if (type_ == MyFormBase.TYPE_SPONSOR_PAY) return TYPE_SPONSOR_PAY_Update();
-        if (type_ == MyFormBase.TYPE_DEVELOPED_MACHINE) return TYPE_DEVELOPED_MACHINE_Update();
-        if (type_ == MyFormBase.TYPE_TUNEUPD_PARTS || type_ == MyFormBase.TYPE_TUNEUPD_MACHINE) return TYPE_TUNEUPD_PARTS_Update();
-        if (type_ == MyFormBase.TYPE_UPGRADE_FINISH) return TYPE_UPGRADE_FINISH_Update();
-        if (type_ == MyFormBase.TYPE_ANALYSIS) return TYPE_ANALYSIS_Update();
-        if (type_ == MyFormBase.TYPE_COMPOSE_PARTS_SELECT) return TYPE_COMPOSE_PARTS_SELECT_Update();
-        if (type_ == MyFormBase.TYPE_COMPOSE_MATERIAL) return TYPE_COMPOSE_MATERIAL_Update();
-        if (type_ == MyFormBase.TYPE_COMPOSE_EXECUTE) return TYPE_COMPOSE_EXECUTE_Update();
-        if (type_ == MyFormBase.TYPE_EQUIP_PARTS) return TYPE_EQUIP_PARTS_Update();
-        if (type_ == MyFormBase.TYPE_HEAD_SELECT) return TYPE_HEAD_SELECT_Update();
-        if (type_ == MyFormBase.TYPE_BUILD_INFO) return TYPE_BUILD_INFO_Update();
-        if (type_ == MyFormBase.TYPE_STORE || type_ == MyFormBase.TYPE_GARBAGE || type_ == MyFormBase.TYPE_EVOLUTION_SELECT) return TYPE_STORE_Update();
-        if (type_ == MyFormBase.TYPE_BUILD) return TYPE_BUILD_Update();
-        if (type_ == MyFormBase.TYPE_GIFT || type_ == MyFormBase.TYPE_WAIRO_GIFT || type_ == MyFormBase.TYPE_SPONSOR_REWARDS || type_ == MyFormBase.TYPE_MATCH_GIFT || type_ == MyFormBase.TYPE_FRIEND_GIFT) return TYPE_GIFT_Update();    // お年玉
-        if (type_ == MyFormBase.TYPE_CAR_SHOP || type_ == MyFormBase.TYPE_ITEM_SHOP || type_ == MyFormBase.TYPE_TREASURE_SHOP || type_ == MyFormBase.TYPE_PAWN_SHOP) return TYPE_CAR_SHOP_Update();
-        if (type_ == MyFormBase.TYPE_FRIEND_INVITE) return TYPE_FRIEND_INVITE_Update();
-        if (type_ == MyFormBase.TYPE_LOTTERY) return TYPE_LOTTERY_Update();
-        if (type_ == MyFormBase.TYPE_GARAGE_LIST) return TYPE_GARAGE_LIST_Update();
-        if (type_ == MyFormBase.TYPE_DESIGNER_SELECT || type_ == 101 || type_ == 103) return TYPE_DESIGNER_SELECT_Update();
+        if (type_ == TYPE_EMPROY_GROUP) return TYPE_EMPROY_GROUP_Update();
+        if (type_ == TYPE_SPONSOR_PAY) return TYPE_SPONSOR_PAY_Update();
+        if (type_ == TYPE_DEVELOPED_MACHINE) return TYPE_DEVELOPED_MACHINE_Update();
+        if (type_ == TYPE_TUNEUPD_PARTS || type_ == TYPE_TUNEUPD_MACHINE) return TYPE_TUNEUPD_PARTS_Update();
+        if (type_ == TYPE_UPGRADE_FINISH) return TYPE_UPGRADE_FINISH_Update();
+        if (type_ == TYPE_ANALYSIS) return TYPE_ANALYSIS_Update();
+        if (type_ == TYPE_COMPOSE_PARTS_SELECT) return TYPE_COMPOSE_PARTS_SELECT_Update();
+        if (type_ == TYPE_COMPOSE_MATERIAL) return TYPE_COMPOSE_MATERIAL_Update();
+        if (type_ == TYPE_COMPOSE_EXECUTE) return TYPE_COMPOSE_EXECUTE_Update();
+        if (type_ == TYPE_EQUIP_PARTS) return TYPE_EQUIP_PARTS_Update();
+        if (type_ == TYPE_HEAD_SELECT) return TYPE_HEAD_SELECT_Update();
+        if (type_ == TYPE_BUILD_INFO) return TYPE_BUILD_INFO_Update();
+        if (type_ == TYPE_STORE || type_ == TYPE_GARBAGE || type_ == TYPE_EVOLUTION_SELECT) return TYPE_STORE_Update();
+        if (type_ == TYPE_BUILD) return TYPE_BUILD_Update();
+        if (type_ == TYPE_GIFT || type_ == TYPE_WAIRO_GIFT || type_ == TYPE_SPONSOR_REWARDS || type_ == TYPE_MATCH_GIFT || type_ == TYPE_FRIEND_GIFT) return TYPE_GIFT_Update();    // お年玉
+        if (type_ == TYPE_CAR_SHOP || type_ == TYPE_ITEM_SHOP || type_ == TYPE_TREASURE_SHOP || type_ == TYPE_PAWN_SHOP) return TYPE_CAR_SHOP_Update();
+        if (type_ == TYPE_FRIEND_INVITE) return TYPE_FRIEND_INVITE_Update();
+        if (type_ == TYPE_LOTTERY) return TYPE_LOTTERY_Update();
+        if (type_ == TYPE_GARAGE_LIST) return TYPE_GARAGE_LIST_Update();
+        if (type_ == TYPE_DESIGNER_SELECT || type_ == 101 || type_ == 103) return TYPE_DESIGNER_SELECT_Update();
         if (type_ == 100 || type_ == 102 || type_ == 104) return TYPE_DESIGN_Update();
         if (type_ == 105) return TYPE_NITRO_CHARGE_Update();
         if (type_ == 107) return TYPE_TECHNOLOGY_Update();
         if (type_ == 109) return TYPE_TECHNOLOGY_LVUP_Update();
         if (type_ == 110) return TYPE_PRESENT_Update();
-        if (type_ == MyFormBase.TYPE_MEC_TRAINING_PLAN) return TYPE_MEC_TRAINING_PLAN_Update();
-        if (type_ == MyFormBase.TYPE_MEC_TRAINING_SELECT) return true;
-        if (type_ == MyFormBase.TYPE_MEC_TRAINING_RESULT) return TYPE_MEC_TRAINING_RESULT_Update();
-        if (type_ == MyFormBase.TYPE_LVUP_SKILL_SELECT || type_ == MyFormBase.TYPE_SKILL_INFO) return TYPE_LVUP_SKILL_SELECT_Update();
-        if (type_ == MyFormBase.TYPE_LVUP_SKILL) return TYPE_LVUP_SKILL_Update();
-        if (type_ == MyFormBase.TYPE_PARTS_INFO) return TYPE_PARTS_INFO_Update();
-        if (type_ == MyFormBase.TYPE_RANKUP) return TYPE_RANKUP_Update();
-        if (type_ == MyFormBase.TYPE_ENTRY_LIST || type_ == MyFormBase.TYPE_LVUP_RACE_LIST) return TYPE_ENTRY_LIST_Update();
-        if (type_ == MyFormBase.TYPE_LICENSE) return TYPE_LICENSE_Update();
-        if (type_ == MyFormBase.TYPE_LOGIN_BONUS) return TYPE_LOGIN_BONUS_Update();
-        if (type_ == MyFormBase.TYPE_LOGIN_NEWS) return TYPE_LOGIN_NEWS_Update();
-        if (type_ == MyFormBase.TYPE_MATCHRACE_LOG) return TYPE_MATCHRACE_LOG_Update();
-        if (type_ == MyFormBase.TYPE_MATCHRACE_RESULT) return TYPE_MATCHRACE_RESULT_Update();
-        if (type_ == MyFormBase.TYPE_RIVALRACE_RESULT) return TYPE_RIVALRACE_RESULT_Update();
-        if (type_ == MyFormBase.TYPE_TUNE_MACHINE) return TYPE_TUNE_MACHINE_Update();
-        if (type_ == MyFormBase.TYPE_CAR_COLOR_SELECT) return TYPE_CAR_COLOR_SELECT_Update();
-        if (type_ == MyFormBase.TYPE_STATUS_HINT) return TYPE_STATUS_HINT_Update();
-        if (type_ == MyFormBase.TYPE_BUILD_LIST) return TYPE_BUILD_LIST_Update();
+        if (type_ == TYPE_MEC_TRAINING_PLAN) return TYPE_MEC_TRAINING_PLAN_Update();
+        if (type_ == TYPE_MEC_TRAINING_SELECT) return true;
+        if (type_ == TYPE_MEC_TRAINING_RESULT) return TYPE_MEC_TRAINING_RESULT_Update();
+        if (type_ == TYPE_LVUP_SKILL_SELECT || type_ == TYPE_SKILL_INFO) return TYPE_LVUP_SKILL_SELECT_Update();
+        if (type_ == TYPE_LVUP_SKILL) return TYPE_LVUP_SKILL_Update();
+        if (type_ == TYPE_PARTS_INFO) return TYPE_PARTS_INFO_Update();
+        if (type_ == TYPE_RANKUP) return TYPE_RANKUP_Update();
+        if (type_ == TYPE_ENTRY_LIST || type_ == TYPE_LVUP_RACE_LIST) return TYPE_ENTRY_LIST_Update();
+        if (type_ == TYPE_LICENSE) return TYPE_LICENSE_Update();
+        if (type_ == TYPE_LOGIN_BONUS) return TYPE_LOGIN_BONUS_Update();
+        if (type_ == TYPE_LOGIN_NEWS) return TYPE_LOGIN_NEWS_Update();
+        if (type_ == TYPE_MATCHRACE_LOG) return TYPE_MATCHRACE_LOG_Update();
+        if (type_ == TYPE_MATCHRACE_RESULT) return TYPE_MATCHRACE_RESULT_Update();
+        if (type_ == TYPE_RIVALRACE_RESULT) return TYPE_RIVALRACE_RESULT_Update();
+        if (type_ == TYPE_TUNE_MACHINE) return TYPE_TUNE_MACHINE_Update();
+        if (type_ == TYPE_CAR_COLOR_SELECT) return TYPE_CAR_COLOR_SELECT_Update();
+        if (type_ == TYPE_STATUS_HINT) return TYPE_STATUS_HINT_Update();
+        if (type_ == TYPE_BUILD_LIST) return TYPE_BUILD_LIST_Update();
         // The mail screen only handles its back soft key here. Any other frame continues to the
         // checks below and ends at return true.
-        if (type_ == MyFormBase.TYPE_MAIL) {
+        if (type_ == TYPE_MAIL) {
           if (apdat_.IsPushSoftLabel(3)) return Pop();
         }
-        if (type_ == MyFormBase.TYPE_USE_TOOL) return TYPE_USE_TOOL_Update();
-        if (type_ == MyFormBase.TYPE_EVOLUTION_WINDOW) return TYPE_EVOLUTION_WINDOW_Update();
-        if (type_ == MyFormBase.TYPE_EVOLUTION) return TYPE_EVOLUTION_Update();
-        if (type_ == MyFormBase.TYPE_MODELCAR_INFO) return TYPE_MODELCAR_INFO_Update();
-        if (type_ == MyFormBase.TYPE_OWNER_INFO) return TYPE_OWNER_INFO_Update();
-        if (type_ == MyFormBase.TYPE_OWNER_SKILL) return TYPE_OWNER_SKILL_Update();
-        if (type_ == MyFormBase.TYPE_BUILD_UPGRADE) return TYPE_BUILD_UPGRADE_Update();
-        if (type_ == MyFormBase.TYPE_TECH_UPGRADE) return TYPE_TECH_UPGRADE_Update();
-        if (type_ == MyFormBase.TYPE_LICENSE_ACQUIRE) return TYPE_LICENSE_ACQUIRE_Update();
-        if (type_ == MyFormBase.TYPE_FRIENDAUB_GET) return TYPE_FRIENDAUB_GET_Update();
-        if (type_ == MyFormBase.TYPE_FRIENDAUB_EDIT) return TYPE_FRIENDAUB_EDIT_Update();
-        if (type_ == MyFormBase.TYPE_BOX_OPEN) return TYPE_BOX_OPEN_Update();
-        if (type_ == MyFormBase.TYPE_COMPENSATION) return TYPE_COMPENSATION_Update();
-        if (type_ == MyFormBase.TYPE_MARKET_NOTES) return TYPE_MARKET_NOTES_Update();
-        if (type_ == MyFormBase.TYPE_BILLING_ERR) return TYPE_BILLING_ERR_Update();
-        if (type_ == MyFormBase.TYPE_BUY_BILLING_ITEM) return TYPE_BUY_BILLING_ITEM_Update();
-        if (type_ == MyFormBase.TYPE_RECEIVED_MARKET || type_ == MyFormBase.TYPE_RECEIVED_INSTALLBONUS) return TYPE_RECEIVED_MARKET_Update();
-        if (type_ == MyFormBase.TYPE_KIYAKU) return TYPE_KIYAKU_Update();
-        if (type_ == MyFormBase.TYPE_MARKET_RIREKI) return TYPE_MARKET_RIREKI_Update();
-        if (type_ == MyFormBase.TYPE_CHINDON) return TYPE_CHINDON_Update();
+        if (type_ == TYPE_USE_TOOL) return TYPE_USE_TOOL_Update();
+        if (type_ == TYPE_EVOLUTION_WINDOW) return TYPE_EVOLUTION_WINDOW_Update();
+        if (type_ == TYPE_EVOLUTION) return TYPE_EVOLUTION_Update();
+        if (type_ == TYPE_MODELCAR_INFO) return TYPE_MODELCAR_INFO_Update();
+        if (type_ == TYPE_OWNER_INFO) return TYPE_OWNER_INFO_Update();
+        if (type_ == TYPE_OWNER_SKILL) return TYPE_OWNER_SKILL_Update();
+        if (type_ == TYPE_BUILD_UPGRADE) return TYPE_BUILD_UPGRADE_Update();
+        if (type_ == TYPE_TECH_UPGRADE) return TYPE_TECH_UPGRADE_Update();
+        if (type_ == TYPE_LICENSE_ACQUIRE) return TYPE_LICENSE_ACQUIRE_Update();
+        if (type_ == TYPE_FRIENDAUB_GET) return TYPE_FRIENDAUB_GET_Update();
+        if (type_ == TYPE_FRIENDAUB_EDIT) return TYPE_FRIENDAUB_EDIT_Update();
+        if (type_ == TYPE_BOX_OPEN) return TYPE_BOX_OPEN_Update();
+        if (type_ == TYPE_COMPENSATION) return TYPE_COMPENSATION_Update();
+        if (type_ == TYPE_MARKET_NOTES) return TYPE_MARKET_NOTES_Update();
+        if (type_ == TYPE_BILLING_ERR) return TYPE_BILLING_ERR_Update();
+        if (type_ == TYPE_BUY_BILLING_ITEM) return TYPE_BUY_BILLING_ITEM_Update();
+        if (type_ == TYPE_RECEIVED_MARKET || type_ == TYPE_RECEIVED_INSTALLBONUS) return TYPE_RECEIVED_MARKET_Update();
+        if (type_ == TYPE_KIYAKU) return TYPE_KIYAKU_Update();
+        if (type_ == TYPE_MARKET_RIREKI) return TYPE_MARKET_RIREKI_Update();
+        if (type_ == TYPE_CHINDON) return TYPE_CHINDON_Update();
         // Share screen. The frame counter only advances while thState_ is 0, so the share sheet
         // opens once, 10 frames after that. switch1_ is set by the share callback, and that is the
         // only way out of this screen.
-        if (type_ == MyFormBase.TYPE_SHARE) {
+        if (type_ == TYPE_SHARE) {
             if (thState_ == 0) {
                 frame_++;
             }
@@ -336,7 +336,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 return Pop();
             }
         }
-        if (type_ == MyFormBase.TYPE_FAME_EXPLAIN) {
+        if (type_ == TYPE_FAME_EXPLAIN) {
             if (textLay_ != null) {
                 // Scrolling is only possible when the text is taller than the area it is drawn in.
                 // The offset is clamped to [0, maxValue] and moves 18 pixels per key repeat.
@@ -363,7 +363,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
         }
         // Hall-of-fame entry event. Input is ignored until frame 20. Confetti is updated before it
         // is created, so on frame 1 the update runs on the empty set.
-        if (type_ == MyFormBase.TYPE_FAME_EVENT) {
+        if (type_ == TYPE_FAME_EVENT) {
             frame_++;
             if (frame_ == 20) {
                 switch1_ = true;
@@ -386,7 +386,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             // clear, and the loop ends because most of the area lies outside that circle.
             if (frame_ % 5 == 0) {
                 while (true) {
-                    int w = MyFormBase.TYPE_END;
+                    int w = TYPE_END;
                     int h = 107;
                     int x = main.Util.Random(w);
                     int y = main.Util.Random(h);
@@ -409,18 +409,18 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 return Pop();
             }
         }
-        if (type_ == MyFormBase.TYPE_FAME_LIST) {
+        if (type_ == TYPE_FAME_LIST) {
             if (apdat_.IsPushSoftLabel(3)) {
                 return Pop();
             }
         }
-        if (type_ == MyFormBase.TYPE_LT_001) {
+        if (type_ == TYPE_LT_001) {
             if (canvas_.CheckKeyPulse(1048576) == true
                     || apdat_.IsPushSoftLabel(3)) {
                 return Pop();
             }
         }
-        if (type_ == MyFormBase.TYPE_LT_002) {
+        if (type_ == TYPE_LT_002) {
             if (canvas_.CheckKeyRepeat(65536)) {
                 // Adding the length before the modulo keeps the index from going negative, so page
                 // 0 minus 1 wraps to the last hint. The list must not be empty, or the modulo
@@ -433,7 +433,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 return Pop();
             }
         }
-        if (type_ == MyFormBase.TYPE_LT_003) {
+        if (type_ == TYPE_LT_003) {
             if (canvas_.CheckKeyRepeat(65536)) {
                 // Same wrap-around paging over ary1_. The list must not be empty.
                 page_ = (page_ - 1 + ary1_.Size()) % ary1_.Size();
@@ -444,12 +444,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 return Pop();
             }
         }
-        if (type_ == MyFormBase.TYPE_LT_004) {
+        if (type_ == TYPE_LT_004) {
             if (canvas_.CheckKeyRepeat(65536)) {
                 // Paging wraps over TYPE_LAYOFF pages; the constant is used here as a page count.
-                page_ = (page_ - 1 + MyFormBase.TYPE_LAYOFF) % MyFormBase.TYPE_LAYOFF;
+                page_ = (page_ - 1 + TYPE_LAYOFF) % TYPE_LAYOFF;
             } else if (canvas_.CheckKeyRepeat(262144)) {
-                page_ = (page_ + 1 + MyFormBase.TYPE_LAYOFF) % MyFormBase.TYPE_LAYOFF;
+                page_ = (page_ + 1 + TYPE_LAYOFF) % TYPE_LAYOFF;
             }
             if (apdat_.IsPushSoftLabel(3)) {
                 return Pop();
@@ -458,7 +458,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
         // Collaboration shop. It runs in three steps across frames. First the confirm dialog
         // result spends the pieces and marks the item as bought (value1_ = 1). Next the reward is
         // granted (value1_ = 2). Last it checks whether every item has been bought.
-        if (type_ == MyFormBase.TYPE_COLLABO_SHOP) {
+        if (type_ == TYPE_COLLABO_SHOP) {
             if (dialog_ != null) {
                 if (dialog_.result_ == 0) {
                     DataPack dataPack = dataList_[select_];
@@ -467,11 +467,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                     // cost is firstResearchData_, taken from a different save counter for each
                     // collaboration character.
                     item.buyNum_++;
-                    if (chara_.id_ == MyFormBase.TYPE_TUNE_MACHINE) {
-                        apdat_.save_.ints[MyFormBase.TYPE_RIVALRACE_RESULT] -= item.firstResearchData_;
+                    if (chara_.id_ == TYPE_TUNE_MACHINE) {
+                        apdat_.save_.ints[TYPE_RIVALRACE_RESULT] -= item.firstResearchData_;
                         apdat_.ExecEvent(496, null, null);
-                    } else if (chara_.id_ == MyFormBase.TYPE_TALENT_MENU) {
-                        apdat_.save_.ints[MyFormBase.TYPE_FRIENDAUB_EDIT] -= item.firstResearchData_;
+                    } else if (chara_.id_ == TYPE_TALENT_MENU) {
+                        apdat_.save_.ints[TYPE_FRIENDAUB_EDIT] -= item.firstResearchData_;
                         apdat_.ExecEvent(503, null, null);
                     }
                     value1_ = 1;
@@ -490,7 +490,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 // An item with no script is granted through a gift sub-screen; otherwise its
                 // script runs directly.
                 if (item.execsScript_.Length <= 0) {
-                    SubForm sub = new SubForm(MyFormBase.TYPE_GIFT);
+                    SubForm sub = new SubForm(TYPE_GIFT);
                     sub.data_ = dataPack;
                     sub.chara_ = chara_;
                     Push(sub);
@@ -499,9 +499,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 }
                 if (item.analytics_ != null && item.analytics_.Length > 0) {
                     string charaName = string.Empty;
-                    if (chara_.id_ == MyFormBase.TYPE_TUNE_MACHINE) {
+                    if (chara_.id_ == TYPE_TUNE_MACHINE) {
                         charaName = MyFormBase.LT("ふにゃもらけ");
-                    } else if (chara_.id_ == MyFormBase.TYPE_TALENT_MENU) {
+                    } else if (chara_.id_ == TYPE_TALENT_MENU) {
                         charaName = MyFormBase.LT("ガンボル");
                     }
                     analytics.AnalyticsTracker.TrackPageView(true,
@@ -520,9 +520,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 }
                 value1_ = 0;
                 if (end == true) {
-                    if (chara_.id_ == MyFormBase.TYPE_TUNE_MACHINE) {
+                    if (chara_.id_ == TYPE_TUNE_MACHINE) {
                         apdat_.ExecEvent(497, null, null);
-                    } else if (chara_.id_ == MyFormBase.TYPE_TALENT_MENU) {
+                    } else if (chara_.id_ == TYPE_TALENT_MENU) {
                         apdat_.ExecEvent(504, null, null);
                     }
                     return Pop();
@@ -540,41 +540,41 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 // the saved piece count covers the cost; otherwise a hint about where to get
                 // pieces is shown.
                 if (item.buyNum_ == 0) {
-                    if (chara_.id_ == MyFormBase.TYPE_TUNE_MACHINE) {
-                        if (item.firstResearchData_ <= apdat_.save_.ints[MyFormBase.TYPE_RIVALRACE_RESULT]) {
+                    if (chara_.id_ == TYPE_TUNE_MACHINE) {
+                        if (item.firstResearchData_ <= apdat_.save_.ints[TYPE_RIVALRACE_RESULT]) {
                             return Push(MyFormBase.LT("<0>と\n交換しますか？", item.name_),
-                                    MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                                    MyFormBase.LT(BUTTONSTR_HAI_IIE));
                         }
                         return Push(MyFormBase.LT("ピースはサーキットで拾えます"));
-                    } else if (chara_.id_ == MyFormBase.TYPE_TALENT_MENU) {
-                        if (item.firstResearchData_ <= apdat_.save_.ints[MyFormBase.TYPE_FRIENDAUB_EDIT]) {
+                    } else if (chara_.id_ == TYPE_TALENT_MENU) {
+                        if (item.firstResearchData_ <= apdat_.save_.ints[TYPE_FRIENDAUB_EDIT]) {
                             return Push(MyFormBase.LT("<0>と\n交換しますか？", item.name_),
-                                    MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                                    MyFormBase.LT(BUTTONSTR_HAI_IIE));
                         }
                         return Push(MyFormBase.LT("職人ガンボルくんは\nサーキットにいるようです"));
                     }
                 }
             } else {
                 if (apdat_.IsPushSoftLabel(3)) {
-                    if (chara_.id_ == MyFormBase.TYPE_TUNE_MACHINE) {
+                    if (chara_.id_ == TYPE_TUNE_MACHINE) {
                         // When leaving, the follow-up event runs only if its earlier event has
                         // already happened.
                         if (apdat_.CheckAlreadyEvent(498)) {
                             apdat_.ExecEvent(499, null, null);
                         }
-                    } else if (chara_.id_ == MyFormBase.TYPE_TALENT_MENU) {
+                    } else if (chara_.id_ == TYPE_TALENT_MENU) {
                         if (apdat_.CheckAlreadyEvent(505)) {
                             apdat_.ExecEvent(506, null, null);
                         }
                     }
                     return Pop();
                 } else if (apdat_.IsPushSoftLabel(11)) {
-                    if (chara_.id_ == MyFormBase.TYPE_TUNE_MACHINE) {
-                        if (chara_.id_ == MyFormBase.TYPE_TUNE_MACHINE) {
+                    if (chara_.id_ == TYPE_TUNE_MACHINE) {
+                        if (chara_.id_ == TYPE_TUNE_MACHINE) {
                             apdat_.OpenCollaboWeb(AppData.Collabos.Funya);
                         }
-                    } else if (chara_.id_ == MyFormBase.TYPE_TALENT_MENU) {
-                        if (chara_.id_ == MyFormBase.TYPE_TALENT_MENU) {
+                    } else if (chara_.id_ == TYPE_TALENT_MENU) {
+                        if (chara_.id_ == TYPE_TALENT_MENU) {
                             apdat_.OpenCollaboWeb(AppData.Collabos.Gumball);
                         }
                     }
@@ -583,10 +583,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
         }
         // Career change. Confirming in the dialog replaces this screen with the announcement
         // screen. The chosen index goes with it in value1_; the career itself is not changed here.
-        if (type_ == MyFormBase.TYPE_CAREER_CHANGE) {
+        if (type_ == TYPE_CAREER_CHANGE) {
             if (dialog_ != null) {
                 if (dialog_.result_ == 0) {
-                    SubForm sub = new SubForm(MyFormBase.TYPE_CAREER_EXEC);
+                    SubForm sub = new SubForm(TYPE_CAREER_EXEC);
                     sub.value1_ = value1_;
                     Push(sub);
                     return Pop();
@@ -612,7 +612,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                                 apdat_.careerData_[apdat_.owner_.career_].name_
                                         + "\t"
                                         + apdat_.careerData_[value1_].name_),
-                                MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                                MyFormBase.LT(BUTTONSTR_HAI_IIE));
                     }
                 }
             }
@@ -623,7 +623,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
         // Career announcement. mode_ 0 waits 10 frames and then builds the script. Each line holds
         // the text, its hold time in frames and an effect code. <0> and <1> are filled with the
         // old career name (value2_) and the new career name (value1_).
-        if (type_ == MyFormBase.TYPE_CAREER_EXEC) {
+        if (type_ == TYPE_CAREER_EXEC) {
             frame_++;
             if (mode_ == 0) {
                 if (frame_ >= 10) {
@@ -684,9 +684,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                     if (frame_ == 20) {
                         value3_ = 2;
                         apdat_.owner_.career_ = value1_;
-                        apdat_.PlayJingle(MyFormBase.TYPE_EMPROY_GROUP, 20);
+                        apdat_.PlayJingle(TYPE_EMPROY_GROUP, 20);
                     }
-                    if (frame_ == MyFormBase.TYPE_TRAINING) {
+                    if (frame_ == TYPE_TRAINING) {
                         value3_ = 0;
                     }
                 } else {
@@ -695,7 +695,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 if (value4 == 3) {
                     // Effect 3 and the final mode make value3_ blink on a TYPE_TRAINING-frame
                     // cycle. It is off for the first 21 frames of each cycle and on for the rest.
-                    if (frame_ % MyFormBase.TYPE_TRAINING <= 20) {
+                    if (frame_ % TYPE_TRAINING <= 20) {
                         value3_ = 0;
                     } else {
                         value3_ = 2;
@@ -717,7 +717,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                     frame_ = 0;
                 }
             } else if (mode_ == 2) {
-                if (frame_ % MyFormBase.TYPE_TRAINING <= 20) {
+                if (frame_ % TYPE_TRAINING <= 20) {
                     value3_ = 0;
                 } else {
                     value3_ = 2;
