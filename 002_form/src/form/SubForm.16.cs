@@ -10,8 +10,6 @@ using bririlin.unity.ui;
 using bririlin.unity.surface;
 using UnityEngine;
 using Store = game.Store;
-using Duration = bririlin.unity.util.Duration;
-using Random = bririlin.unity.util.Random;
 using Text = bririlin.unity.ui.Text;
 using Graphics = bririlin.unity.ui.Graphics;
 using Util = main.Util;
