@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 
 using bririlin.unity.ui;
-using bririlin.csharp.extension;
 
 using surface;
 
@@ -24,7 +23,6 @@ using java.lang;
 
 using UnityEngine;
 
-using Random = com.colorful.unity.RandomExtend;
 using Graphics = bririlin.unity.ui.Graphics;
 
 #pragma warning disable 0162, 0219, 0649, 1717, 0414
