@@ -1,7 +1,7 @@
 namespace system.billing.ui
 {
 
-	using BillingManager = system.billing.BillingManager;
+	using BillingManager = system.billing.ui.BillingManager;
 	using BririlinBase = bririlin.unity.system.BririlinBase;
 	using IApplication = bririlin.unity.ui.IApplication;
 	using ClockTime = bririlin.unity.util.ClockTime;
@@ -9,7 +9,6 @@ namespace system.billing.ui
 	using JCalendar = java.util.JCalendar;
 
 	using AppPlugin = native.AppPlugin;
-	using UIManager = native.UIManager;
 
 	/// <summary>
 	/// 決済ログ表示

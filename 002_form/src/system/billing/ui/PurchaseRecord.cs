@@ -1,6 +1,6 @@
 namespace system.billing.ui
 {
-	using Debug = bririlin.unity.util.Debug;
+	using Debug = UnityEngine.Debug;
 	using StreamUtil = bririlin.unity.util.StreamUtil;
 	using ClockTime = bririlin.unity.util.ClockTime;
 	using Purchase = system.billing.util.Purchase;

@@ -5,11 +5,10 @@ namespace system.billing.ui
 
 	using Config = bririlin.common.cfg.Config;
 	using BririlinBase = bririlin.unity.system.BririlinBase;
-	using Logging = bririlin.unity.util.Logging;
+	using Logging = bririlin.unity.util.Log;
 	using SecureInt = bririlin.unity.util.SecureInt;
 	using SecureLong = bririlin.unity.util.SecureLong;
 	using SecureString = bririlin.unity.util.SecureString;
-	using ReceiptManager = bririlin.unity.util.ReceiptManager;
 	using StreamUtil = bririlin.unity.util.StreamUtil;
 	using Purchase = system.billing.util.Purchase;
 	using Json = system.billing.util.Json;
