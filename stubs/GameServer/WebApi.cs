@@ -20,7 +20,7 @@ namespace GameServer
 	static partial class WebApi
 	{
 		// ------------------------------------------------------------------ state
-		sealed class User { public string Uid { get; set; } public int Fid { get; set; } public int Ver { get; set; } public string Name { get; set; } public int Minute { get; set; } public long Updated { get; set; } public int Access { get; set; } }
+		sealed class User { public string Uid { get; set; } public int Fid { get; set; } public int Ver { get; set; } public string Name { get; set; } public int Minute { get; set; } public long Updated { get; set; } public int Access { get; set; } public int Pid { get; set; } public bool Ban { get; set; } }
 		sealed class Relation { public int From { get; set; } public int To { get; set; } public bool Approved { get; set; } }
 		sealed class Score { public int Mode { get; set; } public int Fid { get; set; } public long Value { get; set; } public long Time { get; set; } }
 		sealed class RankValue { public string Pid { get; set; } public string Type { get; set; } public string User { get; set; } public long Value { get; set; } public long Time { get; set; } }
@@ -52,6 +52,7 @@ namespace GameServer
 			public Dictionary<string, string> LangPacks { get; set; } = new Dictionary<string, string>();
 			public Dictionary<string, string> Gifts { get; set; } = new Dictionary<string, string>();
 			public Dictionary<string, int> Counters { get; set; } = new Dictionary<string, int>();
+			public string AppList { get; set; }
 			public int NextFid { get; set; } = 100001;
 			public int NextToken { get; set; } = 1;
 		}
@@ -181,6 +182,7 @@ namespace GameServer
 				s.Users.Add(u);
 			}
 			if (u != null && int.TryParse(r.Q1("ver"), out int ver) && ver > u.Ver) u.Ver = ver;
+			if (u != null && int.TryParse(r.Q1("pid"), out int pid)) u.Pid = pid;
 			return u;
 		}
 
@@ -265,6 +267,8 @@ namespace GameServer
 				case "ranking.php": return Ranking;
 				case "arena_log.php": return Arena;
 				case "game_data.php": return GameData;
+				case "app_list.php": return AppList;
+				case "verify_receipt.php": return VerifyReceipt;
 				case "save.php": return Save;
 				case "lineup_list.php": return LineupList;
 				case "lineup_image.php": return LineupImage;
@@ -589,9 +593,10 @@ namespace GameServer
 		}
 
 		// ------------------------------------------------------------------ game data records
-		// A record is a friend id, a number and columns. The body of "set" and every record of a
-		// reply is text lines "column\tvalue" with values "s:<url-encoded text>", "n:<number>" or
-		// "b:<base64>"; the first line of a reply record is "friendid\tnumber".
+		// A record is a friend id, a number and columns. A request body is lines "column\tvalue"
+		// (values "s:<url-encoded text>", "n:<number>" or "b:<base64>"; the text "column+n" adds n)
+		// and lines "column" that ask for a column; a reply record is "friendid\tnumber" and then
+		// its columns. t_user.name, pid, ban and reg_friend are the player's own.
 		static Dictionary<string, string> Record(string fid, string number, bool create)
 		{
 			State s = Data();
@@ -600,89 +605,158 @@ namespace GameServer
 			return cols;
 		}
 
-		static byte[] RecordText(string fid, string number, IEnumerable<string> columns)
+		static string Column(string fid, Dictionary<string, string> cols, string c)
+		{
+			User user = ByFid(fid);
+			switch (c)
+			{
+				case "friendid": return "n:" + fid;
+				case "t_user.name": return user == null ? null : "s:" + WebUtility.UrlEncode(user.Name ?? string.Empty);
+				case "pid": return user == null ? null : "n:" + user.Pid;
+				case "ban": return "n:" + (user != null && user.Ban ? 1 : 0);
+				case "reg_friend": return "n:" + (user != null && !string.IsNullOrEmpty(user.Name) ? 1 : 0);
+			}
+			return cols.TryGetValue(c, out string v) ? v : null;
+		}
+
+		static byte[] RecordText(string fid, string number, IEnumerable<string> columns, int rank = 0)
 		{
 			Dictionary<string, string> cols = Record(fid, number, false);
-			StringBuilder sb = new StringBuilder();
 			if (cols == null) return new byte[0];
+			StringBuilder sb = new StringBuilder();
 			sb.Append(fid).Append('\t').Append(number).Append('\n');
-			User user = ByFid(fid);
 			foreach (string c in columns ?? cols.Keys)
 			{
-				if (c == "t_user.name" && !cols.ContainsKey(c) && user != null) { sb.Append(c).Append("\ts:").Append(WebUtility.UrlEncode(user.Name ?? string.Empty)).Append('\n'); continue; }
-				if (cols.TryGetValue(c, out string v)) sb.Append(c).Append('\t').Append(v).Append('\n');
+				string v = Column(fid, cols, c);
+				if (v != null) sb.Append(c).Append('\t').Append(v).Append('\n');
 			}
+			if (rank > 0) sb.Append("_rank\tn:").Append(rank).Append('\n');
 			return Encoding.UTF8.GetBytes(sb.ToString());
 		}
 
-		static string[] Columns(Req r)
+		static List<string> Columns(Req r)
 		{
 			string c = r.Q1("columns");
-			return string.IsNullOrEmpty(c) ? null : c.Split(',');
+			return string.IsNullOrEmpty(c) ? null : c.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0).ToList();
 		}
 
-		static long Num(Dictionary<string, string> cols, string c)
+		static long Num(string v)
 		{
-			return cols != null && cols.TryGetValue(c, out string v) && v.StartsWith("n:") && long.TryParse(v.Substring(2), out long n) ? n : 0;
+			return v != null && v.StartsWith("n:") && long.TryParse(v.Substring(2), out long n) ? n : 0;
+		}
+
+		// Records (friend id, number) that meet every "column=value" of cond.
+		static IEnumerable<(string fid, string number, Dictionary<string, string> cols)> Matching(Req r)
+		{
+			List<(string, string)> cond = new List<(string, string)>();
+			foreach (string part in (r.Q1("cond") ?? string.Empty).Split(','))
+			{
+				int eq = part.IndexOf('=');
+				if (eq > 0) cond.Add((part.Substring(0, eq).Trim(), part.Substring(eq + 1).Trim()));
+			}
+			foreach (var f in Data().GameData)
+			{
+				foreach (var n in f.Value)
+				{
+					bool ok = true;
+					foreach ((string c, string want) in cond)
+					{
+						string v = Column(f.Key, n.Value, c);
+						string have = v == null ? "0" : v.Substring(2);
+						if (v != null && v.StartsWith("s:")) have = WebUtility.UrlDecode(have);
+						if (have != want) { ok = false; break; }
+					}
+					if (ok) yield return (f.Key, n.Key, n.Value);
+				}
+			}
 		}
 
 		static void GameData(Req r)
 		{
 			User u = Caller(r, false);
-			string number = r.Q1("number") ?? "0";
 			switch (r.Q1("mode"))
 			{
-				case "set":
+				case "data":
 				{
-					if (u == null) { Ng(r, -1, "no user id"); return; }
-					Dictionary<string, string> cols = Record(u.Fid.ToString(), number, true);
+					string fid = r.Q1("friendid") ?? string.Empty;
+					string number = r.Q1("number") ?? "0";
+					List<string> reads = new List<string>();
+					Dictionary<string, string> writes = new Dictionary<string, string>();
 					foreach (string line in Encoding.UTF8.GetString(r.Body).Split('\n'))
 					{
+						if (line.Length == 0) continue;
 						int tab = line.IndexOf('\t');
-						if (tab > 0) cols[line.Substring(0, tab)] = line.Substring(tab + 1);
+						if (line.StartsWith("#")) continue;
+						if (tab < 0) { reads.Add(line); continue; }
+						writes[line.Substring(0, tab)] = line.Substring(tab + 1);
+						reads.Add(line.Substring(0, tab));
 					}
-					Ok(r);
-					return;
-				}
-				case "get":
-				{
-					// friendid holds one id or several, comma separated, each with its number after ':'.
-					List<byte[]> parts = new List<byte[]>();
-					foreach (string one in (r.Q1("friendid") ?? string.Empty).Split(','))
+					if (writes.Count > 0)
 					{
-						string[] fn = one.Split(':');
-						parts.Add(RecordText(fn[0], fn.Length > 1 ? fn[1] : number, Columns(r)));
+						// A player creates and writes only its own records; others' take only
+						// "column+n" counts.
+						bool own = u != null && u.Fid.ToString() == fid;
+						Dictionary<string, string> cols = Record(fid, number, own);
+						if (cols != null)
+						{
+							foreach (var w in writes)
+							{
+								string text = w.Value.StartsWith("s:") ? WebUtility.UrlDecode(w.Value.Substring(2)) : null;
+								if (text != null && text.StartsWith(w.Key + "+") && long.TryParse(text.Substring(w.Key.Length + 1), out long add))
+								{
+									cols.TryGetValue(w.Key, out string old);
+									cols[w.Key] = "n:" + (Num(old) + add);
+								}
+								else if (own && w.Key == "ban")
+								{
+									u.Ban = Num(w.Value) == 1;
+								}
+								else if (own)
+								{
+									cols[w.Key] = w.Value;
+								}
+							}
+						}
 					}
-					OkSplit(r, parts);
+					Ok(r, RecordText(fid, number, reads));
 					return;
 				}
 				case "search":
 				{
-					// Records whose column "key" lies in [min, max], other than the caller's, at most count.
 					string key = r.Q1("key") ?? "v0";
-					long min = r.Long("min", long.MinValue), max = r.Long("max", long.MaxValue);
+					long min = r.Long("min", long.MinValue), max = r.Long("max", long.MaxValue), value = r.Long("value");
 					int count = r.Int("count", 50);
 					string self = u == null ? null : u.Fid.ToString();
-					List<byte[]> parts = Data().GameData.Where(x => x.Key != self && x.Value.ContainsKey(number))
-						.Where(x => { long v = Num(x.Value[number], key); return v >= min && v <= max; })
-						.OrderBy(_ => random_.Next()).Take(count)
-						.Select(x => RecordText(x.Key, number, Columns(r))).ToList();
-					OkSplit(r, parts);
+					OkSplit(r, Matching(r).Where(x => x.fid != self)
+						.Where(x => { long v = Num(Column(x.fid, x.cols, key)); return v >= min && v <= max; })
+						.OrderBy(x => Math.Abs(Num(Column(x.fid, x.cols, key)) - value)).Take(count)
+						.Select(x => RecordText(x.fid, x.number, Columns(r))).ToList());
 					return;
 				}
 				case "ranking":
 				{
-					// The top "count" records by column "key", then the caller's own neighbours.
 					string key = r.Q1("key") ?? "v0";
 					int count = r.Int("count", 30);
-					List<string> order = Data().GameData.Where(x => x.Value.ContainsKey(number))
-						.OrderByDescending(x => Num(x.Value[number], key)).Select(x => x.Key).ToList();
-					List<byte[]> parts = order.Take(count).Select(f => RecordText(f, number, Columns(r))).ToList();
-					OkSplit(r, parts);
+					OkSplit(r, Matching(r).OrderByDescending(x => Num(Column(x.fid, x.cols, key))).Take(count)
+						.Select((x, i) => RecordText(x.fid, x.number, Columns(r), i + 1)).ToList());
 					return;
 				}
 			}
 			Ng(r, -1, "mode");
+		}
+
+		// ------------------------------------------------------------------ app list, receipts
+		// A POST to app_list.php sets the maker's title list; a GET answers it.
+		static void AppList(Req r)
+		{
+			if (r.Ctx.Request.HttpMethod == "POST") { Data().AppList = Encoding.UTF8.GetString(r.Body); Ok(r); return; }
+			Ok(r, Data().AppList ?? string.Empty);
+		}
+
+		// No store tells this server of payments, so no receipt is ever confirmed.
+		static void VerifyReceipt(Req r)
+		{
+			Ng(r, -300, "unverified");
 		}
 
 		// ------------------------------------------------------------------ save upload (URL_SP)

@@ -17,7 +17,7 @@ namespace system.form
 		/// 画面ID </summary>
 		public const int FORMID_NEWS = 913;
 
-		private static readonly string domein_ = cfg.MyConfig.DEBUG ? "https://dev.games.example/" : "https://games.example/";
+		private static readonly string domein_ = bririlin.common.cfg.Config.WEB_SERVER + "/";
 		private static readonly string imgPath_ = domein_ + "com/gm900/news/res/";
 
 		private const string PRE_DIR = "news/";

@@ -173,8 +173,14 @@ namespace bririlin.common.cfg
         public static bool DEBUG_FAST = DEBUG ? true : false;
         public static bool DEBUG_MONEYUP = DEBUG ? !PTW : false;
 
-        public static string BRIRILIN_ACOUNT_SERVER = "https://account-dev.example/web/";
-        public static string NUMB_SERVER = "https://account-dev.example/ncmb/";
+        /// <summary>
+        /// Scheme, host and port of the game's web servers, from the GAME_WEB_SERVER environment
+        /// variable; this machine when it is unset.
+        /// </summary>
+        public static string WEB_SERVER = Environment.GetEnvironmentVariable("GAME_WEB_SERVER") ?? "http://127.0.0.1:8080";
+
+        public static string BRIRILIN_ACOUNT_SERVER = WEB_SERVER + "/web/";
+        public static string NUMB_SERVER = WEB_SERVER + "/ncmb/";
 
         public static int PID = 25;
         public static string PID_NAME = "cGlk";
@@ -231,7 +237,7 @@ namespace bririlin.common.cfg
             // location.
             if (APPLI_TYPE == APPLITYPE_ANDROID || APPLI_TYPE == APPLITYPE_IPHONE)
             {
-                URL_PACKAGE = "http://site.example/j7hjT4ua/gm" + PID + "/" + APPLI_NAME + ".jar";
+                URL_PACKAGE = WEB_SERVER + "/j7hjT4ua/gm" + PID + "/" + APPLI_NAME + ".jar";
                 sourceUrl = URL_PACKAGE;
             }
 
@@ -305,10 +311,9 @@ namespace bririlin.common.cfg
                 }
             }
 
-            // The account servers follow DEBUG and overwrite the development defaults set by the
-            // field initialisers.
-            BRIRILIN_ACOUNT_SERVER = !DEBUG ? "https://account.example/web/" : "https://account-dev.example/web/";
-            NUMB_SERVER = !DEBUG ? "https://account.example/ncmb/" : "https://account-dev.example/ncmb/";
+            // The account servers are on WEB_SERVER.
+            BRIRILIN_ACOUNT_SERVER = WEB_SERVER + "/web/";
+            NUMB_SERVER = WEB_SERVER + "/ncmb/";
         }
 
         /// <summary>
