@@ -1,8 +1,8 @@
 // The game's web servers on this machine (Config.URL_*, Config.NUMB_SERVER,
 // Config.BRIRILIN_ACOUNT_SERVER): the CGI scripts the client calls for friends, scores and
 // rankings, account links, arena logs, game data, save upload, news, line-up, install bonus
-// and notifications. Everything a client sends is kept (in memory and in webapi.json under the
-// folder GAMESERVER_DATA names) and every answer is made from what was kept.
+// and notifications. Everything a client sends is kept (in memory and in webapi.json in the
+// server's data folder, GAMESERVER_DATA) and every answer is made from what was kept.
 //
 // Replies follow the client's HttpObject: "OK\n" and the payload, or "NG\n<code>\n<text>" for
 // an error; a split reply is a run of 4-byte big-endian lengths, each followed by its bytes.
@@ -64,6 +64,7 @@ namespace GameServer
 		static string DataFile()
 		{
 			string dir = Environment.GetEnvironmentVariable("GAMESERVER_DATA");
+			if (string.IsNullOrEmpty(dir)) dir = Store.Dir;
 			if (string.IsNullOrEmpty(dir)) return null;
 			Directory.CreateDirectory(dir);
 			return Path.Combine(dir, "webapi.json");
