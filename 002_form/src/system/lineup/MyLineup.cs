@@ -2,7 +2,6 @@ namespace system.lineup
 {
 	using bririlin.common.cfg;
 	using bririlin.unity.form;
-	using bririlin.unity.std;
 	using bririlin.unity.ui;
 	using bririlin.unity.surface;
 	using bririlin.unity.system.lineup.ui;

@@ -1,7 +1,6 @@
 namespace system.lobi
 {
 	using bririlin.unity.ui;
-	using bririlin.unity.std;
 	using bririlin.unity.form;
 	using bririlin.unity.surface;
 	using bririlin.unity.system.lobi;

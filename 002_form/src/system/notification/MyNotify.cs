@@ -1,7 +1,6 @@
 namespace system.notification {
 	using System;
 	using bririlin.common.cfg;
-	using bririlin.unity.std;
 	using bririlin.unity.ui;
 	using bririlin.unity.surface;
 	using bririlin.unity.system.notification.ui;

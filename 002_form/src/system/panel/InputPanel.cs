@@ -3,7 +3,6 @@ namespace system.panel
 	using bririlin.common.cfg;
 	using bririlin.common;
 	using bririlin.unity.form;
-	using bririlin.unity.std;
 	using bririlin.unity;
 	using bririlin.unity.ui;
 	using bririlin.unity.surface;

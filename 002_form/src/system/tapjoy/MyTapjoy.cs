@@ -1,8 +1,6 @@
 namespace system.tapjoy {
 
-	using bririlin.unity.std;
 	using bririlin.unity.ui;
-	using bririlin.unity.ui.Helpers;
 	using UnityEngine;
 	using system.tapjoy.ui;
 

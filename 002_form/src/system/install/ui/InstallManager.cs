@@ -7,7 +7,6 @@ namespace system.install.ui
 	using bririlin.common.cfg;
 	using bririlin.unity;
 	using bririlin.unity.ui;
-	using bririlin.unity.std;
 	using bririlin.unity.form;
 	using bririlin.unity.surface;
 	using bririlin.unity.util;
