@@ -416,7 +416,7 @@ namespace system.friend.ui {
 		{
 			throw new System.Exception();
 		}
-		string idQuery = BririlinBase.MakeQuery("friendid=", friendId);
+		string idQuery = BririlinBase.MakeQuery("friendid", friendId);
 		string maxQuery = BririlinBase.MakeQuery("max", JString.ValueOf(this.FRIEND_MAX));
 		BririlinBase.Connect("friend/friend_approve.php" + idQuery + maxQuery);
 	}
@@ -427,7 +427,7 @@ namespace system.friend.ui {
 		{
 			throw new System.Exception();
 		}
-		string idQuery = BririlinBase.MakeQuery("friendid=", friendId);
+		string idQuery = BririlinBase.MakeQuery("friendid", friendId);
 		BririlinBase.Connect("friend/friend_refuse.php" + idQuery);
 	}
 
