@@ -12,7 +12,6 @@ using R.Library.Kairolib;
 using UnityEngine;
 using java.net;
 using bririlin.unity.surface;
-using bririlin.unity.system.sns;
 using Graphics = bririlin.unity.ui.Graphics;
 using Canvas = bririlin.unity.ui.Canvas;
 

@@ -9,15 +9,10 @@ namespace system.surface
 	using bririlin.unity.ad;
 	using bririlin.unity.io;
 	using bririlin.unity.ui;
-	using bririlin.unity.system.login.ui;
 	using bririlin.unity.surface;
 	using bririlin.unity.util;
 	using main;
 	using form;
-	using state;
-	using play;
-	using book;
-	using dataConvert;
 	using surface;
 	
 	using system.billing;

@@ -10,8 +10,6 @@ namespace system.install.ui
 	using bririlin.unity.form;
 	using bririlin.unity.surface;
 	using bririlin.unity.util;
-	using bririlin.unity.system.setting;
-	using bririlin.unity.system.login.ui;
 
 	/// <summary>
 	/// Base for install-bonus handling: keeps the save record, the request payload and the per-game
