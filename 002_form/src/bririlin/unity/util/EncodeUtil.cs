@@ -1,50 +1,46 @@
+using System;
+
 namespace bririlin.unity.util
 {
 	/// <summary>
-	/// Converts numbers to and from byte arrays. bigEndian true puts the most significant byte
-	/// first (the order StreamUtil reads and writes); false puts it last.
+	/// Numbers to bytes and back. bigEndian true puts the highest byte first (network order);
+	/// false puts the lowest byte first.
 	/// </summary>
-	public class EncodeUtil
+	public static class EncodeUtil
 	{
-		private static ulong ToULong(byte[] buf, int size, bool bigEndian)
+		private static byte[] Order(byte[] b, bool bigEndian)
 		{
-			ulong v = 0;
-			for (int i = 0; i < size; i++)
+			if (BitConverter.IsLittleEndian == bigEndian)
 			{
-				int idx = bigEndian ? i : size - 1 - i;
-				v = (v << 8) | buf[idx];
+				Array.Reverse(b);
 			}
-			return v;
+			return b;
 		}
 
-		private static byte[] FromULong(ulong v, int size, bool bigEndian)
+		private static byte[] Take(byte[] b, int size, bool bigEndian)
 		{
-			byte[] buf = new byte[size];
-			for (int i = 0; i < size; i++)
-			{
-				int idx = bigEndian ? size - 1 - i : i;
-				buf[idx] = (byte)(v & 0xFF);
-				v >>= 8;
-			}
-			return buf;
+			byte[] ret = new byte[size];
+			Array.Copy(b, ret, size);
+			return Order(ret, bigEndian);
 		}
 
-		public static short ByteAryToShort(byte[] buf, bool bigEndian) { return (short)ToULong(buf, 2, bigEndian); }
-		public static ushort ByteAryToUShort(byte[] buf, bool bigEndian) { return (ushort)ToULong(buf, 2, bigEndian); }
-		public static int ByteAryToInt(byte[] buf, bool bigEndian) { return (int)ToULong(buf, 4, bigEndian); }
-		public static uint ByteAryToUInt(byte[] buf, bool bigEndian) { return (uint)ToULong(buf, 4, bigEndian); }
-		public static long ByteAryToLong(byte[] buf, bool bigEndian) { return (long)ToULong(buf, 8, bigEndian); }
-		public static ulong ByteAryToULong(byte[] buf, bool bigEndian) { return ToULong(buf, 8, bigEndian); }
-		public static float ByteAryToFloat(byte[] buf, bool bigEndian) { return System.BitConverter.Int32BitsToSingle(ByteAryToInt(buf, bigEndian)); }
-		public static double ByteAryToDouble(byte[] buf, bool bigEndian) { return System.BitConverter.Int64BitsToDouble(ByteAryToLong(buf, bigEndian)); }
+		public static byte[] ShortToByteAry(short value, bool bigEndian) { return Order(BitConverter.GetBytes(value), bigEndian); }
+		public static byte[] ShortToByteAry(ushort value, bool bigEndian) { return Order(BitConverter.GetBytes(value), bigEndian); }
+		public static byte[] IntToByteAry(int value, bool bigEndian) { return Order(BitConverter.GetBytes(value), bigEndian); }
+		public static byte[] IntToByteAry(uint value, bool bigEndian) { return Order(BitConverter.GetBytes(value), bigEndian); }
+		public static byte[] LongToByteAry(long value, bool bigEndian) { return Order(BitConverter.GetBytes(value), bigEndian); }
+		public static byte[] LongToByteAry(ulong value, bool bigEndian) { return Order(BitConverter.GetBytes(value), bigEndian); }
+		public static byte[] FloatToByteAry(float value, bool bigEndian) { return Order(BitConverter.GetBytes(value), bigEndian); }
+		public static byte[] DoubleToByteAry(double value, bool bigEndian) { return Order(BitConverter.GetBytes(value), bigEndian); }
 
-		public static byte[] ShortToByteAry(short data, bool bigEndian) { return FromULong((ulong)(ushort)data, 2, bigEndian); }
-		public static byte[] IntToByteAry(int data, bool bigEndian) { return FromULong((ulong)(uint)data, 4, bigEndian); }
-		public static byte[] LongToByteAry(long data, bool bigEndian) { return FromULong((ulong)data, 8, bigEndian); }
-		public static byte[] ShortToByteAry(ushort data, bool bigEndian) { return FromULong(data, 2, bigEndian); }
-		public static byte[] IntToByteAry(uint data, bool bigEndian) { return FromULong(data, 4, bigEndian); }
-		public static byte[] LongToByteAry(ulong data, bool bigEndian) { return FromULong(data, 8, bigEndian); }
-		public static byte[] FloatToByteAry(float data, bool bigEndian) { return IntToByteAry(System.BitConverter.SingleToInt32Bits(data), bigEndian); }
-		public static byte[] DoubleToByteAry(double data, bool bigEndian) { return LongToByteAry(System.BitConverter.DoubleToInt64Bits(data), bigEndian); }
+		/// <summary>The first two bytes of data as a short.</summary>
+		public static short ByteAryToShort(byte[] data, bool bigEndian) { return BitConverter.ToInt16(Take(data, 2, bigEndian), 0); }
+		public static ushort ByteAryToUShort(byte[] data, bool bigEndian) { return BitConverter.ToUInt16(Take(data, 2, bigEndian), 0); }
+		public static int ByteAryToInt(byte[] data, bool bigEndian) { return BitConverter.ToInt32(Take(data, 4, bigEndian), 0); }
+		public static uint ByteAryToUInt(byte[] data, bool bigEndian) { return BitConverter.ToUInt32(Take(data, 4, bigEndian), 0); }
+		public static long ByteAryToLong(byte[] data, bool bigEndian) { return BitConverter.ToInt64(Take(data, 8, bigEndian), 0); }
+		public static ulong ByteAryToULong(byte[] data, bool bigEndian) { return BitConverter.ToUInt64(Take(data, 8, bigEndian), 0); }
+		public static float ByteAryToFloat(byte[] data, bool bigEndian) { return BitConverter.ToSingle(Take(data, 4, bigEndian), 0); }
+		public static double ByteAryToDouble(byte[] data, bool bigEndian) { return BitConverter.ToDouble(Take(data, 8, bigEndian), 0); }
 	}
 }

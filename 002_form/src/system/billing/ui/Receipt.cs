@@ -25,7 +25,7 @@ namespace system.billing.ui
 
 	using Compressor = bririlin.unity.util.Compressor;
 	using Base64 = bririlin.unity.util.Base64;
-	using Encrypter = bririlin.unity.util.Encrypter;
+	using Encrypter = bririlin.unity.io.Encrypter;
 
 
 	using CRC64 = bririlin.unity.util.CRC64;
