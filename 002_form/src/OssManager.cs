@@ -485,6 +485,7 @@ public class OssManager : MonoBehaviour
             pStru = new OssStru(ossType.upload, endpoint, accessKeyId, accessKeySecret, token);
             ossObjDic.Add((int)ossType.upload, pStru);
         }
+        PutClient = new OssClient(endpoint, accessKeyId, accessKeySecret, token);
 
         pStru.endpoint = endpoint;
         pStru.accessKeyId = accessKeyId;
@@ -536,6 +537,7 @@ public class OssManager : MonoBehaviour
             pStru = new OssStru(ossType.download, endpoint, accessKeyId, accessKeySecret, token);
             ossObjDic.Add((int)ossType.download, pStru);
         }
+        GetClient = new OssClient(endpoint, accessKeyId, accessKeySecret, token);
 
         pStru.endpoint = endpoint;
         pStru.accessKeyId = accessKeyId;

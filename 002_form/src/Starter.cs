@@ -82,9 +82,9 @@ public class Starter : MonoBehaviour
         // Server ID and port are kept in three places and must match.
         ThirdPartyPlatform.CurServerID = "1";
         ThirdPartyPlatform.CurServerName = string.Empty;
-        ThirdPartyPlatform.Port = 10007;
-        ThirdPartyPlatform.LoginAdress = "192.168.1.130";
-        Globals.Instance.MGameDataManager.MActorData.PresentServerPort = 10007;
+        ThirdPartyPlatform.Port = GameDefines.Setting_ServerPort;
+        ThirdPartyPlatform.LoginAdress = GameDefines.Setting_ServerAddress;
+        Globals.Instance.MGameDataManager.MActorData.PresentServerPort = GameDefines.Setting_ServerPort;
         Globals.Instance.MGameDataManager.MActorData.PresentServerName = string.Empty;
         Globals.Instance.MGameDataManager.MActorData.PresentServerID = "1";
         GameDefines.Setting_GameServerID = "1";
