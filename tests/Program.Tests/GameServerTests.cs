@@ -318,5 +318,28 @@ namespace Program.Tests
                 Assert.Contains("race won", File.ReadAllText(Path.Combine(server.DataDir, "gamelog.txt")));
             }
         }
+        [Fact]
+        public void A_game_data_patch_is_applied_to_the_kept_block()
+        {
+            byte[] old = new byte[30];
+            for (int i = 0; i < old.Length; i++) old[i] = (byte)i;
+            List<byte> expect = new List<byte>(old);
+            expect.RemoveRange(10, 3);
+            expect.InsertRange(5, new byte[] { 200, 201 });
+            expect[2] = 99;
+            C2GS_UpdateGameData_Req patch = new C2GS_UpdateGameData_Req { flg = 2, md5 = DataHelper.GetMD5HashFromByteArry(expect.ToArray()) };
+            patch.patchData.Add(new C2GS_UpdateGameData_Req.PatchNode { index = 2, len = 1 });
+            patch.extData.Add(new C2GS_UpdateGameData_Req.PatchNode { index = 5, len = 2 });
+            patch.removeData.Add(new C2GS_UpdateGameData_Req.PatchNode { index = 10, len = 3 });
+            patch.patchLzmaData = CompressioManager.Instance.CompressionMemoryData(new byte[] { 99, 200, 201 });
+            using (ServerProcess server = new ServerProcess())
+            using (Wire w = Login(server.GamePort, "A100200312"))
+            {
+                Assert.Equal(10000, w.Ask<GS2C_UpdateGameData_Res>(UpdateGameData,
+                    new C2GS_UpdateGameData_Req { flg = 2, msgData = old, msgLen = old.Length, md5 = DataHelper.GetMD5HashFromByteArry(old) }).errorCode);
+                Assert.Equal(10000, w.Ask<GS2C_UpdateGameData_Res>(UpdateGameData, patch).errorCode);
+            }
+        }
     }
 }
+
