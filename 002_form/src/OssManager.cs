@@ -10,8 +10,6 @@ using bririlin.unity.ui;
 using System.Collections.Generic;
 using Assets.MonkeyScript;
 using Assets.Scripts.data;
-using Assets.Scripts.Space.FsmJustForPlayer;
-using Assets.Scripts.Space.FsmJustForPlayer.status_change_mgr;
 
 
 public class OssManager : MonoBehaviour
@@ -487,6 +485,7 @@ public class OssManager : MonoBehaviour
             pStru = new OssStru(ossType.upload, endpoint, accessKeyId, accessKeySecret, token);
             ossObjDic.Add((int)ossType.upload, pStru);
         }
+        PutClient = new OssClient(endpoint, accessKeyId, accessKeySecret, token);
 
         pStru.endpoint = endpoint;
         pStru.accessKeyId = accessKeyId;
@@ -538,6 +537,7 @@ public class OssManager : MonoBehaviour
             pStru = new OssStru(ossType.download, endpoint, accessKeyId, accessKeySecret, token);
             ossObjDic.Add((int)ossType.download, pStru);
         }
+        GetClient = new OssClient(endpoint, accessKeyId, accessKeySecret, token);
 
         pStru.endpoint = endpoint;
         pStru.accessKeyId = accessKeyId;

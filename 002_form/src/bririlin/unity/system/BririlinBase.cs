@@ -1,63 +1,54 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
 
-using java.io;
-using java.lang;
-using java.net;
 using bririlin.common.cfg;
 using bririlin.unity.io;
 using bririlin.unity.system.appli;
 using bririlin.unity.util;
+using java.io;
 
 namespace bririlin.unity.system
 {
 	/// <summary>
-	/// The base of the game's online service: the player's ids on the service, the service's own
-	/// saved data, and the requests to its web server.
-	/// A request goes to the host given to Init (or to a full URL) as cgi + query, with an
-	/// optional body. The reply is "OK", one separator byte and the payload; a split payload is a
-	/// run of parts, each a 4-byte big-endian length and its bytes. Numbers and strings in binary
-	/// payloads are written as StreamUtil writes them.
+	/// The service behind the game's web scripts: the player's ids, login, version and server time,
+	/// scores and rankings, game data records, gifts, line-up, notifications and the shared data of
+	/// the services the game puts on top (billing, friends, coins ...), which a subclass writes in
+	/// OnWrite/OnWriteGame and reads back in OnLoad/OnLoadGame.
+	/// A script path is relative to the game's script folder on the server given to Init
+	/// (Config.WEB_SERVER until then); a path starting with "http" is used as it is. Every request
+	/// carries the common query: uid (this device), fid (the friend id the server gave it), pid and
+	/// ver.
 	/// </summary>
-	public class BririlinBase
+	public abstract class BririlinBase
 	{
-		/// <summary>Makes the bytes kept by a backup; null when there is nothing to keep.</summary>
-		public delegate byte[] BackupMethod();
+		protected static BririlinBase instance_;
 
-		protected static BririlinBase instance_ = null;
+		protected int appliVersion_ = Config.APPLI_VERSION;
+		protected bool login_;
+		protected bool start_;
 
-		protected bool login_ = false;
-		protected bool start_ = false;
-		protected int appliVersion_ = 0;
-
-		private static string host_ = string.Empty;
-		private static string secureHost_ = string.Empty;
-		private static readonly Dictionary<string, int[]> logLevels_ = new Dictionary<string, int[]>();
-		private static readonly List<KeyValuePair<string, byte[]>> asyncConnects_ = new List<KeyValuePair<string, byte[]>>();
-		private static readonly object asyncLock_ = new object();
-		private static bool batching_ = false;
-
-		private int appearFrame_;
-		private bool debug_;
-		private int flags_;
-		private string userId_ = string.Empty;
-		private string friendId_ = string.Empty;
-		private bool cheater_;
-		private int cheatCount_;
-		private int startCount_;
+		private int latestVersion_ = -1;
 		private int startProgress_;
-		private int latestVersion_;
+		private int startCount_;
+		private int flags_;
+		private bool cheater_;
+		private string userId_;
+		private int friendId_ = -1;
+		private string server_;
+		private int appearFrame_;
 		private string[] arguments_ = new string[0];
-		private GameAppli[] appList_ = new GameAppli[0];
-		private long lastBackupTime_;
-		private bool autoBackup_ = true;
-		private BackupMethod backupMethod_;
-		private bool playing_;
-		private bool termination_;
+		private GameAppli[] appList_;
+
+		private static readonly object connectLock_ = new object();
+		private static readonly List<string> asyncConnects_ = new List<string>();
+
+		public bool IsAutoBackup { get; set; }
 
 		protected BririlinBase()
 		{
+			instance_ = this;
 		}
 
 		public static BririlinBase GetInstance()
@@ -65,105 +56,86 @@ namespace bririlin.unity.system
 			return instance_;
 		}
 
-		//------------------------------------------------------------------
-		// 起動と終了
-
+		// ------------------------------------------------------------------ life cycle
 		/// <summary>
-		/// Sets the service up: the hosts of its web server, the service data saved earlier (null
-		/// or empty for none) and the running application's version.
+		/// Sets the server and reads the shared data saved before (null or empty for none).
 		/// </summary>
-		public void Init(int appearFrame, string host, string secureHost, byte[] data, int appliVersion, bool debug)
+		public void Init(int appearFrame, string server, string subServer, byte[] data, int type, bool debug)
 		{
 			appearFrame_ = appearFrame;
-			host_ = (host == null) ? string.Empty : host;
-			secureHost_ = (secureHost == null) ? host_ : secureHost;
-			appliVersion_ = appliVersion;
-			debug_ = debug;
+			server_ = server;
+			OnInit();
 			if (data != null && data.Length > 0)
 			{
 				Load(data);
 			}
-			OnInit();
-		}
-
-		protected virtual void OnInit()
-		{
 		}
 
 		/// <summary>
-		/// Logs in when needed, reads the latest version and runs OnStart. Each start is counted.
-		/// Queued requests wait until EndConnectBatching.
+		/// Counts the start, logs in and runs OnStart. Progress goes from 0 to 100.
 		/// </summary>
 		public void Start()
 		{
+			startCount_++;
 			startProgress_ = 0;
-			batching_ = true;
-			if (!login_)
+			if (userId_ == null)
+			{
+				SetUserId();
+			}
+			try
 			{
 				ConnectLogin(true, false);
+				ConnectVersion();
 			}
-			ConnectVersion();
-			startCount_++;
-			start_ = true;
-			playing_ = true;
+			catch (Exception e)
+			{
+				if (Config.PRINT) Log.Info(e);
+			}
 			OnStart();
 			startProgress_ = 100;
+			start_ = true;
 		}
 
-		public virtual void OnStart()
-		{
-		}
+		protected virtual void OnInit() { }
+		public virtual void OnStart() { }
+		public virtual void Update() { }
+		public virtual void Finish() { }
+		public virtual void Save() { }
+		public virtual void SaveAll() { Save(); }
+		public virtual void OnSaveGameBegin() { }
+		public virtual void OnSaveGameEnd() { }
+		protected virtual void OnLoad(InputStream stream) { }
+		protected virtual void OnWrite(OutputStream os) { }
+		protected virtual void OnNewGame(bool take) { }
+		protected virtual void OnLoadGame(InputStream stream) { }
+		protected virtual void OnWriteGame(OutputStream os) { }
+
+		/// <summary>
+		/// Called after every request with the script, what was sent and whether the reply was split.
+		/// </summary>
+		protected virtual void Connected(string cgi, byte[] send, bool split) { }
 
 		protected void SetOnStartProgress(int progress)
 		{
 			startProgress_ = progress;
 		}
 
-		/// <summary>How far Start has gone, 0 to 100.</summary>
 		public int GetStartProgress()
 		{
 			return startProgress_;
 		}
 
-		/// <summary>How many times the service has started, this start included.</summary>
 		public int GetStartCount()
 		{
 			return startCount_;
 		}
 
-		public virtual void Update()
-		{
-		}
-
-		public virtual void Finish()
-		{
-			termination_ = true;
-			playing_ = false;
-		}
-
-		public bool IsTermination()
-		{
-			return termination_;
-		}
-
-		/// <summary>Whether a game is running (between Start and Finish).</summary>
 		public bool IsGamePlaying()
 		{
-			return playing_;
+			return start_;
 		}
 
-		/// <summary>Starts over: the next Start logs in again and reads the version anew.</summary>
-		public void Reboot()
-		{
-			login_ = false;
-			start_ = false;
-			playing_ = false;
-			startProgress_ = 0;
-		}
-
-		//------------------------------------------------------------------
-		// フラグ
-
+		// ------------------------------------------------------------------ flags
 		public bool Check(int flag)
 		{
 			return (flags_ & flag) != 0;
@@ -179,140 +151,40 @@ namespace bririlin.unity.system
 			flags_ &= ~flag;
 		}
 
-		//------------------------------------------------------------------
-		// ユーザー
-
-		public bool IsLogin()
-		{
-			return login_;
-		}
-
-		/// <summary>Logs in when the player has no user id on the service yet.</summary>
-		public void SetUserId()
-		{
-			if (userId_.Length == 0)
-			{
-				ConnectLogin(true, false);
-			}
-		}
-
-		protected bool CheckUserId()
-		{
-			return userId_.Length > 0;
-		}
-
-		public string GetUserId()
-		{
-			return userId_;
-		}
-
-		public int GetUserIdInt()
-		{
-			int id;
-			return int.TryParse(userId_, out id) ? id : 0;
-		}
-
-		public string GetFriendId()
-		{
-			return friendId_;
-		}
-
-		public int GetFriendIdInt()
-		{
-			int id;
-			return int.TryParse(friendId_, out id) ? id : -1;
-		}
-
 		public bool IsCheater()
 		{
 			return cheater_;
 		}
 
-		/// <summary>Marks or clears the cheat flag; each marking is counted.</summary>
 		public void SetCheater(bool cheater)
 		{
-			if (cheater && !cheater_)
-			{
-				cheatCount_++;
-			}
 			cheater_ = cheater;
 		}
 
-		public int GetCheatCount()
-		{
-			return cheatCount_;
-		}
-
-		/// <summary>Whether the device's country is one the service is not offered in.</summary>
-		public bool IsIllegalCountry()
-		{
-			return Check(FLAG_ILLEGAL_COUNTRY);
-		}
-
-		/// <summary>Whether the installed package is not the one the service knows.</summary>
-		public bool IsIllegalPackage()
-		{
-			return Check(FLAG_ILLEGAL_PACKAGE);
-		}
-
-		private const int FLAG_ILLEGAL_COUNTRY = 0x40000000;
-		private const int FLAG_ILLEGAL_PACKAGE = 0x20000000;
-
-		//------------------------------------------------------------------
-		// 引数
-
-		/// <summary>The values the server handed out with the version (see ConnectVersion).</summary>
-		public int GetArgumentsNum()
-		{
-			return arguments_.Length;
-		}
-
-		public string GetArgument(int index)
-		{
-			return (0 <= index && index < arguments_.Length) ? arguments_[index] : null;
-		}
-
-		public int GetArgumentInt(int index)
-		{
-			int v;
-			return int.TryParse(GetArgument(index), out v) ? v : 0;
-		}
-
-		public int GetLatestVersion()
-		{
-			return latestVersion_;
-		}
-
-		/// <summary>The titles the service lists, read with the version.</summary>
-		public GameAppli[] GetAppList(bool released, bool sameLanguage)
-		{
-			List<GameAppli> list = new List<GameAppli>();
-			foreach (GameAppli a in appList_)
-			{
-				if (released && !a.IsReleaseAndroid() && !a.IsReleaseIOS()) continue;
-				if (sameLanguage && a.Language != null && a.Language.Length > 0 && a.Language != Language.GetLanguageCode()) continue;
-				list.Add(a);
-			}
-			return list.ToArray();
-		}
-
-		//------------------------------------------------------------------
-		// 保存
-
-		/// <summary>The service's own data, as Load reads it back.</summary>
+		// ------------------------------------------------------------------ shared data
+		/// <summary>
+		/// Shared data: version, user id, friend id, start count, flags, cheater, then the
+		/// subclass's blocks.
+		/// </summary>
 		public byte[] Write()
 		{
 			ByteArrayOutputStream os = new ByteArrayOutputStream();
-			StreamUtil.WriteString(os, userId_);
-			StreamUtil.WriteString(os, friendId_);
-			StreamUtil.WriteInt(os, flags_);
-			StreamUtil.WriteBoolean(os, cheater_);
-			StreamUtil.WriteInt(os, cheatCount_);
-			StreamUtil.WriteInt(os, startCount_);
-			StreamUtil.WriteLong(os, lastBackupTime_);
-			StreamUtil.WriteBoolean(os, autoBackup_);
-			OnWrite(os);
-			return os.ToByteArray();
+			try
+			{
+				StreamUtil.WriteInt(os, 0);
+				StreamUtil.WriteString(os, userId_);
+				StreamUtil.WriteInt(os, friendId_);
+				StreamUtil.WriteInt(os, startCount_);
+				StreamUtil.WriteInt(os, flags_);
+				StreamUtil.WriteBoolean(os, cheater_);
+				StreamUtil.WriteBoolean(os, IsAutoBackup);
+				OnWrite(os);
+				return os.ToByteArray();
+			}
+			finally
+			{
+				os.Close();
+			}
 		}
 
 		public void Load(byte[] data)
@@ -320,14 +192,13 @@ namespace bririlin.unity.system
 			ByteArrayInputStream stream = new ByteArrayInputStream(data);
 			try
 			{
+				StreamUtil.ReadInt(stream);
 				userId_ = StreamUtil.ReadString(stream);
-				friendId_ = StreamUtil.ReadString(stream);
+				friendId_ = StreamUtil.ReadInt(stream);
+				startCount_ = StreamUtil.ReadInt(stream);
 				flags_ = StreamUtil.ReadInt(stream);
 				cheater_ = StreamUtil.ReadBoolean(stream);
-				cheatCount_ = StreamUtil.ReadInt(stream);
-				startCount_ = StreamUtil.ReadInt(stream);
-				lastBackupTime_ = StreamUtil.ReadLong(stream);
-				autoBackup_ = StreamUtil.ReadBoolean(stream);
+				IsAutoBackup = StreamUtil.ReadBoolean(stream);
 				OnLoad(stream);
 			}
 			finally
@@ -336,18 +207,30 @@ namespace bririlin.unity.system
 			}
 		}
 
-		/// <summary>The service's part of a game save, as LoadGame reads it back.</summary>
+		public void NewGame(bool take)
+		{
+			OnNewGame(take);
+		}
+
 		public byte[] WriteGame()
 		{
 			ByteArrayOutputStream os = new ByteArrayOutputStream();
-			OnWriteGame(os);
-			return os.ToByteArray();
+			try
+			{
+				OnWriteGame(os);
+				return os.ToByteArray();
+			}
+			finally
+			{
+				os.Close();
+			}
 		}
 
 		public void LoadGame(byte[] data)
 		{
 			if (data == null || data.Length == 0)
 			{
+				OnNewGame(false);
 				return;
 			}
 			ByteArrayInputStream stream = new ByteArrayInputStream(data);
@@ -361,463 +244,403 @@ namespace bririlin.unity.system
 			}
 		}
 
-		public void NewGame(bool take)
+		// ------------------------------------------------------------------ ids
+		/// <summary>
+		/// The device's id (Config.UID when DEBUG_UID is set in a debug build).
+		/// </summary>
+		public void SetUserId()
 		{
-			OnNewGame(take);
-		}
-
-		protected virtual void OnLoad(InputStream stream) { }
-		protected virtual void OnWrite(OutputStream os) { }
-		protected virtual void OnNewGame(bool take) { }
-		protected virtual void OnLoadGame(InputStream stream) { }
-		protected virtual void OnWriteGame(OutputStream os) { }
-
-		public virtual void Save() { }
-		public virtual void SaveAll() { }
-		public virtual void OnSaveGameBegin() { }
-		public virtual void OnSaveGameEnd() { }
-
-		//------------------------------------------------------------------
-		// バックアップ
-
-		public bool IsAutoBackup
-		{
-			get { return autoBackup_; }
-			set { autoBackup_ = value; }
-		}
-
-		public void SetBackupMethod(BackupMethod method)
-		{
-			backupMethod_ = method;
-		}
-
-		/// <summary>When the last backup was sent (ClockTime), 0 for never.</summary>
-		public long GetLastBackupTime()
-		{
-			return lastBackupTime_;
-		}
-
-		/// <summary>Sends the bytes the backup method makes to the server.</summary>
-		public void BackupUpload()
-		{
-			if (backupMethod_ == null)
+			if (userId_ != null)
 			{
 				return;
 			}
-			byte[] data = backupMethod_();
-			if (data == null)
+			userId_ = (Config.DEBUG && Config.DEBUG_UID) ? Config.UID : UnityEngine.SystemInfo.deviceUniqueIdentifier;
+		}
+
+		public string GetUserId()
+		{
+			return userId_;
+		}
+
+		public bool CheckUserId()
+		{
+			return userId_ != null && friendId_ != -1;
+		}
+
+		public string GetFriendId()
+		{
+			return friendId_ == -1 ? string.Empty : friendId_.ToString();
+		}
+
+		public int GetFriendIdInt()
+		{
+			return friendId_;
+		}
+
+		public bool IsLogin()
+		{
+			return login_;
+		}
+
+		/// <summary>
+		/// Asks the server for this device's friend id.
+		/// </summary>
+		public void ConnectLogin(bool force, bool async)
+		{
+			if (login_ && !force)
 			{
 				return;
 			}
-			Connect("backup.php" + MakeQuery("uid", userId_), data);
-			lastBackupTime_ = ClockTime.GetTime();
+			SetUserId();
+			byte[] res = Connect("login.php");
+			friendId_ = int.Parse(Encoding.UTF8.GetString(res).Trim());
+			login_ = true;
 		}
 
-		//------------------------------------------------------------------
-		// 通信
-
-		/// <summary>How much of each cgi is logged: request, reply and error (2 logs it).</summary>
-		public void SetLogLevel(string cgi, int request, int response, int error)
+		public void ConnectVersion()
 		{
-			lock (logLevels_)
+			byte[] res = Connect("version.php");
+			latestVersion_ = int.Parse(Encoding.UTF8.GetString(res).Trim());
+		}
+
+		public int GetLatestVersion()
+		{
+			return latestVersion_;
+		}
+
+		/// <summary>
+		/// The server's clock in milliseconds.
+		/// </summary>
+		public long ConnectTime()
+		{
+			byte[] res = Connect("time.php");
+			return long.Parse(Encoding.UTF8.GetString(res).Trim());
+		}
+
+		// ------------------------------------------------------------------ arguments and app list
+		public int GetArgumentsNum()
+		{
+			return arguments_.Length;
+		}
+
+		public string GetArgument(int index)
+		{
+			return (0 <= index && index < arguments_.Length) ? arguments_[index] : null;
+		}
+
+		public int GetArgumentInt(int index)
+		{
+			int value;
+			return int.TryParse(GetArgument(index), out value) ? value : 0;
+		}
+
+		/// <summary>
+		/// The maker's titles the server lists, one "pid,language,name,androidPackage,androidPrice,
+		/// androidDate,iosPackage,iosId,iosPrice,iosDate" line each. released keeps the titles out
+		/// on this device's platform; language keeps those in the game's language.
+		/// </summary>
+		public GameAppli[] GetAppList(bool released, bool language)
+		{
+			if (appList_ == null)
 			{
-				logLevels_[cgi] = new int[] { request, response, error };
-			}
-		}
-
-		private static int LogLevel(string cgi, int kind)
-		{
-			string name = cgi;
-			int q = name.IndexOf('?');
-			if (q != -1) name = name.Substring(0, q);
-			name = name.Substring(name.LastIndexOf('/') + 1);
-			if (name.EndsWith(".php")) name = name.Substring(0, name.Length - 4);
-			lock (logLevels_)
-			{
-				int[] levels;
-				return logLevels_.TryGetValue(name, out levels) ? levels[kind] : 0;
-			}
-		}
-
-		/// <summary>One query parameter, "&amp;name=value" with the value URL-encoded.</summary>
-		public static string MakeQuery(string name, string value)
-		{
-			return "&" + name + "=" + URLEncoder.Encode(value == null ? string.Empty : value);
-		}
-
-		public static string MakeQuery(string name, long value)
-		{
-			return MakeQuery(name, JString.ValueOf(value));
-		}
-
-		/// <summary>The full URL of a cgi: a relative one goes to the host, the first '&amp;' opens the query.</summary>
-		private static string MakeUrl(string cgi)
-		{
-			string url = (cgi.StartsWith("http://") || cgi.StartsWith("https://")) ? cgi : host_ + cgi;
-			if (url.IndexOf('?') == -1)
-			{
-				int amp = url.IndexOf('&');
-				if (amp != -1)
+				List<GameAppli> list = new List<GameAppli>();
+				try
 				{
-					url = url.Substring(0, amp) + "?" + url.Substring(amp + 1);
+					string text = Encoding.UTF8.GetString(Connect("app_list.php"));
+					foreach (string line in text.Split('\n'))
+					{
+						string[] f = line.Split(',');
+						if (f.Length < 10)
+						{
+							continue;
+						}
+						GameAppli a = new GameAppli();
+						a.Pid = int.Parse(f[0]);
+						a.Language = f[1];
+						a.Name = f[2];
+						a.AndPkg = f[3];
+						a.AndPrice = int.Parse(f[4]);
+						a.AndDate = int.Parse(f[5]);
+						a.IOSPkg = f[6];
+						a.IOSId = f[7];
+						a.IOSPrice = int.Parse(f[8]);
+						a.IOSDate = int.Parse(f[9]);
+						list.Add(a);
+					}
 				}
+				catch (Exception e)
+				{
+					if (Config.PRINT) Log.Info(e);
+					return new GameAppli[0];
+				}
+				appList_ = list.ToArray();
 			}
-			return url;
-		}
-
-		public static byte[] Connect(string cgi)
-		{
-			return Connect(cgi, null);
-		}
-
-		public static byte[] Connect(string cgi, byte[] send)
-		{
-			byte[][] ret = Connect(cgi, send, false, true);
-			return (ret.Length > 0) ? ret[0] : new byte[0];
-		}
-
-		/// <summary>
-		/// Sends the request and returns the payload, split into its parts when split is set.
-		/// With check the reply must start with "OK"; an error reply throws.
-		/// </summary>
-		public static byte[][] Connect(string cgi, byte[] send, bool split, bool check)
-		{
-			string url = MakeUrl(cgi);
-			if (Config.PRINT && LogLevel(cgi, 0) >= 2) Log.Info("[service] " + url);
-			byte[][] ret;
-			try
+			List<GameAppli> ret = new List<GameAppli>();
+			foreach (GameAppli a in appList_)
 			{
-				ret = Http.Connect(url, send, check, split);
+				if (released && !(Config.APPLI_TYPE == Config.APPLITYPE_IPHONE ? a.IsReleaseIOS() : a.IsReleaseAndroid()))
+				{
+					continue;
+				}
+				if (language && a.Language != Language.GetLanguageCode())
+				{
+					continue;
+				}
+				ret.Add(a);
 			}
-			catch (System.Exception e)
-			{
-				if (Config.PRINT && LogLevel(cgi, 2) >= 2) Log.Info("[service error] " + url + " " + e.Message);
-				throw;
-			}
-			if (Config.PRINT && LogLevel(cgi, 1) >= 2) Log.Info("[service reply] " + url + " " + ret.Length);
-			if (instance_ != null)
-			{
-				instance_.Connected(cgi, send, split);
-			}
-			return ret;
+			return ret.ToArray();
 		}
 
-		protected virtual void Connected(string cgi, byte[] send, bool split)
-		{
-		}
-
-		/// <summary>
-		/// A connection scope: it logs in first when the service is not logged in yet.
-		/// </summary>
-		public IDisposable ReadyConnection()
-		{
-			if (!login_ && host_.Length > 0)
-			{
-				ConnectLogin(true, false);
-			}
-			return new ConnectionScope();
-		}
-
-		private sealed class ConnectionScope : IDisposable
+		// ------------------------------------------------------------------ connection
+		private sealed class ConnectionHold : IDisposable
 		{
 			public void Dispose()
 			{
+				Monitor.Exit(connectLock_);
 			}
 		}
 
-		/// <summary>Queues a request to be sent later by ExecuteAsyncConnects.</summary>
-		protected static void ConnectAsync(string cgi, byte[] send)
+		/// <summary>
+		/// Holds the connection for the caller until the result is disposed, so requests made in
+		/// the block do not mix with other threads' requests.
+		/// </summary>
+		public IDisposable ReadyConnection()
 		{
-			lock (asyncLock_)
+			Monitor.Enter(connectLock_);
+			return new ConnectionHold();
+		}
+
+		public static string MakeQuery(string key, string value)
+		{
+			return "&" + key + "=" + java.net.URLEncoder.Encode(value ?? string.Empty, "UTF-8");
+		}
+
+		public static string MakeQuery(string key, long value)
+		{
+			return MakeQuery(key, value.ToString());
+		}
+
+		private string MakeUrl(string path)
+		{
+			string url = path.StartsWith("http") ? path : (server_ ?? Config.WEB_SERVER) + "/android/gm" + Config.PID + "/cgi/" + path;
+			string common = "uid=" + java.net.URLEncoder.Encode(userId_ ?? string.Empty, "UTF-8")
+				+ "&fid=" + friendId_ + "&pid=" + Config.PID + "&ver=" + appliVersion_;
+			// The first query item of the path ("&a=b" from MakeQuery) follows the common query.
+			int q = url.IndexOf('?');
+			if (q == -1)
 			{
-				asyncConnects_.Add(new KeyValuePair<string, byte[]>(cgi, send));
+				int amp = url.IndexOf('&');
+				return amp == -1 ? url + "?" + common : url.Substring(0, amp) + "?" + common + url.Substring(amp);
+			}
+			return url.Substring(0, q + 1) + common + "&" + url.Substring(q + 1);
+		}
+
+		public static byte[] Connect(string path)
+		{
+			return Connect(path, (byte[])null);
+		}
+
+		public static byte[] Connect(string path, byte[] send)
+		{
+			byte[][] res = Connect(path, send, false, true);
+			return res.Length == 0 ? new byte[0] : res[0];
+		}
+
+		/// <summary>
+		/// Sends the request (a post when send is given) and returns the reply after "OK"; split
+		/// gives each part of a split reply. A refused request throws, and Http.PopErrorText tells
+		/// why.
+		/// </summary>
+		public static byte[][] Connect(string path, byte[] send, bool split, bool check)
+		{
+			BririlinBase b = instance_;
+			string url = b != null ? b.MakeUrl(path) : path;
+			byte[][] res = Http.Connect(url, send, check, split);
+			if (b != null)
+			{
+				b.Connected(path, send, split);
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// Queues a request that is sent later by ExecuteAsyncConnects.
+		/// </summary>
+		public static void ConnectAsync(string path)
+		{
+			lock (asyncConnects_)
+			{
+				asyncConnects_.Add(path);
 			}
 		}
 
 		public int GetAsyncConnectNum()
 		{
-			lock (asyncLock_)
+			lock (asyncConnects_)
 			{
 				return asyncConnects_.Count;
 			}
 		}
 
-		/// <summary>Sends the queued requests in order; one that fails stays queued with those after it.</summary>
+		/// <summary>
+		/// Sends the queued requests in order; a request that fails stays queued with those after it.
+		/// </summary>
 		public static void ExecuteAsyncConnects()
 		{
 			while (true)
 			{
-				KeyValuePair<string, byte[]> next;
-				lock (asyncLock_)
+				string path;
+				lock (asyncConnects_)
 				{
-					if (asyncConnects_.Count == 0 || batching_)
+					if (asyncConnects_.Count == 0)
 					{
 						return;
 					}
-					next = asyncConnects_[0];
+					path = asyncConnects_[0];
 				}
-				Connect(next.Key, next.Value);
-				lock (asyncLock_)
+				Connect(path);
+				lock (asyncConnects_)
 				{
-					asyncConnects_.RemoveAt(0);
+					asyncConnects_.Remove(path);
 				}
 			}
 		}
 
-		/// <summary>Ends a run of requests made during loading and sends what was queued meanwhile.</summary>
-		public void EndConnectBatching()
+		// ------------------------------------------------------------------ services
+		public void AccessCounter(int type, string name, int up)
 		{
-			batching_ = false;
-			if (login_)
-			{
-				ExecuteAsyncConnects();
-			}
-		}
-
-		//------------------------------------------------------------------
-		// 各種通信
-
-		/// <summary>
-		/// Logs in with the saved user id, or (with create) gets a new one. The reply is the text
-		/// "userId,friendId,flags".
-		/// </summary>
-		public void ConnectLogin(bool create, bool force)
-		{
-			if (!create && userId_.Length == 0)
-			{
-				return;
-			}
-			string cgi = "login.php" + MakeQuery("uid", userId_) + MakeQuery("pid", Config.PID)
-				+ MakeQuery("ver", appliVersion_) + MakeQuery("create", create ? "1" : "0") + MakeQuery("force", force ? "1" : "0");
-			string[] cols = StringUtil.Split(JString.New(Connect(cgi)).Trim(), ",");
-			if (cols.Length < 2)
-			{
-				throw new System.IO.IOException("login: bad reply");
-			}
-			userId_ = cols[0];
-			friendId_ = cols[1];
-			if (cols.Length > 2)
-			{
-				int flags;
-				if (int.TryParse(cols[2], out flags))
-				{
-					flags_ = (flags_ & ~(FLAG_ILLEGAL_COUNTRY | FLAG_ILLEGAL_PACKAGE)) | (flags & (FLAG_ILLEGAL_COUNTRY | FLAG_ILLEGAL_PACKAGE));
-				}
-			}
-			login_ = true;
+			ConnectAsync("access_counter.php" + MakeQuery("type", type) + MakeQuery("name", name) + MakeQuery("up", up));
 		}
 
 		/// <summary>
-		/// Reads the latest version and the arguments. Part 0 is "version,arg0,arg1,...";
-		/// each later part is one title of the list, "pid,language,name,andPkg,andPrice,andDate,iosPkg,iosId,iosPrice,iosDate".
+		/// Registers a score; the reply is "rank|total" for today, week, month and all time.
 		/// </summary>
-		public void ConnectVersion()
+		public byte[] ConnectRegistScore(string mode, string score, string sub, string type)
 		{
-			byte[][] parts = Connect("version.php" + MakeQuery("pid", Config.PID) + MakeQuery("ver", appliVersion_), null, true, true);
-			if (parts.Length == 0)
-			{
-				return;
-			}
-			string[] head = StringUtil.Split(JString.New(parts[0]).Trim(), ",");
-			int v;
-			if (int.TryParse(head[0], out v))
-			{
-				latestVersion_ = v;
-			}
-			string[] args = new string[head.Length - 1];
-			Array.Copy(head, 1, args, 0, args.Length);
-			arguments_ = args;
-			List<GameAppli> apps = new List<GameAppli>();
-			for (int i = 1; i < parts.Length; i++)
-			{
-				string[] c = StringUtil.Split(JString.New(parts[i]).Trim(), ",");
-				if (c.Length < 10) continue;
-				GameAppli a = new GameAppli();
-				a.Pid = JInteger.ParseInt(c[0]);
-				a.Language = c[1];
-				a.Name = c[2];
-				a.AndPkg = c[3];
-				a.AndPrice = JInteger.ParseInt(c[4]);
-				a.AndDate = JInteger.ParseInt(c[5]);
-				a.IOSPkg = c[6];
-				a.IOSId = c[7];
-				a.IOSPrice = JInteger.ParseInt(c[8]);
-				a.IOSDate = JInteger.ParseInt(c[9]);
-				apps.Add(a);
-			}
-			appList_ = apps.ToArray();
+			return Connect(Config.URL_REGIST_SCORE != null ? Config.URL_REGIST_SCORE + MakeQuery("mode", mode) + MakeQuery("score", score) + MakeQuery("sub", sub) + MakeQuery("type", type)
+				: "regist_score.php" + MakeQuery("mode", mode) + MakeQuery("score", score) + MakeQuery("sub", sub) + MakeQuery("type", type));
 		}
 
-		/// <summary>Sets the game clock from the server's time (milliseconds, as text).</summary>
-		public void ConnectTime()
+		/// <summary>
+		/// A page of the ranking: "page,next" then "rank|score|base64 name" rows. page -1 asks for
+		/// the page holding the player.
+		/// </summary>
+		public byte[] ConnectRanking(string mode, string term, string page)
 		{
-			long time = JLong.ParseLong(JString.New(Connect("time.php")).Trim());
-			ClockTime.SetTime(time);
+			string q = MakeQuery("mode", mode) + MakeQuery("term", term) + MakeQuery("page", page);
+			return Connect(Config.URL_RANKING != null ? Config.URL_RANKING + q : "ranking.php" + q);
 		}
 
-		/// <summary>Writes the given columns and reads the asked ones of one record.</summary>
+		/// <summary>
+		/// Redeems a gift password; each line of the reply is one compensation.
+		/// </summary>
+		public string[] ConnectGift(string password)
+		{
+			byte[] res = Connect("gift.php" + MakeQuery("password", password));
+			string text = Encoding.UTF8.GetString(res);
+			return text.Length == 0 ? new string[0] : text.Split('\n');
+		}
+
+		public byte[][] ConnectLangPackLib()
+		{
+			return Connect("lang_pack.php" + MakeQuery("lang", Language.GetLanguageCode()), null, true, true);
+		}
+
+		/// <summary>
+		/// The line-up list and its time, or null when the server has nothing newer than updateTime.
+		/// </summary>
+		public byte[][] ConnectLineupList(long updateTime)
+		{
+			byte[][] res = Connect("lineup_list.php" + MakeQuery("time", updateTime), null, true, true);
+			return res.Length == 0 ? null : res;
+		}
+
+		public byte[][] ConnectLineupImage(string name)
+		{
+			return Connect("lineup_image.php" + MakeQuery("name", name), null, true, true);
+		}
+
+		public void ConnectNotificationSend(string friendId, string text, string id)
+		{
+			Connect("notification_send.php" + MakeQuery("friendid", friendId) + MakeQuery("text", text) + (id == null ? string.Empty : MakeQuery("id", id)));
+		}
+
+		/// <summary>
+		/// Asks the server to verify a store purchase; null when it does not answer.
+		/// </summary>
+		public string VerificationReceipt(string productId, string orderId, string token, bool sub)
+		{
+			try
+			{
+				byte[] res = Connect("verify_receipt.php" + MakeQuery("product", productId) + MakeQuery("order", orderId) + MakeQuery("token", token) + MakeQuery("sub", sub ? "1" : "0"));
+				return Encoding.UTF8.GetString(res);
+			}
+			catch (Exception e)
+			{
+				if (Config.PRINT) Log.Info(e);
+				return null;
+			}
+		}
+
+		// ------------------------------------------------------------------ game data records
 		public GameDataRecord ConnectGameData(GameDataRecord record)
 		{
 			return ConnectGameData(new GameDataRecord[] { record })[0];
 		}
 
 		/// <summary>
-		/// The body is the count and the records; the reply holds one part for each record.
-		/// The player's own records (friend id -1) are sent under the player's friend id.
+		/// Sends each record's writes and returns each record as the server then holds it, with the
+		/// columns asked for.
 		/// </summary>
 		public GameDataRecord[] ConnectGameData(GameDataRecord[] records)
 		{
-			ByteArrayOutputStream os = new ByteArrayOutputStream();
-			StreamUtil.WriteInt(os, records.Length);
-			foreach (GameDataRecord r in records)
+			GameDataRecord[] ret = new GameDataRecord[records.Length];
+			for (int i = 0; i < records.Length; i++)
 			{
-				r.Write(os);
-			}
-			byte[][] parts = Connect("gamedata.php" + MakeQuery("uid", userId_) + MakeQuery("friendid", friendId_), os.ToByteArray(), true, true);
-			return ReadRecords(parts);
-		}
-
-		private static GameDataRecord[] ReadRecords(byte[][] parts)
-		{
-			GameDataRecord[] ret = new GameDataRecord[parts.Length];
-			for (int i = 0; i < parts.Length; i++)
-			{
-				ByteArrayInputStream stream = new ByteArrayInputStream(parts[i]);
-				ret[i] = GameDataRecord.Read(stream);
-				stream.Close();
+				GameDataRecord r = records[i];
+				int fid = r.GetFriendId() == -1 ? friendId_ : r.GetFriendId();
+				byte[] res = Connect("game_data.php" + MakeQuery("mode", "data") + MakeQuery("friendid", fid) + MakeQuery("number", r.GetNumber()), r.ToText());
+				ret[i] = GameDataRecord.FromText(res, r);
 			}
 			return ret;
 		}
 
 		/// <summary>
-		/// Records whose sort column lies between min and max, nearest to center first; counts
-		/// says how many to take below and above center ("3,3").
+		/// Records of other players matching the conditions ("column=value, ..."; pid, ban and
+		/// reg_friend are the player's) whose column key lies between min and max, at most the
+		/// first number of count ("n,n"), nearest to value first.
 		/// </summary>
-		public GameDataRecord[] ConnectGameDataSearch(string columns, string conditions, string order, string sortColumn, int center, int min, int max, string counts, int number)
+		public GameDataRecord[] ConnectGameDataSearch(string columns, string conditions, string order, string key, long value, long min, long max, string count, int type)
 		{
-			string cgi = "gamedata_search.php" + MakeQuery("friendid", friendId_) + MakeQuery("columns", columns)
-				+ MakeQuery("conditions", conditions) + MakeQuery("order", order) + MakeQuery("sort", sortColumn)
-				+ MakeQuery("center", center) + MakeQuery("min", min) + MakeQuery("max", max)
-				+ MakeQuery("counts", counts) + MakeQuery("number", number);
-			return ReadRecords(Connect(cgi, null, true, true));
+			string[] counts = (count ?? "50").Split(',');
+			byte[][] res = Connect("game_data.php" + MakeQuery("mode", "search") + MakeQuery("columns", columns) + MakeQuery("cond", conditions)
+				+ MakeQuery("key", key) + MakeQuery("value", value) + MakeQuery("min", min) + MakeQuery("max", max) + MakeQuery("count", counts[0]), null, true, true);
+			return Records(res);
 		}
 
 		/// <summary>
-		/// The ranking by the sort column: each part of the reply is one list (the top, then the
-		/// ranks around friendId when around is set), a count and its records.
+		/// The records matching the conditions with the highest column key, at most count, each
+		/// with its place in "_rank"; one list.
 		/// </summary>
-		public GameDataRecord[][] ConnectGameDataRanking(string friendId, string columns, string conditions, string sortColumn, string count, bool around, string order)
+		public GameDataRecord[][] ConnectGameDataRanking(string friendId, string columns, string conditions, string key, string count, bool top, string option)
 		{
-			string cgi = "gamedata_ranking.php" + MakeQuery("friendid", friendId) + MakeQuery("columns", columns)
-				+ MakeQuery("conditions", conditions) + MakeQuery("sort", sortColumn) + MakeQuery("count", count)
-				+ MakeQuery("around", around ? "1" : "0") + MakeQuery("order", order);
-			byte[][] parts = Connect(cgi, null, true, true);
-			GameDataRecord[][] ret = new GameDataRecord[parts.Length][];
-			for (int i = 0; i < parts.Length; i++)
+			byte[][] res = Connect("game_data.php" + MakeQuery("mode", "ranking") + MakeQuery("columns", columns) + MakeQuery("cond", conditions)
+				+ MakeQuery("key", key) + MakeQuery("count", count), null, true, true);
+			return new GameDataRecord[][] { Records(res) };
+		}
+
+		private static GameDataRecord[] Records(byte[][] res)
+		{
+			List<GameDataRecord> list = new List<GameDataRecord>();
+			foreach (byte[] b in res)
 			{
-				ByteArrayInputStream stream = new ByteArrayInputStream(parts[i]);
-				int n = StreamUtil.ReadInt(stream);
-				ret[i] = new GameDataRecord[n];
-				for (int j = 0; j < n; j++)
+				GameDataRecord r = GameDataRecord.FromText(b, new GameDataRecord(-1, 0, false));
+				if (r.Exist())
 				{
-					ret[i][j] = GameDataRecord.Read(stream);
+					list.Add(r);
 				}
-				stream.Close();
 			}
-			return ret;
-		}
-
-		/// <summary>Registers a score; the reply is the server's text (rows of comma-separated values).</summary>
-		public byte[] ConnectRegistScore(string mode, string score, string sub, string type)
-		{
-			return Connect("regist_score.php" + MakeQuery("friendid", friendId_) + MakeQuery("mode", mode)
-				+ MakeQuery("score", score) + MakeQuery("sub", sub) + MakeQuery("type", type));
-		}
-
-		public byte[] ConnectRanking(string mode, string from, string count)
-		{
-			return Connect("ranking.php" + MakeQuery("friendid", friendId_) + MakeQuery("mode", mode)
-				+ MakeQuery("from", from) + MakeQuery("count", count));
-		}
-
-		/// <summary>Counts an event on the server; sent later with the queued requests.</summary>
-		public void AccessCounter(int kind, string name, int count)
-		{
-			ConnectAsync("counter.php" + MakeQuery("kind", kind) + MakeQuery("name", name) + MakeQuery("count", count), null);
-		}
-
-		public void ConnectNotificationSend(string friendId, string text, string id)
-		{
-			Connect("notification_send.php" + MakeQuery("friendid", friendId_) + MakeQuery("to", friendId)
-				+ MakeQuery("id", id), Encoding.UTF8.GetBytes(text));
-		}
-
-		/// <summary>The gift for a password: the reply's lines are the items given.</summary>
-		public string[] ConnectGift(string password)
-		{
-			string text = JString.New(Connect("gift.php" + MakeQuery("friendid", friendId_) + MakeQuery("password", password)));
-			List<string> lines = new List<string>();
-			foreach (string l in text.Replace("\r", string.Empty).Split('\n'))
-			{
-				if (l.Length > 0) lines.Add(l);
-			}
-			return lines.ToArray();
-		}
-
-		/// <summary>The list of titles newer than updateTime: part 0 is the list, part 1 its update time.</summary>
-		public byte[][] ConnectLineupList(string updateTime)
-		{
-			return Connect("lineup.php" + MakeQuery("mode", "list") + MakeQuery("time", updateTime), null, true, true);
-		}
-
-		public byte[][] ConnectLineupImage(string name)
-		{
-			return Connect("lineup.php" + MakeQuery("mode", "image") + MakeQuery("name", name), null, true, true);
-		}
-
-		/// <summary>The language pack library, one part per language.</summary>
-		public byte[][] ConnectLangPackLib()
-		{
-			return Connect("langpack_lib.php" + MakeQuery("lang", Language.GetLanguageCode()), null, true, true);
-		}
-
-		/// <summary>
-		/// Asks the server to check a purchase receipt and returns its answer. Nothing is granted
-		/// here: the caller acts on the answer.
-		/// </summary>
-		public string VerificationReceipt(string productId, string orderId, string token, string sub)
-		{
-			byte[] ret = Connect("verification_receipt.php" + MakeQuery("friendid", friendId_) + MakeQuery("product", productId)
-				+ MakeQuery("order", orderId) + MakeQuery("token", token) + MakeQuery("sub", sub));
-			return JString.New(ret);
-		}
-
-		/// <summary>Uploads the save for moving to another device; returns the code that fetches it.</summary>
-		public string ConnectMigrationStart(byte[] data)
-		{
-			return JString.New(Connect("migration.php" + MakeQuery("mode", "start") + MakeQuery("friendid", friendId_), data)).Trim();
-		}
-
-		public byte[] ConnectMigrationRead(string code)
-		{
-			return Connect("migration.php" + MakeQuery("mode", "read") + MakeQuery("code", code));
-		}
-
-		public void ConnectMigrationComplete(string code)
-		{
-			Connect("migration.php" + MakeQuery("mode", "complete") + MakeQuery("code", code));
-		}
-
-		/// <summary>Cancels a move; the reply is the code's state afterwards.</summary>
-		public int ConnectMigrationCancel(string code)
-		{
-			return JInteger.ParseInt(JString.New(Connect("migration.php" + MakeQuery("mode", "cancel") + MakeQuery("code", code))).Trim());
-		}
-
-		/// <summary>The state of a move code, as a number.</summary>
-		public int ConnectMigrationState(string code)
-		{
-			return JInteger.ParseInt(JString.New(Connect("migration.php" + MakeQuery("mode", "state") + MakeQuery("code", code))).Trim());
+			return list.ToArray();
 		}
 	}
 }

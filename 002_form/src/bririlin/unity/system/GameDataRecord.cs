@@ -1,33 +1,29 @@
+using System;
 using System.Collections.Generic;
-
-using java.io;
-using bririlin.unity.util;
+using System.Net;
+using System.Text;
 
 namespace bririlin.unity.system
 {
 	/// <summary>
-	/// One record of a player's data kept by the service's game data store, keyed by friend id
-	/// and record number. Columns named v* hold numbers, s* strings and d* data. A column added
-	/// without a value is asked for; a column added with a value is written. A string given to a
-	/// number column (for example "v1+1") is handed to the store as an expression.
+	/// One record of a player's game data on the server: the player's friend id (-1 for this
+	/// player), a record number and named columns. Add(column, value) writes a column, Add(column)
+	/// asks for it; after BririlinBase.ConnectGameData the record holds what the server answered.
+	/// A text value of the form "column+n" adds n to the column on the server.
+	/// On the wire a record is lines "column\tvalue", values written "s:" url-encoded text, "n:"
+	/// a number or "b:" base64 data; a reply starts with the line "friendid\tnumber".
 	/// </summary>
 	public class GameDataRecord
 	{
-		private const byte TYPE_NONE = 0;
-		private const byte TYPE_LONG = 1;
-		private const byte TYPE_STRING = 2;
-		private const byte TYPE_DATA = 3;
-
 		private int friendId_;
 		private int number_;
 		private bool create_;
+		private readonly List<string> reads_ = new List<string>();
+		private readonly Dictionary<string, string> writes_ = new Dictionary<string, string>();
+		private readonly Dictionary<string, string> values_ = new Dictionary<string, string>();
 		private bool exist_;
-		private readonly List<string> names_ = new List<string>();
-		private readonly Dictionary<string, object> values_ = new Dictionary<string, object>();
 
-		/// <summary>The player's own record of the given number. With create, a missing record is made.</summary>
-		public GameDataRecord(int number, bool create)
-			: this(-1, number, create)
+		public GameDataRecord(int number, bool create) : this(-1, number, create)
 		{
 		}
 
@@ -38,57 +34,38 @@ namespace bririlin.unity.system
 			create_ = create;
 		}
 
-		/// <summary>A request for the comma-separated columns of another player's record.</summary>
-		public GameDataRecord(int friendId, int number, string columns)
-			: this(friendId, number, false)
+		/// <summary>
+		/// A record that asks for the comma-separated columns.
+		/// </summary>
+		public GameDataRecord(int friendId, int number, string columns) : this(friendId, number, false)
 		{
 			foreach (string c in columns.Split(','))
 			{
-				if (c.Trim().Length > 0)
-				{
-					Add(c.Trim());
-				}
+				Add(c.Trim());
 			}
 		}
 
-		private void Put(string name, object value)
+		public void Add(string column)
 		{
-			if (!names_.Contains(name))
+			if (column.Length > 0 && !reads_.Contains(column))
 			{
-				names_.Add(name);
+				reads_.Add(column);
 			}
-			values_[name] = value;
 		}
 
-		public void Add(string name)
+		public void Add(string column, long value)
 		{
-			Put(name, null);
+			writes_[column] = "n:" + value;
 		}
 
-		public void Add(string name, long value)
+		public void Add(string column, string value)
 		{
-			Put(name, value);
+			writes_[column] = "s:" + WebUtility.UrlEncode(value ?? string.Empty);
 		}
 
-		public void Add(string name, string value)
+		public void Add(string column, byte[] data)
 		{
-			Put(name, value);
-		}
-
-		public void Add(string name, byte[] value)
-		{
-			Put(name, value);
-		}
-
-		public string[] GetNames()
-		{
-			return names_.ToArray();
-		}
-
-		/// <summary>Whether the store held the record when it answered.</summary>
-		public bool Exist()
-		{
-			return exist_;
+			writes_[column] = "b:" + Convert.ToBase64String(data ?? new byte[0]);
 		}
 
 		public int GetFriendId()
@@ -101,90 +78,90 @@ namespace bririlin.unity.system
 			return number_;
 		}
 
-		/// <summary>A number column; 0 when the record has no such value.</summary>
-		public long GetValue(string name)
+		/// <summary>
+		/// True when the server holds this record.
+		/// </summary>
+		public bool Exist()
 		{
-			object v;
-			if (values_.TryGetValue(name, out v) && v is long)
+			return exist_;
+		}
+
+		public long GetValue(string column)
+		{
+			string v;
+			long n;
+			if (!values_.TryGetValue(column, out v) || v.Length < 2)
 			{
-				return (long)v;
+				return 0;
 			}
-			return 0L;
+			return long.TryParse(v.Substring(2), out n) ? n : 0;
 		}
 
-		public int GetInteger(string name)
+		public int GetInteger(string column)
 		{
-			return (int)GetValue(name);
+			return (int)GetValue(column);
 		}
 
-		public string GetString(string name)
+		public string GetString(string column)
 		{
-			object v;
-			values_.TryGetValue(name, out v);
-			return v as string;
-		}
-
-		public byte[] GetData(string name)
-		{
-			object v;
-			values_.TryGetValue(name, out v);
-			return v as byte[];
-		}
-
-		internal void Write(OutputStream os)
-		{
-			StreamUtil.WriteInt(os, friendId_);
-			StreamUtil.WriteInt(os, number_);
-			StreamUtil.WriteBoolean(os, create_);
-			WriteColumns(os);
-		}
-
-		private void WriteColumns(OutputStream os)
-		{
-			StreamUtil.WriteInt(os, names_.Count);
-			foreach (string name in names_)
+			string v;
+			if (!values_.TryGetValue(column, out v) || v.Length < 2)
 			{
-				object v = values_[name];
-				StreamUtil.WriteString(os, name);
-				if (v is long)
+				return null;
+			}
+			return v.StartsWith("s:") ? WebUtility.UrlDecode(v.Substring(2)) : v.Substring(2);
+		}
+
+		public byte[] GetData(string column)
+		{
+			string v;
+			if (!values_.TryGetValue(column, out v) || !v.StartsWith("b:"))
+			{
+				return null;
+			}
+			return Convert.FromBase64String(v.Substring(2));
+		}
+
+		internal byte[] ToText()
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.Append("#create\t").Append(create_ ? "1" : "0").Append('\n');
+			foreach (KeyValuePair<string, string> w in writes_)
+			{
+				sb.Append(w.Key).Append('\t').Append(w.Value).Append('\n');
+			}
+			foreach (string r in reads_)
+			{
+				if (!writes_.ContainsKey(r))
 				{
-					StreamUtil.WriteByte(os, TYPE_LONG);
-					StreamUtil.WriteLong(os, (long)v);
-				}
-				else if (v is string)
-				{
-					StreamUtil.WriteByte(os, TYPE_STRING);
-					StreamUtil.WriteString(os, (string)v);
-				}
-				else if (v is byte[])
-				{
-					StreamUtil.WriteByte(os, TYPE_DATA);
-					StreamUtil.Write(os, (byte[])v, true);
-				}
-				else
-				{
-					StreamUtil.WriteByte(os, TYPE_NONE);
+					sb.Append(r).Append('\n');
 				}
 			}
+			return Encoding.UTF8.GetBytes(sb.ToString());
 		}
 
-		/// <summary>Reads a record as the store sends it: exist, friend id, number, columns.</summary>
-		internal static GameDataRecord Read(InputStream stream)
+		/// <summary>
+		/// The record as the server answered it; an empty reply is a record that does not exist.
+		/// </summary>
+		internal static GameDataRecord FromText(byte[] text, GameDataRecord asked)
 		{
-			bool exist = StreamUtil.ReadBoolean(stream);
-			int friendId = StreamUtil.ReadInt(stream);
-			int number = StreamUtil.ReadInt(stream);
-			GameDataRecord r = new GameDataRecord(friendId, number, false);
-			r.exist_ = exist;
-			int count = StreamUtil.ReadInt(stream);
-			for (int i = 0; i < count; i++)
+			GameDataRecord r = new GameDataRecord(asked.friendId_, asked.number_, false);
+			string[] lines = Encoding.UTF8.GetString(text).Split('\n');
+			if (lines.Length == 0 || lines[0].Length == 0)
 			{
-				string name = StreamUtil.ReadString(stream);
-				byte type = StreamUtil.ReadUnsignedByte(stream);
-				if (type == TYPE_LONG) r.Put(name, StreamUtil.ReadLong(stream));
-				else if (type == TYPE_STRING) r.Put(name, StreamUtil.ReadString(stream));
-				else if (type == TYPE_DATA) r.Put(name, StreamUtil.Read(stream, true));
-				else r.Put(name, null);
+				return r;
+			}
+			string[] head = lines[0].Split('\t');
+			r.friendId_ = int.Parse(head[0]);
+			r.number_ = int.Parse(head[1]);
+			r.exist_ = true;
+			for (int i = 1; i < lines.Length; i++)
+			{
+				int tab = lines[i].IndexOf('\t');
+				if (tab > 0)
+				{
+					r.values_[lines[i].Substring(0, tab)] = lines[i].Substring(tab + 1);
+				}
 			}
 			return r;
 		}
