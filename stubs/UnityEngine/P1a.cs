@@ -9,8 +9,9 @@ namespace UnityEngine
 {
     public partial class TextAsset : Object
     {
-        public byte[] bytes { get; internal set; }
-        public string text => Encoding.UTF8.GetString(bytes);
+        readonly byte[] data;
+        internal TextAsset(byte[] data) : this(Encoding.UTF8.GetString(data)) { this.data = data; }
+        public byte[] bytes => data ?? Encoding.UTF8.GetBytes(text);
     }
 
     public static partial class Resources
@@ -48,7 +49,7 @@ namespace UnityEngine
                 }
             }
             if (found == null) return null;
-            return new TextAsset { name = Path.GetFileNameWithoutExtension(found), bytes = File.ReadAllBytes(found) };
+            return new TextAsset(File.ReadAllBytes(found)) { name = Path.GetFileNameWithoutExtension(found) };
         }
 
         public static void UnloadAsset(Object assetToUnload)
@@ -137,10 +138,3 @@ namespace UnityEngine
     }
 }
 
-namespace UnityEngine
-{
-    public static partial class Debug
-    {
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-    }
-}
