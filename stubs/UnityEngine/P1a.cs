@@ -9,9 +9,8 @@ namespace UnityEngine
 {
     public partial class TextAsset : Object
     {
-        readonly byte[] data;
-        internal TextAsset(byte[] data) : this(Encoding.UTF8.GetString(data)) { this.data = data; }
-        public byte[] bytes => data ?? Encoding.UTF8.GetBytes(text);
+        public byte[] bytes { get; internal set; }
+        public string text => Encoding.UTF8.GetString(bytes);
     }
 
     public static partial class Resources
@@ -49,7 +48,7 @@ namespace UnityEngine
                 }
             }
             if (found == null) return null;
-            return new TextAsset(File.ReadAllBytes(found)) { name = Path.GetFileNameWithoutExtension(found) };
+            return new TextAsset { name = Path.GetFileNameWithoutExtension(found), bytes = File.ReadAllBytes(found) };
         }
 
         public static void UnloadAsset(Object assetToUnload)
