@@ -50,10 +50,10 @@ namespace ext.lib{
 		}
 
 		public Image ToImage(){
-			Image img = Image.Load(imgDat_);
+			Image img = Image.Load(imgDat_, Image.Format.Default);
 			img.SetName(imgName_);
 			if(imgOptDat_ != null){
-				img.LoadOptimize(imgOptDat_);
+				img.LoadOptimize(imgOptDat_, null);
 			}
 			return img;
 		}

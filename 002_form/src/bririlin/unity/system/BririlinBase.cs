@@ -549,7 +549,7 @@ namespace bririlin.unity.system
 		/// <summary>
 		/// The line-up list and its time, or null when the server has nothing newer than updateTime.
 		/// </summary>
-		public byte[][] ConnectLineupList(long updateTime)
+		public byte[][] ConnectLineupList(string updateTime)
 		{
 			byte[][] res = Connect("lineup_list.php" + MakeQuery("time", updateTime), null, true, true);
 			return res.Length == 0 ? null : res;
