@@ -21,11 +21,6 @@ namespace java.util
 			return list_.Count;
 		}
 
-		public bool IsEmpty()
-		{
-			return list_.Count == 0;
-		}
-
 		public void AddElement(object obj)
 		{
 			list_.Add(obj);
@@ -75,11 +70,6 @@ namespace java.util
 		}
 
 		public bool RemoveElement(object obj)
-		{
-			return list_.Remove(obj);
-		}
-
-		public bool Remove(object obj)
 		{
 			return list_.Remove(obj);
 		}

@@ -1,0 +1,122 @@
+using System;
+using bririlin.unity.graph;
+using bririlin.unity.type;
+using dalviren.bsp;
+using java.util;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class P1aTests
+    {
+        private static int[][] Grid(params string[] rows)
+        {
+            // '#' is a wall, any other cell costs 1 to enter.
+            int[][] map = new int[rows.Length][];
+            for (int y = 0; y < rows.Length; y++)
+            {
+                map[y] = new int[rows[y].Length];
+                for (int x = 0; x < rows[y].Length; x++) map[y][x] = rows[y][x] == '#' ? -1 : 1;
+            }
+            return map;
+        }
+
+        private static string Path(Location[] route)
+        {
+            return string.Join(" ", Array.ConvertAll(route, l => l.Xi + "," + l.Yi));
+        }
+
+        [Fact]
+        public void PassFinder_routes_around_a_wall()
+        {
+            var finder = new PassFinder();
+            finder.Init(Grid(".#.",
+                             ".#.",
+                             "..."));
+            Location[] route = finder.Search(0, 0, 2, 0);
+            Assert.Equal("0,0 0,1 0,2 1,2 2,2 2,1 2,0", Path(route));
+        }
+
+        [Fact]
+        public void PassFinder_has_no_route_into_a_closed_cell()
+        {
+            var finder = new PassFinder();
+            finder.Init(Grid(".#.",
+                             "##.",
+                             "..."));
+            Assert.Null(finder.Search(0, 0, 2, 2));
+        }
+
+        [Fact]
+        public void PassFinder_takes_the_priority_direction_first_when_routes_tie()
+        {
+            var finder = new PassFinder();
+            finder.Init(Grid("..",
+                             ".."));
+            Assert.Equal("0,0 1,0 1,1", Path(finder.Search(0, 0, 1, 1, Dir.RIGHT)));
+            Assert.Equal("0,0 0,1 1,1", Path(finder.Search(0, 0, 1, 1, Dir.DOWN)));
+        }
+
+        [Fact]
+        public void JRandom_repeats_the_java_sequence_of_a_seed()
+        {
+            var r = new JRandom(42);
+            Assert.Equal(-1170105035, r.NextInt());
+            Assert.Equal(63, r.NextInt(100));
+            Assert.Equal(-5843495416241995736L, r.NextLong());
+        }
+
+        [Fact]
+        public void JCalendar_carries_a_day_past_the_month_end()
+        {
+            var cal = JCalendar.GetInstance(JTimeZone.GetTimeZone("UTC"));
+            cal.SetTime(new JDate(new DateTime(2017, 1, 31, 10, 0, 0, DateTimeKind.Utc)));
+            cal.Set(JCalendar.DATE, 32);
+            Assert.Equal((2017, 1, 1, 10), (cal.Get(JCalendar.YEAR), cal.Get(JCalendar.MONTH), cal.Get(JCalendar.DATE), cal.Get(JCalendar.HOUR_OF_DAY)));
+        }
+
+        [Fact]
+        public void Vector_keeps_its_elements_in_order()
+        {
+            var v = new Vector();
+            v.AddElement("a");
+            v.AddElement("c");
+            v.InsertElementAt("b", 1);
+            v.SetElementAt("C", 2);
+            v.RemoveElementAt(0);
+            Assert.Equal(new object[] { "b", "C" }, v.ToArray());
+            Assert.Equal(1, v.IndexOf("C"));
+            Assert.Throws<InvalidOperationException>(() => new Vector().FirstElement());
+        }
+
+        private class Box : IBspObject
+        {
+            private BspKey key_;
+            private readonly UnityEngine.Rect rect_;
+            public Box(float x, float y, float w, float h) { rect_ = new UnityEngine.Rect(x, y, w, h); }
+            public bool GetBspRect(out UnityEngine.Rect rect) { rect = rect_; return true; }
+            public BspKey GetBspKey() { return key_; }
+            public void SetBspKey(BspKey key) { key_ = key; }
+        }
+
+        [Fact]
+        public void BspMap_finds_the_objects_meeting_an_area_in_the_order_added()
+        {
+            var map = new BspMap<Box>(50, 50);
+            var far = new Box(500, 500, 10, 10);
+            var wide = new Box(0, 0, 200, 10);
+            var near = new Box(60, 5, 10, 10);
+            map.Add(far);
+            map.Add(wide);
+            map.Add(near);
+
+            Box[] found;
+            int n = map.GetRange(55, 0, 20, 20, out found);
+            Assert.Equal(new[] { wide, near }, found[..n]);
+
+            map.Remove(wide);
+            n = map.GetRange(55, 0, 20, 20, out found);
+            Assert.Equal(new[] { near }, found[..n]);
+        }
+    }
+}
