@@ -26,8 +26,9 @@ namespace UnityEngine
 
     public static partial class Time
     {
-        /// <summary>FixedUpdate runs once a frame here, so its step is the frame's.</summary>
-        public static float fixedDeltaTime => deltaTime;
+        /// <summary>FixedUpdate runs once a frame here, so its step is the frame's unless one is set.</summary>
+        public static float fixedDeltaTime { get => fixedDeltaTime_ ?? deltaTime; set => fixedDeltaTime_ = value; }
+        static float? fixedDeltaTime_;
     }
 
     public static partial class Debug
@@ -49,9 +50,8 @@ namespace UnityEngine
 
     public partial class TextAsset : Object
     {
-        private readonly string content;
-        public TextAsset(string text) { content = text; }
-        public string text => content;
+        public TextAsset() { }
+        public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text); }
     }
 
     public partial class WWW

@@ -1,6 +1,5 @@
 using ext.util;
 using bririlin.unity;
-using bririlin.unity.crypt;
 using bririlin.unity.util;
 using main;
 using java.lang;

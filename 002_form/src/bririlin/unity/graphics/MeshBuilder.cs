@@ -1,6 +1,4 @@
 using UnityEngine;
-using bririlin.unity.graphics.renderers;
-using bririlin.actor;
 using System;
 using System.Collections.Generic;
 

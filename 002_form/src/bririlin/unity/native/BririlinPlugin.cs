@@ -8,7 +8,6 @@ using bririlin.unity.ui;
 using bririlin.unity.type;
 using bririlin.unity.system;
 using bririlin.unity.util;
-using bririlin.unity.native.util;
 using Application = UnityEngine.Application;
 using Object = UnityEngine.Object;
 using Canvas = bririlin.unity.ui.Canvas;
@@ -977,6 +976,14 @@ namespace bririlin.unity.native
 				{
 					Utility.CallStatic("removePreference", key);
 				}
+			});
+		}
+
+		public static string[] GetPreferenceKeys()
+		{
+			return (string[])app_.RunOnUiThread(delegate()
+			{
+				return _getPreferenceKeys();
 			});
 		}
 

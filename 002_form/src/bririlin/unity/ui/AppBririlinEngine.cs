@@ -1,28 +1,7 @@
 using bririlin.common.cfg;
-using bririlin.common.exp;
-using bririlin.common.fs;
-using bririlin.common.imageEdit;
-using bririlin.common.image;
-using bririlin.common.ioc;
-using bririlin.common.net;
-using bririlin.common.res;
-using bririlin.common.storage;
-using bririlin.common.zip;
-using bririlin.common.sound;
-using bririlin.common.device;
-using bririlin.format.ivs;
-using bririlin.unity.iOS.util;
-using bririlin.unity.util.file;
 using bririlin.unity.util;
 using bririlin.unity.native;
-using bririlin.unity.exp;
-using bririlin.asset;
 using bririlin.unity.ui;
-using bririlin.common.stream;
-using bririlin.common.window;
-using bririlin.unity.util.prop;
-using bririlin.unity.device;
-using bririlin.common.plugin;
 
 using UnityEngine;
 using System.Collections.Generic;
@@ -190,7 +169,7 @@ public class DepthInfo {
 /**
  * システムのダイアログ表示のためのクラスです。
  */
-public class Dialog {
+public partial class Dialog {
 
 	/** OK ボタンを表す定数 */
 	public const int BUTTON_OK = 1;

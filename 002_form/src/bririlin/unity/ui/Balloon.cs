@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using bririlin.unity.util;
-using bririlin.unity.os;
 using bririlin.unity.native;
 using bririlin.unity.math;
 using bririlin.unity.graphics;

@@ -22,7 +22,7 @@ namespace bririlin.unity.ui
     /// <summary>
     /// Canvas．
     /// </summary>
-    public class Canvas
+    public partial class Canvas
     {
         #region KeyCode
         private const int KEYID_0 = 0;
@@ -378,7 +378,7 @@ namespace bririlin.unity.ui
                         graphicsBuffer_ = new Graphics();
                     }
                     graphics_ = graphicsBuffer_; // アプリ側で描画する時。
-                    graphics_.Init(null);
+                    graphics_.Init(null, null);
                 }
                 g = graphics_;
             }
@@ -436,7 +436,7 @@ namespace bririlin.unity.ui
                         graphicsBuffer_ = new Graphics();
                     }
                     graphics_ = graphicsBuffer_; // アプリ側で描画する時。
-                    graphics_.Init(null);
+                    graphics_.Init(null, null);
                 }
                 g = graphics_;
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using bririlin.common.cfg;
 using bririlin.unity.form;
-using bririlin.unity.game;
 using bririlin.unity.native;
 using bririlin.unity.system;
 using bririlin.unity.util;

@@ -1,0 +1,68 @@
+namespace bririlin.unity.surface
+{
+	/// <summary>
+	/// Options of a touch component: flag bits, the keys that also trigger it, a margin around
+	/// its area, and drag steps (grid or cells).
+	/// </summary>
+	public class TouchOption
+	{
+		/** The touched list scrolls with the drag. */
+		public const int CALC_SCROLL = 0x1000;
+
+		public int flag;
+		public int keys;
+		public int[] margin;
+		public int dragGridW;
+		public int dragGridH;
+		/** x, y, width, height, columns, rows[, skip start, skip count] of the cells. */
+		public int[] dragCell;
+		public int[] args;
+		public int hasCount;
+
+		/** Set while a touch component of this frame holds the option. */
+		public bool Lock { get; set; }
+
+		public static TouchOption Create()
+		{
+			return new TouchOption();
+		}
+
+		public static TouchOption Create(int flag)
+		{
+			TouchOption option = new TouchOption();
+			option.flag = flag;
+			return option;
+		}
+
+		public static TouchOption Drag(int gridW, int gridH)
+		{
+			TouchOption option = new TouchOption();
+			option.dragGridW = gridW;
+			option.dragGridH = gridH;
+			return option;
+		}
+
+		public TouchOption Flag(int flag)
+		{
+			this.flag |= flag;
+			return this;
+		}
+
+		public TouchOption Keys(int keys)
+		{
+			this.keys = keys;
+			return this;
+		}
+
+		public TouchOption Margin(int left, int top, int right, int bottom)
+		{
+			margin = new int[] { left, top, right, bottom };
+			return this;
+		}
+
+		public bool Check(int flag)
+		{
+			return (this.flag & flag) != 0;
+		}
+	}
+}

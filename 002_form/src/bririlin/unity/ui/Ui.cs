@@ -1,0 +1,4 @@
+namespace bririlin.unity.ui {
+	public partial class Ui {
+	}
+}

@@ -1,0 +1,439 @@
+// Stand-in for the Unity engine's drawing, GUI, camera, texture, mesh, resource and device
+// plug-in (AndroidJava*) APIs that the UI framework calls. It draws nothing: GUI.Label and the
+// other text calls add the string to Engine.FrameText, so the player can print a frame's text.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public partial class Font : Object
+    {
+        public Font() { }
+        public Font(string name) { this.name = name; }
+    }
+
+    public partial class GUIStyleState
+    {
+        public Color textColor = Color.black;
+    }
+
+    public partial class GUIStyle
+    {
+        public Font font;
+        public int fontSize;
+        public FontStyle fontStyle;
+        public TextAnchor alignment;
+        public bool wordWrap;
+        public bool richText;
+        public GUIStyleState normal = new GUIStyleState();
+        public GUIStyle() { }
+        public GUIStyle(GUIStyle other) { font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment; normal.textColor = other.normal.textColor; }
+        /// <summary>Measures as a fixed-pitch font: half the size a character, a full size for wide ones.</summary>
+        public Vector2 CalcSize(GUIContent content)
+        {
+            int size = fontSize > 0 ? fontSize : 12;
+            float w = 0;
+            string text = content?.text ?? "";
+            foreach (char c in text) w += c < 0x2000 || (c >= 0xFF61 && c <= 0xFF9F) ? size / 2f : size;
+            return new Vector2(w, size);
+        }
+        public float CalcHeight(GUIContent content, float width) => fontSize > 0 ? fontSize : 12;
+    }
+
+    public partial class GUIContent
+    {
+        public string text;
+        public GUIContent() { }
+        public GUIContent(string text) { this.text = text; }
+    }
+
+    public partial class GUISkin : Object
+    {
+        public Font font;
+        public GUIStyle label = new GUIStyle();
+    }
+
+    public static partial class GUI
+    {
+        public static GUISkin skin { get; set; } = new GUISkin();
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+        public static int depth { get; set; }
+        public static void Label(Rect position, string text) => Engine.FrameText.Add(text);
+        public static void Label(Rect position, string text, GUIStyle style) => Engine.FrameText.Add(text);
+        public static void BeginGroup(Rect position) { }
+        public static void EndGroup() { }
+        public static void DrawTexture(Rect position, Texture image) { }
+        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
+        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { }
+    }
+
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }
+    public partial class Event
+    {
+        public EventType type = EventType.Repaint;
+        public static Event current { get; set; } = new Event();
+    }
+
+    public partial struct Quaternion
+    {
+        public float x, y, z, w;
+        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+        public static Quaternion Euler(float x, float y, float z) => identity;
+    }
+
+    public partial struct Vector4
+    {
+        public float x, y, z, w;
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+    }
+
+    public partial struct Color32
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+    }
+
+    /// <summary>A 4x4 matrix, row-major fields as Unity's (m row column).</summary>
+    public partial struct Matrix4x4
+    {
+        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
+        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
+        public static Matrix4x4 zero => new Matrix4x4();
+        public float this[int row, int column]
+        {
+            get => this[row + column * 4];
+            set => this[row + column * 4] = value;
+        }
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+                    case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+                    case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+                    case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+                    case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+                    case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+                    case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+        }
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+        {
+            var r = new Matrix4x4();
+            for (int i = 0; i < 4; i++)
+                for (int j = 0; j < 4; j++)
+                {
+                    float s = 0;
+                    for (int k = 0; k < 4; k++) s += a[i, k] * b[k, j];
+                    r[i, j] = s;
+                }
+            return r;
+        }
+        public Vector3 MultiplyPoint(Vector3 v) => new Vector3(
+            m00 * v.x + m01 * v.y + m02 * v.z + m03,
+            m10 * v.x + m11 * v.y + m12 * v.z + m13,
+            m20 * v.x + m21 * v.y + m22 * v.z + m23);
+        public Vector3 MultiplyPoint3x4(Vector3 v) => MultiplyPoint(v);
+        /// <summary>Translation and scale; rotation is not kept by the stand-in.</summary>
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => new Matrix4x4 { m00 = s.x, m11 = s.y, m22 = s.z, m33 = 1, m03 = pos.x, m13 = pos.y, m23 = pos.z };
+        public static Matrix4x4 Scale(Vector3 s) => TRS(Vector3.zero, Quaternion.identity, s);
+        public static Matrix4x4 Translate(Vector3 v) => TRS(v, Quaternion.identity, Vector3.one);
+    }
+
+    public partial class Camera : Behaviour
+    {
+        public float orthographicSize { get; set; } = 5f;
+        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
+        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
+        public bool orthographic { get; set; } = true;
+        public Color backgroundColor { get; set; }
+        public RenderTexture targetTexture { get; set; }
+        public float depth { get; set; }
+        public int cullingMask { get; set; }
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public void Render() { }
+    }
+
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGB4444 = 5, RGB565 = 4 }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+
+    public partial class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; }
+    }
+
+    public partial class Texture2D : Texture
+    {
+        Color[] pixels;
+        public TextureFormat format { get; }
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, false) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            this.width = width; this.height = height; this.format = format;
+            pixels = new Color[Math.Max(0, width * height)];
+        }
+        public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear;
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
+        public Color[] GetPixels() => (Color[])pixels.Clone();
+        public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var r = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
+            return r;
+        }
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+        }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
+        /// <summary>Reads the size of a PNG; the pixels stay blank.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != (byte)'P') return false;
+            Resize((data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19], (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23]);
+            return true;
+        }
+        public byte[] EncodeToPNG() => new byte[0];
+    }
+
+    public partial class RenderTexture : Texture
+    {
+        public static RenderTexture active { get; set; }
+        public bool enableRandomWrite { get; set; }
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
+        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
+        public static bool SupportsStencil(RenderTexture rt) => true;
+        public bool Create() => true;
+        public bool IsCreated() => true;
+        public void Release() { }
+        public void DiscardContents() { }
+    }
+
+    public partial class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+        public bool isSupported => true;
+        public int renderQueue { get; set; } = 2000;
+    }
+
+    public partial class Material : Object
+    {
+        public Shader shader { get; set; }
+        public Texture mainTexture { get; set; }
+        public Color color { get; set; } = Color.white;
+        public int renderQueue { get; set; }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; renderQueue = source.renderQueue; }
+        public Material(string contents) { }
+        public bool SetPass(int pass) => true;
+        public int passCount => 1;
+        public void SetTexture(string name, Texture value) { if (name == "_MainTex") mainTexture = value; }
+        public void SetColor(string name, Color value) { if (name == "_Color") color = value; }
+        public void SetFloat(string name, float value) { }
+        public void SetInt(string name, int value) { }
+        public void SetMatrix(string name, Matrix4x4 value) { }
+        public void SetVector(string name, Vector4 value) { }
+        public void SetBuffer(string name, ComputeBuffer value) { }
+    }
+
+    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+    public partial class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
+        public Color32[] colors32 { get; set; } = new Color32[0];
+        public int[] triangles { get; set; } = new int[0];
+        public int subMeshCount { get; set; } = 1;
+        public int vertexCount => vertices.Length;
+        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
+        public void Clear(bool keepVertexLayout) => Clear();
+        public void SetTriangles(int[] t, int submesh) { triangles = t; }
+        public void SetTriangles(List<int> t, int submesh) { triangles = t.ToArray(); }
+        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { triangles = indices; }
+        public void RecalculateBounds() { }
+        public void RecalculateNormals() { }
+        public void MarkDynamic() { }
+        public void UploadMeshData(bool markNoLongerReadable) { }
+    }
+
+    public static partial class Graphics
+    {
+        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix) { }
+        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix, int materialIndex) { }
+        public static void DrawMeshNow(Mesh mesh, Vector3 position, Quaternion rotation) { }
+        public static void DrawTexture(Rect screenRect, Texture texture) { }
+        public static void DrawTexture(Rect screenRect, Texture texture, Material mat) { }
+        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material mat) { }
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
+    }
+
+    public static partial class GL
+    {
+        public const int LINES = 1, TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINE_STRIP = 2;
+        public static void Begin(int mode) { }
+        public static void End() { }
+        public static void Vertex(Vector3 v) { }
+        public static void Vertex3(float x, float y, float z) { }
+        public static void Color(Color c) { }
+        public static void TexCoord(Vector3 v) { }
+        public static void TexCoord2(float x, float y) { }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadPixelMatrix() { }
+        public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
+        public static void LoadOrtho() { }
+        public static void LoadIdentity() { }
+        public static void MultMatrix(Matrix4x4 m) { }
+        public static void Viewport(Rect pixelRect) { }
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
+        public static void Flush() { }
+        public static Matrix4x4 modelview { get; set; } = Matrix4x4.identity;
+    }
+
+    public static partial class SystemInfo
+    {
+        public static int systemMemorySize => 2048;
+        public static int graphicsMemorySize => 256;
+        public static bool supportsRenderTextures => true;
+        public static int maxTextureSize => 4096;
+    }
+
+    public static partial class QualitySettings
+    {
+        public static string[] names => new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
+        public static int GetQualityLevel() => 0;
+        public static void SetQualityLevel(int index) { }
+        public static int antiAliasing { get; set; }
+        public static int vSyncCount { get; set; }
+    }
+
+    public static partial class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    /// <summary>The device plug-in bridge. Off a device there is no Java side: calls do nothing
+    /// and return the type's default value.</summary>
+    public partial class AndroidJavaObject : IDisposable
+    {
+        public string className { get; }
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public void Call(string methodName, params object[] args) { }
+        public T Call<T>(string methodName, params object[] args) => default;
+        public void CallStatic(string methodName, params object[] args) { }
+        public T CallStatic<T>(string methodName, params object[] args) => default;
+        public T Get<T>(string fieldName) => default;
+        public void Set<T>(string fieldName, T val) { }
+        public T GetStatic<T>(string fieldName) => default;
+        public void SetStatic<T>(string fieldName, T val) { }
+        public void Dispose() { }
+    }
+
+    public partial class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}
+
+namespace UnityEngine
+{
+    public partial struct Touch
+    {
+        public Vector2 deltaPosition;
+        public float deltaTime;
+    }
+
+    public partial struct Vector2
+    {
+        public void Set(float newX, float newY) { x = newX; y = newY; }
+        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+        public void Normalize()
+        {
+            float m = (float)Math.Sqrt(x * x + y * y);
+            if (m > 1e-5f) { x /= m; y /= m; } else { x = 0; y = 0; }
+        }
+    }
+
+    public partial struct Vector3
+    {
+        public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
+    }
+
+    public partial struct Color
+    {
+        public static bool operator ==(Color a, Color b) => a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a;
+        public static bool operator !=(Color a, Color b) => !(a == b);
+        public override bool Equals(object o) => o is Color c && c == this;
+        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+    }
+
+    public partial struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 size;
+    }
+
+    public partial class Transform
+    {
+        readonly List<Transform> children = new List<Transform>();
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
+        /// <summary>Makes this transform a child of the parent (null: a root).</summary>
+        public void SetParent(Transform p)
+        {
+            parent?.children.Remove(this);
+            parent = p;
+            p?.children.Add(this);
+        }
+    }
+
+    /// <summary>A GPU buffer handed to a material; the stand-in keeps nothing.</summary>
+    public partial class ComputeBuffer : IDisposable
+    {
+        public ComputeBuffer(int count, int stride) { }
+        public void Dispose() { }
+    }
+
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
+    public enum CompareFunction { Disabled = 0, Never = 1, Less = 2, Equal = 3, LessEqual = 4, Greater = 5, NotEqual = 6, GreaterEqual = 7, Always = 8 }
+    public enum StencilOp { Keep = 0, Zero = 1, Replace = 2, IncrementSaturate = 3, DecrementSaturate = 4, Invert = 5, IncrementWrap = 6, DecrementWrap = 7 }
+}
