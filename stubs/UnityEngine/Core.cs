@@ -26,7 +26,7 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
-        public static T Instantiate<T>(T original) where T : Object => original;
+        public static T Instantiate<T>(T original) where T : Object => original is GameObject go ? (T)(Object)go.Clone() : original;
         public override string ToString() => name;
     }
 
@@ -89,7 +89,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type);
+            var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
             if (c is MonoBehaviour mb) Engine.Awake(mb);
@@ -181,7 +181,10 @@ namespace UnityEngine
         internal static void Awake(MonoBehaviour mb) => Call(mb, "Awake");
         internal static void Call(object target, string message)
         {
-            var m = target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            // As the engine does, a message method may be private to a base class.
+            MethodInfo m = null;
+            for (var t = target.GetType(); m == null && t != null; t = t.BaseType)
+                m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             if (m == null) return;
             var r = m.Invoke(target, null);
             if (r is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);

@@ -30,6 +30,8 @@ namespace UnityEngine
         /// </summary>
         public static Object Load(string path)
         {
+            Object prefab = LoadPrefab(path);
+            if (prefab != null) return prefab;
             string full = Path.Combine(RootPath, path);
             string found = null;
             if (File.Exists(full))

@@ -168,7 +168,12 @@ namespace UnityEngine
         public float depth { get; set; }
         public int cullingMask { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public void Render() { }
+        /// <summary>Renders the camera: its behaviours get OnPreRender and OnPostRender.</summary>
+        public void Render()
+        {
+            foreach (var c in gameObject.components.ToArray())
+                if (c is MonoBehaviour mb && !mb.destroyed) { Engine.Call(mb, "OnPreRender"); Engine.Call(mb, "OnPostRender"); }
+        }
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
@@ -347,18 +352,24 @@ namespace UnityEngine
     }
 
     /// <summary>The device plug-in bridge. Off a device there is no Java side: calls do nothing
-    /// and return the type's default value.</summary>
+    /// and answer empty values (an empty string or array, else the type's default).</summary>
     public partial class AndroidJavaObject : IDisposable
     {
         public string className { get; }
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => default;
+        public T Call<T>(string methodName, params object[] args) => Empty<T>();
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => default;
-        public T Get<T>(string fieldName) => default;
+        public T CallStatic<T>(string methodName, params object[] args) => Empty<T>();
+        public T Get<T>(string fieldName) => Empty<T>();
         public void Set<T>(string fieldName, T val) { }
-        public T GetStatic<T>(string fieldName) => default;
+        public T GetStatic<T>(string fieldName) => Empty<T>();
+        static T Empty<T>()
+        {
+            if (typeof(T) == typeof(string)) return (T)(object)"";
+            if (typeof(T).IsArray) return (T)(object)Array.CreateInstance(typeof(T).GetElementType(), 0);
+            return default;
+        }
         public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
     }
@@ -371,6 +382,36 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
+    public sealed partial class GameObject
+    {
+        /// <summary>A new object with the same name, tag and kinds of components (as Instantiate makes from a prefab).</summary>
+        internal GameObject Clone()
+        {
+            var c = new GameObject(name) { tag = tag };
+            foreach (var comp in components)
+                if (!(comp is Transform)) c.AddComponent(comp.GetType());
+            return c;
+        }
+    }
+
+    public static partial class Resources
+    {
+        /// <summary>The framework's prefabs: the offscreen renderer is an object with a camera.</summary>
+        static readonly Dictionary<string, Func<Object>> prefabs = new Dictionary<string, Func<Object>>
+        {
+            ["Prefabs/Offscreen"] = () => Prefab("Offscreen", typeof(Camera)),
+        };
+
+        static GameObject Prefab(string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            Engine.Objects.Remove(go);
+            return go;
+        }
+
+        internal static Object LoadPrefab(string path) => prefabs.TryGetValue(path, out var make) ? make() : null;
+    }
+
     public partial struct Touch
     {
         public Vector2 deltaPosition;

@@ -1,8 +1,10 @@
 using System;
 
 #if FW_SERVER
-
 namespace Net.Server
+#else
+namespace bririlin.unity.util
+#endif
 {
     /// <summary>
     /// Exception for 'SafetyNet'
@@ -62,7 +64,7 @@ namespace Net.Server
                     displayMessage_ = "電波状況と端末時刻<br>を確認して下さい。";
                     break;
             }
-            displayMessage_ = bririlin.unity.ui.Language.LT(displayMessage_) + "<br>(" + (int)errorCode + ")<br>" + message;
+            displayMessage_ = bririlin.unity.util.Language.LT(displayMessage_) + "<br>(" + (int)errorCode + ")<br>" + message;
         }
 
         public override string ToString()
@@ -75,4 +77,3 @@ namespace Net.Server
         }
     }
 }
-#endif

@@ -323,7 +323,7 @@ namespace bririlin.unity.form {
 		/// <summary>The application lost focus: held keys and touches are let go.</summary>
 		public void Deactivate() {
 			Canvas canvas = Canvas.GetInstance(false);
-			if (canvas != null) {
+			if (canvas != null && canvas.GetSurfaceManager() != null) {
 				canvas.ClearKeyBuffer();
 			}
 		}

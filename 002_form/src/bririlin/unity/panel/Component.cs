@@ -30,17 +30,6 @@ namespace bririlin.unity.panel
 		{
 			return height_;
 		}
-
-		/// <summary>Width of a text in half-width characters: a full-width one counts two.</summary>
-		public static int GetStringLength(string text)
-		{
-			int n = 0;
-			foreach (char c in text)
-			{
-				n += (c < 0x100 || (c >= 0xFF61 && c <= 0xFF9F)) ? 1 : 2;
-			}
-			return n;
-		}
 	}
 
 	public class Label : Component
@@ -50,7 +39,7 @@ namespace bririlin.unity.panel
 		public Label(string text)
 		{
 			text_ = text;
-			width_ = GetStringLength(text) * CHAR_WIDTH;
+			width_ = FepPanel.GetStringLength(text) * CHAR_WIDTH;
 			height_ = LINE_HEIGHT;
 		}
 
@@ -67,7 +56,7 @@ namespace bririlin.unity.panel
 		public Button(string label)
 		{
 			label_ = label;
-			width_ = GetStringLength(label) * CHAR_WIDTH + 8;
+			width_ = FepPanel.GetStringLength(label) * CHAR_WIDTH + 8;
 			height_ = LINE_HEIGHT + 4;
 		}
 
@@ -106,7 +95,7 @@ namespace bririlin.unity.panel
 		public void SetMaxLength(int maxLength)
 		{
 			maxLength_ = maxLength;
-			while (maxLength_ > 0 && GetStringLength(text_) > maxLength_)
+			while (maxLength_ > 0 && FepPanel.GetStringLength(text_) > maxLength_)
 			{
 				text_ = text_.Substring(0, text_.Length - 1);
 			}

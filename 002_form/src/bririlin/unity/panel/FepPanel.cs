@@ -29,6 +29,17 @@ namespace bririlin.unity.panel
 		private string[] softLabels_ = new string[2];
 		private bool started_;
 
+		/// <summary>Width of a text in half-width characters: a full-width one counts two.</summary>
+		public static int GetStringLength(string text)
+		{
+			int n = 0;
+			foreach (char c in text)
+			{
+				n += (c < 0x100 || (c >= 0xFF61 && c <= 0xFF9F)) ? 1 : 2;
+			}
+			return n;
+		}
+
 		public int GetWidth()
 		{
 			return Canvas.GetInstance().GetWidth();

@@ -6,10 +6,22 @@ namespace bririlin.unity.surface
 	/// </summary>
 	public class TouchOption
 	{
+		/// <summary>Where x, y stand on the touch area (default: its left-top corner).</summary>
+		[System.Flags]
+		public enum Anchor
+		{
+			RIGHT = 0x04,
+			/** All four edges (left, top, right, bottom). */
+			LTRB = 0x0F,
+			VCENTER = 0x20,
+			CENTER = 0x30,
+		}
+
 		/** The touched list scrolls with the drag. */
 		public const int CALC_SCROLL = 0x1000;
 
 		public int flag;
+		public Anchor anchor;
 		public int keys;
 		public int[] margin;
 		public int dragGridW;
@@ -31,6 +43,13 @@ namespace bririlin.unity.surface
 		{
 			TouchOption option = new TouchOption();
 			option.flag = flag;
+			return option;
+		}
+
+		public static TouchOption Create(Anchor anchor)
+		{
+			TouchOption option = new TouchOption();
+			option.anchor = anchor;
 			return option;
 		}
 

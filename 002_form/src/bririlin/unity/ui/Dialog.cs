@@ -8,6 +8,9 @@ namespace bririlin.unity.ui {
 	/// </summary>
 	public partial class Dialog {
 
+		/** A dialog of one OK button. */
+		public const int DIALOG_OK = DIALOG_INFO;
+
 		/** A dialog of two buttons (yes, no). */
 		public const int STYLE_2_BUTTON = DIALOG_YESNO;
 

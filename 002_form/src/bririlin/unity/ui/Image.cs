@@ -83,6 +83,9 @@ namespace bririlin.unity.ui {
 		/// <summary>The filter used where Filter.Default is asked for.</summary>
 		public static Filter DEFAULT_FILTER = Filter.Bilinear;
 
+		/// <summary>Frames an image made from source data keeps its texture unused (0: kept).</summary>
+		private static int sourceImageValidateFrames_;
+
 		/// <summary>Time spent making textures this frame (ms); the application clears it every frame.</summary>
 		public static long asyncImageTime_;
 
@@ -118,6 +121,7 @@ namespace bririlin.unity.ui {
 		private int lastUseFrame_;
 		internal bool lockExpiration_;
 		private int useCount_;
+		private int transparentColor_;
 
 		// Optimized (split into blocks drawn from sub images) layout, from the option file.
 		internal int optimizePass_;
@@ -386,6 +390,48 @@ namespace bririlin.unity.ui {
 			}
 		}
 
+		/// <summary>Images made from source data let their texture go after this many frames without use (0: never).</summary>
+		public static void SetSourceImageValidateFrames(int frames) {
+			sourceImageValidateFrames_ = frames;
+		}
+
+		/// <summary>Whether the image is drawn from blocks of sub images (an option file was read).</summary>
+		public bool HasOptimize {
+			get { return optimizePass_ != 0; }
+		}
+
+		/// <summary>A graphics that draws on this image.</summary>
+		public Graphics GetGraphics() {
+			return new Graphics(this);
+		}
+
+		/// <summary>The colour made transparent by SetTransparentEnabled.</summary>
+		public void SetTransparentColor(int color) {
+			transparentColor_ = color;
+		}
+
+		/// <summary>With enable, the pixels of the transparent colour become clear.</summary>
+		public void SetTransparentEnabled(bool enable) {
+			if (!enable) {
+				return;
+			}
+			Texture2D texture = GetImage() as Texture2D;
+			if (texture == null) {
+				return;
+			}
+			UnityEngine.Color key = Graphics.ArgbToColor(transparentColor_);
+			UnityEngine.Color[] colors = texture.GetPixels();
+			for (int i = 0; i < colors.Length; i++) {
+				UnityEngine.Color c = colors[i];
+				if (c.r == key.r && c.g == key.g && c.b == key.b) {
+					colors[i] = UnityEngine.Color.clear;
+				}
+			}
+			texture.SetPixels(colors);
+			texture.Apply();
+			alphaType_ = 1;
+		}
+
 		/// <summary>Whether the texture is let go after the given frames without use.</summary>
 		public void SetExpiration(bool enable, int frames) {
 			expiration_ = enable;
@@ -420,10 +466,12 @@ namespace bririlin.unity.ui {
 
 		/// <summary>Lets the texture go when expiration is on, it is not held, and it was not used for the set frames.</summary>
 		internal void ExpireIfUnused() {
-			if (!expiration_ || lockExpiration_ || useCount_ > 0 || image_ == null || !CanRemake()) {
+			bool expiration = expiration_ || (src_ != null && sourceImageValidateFrames_ > 0);
+			int frames = expiration_ ? expirationFrames_ : sourceImageValidateFrames_;
+			if (!expiration || lockExpiration_ || useCount_ > 0 || image_ == null || !CanRemake()) {
 				return;
 			}
-			if (UnityEngine.Time.frameCount - lastUseFrame_ >= expirationFrames_) {
+			if (UnityEngine.Time.frameCount - lastUseFrame_ >= frames) {
 				image_ = null;
 			}
 		}

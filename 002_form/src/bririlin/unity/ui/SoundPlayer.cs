@@ -80,6 +80,10 @@ namespace bririlin.unity.ui {
 
 		/// <summary>The application went to the background: every sound stops.</summary>
 		public void Suspend() {
+			StopAll();
+		}
+
+		public void StopAll() {
 			foreach (SoundBase s in playing_.ToArray()) {
 				Stop(s);
 			}

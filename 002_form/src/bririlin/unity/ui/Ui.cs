@@ -1,4 +1,0 @@
-namespace bririlin.unity.ui {
-	public partial class Ui {
-	}
-}
