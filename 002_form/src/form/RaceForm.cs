@@ -8,12 +8,10 @@ using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;
-using main.data;
 using panel;
 using java.lang;
 using java.util;
 using data;
-using data.race;
 namespace form {
 
 	/// <summary>
@@ -849,7 +847,9 @@ namespace form {
 			apdat_.save_.ints[147] = -1;
 			
 			// キャラクターを表現する画像をロードするUIスレッドを行うハンドラ
+			bq race = new bq { azp = this };
 			app.RunOnUiThread(delegate {
+				race.azr();
 			}, true);
 			
 			// WCHAMPION用のウィンドウに進む
