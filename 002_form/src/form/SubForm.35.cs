@@ -4,133 +4,17 @@ using java.util;
 using bririlin.unity.ui;
 using bririlin.unity.surface;
 using bririlin.unity.graph;
-using bririlin.unity.sound;
 
 using data;
 using main;
 using game.paint;
-using game.gui;
 using resource;
 
 namespace form
 {
 
-    public class SubForm : MyFormBase, java.lang.JRunnable
+    public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
-        public const int TYPE_TUNE_MACHINE = 0x25;
-
-        public const int TYPE_ENTRY_GRANDPRIX = 0x27;
-
-        public const int TYPE_TRAINING = 40;
-
-        // レベルアップの結果
-        public const int TYPE_LEVELUP = 0x29;
-
-        public const int TYPE_GROUPINFO = 0x2A;
-
-        // 改良マシン画面
-        public const int TYPE_MACINE_MENU = 0x2B;
-
-        // 才能
-        public const int TYPE_TALENT_MENU = 44;
-
-        // 解析
-        public const int TYPE_RESEARCH_GROUP = 0x2D;
-
-        // 開発
-        public const int TYPE_DEVCAR_GROUP = 0x2E;
-
-        // チューンアップ
-        public const int TYPE_TUNEUP_GROUP = 0x2F;
-
-        // 雇用
-        public const int TYPE_EMPROY_GROUP = 0x30;
-
-        // 自動車進化
-        public const int TYPE_EVOLUTION_GROUP = 0x31;
-
-        // 改良レースマシン開発
-        public const int TYPE_RACE_MACHINE = 0x33;
-
-        // :アイテム獲得表示
-        public const int TYPE_GETITEM = 0x34;
-
-        public const int TYPE_SALE_CAR = 0x37;
-
-        // メンバーリスト
-        public const int TYPE_MEMBERLIST = 0x38;
-
-        public const int TYPE_OFFER = 60;
-
-        // 出場登録
-        public const int TYPE_ENTRY_MENU = 0x3E;
-
-        public const int TYPE_SPONSOR_PAY = 0x41;
-
-        public const int TYPE_DUMMY1 = 0x42;
-
-        public const int TYPE_DEVELOPED_MACHINE = 0x43;
-
-        public const int TYPE_DEVELOPED_PARTS = 0x44;
-
-        // 部品チューンアップ中
-        public const int TYPE_TUNEUPD_PARTS = 0x45;
-
-        // マシンチューンアップ中
-        public const int TYPE_TUNEUPD_MACHINE = 70;
-
-        // パーツレベルアップ
-        public const int TYPE_LEVELUP_MACHINE_PARTS = 0x47;
-
-        public const int TYPE_ANALYSIS = 0x48;
-
-        public const int TYPE_RECONTRACT = 0x49;
-
-        public const int TYPE_DUMMY2 = 0x4A;
-
-        public const int TYPE_DUMMY5 = 0x4B;
-
-        // 改良結果
-        public const int TYPE_COMPOSE_EXECUTE = 80;
-
-        public const int TYPE_GIFT = 90;
-
-        // レース終了
-        public const int TYPE_MATCHRACE_RESULT = 0x80;
-
-        // 対戦内容
-        public const int TYPE_MATCHRACE_LOG = 0x81;
-
-        // 技術向上
-        public const int TYPE_TECH_UPGRADE = 146;
-
-        public const int TYPE_FRIENDAUB_EDIT = 0x99;
-
-        public const int TYPE_FRIEND_GIFT = 154;
-
-        public const int TYPE_CHINDON = 0xA7;
-
-        public const int TYPE_ASSIGN_CHANGE = 0xAE;
-
-        public const int TYPE_CAREER_EXEC = 0xB5;
-
-        public int type_;
-        private int scrollValue_;
-        public int select_;
-        private int frame_;
-        public int value2_;
-        public int value3_;
-        public int mode_;
-        public int page_;
-        public Character chara_;
-        public CarData carData_;
-        public TrainingData training_;
-        public int[] list1_;
-        public int[] list2_;
-        public int[] list3_;
-        public Vector ary1_;
-        public bool trainingBigBonus_;
-        public Character trainingCheer_;
 
         private void TYPE_TRAINING_Draw(Graphics g)
         {

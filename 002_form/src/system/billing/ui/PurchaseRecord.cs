@@ -1,6 +1,6 @@
 namespace system.billing.ui
 {
-	using Debug = bririlin.unity.util.Debug;
+	using Debug = UnityEngine.Debug;
 	using StreamUtil = bririlin.unity.util.StreamUtil;
 	using ClockTime = bririlin.unity.util.ClockTime;
 	using Purchase = system.billing.util.Purchase;
@@ -9,7 +9,7 @@ namespace system.billing.ui
 	using OutputStream = java.io.OutputStream;
 	using InputStream = java.io.InputStream;
 	using IllegalArgumentException = java.lang.IllegalArgumentException;
-	using StringBuilder = java.lang.StringBuilder;
+	using StringBuilder = System.Text.StringBuilder;
 
 	public class PurchaseRecord
 	{

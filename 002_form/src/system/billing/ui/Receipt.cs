@@ -5,11 +5,10 @@ namespace system.billing.ui
 
 	using Config = bririlin.common.cfg.Config;
 	using BririlinBase = bririlin.unity.system.BririlinBase;
-	using Logging = bririlin.unity.util.Logging;
+	using Logging = bririlin.unity.util.Log;
 	using SecureInt = bririlin.unity.util.SecureInt;
 	using SecureLong = bririlin.unity.util.SecureLong;
 	using SecureString = bririlin.unity.util.SecureString;
-	using ReceiptManager = bririlin.unity.util.ReceiptManager;
 	using StreamUtil = bririlin.unity.util.StreamUtil;
 	using Purchase = system.billing.util.Purchase;
 	using Json = system.billing.util.Json;
@@ -26,7 +25,7 @@ namespace system.billing.ui
 
 	using Compressor = bririlin.unity.util.Compressor;
 	using Base64 = bririlin.unity.util.Base64;
-	using Encrypter = bririlin.unity.util.Encrypter;
+	using Encrypter = bririlin.unity.io.Encrypter;
 
 
 	using CRC64 = bririlin.unity.util.CRC64;

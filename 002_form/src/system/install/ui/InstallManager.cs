@@ -7,12 +7,9 @@ namespace system.install.ui
 	using bririlin.common.cfg;
 	using bririlin.unity;
 	using bririlin.unity.ui;
-	using bririlin.unity.std;
 	using bririlin.unity.form;
 	using bririlin.unity.surface;
 	using bririlin.unity.util;
-	using bririlin.unity.system.setting;
-	using bririlin.unity.system.login.ui;
 
 	/// <summary>
 	/// Base for install-bonus handling: keeps the save record, the request payload and the per-game
