@@ -556,6 +556,21 @@ namespace game
 			return bspKey_;
 		}
 
+		/// <summary>
+		/// The rect of the sprite drawn now (GetBoundingRect); false while nothing is drawn.
+		/// </summary>
+		public bool GetBspRect(out UnityEngine.Rect rect)
+		{
+			int[] r = GetBoundingRect();
+			if (r == null)
+			{
+				rect = default(UnityEngine.Rect);
+				return false;
+			}
+			rect = new UnityEngine.Rect(r[0], r[1], r[2], r[3]);
+			return true;
+		}
+
 		public float GetTotalLapsDistance()
 		{
 			return apdat_.mapRace_.GetTotalLapsDistance();

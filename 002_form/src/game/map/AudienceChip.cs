@@ -150,5 +150,11 @@ namespace game.map {
         public BspKey GetBspKey() {
             return this.bspKey_;
         }
+
+        // The cell the chip stands on: 60 by 30 pixels around its center (AppData.GetCellCenter).
+        public bool GetBspRect(out UnityEngine.Rect rect) {
+            rect = new UnityEngine.Rect(this.X - 30, this.Y - 15, 60, 30);
+            return true;
+        }
     }
 }
