@@ -1,0 +1,175 @@
+using System;
+using bririlin.unity.io;
+using bririlin.unity.ui;
+using bririlin.unity.util;
+using form;
+
+namespace main
+{
+	public partial class AppData : SaveRecorder
+	{
+		/// <summary>
+		/// The fixed tables whose values the code states: the record file names, the map
+		/// directions, the day names and the save defaults (all slots 0, "" or empty, except the
+		/// slots that say otherwise).
+		/// </summary>
+		static AppData()
+		{
+			RSFILENAMESS = new string[][] {
+				new string[] { "syssave", "save", "syssave_backup", "save_backup", "syssave_mirror", "save_mirror" },
+				new string[] {
+					"xls", "com", "title", "event", "sound", "resident", "prize", "chip", "celemony0", "celemony1",
+					"celemony2", "race", "body", "head", "room", "chart", "tchip", "road", "caps", "parts",
+					"owner_caps", "connect", "fchip", "customer", "lottery", "devcar", "season", "lamp", "society", "billing",
+					"share",
+				},
+			};
+
+			// DIRECT1 is the step to the cell above, right, below and left; (d + 2) % 4 is the
+			// opposite side. DIRECT3 walks the same four steps, DIRECT3_DIR naming each one's
+			// DIRECT1 side. DIRECT4 is each step on the screen, where the map is drawn isometric.
+			DIRECT1 = new int[][] { new int[] { 0, -1 }, new int[] { 1, 0 }, new int[] { 0, 1 }, new int[] { -1, 0 } };
+			DIRECT3 = new int[][] { new int[] { 0, -1 }, new int[] { 1, 0 }, new int[] { 0, 1 }, new int[] { -1, 0 } };
+			DIRECT3_DIR = new int[] { 0, 1, 2, 3 };
+			DIRECT4 = new int[][] { new int[] { 1, -1 }, new int[] { 1, 1 }, new int[] { -1, 1 }, new int[] { -1, -1 } };
+
+			// The eight course directions as Map turns them into octants: octant k points at the
+			// angle 45 + 45k degrees of BririlinMath.VecToAngle(x, -z), so { x, z } of length 1.
+			ROTATE8VECTOR = new float[8][];
+			for (int k = 0; k < ROTATE8VECTOR.Length; k++)
+			{
+				double a = (45 + 45 * k) * Math.PI / 180.0;
+				ROTATE8VECTOR[k] = new float[] { (float)Math.Round(Math.Sin(a), 6), (float)Math.Round(-Math.Cos(a), 6) };
+			}
+
+			WEEKS = new string[] { "日", "月", "火", "水", "木", "金", "土" };
+
+			defSysSaveP_ = new Property[SYSSAVEP_END];
+			defSysSaveI_ = new int[SYSSAVEI_END];
+			defSysSaveI_[SYSSAVEI_VER] = APPLI_VERSION;
+			defSysSaveI_[SYSSAVEI_REGIST_WAIT] = REGIST_WAIT;
+			defSysSaveL_ = new long[SYSSAVEL_END];
+			defSysSaveS_ = NewStrings(SYSSAVES_END);
+			defSysSaveB_ = NewBins(SYSSAVEB_END);
+
+			defSaveP_ = new Property[SAVEP_END];
+			for (int i = 0; i < defSaveP_.Length; i++)
+			{
+				defSaveP_[i] = new Property();
+			}
+			defSaveI_ = new int[SAVEI_END];
+			// Main runs at 20 fps until a save says otherwise; no collaboration is active.
+			defSaveI_[116] = 20;
+			defSaveI_[SAVEI_COLLABO] = -1;
+			defSaveL_ = new long[SAVEL_END];
+			defSaveS_ = NewStrings(SAVES_END);
+			defSaveB_ = NewBins(SAVEB_END);
+		}
+
+		private static string[] NewStrings(int n)
+		{
+			string[] ret = new string[n];
+			for (int i = 0; i < n; i++)
+			{
+				ret[i] = string.Empty;
+			}
+			return ret;
+		}
+
+		private static byte[][] NewBins(int n)
+		{
+			byte[][] ret = new byte[n][];
+			for (int i = 0; i < n; i++)
+			{
+				ret[i] = new byte[0];
+			}
+			return ret;
+		}
+
+		/// <summary>
+		/// The one AppData, made on the first call. It registers the resource records and makes
+		/// the title and race forms.
+		/// </summary>
+		public static AppData GetInstance()
+		{
+			if (instance_ == null)
+			{
+				new AppData();
+			}
+			return instance_;
+		}
+
+		private AppData() : base(true)
+		{
+			instance_ = this;
+			canvas_ = Canvas.GetInstance();
+			RecordStore.SetResourceFiles(RSFILENAMESS[RS_RESOURCE]);
+			frmTitle_ = new TitleForm();
+			frmRace_ = new RaceForm();
+		}
+
+		/// <summary>
+		/// A new system save of the defaults.
+		/// </summary>
+		public void InitSystemSaveData()
+		{
+			sysSave_ = new Property(defSysSaveP_, defSysSaveI_, defSysSaveL_, defSysSaveS_, defSysSaveB_);
+		}
+
+		/// <summary>
+		/// Reads the system save, from record 0 when data is null. With store, the data is also
+		/// written to record 0. False when there is none.
+		/// </summary>
+		public bool LoadSystem(byte[] data, bool store)
+		{
+			if (data == null)
+			{
+				data = RecordStore.ReadRecord(RS_SYSTEM, RSSYS_SYSSAVE);
+			}
+			if (data == null || data.Length == 0)
+			{
+				return false;
+			}
+			Property save = new Property(defSysSaveP_, defSysSaveI_, defSysSaveL_, defSysSaveS_, defSysSaveB_);
+			save.Load(data);
+			sysSave_ = save;
+			if (store)
+			{
+				RecordStore.WriteRecord(RS_SYSTEM, RSSYS_SYSSAVE, data);
+			}
+			return true;
+		}
+
+		public override void OnSaveSystem()
+		{
+			if (sysSave_ == null)
+			{
+				return;
+			}
+			SaveData(sysSave_.ToByteArray(), 1);
+		}
+
+		/// <summary>
+		/// Before the save is packed it is stamped with the version that writes it.
+		/// </summary>
+		private void PrePackSave()
+		{
+			save_.ints[SAVEI_SAVEDATA_VERSION] = APPLI_VERSION;
+		}
+
+		/// <summary>
+		/// The packed records need nothing more.
+		/// </summary>
+		private void PostPackSave(byte[][] data)
+		{
+		}
+
+		/// <summary>
+		/// A save was written: the save mark shows (DrawAutoSave).
+		/// </summary>
+		private void PostSaveGame(byte[] save)
+		{
+			showSaveFrame_ = 1;
+		}
+	}
+}
