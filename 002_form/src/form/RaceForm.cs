@@ -46,6 +46,13 @@ namespace form {
 		// ボトムバーの高さ
 		public const int BOTTOM_INFO_BAR = 34;
 
+		// 表示領域; Draw sets the width and height from the view each frame.
+		public static int
+		VIEW_X = 0,
+		VIEW_Y = 20,
+		VIEW_W = cfg.MyConfig.GAMESCREEN_WIDTH,
+		VIEW_H = cfg.MyConfig.GAMESCREEN_HEIGHT - VIEW_Y - BOTTOM_INFO_BAR;
+
 		// サブメニューフォーム
 		private SubForm menu_;
 
@@ -313,6 +320,8 @@ namespace form {
 
 		// エラーの行を特定するための変数
 		public static int errLine_;
+		// 例外の行を特定するための変数
+		private int exErrLine_;
 
 		// 信号演出のモード
 		public int signalMode_;

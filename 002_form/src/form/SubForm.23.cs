@@ -7,6 +7,7 @@ using main;
 using data;
 using game;
 using bririlin.unity.form;
+using surface;
 
 namespace form {
 	public partial class SubForm : MyFormBase, java.lang.JRunnable {

@@ -12,6 +12,7 @@ using data;
 using system.form;
 using util;
 using system;
+using surface;
 
 namespace form
 {

@@ -105,7 +105,7 @@ namespace form
                         g.SetColor(255, 255, 255, 0x80);
                         g.FillRect(barX, barY, barW, barH);
                     }
-                    bririlin.unity.surface.GameView.AddTouch(g, 3, barX, barY, barW, barH, 0x140000, bririlin.unity.surface.TouchOption.Create().Keys(1 << 0x19));
+                    surface.GameView.AddTouch(g, 3, barX, barY, barW, barH, 0x140000, bririlin.unity.surface.TouchOption.Create().Keys(1 << 0x19));
                 }
                 g.SetColor(30, 30, 30);
                 g.DrawString(MyFormBase.LT("費用"), dx3, dy, 4);
@@ -534,7 +534,7 @@ namespace form
                         g.SetColor(Graphics.GetColorOfRGB(0xff, 0x99, 0));
                         g.FillRect(dx2 - 1, dy - 2, area[7] - 0xa - dx2 + 1, 0x10);
                     }
-                    bririlin.unity.surface.GameView.AddTouch(g, 0xb, dx2 - 1, dy - 2, area[7] - 0xa - dx2 + 1, 0x10, 131072 | j, item != null ? TouchOption.Create(0x10) : null);
+                    surface.GameView.AddTouch(g, 0xb, dx2 - 1, dy - 2, area[7] - 0xa - dx2 + 1, 0x10, 131072 | j, item != null ? TouchOption.Create(0x10) : null);
                     if (item != null)
                     {
                         // A training is greyed out when the money check fails or energy is below
@@ -621,7 +621,7 @@ namespace form
                     }
                     // During the running animation and the result screen the touch area 4 covers
                     // the window so a tap can advance it.
-                    bririlin.unity.surface.GameView.AddTouch(4);
+                    surface.GameView.AddTouch(4);
 
 
                 }
@@ -667,7 +667,7 @@ namespace form
                                 apdat_.resCom_.DrawSeb(g, charaX, charaY - 30 - Graph.Easing(0, 20, 10, frame_, 50), 0x38);
                             }
                         }
-                        bririlin.unity.surface.GameView.AddTouch(4);
+                        surface.GameView.AddTouch(4);
                     }
                 }
 

@@ -9,6 +9,7 @@ using main;
 using data;
 using game;
 using game.ui;
+using surface;
 
 namespace form {
 	public partial class SubForm : MyFormBase, java.lang.JRunnable {
