@@ -383,9 +383,9 @@ namespace form {
 			}
 			List<int[]> audience = this.celemonyAudience_;
 			if (ow == null) {
-				ow = new ArrayUtil.CompareMethod<int[]>(pc);
+				ow = new ArrayUtil.CompareMethod<int[]>(SecondValueDescending.Compare);
 			}
-			// The audience is sorted after picking, with the comparer pc.
+			// The audience is sorted after picking, largest second value first.
 			ArrayUtil.Sort(audience, ow, null);
 			this.apdat_.PlayBgm(-1);
 			this.apdat_.PlaySe(13);

@@ -13,13 +13,16 @@ namespace form
 {
 	public partial class RaceForm : MyFormBase
 	{
+		// Comparer of the ceremony audience, made once.
+		private static ArrayUtil.CompareMethod<int[]> ow;
+
 		private sealed class SecondValueDescending
 		{
 			/// <summary>
 			/// Orders int pairs by their second element, largest first: {7,50} sorts before {3,20},
 			/// because Compare returns 20 - 50 = -30.
 			/// </summary>
-			private static long Compare(int[] x, int[] y)
+			internal static long Compare(int[] x, int[] y)
 			{
 				return y[1] - x[1];
 			}
