@@ -87,7 +87,7 @@ namespace surface
 
 		public static TouchComponent AddTouch(Graphics g, int id, int x, int y, Seb seb, int frame, int value, TouchOption option)
 		{
-			int[] r = seb.GetBoundingRect(frame);
+			short[] r = seb.GetBoundingRect(frame);
 			return AddTouch(g, id, x + r[0], y + r[1], r[2], r[3], value, option);
 		}
 
@@ -121,7 +121,7 @@ namespace surface
 		/// </summary>
 		public void Push(FormBase form)
 		{
-			form.FormManager.GetInstance().GetTopForm().Push(form);
+			global::form.FormManager.GetInstance().GetTopForm().Push(form);
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace surface
 		/// </summary>
 		public void Set(int tv, TouchComponent component)
 		{
-			TouchValueAccessor accessor = form.FormManager.GetInstance().GetTopForm() as TouchValueAccessor;
+			TouchValueAccessor accessor = global::form.FormManager.GetInstance().GetTopForm() as TouchValueAccessor;
 			if (accessor != null) {
 				accessor.SetTouchValue(tv & ~0xffff, (short)(tv & 0xffff));
 			}
@@ -146,7 +146,7 @@ namespace surface
 
 		protected override void OnTouchEvent(TouchEvent evt)
 		{
-			FormBase top = form.FormManager.GetInstance().GetTopForm();
+			global::form.MyFormBase top = global::form.FormManager.GetInstance().GetTopForm() as global::form.MyFormBase;
 			if (top != null) {
 				top.OnTouchEvent(evt);
 			}
