@@ -801,7 +801,7 @@ namespace form
 				this.apdat_.resLottery_ = new ResourceManager(null, null, null, null, null, null, null);
 				this.apdat_.resLottery_.Load(RecordStore.ReadRecord(1, 24), 3);
 			}
-			base.ThreadStart(10, null);
+			this.ThreadStart(10, null);
 		}
 
 		private void TYPE_FRIEND_INVITE_Init()

@@ -570,7 +570,7 @@ namespace form
 
         private void TYPE_SAVE_Init()
         {
-            base.InitDialog(LT("ゲームセーブ中"), string.Empty);
+            this.InitDialog(LT("ゲームセーブ中"), string.Empty);
         }
 
         private void TYPE_CONFIG_Init()

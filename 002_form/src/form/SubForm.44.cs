@@ -537,7 +537,7 @@ namespace form
 						{
 							if (group.driver_ == -1)
 							{
-								return base.Push(MyFormBase.MakeDialog(MyFormBase.LT("訓練可能なメンバーがいません")));
+								return base.Push(MakeDialog(MyFormBase.LT("訓練可能なメンバーがいません")));
 							}
 							this.dialog_ = new SubForm(TYPE_TRAINING);
 							this.dialog_.chara_ = group.GetMembers()[0];
@@ -548,15 +548,15 @@ namespace form
 						{
 							if (group.GetMemberNum() == 0)
 							{
-								return base.Push(MyFormBase.MakeDialog(MyFormBase.LT("所属している人がいません")));
+								return base.Push(MakeDialog(MyFormBase.LT("所属している人がいません")));
 							}
 							if (AppData.apdat_.GetRepairCars() == 0)
 							{
-								return base.Push(MyFormBase.MakeDialog(MyFormBase.LT("修理可能な車がありません")));
+								return base.Push(MakeDialog(MyFormBase.LT("修理可能な車がありません")));
 							}
 							if (group.CheckWorkOccupy())
 							{
-								return base.Push(MyFormBase.MakeDialog(MyFormBase.LT("他の作業を行っています")));
+								return base.Push(MakeDialog(MyFormBase.LT("他の作業を行っています")));
 							}
 							this.dialog_ = new SubForm(TYPE_REPAIR_CAR);
 							this.dialog_.arg1_ = group.id_;
@@ -756,10 +756,10 @@ namespace form
 				}
 				else
 				{
-					this.dialog_ = MyFormBase.MakeDialog(MyFormBase.LT("<0>さんを\n解雇しますか", new string[]
+					this.dialog_ = MakeDialog(MyFormBase.LT("<0>さんを\n解雇しますか", new string[]
 					{
 						character.name_
-					}), MyFormBase.BUTTONSTR_HAI_IIE, 1);
+					}), BUTTONSTR_HAI_IIE, 1);
 					return base.Push(this.dialog_);
 				}
 			}
@@ -1096,13 +1096,13 @@ namespace form
 				if (num == 7)
 				{
 					this.result_ = 1;
-					this.dialog_ = MyFormBase.MakeDialog(MyFormBase.LT("今のセーブデータに\n上書きされます"), MyFormBase.BUTTONSTR_HAI_IIE, 1);
+					this.dialog_ = MakeDialog(MyFormBase.LT("今のセーブデータに\n上書きされます"), BUTTONSTR_HAI_IIE, 1);
 					return base.Push(this.dialog_);
 				}
 				if (num == 8)
 				{
 					this.result_ = 2;
-					this.dialog_ = MyFormBase.MakeDialog(MyFormBase.LT("今のセーブデータは\n消えてしまいます"), MyFormBase.BUTTONSTR_HAI_IIE, 1);
+					this.dialog_ = MakeDialog(MyFormBase.LT("今のセーブデータは\n消えてしまいます"), BUTTONSTR_HAI_IIE, 1);
 					return base.Push(this.dialog_);
 				}
 			}
@@ -1304,7 +1304,7 @@ namespace form
 							TalkingDataGA.DoSDKCallQuit();
 							return true;
 						}
-						this.dialog_ = MyFormBase.MakeDialog(MyFormBase.LT("ゲームを終了します"), MyFormBase.BUTTONSTR_HAI_IIE, 1);
+						this.dialog_ = MakeDialog(MyFormBase.LT("ゲームを終了します"), BUTTONSTR_HAI_IIE, 1);
 						return base.Push(this.dialog_);
 					}
 					else if (num == 30)

@@ -537,7 +537,7 @@ namespace form
 					}
 					this.select_ = main.AppData.ClampMax(this.select_, this.dataTable_[this.page_].List.Count - 1);
 					this.select_ = main.AppData.ClampMin(this.select_, 0);
-					base.ScrollUpdate(this.dataTable_[this.page_].List.Count, this.scrollMax_);
+					this.ScrollUpdate(this.dataTable_[this.page_].List.Count, this.scrollMax_);
 					if (this.arg1_ != 0 && this.dataTable_[0].List.Count == 0)
 					{
 						if (this.list5_[2] != -1)
@@ -577,7 +577,7 @@ namespace form
 					List<game.DataPack> packs = this.dataTable_[this.page_].List;
 					if (packs.Count > 0)
 					{
-						base.ScrollControl(packs.Count, this.scrollMax_);
+						this.ScrollControl(packs.Count, this.scrollMax_);
 						if (this.canvas_.CheckKeyPulse(1048576))
 						{
 							game.DataPack selectedPack = packs.ElementAt(this.select_);
@@ -599,7 +599,7 @@ namespace form
 								}
 								int pointPrice;
 								int medalPrice;
-								long price = base.GetPrice(selectedPack, out pointPrice, out medalPrice);
+								long price = this.GetPrice(selectedPack, out pointPrice, out medalPrice);
 								if (this.type_ == 95)
 								{
 									if (selectedPack.type_ == 4)
