@@ -84,6 +84,13 @@ namespace form {
 		public override bool Resume() {
 			return true;
 		}
+		/// <summary>
+		/// Sets the frame rate that Main reads from save slot 116 each frame: the normal 20 fps,
+		/// as the form manager starts with, or 10 fps.
+		/// </summary>
+		internal void SetFrameRate(bool normal) {
+			apdat_.save_.ints[116] = normal ? 20 : 10;
+		}
 		/** 終了処理を行う */
 		public override bool Finish() {
 			surface.TouchEffectManager tieff = surface.TouchEffectManager.GetInstance();

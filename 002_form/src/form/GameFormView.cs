@@ -1,0 +1,174 @@
+using bririlin.unity.ui;
+using bririlin.unity.util;
+using data;
+using main;
+
+namespace form
+{
+	/// <summary>
+	/// The grounds' camera, zoom and object lists, and the chart of the race trip: state 2 picks
+	/// the circuit (ProgramMode), state 3 travels to it (TransportMode) until the race form takes
+	/// over.
+	/// </summary>
+	public partial class GameForm
+	{
+		/// <summary>
+		/// Visible map width at scale_ percent; e.g. a 480 px view at 200 shows 240 units.
+		/// </summary>
+		public int GetGameWidth()
+		{
+			return ((view_.GetGameWidth() - VIEW_X) * 100) / scale_;
+		}
+
+		public int GetGameHeight()
+		{
+			return ((view_.GetGameHeight() - VIEW_Y) * 100) / scale_;
+		}
+
+		/// <summary>
+		/// Moves the cursor (save slots 4 and 5) inside the grounds' view rectangle and centres the
+		/// camera on it, never showing anything outside the map view.
+		/// </summary>
+		public void SetCursor(int x, int y)
+		{
+			game.map.Map map = apdat_.mapFactory_;
+			if (map == null) return;
+			int w = map.viewX_ + map.viewW_;
+			int h = map.viewY_ + map.viewH_;
+			apdat_.save_.ints[4] = AppData.Clamp(x, map.viewX_, w - 6);
+			apdat_.save_.ints[5] = AppData.Clamp(y, map.viewY_, h - 6);
+			camX_ = AppData.Clamp(apdat_.save_.ints[4] - GetGameWidth() / 2, map.viewX_, w - GetGameWidth());
+			camY_ = AppData.Clamp(apdat_.save_.ints[5] - GetGameHeight() / 2, map.viewY_, h - GetGameHeight());
+		}
+
+		/// <summary>
+		/// Sets the zoom and recentres the camera on the cursor.
+		/// </summary>
+		private void SetScale(int scale)
+		{
+			if (scale != scale_)
+			{
+				scale_ = scale;
+				SetCursor(apdat_.save_.ints[4], apdat_.save_.ints[5]);
+			}
+		}
+
+		/// <summary>
+		/// Views wider than 240 px allow zooming out to 75%, others to 60%.
+		/// </summary>
+		private int GetScaleMin()
+		{
+			if (view_.GetGameWidth() > 240)
+			{
+				return 75;
+			}
+			return 60;
+		}
+
+		private int GetScaleMax()
+		{
+			return 200;
+		}
+
+		/// <summary>
+		/// Like InsertGameObject, with the sprite layer given; bit j of zlistBits chooses list j,
+		/// and the copy in the first list is returned.
+		/// </summary>
+		public int[] InsertGameObjectLayer(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int layer, game.map.MapChip chip = null)
+		{
+			int[] result = null;
+			for (int j = 0; j < 2; j++)
+			{
+				if (BitUtil.Check(zlistBits, 1 << j))
+				{
+					int[] obj = apdat_.InsertGameObject(j, type, id, depth, seb, frame, x, y, 0, layer, -1, null);
+					if (chip != null)
+					{
+						obj[11] = (chip.GetXi() << 20 | chip.GetYi() << 10 | chip.GetLayer());
+					}
+					if (result == null)
+					{
+						result = obj;
+					}
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Opens the chart to pick the circuit of the entry in save slot 23, or 22 when 23 is -1,
+		/// starting at the entry's next circuit.
+		/// </summary>
+		public void ProgramMode()
+		{
+			int entryId = apdat_.save_.ints[23] != -1 ? apdat_.save_.ints[23] : apdat_.save_.ints[22];
+			EntryData entry = apdat_.entryData_[entryId];
+			selectCircuit_ = AppData.Clamp(entry.nextCircuit_, 0, entry.circuits_.Length - 1);
+			ChangeState(2);
+			InitMapView();
+		}
+
+		/// <summary>
+		/// Starts the trip to the race of the entry in save slot 24; the chart shows the way for
+		/// 150 frames (or until a key), then the race form takes over.
+		/// </summary>
+		public void TransportMode()
+		{
+			EntryData entry = apdat_.entryData_[apdat_.save_.ints[24]];
+			selectCircuit_ = AppData.Clamp(entry.nextCircuit_, 0, entry.circuits_.Length - 1);
+			transportFrame_ = 0;
+			transportFade_ = 0;
+			ChangeState(3);
+			InitMapView();
+		}
+
+		/// <summary>
+		/// Loads the course picture of the chosen circuit, if not yet loaded, and puts it back in
+		/// the middle of its box.
+		/// </summary>
+		private void InitMapView()
+		{
+			int entryId = state_ == 3 ? apdat_.save_.ints[24]
+				: (apdat_.save_.ints[23] != -1 ? apdat_.save_.ints[23] : apdat_.save_.ints[22]);
+			EntryData entry = apdat_.entryData_[entryId];
+			CircuitData circuit = apdat_.circuitData_[entry.circuits_[selectCircuit_][0]];
+			if (imgCircuits_ == null)
+			{
+				imgCircuits_ = new Image[apdat_.mapInfo_.Length][];
+			}
+			if (imgCircuits_[circuit.course_] == null)
+			{
+				imgCircuits_[circuit.course_] = new Image[apdat_.mapInfo_[circuit.course_].Length];
+			}
+			if (imgCircuits_[circuit.course_][circuit.stage_] == null)
+			{
+				imgCircuits_[circuit.course_][circuit.stage_] = circuit.GetChart(false);
+			}
+			mapViewX_ = 0;
+			mapViewY_ = 0;
+		}
+
+		/// <summary>
+		/// Lets go of the course pictures loaded for the chart.
+		/// </summary>
+		private void DisposeChart()
+		{
+			if (imgCircuits_ == null)
+			{
+				return;
+			}
+			for (int i = 0; i < imgCircuits_.Length; i++)
+			{
+				if (imgCircuits_[i] == null) continue;
+				for (int j = 0; j < imgCircuits_[i].Length; j++)
+				{
+					if (imgCircuits_[i][j] != null)
+					{
+						imgCircuits_[i][j].Dispose();
+					}
+				}
+			}
+			imgCircuits_ = null;
+		}
+	}
+}
