@@ -13,7 +13,6 @@ using game;
 using game.map;
 using game.friend;
 using main;
-using util;
 
 using bririlin.common;
 using surface;

@@ -22,6 +22,7 @@ using data;
 using java.lang;
 
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 using Graphics = bririlin.unity.ui.Graphics;
 

@@ -54,7 +54,7 @@ namespace form
 			this.apdat_.DrawBox(g, window[9], bottomBoxTop, window[7], bottomBoxBottom);
 			window[8] = topBoxBottom;
 			int leftX = window[9] + 10;
-			int boxHeaderY = this.GetBoxHeaderY(window[6]);
+			int boxHeaderY = GetBoxHeaderY(window[6]);
 			int columnX = leftX + 60;
 			string[] headers = new string[]
 			{
@@ -309,7 +309,7 @@ namespace form
 					g.PopMatrix();
 				}
 			}
-			boxHeaderY = this.GetBoxFooterY(window[8]);
+			boxHeaderY = GetBoxFooterY(window[8]);
 			int commandX = 120;
 			if (this.apdat_.mapFactory_.modelBuildings_[216].Count > 0 || this.apdat_.mapFactory_.modelBuildings_[217].Count > 0)
 			{
@@ -438,7 +438,7 @@ namespace form
 				});
 			}
 			int x = window[9] + 10;
-			int y = this.GetBoxHeaderY(window[6]);
+			int y = GetBoxHeaderY(window[6]);
 			int nameWidth = g.StringWidth(circuitData.name_) + 20;
 			x = 120 - nameWidth / 2;
 			x = window[9];
@@ -542,7 +542,7 @@ namespace form
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			g.DrawString(MyFormBase.LT("<0>週", (long)circuitParam[5]), (float)(window[7] - 10), (float)y, 4);
 			g.PopFont();
-			y = this.GetBoxFooterY(window[8]);
+			y = GetBoxFooterY(window[8]);
 			this.DrawCommand(g, MyFormBase.LT("閉じる"), 120, y, 2, true, 10, false);
 			surface.GameView.AddTouch(2);
 		}

@@ -86,8 +86,8 @@ namespace form
 				return;
 			}
 			int left = rect[9] + 10;
-			int posY = this.GetBoxHeaderY(rect[6]);
-			posY = this.GetBoxHeaderY(rect[6]);
+			int posY = GetBoxHeaderY(rect[6]);
+			posY = GetBoxHeaderY(rect[6]);
 			if (entry != null && !isRival)
 			{
 				if (entry.highRank_ != -1 && entry.highRank_ <= 2)
@@ -550,7 +550,7 @@ namespace form
 					}
 				}
 				g.PopFont();
-				posY = this.GetBoxFooterY(rect[8]);
+				posY = GetBoxFooterY(rect[8]);
 				if (this.type_ == 127)
 				{
 					for (int i = 0; i < 2; i++)
@@ -561,7 +561,7 @@ namespace form
 						{
 							buttonType = 2;
 						}
-						int[] button = this.DrawButton(g, new ButtonRender((Graphics btnG, int btnX, int btnY, int btnW, int btnH) =>
+						int[] button = DrawButton(g, new ButtonRender((Graphics btnG, int btnX, int btnY, int btnW, int btnH) =>
 						{
 							string label = (i == 0) ? MyFormBase.LT("挑戦する") : MyFormBase.LT("他を探す");
 							btnG.PushFont(9);
@@ -599,7 +599,7 @@ namespace form
 				}
 				else if (this.type_ == 149)
 				{
-					int[] button = this.DrawButton(g, new ButtonRender((Graphics btnG, int btnX, int btnY, int btnW, int btnH) =>
+					int[] button = DrawButton(g, new ButtonRender((Graphics btnG, int btnX, int btnY, int btnW, int btnH) =>
 					{
 						string label = MyFormBase.LT("勝負する");
 						btnG.PushFont(12);
@@ -613,7 +613,7 @@ namespace form
 				}
 				else if (this.type_ == 130)
 				{
-					int[] button = this.DrawButton(g, new ButtonRender((Graphics btnG, int btnX, int btnY, int btnW, int btnH) =>
+					int[] button = DrawButton(g, new ButtonRender((Graphics btnG, int btnX, int btnY, int btnW, int btnH) =>
 					{
 						string label = MyFormBase.LT("受けて立つ");
 						btnG.PushFont(12);

@@ -126,9 +126,9 @@ namespace form
 			{
 				a = this.DrawWindow(g, 218, TYPE_END + contentH, title, 8, 24, 21, i, page_, list1_.Length, 0, -extraY / 2);
 			}
-			int d = this.GetBoxHeaderY(a[6]);
+			int d = GetBoxHeaderY(a[6]);
 			int textX = a[9] + 10;
-			d = this.GetBoxHeaderY(a[6]);
+			d = GetBoxHeaderY(a[6]);
 			if (type_ == TYPE_LAYOFF || type_ == TYPE_MEMBER)
 			{
 				int group2 = c.GetGroup();
@@ -483,7 +483,7 @@ namespace form
 				}
 			}
 			g.PopFont();
-			num4 = this.GetBoxFooterY(a[8]);
+			num4 = GetBoxFooterY(a[8]);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			if (type_ == TYPE_OFFER)
 			{
@@ -678,7 +678,7 @@ namespace form
 											if (go)
 											{
 												int num23 = a[9] + 5 + 7;
-												int num24 = this.GetBoxFooterY(a[8]) - 1 + 7;
+												int num24 = GetBoxFooterY(a[8]) - 1 + 7;
 												int num25 = x;
 												int num26 = y2 - 18;
 												int num27 = num23 - TYPE_TUNEUPD_MACHINE;

@@ -61,7 +61,7 @@ namespace form
 			}
 			int[] rect = DrawWindow(g, w, h, title, 8, 24, lineH, 4, pageIndex, pageCount, 0, 0);
 			int left = rect[9] + 10;
-			int y = base.GetBoxHeaderY(rect[6]);
+			int y = GetBoxHeaderY(rect[6]);
 			int tab = tabs_[page_];
 			if (type_ == SubForm.TYPE_GROUPINFO)
 			{
@@ -76,7 +76,7 @@ namespace form
 				}
 				this.DrawScroll(g, rect, scrollCount, maxViewNum, 0, 131072);
 			}
-			y = base.GetBoxHeaderY(rect[6]);
+			y = GetBoxHeaderY(rect[6]);
 			apdat_.resCom_.DrawSebAnchor(g, (float)(left + 35), (float)(y + 1), 50, 0, 4);
 			g.SetColor(Graphics.GetColorOfRGB(SubForm.TYPE_OFFER, 100, 200));
 			if (tab == 0)
@@ -473,7 +473,7 @@ namespace form
 				}
 				g.DrawString(SubForm.YEN((long)totalCost), (float)(rect[7] - 5), (float)y, 4);
 			}
-			y = base.GetBoxFooterY(rect[8]);
+			y = GetBoxFooterY(rect[8]);
 			if (type_ == SubForm.TYPE_MEMBERLIST || type_ == SubForm.TYPE_OFFERLIST)
 			{
 				if (!(type_ == SubForm.TYPE_OFFERLIST && list1_.Length == 0))
@@ -633,7 +633,7 @@ namespace form
 			}
 			Car car = car_;
 			int[] rect = DrawWindow(g, 203, 186, SubForm.LT("マシンの解析"), 8, 24, 8, 4);
-			int y = base.GetBoxHeaderY(rect[6]);
+			int y = GetBoxHeaderY(rect[6]);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			g.DrawString(car.name_, (float)120, (float)y, 2);
 			int eventId = eventIds_[page_];
@@ -745,7 +745,7 @@ namespace form
 				g.DrawString(SubForm.LT("解析中…"), (float)120, (float)(y + 22), 34);
 			}
 			g.PopFont();
-			y = base.GetBoxFooterY(rect[8]);
+			y = GetBoxFooterY(rect[8]);
 			if (mode_ == 1)
 			{
 				apdat_.resCom_.seb[4].Draw(g, (float)(rect[7] - 5), (float)(rect[2] - 5), apdat_.resCom_.img, -1);

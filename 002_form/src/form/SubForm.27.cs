@@ -1,4 +1,5 @@
 using UnityEngine;
+using Graphics = bririlin.unity.ui.Graphics;
 using System.IO;
 using System.Collections.Generic;
 using bririlin.unity.ui;

@@ -10,7 +10,6 @@ using game;
 using game.paint;
 using data;
 using system.form;
-using util;
 using system;
 using surface;
 

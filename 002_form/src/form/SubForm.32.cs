@@ -1,4 +1,5 @@
 using UnityEngine;
+using Graphics = bririlin.unity.ui.Graphics;
 using System;
 using System.IO;
 

@@ -303,7 +303,7 @@ namespace form {
 							if (name != null) {
 								data.StreamingData streamingData = data.StreamingData.GetInstance();
 								if (streamingData.CheckIfHaveBanWord(name)) {
-									FormManager.GetInstance().Push(this.MakeDialog("不可使用禁用词，请重试"));
+									FormManager.GetInstance().Push(MakeDialog("不可使用禁用词，请重试"));
 									return;
 								}
 								this.text_ = name;
@@ -321,7 +321,7 @@ namespace form {
 								if (name != null) {
 									data.StreamingData streamingData = data.StreamingData.GetInstance();
 									if (streamingData.CheckIfHaveBanWord(name)) {
-										FormManager.GetInstance().Push(this.MakeDialog("不可使用禁用词，请重试"));
+										FormManager.GetInstance().Push(MakeDialog("不可使用禁用词，请重试"));
 										return;
 									}
 									this.text_ = name;
@@ -638,7 +638,7 @@ namespace form {
 					if (name != null) {
 						data.StreamingData streamingData = data.StreamingData.GetInstance();
 						if (streamingData.CheckIfHaveBanWord(name)) {
-							FormManager.GetInstance().Push(this.MakeDialog("不可使用禁用词，请重试"));
+							FormManager.GetInstance().Push(MakeDialog("不可使用禁用词，请重试"));
 							return;
 						}
 						car.name_ = name;

@@ -59,7 +59,7 @@ namespace form
 			{
 				if (value.GetMemberNum() == 0)
 				{
-					return this.Push(this.MakeDialog(MyFormBase.LT("メンバーがいません")));
+					return this.Push(MakeDialog(MyFormBase.LT("メンバーがいません")));
 				}
 				// A group already busy with work is not selectable. Event TYPE_OWNER_SKILL runs
 				// instead and the picker stays open.
@@ -366,7 +366,7 @@ namespace form
 				// A null building or a building without a sponsor also allows the cancel prompt.
 				if (!(this.building_ != null) || this.building_.GetSponsor() == null || !this.building_.GetSponsor().cancelLock_)
 				{
-					this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>との\nｽﾎﾟﾝｻｰ契約を解除します", sponsorData2.name_), "はい\tいいえ");
+					this.dialog_ = MakeDialog(MyFormBase.LT("<0>との\nｽﾎﾟﾝｻｰ契約を解除します", sponsorData2.name_), "はい\tいいえ");
 					return this.Push(this.dialog_);
 				}
 			}

@@ -951,9 +951,9 @@ namespace form
 							{
 								if (this.apdat_.mapFactory_.modelBuildings_[chipModel.id_].Count == 0)
 								{
-									return this.Push(this.MakeDialog(MyFormBase.LT("その施設は持っていません")));
+									return this.Push(MakeDialog(MyFormBase.LT("その施設は持っていません")));
 								}
-								return this.Push(this.MakeDialog(MyFormBase.LT("在庫がありません<br>既存の施設を撤去してください")));
+								return this.Push(MakeDialog(MyFormBase.LT("在庫がありません<br>既存の施設を撤去してください")));
 							}
 							else
 							{

@@ -135,7 +135,7 @@ namespace form
                 // dialog_ is cleared so the question is not reused.
                 if (this.dialog_ == null)
                 {
-                    this.dialog_ = base.MakeDialog(LT("広告を見てメダルをGET!!"), BUTTONSTR_HAI_IIE);
+                    this.dialog_ = MakeDialog(LT("広告を見てメダルをGET!!"), BUTTONSTR_HAI_IIE);
                     return base.Push(this.dialog_);
                 }
                 int result_ = this.dialog_.result_;
@@ -160,7 +160,7 @@ namespace form
             if (offerState == system.tapjoy.ui.Tapjoy.OfferState.Failed)
             {
                 this.Pop();
-                return this.Push(base.MakeDialog(LT("通信に失敗しました")));
+                return this.Push(MakeDialog(LT("通信に失敗しました")));
             }
             // Any state other than Success or Failed means the offer is still pending, so the form
             // keeps polling each frame.
@@ -659,7 +659,7 @@ namespace form
                 {
                     g.DrawText(MENU_STR[menu[0]], (float) textX, (float) textY, (float) ((((x + width) - 4) - textX) + 0), 0);
                 }
-                bool isNew = this.CheckNewMenu(menu[0]);
+                bool isNew = CheckNewMenu(menu[0]);
                 if (isNew)
                 {
                     this.apdat_.resCom_.DrawSeb(g, (float) (left - 20), (float) (top - 3), 0x10);
@@ -849,7 +849,7 @@ namespace form
 
         public bool IsMenu()
         {
-            return (this.configData_[this.type_][3] == 1);
+            return (configData_[this.type_][3] == 1);
         }
 
         public static int GetBoxHeaderY(int boxTop)
@@ -875,8 +875,8 @@ namespace form
         {
             // Labels start from the per-type config entries and are overridden by form state. An
             // index of 0 appears to mean no label.
-            int left = this.configData_[this.type_][0];
-            int right = this.configData_[this.type_][1];
+            int left = configData_[this.type_][0];
+            int right = configData_[this.type_][1];
             if (this.type_ == TYPE_TRAINING)
             {
                 if (this.mode_ != 0)

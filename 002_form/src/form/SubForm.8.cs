@@ -7,7 +7,6 @@ using data;
 using system;
 using main;
 using surface;
-using ui;
 using system.form;
 using bririlin.unity.form;
 using bririlin.unity.ui;

@@ -31,6 +31,8 @@ using UnityEngine;
 using Graphics = bririlin.unity.ui.Graphics;
 using Canvas = bririlin.unity.ui.Canvas;
 using Font = bririlin.unity.ui.Font;
+using Debug = UnityEngine.Debug;
+using PlayerPrefs = UnityEngine.PlayerPrefs;
 
 namespace form
 {

@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using Graphics = bririlin.unity.ui.Graphics;
 using bririlin;
 using bririlin.unity;
 using bririlin.unity.ui;
