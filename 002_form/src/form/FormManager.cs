@@ -22,6 +22,13 @@ namespace form
 			return instance_;
 		}
 
+		/// <summary>
+		/// Pushes form over the form over, on over's manager.
+		/// </summary>
+		public bool Push(FormBase over, FormBase form) {
+			return over.Push(form);
+		}
+
 		public override void Resume() {
 			base.Resume();
 		}

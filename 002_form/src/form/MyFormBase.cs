@@ -31,6 +31,11 @@ namespace form {
 		internal Canvas canvas_;
 		/** フォームマネージャ. */
 		internal FormManager formMan_;
+		/// <summary>
+		/// Another manager that a form may hand its talk forms to; none is set, so the forms
+		/// push on their own manager.
+		/// </summary>
+		internal FormManager formManager_;
 		/** サーフェイス */
 		internal surface.GameView view_;
 
