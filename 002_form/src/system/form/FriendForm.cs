@@ -1,9 +1,7 @@
 using System;
 using bririlin.unity.ui;
-using bririlin.common.text;
 using bririlin.unity.surface;
 using bririlin.unity.util;
-using bririlin.common.convert;
 using bririlin.unity.io;
 using bririlin.unity.system;
 using game;

@@ -4,7 +4,6 @@ namespace system.surface
 	using java.lang;
 	using java.util;
 	using bririlin.common.cfg;
-	using bririlin.common.unity;
 	using bririlin.unity;
 	using bririlin.unity.ad;
 	using bririlin.unity.io;

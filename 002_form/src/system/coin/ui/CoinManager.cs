@@ -9,7 +9,7 @@ namespace system.coin.ui
 	using java.lang;
 	using java.util;
 	using system.billing.ui;
-	using Assets.MonkeyScript.MonkeyGameLog;
+	using static Assets.MonkeyScript.MonkeyGameLog;
 	using main;
 
 	/// <summary>
