@@ -123,19 +123,15 @@ namespace GameServer
 				ctx.Request.InputStream.CopyTo(ms);
 				r.Body = ms.ToArray();
 			}
-			string type = ctx.Request.ContentType ?? string.Empty;
-			if (type.StartsWith("application/x-www-form-urlencoded"))
+			// The client's posted data is [length][data][mark]; the engine sends every post as a
+			// form, so a post without the mark is read as form fields.
+			if (r.Body.Length >= 8 && BE(r.Body, r.Body.Length - 4) == 1234567890 && BE(r.Body, 0) + 8 == r.Body.Length)
+			{
+				r.Body = r.Body.Skip(4).Take(BE(r.Body, 0)).ToArray();
+			}
+			else if ((ctx.Request.ContentType ?? string.Empty).StartsWith("application/x-www-form-urlencoded"))
 			{
 				ParseQuery(Encoding.UTF8.GetString(r.Body), r.Q);
-			}
-			else if (r.Body.Length >= 8 && BE(r.Body, r.Body.Length - 4) == 1234567890)
-			{
-				// The client's posted data: [length][data][mark].
-				int len = BE(r.Body, 0);
-				if (len >= 0 && len + 8 == r.Body.Length)
-				{
-					r.Body = r.Body.Skip(4).Take(len).ToArray();
-				}
 			}
 			return r;
 		}
