@@ -253,7 +253,7 @@ public abstract class NetManager : MonoBehaviour
         }
 
         m_socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.NoDelay, true);        
-        m_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontLinger, true);
+        m_socket.LingerState = new LingerOption(false, 0);
         
 
         IAsyncResult ar = null;
@@ -310,7 +310,7 @@ public abstract class NetManager : MonoBehaviour
             return false;
         }
         m_socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.NoDelay, true);
-        m_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontLinger, true);
+        m_socket.LingerState = new LingerOption(false, 0);
         try
         {
             m_socket.Connect(endPoint);

@@ -133,7 +133,7 @@ namespace Assets.Scripts.data
                                     scordPath = ThirdPartyPlatform.ChannelId + "/" + Singleton<Globals>.Instance.MGameDataManager.MActorData.PlayerID + "/" + GameDefines.GAME_ID + "/" + item.scordWholeName;
                                 }
 
-                                if (Singleton<Globals>.Instance.MOssManager.UpLoadToOss(item.index, 0, OssManager.OssSaveBucketName, scordPath, bytes))
+                                if (Singleton<Globals>.Instance.MOssManager.UpLoadToOss(item.index, item.operateId, OssManager.OssSaveBucketName, scordPath, bytes))
                                 {
                                     // This flag blocks every further send until it is cleared by
                                     // OnOperateIDUpdateExit, by the editor branch of
