@@ -5,25 +5,14 @@ using game.paint;
 using main;
 using data;
 using game.ui;
-using game.net;
-using bririlin.io;
-using bririlin.save;
-using bririlin.unity.net;
 using bririlin.unity.util;
 using bririlin.unity.ui;
 using bririlin.unity.surface;
-using bririlin.unity.sound;
-using bririlin.unity.device;
-using bririlin.unity.graphic;
-using bririlin.unity.purchasing;
 using UnityEngine;
-using Store = bririlin.unity.device.Store;
-using Duration = bririlin.unity.util.Duration;
-using Random = bririlin.unity.util.Random;
+using Store = game.Store;
 using Text = bririlin.unity.ui.Text;
 using Graphics = bririlin.unity.ui.Graphics;
 using Util = main.Util;
-using Message = game.ui.Message;
 using Vector = System.Collections.ArrayList;
 
 namespace form{
