@@ -49,9 +49,8 @@ namespace UnityEngine
 
     public partial class TextAsset : Object
     {
-        private readonly string content;
-        public TextAsset(string text) { content = text; }
-        public string text => content;
+        public TextAsset() { }
+        public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text); }
     }
 
     public partial class WWW
