@@ -273,8 +273,8 @@ namespace GameServer
         }
 
         /// <summary>Enters the game with the proved account's role, making it if the player made
-        /// none. Another connection in the game with the same role is told of the second login and
-        /// closed.</summary>
+        /// none; isFirst tells the role's first entry. Another connection in the game with the
+        /// same role is told of the second login and closed.</summary>
         void EnterGame(C2GS_Enter_Game_Req req)
         {
             GS2C_Enter_Game_Res res = new GS2C_Enter_Game_Res { errorCode = OK };
@@ -293,9 +293,10 @@ namespace GameServer
                 {
                     role = new Role { Id = account.Id, Name = "Player" + account.Id, Avatar = "", Created = Store.Now() };
                     Store.S.Roles.Add(role);
-                    Store.Save();
-                    res.isFirst = true;
                 }
+                res.isFirst = role.LastEnter == 0;
+                role.LastEnter = Store.Now();
+                Store.Save();
                 res.playerRole = ToProto(role);
                 Session old;
                 if (online.TryGetValue(role.Id, out old) && old != this)

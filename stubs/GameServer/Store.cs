@@ -30,6 +30,7 @@ namespace GameServer
         public int Sex { get; set; }
         public int Level { get; set; } = 1;
         public long Created { get; set; }
+        public long LastEnter { get; set; }
         public bool Banned { get; set; }
     }
 

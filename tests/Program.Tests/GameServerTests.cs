@@ -89,7 +89,7 @@ namespace Program.Tests
 
         /// <summary>The client's login: the account is the digits of the device id, the password
         /// the MD5 the client derives from it (GSNetManager.RequestLoginChallenge).</summary>
-        static Wire Login(int port, string device, string version = "1.0", int expectProof = 10000)
+        static Wire Login(int port, string device, string version = "1.0", int expectProof = 10000, Action<Wire> beforeEnter = null)
         {
             Wire w = new Wire(port);
             Assert.Equal(10000, w.Ask<LS2C_Channel_And_Version_Res>(ChannelAndVersion,
@@ -117,6 +117,7 @@ namespace Program.Tests
             w.Recv<LS2C_Login_Game_Notify_Res>(Bulletins);
             Assert.Equal(10000, w.Ask<LS2C_Confirm_Server_Res>(ConfirmServer,
                 new C2LS_Confirm_Server_Req { accountID = proof.accountID, serverID = 1, distributeChannelID = "ch" }).errorCode);
+            if (beforeEnter != null) beforeEnter(w);
             w.Entered = w.Ask<GS2C_Enter_Game_Res>(EnterGame, new C2GS_Enter_Game_Req { roleId = proof.accountID, gameId = 132 });
             Assert.Equal(10000, w.Entered.errorCode);
             w.RoleId = proof.accountID;
@@ -340,6 +341,25 @@ namespace Program.Tests
                 Assert.Equal(10000, w.Ask<GS2C_UpdateGameData_Res>(UpdateGameData, patch).errorCode);
             }
         }
+        [Fact]
+        public void A_role_made_under_a_free_name_is_the_one_entered()
+        {
+            const int CheckName = 4104, CreateRole = 4097;
+            using (ServerProcess server = new ServerProcess())
+            {
+                Login(server.GamePort, "A100200313", beforeEnter: w =>
+                {
+                    Assert.Equal(10000, w.Ask<GS2C_Check_Player_Name_Res>(CheckName, new C2GS_Check_Player_Name_Req { roleName = "Speedy" }).errorCode);
+                    Assert.Equal("Speedy", w.Ask<GS2C_Create_Player_Res>(CreateRole, new C2GS_Create_Player_Req { roleName = "Speedy", roleSex = 1 }).playerRole.roleName);
+                    Assert.Equal(10041, w.Ask<GS2C_Create_Player_Res>(CreateRole, new C2GS_Create_Player_Req { roleName = "Other" }).errorCode);
+                }).Dispose();
+                using (Wire w = Login(server.GamePort, "B200200313", beforeEnter: b =>
+                    Assert.Equal(10050, b.Ask<GS2C_Check_Player_Name_Res>(CheckName, new C2GS_Check_Player_Name_Req { roleName = "Speedy" }).errorCode)))
+                using (Wire again = Login(server.GamePort, "A100200313"))
+                {
+                    Assert.Equal("Speedy", again.Entered.playerRole.roleName);
+                }
+            }
+        }
     }
 }
-
