@@ -28,6 +28,7 @@ namespace Program.Tests
             public long RoleId;
             public byte[] Key;
             public GS2C_Enter_Game_Res Entered;
+            public LS2C_Login_Game_Notify_Res Notice;
 
             public Wire(int port)
             {
@@ -114,7 +115,7 @@ namespace Program.Tests
             }
             srp.ServerProof = new BigInteger(HashUtilities.AddZeroFirst(proof.m2));
             Assert.True(srp.ServerProofValid);
-            w.Recv<LS2C_Login_Game_Notify_Res>(Bulletins);
+            w.Notice = w.Recv<LS2C_Login_Game_Notify_Res>(Bulletins);
             Assert.Equal(10000, w.Ask<LS2C_Confirm_Server_Res>(ConfirmServer,
                 new C2LS_Confirm_Server_Req { accountID = proof.accountID, serverID = 1, distributeChannelID = "ch" }).errorCode);
             if (beforeEnter != null) beforeEnter(w);
@@ -165,6 +166,18 @@ namespace Program.Tests
                 Assert.False(w.Entered.isFirst);
             }
             Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void The_kept_bulletins_follow_the_login_proof()
+        {
+            using (ServerProcess server = new ServerProcess(state: "{\"Bulletins\":[{\"Title\":\"Season 2\",\"Content\":\"New tracks\",\"LinkModelId\":3}]}"))
+            using (Wire w = Login(server.LoginPort, "A100200314"))
+            {
+                LS2C_Login_Game_Notify_Res.Bulletin b = Assert.Single(w.Notice.bulletins);
+                Assert.Equal("Season 2", b.title);
+                Assert.Equal(3, b.linkModelId);
+            }
         }
 
         [Fact]
