@@ -200,7 +200,7 @@ namespace GameServer
                 res.userBuckets.Add(new GS2C_OSS_Get_Bucket_Res.UserBucket
                 {
                     operateId = s.OperateId,
-                    gameId = 0,
+                    gameId = GameId,
                     bucket = s.Bucket,
                     objKey = s.ObjKey,
                     gold = s.Gold,
