@@ -10,8 +10,8 @@ using game;
 using game.paint;
 using data;
 using system.form;
-using util;
 using system;
+using surface;
 
 namespace form
 {
