@@ -19,6 +19,16 @@ namespace bririlin.unity.util
             return Encoding.UTF8.GetString(value_.Get());
         }
 
+        public bool StartsWith(string value)
+        {
+            return Get().StartsWith(value, System.StringComparison.Ordinal);
+        }
+
+        public int IndexOf(char value)
+        {
+            return Get().IndexOf(value);
+        }
+
         public bool EndsWith(string value)
         {
             return Get().EndsWith(value, System.StringComparison.Ordinal);

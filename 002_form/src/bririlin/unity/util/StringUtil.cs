@@ -77,10 +77,19 @@ namespace bririlin.unity.util
 		/// </summary>
 		public static string[] LoadStringArray(JarInflater jar, string name)
 		{
+			return LoadStringArray(jar, name, false);
+		}
+
+		/// <summary>
+		/// As above; with trim, each line is trimmed of white space first.
+		/// </summary>
+		public static string[] LoadStringArray(JarInflater jar, string name, bool trim)
+		{
 			string text = GetString(jar.GetData(name));
 			List<string> lines = new List<string>();
-			foreach (string line in text.Replace("\r", string.Empty).Split('\n'))
+			foreach (string l in text.Replace("\r", string.Empty).Split('\n'))
 			{
+				string line = trim ? l.Trim() : l;
 				if (line.Length > 0) lines.Add(line);
 			}
 			return lines.ToArray();
