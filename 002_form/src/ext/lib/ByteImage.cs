@@ -50,7 +50,7 @@ namespace ext.lib{
 		}
 
 		public Image ToImage(){
-			Image img = Image.Load(imgDat_, Image.Format.Default);
+			Image img = Image.Load(imgDat_);
 			img.SetName(imgName_);
 			if(imgOptDat_ != null){
 				img.LoadOptimize(imgOptDat_, null);

@@ -44,6 +44,11 @@ namespace bririlin.unity.util
             return ToString(s);
         }
 
+        public static implicit operator SecureString(string s)
+        {
+            return ValueOf(s);
+        }
+
         public static SecureString ValueOf(string value)
         {
             if (value == null)
