@@ -7,7 +7,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public partial class Font : Object
     {
@@ -25,12 +24,9 @@ namespace UnityEngine
         public Font font;
         public int fontSize;
         public FontStyle fontStyle;
-        public TextAnchor alignment;
-        public bool wordWrap;
-        public bool richText;
         public GUIStyleState normal = new GUIStyleState();
         public GUIStyle() { }
-        public GUIStyle(GUIStyle other) { font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment; normal.textColor = other.normal.textColor; }
+        public GUIStyle(GUIStyle other) { font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; normal.textColor = other.normal.textColor; }
         /// <summary>Measures as a fixed-pitch font: half the size a character, a full size for wide ones.</summary>
         public Vector2 CalcSize(GUIContent content)
         {
@@ -40,7 +36,6 @@ namespace UnityEngine
             foreach (char c in text) w += c < 0x2000 || (c >= 0xFF61 && c <= 0xFF9F) ? size / 2f : size;
             return new Vector2(w, size);
         }
-        public float CalcHeight(GUIContent content, float width) => fontSize > 0 ? fontSize : 12;
     }
 
     public partial class GUIContent
@@ -66,7 +61,6 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) => Engine.FrameText.Add(text);
         public static void BeginGroup(Rect position) { }
         public static void EndGroup() { }
-        public static void DrawTexture(Rect position, Texture image) { }
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { }
     }
@@ -83,19 +77,12 @@ namespace UnityEngine
         public float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
-        public static Quaternion Euler(float x, float y, float z) => identity;
     }
 
     public partial struct Vector4
     {
         public float x, y, z, w;
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-    }
-
-    public partial struct Color32
-    {
-        public byte r, g, b, a;
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     }
 
     /// <summary>A 4x4 matrix, row-major fields as Unity's (m row column).</summary>
@@ -166,7 +153,6 @@ namespace UnityEngine
         public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public float depth { get; set; }
-        public int cullingMask { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         /// <summary>Renders the camera: its behaviours get OnPreRender and OnPostRender.</summary>
         public void Render()
@@ -187,7 +173,6 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     public partial class Texture2D : Texture
@@ -239,15 +224,12 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
         public static bool SupportsStencil(RenderTexture rt) => true;
         public bool Create() => true;
-        public bool IsCreated() => true;
         public void Release() { }
-        public void DiscardContents() { }
     }
 
     public partial class Shader : Object
     {
         public static Shader Find(string name) => new Shader { name = name };
-        public bool isSupported => true;
         public int renderQueue { get; set; } = 2000;
     }
 
@@ -261,7 +243,6 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; renderQueue = source.renderQueue; }
         public Material(string contents) { }
         public bool SetPass(int pass) => true;
-        public int passCount => 1;
         public void SetTexture(string name, Texture value) { if (name == "_MainTex") mainTexture = value; }
         public void SetColor(string name, Color value) { if (name == "_Color") color = value; }
         public void SetFloat(string name, float value) { }
@@ -271,25 +252,19 @@ namespace UnityEngine
         public void SetBuffer(string name, ComputeBuffer value) { }
     }
 
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
     public partial class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get; set; } = new Color32[0];
         public int[] triangles { get; set; } = new int[0];
-        public int subMeshCount { get; set; } = 1;
         public int vertexCount => vertices.Length;
         public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
         public void Clear(bool keepVertexLayout) => Clear();
         public void SetTriangles(int[] t, int submesh) { triangles = t; }
         public void SetTriangles(List<int> t, int submesh) { triangles = t.ToArray(); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { triangles = indices; }
         public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
         public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
     }
 
     public static partial class Graphics
@@ -297,50 +272,35 @@ namespace UnityEngine
         public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix) { }
         public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix, int materialIndex) { }
         public static void DrawMeshNow(Mesh mesh, Vector3 position, Quaternion rotation) { }
-        public static void DrawTexture(Rect screenRect, Texture texture) { }
-        public static void DrawTexture(Rect screenRect, Texture texture, Material mat) { }
-        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material mat) { }
-        public static void Blit(Texture source, RenderTexture dest) { }
-        public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
     }
 
     public static partial class GL
     {
-        public const int LINES = 1, TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINE_STRIP = 2;
+        public const int TRIANGLES = 4, QUADS = 7;
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex(Vector3 v) { }
         public static void Vertex3(float x, float y, float z) { }
         public static void Color(Color c) { }
-        public static void TexCoord(Vector3 v) { }
         public static void TexCoord2(float x, float y) { }
         public static void PushMatrix() { }
         public static void PopMatrix() { }
         public static void LoadPixelMatrix() { }
         public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
-        public static void LoadOrtho() { }
-        public static void LoadIdentity() { }
-        public static void MultMatrix(Matrix4x4 m) { }
         public static void Viewport(Rect pixelRect) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
         public static void Flush() { }
-        public static Matrix4x4 modelview { get; set; } = Matrix4x4.identity;
     }
 
     public static partial class SystemInfo
     {
-        public static int systemMemorySize => 2048;
-        public static int graphicsMemorySize => 256;
-        public static bool supportsRenderTextures => true;
-        public static int maxTextureSize => 4096;
     }
 
     public static partial class QualitySettings
     {
         public static string[] names => new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
         public static int GetQualityLevel() => 0;
-        public static void SetQualityLevel(int index) { }
         public static int antiAliasing { get; set; }
         public static int vSyncCount { get; set; }
     }
@@ -348,7 +308,6 @@ namespace UnityEngine
     public static partial class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     /// <summary>The device plug-in bridge. Off a device there is no Java side: calls do nothing
@@ -451,16 +410,9 @@ namespace UnityEngine
 
     public partial class Transform
     {
-        readonly List<Transform> children = new List<Transform>();
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        /// <summary>Makes this transform a child of the parent (null: a root).</summary>
-        public void SetParent(Transform p)
-        {
-            parent?.children.Remove(this);
-            parent = p;
-            p?.children.Add(this);
-        }
+        List<Transform> Children() => Engine.Objects.FindAll(o => o.transform.parent == this).ConvertAll(o => o.transform);
+        public int childCount => Children().Count;
+        public Transform GetChild(int index) => Children()[index];
     }
 
     /// <summary>A GPU buffer handed to a material; the stand-in keeps nothing.</summary>
@@ -472,9 +424,3 @@ namespace UnityEngine
 
 }
 
-namespace UnityEngine.Rendering
-{
-    public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
-    public enum CompareFunction { Disabled = 0, Never = 1, Less = 2, Equal = 3, LessEqual = 4, Greater = 5, NotEqual = 6, GreaterEqual = 7, Always = 8 }
-    public enum StencilOp { Keep = 0, Zero = 1, Replace = 2, IncrementSaturate = 3, DecrementSaturate = 4, Invert = 5, IncrementWrap = 6, DecrementWrap = 7 }
-}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 namespace bririlin.unity.graphics
 {
