@@ -362,7 +362,7 @@ namespace bririlin.unity.form {
 			Updated();
 		}
 
-		/// <summary>Draws the frame: every form from the bottom up, then the surfaces; the loading screen while forms change.</summary>
+		/// <summary>Draws the frame: the surfaces' touch events, every form from the bottom up, then the surfaces; the loading screen while forms change.</summary>
 		public void OnDraw() {
 			drawnSinceUpdate_ = true;
 			Canvas canvas = Canvas.GetInstance();
@@ -379,8 +379,11 @@ namespace bririlin.unity.form {
 						asyncDrawTime_ = now;
 					}
 				} else {
-					DrawForms(g);
 					SurfaceManagerBase smb = canvas.GetSurfaceManager();
+					if (smb != null) {
+						smb.BeginDraw(g);
+					}
+					DrawForms(g);
 					if (smb != null) {
 						smb.Draw(g);
 					}

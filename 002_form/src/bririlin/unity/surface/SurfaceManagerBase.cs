@@ -6,7 +6,8 @@ namespace bririlin.unity.surface
 	/// <summary>
 	/// Holds the application's surfaces (drawing panels) and runs them each frame: the touch input
 	/// of the frame is turned into touch events against the areas registered in the frame before,
-	/// then every surface registers its areas again while it draws. Key presses go to every surface.
+	/// then the forms and the surfaces register their areas again while they draw. Key presses go
+	/// to every surface.
 	/// </summary>
 	public abstract class SurfaceManagerBase
 	{
@@ -26,11 +27,12 @@ namespace bririlin.unity.surface
 		}
 
 		/// <summary>
-		/// One frame of every surface: touch events from the areas of the last frame (the area
-		/// registered last, on top, is tried first and a hit stops the search unless the area lets
-		/// the touch through), then the areas are registered anew while the surface draws.
+		/// Starts a frame, before the forms draw: each surface turns the frame's touch input into
+		/// touch events against the areas registered in the frame before (the area registered
+		/// last, on top, is tried first, and a hit stops the search unless the area lets the touch
+		/// through), hands them out, and opens the registration of this frame's areas.
 		/// </summary>
-		public virtual void Draw(Graphics g)
+		internal void BeginDraw(Graphics g)
 		{
 			for (int i = 0; i < surfaceList_.Size(); i++)
 			{
@@ -47,6 +49,16 @@ namespace bririlin.unity.surface
 				s.DoEnd();
 				s.ClearTouchComponent();
 				s.BeginTouchRegist(g);
+			}
+		}
+
+		/// <summary>Draws every surface over the forms and closes the registration of touch areas.</summary>
+		public virtual void Draw(Graphics g)
+		{
+			for (int i = 0; i < surfaceList_.Size(); i++)
+			{
+				SurfaceBase s = surfaceList_.ElementAt(i);
+				CurrentSurface = s;
 				try
 				{
 					s.OnDraw(g);
