@@ -62,6 +62,8 @@ namespace main
 			defSaveI_[116] = 20;
 			defSaveI_[SAVEI_COLLABO] = -1;
 			defSaveL_ = new long[SAVEL_END];
+			// -1: there has never been a login (GameForm).
+			defSaveL_[SAVEL_LAST_BOOT_TIME] = -1;
 			defSaveS_ = NewStrings(SAVES_END);
 			defSaveB_ = NewBins(SAVEB_END);
 		}
