@@ -625,9 +625,9 @@ namespace data
 
 							// A character with both role flags only gets skills that both roles
 							// can learn.
-							if ( Check( FLAG_DRIVER ) && !BitUtil.Check( sd.learners_ , SkillData.LEARNER_DRIVER))
+							if ( Check( FLAG_DRIVER ) && !BitUtil.Check( sd.learners_ , SkillData.LEARN_DRIVER))
 								continue;
-							if ( Check( FLAG_MECHANIC ) && !BitUtil.Check( sd.learners_ , SkillData.LEARNER_MECHANIC))
+							if ( Check( FLAG_MECHANIC ) && !BitUtil.Check( sd.learners_ , SkillData.LEARN_MECHANIC))
 								continue;
 							
 							candList.Add( sd );	
@@ -1172,13 +1172,13 @@ namespace data
 			if( firstCost_ < 0 )
 				return firstCost_;
 			int cost = firstCost_;
-			return cost.GetRoundValue();
+			return main.Util.GetRoundValue(cost);
 		}
 
 		public int GetReContractCost()
 		{
 			int cost = GetContractCost();
-			return ( cost / 2 ).GetRoundValue();
+			return main.Util.GetRoundValue( cost / 2 );
 		}
 		
 		public void AddRaceRecord( int entry , int circuit , int rank )
@@ -1673,8 +1673,8 @@ namespace data
 			//デバッグ用
 			if ( skill != null && skill.debug_ && GetTeamId() == 0 )
 			{
-				if ( BitUtil.Check( skill.learners_ , SkillData.LEARNER_DRIVER ) && Check( FLAG_DRIVER ) ||
-					BitUtil.Check( skill.learners_ , SkillData.LEARNER_MECHANIC ) && Check( FLAG_MECHANIC ))
+				if ( BitUtil.Check( skill.learners_ , SkillData.LEARN_DRIVER ) && Check( FLAG_DRIVER ) ||
+					BitUtil.Check( skill.learners_ , SkillData.LEARN_MECHANIC ) && Check( FLAG_MECHANIC ))
 				{
 					if ( skill.Check( 8 ))
 					{
@@ -1703,8 +1703,8 @@ namespace data
 				SkillData skill = apdat_.skillData_[ i ];
 				if ( skill != null && skill.debug_ && GetTeamId() == 0 )
 				{
-					if ( BitUtil.Check( skill.learners_ , SkillData.LEARNER_DRIVER ) && Check( FLAG_DRIVER ) ||
-						BitUtil.Check( skill.learners_ , SkillData.LEARNER_MECHANIC ) && Check( FLAG_MECHANIC ))
+					if ( BitUtil.Check( skill.learners_ , SkillData.LEARN_DRIVER ) && Check( FLAG_DRIVER ) ||
+						BitUtil.Check( skill.learners_ , SkillData.LEARN_MECHANIC ) && Check( FLAG_MECHANIC ))
 					{
 						level = 9;
 					}
@@ -2025,7 +2025,7 @@ namespace data
 				// Example: cost 100 at level 11 gives 100 + 10 + 200 = 310 before rounding.
 				ret = training.cost_ + ( lvideal * training.cost_ / 100 ) + ( lvideal * lvideal * 2 );
 			}
-			return ( ( int)ret ).GetRoundValue();
+			return main.Util.GetRoundValue( ( int)ret );
 		}
 	}
 }

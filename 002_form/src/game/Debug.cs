@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using bririlin;
 using bririlin.unity;
 using bririlin.unity.util;
 using game;
 using game.map;
+using main;
 using data;
 
 namespace game

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 using data;
 using bririlin.unity;

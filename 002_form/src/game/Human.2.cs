@@ -12,6 +12,7 @@ using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;
 using main;
 using game;
+using data;
 
 namespace game {
 	public partial class Human : IBspObject {

@@ -21,7 +21,7 @@ namespace game
 
 			// A corner target appends one entry node. A straight target appends an entry node and
 			// an exit node, or only one node on the early return.
-			if( map.course_[targetSection_].GetNodeType() == Map.MAP_NODE_CORNER ){
+			if( map.course_[targetSection_].GetNodeType() == CourseNode.TYPE_CORNER ){
 				//コーナー
 
 				StraightNode	thisStraight = (StraightNode)map.course_[GetThisSection()];
@@ -454,7 +454,7 @@ namespace game
 		{
 			Map	map = apdat_.mapRace_;
 			//直線じゃないなら使えない
-			if( map.course_[GetThisSection()].GetNodeType() != Map.MAP_NODE_STRAIGHT ){
+			if( map.course_[GetThisSection()].GetNodeType() != CourseNode.TYPE_STRAIGHT ){
 				return;
 			}
 

@@ -1,4 +1,5 @@
 using bririlin.unity.m3d4.util3d;
+using data;
 using bririlin.unity.math;
 using java.util;
 using java.lang;

@@ -1,3 +1,4 @@
+using data;
 
 namespace game {
     using System;

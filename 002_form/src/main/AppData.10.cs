@@ -12,7 +12,6 @@ using main;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Graphics = bririlin.unity.ui.Graphics;
 
 namespace main

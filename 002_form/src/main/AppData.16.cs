@@ -13,7 +13,6 @@ using data;
 using game;
 using game.map;
 using game.multiplay;
-using util;
 using bririlin.unity.system;
 using system;
 using System.Linq;

@@ -15,7 +15,6 @@ using java.util;
 using game.multiplay;
 using bririlin.unity.surface;
 using bririlin.common.cfg;
-using bririlin.common.util;
 
 namespace main
 {

@@ -17,7 +17,6 @@ using bririlin.unity.util;
 using bririlin.unity.math;
 using system.form;
 using system.billing;
-using util;
 
 namespace main
 {

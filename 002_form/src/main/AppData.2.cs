@@ -3,7 +3,6 @@ using java.io;
 using game;
 using java.util;
 using bririlin.common.cfg;
-using bririlin.common.util;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using game.map;

@@ -70,6 +70,28 @@ namespace main
 		private short[] compositeRectShort_ = new short[4];
 		private int[] getEvenlyDivisionArea_tmp_ = new int[3];
 		private int[] drawSeb_tmp = new int[4];
+		private int[] drawSelect_tmp = new int[4];
+		private int[] drawCommand_tmp = new int[4];
+		private int[] getContainRect_tmp = new int[4];
+		private int[] getBRectSeb_tmp = new int[4];
+		private int[] rotatePoint_tmp = new int[2];
+		private int[] transormTopView_tmp = new int[2];
+		private int[] transormIsometricView_tmp = new int[2];
+		private int[] getIsometricView_tmp = new int[2];
+		private int[] getCellCenter_tmp = new int[2];
+		/// <summary>
+		/// The characters of DrawMoney: ten digits of an int and three commas.
+		/// </summary>
+		private int[] drawMoney_tmp1 = new int[16];
+		private int[] drawMoney_tmp2 = new int[16];
+		/// <summary>
+		/// DrawNitroBoost's buffers, made once for each frame of the boost sprite.
+		/// </summary>
+		private float[][][] DrawNitroBoost_points = new float[100][][];
+		private float[][][] DrawNitroBoost_coords = new float[100][][];
+		private float[][] DrawNitroBoost_vertices = new float[100][];
+		private float[][] DrawNitroBoost_texCoords = new float[100][];
+		private int[][] DrawNitroBoost_indicies = new int[100][];
 
 		/// <summary>
 		/// An element packs what a prize, a script or a shop row hands over into one int, in

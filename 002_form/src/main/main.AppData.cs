@@ -296,15 +296,15 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 			int c = Util.Random(teams.Count);
 			int[] r = new int[15];
 			Util.ArrayInit(r, -1);
-			r[EntryData.RACER_INDEX_TEAM] = teams[c].id_;
-			r[EntryData.RACER_INDEX_NUMBER] = -1;
-			r[EntryData.RACER_INDEX_CHARACTER] = teams[c].driver_;
+			r[EntryData.RACER_TEAM] = teams[c].id_;
+			r[EntryData.RACER_CAR] = -1;
+			r[EntryData.RACER_CHARA] = teams[c].driver_;
 			// Only the lead racer gets explicit stats. The others keep -1 from the array fill.
 			if (i == 0)
 			{
-				r[EntryData.RACER_INDEX_SPEED] = statuses[0];
-				r[EntryData.RACER_INDEX_ACCEL] = statuses[1];
-				r[EntryData.RACER_INDEX_DRIFT] = statuses[2];
+				r[EntryData.RACER_SPEED] = statuses[0];
+				r[EntryData.RACER_ACCEL] = statuses[1];
+				r[EntryData.RACER_CURVE] = statuses[2];
 			}
 			teams.RemoveAt(c);
 			racers.Add(r);
@@ -323,7 +323,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 		else
 		{
 			int[] circuit = new int[8];
-			int grd = (entry.racers_[0][EntryData.RACER_INDEX_SPEED] + entry.racers_[0][EntryData.RACER_INDEX_ACCEL] + entry.racers_[0][EntryData.RACER_INDEX_DRIFT]) / 3;
+			int grd = (entry.racers_[0][EntryData.RACER_SPEED] + entry.racers_[0][EntryData.RACER_ACCEL] + entry.racers_[0][EntryData.RACER_CURVE]) / 3;
 			List<int[]> list = new List<int[]>();
 			List<int[]> list2 = new List<int[]>();
 			int easeStart = 0;
@@ -403,41 +403,41 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 				}
 			}
 			CircuitData cd = circuitData_[list[ch][0]];
-			circuit[EntryData.CIRCUIT_INDEX_ID] = cd.id_;
-			circuit[EntryData.CIRCUIT_INDEX_WEATHER] = list[ch][1];
-			circuit[EntryData.CIRCUIT_INDEX_LAPS] = cd.lapsMin_;
+			circuit[EntryData.CIRCUIT_ID] = cd.id_;
+			circuit[EntryData.CIRCUIT_WEATHER] = list[ch][1];
+			circuit[EntryData.CIRCUIT_LAPS] = cd.lapsMin_;
 			// Both branches give 1. A lit circuit then has about 10 percent for mode 3 and 10
 			// percent for mode 2.
-			circuit[EntryData.CIRCUIT_INDEX_TIME_MODE] = cd.hasLight_ ? 1 : 1;
+			circuit[EntryData.CIRCUIT_TIMEZONE] = cd.hasLight_ ? 1 : 1;
 			if (cd.hasLight_)
 			{
 				int modeRnd = Util.Random(100);
 				if (modeRnd < 10)
 				{
-					circuit[EntryData.CIRCUIT_INDEX_TIME_MODE] = 3;
+					circuit[EntryData.CIRCUIT_TIMEZONE] = 3;
 				}
 				else if (modeRnd < 20)
 				{
-					circuit[EntryData.CIRCUIT_INDEX_TIME_MODE] = 2;
+					circuit[EntryData.CIRCUIT_TIMEZONE] = 2;
 				}
 			}
-			circuit[EntryData.CIRCUIT_INDEX_TEMPERATURE] = EntryData.GetRandomTempertature(cd, circuit[EntryData.CIRCUIT_INDEX_TIME_MODE], circuit[EntryData.CIRCUIT_INDEX_WEATHER]);
+			circuit[EntryData.CIRCUIT_TEMPER] = EntryData.GetRandomTempertature(cd, circuit[EntryData.CIRCUIT_TIMEZONE], circuit[EntryData.CIRCUIT_WEATHER]);
 			// A circuit far below the racer's rank gets up to three extra laps, each with a 50
 			// percent chance, at gaps of 3, 6 and 9 and above.
 			int addRank = easIdx - cd.rank_;
 			if (addRank >= 9 && Util.Random(2) == 0)
 			{
-				circuit[EntryData.CIRCUIT_INDEX_LAPS] += 1;
+				circuit[EntryData.CIRCUIT_LAPS] += 1;
 			}
 			if (addRank >= 6 && Util.Random(2) == 0)
 			{
-				circuit[EntryData.CIRCUIT_INDEX_LAPS] += 1;
+				circuit[EntryData.CIRCUIT_LAPS] += 1;
 			}
 			if (addRank >= 3 && Util.Random(2) == 0)
 			{
-				circuit[EntryData.CIRCUIT_INDEX_LAPS] += 1;
+				circuit[EntryData.CIRCUIT_LAPS] += 1;
 			}
-			int road = cd.GetRoad(circuit[EntryData.CIRCUIT_INDEX_WEATHER]);
+			int road = cd.GetRoad(circuit[EntryData.CIRCUIT_WEATHER]);
 			entry.circuits_ = new int[][]{circuit};
 			int[] prizeFirst = MakeSpecialPrize(grd, false, null);
 			// save_.ints[128] holds the last first-place prize item, or -1. It is rerolled so that
@@ -510,21 +510,21 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 			int c = Util.Random(teams.Count);
 			int[] r = new int[15];
 			Util.ArrayInit(r, -1);
-			r[EntryData.RACER_INDEX_TEAM] = teams[c].id_;
-			r[EntryData.RACER_INDEX_NUMBER] = -1;
-			r[EntryData.RACER_INDEX_CHARACTER] = teams[c].driver_;
+			r[EntryData.RACER_TEAM] = teams[c].id_;
+			r[EntryData.RACER_CAR] = -1;
+			r[EntryData.RACER_CHARA] = teams[c].driver_;
 			if (i == 0)
 			{
-				r[EntryData.RACER_INDEX_SPEED] = statuses[0];
-				r[EntryData.RACER_INDEX_ACCEL] = statuses[1];
-				r[EntryData.RACER_INDEX_DRIFT] = statuses[2];
+				r[EntryData.RACER_SPEED] = statuses[0];
+				r[EntryData.RACER_ACCEL] = statuses[1];
+				r[EntryData.RACER_CURVE] = statuses[2];
 			}
 			teams.RemoveAt(c);
 			racers.Add(r);
 		}
 		entry.racers_ = racers.ToArray();
 		int[] circuit = new int[8];
-		int grd = (entry.racers_[0][EntryData.RACER_INDEX_SPEED] + entry.racers_[0][EntryData.RACER_INDEX_ACCEL] + entry.racers_[0][EntryData.RACER_INDEX_DRIFT]) / 3;
+		int grd = (entry.racers_[0][EntryData.RACER_SPEED] + entry.racers_[0][EntryData.RACER_ACCEL] + entry.racers_[0][EntryData.RACER_CURVE]) / 3;
 		List<int[]> list = new List<int[]>();
 		List<int[]> list2 = new List<int[]>();
 		int easeStart = 0;
@@ -599,37 +599,37 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 			}
 		}
 		CircuitData cd = circuitData_[list[ch][0]];
-		circuit[EntryData.CIRCUIT_INDEX_ID] = cd.id_;
-		circuit[EntryData.CIRCUIT_INDEX_WEATHER] = list[ch][1];
-		circuit[EntryData.CIRCUIT_INDEX_LAPS] = cd.lapsMin_;
-		circuit[EntryData.CIRCUIT_INDEX_TIME_MODE] = cd.hasLight_ ? 1 : 1;
+		circuit[EntryData.CIRCUIT_ID] = cd.id_;
+		circuit[EntryData.CIRCUIT_WEATHER] = list[ch][1];
+		circuit[EntryData.CIRCUIT_LAPS] = cd.lapsMin_;
+		circuit[EntryData.CIRCUIT_TIMEZONE] = cd.hasLight_ ? 1 : 1;
 		if (cd.hasLight_)
 		{
 			int modeRnd = Util.Random(100);
 			if (modeRnd < 10)
 			{
-				circuit[EntryData.CIRCUIT_INDEX_TIME_MODE] = 3;
+				circuit[EntryData.CIRCUIT_TIMEZONE] = 3;
 			}
 			else if (modeRnd < 20)
 			{
-				circuit[EntryData.CIRCUIT_INDEX_TIME_MODE] = 2;
+				circuit[EntryData.CIRCUIT_TIMEZONE] = 2;
 			}
 		}
-		circuit[EntryData.CIRCUIT_INDEX_TEMPERATURE] = EntryData.GetRandomTempertature(cd, circuit[EntryData.CIRCUIT_INDEX_TIME_MODE], circuit[EntryData.CIRCUIT_INDEX_WEATHER]);
+		circuit[EntryData.CIRCUIT_TEMPER] = EntryData.GetRandomTempertature(cd, circuit[EntryData.CIRCUIT_TIMEZONE], circuit[EntryData.CIRCUIT_WEATHER]);
 		int addRank = easIdx - cd.rank_;
 		if (addRank >= 9 && Util.Random(2) == 0)
 		{
-			circuit[EntryData.CIRCUIT_INDEX_LAPS] += 1;
+			circuit[EntryData.CIRCUIT_LAPS] += 1;
 		}
 		if (addRank >= 6 && Util.Random(2) == 0)
 		{
-			circuit[EntryData.CIRCUIT_INDEX_LAPS] += 1;
+			circuit[EntryData.CIRCUIT_LAPS] += 1;
 		}
 		if (addRank >= 3 && Util.Random(2) == 0)
 		{
-			circuit[EntryData.CIRCUIT_INDEX_LAPS] += 1;
+			circuit[EntryData.CIRCUIT_LAPS] += 1;
 		}
-		int road = cd.GetRoad(circuit[EntryData.CIRCUIT_INDEX_WEATHER]);
+		int road = cd.GetRoad(circuit[EntryData.CIRCUIT_WEATHER]);
 		entry.circuits_ = new int[][]{circuit};
 		int[] prizeFirst = MakeSpecialPrize(grd, false, null);
 		if (save_.ints[128] != -1)
@@ -1092,8 +1092,8 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 		// A rematch log, when present, is used in place of the newest league log. A rematch only
 		// adds or replaces its own revenge score.
 		BattleLog battleLog = battleMatchLog_ != null ? battleMatchLog_ : Enumerable.Last(matchLog_[1]);
-		TeamData td = teamData_[entry.racers_[0][EntryData.RACER_INDEX_TEAM]];
-		Character c = characters_[entry.racers_[0][EntryData.RACER_INDEX_CHARACTER]];
+		TeamData td = teamData_[entry.racers_[0][EntryData.RACER_TEAM]];
+		Character c = characters_[entry.racers_[0][EntryData.RACER_CHARA]];
 		OnlineTeam onlineTeam = td.onlineTeam_;
 		bool winning = save_.ints[81] == 1;
 		if (winning)
@@ -1130,7 +1130,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 			SubForm form = new SubForm(128);
 			form.entry_ = entry;
 			form.battleLog_ = battleLog;
-			form.onlineTeam_ = teamData_[entry.racers_[0][EntryData.RACER_INDEX_TEAM]].onlineTeam_;
+			form.onlineTeam_ = teamData_[entry.racers_[0][EntryData.RACER_TEAM]].onlineTeam_;
 			Push(form);
 		}
 		save_.ints[86] = 1;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using data;
 using bririlin.unity.graph;
 using bririlin.unity.ui;
 using bririlin.unity.util;

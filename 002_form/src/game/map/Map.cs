@@ -7,6 +7,7 @@ using bririlin.unity.math;
 using java.io;
 using bririlin.unity.util;
 using bririlin.unity.graph;
+using data;
 using main;
 using java.util;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using data;
 using main;
 using bririlin.unity.graphics;
+using dalviren.bsp;
 
 namespace game.map {
 	/// <summary>
@@ -8,7 +9,7 @@ namespace game.map {
 	/// Layer 0 is the bottom of the cell's stack. Model 0 is the empty chip of a cell with nothing
 	/// on it; -1 means no model. The look of the chip (flags, space, seb) comes from its model.
 	/// </summary>
-	public class MapChip {
+	public class MapChip : IBspObject {
 		protected static AppData apdat_;
 
 		public Map map_;
@@ -22,6 +23,8 @@ namespace game.map {
 		/// What the drawing recorded for this chip (the level-up glow), deleted with the chip.
 		/// </summary>
 		public MeshRecord mesh_;
+
+		private BspKey bspKey_;
 
 		public MapChip() {
 			if (apdat_ == null) apdat_ = AppData.GetInstance();
@@ -149,6 +152,30 @@ namespace game.map {
 		/// </summary>
 		public int GetDepth(int offset) {
 			return (GetDrawY() + offset) * 500 - layer_ * 500 / 4;
+		}
+
+		public void SetBspKey(BspKey key) {
+			bspKey_ = key;
+		}
+
+		public BspKey GetBspKey() {
+			return bspKey_;
+		}
+
+		/// <summary>
+		/// Where the chip is drawn: its cell (60 by 30) and the height of its model above it.
+		/// </summary>
+		public bool GetBspRect(out UnityEngine.Rect rect) {
+			int h = GetHeight();
+			rect = new UnityEngine.Rect(GetDrawX(), GetDrawY() - h, 60, 30 + h);
+			return true;
+		}
+
+		/// <summary>
+		/// Whether a building is going up on the chip (only chips of the grounds carry one).
+		/// </summary>
+		public virtual bool IsConstructing() {
+			return false;
 		}
 
 		public virtual void Dispose() {

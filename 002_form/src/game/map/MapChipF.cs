@@ -53,7 +53,7 @@ namespace game.map {
 			return GetModel();
 		}
 
-		public bool IsConstructing() {
+		public override bool IsConstructing() {
 			return building_ != null && building_.isConstruct_;
 		}
 
@@ -176,6 +176,26 @@ namespace game.map {
 			for (int d = 0; d < neighborChips_.Length; d++) {
 				if (neighborChips_[d] != null) {
 					neighborChips_[d].UpdateNeighborRouteCost();
+				}
+			}
+		}
+
+		/// <summary>
+		/// The cell changed what it gives its surroundings: the buildings within two cells
+		/// work out their environment again.
+		/// </summary>
+		public void UpdateAroundInfluence() {
+			for (int y = yi_ - 2; y <= yi_ + 2; y++) {
+				for (int x = xi_ - 2; x <= xi_ + 2; x++) {
+					if (y < 0 || map_.mapchips_.Length <= y || x < 0 || map_.mapchips_[y].Length <= x
+						|| map_.mapchips_[y][x] == null || map_.mapchips_[y][x].Length == 0) {
+						continue;
+					}
+					MapChipF chip = map_.mapchips_[y][x][0] as MapChipF;
+					Building building = (chip == null) ? null : chip.GetBuilding();
+					if (building != null && building != building_) {
+						building.UpdateAroundInfluence(true);
+					}
 				}
 			}
 		}

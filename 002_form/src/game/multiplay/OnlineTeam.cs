@@ -3,6 +3,7 @@ using data;
 using game;
 using java.io;
 using bririlin.unity.util;
+using bririlin.unity.system;
 using main;
 
 namespace game.multiplay
