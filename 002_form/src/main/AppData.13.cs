@@ -4,7 +4,7 @@ namespace main
 	using form;
 	using game;
 	using game.paint;
-	using java;
+	using java.lang;
 	using bririlin.unity.graph;
 	using bririlin.unity.ui;
 	using bririlin.unity.util;

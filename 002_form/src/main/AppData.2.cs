@@ -1,5 +1,6 @@
 using System;
 using java.io;
+using java.lang;
 using game;
 using java.util;
 using bririlin.common.cfg;

@@ -79,6 +79,7 @@ namespace main
 		private int[] transormIsometricView_tmp = new int[2];
 		private int[] getIsometricView_tmp = new int[2];
 		private int[] getCellCenter_tmp = new int[2];
+		private int[] getNearNeighborNode_list = new int[2];
 		/// <summary>
 		/// The characters of DrawMoney: ten digits of an int and three commas.
 		/// </summary>

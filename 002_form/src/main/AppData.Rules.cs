@@ -47,6 +47,25 @@ namespace main
 			return Config.APPLI_TYPE;
 		}
 
+		/// <summary>
+		/// Research points found at random, like RandomChoiceMoney and RandomChoiceMedal: a base
+		/// that grows with the team value, raised by 0 to bonus-1 percent.
+		/// </summary>
+		public int RandomChoicePoint(int bonus = 50)
+		{
+			int value = 10 + GetTeamValue() * 5;
+			if (bonus > 0) value += value * Util.Random(bonus) / 100;
+			return value;
+		}
+
+		/// <summary>
+		/// Delay events in the order they fire: the shortest wait first.
+		/// </summary>
+		private static long SortDelayEvents(DelayEvent x, DelayEvent y)
+		{
+			return x.wait_ - y.wait_;
+		}
+
 		public static int Min(int a, int b)
 		{
 			return a < b ? a : b;
