@@ -86,7 +86,7 @@ namespace data
                 if (e == null || e.license_ != this.id_)
                     continue;
 
-                if (e.type_ == EntryData.TYPE_GRAND_PRIX)
+                if (e.type_ == EntryData.TYPE_GRANDPRIX)
                     gp.Add(e.id_);
                 else
                     free.Add(e.id_);
@@ -155,14 +155,14 @@ namespace data
 
                     switch (e.type_)
                     {
-                        case EntryData.TYPE_GRAND_PRIX:
+                        case EntryData.TYPE_GRANDPRIX:
                         case EntryData.TYPE_EVENT:
 
                             if (e.license_ == this.id_ &&
                                 apdat_.CheckTermScript(e.termsScript_) &&
                                 e.GetTiming() == EntryData.TIMING_IN_PERIOD)
                             {
-                                if (e.type_ == EntryData.TYPE_GRAND_PRIX)
+                                if (e.type_ == EntryData.TYPE_GRANDPRIX)
                                     list.Insert(0, e);  //ＧＰはイベントより優先
                                 else
                                     list.Add(e);

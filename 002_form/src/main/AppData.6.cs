@@ -55,7 +55,7 @@ namespace main {
 		/// script is kept as a DelayEvent that resumes at i + 1. A null args falls back to
 		/// save_.strs[0].
 		/// </summary>
-		public SubForm ExecuteScript(int[][] script, bool popup, String args, int[] argi, int line) {
+		public SubForm ExecuteScript(int[][] script, bool popup = true, String args = null, int[] argi = null, int line = 0) {
 			if(script == null || script.Length <= 0) return null;
 			if(args == null) args = save_.strs[0];
 			scriptArgStrings_ = args;

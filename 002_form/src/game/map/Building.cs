@@ -326,8 +326,8 @@ namespace game.map
 					// time carries into the next task.
 					while (laboTask_.workTask_.Size() > 0) {
 						int[] wo = (int[])laboTask_.workTask_.FirstElement();
-						if (wo[(int)LaboTask.WorkTask.TIME] > laboTask_.workTime_) break;
-						laboTask_.workTime_ -= wo[(int)LaboTask.WorkTask.TIME];
+						if (wo[LaboTask.WORKTASK_TIME] > laboTask_.workTime_) break;
+						laboTask_.workTime_ -= wo[LaboTask.WORKTASK_TIME];
 						laboTask_.EndWorkTask();
 					}
 					if (laboTask_.workTask_.Size() == 0) {

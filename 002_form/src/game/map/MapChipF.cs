@@ -12,7 +12,7 @@ namespace game.map {
 	/// route searches read: neighborRouteCost_[search][direction], -1 where there is no way.
 	/// </summary>
 	public class MapChipF : MapChip {
-		private Building building_;
+		public Building building_;
 
 		/// <summary>
 		/// [RouteMap.NROUTE_DFS or NROUTE_DIJKSTRA][AppData.DIRECT1 index].
