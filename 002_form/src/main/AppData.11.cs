@@ -916,7 +916,7 @@ namespace main
 			if (sponsor == null) {
 				return;
 			}
-			Building[] array = mapFactory_.modelBuildings_[221];
+			Building[] array = mapFactory_.modelBuildings_[221].ToArray();
 			for (int i = 0; i < array.Length; i++) {
 				Building building = array[i];
 				if (building.GetSponsor() == sponsor) {
@@ -981,7 +981,7 @@ namespace main
 		public int GetSponsorSpace()
 		{
 			int n = 0;
-			Building[] array = mapFactory_.modelBuildings_[221];
+			Building[] array = mapFactory_.modelBuildings_[221].ToArray();
 			for (int i = 0; i < array.Length; i++) {
 				Building building = array[i];
 				if (!building.IsConstructing()) {

@@ -262,7 +262,7 @@ namespace main
 			}
 			return name;
 		}
-		public Map LoadMap(string file, bool init, EntryData entry = null)
+		public Map LoadMap(string file, bool init = false, EntryData entry = null)
 		{
 			Map map = null;
 			bririlin.unity.util.JarInflater jar = null;

@@ -28,7 +28,7 @@ namespace main
 		/// </summary>
 		public int[] GetBoostPosition(CarData car, int rot)
 		{
-			int[] result_ = this.GetBoostPosition_Result;
+			int[] result_ = GetBoostPosition_Result;
 			System.Array.Copy(Car.NITROBOOST[rot], 0, result_, 0, result_.Length);
 			int imgId = 0;
 			// Maps the rotation index to an offset slot. Values of 10 or more stand for a mirrored

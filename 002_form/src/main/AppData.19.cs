@@ -48,7 +48,7 @@ namespace main
 		        //フニャフニャ
 		        long daetTimeFunyaBegin = GetCalendarTime(2017, 12, 15 ,0 , 0 ,0, 0, false);
 		        long daetTimeFunyaEnd= GetCalendarTime(2018, 1, 15 ,0 , 0 ,0, 0, false);
-		        long dateTimeNow = this.GetTimeMillis();
+		        long dateTimeNow = GetTimeMillis();
 		        // The begin time is inclusive and the end time exclusive. Launch argument 2
 		        // enables Funya and argument 3 enables Gumball; Funya is checked first.
 		        if (daetTimeFunyaBegin <= dateTimeNow && dateTimeNow < daetTimeFunyaEnd)
@@ -61,7 +61,7 @@ namespace main
 		        //ガムボール
 		        long daetTimeFunyaBegin = GetCalendarTime(2018, 2, 15 ,0 , 0 ,0, 0, false);
 		        long daetTimeFunyaEnd= GetCalendarTime(2018, 3, 15 ,0 , 0 ,0, 0, false);
-		        long dateTimeNow = this.GetTimeMillis();
+		        long dateTimeNow = GetTimeMillis();
 		        if (daetTimeFunyaBegin <= dateTimeNow && dateTimeNow < daetTimeFunyaEnd)
 		        {
 		            return EVENT_COLLABO_GUMBALL_RACE;

@@ -435,7 +435,7 @@ namespace main
                 size = bririlin.unity.util.StreamUtil.ReadInt(bis);
                 for (int i = 0; i < size; i++)
                 {
-                    game.Parts parts = new game.Parts(null);
+                    game.Parts parts = new game.Parts();
                     parts.Deserialize(bis);
                     this.salePartsList_.Add(parts);
                 }
@@ -840,7 +840,7 @@ namespace main
                 data.BodyStyleData body = car.GetBodyStyle();
                 if (body.levelLimit_ <= car.level_)
                 {
-                    car.exp_ = 0L;
+                    car.exp_ = 0;
                 }
                 foreach (game.Parts parts in car.parts_)
                 {
@@ -848,7 +848,7 @@ namespace main
                     data.PartsTypeData type = parts.GetPartsType();
                     if (type.levelLimit_ <= parts.level_)
                     {
-                        parts.exp_ = 0L;
+                        parts.exp_ = 0;
                     }
                 }
             }
@@ -861,7 +861,7 @@ namespace main
                     data.BodyStyleData body = kit.GetBodyStyle();
                     if (body.levelLimit_ <= kit.level_)
                     {
-                        kit.exp_ = 0L;
+                        kit.exp_ = 0;
                     }
                 }
                 if (pack.type_ == 1)
@@ -870,7 +870,7 @@ namespace main
                     data.PartsTypeData type = parts.GetPartsType();
                     if (type.levelLimit_ <= parts.level_)
                     {
-                        parts.exp_ = 0L;
+                        parts.exp_ = 0;
                     }
                 }
             }

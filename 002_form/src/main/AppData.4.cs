@@ -242,7 +242,7 @@ namespace main{
 						// past the cell.
 						if (patt[4] < drawWidth || patt[5] < drawHeight)
 						{
-							g.DrawScaledImage(image, x + (float)patt[6], y + (float)patt[7], drawWidth, drawHeight, patt[2], patt[3], this.ClampMax(drawWidth, patt[4]), this.ClampMax(drawHeight, patt[5]));
+							g.DrawScaledImage(image, x + (float)patt[6], y + (float)patt[7], drawWidth, drawHeight, patt[2], patt[3], ClampMax(drawWidth, patt[4]), ClampMax(drawHeight, patt[5]));
 						}
 						else
 						{
@@ -470,7 +470,7 @@ namespace main{
 					if (carData.Check(16384L))
 					{
 						// Flag 16384 halves the divisor, but never below 2.
-						frameDiv = this.ClampMin(frameDiv / 2, 2);
+						frameDiv = ClampMin(frameDiv / 2, 2);
 					}
 					if (carData.id_ == 85)
 					{

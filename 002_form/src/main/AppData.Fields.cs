@@ -69,7 +69,7 @@ namespace main
 		private int[] compositeRect_ = new int[4];
 		private short[] compositeRectShort_ = new short[4];
 		private int[] getEvenlyDivisionArea_tmp_ = new int[3];
-		private int[] drawSeb_tmp = new int[4];
+		private float[] drawSeb_tmp = new float[4];
 		private int[] drawSelect_tmp = new int[4];
 		private int[] drawCommand_tmp = new int[4];
 		private int[] getContainRect_tmp = new int[4];

@@ -2193,6 +2193,15 @@ namespace main
             return result;
         }
 
+        /// <summary>
+        /// The text padded on the left with '0' to at least digits characters, so "7" with 2
+        /// gives "07".
+        /// </summary>
+        public static string GetZeroFilledString(string text, int digits)
+        {
+            return text.PadLeft(digits, '0');
+        }
+
         /**
          * 値の上位桁を残して端数を切り捨てる。 -
          */

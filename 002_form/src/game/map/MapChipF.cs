@@ -17,7 +17,7 @@ namespace game.map {
 		/// <summary>
 		/// [RouteMap.NROUTE_DFS or NROUTE_DIJKSTRA][AppData.DIRECT1 index].
 		/// </summary>
-		public int[][] neighborRouteCost_ = new int[][] { new int[] { -1, -1, -1, -1 }, new int[] { -1, -1, -1, -1 } };
+		public short[][] neighborRouteCost_ = new short[][] { new short[] { -1, -1, -1, -1 }, new short[] { -1, -1, -1, -1 } };
 
 		private MapChipF[] neighborChips_ = new MapChipF[4];
 
@@ -162,8 +162,8 @@ namespace game.map {
 				MapChipF n = neighborChips_[d];
 				bool open = n != null && way[1 + dy][1 + dx] && n.GetWayMap()[1 - dy][1 - dx]
 					&& !IsConstructing() && !n.IsConstructing();
-				neighborRouteCost_[0][d] = open ? Map.ONE_STEP_COST : -1;
-				neighborRouteCost_[1][d] = open ? ((road && n.IsRoad()) ? Map.ONE_STEP_COST : Map.ONE_STEP_COST * 3) : -1;
+				neighborRouteCost_[0][d] = (short)(open ? Map.ONE_STEP_COST : -1);
+				neighborRouteCost_[1][d] = (short)(open ? ((road && n.IsRoad()) ? Map.ONE_STEP_COST : Map.ONE_STEP_COST * 3) : -1);
 			}
 		}
 
