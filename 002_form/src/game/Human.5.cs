@@ -158,7 +158,7 @@ namespace game
                     points.AddElement(queue);
                 }
             }
-            Human.Smooth(points);
+            Smooth(points);
             int currentX = (int)this.x_;
             int currentY = (int)this.y_;
             for (int k = 0; k < points.Size(); k++)

@@ -142,11 +142,11 @@ namespace game
             for (int i = 0; i < node; i++)
             {
                 Map.WallObject wall = list[i];
-                bool hit =
+                bool hitWall =
                         BririlinMath.CheckHitLinePlane(
                             x_, y_, x_ + velx, y_ + vely,
                             wall.p1_.x_, wall.p1_.z_, wall.p2_.x_, wall.p2_.z_);
-                if (!hit)
+                if (!hitWall)
                 {
                     continue;
                 }
@@ -987,7 +987,7 @@ namespace game
 
                     if (GetH() <= 1)
                     {
-                        int ret = apdat_.AddEffectDriftSmoke(cx, cy, 0,
+                        apdat_.AddEffectDriftSmoke(cx, cy, 0,
                         vx_, vy_, 0f, GetDirect(), driftFrame_ % 2);
                     }
                     driftFrame_++;

@@ -7,6 +7,7 @@ namespace game
 	using bririlin.unity.ui;
 
 	using bririlin.unity.util;
+	using bririlin.unity.graph;
 	
 	using game.map;
 	using form;
@@ -420,7 +421,7 @@ namespace game
 				for (int i = 0; i < trainingResult_.Count; i++)
 				{
 					int[] v = trainingResult_[i];
-					StreamUtil.WriteArray<int>(os, v, 4);
+					StreamUtil.WriteArray(os, v, 4);
 				}
 			}
 		}

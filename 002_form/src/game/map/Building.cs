@@ -8,6 +8,7 @@ using main;
 using game.factory;
 using game.ui;
 using bririlin.unity.form;
+using form;
 using java.io;
 
 using java.lang;
