@@ -48,6 +48,51 @@ namespace main
 		}
 
 		/// <summary>
+		/// A car to show what a car body would become when developed: a sample car of the team
+		/// (Car.STATE_SAMPLE takes its specks from the body with this drive), with the kit it is
+		/// built from, whose grade and color it shows.
+		/// </summary>
+		public Car MakeSampleCar(data.CarData data, CarKit kit, data.DriveData drive)
+		{
+			Car car = new Car(0, -1, data.id_, drive == null ? -1 : drive.id_);
+			car.state_ = Car.STATE_SAMPLE;
+			car.devKit_ = kit;
+			if (kit != null)
+			{
+				car.grade_ = kit.grade_;
+				car.color_ = kit.color_;
+			}
+			return car;
+		}
+
+		public Car MakeSampleCar(data.CarData data, data.DriveData drive)
+		{
+			return MakeSampleCar(data, null, drive);
+		}
+
+		/// <summary>
+		/// Whether a group is evolving the thing (a car, kit, part, item or a pack of one): it
+		/// is the group's evolution target or its material, so it may not be used elsewhere.
+		/// </summary>
+		public bool CheckWorkEvolution(object target)
+		{
+			foreach (Group group in groups_)
+			{
+				if (group == null || group.mecWork_ != Group.MECWORK_EVOLUTION) continue;
+				if (HoldsEvolution(group.mecData_, target) || HoldsEvolution(group.evolMaterial_, target)) return true;
+			}
+			return false;
+		}
+
+		private static bool HoldsEvolution(DataPack pack, object target)
+		{
+			if (pack == null || target == null) return false;
+			if (pack == target || pack.data_ == target) return true;
+			DataPack other = target as DataPack;
+			return other != null && other.data_ != null && other.data_ == pack.data_;
+		}
+
+		/// <summary>
 		/// Research points found at random, like RandomChoiceMoney and RandomChoiceMedal: a base
 		/// that grows with the team value, raised by 0 to bonus-1 percent.
 		/// </summary>
