@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using data;
 using bririlin.unity.graph;
 using bririlin.unity.ui;
 using bririlin.unity.util;
@@ -7,6 +8,7 @@ using main;
 using game.factory;
 using game.ui;
 using bririlin.unity.form;
+using form;
 using java.io;
 
 using java.lang;
@@ -325,8 +327,8 @@ namespace game.map
 					// time carries into the next task.
 					while (laboTask_.workTask_.Size() > 0) {
 						int[] wo = (int[])laboTask_.workTask_.FirstElement();
-						if (wo[(int)LaboTask.WorkTask.TIME] > laboTask_.workTime_) break;
-						laboTask_.workTime_ -= wo[(int)LaboTask.WorkTask.TIME];
+						if (wo[LaboTask.WORKTASK_TIME] > laboTask_.workTime_) break;
+						laboTask_.workTime_ -= wo[LaboTask.WORKTASK_TIME];
 						laboTask_.EndWorkTask();
 					}
 					if (laboTask_.workTask_.Size() == 0) {

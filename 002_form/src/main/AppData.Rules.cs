@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using bririlin.common.cfg;
+using bririlin.unity.ui;
+using game;
+
+namespace main
+{
+	public partial class AppData : SaveRecorder
+	{
+		/// <summary>
+		/// Asks for an auto save, which runs in the background.
+		/// </summary>
+		public void AutoSave()
+		{
+			SaveGame(true);
+		}
+
+		/// <summary>
+		/// The play time so far is added to save_.lngs[SAVEL_PLAYTIME], and the count starts again
+		/// from now (save_.lngs[SAVEL_BEGIN_TIME]).
+		/// </summary>
+		public void UpdatePlayTime()
+		{
+			long now = GetTimeMillis();
+			save_.lngs[SAVEL_PLAYTIME] += now - save_.lngs[SAVEL_BEGIN_TIME];
+			save_.lngs[SAVEL_BEGIN_TIME] = now;
+		}
+
+		/// <summary>
+		/// The cars of the team.
+		/// </summary>
+		public List<Car> GetCars()
+		{
+			return garage_;
+		}
+
+		public int GetCarTotal()
+		{
+			return garage_.Count;
+		}
+
+		/// <summary>
+		/// The store the app is built for (Config.APPLI_TYPE: 2 Google Play, 3 App Store).
+		/// </summary>
+		public static int GetPlatform()
+		{
+			return Config.APPLI_TYPE;
+		}
+
+		/// <summary>
+		/// A car to show what a car body would become when developed: a sample car of the team
+		/// (Car.STATE_SAMPLE takes its specks from the body with this drive), with the kit it is
+		/// built from, whose grade and color it shows.
+		/// </summary>
+		public Car MakeSampleCar(data.CarData data, CarKit kit, data.DriveData drive)
+		{
+			Car car = new Car(0, -1, data.id_, drive == null ? -1 : drive.id_);
+			car.state_ = Car.STATE_SAMPLE;
+			car.devKit_ = kit;
+			if (kit != null)
+			{
+				car.grade_ = kit.grade_;
+				car.color_ = kit.color_;
+			}
+			return car;
+		}
+
+		public Car MakeSampleCar(data.CarData data, data.DriveData drive)
+		{
+			return MakeSampleCar(data, null, drive);
+		}
+
+		/// <summary>
+		/// Whether a group is evolving the thing (a car, kit, part, item or a pack of one): it
+		/// is the group's evolution target or its material, so it may not be used elsewhere.
+		/// </summary>
+		public bool CheckWorkEvolution(object target)
+		{
+			foreach (Group group in groups_)
+			{
+				if (group == null || group.mecWork_ != Group.MECWORK_EVOLUTION) continue;
+				if (HoldsEvolution(group.mecData_, target) || HoldsEvolution(group.evolMaterial_, target)) return true;
+			}
+			return false;
+		}
+
+		private static bool HoldsEvolution(DataPack pack, object target)
+		{
+			if (pack == null || target == null) return false;
+			if (pack == target || pack.data_ == target) return true;
+			DataPack other = target as DataPack;
+			return other != null && other.data_ != null && other.data_ == pack.data_;
+		}
+
+		/// <summary>
+		/// Research points found at random, like RandomChoiceMoney and RandomChoiceMedal: a base
+		/// that grows with the team value, raised by 0 to bonus-1 percent.
+		/// </summary>
+		public int RandomChoicePoint(int bonus = 50)
+		{
+			int value = 10 + GetTeamValue() * 5;
+			if (bonus > 0) value += value * Util.Random(bonus) / 100;
+			return value;
+		}
+
+		/// <summary>
+		/// Delay events in the order they fire: the shortest wait first.
+		/// </summary>
+		private static long SortDelayEvents(DelayEvent x, DelayEvent y)
+		{
+			return x.wait_ - y.wait_;
+		}
+
+		public static int Min(int a, int b)
+		{
+			return a < b ? a : b;
+		}
+
+		public static int Max(int a, int b)
+		{
+			return a > b ? a : b;
+		}
+	}
+}
