@@ -170,5 +170,91 @@ namespace form
 			}
 			imgCircuits_ = null;
 		}
+
+		/// <summary>
+		/// Keeps the camera inside the grounds' view rectangle; the centre of the view is stored
+		/// in save slots 4 and 5.
+		/// </summary>
+		public void SetCameraPosition(int x, int y)
+		{
+			game.map.Map map = apdat_.mapFactory_;
+			camX_ = AppData.Clamp(x, map.viewX_, map.viewX_ + map.viewW_ - GetGameWidth());
+			camY_ = AppData.ClampMin(y, map.viewY_);
+			camY_ = AppData.ClampMax(camY_, map.viewY_ + map.viewH_ - GetGameHeight());
+			apdat_.save_.ints[4] = camX_ + GetGameWidth() / 2;
+			apdat_.save_.ints[5] = camY_ + GetGameHeight() / 2;
+		}
+
+		/// <summary>
+		/// Builds the draw lists of the grounds. Without clips, every still chip (flag 32768) of
+		/// the map goes to list 1, the offscreen's still layer; each cell stops at the first chip
+		/// that leaves no space above. With clips {x, y, w, h}, the other chips in that rectangle
+		/// and the first n humans go to list 0.
+		/// </summary>
+		private void MakeZObjects(game.map.Map map, game.Human[] humans, int n, int[] clips)
+		{
+			if (clips == null)
+			{
+				for (int y = 0; y < map.mapchips_.Length; y++)
+				{
+					for (int x = 0; x < map.mapchips_[y].Length; x++)
+					{
+						foreach (game.map.MapChip chip in map.mapchips_[y][x])
+						{
+							if (chip == null || chip.IsEmptyChip())
+							{
+								continue;
+							}
+							if (chip.Check(32768))
+							{
+								MakeZMapChip(chip, 2);
+							}
+							if (!chip.CheckSpace())
+							{
+								break;
+							}
+						}
+					}
+				}
+				return;
+			}
+			game.map.MapChip[] found;
+			int count = map.bspMap_.GetRange(clips[0], clips[1], clips[2], clips[3], out found);
+			for (int i = 0; i < count; i++)
+			{
+				if (!found[i].Check(32768))
+				{
+					MakeZMapChip(found[i], 1);
+				}
+			}
+			for (int i = 0; i < n; i++)
+			{
+				game.Human human = humans[i];
+				for (int j = 0; j < human.paintNum_; j++)
+				{
+					int[] paint = human.paintInfo_[j];
+					int[] obj = apdat_.InsertGameObject(0, paint[0], paint[1], paint[2], paint[3], paint[4], paint[5], paint[6], 0, paint[8], paint[9], null);
+					obj[11] = paint[11];
+				}
+			}
+		}
+
+		/// <summary>
+		/// One chip, layer by layer; higher layers sort a quarter row behind.
+		/// </summary>
+		private void MakeZMapChip(game.map.MapChip chip, int zlistBits)
+		{
+			ChipModel model = chip.GetModel();
+			if (model == null)
+			{
+				return;
+			}
+			int frame = chip.GetFrame();
+			int baseDepth = chip.GetDrawY() * 500 - (chip.GetLayer() * 500 / 4);
+			for (int i = 0; i < model.depthLayers_[frame].Length; i++)
+			{
+				InsertGameObjectLayer(zlistBits, 3, model.id_ * 10000, baseDepth + model.depthLayers_[frame][i][1], chip.GetSebId(), frame, chip.GetDrawX(), chip.GetDrawY(), model.depthLayers_[frame][i][0], chip);
+			}
+		}
 	}
 }
