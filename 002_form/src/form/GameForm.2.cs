@@ -131,7 +131,7 @@ namespace form
 						subForm = new SubForm (179);
 						subForm.chara_ = apdat_.GetCollaboChara ();
 						Push (subForm);
-					} else if (apdat_.GetCollabo () == EventType.DECISION) {
+					} else if (apdat_.GetCollabo () == AppData.Collabos.CookieRun) {
 						apdat_.ExecEvent (499, null, null);
 					} else {
 						apdat_.ExecEvent (506, null, null);

@@ -679,7 +679,7 @@ namespace form
 						continue;
 					}
 
-					if(!human.Update()) {
+					if(!human.Update(-1)) {
 						list.Add(human);
 					}
 				}

@@ -33,7 +33,7 @@ namespace form
             this.modeStack_.RemoveElementAt(0);
             if ((this.mode_ == 3) && (this.state_ == 0))
             {
-                base.PlaySe(8 + this.entry_.GetCeremony(), null);
+                this.apdat_.PlaySe(8 + this.entry_.GetCeremony());
             }
             if (this.mode_ == 13)
             {
