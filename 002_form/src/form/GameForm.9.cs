@@ -694,13 +694,13 @@ namespace form
 				// pathは休憩でパスがつくられるので、休憩から更新
 				for(int j=apdat_.allHumans_.Size()-1 ; j>=0 ; --j) {
 					Human human = (Human)apdat_.allHumans_.ElementAt(j);
-					human.UpdateBreak();
+					human.UpdateBreak(-1);
 				}
 
 				// 移動更新
 				for(int j=apdat_.allHumans_.Size()-1 ; j>=0 ; --j) {
 					Human human = (Human)apdat_.allHumans_.ElementAt(j);
-					human.UpdateMove();
+					human.UpdateMove(-1);
 					human.RecordPosition();
 				}
 			}
