@@ -62,7 +62,7 @@ namespace form
 					g.SetColor(0, 0, 0);
 				else
 					g.SetColor(150, 150, 150);
-				g.DrawString(t, barX + barW / 2, barY + barH / 2 + 1, Graphics.HCENTER | Graphics.VCENTER);
+				g.DrawString(t, barX + barW / 2, barY + barH / 2 + 1, Graphics.ANCHOR_CENTER | Graphics.ANCHOR_MIDDLE);
 				if (this.thState_ == 0 && !this.view_.CheckTouch(11) && !this.view_.CheckTouch(13))
 					GameView.AddTouch(g, 44, barX, barY, barW, barH, (7 << 18) | i, TouchOption.Create(TouchOption.Anchor.CENTER));
 			}
@@ -202,7 +202,7 @@ namespace form
 									g.PushFont(10);
 									long remainMs = log.GetRevangeRemainTime();
 									g.SetColor(renderColor);
-									g.DrawString(LT("あと <0>", AppData.GetTimeText(remainMs)), boxX + boxW - 5, y1 + 1, Graphics.RIGHT);
+									g.DrawString(LT("あと <0>", AppData.GetTimeText(remainMs)), boxX + boxW - 5, y1 + 1, Graphics.ANCHOR_RIGHT);
 									g.PopFont();
 									GameView.AddTouch(g, 3, rect[0], rect[1], rect[2], rect[3], (21 << 16) | i, TouchOption.Create(TouchOption.Anchor.RIGHT | TouchOption.Anchor.VCENTER).Keys(1 << 25).Margin(16, 6, 8, 8));
 								}
@@ -213,12 +213,12 @@ namespace form
 									if (log.result_ == 0)
 									{
 										g.SetColor(255, 64, 64);
-										Util.DrawStringShadow(g, LT("敗北"), boxX + boxW - 5, y1, Graphics.GetColorOfRGB(0, 0, 0), Graphics.RIGHT);
+										Util.DrawStringShadow(g, LT("敗北"), boxX + boxW - 5, y1, Graphics.GetColorOfRGB(0, 0, 0), Graphics.ANCHOR_RIGHT);
 									}
 									else
 									{
 										g.SetColor(64, 255, 255);
-										Util.DrawStringShadow(g, LT("勝利"), boxX + boxW - 5, y1, Graphics.GetColorOfRGB(0, 0, 0), Graphics.RIGHT);
+										Util.DrawStringShadow(g, LT("勝利"), boxX + boxW - 5, y1, Graphics.GetColorOfRGB(0, 0, 0), Graphics.ANCHOR_RIGHT);
 									}
 									g.PopFont();
 
@@ -226,9 +226,9 @@ namespace form
 
 									int cost = log.isRevenge_ ? log.revengeScore_ : log.myScore_;
 									if (cost >= 0)
-										apdat_.DrawNumImage(g, 24, ";", (long)cost, string.Empty, boxX + boxW - 5, y3 + 1, 0, Graphics.RIGHT);
+										apdat_.DrawNumImage(g, 24, ";", (long)cost, string.Empty, boxX + boxW - 5, y3 + 1, 0, Graphics.ANCHOR_RIGHT);
 									else
-										apdat_.DrawNumImage(g, 25, ";", (long)Math.Abs(cost), string.Empty, boxX + boxW - 5, y3 + 1, 0, Graphics.RIGHT);
+										apdat_.DrawNumImage(g, 25, ";", (long)Math.Abs(cost), string.Empty, boxX + boxW - 5, y3 + 1, 0, Graphics.ANCHOR_RIGHT);
 								}
 
 								//オーナー
@@ -273,7 +273,7 @@ namespace form
 									text = LT("自分から");
 								else //他人からしかけられた場合
 									text = LT("相手から");
-								g.DrawString(text, draw[7], top, Graphics.RIGHT);
+								g.DrawString(text, draw[7], top, Graphics.ANCHOR_RIGHT);
 							}
 						}
 						break;
@@ -320,12 +320,12 @@ namespace form
 
 										//score
 										apdat_.resCom_.DrawSeb(g, draw[7] - 10 - 42 - 3, top - 1, 135);
-										apdat_.DrawNumImage(g, 136, (long)record.score_, draw[7] - 10 - 2, top + 1, 0, Graphics.RIGHT);
+										apdat_.DrawNumImage(g, 136, (long)record.score_, draw[7] - 10 - 2, top + 1, 0, Graphics.ANCHOR_RIGHT);
 									}
 									catch (Exception e)
 									{
 										apdat_.resCom_.DrawSeb(g, draw[7] - 10 - 42 - 3, top - 1, 135);
-										apdat_.DrawNumImage(g, 136, (long)record.score_, draw[7] - 10 - 2, top + 1, 0, Graphics.RIGHT);
+										apdat_.DrawNumImage(g, 136, (long)record.score_, draw[7] - 10 - 2, top + 1, 0, Graphics.ANCHOR_RIGHT);
 									}
 								}
 
@@ -370,7 +370,7 @@ namespace form
 				textLay_.SetSize(w, h);
 				textLay_.SetFontSize(10);
 				textLay_.SetLineSpace(4);
-				textLay_.SetAnchor(Graphics.HCENTER);
+				textLay_.SetAnchor(Graphics.ANCHOR_CENTER);
 				textLay_.SetText(text_);
 				value1_ = 177;
 				int th = textLay_.GetHeight();
@@ -411,7 +411,7 @@ namespace form
 					textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
 					textLay_.SetFontSize(10);
 					textLay_.SetLineSpace(4);
-					textLay_.SetAnchor(Graphics.HCENTER);
+					textLay_.SetAnchor(Graphics.ANCHOR_CENTER);
 					textLay_.SetText(text_);
 					textLay_.Flush();
 				}
@@ -482,9 +482,9 @@ namespace form
 				if (apdat_.save_.ints[77] <= 1)
 					headY += 8;
 				g.SetColor(30, 30, 30);
-				g.DrawString(LT("日付が変わりました"), weekdayResoX + weekdayResoW / 2, headY, Graphics.HCENTER);
+				g.DrawString(LT("日付が変わりました"), weekdayResoX + weekdayResoW / 2, headY, Graphics.ANCHOR_CENTER);
 				if (apdat_.save_.ints[77] > 1)
-					g.DrawString(LT("<0>日連続起動!", "" + apdat_.save_.ints[77]), weekdayResoX + weekdayResoW / 2, headY + 17, Graphics.HCENTER);
+					g.DrawString(LT("<0>日連続起動!", "" + apdat_.save_.ints[77]), weekdayResoX + weekdayResoW / 2, headY + 17, Graphics.ANCHOR_CENTER);
 
 				//ブロックの基準
 				int cellH = 0;
@@ -505,7 +505,7 @@ namespace form
 						apdat_.resCom_.DrawSeb(g, weekdayResoX + weekdayResoW / 2 - rowW / 2 - 3, itemY - 2, 45);
 					else if (item.id_ == (int)data.ItemData.TYPE.MEDAL)
 						apdat_.DrawMedal(g, weekdayResoX + weekdayResoW / 2 - rowW / 2 - 1.5f, itemY - 2, 0.5f);
-					apdat_.DrawNumImage(g, item.id_ == (int)data.ItemData.TYPE.MEDAL ? 92 : 139, (long)pack.opt_[0], weekdayResoX + weekdayResoW / 2 + rowW / 2, itemY, 0, Graphics.RIGHT);
+					apdat_.DrawNumImage(g, item.id_ == (int)data.ItemData.TYPE.MEDAL ? 92 : 139, (long)pack.opt_[0], weekdayResoX + weekdayResoW / 2 + rowW / 2, itemY, 0, Graphics.ANCHOR_RIGHT);
 					itemY += ITEM_HEIGHT;
 				}
 				cellH += (ary2_.Size() - 1) * ITEM_HEIGHT;
@@ -574,7 +574,7 @@ namespace form
 				//介绍
 				apdat_.resCom_.DrawSeb(g, draw[9], top, 145, license.icon_);
 				g.SetColor(255, 255, 255);
-				g.DrawStringBold(LT("『 <0> 』", license.name_), 120, top, Graphics.GetColorOfRGB(60, 100, 200), Graphics.HCENTER);
+				g.DrawStringBold(LT("『 <0> 』", license.name_), 120, top, Graphics.GetColorOfRGB(60, 100, 200), Graphics.ANCHOR_CENTER);
 				g.PushFont(10);
 				top = draw[6] + 10;
 
@@ -583,14 +583,14 @@ namespace form
 				if (c != null)
 				{
 					g.SetColor(30, 30, 30);
-					g.DrawText(c.name_, titleRight - rightW - 10, top, rightW, Graphics.RIGHT);
+					g.DrawText(c.name_, titleRight - rightW - 10, top, rightW, Graphics.ANCHOR_RIGHT);
 				}
 
 				top += 16;
 				g.SetColor(60, 100, 200);
 				g.DrawString(LT("合格ﾀｲﾑ"), left, top);
 				g.SetColor(30, 30, 30);
-				g.DrawString(apdat_.GetTimeString(license.passTime_), titleRight - 10, top, Graphics.RIGHT);
+				g.DrawString(apdat_.GetTimeString(license.passTime_), titleRight - 10, top, Graphics.ANCHOR_RIGHT);
 
 				top += 16;
 				g.SetColor(60, 100, 200);
@@ -598,7 +598,7 @@ namespace form
 				g.SetColor(30, 30, 30);
 				if (!apdat_.CheckMoney(license.cost_))
 					g.SetColor(255, 0, 0);
-				g.DrawString(YEN(license.cost_), titleRight - 10, top, Graphics.RIGHT);
+				g.DrawString(YEN(license.cost_), titleRight - 10, top, Graphics.ANCHOR_RIGHT);
 
 				top += 16;
 
@@ -623,7 +623,7 @@ namespace form
 						int road = e.GetRoad(-1);
 
 						g.SetColor(255, 255, 255);
-						g.DrawStringBold(data.CarData.SPECKNAMES[22 + road], right + 1, titleY0 + titleH - 1, data.ChipModel.ROADTYPECOLORS[road], Graphics.BOTTOM);
+						g.DrawStringBold(data.CarData.SPECKNAMES[22 + road], right + 1, titleY0 + titleH - 1, data.ChipModel.ROADTYPECOLORS[road], Graphics.ANCHOR_BOTTOM);
 						g.PopFont();
 					}
 				}
@@ -664,7 +664,7 @@ namespace form
 				else
 				{
 					g.SetColor(60, 100, 200);
-					g.DrawString(LT("取得済みです"), 120, top, Graphics.HCENTER);
+					g.DrawString(LT("取得済みです"), 120, top, Graphics.ANCHOR_CENTER);
 				}
 			}
 		}

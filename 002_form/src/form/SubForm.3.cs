@@ -671,7 +671,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             int posY = GetBoxHeaderY(listarea[6]);
             g.SetColor(255, 100, 200);
             g.DrawString(LT("車種"), listarea[9] + 10, posY);
-            g.DrawString(LT("達成日"), listarea[7] - 10, posY, Graphics.RIGHT);
+            g.DrawString(LT("達成日"), listarea[7] - 10, posY, Graphics.ANCHOR_RIGHT);
             g.PushFont(10);
             posY = listarea[6] + 10;
             // There are 7 visible rows, 18 px apart, starting at scrollValue_. Rows past the end
@@ -692,13 +692,13 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                     if(train.fameRecord_ != null) {
                         var info = apdat_.GetCalendar(train.fameRecord_.date_, false);
                         g.SetColor(30, 30, 30);
-                        g.DrawString(LT("<0>年<1>月<2>日",info[0]+"\t"+Format(info[1], 2)+"\t"+Format(info[2], 2) ), listarea[7] - 10, posY, Graphics.RIGHT);
+                        g.DrawString(LT("<0>年<1>月<2>日",info[0]+"\t"+Format(info[1], 2)+"\t"+Format(info[2], 2) ), listarea[7] - 10, posY, Graphics.ANCHOR_RIGHT);
                         g.PushMatrix(Matrix.ScaleTemporary(0.34f));
                         apdat_.resCom_.DrawSebAnchor(g, listarea[7] - 30, posY - 3, 188, 0, 4);
                         g.PopMatrix();
                     }else {
                         g.SetColor(192, 192, 192);
-                        g.DrawString(LT("未達成"), listarea[7] - 28, posY, Graphics.HCENTER);
+                        g.DrawString(LT("未達成"), listarea[7] - 28, posY, Graphics.ANCHOR_CENTER);
                     }
                 }
                 posY += 18;
@@ -767,7 +767,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 var textH = 16;
                 g.PushFont(14);
                 g.SetColor(255, 241, 0);
-                g.DrawString(Language.LT("ヒント"), dx + w / 2, textY, Graphics.HCENTER);
+                g.DrawString(Language.LT("ヒント"), dx + w / 2, textY, Graphics.ANCHOR_CENTER);
                 g.PopFont();
                 textY += 26;
                 g.SetColor(238, 238, 238);
@@ -782,7 +782,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             int posY = GetBoxHeaderY(winArea[6]);
             posY = GetBoxHeaderY(winArea[6]);
             g.SetColor(255, 100, 200);
-            g.DrawString(LT("車体設計中"), 120, posY, Graphics.HCENTER);
+            g.DrawString(LT("車体設計中"), 120, posY, Graphics.ANCHOR_CENTER);
             posY = winArea[6] + 12;
             var imgSizeX = 166;
             var imgSizeY = 64;
@@ -812,17 +812,17 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 apdat_.resDevCar_.DrawSebAnchor(g, dresrect[2], keyY - 23 + tempHeight, 6, i, 2);
                 g.PushFont(8);
                 g.SetColor(255, 100, 200);
-                g.DrawString(CarData.SPECKNAMES[speckData], dresrect[2], keyY + 14, Graphics.HCENTER);
+                g.DrawString(CarData.SPECKNAMES[speckData], dresrect[2], keyY + 14, Graphics.ANCHOR_CENTER);
                 g.PopFont();
             }
             var name = LT("完了");
             g.SetColor(255, 100, 200);
-            g.DrawString(name, nextarea + (winArea[7] - 10 - nextarea) / 2, keyY - 20 + 18 + 6, Graphics.HCENTER);
+            g.DrawString(name, nextarea + (winArea[7] - 10 - nextarea) / 2, keyY - 20 + 18 + 6, Graphics.ANCHOR_CENTER);
             posY = GetBoxFooterY(winArea[8]);
             g.SetColor(30, 30, 30);
             // The footer text for this page comes from ary1_, with the first car's name as its
             // argument.
-            g.DrawString(LT((string)ary1_.ElementAt(page_), apdat_.carData_[0].GetName(0)), 120, posY, Graphics.HCENTER);
+            g.DrawString(LT((string)ary1_.ElementAt(page_), apdat_.carData_[0].GetName(0)), 120, posY, Graphics.ANCHOR_CENTER);
             apdat_.resCom_.DrawSeb(g, winArea[7] - 5, winArea[2] - 3, 4);
             apdat_.resCom_.seb[4].Frame();
             GameView.AddTouch(2);
@@ -883,7 +883,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                     g.SetColor(255, 100, 200);
                     g.DrawString(LT("特技"), drectcar[0], posY);
                     g.SetColor(30, 30, 30);
-                    g.DrawString(dmydata.GetSKill().name_, drectcar[1] - textXx / 2, posY, Graphics.HCENTER);
+                    g.DrawString(dmydata.GetSKill().name_, drectcar[1] - textXx / 2, posY, Graphics.ANCHOR_CENTER);
                 }
             }
             g.PopFont();
@@ -902,7 +902,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 explainX -= 4;
                 explainW += 8;
             }
-            TextLayout.Draw(g, dmydata.explain_, explainX, posY, explainW, (indent + 3) * 7, Graphics.GetColorOfRGB(30, 30, 30), 3, Graphics.LEFT);
+            TextLayout.Draw(g, dmydata.explain_, explainX, posY, explainW, (indent + 3) * 7, Graphics.GetColorOfRGB(30, 30, 30), 3, Graphics.ANCHOR_LEFT);
             g.PopFont();
             Font.PopLocalizeSetting();
             posY = GetBoxFooterY(winArea[8]);
@@ -911,7 +911,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             // Otherwise a "current career" note is shown.
             if(value1_ == apdat_.owner_.career_) {
                 g.SetColor(255, 100, 200);
-                g.DrawString(LT("現在の経歴です"), 120, posY, Graphics.HCENTER);
+                g.DrawString(LT("現在の経歴です"), 120, posY, Graphics.ANCHOR_CENTER);
             } else {
                 charapos = DrawCommand(g, LT("この経歴にする"), TYPE_PARTS_INFO, posY, 2, select_ == 1, 1, select_ == 1);
                 GameView.AddTouch(g, 2, charapos[0], charapos[1], charapos[2], charapos[3], 0x20001, TouchOption.Create(0x100));
@@ -985,7 +985,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             if(mode_ == 2) {
                 posY = GetBoxFooterY(winArea[8]);
                 g.SetColor(255, 100, 200);
-                g.DrawString(LT("経歴が変更されました"), 120, posY, Graphics.HCENTER);
+                g.DrawString(LT("経歴が変更されました"), 120, posY, Graphics.ANCHOR_CENTER);
                 apdat_.resCom_.seb[4].Frame();
                 apdat_.resCom_.seb[4].Draw(g, winArea[1] - 5, winArea[2] - 3, apdat_.resCom_.img, -1);
             }

@@ -35,7 +35,7 @@ namespace form
 				case 0:
 					//名前
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(team.GetName(), 120,  y, Graphics.CENTER);
+					g.DrawString(team.GetName(), 120,  y, Graphics.ANCHOR_CENTER);
 					
 					y = window[6]+12+30;
 					
@@ -77,7 +77,7 @@ namespace form
 					}
 					
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LT("<0>", total), 115, y, Graphics.RIGHT);
+					g.DrawString(MyFormBase.LT("<0>", total), 115, y, Graphics.ANCHOR_RIGHT);
 					
 					y += 22;
 					
@@ -87,7 +87,7 @@ namespace form
 					g.DrawString(MyFormBase.LT("賞金 ").Trim(), imgX, y);
 					
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawText(MyFormBase.YEN(apdat_.save_.lngs[2]), 55, y, 60, Graphics.RIGHT);
+					g.DrawText(MyFormBase.YEN(apdat_.save_.lngs[2]), 55, y, 60, Graphics.ANCHOR_RIGHT);
 					
 					//-----成績表示
 					
@@ -95,7 +95,7 @@ namespace form
 					g.DrawString(MyFormBase.LT("成績 ").Trim(), 125, y);
 					
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LT("<0>戦<1>勝", (apdat_.save_.ints[50]).ToString() + "\t" + (apdat_.save_.ints[51])), window[7] - 10,  y, Graphics.RIGHT);
+					g.DrawString(MyFormBase.LT("<0>戦<1>勝", (apdat_.save_.ints[50]).ToString() + "\t" + (apdat_.save_.ints[51])), window[7] - 10,  y, Graphics.ANCHOR_RIGHT);
 					
 					y += 16;
 					
@@ -114,7 +114,7 @@ namespace form
 					}
 					
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LT("<0>", total), 115, y, Graphics.RIGHT);
+					g.DrawString(MyFormBase.LT("<0>", total), 115, y, Graphics.ANCHOR_RIGHT);
 					
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawString(MyFormBase.LT("ﾊﾟｰﾂ"), 125, y);
@@ -129,7 +129,7 @@ namespace form
 					}
 					
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LT("<0>", total), window[7] - 10,  y, Graphics.RIGHT);
+					g.DrawString(MyFormBase.LT("<0>", total), window[7] - 10,  y, Graphics.ANCHOR_RIGHT);
 
 					//文字が大きくなるので途中で変えている
 					if(MyFormBase.En())
@@ -142,7 +142,7 @@ namespace form
 				case 1:
 					//名前
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LT("手に入れた車種の一覧"), 120,  y, Graphics.CENTER);
+					g.DrawString(MyFormBase.LT("手に入れた車種の一覧"), 120,  y, Graphics.ANCHOR_CENTER);
 					
 					//------スクロールバー
 					DrawScroll(g, window, qlist1_.Length, 3, 0, 0x20000);
@@ -256,7 +256,7 @@ namespace form
 				case 2:
 					//名前
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LT("モータースポーツ ライセンス"), 120,  y, Graphics.CENTER);
+					g.DrawString(MyFormBase.LT("モータースポーツ ライセンス"), 120,  y, Graphics.ANCHOR_CENTER);
 					
 					//------スクロールバー
 					DrawScroll(g, window, list2_.Length, 7, 0, 0x20000);
@@ -296,7 +296,7 @@ namespace form
 						if(licenseData.state_ == 1)
 						{
 							g.SetColor(128, 128, 128);
-							g.DrawString(MyFormBase.LT("未取得"), window[7]-10, y+1, Graphics.RIGHT);
+							g.DrawString(MyFormBase.LT("未取得"), window[7]-10, y+1, Graphics.ANCHOR_RIGHT);
 						}else if(entryData.winningRecord_ != null){
 							//取得日当たりの記載
 							int[] calendar = apdat_.GetCalendar(entryData.winningRecord_.date_, false);
@@ -307,7 +307,7 @@ namespace form
 							//取得日
 							g.SetColor(c);
 							g.DrawString(MyFormBase.LT("<0>/<1>/<2>", (calendar[0]).ToString() + "\t" + MyFormBase.Format(calendar[1], 2, '0') + "\t" + MyFormBase.Format(calendar[2], 2, '0')), 
-							             window[7]-10, y+1, Graphics.RIGHT);
+							             window[7]-10, y+1, Graphics.ANCHOR_RIGHT);
 						}
 						
 						//カーソルが合っていたら光らせる
@@ -323,7 +323,7 @@ namespace form
 					if(list2_.Length == 0)
 					{
 						g.SetColor(30, 30, 30);
-						g.DrawString(MyFormBase.LT("取得したライセンスはありません"),  120, window[6]+window[11]/2, Graphics.CENTER | Graphics.MIDDLE);
+						g.DrawString(MyFormBase.LT("取得したライセンスはありません"),  120, window[6]+window[11]/2, Graphics.ANCHOR_CENTER | Graphics.ANCHOR_MIDDLE);
 					}
 
 					g.PopFont();
@@ -333,7 +333,7 @@ namespace form
 				case 3:
 					//名前
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LT("チームの歴史"), 120,  y, Graphics.CENTER);
+					g.DrawString(MyFormBase.LT("チームの歴史"), 120,  y, Graphics.ANCHOR_CENTER);
 					
 					
 					//-----ｵｰﾅｰ
@@ -609,7 +609,7 @@ namespace form
 				if(i == CONFIG_BGM || i == CONFIG_SE)
 				{
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString((long)val, drawX-12, y, Graphics.RIGHT);
+					g.DrawString((long)val, drawX-12, y, Graphics.ANCHOR_RIGHT);
 					
 					surface.GameView.AddTouch(g, 21, eachX, y-6, drawX+20-eachX, 24, 0x20000 | i, bririlin.unity.surface.TouchOption.Create().ExtendValues(0x00010010));
 					surface.GameView.AddTouch(g, 20, drawMax-20, y-6, 30*8, 24, 0x20000 | i, bririlin.unity.surface.TouchOption.Create().ExtendValues(0x00010012));
@@ -656,7 +656,7 @@ namespace form
 						{
 							g.SetColor(128, 128, 128);
 						}
-						g.DrawString(CONFIG_VALUE_NAMES[i][j], drawAngle[0]+(drawAngle[1]-drawAngle[0])/2, y, Graphics.CENTER);
+						g.DrawString(CONFIG_VALUE_NAMES[i][j], drawAngle[0]+(drawAngle[1]-drawAngle[0])/2, y, Graphics.ANCHOR_CENTER);
 						
 						//クリック判定を調えられていないので勝手にskip
 						if(i == CONFIG_SPEED && j == 0 && apdat_.sysSave_.ints[7] == 0)

@@ -304,7 +304,7 @@ public class SwipeBox
 						{
 							lightRender_( g, preX, preY, item.Width, item.Height, item );
 						}else{
-							g.PushRenderMode(Graphics.RENDERMODE_LIGHTER, 128, 255);
+							g.PushRenderMode(Graphics.OP_ADD, 128, 255);
 							render( g, preX, preY, item.Width, item.Height, item );
 							g.PopRenderMode();
 						}
@@ -469,7 +469,7 @@ public class SwipeBox
 					if( items_[i].focus_ && this.focusLight_  )
 					{
 						// Unlike the horizontal branch, lightRender_ is not used here.
-						g.PushRenderMode(Graphics.RENDERMODE_LIGHTER, 128, 255);
+						g.PushRenderMode(Graphics.OP_ADD, 128, 255);
 						render( g, preX, preY, item.Width, item.Height, item );
 						g.PopRenderMode();
 					}

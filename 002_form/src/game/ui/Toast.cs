@@ -87,11 +87,11 @@ namespace game.ui {
 					// The three black copies offset by half a pixel form a drop shadow behind the
 					// coloured text.
 					g.SetColor( 0, 0, 0, alpha );
-					g.DrawString(msg.Message, x, y+0.5f, Graphics.HCENTER );
-					g.DrawString(msg.Message, x+0.5f, y+0.5f, Graphics.HCENTER );
-					g.DrawString(msg.Message, x+0.5f, y, Graphics.HCENTER );
+					g.DrawString(msg.Message, x, y+0.5f, Graphics.ANCHOR_CENTER );
+					g.DrawString(msg.Message, x+0.5f, y+0.5f, Graphics.ANCHOR_CENTER );
+					g.DrawString(msg.Message, x+0.5f, y, Graphics.ANCHOR_CENTER );
 					g.SetColor( r,gg,b, alpha );
-					g.DrawString(msg.Message, x, y, Graphics.HCENTER );
+					g.DrawString(msg.Message, x, y, Graphics.ANCHOR_CENTER );
 					g.PopFont();
 				}
 			}
