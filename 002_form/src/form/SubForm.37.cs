@@ -598,7 +598,7 @@ namespace form
 				g.SetColor(30, 30, 30);
 				g.DrawString(CONFIG_NAMES[i], x, y);
 				
-				int val = GetTouchValue(CONFIG_VALUES[i]);
+				int val = GetTouchValue(CONFIG_VALUES[i], 0);
 				
 				if(CONFIG_VALUE_REVERSE[i])
 				{

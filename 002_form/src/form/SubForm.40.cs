@@ -27,7 +27,7 @@ namespace form
 			{
 				2
 			};
-			SetEvent();
+			SetEvent(0);
 			jingle_ = 5;
 			// The -1 argument is passed through unchanged. list1_ ends up holding every staff id
 			// in the order the list returns them, and is empty if there are no staff.
@@ -128,7 +128,7 @@ namespace form
 			{
 				2
 			};
-			SetEvent();
+			SetEvent(0);
 			list5_ = new int[10];
 			ReserveTask reserveTask = new ReserveTask(ReserveTask.Type.SkillLvup, null);
 			reserveTask.AddData(new DataPack[]
@@ -197,7 +197,7 @@ namespace form
 			{
 				2
 			};
-			SetEvent();
+			SetEvent(0);
 			// Example: rows (3,5), (1,2), (3,4) become (3,9), (1,2), in first-seen order. Each
 			// merged row is a new int[10] with only slots 0 and 1 set.
 			List<int[]> list = new List<int[]>();
@@ -297,7 +297,7 @@ namespace form
 				2
 			};
 			this.eventIds_ = array;
-			this.SetEvent();
+			this.SetEvent(0);
 			this.ary1_ = new Vector();
 			for (int i = 0; i < this.apdat_.audienceGifts_.Count; i++)
 			{
@@ -345,7 +345,7 @@ namespace form
 			{
 				2
 			};
-			SetEvent();
+			SetEvent(0);
 			frame_ = -5;
 		}
 
@@ -1015,7 +1015,7 @@ namespace form
 				2
 			};
 			this.eventIds_ = array;
-			this.SetEvent();
+			this.SetEvent(0);
 			this.jingle_ = 5;
 			if (this.type_ == 91)
 			{
@@ -1155,7 +1155,7 @@ namespace form
 			{
 				2
 			};
-			SetEvent();
+			SetEvent(0);
 			jingle_ = 5;
 		}
 

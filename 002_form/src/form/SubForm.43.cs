@@ -615,7 +615,7 @@ namespace form {
 			if (canvas_.CheckKeyRepeat(524288)) {
 				select_ = (select_ + 1) % CONFIG_NAMES.Length;
 			}
-			int temp0 = GetTouchValue(CONFIG_VALUES[select_]);
+			int temp0 = GetTouchValue(CONFIG_VALUES[select_], 0);
 			// Reversed options store the inverse of the shown value, so the value is flipped both
 			// when read and when written back.
 			if (CONFIG_VALUE_REVERSE[select_]) {

@@ -1271,7 +1271,7 @@ namespace form
                     }
                     else {
 					TalkingDataGA.DoGameOver();
-					return base.formMan_.RemoveAllForms();
+					base.formMan_.RemoveAllForms(); return true;
                     }
 				}
 				this.dialog_ = null;

@@ -48,9 +48,9 @@ namespace form {
 							return this.Pop(0);
 						}
 						if (entryData_.type_ == 1 || entryData_.type_ == 7) {
-							this.apdat_.ExecEvent(139, dalviren.MyFormBase.LT(entryData_.GetName(false, -1)), null);
+							this.apdat_.ExecEvent(139, MyFormBase.LT(entryData_.GetName(false, -1)), null);
 						} else {
-							this.apdat_.ExecEvent(138, dalviren.MyFormBase.LT(entryData_.GetName(false, -1)), null);
+							this.apdat_.ExecEvent(138, MyFormBase.LT(entryData_.GetName(false, -1)), null);
 						}
 						entryData_.Retire();
 						this.apdat_.save_.ints[127] = 1;
@@ -113,7 +113,7 @@ namespace form {
 							}
 						}
 						if (vector.Size() == 0) {
-							return this.Push(this.MakeDialog(dalviren.MyFormBase.LT("ドライバーがいません")));
+							return this.Push(MakeDialog(MyFormBase.LT("ドライバーがいません")));
 						}
 						this.dialog_ = new SubForm(50);
 						this.dialog_.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
@@ -144,15 +144,15 @@ namespace form {
 					}
 					if (car == null) {
 						if (missing == 1) {
-							return this.Push(this.MakeDialog(dalviren.MyFormBase.LT("出場するマシンが\n設定されていません")));
+							return this.Push(MakeDialog(MyFormBase.LT("出場するマシンが\n設定されていません")));
 						}
 						if (missing == 2) {
-							return this.Push(this.MakeDialog(dalviren.MyFormBase.LT("出場するレーサーが\n設定されていません")));
+							return this.Push(MakeDialog(MyFormBase.LT("出場するレーサーが\n設定されていません")));
 						}
-						return this.Push(this.MakeDialog(dalviren.MyFormBase.LT("出場するﾏｼﾝとﾚｰｻｰを\n設定してください")));
+						return this.Push(MakeDialog(MyFormBase.LT("出場するﾏｼﾝとﾚｰｻｰを\n設定してください")));
 					} else {
 						if (entryData_.Check(128L) && !car.CanEntry(null)) {
-							return this.Push(dalviren.MyFormBase.LT("<0>は壊れてます\n修理しましょう", new object[]
+							return this.Push(MyFormBase.LT("<0>は壊れてます\n修理しましょう", new object[]
 							{
 								car.name_
 							}));
@@ -164,9 +164,9 @@ namespace form {
 						int entryFuelCost = this.GetEntryFuelCost();
 						if (this.apdat_.GetFuel() < entryFuelCost) {
 							if (this.apdat_.GetFuel() <= 0) {
-								return this.Push(dalviren.MyFormBase.LT("燃料がありません"), 3, entryFuelCost);
+								return this.Push(MyFormBase.LT("燃料がありません"), 3, entryFuelCost);
 							}
-							this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("燃料不足の影響で、\n最高速度が下がります"), dalviren.MyFormBase.LT("出走する\t戻る"), 1);
+							this.dialog_ = MakeDialog(MyFormBase.LT("燃料不足の影響で、\n最高速度が下がります"), MyFormBase.LT("出走する\t戻る"), 1);
 							this.dialog_.dialogId_ = 108;
 							return this.Push(this.dialog_);
 						} else {
@@ -190,7 +190,7 @@ namespace form {
 					this.apdat_.ExecEvent(317, null, null);
 				}
 				if (this.apdat_.GetFuel() < this.apdat_.GetFuelMax()) {
-					this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("燃料を購入しに行きますか？"), dalviren.MyFormBase.LT("はい\tいいえ"));
+					this.dialog_ = MakeDialog(MyFormBase.LT("燃料を購入しに行きますか？"), MyFormBase.LT("はい\tいいえ"));
 					this.dialog_.dialogId_ = 8006;
 					return this.Push(this.dialog_);
 				}
@@ -205,12 +205,12 @@ namespace form {
 				}
 				if (this.apdat_.IsPushSoftLabel(18)) {
 					if (this.entry_.type_ == 1 || this.entry_.type_ == 7) {
-						this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("<0>の途中ですが、\n参加を中止しますか？", new object[]
+						this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>の途中ですが、\n参加を中止しますか？", new object[]
 						{
 							this.entry_.GetName(false, -1)
 						}), "はい\tいいえ", 1);
 					} else {
-						this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("<0>への出場\nを棄権しますか？", new object[]
+						this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>への出場\nを棄権しますか？", new object[]
 						{
 							circuitData_.name_
 						}), "はい\tいいえ", 1);
@@ -249,7 +249,7 @@ namespace form {
 					}
 				}
 				if (carVector.Size() == 0) {
-					return this.Push(this.MakeDialog(dalviren.MyFormBase.LT("出走可能なマシンがありません")));
+					return this.Push(MakeDialog(MyFormBase.LT("出走可能なマシンがありません")));
 				}
 				int slotGroup = this.qlist1_[machineSlot][0];
 				this.dialog_ = new SubForm(51);
@@ -299,7 +299,7 @@ namespace form {
 				}
 				if (this.canvas_.CheckKeyPulse(1048576)) {
 					if (this.select_ == nameItem) {
-						new panel.MainPanel(dalviren.MyFormBase.LT("チームの名前"), this.text_).Show(this.canvas_, delegate (string name) {
+						new panel.MainPanel(MyFormBase.LT("チームの名前"), this.text_).Show(this.canvas_, delegate (string name) {
 							if (name != null) {
 								data.StreamingData streamingData = data.StreamingData.GetInstance();
 								if (streamingData.CheckIfHaveBanWord(name)) {
@@ -317,7 +317,7 @@ namespace form {
 						return this.Push(this.dialog_);
 					} else if (this.select_ == decideItem) {
 						if (this.text_.Trim().Length == 0) {
-							new panel.MainPanel(dalviren.MyFormBase.LT("チームの名前"), this.text_).Show(this.canvas_, delegate (string name) {
+							new panel.MainPanel(MyFormBase.LT("チームの名前"), this.text_).Show(this.canvas_, delegate (string name) {
 								if (name != null) {
 									data.StreamingData streamingData = data.StreamingData.GetInstance();
 									if (streamingData.CheckIfHaveBanWord(name)) {
@@ -422,11 +422,11 @@ namespace form {
 							car.nitro_ += nitroAmount;
 							if (nitroAmount > 0) {
 								this.apdat_.SubNitro(nitroAmount);
-								game.ui.Toast.Add(dalviren.MyFormBase.LT("ナイトロを補充しました"), bririlin.unity.ui.Graphics.GetColorOfRGB(0, 255, 255));
+								game.ui.Toast.Add(MyFormBase.LT("ナイトロを補充しました"), bririlin.unity.ui.Graphics.GetColorOfRGB(0, 255, 255));
 								this.apdat_.PlaySe(54);
 							} else {
 								this.apdat_.AddNitro(-nitroAmount, true);
-								game.ui.Toast.Add(dalviren.MyFormBase.LT("ナイトロを回収しました"), bririlin.unity.ui.Graphics.GetColorOfRGB(0, 255, 255));
+								game.ui.Toast.Add(MyFormBase.LT("ナイトロを回収しました"), bririlin.unity.ui.Graphics.GetColorOfRGB(0, 255, 255));
 								this.apdat_.PlaySe(71);
 							}
 						}
@@ -483,7 +483,7 @@ namespace form {
 							this.apdat_.AddReport(0, 5, salePrice);
 							this.apdat_.AddMoney(salePrice, true);
 							car.RemoveAllParts();
-							this.apdat_.ExecEvent(146, dalviren.MyFormBase.LT(car.name_) + "\t" + dalviren.MyFormBase.YEN((long)salePrice), null);
+							this.apdat_.ExecEvent(146, MyFormBase.LT(car.name_) + "\t" + MyFormBase.YEN((long)salePrice), null);
 							this.apdat_.RemoveGarageCar(this.list1_[this.page_]);
 							this.list1_ = this.RemoveGarageList(this.list1_, this.page_);
 							this.page_ = main.AppData.ClampMax(this.page_, this.list1_.Length - 1);
@@ -556,15 +556,15 @@ namespace form {
 							if (car.state_ == 5) {
 								int repairCoin = car.GetRepairCoin();
 								if (!this.apdat_.CheckMedal(repairCoin)) {
-									return this.Push(dalviren.MyFormBase.LT("GPメダルが足りません"), 2, repairCoin);
+									return this.Push(MyFormBase.LT("GPメダルが足りません"), 2, repairCoin);
 								}
-								this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("<ico=0><12><0>GP消費して修理しますか？", (long)repairCoin), dalviren.MyFormBase.LT("はい\tいいえ"));
+								this.dialog_ = MakeDialog(MyFormBase.LT("<ico=0><12><0>GP消費して修理しますか？", (long)repairCoin), MyFormBase.LT("はい\tいいえ"));
 							} else {
 								int repairPoint = car.GetRepairPoint();
 								if (!this.apdat_.CheckPoint(repairPoint)) {
-									return this.Push(dalviren.MyFormBase.LT("<pic=pt>研究データが不足しています"), 1, repairPoint);
+									return this.Push(MyFormBase.LT("<pic=pt>研究データが不足しています"), 1, repairPoint);
 								}
-								this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("<pic=pt><0>pt.消費して修理しますか？", (long)repairPoint), dalviren.MyFormBase.LT("はい\tいいえ"));
+								this.dialog_ = MakeDialog(MyFormBase.LT("<pic=pt><0>pt.消費して修理しますか？", (long)repairPoint), MyFormBase.LT("はい\tいいえ"));
 							}
 							this.dialog_.dialogId_ = 105;
 							return this.Push(this.dialog_);
@@ -582,20 +582,20 @@ namespace form {
 						if (command == 3) {
 							this.apdat_.ClearTouchGuide(18);
 							if (this.store_.kits_.Count >= 500) {
-								return this.Push(dalviren.MyFormBase.LT("ｷｯﾄはこれ以上保管出来ません"));
+								return this.Push(MyFormBase.LT("ｷｯﾄはこれ以上保管出来ません"));
 							}
 							if (!this.apdat_.CheckAlreadyEvent(350)) {
-								this.apdat_.ExecEvent(350, dalviren.MyFormBase.LT(car.name_), null);
+								this.apdat_.ExecEvent(350, MyFormBase.LT(car.name_), null);
 							} else {
-								this.apdat_.ExecEvent(353, dalviren.MyFormBase.LT(car.name_), null);
+								this.apdat_.ExecEvent(353, MyFormBase.LT(car.name_), null);
 							}
 							this.dialog_ = new SubForm(131);
 							this.dialog_.car_ = car;
 							return this.Push(this.dialog_);
 						} else if (command == 4) {
-							this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("<0>を分解して\nキットに戻します", new object[]
+							this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>を分解して\nキットに戻します", new object[]
 							{
-								dalviren.MyFormBase.LT(car.name_)
+								MyFormBase.LT(car.name_)
 							}), "はい\tいいえ");
 							this.dialog_.dialogId_ = 106;
 							return this.Push(this.dialog_);
@@ -612,14 +612,14 @@ namespace form {
 								}
 							}
 							if (partsNum > 0) {
-								this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("パーツを倉庫に戻して、\n<1>で売却します\n<co=255,0,0>※データから削除されます</co>", new object[]
+								this.dialog_ = this.MakeDialog(MyFormBase.LT("パーツを倉庫に戻して、\n<1>で売却します\n<co=255,0,0>※データから削除されます</co>", new object[]
 								{
-									dalviren.MyFormBase.LT(car.name_) + "\t" + dalviren.MyFormBase.YEN((long)car.GetSalePrice())
+									MyFormBase.LT(car.name_) + "\t" + MyFormBase.YEN((long)car.GetSalePrice())
 								}), "はい\tいいえ");
 							} else {
-								this.dialog_ = this.MakeDialog(dalviren.MyFormBase.LT("<0>を<1>で\n売却します\n<co=255,0,0>※データから削除されます</co>", new object[]
+								this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>を<1>で\n売却します\n<co=255,0,0>※データから削除されます</co>", new object[]
 								{
-									dalviren.MyFormBase.LT(car.name_) + "\t" + dalviren.MyFormBase.YEN((long)car.GetSalePrice())
+									MyFormBase.LT(car.name_) + "\t" + MyFormBase.YEN((long)car.GetSalePrice())
 								}), "はい\tいいえ");
 							}
 							this.dialog_.dialogId_ = 100;
@@ -634,7 +634,7 @@ namespace form {
 				}
 			}
 			if (this.canvas_.CheckKeyPulse(67108864) && car != null) {
-				new panel.MainPanel(dalviren.MyFormBase.LT("マシンの名前"), car.name_).Show(this.canvas_, delegate (string name) {
+				new panel.MainPanel(MyFormBase.LT("マシンの名前"), car.name_).Show(this.canvas_, delegate (string name) {
 					if (name != null) {
 						data.StreamingData streamingData = data.StreamingData.GetInstance();
 						if (streamingData.CheckIfHaveBanWord(name)) {
@@ -661,7 +661,7 @@ namespace form {
 				if (this.canvas_.CheckKeyPulse(33554432)) {
 					game.Parts parts = car.parts_[this.select2_];
 					if (parts == null && !car.IsPartsChangePossible(this.select2_)) {
-						game.ui.Toast.Add(dalviren.MyFormBase.LT("その箇所に装備出来るパーツを持っていません"));
+						game.ui.Toast.Add(MyFormBase.LT("その箇所に装備出来るパーツを持っていません"));
 						return true;
 					}
 					this.dialog_ = new SubForm(82);
@@ -688,7 +688,7 @@ namespace form {
 			if (this.canvas_.CheckKeyPulse(1048576)) {
 				if (this.select_ == 0) {
 					if (this.apdat_.sysSave_.lngs[0] <= 0L) {
-						return this.Push(dalviren.MyFormBase.LT("0Pは登録できません。"));
+						return this.Push(MyFormBase.LT("0Pは登録できません。"));
 					}
 					this.ThreadStart(11, null);
 				} else {
@@ -747,7 +747,7 @@ namespace form {
 			game.Group group = this.apdat_.groups_[this.list1_[this.page_]];
 			if (this.canvas_.CheckKeyPulse(1048576)) {
 				if (group.GetMemberNum() == 0) {
-					return this.Push(this.MakeDialog(dalviren.MyFormBase.LT("メンバーがいません")));
+					return this.Push(MakeDialog(MyFormBase.LT("メンバーがいません")));
 				}
 				this.result_ = this.list1_[this.page_];
 				return this.Pop();

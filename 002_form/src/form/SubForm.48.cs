@@ -40,12 +40,12 @@ namespace form {
 			}
 			// 選択処理
 			if (entry == -1 && sel == -1) {
-				if (canvas_.CheckKeyRepeat(CT.BUTTON_UP)) {
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
 					// Adding Length before the modulo keeps the index non-negative when page_ is
 					// 0; an empty list1_ would divide by zero here.
 					page_ = (page_ - 1 + list1_.Length) % list1_.Length;
 				}
-				else if (canvas_.CheckKeyRepeat(CT.BUTTON_DOWN)) {
+				else if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
 					page_ = (page_ + 1 + list1_.Length) % list1_.Length;
 				}
 				data.Character chara = apdat_.characters_[list1_[page_]];
@@ -58,7 +58,7 @@ namespace form {
 						return true;
 					}
 				}
-				if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+				if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 					// A negative or zero contract cost skips the money check entirely; only
 					// positive costs must be covered by lngs[0].
 					if (chara.GetContractCost() > 0 && apdat_.save_.lngs[0]
@@ -89,7 +89,7 @@ namespace form {
 				else if (apdat_.IsPushSoftLabel(3)) {
 					return Pop();
 				}
-				else if (canvas_.CheckKeyPulse(CT.BUTTON_Z)) {
+				else if (canvas_.CheckKeyPulse(Canvas.KEY_USER1)) {
 					apdat_.save_.ints[87] = 1;
 					SubForm sub = new SubForm(TYPE_SKILL_INFO);
 					sub.chara_ = chara;
@@ -209,14 +209,14 @@ namespace form {
 				dialog_ = null;
 			}
 			// 選択処理
-			if (canvas_.CheckKeyRepeat(CT.BUTTON_UP)) {
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
 				// Two rows, so the cursor wraps between 0 and 1.
 				select_ = (select_ - 1 + 2) % 2;
 			}
-			else if (canvas_.CheckKeyRepeat(CT.BUTTON_DOWN)) {
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
 				select_ = (select_ + 1 + 2) % 2;
 			}
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				if (select_ == 0) {
 					int cost = chara.GetReContractCost();
 					if (cost > 0 && apdat_.save_.lngs[0] < cost) {
@@ -235,7 +235,7 @@ namespace form {
 					return Push(dialog_);
 				}
 			}
-			else if (canvas_.CheckKeyPulse(CT.BUTTON_Z)) {
+			else if (canvas_.CheckKeyPulse(Canvas.KEY_USER1)) {
 				SubForm sub = new SubForm(TYPE_SKILL_INFO);
 				sub.chara_ = chara;
 				return Push(sub);
@@ -258,10 +258,10 @@ namespace form {
 		//----------------------------
 		bool TYPE_MARKET_RIREKI_Update() {
 			int page = page_;
-			if (canvas_.CheckKeyRepeat(CT.BUTTON_UP)) {
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
 				page_ = (page_ - 1 + 2) % 2;
 			}
-			else if (canvas_.CheckKeyRepeat(CT.BUTTON_DOWN)) {
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
 				page_ = (page_ + 1 + 2) % 2;
 			}
 			if (page != page_) {
@@ -277,7 +277,7 @@ namespace form {
 				ScrollControl(system.coin.MyCoin.GetInstance().GetLog().Count, 7);
 			}
 			// 戻る
-			if (apdat_.IsPushSoftLabel(SoftLabel.IDX_BACK)) {
+			if (apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			}
 			// マーケット注意事項
@@ -294,7 +294,7 @@ namespace form {
 			// The modulo keeps the frame counter from overflowing into negatives on very long
 			// sessions.
 			frame_ = (frame_ + 1) % int.MaxValue;
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				// Accepting is honoured only when the cursor is on item 101; the flag is saved at
 				// once so the terms are not shown again.
 				if (select_ == 101) {
@@ -331,7 +331,7 @@ namespace form {
 				if (frame_ >= 50 + frame) {
 					apdat_.resCom_.seb[4].Frame();
 				}
-			if (apdat_.IsPushSoftLabel(SoftLabel.IDX_BACK, CT.BUTTON_A_LT)) {
+			if (apdat_.IsPushSoftLabel(3, Canvas.KEY_SELECT)) {
 				// A first press during the animation skips to its end; only a later press closes
 				// the window.
 				if (frame_ < 50 + frame) {
@@ -386,13 +386,13 @@ namespace form {
 				SetSoftLabel();
 				return true;
 			}
-			if (canvas_.CheckKeyRepeat(CT.BUTTON_LEFT)) {
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
 				select_ = (select_ - 1 + 2) % 2;
 			}
-			else if (canvas_.CheckKeyRepeat(CT.BUTTON_RIGHT)) {
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
 				select_ = (select_ + 1 + 2) % 2;
 			}
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				// After the first attempt, select_ 0 opens the notes and 1 retries the purchase
 				// thread.
 				if (select_ == 0) {
@@ -403,7 +403,7 @@ namespace form {
 					return true;
 				}
 			}
-			else if (apdat_.IsPushSoftLabel(SoftLabel.IDX_BACK)) {
+			else if (apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			}
 			return true;
@@ -413,7 +413,7 @@ namespace form {
 		// 更新処理(課金エラー)
 		//----------------------------
 		bool TYPE_BILLING_ERR_Update() {
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT) || apdat_.IsPushSoftLabel(SoftLabel.IDX_BACK)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT) || apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			}
 			return true;
@@ -425,12 +425,12 @@ namespace form {
 		bool TYPE_MARKET_NOTES_Update() {
 			frame_ = (frame_ + 1) % int.MaxValue;
 			int page = page_;
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT) || canvas_.CheckKeyRepeat(CT.BUTTON_DOWN)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT) || canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
 				// A or Down moves to the next page and wraps to the first; an empty marketNotes_
 				// would divide by zero.
 				page_ = (page_ + 1) % marketNotes_.Length;
 			}
-			if (canvas_.CheckKeyRepeat(CT.BUTTON_UP)) {
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
 				page_ = (page_ - 1 + marketNotes_.Length) % marketNotes_.Length;
 			}
 			if (page != page_) {
@@ -438,7 +438,7 @@ namespace form {
 				textLay_.SetText(marketNotes_[page_]);
 				textLay_.Flush();
 			}
-			if (apdat_.IsPushSoftLabel(SoftLabel.IDX_BACK, CT.BUTTON_A_LT)) {
+			if (apdat_.IsPushSoftLabel(3, Canvas.KEY_SELECT)) {
 				return Pop();
 			}
 			return true;
@@ -502,7 +502,7 @@ namespace form {
 		//----------------------------
 		bool TYPE_BOX_OPEN_Update() {
 			frame_++;
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				// 各アイテムを用いて、庫内処理を行う
 				game.Store store = game.Store.GetInstance();
 				// Each ary1_ entry is object[] with the DataPack at index 1; types 4, 1 and 9 go
@@ -539,7 +539,7 @@ namespace form {
 				}
 			}
 
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				data.AubBonusData aubBonusData = apdat_.aubBonusData_[selects_[0]];
 				int idx = selects_[1];
 				// The save slot for the aub item's stock is 101 plus its id; each toggle moves 10
@@ -565,7 +565,7 @@ namespace form {
 					}
 				}
 			}
-			else if (apdat_.IsPushSoftLabel(SoftLabel.IDX_BACK)) {
+			else if (apdat_.IsPushSoftLabel(3)) {
 				// 友達用AUBボーナスの場合は、レースつぶやきに反映させるために、経過を更新する
 				if (flist1_[6] != apdat_.aubBonusData_[6].GetValue()) {
 					apdat_.mapFactory_.UpdateEnviroments(true);
@@ -586,7 +586,7 @@ namespace form {
 				switch1_ = true; 
 			}
 			
-			if (switch1_ && canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (switch1_ && canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				if (apdat_.CheckAlreadyEvent(417) == false) {
 					apdat_.ExecEvent(417, null, null);
 				}
@@ -609,7 +609,7 @@ namespace form {
 			frame_++;
 			// Confetti starts on frame 3 and closing is allowed from frame 10; state 2 and
 			// ints[122] record the new licence.
-			if (frame_ >= 10 && canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (frame_ >= 10 && canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				// ライセンスの状態を変更
 				license_.ChangeState(2);
 				// 新たに獲得したライセンス情報
@@ -627,10 +627,10 @@ namespace form {
 				ScrollControl(ary1_.Size(), 3);
 			}
 			data.ItemData itemData = apdat_.itemData_[200];
-			if (canvas_.CheckKeyRepeat(CT.BUTTON_UP)) {
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
 				page_ = (page_ - 1 + list1_.Length) % list1_.Length;
 			}
-			else if (canvas_.CheckKeyRepeat(CT.BUTTON_DOWN)) {
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
 				page_ = (page_ + 1 + list1_.Length) % list1_.Length;
 			}
 
@@ -731,7 +731,7 @@ namespace form {
 					technology_.level_ = before;
 				}
 			}
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				if (building_ == null) {
 					return Push(MyFormBase.LT("作業可能な研究所がありません"));
 				}
@@ -743,7 +743,7 @@ namespace form {
 				// lab and stock are checked.
 				return Pop(0);
 			}
-			else if (apdat_.IsPushSoftLabel(SoftLabel.IDX_BACK)) {
+			else if (apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			}
 			return true;
@@ -756,13 +756,13 @@ namespace form {
 			if (ary1_.Size() > 0) {
 				ScrollControl(ary1_.Size(),  3);
 			}
-			if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 				if (!apdat_.CheckMoney(building_.GetUpgradeCost(-1))) {
 					return Push(LT("お金が足りません"), 0, building_.GetUpgradeCost(-1));
 				}
 				return Pop(0);
 			}
-			else if (apdat_.IsPushSoftLabel(SoftLabel.IDX_BACK)) {
+			else if (apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			}
 			return true;
@@ -1001,7 +1001,7 @@ namespace form {
 			}
 			if (switch1_) {
 				apdat_.resCom_.seb[4].Frame();
-				if (canvas_.CheckKeyPulse(CT.BUTTON_A_LT)) {
+				if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
 					// スキル発動でレベルアップがある場合は処理
 					if (skill_.id_ == 0) {
 						for (int i = 0; i < qlist1_.Length; i++) {

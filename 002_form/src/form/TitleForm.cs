@@ -716,7 +716,7 @@ namespace form
 					{
 						dialog_ = null;
 						TalkingDataGA.DoGameOver();
-						return formMan_.RemoveAllForms();
+						formMan_.RemoveAllForms(); return true;
 					}
 
 					if (dialog_.value1_== 1 && dialog_.result_ == 0)
@@ -727,7 +727,7 @@ namespace form
 				}
 				else if (state_ == STATE_ERROR)
 				{
-					return formMan_.RemoveAllForms();
+					formMan_.RemoveAllForms(); return true;
 				}
 				else if (state_ == STATE_MIGRATION)
 				{
