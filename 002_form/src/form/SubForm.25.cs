@@ -163,7 +163,7 @@ namespace form
 										//日付
 										int[] c = this.apdat_.GetCalendar(log.timestamp_, false);
 										string time = LT("<0>/<1> <2>:<3>",
-											Format(c[(int)Calendar.D.MONTH], 2, '0') + "\t" + Format(c[(int)Calendar.D.DATE], 2, '0') + "\t" + Format(c[(int)Calendar.D.HOUR_OF_DAY], 2) + "\t" + Format(c[(int)Calendar.D.MINUTE], 2, '0')
+											Format(c[1], 2, '0') + "\t" + Format(c[2], 2, '0') + "\t" + Format(c[4], 2) + "\t" + Format(c[5], 2, '0')
 										);
 										g.PushFont(10);
 										g.SetColor(60, 100, 200);
@@ -182,7 +182,7 @@ namespace form
 									{
 										int[] c = this.apdat_.GetCalendar(log.timestamp_, false);
 										string time = LT("<0>/<1>/<2> <3>:<4>",
-											c[(int)Calendar.D.YEAR] + "\t" + Format(c[(int)Calendar.D.MONTH], 2, '0') + "\t" + Format(c[(int)Calendar.D.DATE], 2, '0') + "\t" + Format(c[(int)Calendar.D.HOUR_OF_DAY], 2) + "\t" + Format(c[(int)Calendar.D.MINUTE], 2, '0')
+											c[0] + "\t" + Format(c[1], 2, '0') + "\t" + Format(c[2], 2, '0') + "\t" + Format(c[4], 2) + "\t" + Format(c[5], 2, '0')
 										);
 										g.PushFont(10);
 										g.SetColor(60, 100, 200);
@@ -256,7 +256,7 @@ namespace form
 								{
 									int[] c = this.apdat_.GetCalendar(log.timestamp_, false);
 									string time = LT("<0>/<1>/<2> <3>:<4> ",
-										c[(int)Calendar.D.YEAR] + "\t" + Format(c[(int)Calendar.D.MONTH], 2, '0') + "\t" + Format(c[(int)Calendar.D.DATE], 2, '0') + "\t" + Format(c[(int)Calendar.D.HOUR_OF_DAY], 2) + "\t" + Format(c[(int)Calendar.D.MINUTE], 2, '0')
+										c[0] + "\t" + Format(c[1], 2, '0') + "\t" + Format(c[2], 2, '0') + "\t" + Format(c[4], 2) + "\t" + Format(c[5], 2, '0')
 									);
 									g.SetColor(60, 100, 200);
 									g.DrawString(time, draw[9], top);
@@ -436,7 +436,7 @@ namespace form
 				//決定ボタン
 				g.SetColor(30, 30, 30);
 				int[] rect = DrawCommand(g, LT("閉じる"), 120, top, 2, true, 10);
-				GameView.AddTouch(g, Touch.TYPE_2, rect[0], rect[1], rect[2], rect[3]);
+				GameView.AddTouch(g, 2, rect[0], rect[1], rect[2], rect[3]);
 			}
 		}
 		#endregion
@@ -533,7 +533,7 @@ namespace form
 					g.FillRect(weekdayResoX, weekdayResoY, weekdayResoW, weekdayResoH);
 				}
 			}
-			GameView.AddTouch(Touch.TYPE_2);
+			GameView.AddTouch(2);
 		}
 		#endregion
 
@@ -659,7 +659,7 @@ namespace form
 				if (license.state_ == (int)data.LicenseData.STATE.ACTIVE)
 				{
 					int[] rect = DrawCommand(g, LT("試験を受ける"), 120, top, 2, true, true);
-					GameView.AddTouch(g, Touch.TYPE_2, rect[0], rect[1], rect[2], rect[3]);
+					GameView.AddTouch(g, 2, rect[0], rect[1], rect[2], rect[3]);
 				}
 				else
 				{

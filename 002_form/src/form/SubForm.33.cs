@@ -72,7 +72,7 @@ namespace form
 			// is not zero.
 			if (max > vchg && a != 0)
             {
-                g.PushRenderMode(RenderMode.ALPHA_ADD, a, 255-a);
+                g.PushRenderMode(Graphics.OP_ADD, a, 255-a);
                 int cx = 0;
                 int cy2 = cy + h / 2 + 35;
 
@@ -412,7 +412,7 @@ namespace form
                             if (obj.count == 0 || obj.count == 3) { n = 1; }//ガクッの代用
                             if (obj.count == 1 || obj.count == 2) { n = 2; }//ガクッの代用
                             int chg = Graph.Easing(255, 0, 5, obj.count, -80);
-                            g.PushBlendMode(RenderMode.ALPHA_ADD, 255, 255, 255, chg);
+                            g.PushBlendMode(Graphics.BLEND_COLOR, 255, 255, 255, chg);
                             flag = true;
                         }
                     }
@@ -484,12 +484,12 @@ namespace form
 
                         if (render == 0)
                         {
-                            g.PushRenderMode(RenderMode.ALPHA_ADD, alpha, 255 - alpha);
+                            g.PushRenderMode(Graphics.OP_ADD, alpha, 255 - alpha);
                         }
                         else
                         if (render == 1)
                         {
-                            g.PushBlendMode(RenderMode.ALPHA_ADD, 255, 255, 255, alpha);
+                            g.PushBlendMode(Graphics.BLEND_COLOR, 255, 255, 255, alpha);
                         }
 
                         Matrix matrix = Matrix.Scale(scale1 *0.67f, scale1 *0.67f);
@@ -523,7 +523,7 @@ namespace form
 
                         // A second, faint additive copy of the glow is drawn over the icon;
                         // SetRenderMode afterwards returns to the default mode.
-                        g.SetRenderMode(RenderMode.ALPHA_ADD, 64, 191);
+                        g.SetRenderMode(Graphics.OP_ADD, 64, 191);
                         g.PushMatrix(matrix);
                             apdat_.resGame_.DrawSeb(g, sx, sy, 39);
                         g.PopMatrix();
@@ -563,7 +563,7 @@ namespace form
                             // After the first 5 frames the flash turns into a pulse that repeats
                             // every 20 frames.
                             if (cnt >= 5) { chg = Util.Easing2(0, 128, 20, (cnt - 5) % 20, 0); }
-                            g.PushBlendMode(RenderMode.ALPHA_ADD, 255, 255, 255, chg);
+                            g.PushBlendMode(Graphics.BLEND_COLOR, 255, 255, 255, chg);
                             float scale = Graph.Easing(2.0f, 0.95f, 5, cnt, 80);
                             // Frame 6 is pinned to scale 1 so the overshoot ends at normal size.
                             if(cnt == 6) {scale = 1.0f;}
@@ -596,7 +596,7 @@ namespace form
                 else if (obj.type == 4)
                 {
                     int alpha = Graph.Easing(255, 0, 5, obj.count - 15, 0);
-                    g.SetRenderMode(RenderMode.ALPHA_ADD, alpha, 255 - alpha);
+                    g.SetRenderMode(Graphics.OP_ADD, alpha, 255 - alpha);
                     g.PushMatrix(Matrix.Scale(0.67f, 0.67f));
                     apdat_.resCom_.DrawSeb(g, 120, y1 - 16 - obj.count, TYPE_MEMBERLIST);
                     g.PopMatrix();
