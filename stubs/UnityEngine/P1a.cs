@@ -30,6 +30,8 @@ namespace UnityEngine
         /// </summary>
         public static Object Load(string path)
         {
+            Object prefab = LoadPrefab(path);
+            if (prefab != null) return prefab;
             string full = Path.Combine(RootPath, path);
             string found = null;
             if (File.Exists(full))
@@ -134,5 +136,13 @@ namespace UnityEngine
         }
 
         public byte[] data => Encoding.UTF8.GetBytes(body.ToString());
+    }
+}
+
+namespace UnityEngine
+{
+    public static partial class Debug
+    {
+        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
     }
 }
