@@ -1,5 +1,5 @@
 // Stand-in for the engine members the network and services part calls: device info, the camera
-// clear flags, text assets, the random seed, fixed-step time, formatted warnings, and Mono's
+// clear flags, text assets, the random seed, fixed-step time, and Mono's
 // SecurityParser (the small XML reader Unity ships) for the config tables.
 using System;
 using System.IO;
@@ -29,11 +29,6 @@ namespace UnityEngine
         /// <summary>FixedUpdate runs once a frame here, so its step is the frame's unless one is set.</summary>
         public static float fixedDeltaTime { get => fixedDeltaTime_ ?? deltaTime; set => fixedDeltaTime_ = value; }
         static float? fixedDeltaTime_;
-    }
-
-    public static partial class Debug
-    {
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
     }
 
     public static partial class Random

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,28 +12,17 @@ namespace Program.Tests
     [Collection("engine")]
     public class P5Tests : IDisposable
     {
-        readonly Process server;
-        readonly string data = Path.Combine(Path.GetTempPath(), "p5tests-" + Guid.NewGuid().ToString("N"));
-        readonly int port;
+        readonly ServerProcess server = new ServerProcess();
 
         public P5Tests()
         {
-            string root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Program.csproj"))) root = Path.GetDirectoryName(root);
-            string dll = Directory.GetFiles(Path.Combine(root, "stubs", "GameServer", "bin"), "GameServer.dll", SearchOption.AllDirectories).First();
-            var psi = new ProcessStartInfo("dotnet", "\"" + dll + "\" --login-port 0 --game-port 0 --http-port 0") { RedirectStandardOutput = true, UseShellExecute = false };
-            psi.Environment["GAMESERVER_DATA"] = data;
-            server = Process.Start(psi);
-            string line = server.StandardOutput.ReadLine();
-            port = int.Parse(line.Split(' ').First(p => p.StartsWith("login=")).Substring(6));
-            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(data, "client"));
+            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(server.DataDir, "client"));
         }
 
         public void Dispose()
         {
             if (Globals.Instance.MGSNetManager) Globals.Instance.MGSNetManager.Disconnect();
-            server.Kill();
-            server.WaitForExit();
+            server.Dispose();
         }
 
         static bool Run(Func<bool> until, int frames = 400)
@@ -59,7 +47,7 @@ namespace Program.Tests
             CYReceiver.PayFailed = false;
             PlayerPrefs.Reload();
             PlayerPrefs.SetString("ServerAddress", "127.0.0.1");
-            PlayerPrefs.SetInt("ServerPort", port);
+            PlayerPrefs.SetInt("ServerPort", server.LoginPort);
             Starter.CreateGlobalScript();
             Engine.Step(0.05f);
             GSNetManager net = Globals.Instance.MGSNetManager;
