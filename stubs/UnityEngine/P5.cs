@@ -93,3 +93,33 @@ namespace UnityEngine
         public static bool GetKey(string name) => Enum.TryParse(name, true, out KeyCode key) && GetKey(key);
     }
 }
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+    public partial struct Scene
+    {
+        public int buildIndex { get; internal set; }
+        public string name { get; internal set; }
+        public string path { get; internal set; }
+    }
+
+    /// <summary>One scene, always loaded: the events never fire.</summary>
+    public static partial class SceneManager
+    {
+        public static event Action<Scene, LoadSceneMode> sceneLoaded { add { } remove { } }
+        public static event Action<Scene> sceneUnloaded { add { } remove { } }
+        public static int sceneCount => 1;
+        public static Scene GetSceneAt(int index) => new Scene { buildIndex = 0, name = Application.productName, path = "" };
+    }
+}
+
+namespace UnityEngine
+{
+    public static partial class JsonUtility
+    {
+        /// <summary>The object's public fields as JSON.</summary>
+        public static string ToJson(object obj) => obj == null ? "" : System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
+    }
+}
