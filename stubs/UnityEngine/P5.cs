@@ -49,9 +49,6 @@ namespace UnityEngine
         public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text); }
     }
 
-    public partial class WWW
-    {
-    }
 }
 
 namespace Mono.Xml
