@@ -429,13 +429,12 @@ namespace form
 			}
 			else
 			{
-				window = this.DrawWindow(g, 218, TYPE_LT_002, title, 8, 24, 21, 4, new int[]
-				{
+				window = this.DrawWindow(g, 218, TYPE_LT_002, title, 8, 24, 21, 4,
 					this.page_,
 					this.list1_.Length,
 					0,
 					0
-				});
+				);
 			}
 			int x = window[9] + 10;
 			int y = GetBoxHeaderY(window[6]);

@@ -16,7 +16,6 @@ using record;
 using system.friend;
 using system.friend.ui;
 using game.friend;
-using UnityEngine.UI;
 using System.Collections.Generic;
 using static main.AppData;
 

@@ -56,6 +56,16 @@ namespace surface
 			return AddTouch(id, 0, null);
 		}
 
+		public static TouchComponent AddTouch(int id, int value)
+		{
+			return AddTouch(id, value, null);
+		}
+
+		public static TouchComponent AddTouch(int id, TouchOption option)
+		{
+			return AddTouch(id, 0, option);
+		}
+
 		public static TouchComponent AddTouch(int id, int value, TouchOption option)
 		{
 			GameView view = GetInstance();
