@@ -27,6 +27,15 @@ namespace main
 		}
 
 		/// <summary>
+		/// Rank points won wait in save_.ints[62] until the grounds move them over to the
+		/// rank's points (save_.ints[61]) and raise the rank (save_.ints[53]).
+		/// </summary>
+		public void AddRankPoint(int point)
+		{
+			save_.ints[62] += point;
+		}
+
+		/// <summary>
 		/// The cars of the team.
 		/// </summary>
 		public List<Car> GetCars()
@@ -65,9 +74,17 @@ namespace main
 			return car;
 		}
 
-		public Car MakeSampleCar(data.CarData data, data.DriveData drive)
+		/// <summary>
+		/// The sample car of a car body or of a kit (DataPack.TYPE_CARKIT) in a pack.
+		/// </summary>
+		public Car MakeSampleCar(DataPack data, data.DriveData drive)
 		{
-			return MakeSampleCar(data, null, drive);
+			if (data.type_ == DataPack.TYPE_CARKIT)
+			{
+				CarKit kit = data.Get<CarKit>();
+				return MakeSampleCar(kit.GetData(), kit, drive);
+			}
+			return MakeSampleCar(data.Get<data.CarData>(), null, drive);
 		}
 
 		/// <summary>
