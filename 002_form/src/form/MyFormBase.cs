@@ -454,6 +454,12 @@ namespace form {
 		public const int WNDRET_BOX_HEIGHT = 11;
 		public const int WNDRET_BOX_END = 12;
 
+		/// <summary>
+		/// A window with the usual margins: 8 at the sides, 24 above, 21 below, flag 4.
+		/// </summary>
+		internal int[] DrawWindow(Graphics g, int width, int height, string title) {
+			return DrawWindow(g, width, height, title, 8, 24, 21, 4);
+		}
 		internal int[] DrawWindow(Graphics g, int width, int height, string title, int sideSpace, int topSpace, int bottomSpace, int flag) {
 			return DrawWindow(g, width, height, title, sideSpace, topSpace, bottomSpace, flag, 0, -1);
 		}

@@ -481,6 +481,14 @@ namespace form
             }
         }
 
+        /// <summary>
+        /// A scroll bar over the list of select_ (value type 0x20000), not widened.
+        /// </summary>
+        private void DrawScroll(Graphics g, int[] wnd, int num, int showMax)
+        {
+            DrawScroll(g, wnd, num, showMax, 0, 0x20000);
+        }
+
         private void DrawScroll(Graphics g, int[] wnd, int num, int showMax, int expand, int selectValueType)
         {
             int offsetY = 0;
