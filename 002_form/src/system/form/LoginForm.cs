@@ -8,7 +8,7 @@ using bririlin.unity.util;
 using cfg;
 using form;
 using surface;
-using R.Library.Kairolib;
+using static R.Library.Kairolib;
 using UnityEngine;
 using java.net;
 using bririlin.unity.surface;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using bririlin.unity.ui;
-using R.Library.Kairolib;
+using static R.Library.Kairolib;
 using java.net;
 using java.util;
 using main;

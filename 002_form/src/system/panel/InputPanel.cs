@@ -6,7 +6,6 @@ namespace system.panel
 	using bririlin.unity;
 	using bririlin.unity.ui;
 	using bririlin.unity.surface;
-	using dalviren.surface;
 	using bririlin.unity.util;
 	using dalviren;
 	using dalviren.panel;
