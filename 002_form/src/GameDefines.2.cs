@@ -5,7 +5,9 @@ using UnityEngine;
 /// (PlayerPrefs): ReadConfigFile loads them and WriteConfigFile stores them.
 /// Setting_ServerAddress and Setting_ServerPort say where the login and game server listen; they
 /// come from the config keys "ServerAddress" and "ServerPort", else from the environment
-/// variables GAME_SERVER_ADDRESS and GAME_SERVER_PORT, else 127.0.0.1 and 10007.
+/// variables GAME_SERVER_ADDRESS and GAME_SERVER_PORT, else 127.0.0.1 and 10007. PHP_Server_Name,
+/// the web server's base address, comes from the key "PHP_Server_Name", else the environment
+/// variable GAME_WEB_SERVER, else http://127.0.0.1.
 /// </summary>
 public static class GameDefines
 {
@@ -96,6 +98,8 @@ public static class GameDefines
 		string port = System.Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
 		Setting_ServerAddress = PlayerPrefs.GetString("ServerAddress", string.IsNullOrEmpty(address) ? Setting_ServerAddress : address);
 		Setting_ServerPort = PlayerPrefs.GetInt("ServerPort", StrParser.ParseDecInt(port, Setting_ServerPort));
+		string web = System.Environment.GetEnvironmentVariable("GAME_WEB_SERVER");
+		PHP_Server_Name = PlayerPrefs.GetString("PHP_Server_Name", string.IsNullOrEmpty(web) ? PHP_Server_Name : web);
 	}
 
 	public static void WriteConfigFile()
