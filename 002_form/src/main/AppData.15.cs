@@ -21,7 +21,6 @@ using Tjx_TableData = system.tjx.Tjx_TableData;
 using Tjx_TableText = system.tjx.Tjx_TableText;
 using Tjx_TableTextGroup = system.tjx.Tjx_TableTextGroup;
 
-using Painter = bririlin.unity.ui.Ui.Painter;
 
 using system.friend;
 using System.Linq;
