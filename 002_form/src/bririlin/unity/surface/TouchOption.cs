@@ -29,6 +29,8 @@ namespace bririlin.unity.surface
 		/** x, y, width, height, columns, rows[, skip start, skip count] of the cells. */
 		public int[] dragCell;
 		public int[] args;
+		/** Values the area carries besides its id and value. */
+		public int extendValues;
 		public int hasCount;
 
 		/** Set while a touch component of this frame holds the option. */
@@ -70,6 +72,18 @@ namespace bririlin.unity.surface
 		public TouchOption Keys(int keys)
 		{
 			this.keys = keys;
+			return this;
+		}
+
+		public TouchOption Arg(int[] args)
+		{
+			this.args = args;
+			return this;
+		}
+
+		public TouchOption ExtendValues(int values)
+		{
+			extendValues = values;
 			return this;
 		}
 

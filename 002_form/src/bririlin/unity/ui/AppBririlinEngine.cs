@@ -312,7 +312,7 @@ public partial class Dialog {
 /**
  * フォントクラスです。
  */
-public class Font {
+public partial class Font {
 
 	/** フォントサイズ、小サイズ。 */
 	public const int SIZE_SMALL = 0;

@@ -20,7 +20,7 @@ namespace bririlin.unity.ui
 	/// Graphics クラスは Image オブジェクトまたは Component オブジェクト（描画領域）に対して、 図形・画像などのグラフィックス描画を行うクラスです。<br>
 	/// Canvas でオーバーライドされた paint メソッドに対して渡される Graphics オブジェクトを使って、 描画を行うことができます。<br>
 	/// </summary>
-	public class Graphics
+	public partial class Graphics
 	{
 
 		public const int AQUA = unchecked((int)0xFF00FFFF);

@@ -98,6 +98,9 @@ namespace bririlin.unity.ui {
 		private int width_;
 		private int height_;
 
+		/** A value the game keeps with the image (the touch value of a banner). */
+		public int Event_Value;
+
 		internal int standardWidth_;
 		internal int standardHeight_;
 		internal int checkCount_;

@@ -13,6 +13,7 @@ namespace bririlin.unity.ui {
 		internal int loop_;
 		internal int soundType_;
 		internal float playStart_;
+		internal int volume_ = 255;
 		private string name_;
 
 		/// <summary>Play time in seconds.</summary>
@@ -30,6 +31,15 @@ namespace bririlin.unity.ui {
 		/// <summary>The channel: 0 music, 1 effects.</summary>
 		public void SetSoundType(int type) {
 			soundType_ = type;
+		}
+
+		/// <summary>The sound's own volume (0-255) within its channel's.</summary>
+		public void SetVolume(int volume, bool apply = true) {
+			volume_ = volume;
+		}
+
+		public void Stop() {
+			SoundPlayer.GetInstance().Stop(this);
 		}
 
 		public void SetName(string name) {
