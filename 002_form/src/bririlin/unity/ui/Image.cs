@@ -197,6 +197,10 @@ namespace bririlin.unity.ui {
 			return image;
 		}
 
+		public static Image Load(byte[] src) {
+			return Load(src, Format.Default);
+		}
+
 		public static Image Load(byte[] src, Format format, Filter filterMode = Filter.Default) {
 			if (src == null) {
 				return null;

@@ -115,6 +115,11 @@ namespace bririlin.unity.ui {
 		}
 
 		/// <summary>Draws the text at the point, with no wrapping, placed by the anchor.</summary>
+		public static void Draw(Graphics g, string text, float x, float y, int color, int anchor) {
+			Draw(null, g, text, x, y, color, anchor);
+		}
+
+		/// <summary>Draws the text at the point, with no wrapping, placed by the anchor.</summary>
 		public static void Draw(TextFormat lf, Graphics g, string text, float x, float y, int color, int anchor) {
 			if (lf != null && !Language.Japanese()) {
 				x = lf.GetX(x);
