@@ -33,6 +33,12 @@ namespace bririlin.unity.ui
 		public const int CLIP_W = 2;
 		public const int CLIP_H = 3;
 
+		/// <summary>Switches the figure clip between adding to the area and cutting out of it.</summary>
+		public void SetFigureClipMode()
+		{
+			SetFigureClipMode(isFigureClipMask_);
+		}
+
 		/// <summary>
 		/// Draws the text placed in the width by the anchor (ANCHOR_LEFT, ANCHOR_CENTER or
 		/// ANCHOR_RIGHT) and fills the rest of the width beside it with a line of the given
