@@ -1,5 +1,5 @@
 // Stand-in for the engine members the network and services part calls: device info, the camera
-// clear flags, text assets, the random seed, fixed-step time, formatted warnings, and Mono's
+// clear flags, text assets, the random seed, fixed-step time, and Mono's
 // SecurityParser (the small XML reader Unity ships) for the config tables.
 using System;
 using System.IO;
@@ -31,7 +31,6 @@ namespace UnityEngine
         static float? fixedDeltaTime_;
     }
 
-
     public static partial class Random
     {
         public static int seed { get; set; }
@@ -50,9 +49,6 @@ namespace UnityEngine
         public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text); }
     }
 
-    public partial class WWW
-    {
-    }
 }
 
 namespace Mono.Xml
@@ -92,5 +88,35 @@ namespace UnityEngine
     {
         /// <summary>The key by its name ("escape", "a", "space", ...).</summary>
         public static bool GetKey(string name) => Enum.TryParse(name, true, out KeyCode key) && GetKey(key);
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+    public partial struct Scene
+    {
+        public int buildIndex { get; internal set; }
+        public string name { get; internal set; }
+        public string path { get; internal set; }
+    }
+
+    /// <summary>One scene, always loaded: the events never fire.</summary>
+    public static partial class SceneManager
+    {
+        public static event Action<Scene, LoadSceneMode> sceneLoaded { add { } remove { } }
+        public static event Action<Scene> sceneUnloaded { add { } remove { } }
+        public static int sceneCount => 1;
+        public static Scene GetSceneAt(int index) => new Scene { buildIndex = 0, name = Application.productName, path = "" };
+    }
+}
+
+namespace UnityEngine
+{
+    public static partial class JsonUtility
+    {
+        /// <summary>The object's public fields as JSON.</summary>
+        public static string ToJson(object obj) => obj == null ? "" : System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using Graphics = bririlin.unity.ui.Graphics;
 using bririlin;
 using bririlin.unity;
 using bririlin.unity.ui;
@@ -9,6 +10,7 @@ using main;
 using data;
 using game;
 using game.ui;
+using surface;
 
 namespace form {
 	public partial class SubForm : MyFormBase, java.lang.JRunnable {
