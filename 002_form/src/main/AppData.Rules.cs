@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using bririlin.common.cfg;
+using bririlin.unity.io;
 using bririlin.unity.ui;
 using game;
 
@@ -7,6 +8,20 @@ namespace main
 {
 	public partial class AppData : SaveRecorder
 	{
+		/// <summary>
+		/// The chip models' sprites of a map (resChip_[0][0]): the grounds' chips for the factory
+		/// map, the course chips for a race map.
+		/// </summary>
+		public void LoadMapChipResource(game.map.Map map)
+		{
+			if (resChip_[0][0] != null)
+			{
+				resChip_[0][0].Dispose();
+			}
+			resChip_[0][0] = new ResourceManager(null, null, null, null, null, null, null);
+			resChip_[0][0].Load(RecordStore.ReadRecord(RS_RESOURCE, map.isFactory_ ? RSRES_FCHIP : RSRES_CHIP), 3);
+		}
+
 		/// <summary>
 		/// Asks for an auto save, which runs in the background.
 		/// </summary>
@@ -61,9 +76,9 @@ namespace main
 		/// (Car.STATE_SAMPLE takes its specks from the body with this drive), with the kit it is
 		/// built from, whose grade and color it shows.
 		/// </summary>
-		public Car MakeSampleCar(data.CarData data, CarKit kit, data.DriveData drive)
+		public Car MakeSampleCar(data.CarData body, CarKit kit, data.DriveData drive)
 		{
-			Car car = new Car(0, -1, data.id_, drive == null ? -1 : drive.id_);
+			Car car = new Car(0, -1, body.id_, drive == null ? -1 : drive.id_);
 			car.state_ = Car.STATE_SAMPLE;
 			car.devKit_ = kit;
 			if (kit != null)
@@ -77,14 +92,14 @@ namespace main
 		/// <summary>
 		/// The sample car of a car body or of a kit (DataPack.TYPE_CARKIT) in a pack.
 		/// </summary>
-		public Car MakeSampleCar(DataPack data, data.DriveData drive)
+		public Car MakeSampleCar(DataPack pack, data.DriveData drive)
 		{
-			if (data.type_ == DataPack.TYPE_CARKIT)
+			if (pack.type_ == DataPack.TYPE_CARKIT)
 			{
-				CarKit kit = data.Get<CarKit>();
+				CarKit kit = pack.Get<CarKit>();
 				return MakeSampleCar(kit.GetData(), kit, drive);
 			}
-			return MakeSampleCar(data.Get<data.CarData>(), null, drive);
+			return MakeSampleCar(pack.Get<data.CarData>(), null, drive);
 		}
 
 		/// <summary>

@@ -24,6 +24,11 @@ namespace game.multiplay
 		public int leaguePoint_;
 		public int color_;
 		public long defensed_;
+		/// <summary>
+		/// The money and grain the team had when it was found (money, grain of the search).
+		/// </summary>
+		public long money_;
+		public int grain_;
 		public Owner owner_;
 		public Car car_;
 		public Character driver_;
@@ -72,6 +77,8 @@ namespace game.multiplay
 			friendId_ = record.GetFriendId();
 			name_ = record.GetString("t_user.name");
 			leaguePoint_ = (int)record.GetValue("league");
+			money_ = record.GetValue("money");
+			grain_ = (int)record.GetValue("grain");
 			UnpackInfo(record.GetString("s_info"));
 		}
 
