@@ -44,6 +44,15 @@ namespace main
 
 			WEEKS = new string[] { "日", "月", "火", "水", "木", "金", "土" };
 
+			// The soft key labels, one per SOFT_ id, in the words the ids name.
+			softLabels_ = new string[] {
+				"", "決定", "終了", "戻る", "はい", "いいえ", "確認", "ｾｰﾌﾞ", "ﾒﾆｭｰ", "ﾏｲ",
+				"上位", "ｻｲﾄ", "補足", "解除", "詳細", "外す", "改名", "ｻｰｷｯﾄ", "ﾘﾀｲｱ", "ｽｷｯﾌﾟ",
+				"ｵｰﾗ", "ﾊﾟｽﾜｰﾄﾞ", "名前変更", "中断", "ｷｬﾝｾﾙ", "閉じる", "特性", "ﾘｾｯﾄ", "回転", "ﾗﾝｷﾝｸﾞ",
+				"切替", "更新", "ﾋﾝﾄ", "ｱｲﾃﾑ", "ﾚｰｽ", "応援編集", "入替", "ﾁｰﾑ情報", "規約", "復元",
+				"上へ",
+			};
+
 			defSysSaveP_ = new Property[SYSSAVEP_END];
 			defSysSaveI_ = new int[SYSSAVEI_END];
 			defSysSaveI_[SYSSAVEI_VER] = APPLI_VERSION;

@@ -23,6 +23,27 @@ namespace main
 		}
 
 		/// <summary>
+		/// Whether the soft key showing the label of softId (softLabels_[softId]) was pushed in
+		/// this frame, or the key (a Canvas.KEY_ bit) when one is given.
+		/// </summary>
+		public bool IsPushSoftLabel(int softId, int key = 0)
+		{
+			if (key != 0 && canvas_.CheckKeyPulse(key))
+			{
+				return true;
+			}
+			int[] keys = { Canvas.KEY_SOFT1, Canvas.KEY_SOFT2, Canvas.KEY_SOFT3, Canvas.KEY_SOFT4 };
+			for (int i = 0; i < keys.Length; i++)
+			{
+				if (canvas_.GetSoftLabel(i) == softLabels_[softId] && canvas_.CheckKeyPulse(keys[i]))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// Asks for an auto save, which runs in the background.
 		/// </summary>
 		public void AutoSave()
