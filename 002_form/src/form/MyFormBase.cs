@@ -385,6 +385,16 @@ namespace form {
 		public static string LT(string text, long arg) {
 			return Replace(Language.TranslateText(text, true), JString.ValueOf(arg));
 		}
+		/// <summary>
+		/// The text translated, with &lt;0&gt;, &lt;1&gt;, ... filled by args in order.
+		/// </summary>
+		public static string LT(string text, object[] args) {
+			string[] values = new string[args.Length];
+			for (int i = 0; i < args.Length; i++) {
+				values[i] = args[i] == null ? string.Empty : args[i].ToString();
+			}
+			return LT(text, string.Join("\t", values));
+		}
 		public TextFormat LF(string format) {
 			return TextFormat.Create(format);
 		}

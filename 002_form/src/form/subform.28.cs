@@ -83,7 +83,7 @@ namespace form {
 					int ax = ix + (int)r.x_;
 					if (mode_ == 3) {
 						int alpha = Graph.Easing(0, 255, 5, frame_);
-						g.SetRenderMode(Graphics.RENDER_ADD, alpha, 255 - alpha);
+						g.SetRenderMode(Graphics.OP_ADD, alpha, 255 - alpha);
 					}
 					int f2 = r.frame_ - 5;
 					bool premium = r.premium_ == 1;
@@ -92,7 +92,7 @@ namespace form {
 
 					apdat_.resLottery_.DrawSeb(g, ax, iy, kind, countKind + (f2 <= 0 ? 0 : 1));
 					if (premium) {
-						g.PushRenderMode(Graphics.RENDER_ADD, 128, 255);
+						g.PushRenderMode(Graphics.OP_ADD, 128, 255);
 						apdat_.resLottery_.DrawSeb(g, ax, iy, kind, countKind + (f2 <= 0 ? 0 : 1));
 						g.PopRenderMode();
 					}
@@ -106,7 +106,7 @@ namespace form {
 					int dy = AppData.ClampMax(old_y, p[5]);
 					g.DrawScaledImage(apdat_.resLottery_.img[p[1]], ax + p[6], ay, p[4], old_y, p[2], p[3], p[4], dy);
 					if (premium) {
-						g.PushRenderMode(Graphics.RENDER_ADD, 128, 255);
+						g.PushRenderMode(Graphics.OP_ADD, 128, 255);
 						g.DrawScaledImage(apdat_.resLottery_.img[p[1]], ax + p[6], ay, p[4], old_y, p[2], p[3], p[4], dy);
 						g.PopRenderMode();
 					}
@@ -142,7 +142,7 @@ namespace form {
 						}
 						if (scissorAlpha > 0) {
 							if (scissorAlpha != 255) {
-								g.SetRenderMode(Graphics.RENDER_ADD, scissorAlpha, 255 - scissorAlpha);
+								g.SetRenderMode(Graphics.OP_ADD, scissorAlpha, 255 - scissorAlpha);
 							}
 
 							if (mode_ == 3) {
@@ -152,7 +152,7 @@ namespace form {
 							if (mode_ == 3) {
 								scissorDrawX = Graph.Easing(120, scissorDrawX, 8, frame_, 5 * 16);
 								scissorDrawY = Graph.Easing(view_.GetGameHeight() + 5, scissorDrawY, 8, frame_, 5 * 16);
-								g.PushBlendMode(Graphics.RENDER_ADD, 255, 255, 255, Graph.Easing(255, 0, 8, frame_, 5 * 16));
+								g.PushBlendMode(Graphics.OP_ADD, 255, 255, 255, Graph.Easing(255, 0, 8, frame_, 5 * 16));
 							}
 							apdat_.resLottery_.DrawSeb(g, scissorDrawX, scissorDrawY, S_SCISSOR, I_SCISSOR + scissorFrame);
 							g.PopMatrix();
@@ -190,7 +190,7 @@ namespace form {
 						float fx = Util.Easing2(0f, 1f, 8f, f, 40f);
 						int alpha = Util.Easing2(0, 255, 8, f, TYPE_TRAINING);
 						g.PushMatrix(Matrix.Scale(fx, fx, 0, 0));
-						g.SetRenderMode(Graphics.RENDER_ADD, alpha, 255);
+						g.SetRenderMode(Graphics.OP_ADD, alpha, 255);
 						apdat_.resLottery_.DrawSeb(g, x, y, 6, 0);
 						g.SetRenderMode();
 						g.PopMatrix();
@@ -216,7 +216,7 @@ namespace form {
 					//フラッシュの描画
 					int alpha = Graph.Easing(200, 0, 150, (int)kH, 0);
 					float y = objScreenY + 20 + r.y_;
-					g.SetRenderMode(Graphics.RENDER_ADD, alpha, 255 - alpha);
+					g.SetRenderMode(Graphics.OP_ADD, alpha, 255 - alpha);
 					apdat_.resLottery_.DrawSeb(g, x, y, S_SELECT);
 					g.SetRenderMode();
 
@@ -394,13 +394,13 @@ namespace form {
 					Matrix mat = Matrix.Scale(aSca, aSca, 0f, 0f);
 					mat.PreRotate(aRot, 0f, 0f);
 					g.PushMatrix(mat);
-					g.SetRenderMode(Graphics.RENDER_ADD, bAlp, 255);
+					g.SetRenderMode(Graphics.OP_ADD, bAlp, 255);
 					apdat_.resLottery_.DrawSeb(g, dx, dy, I_COMPLETE, 0);
 					g.SetRenderMode();
 					g.PopMatrix();
 
 					g.PushMatrix(Matrix.Scale(bSca, bSca, 0f, 0f));
-					g.SetRenderMode(Graphics.RENDER_ADD, bAlp, 255);
+					g.SetRenderMode(Graphics.OP_ADD, bAlp, 255);
 					apdat_.resLottery_.DrawSeb(g, dx, dy, I_COMPLETE, 1);
 					g.SetRenderMode();
 					g.PopMatrix();
@@ -461,7 +461,7 @@ namespace form {
 								int siy = mh + 49;
 								siy -= Graph.Easing(20, 0, 5, frame_, 5 * 16);
 								int al = Graph.Easing(0, 255, 5, frame_);
-								g.PushRenderMode(Graphics.RENDER_ADD, al, 255 - al);
+								g.PushRenderMode(Graphics.OP_ADD, al, 255 - al);
 								swipeBox_.Draw(g, 0, siy, view_.GetGameWidth(), sih, LotterySelectRender);
 								g.PopRenderMode();
 							}
@@ -509,7 +509,7 @@ namespace form {
 										}
 
 										int boxY = ty - 40 + 14 + 86;
-										g.SetRenderMode(Graphics.RENDER_ADD, alpha, 255 - alpha);
+										g.SetRenderMode(Graphics.OP_ADD, alpha, 255 - alpha);
 										DrawGetItemBox(g, 120 + (int)(r.x_ - view_.GetGameWidth() / 2) / 3, boxY + (int)r.y_, r, true, 2);
 										g.SetRenderMode();
 										break;
@@ -542,7 +542,7 @@ namespace form {
 					//光表示
 					if (mode_ == 4 && !st) {
 						int al = Graph.Easing(0, 255, 2, frame_);
-						g.SetRenderMode(Graphics.RENDER_ADD, al, 255 - al);
+						g.SetRenderMode(Graphics.OP_ADD, al, 255 - al);
 						apdat_.resLottery_.DrawSeb(g, starBtnImageY, starBtnY - 75 + loopCounter_ / 4 % 2 * 2, S_SHINE);
 						g.SetRenderMode();
 					}
@@ -587,7 +587,7 @@ namespace form {
 			const int touchId = 20 * 65536 + 0;
 			bool tap = view_.CheckTouch(3, touchId);
 			if (tap) {
-				g.PushBlendMode(Graphics.RENDER_ADD, 255, 255, 255, 128);
+				g.PushBlendMode(Graphics.OP_ADD, 255, 255, 255, 128);
 			}
 			apdat_.DrawResident(g, dx, dy, 1, 1, chara_);
 			if (tap) {
