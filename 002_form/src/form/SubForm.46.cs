@@ -205,12 +205,12 @@ namespace form {
 				}
 				if (this.apdat_.IsPushSoftLabel(18)) {
 					if (this.entry_.type_ == 1 || this.entry_.type_ == 7) {
-						this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>の途中ですが、\n参加を中止しますか？", new object[]
+						this.dialog_ = MakeDialog(MyFormBase.LT("<0>の途中ですが、\n参加を中止しますか？", new object[]
 						{
 							this.entry_.GetName(false, -1)
 						}), "はい\tいいえ", 1);
 					} else {
-						this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>への出場\nを棄権しますか？", new object[]
+						this.dialog_ = MakeDialog(MyFormBase.LT("<0>への出場\nを棄権しますか？", new object[]
 						{
 							circuitData_.name_
 						}), "はい\tいいえ", 1);
@@ -593,7 +593,7 @@ namespace form {
 							this.dialog_.car_ = car;
 							return this.Push(this.dialog_);
 						} else if (command == 4) {
-							this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>を分解して\nキットに戻します", new object[]
+							this.dialog_ = MakeDialog(MyFormBase.LT("<0>を分解して\nキットに戻します", new object[]
 							{
 								MyFormBase.LT(car.name_)
 							}), "はい\tいいえ");
@@ -612,12 +612,12 @@ namespace form {
 								}
 							}
 							if (partsNum > 0) {
-								this.dialog_ = this.MakeDialog(MyFormBase.LT("パーツを倉庫に戻して、\n<1>で売却します\n<co=255,0,0>※データから削除されます</co>", new object[]
+								this.dialog_ = MakeDialog(MyFormBase.LT("パーツを倉庫に戻して、\n<1>で売却します\n<co=255,0,0>※データから削除されます</co>", new object[]
 								{
 									MyFormBase.LT(car.name_) + "\t" + MyFormBase.YEN((long)car.GetSalePrice())
 								}), "はい\tいいえ");
 							} else {
-								this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>を<1>で\n売却します\n<co=255,0,0>※データから削除されます</co>", new object[]
+								this.dialog_ = MakeDialog(MyFormBase.LT("<0>を<1>で\n売却します\n<co=255,0,0>※データから削除されます</co>", new object[]
 								{
 									MyFormBase.LT(car.name_) + "\t" + MyFormBase.YEN((long)car.GetSalePrice())
 								}), "はい\tいいえ");
