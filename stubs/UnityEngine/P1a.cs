@@ -139,10 +139,3 @@ namespace UnityEngine
     }
 }
 
-namespace UnityEngine
-{
-    public static partial class Debug
-    {
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-    }
-}

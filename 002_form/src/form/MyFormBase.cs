@@ -31,6 +31,11 @@ namespace form {
 		internal Canvas canvas_;
 		/** フォームマネージャ. */
 		internal FormManager formMan_;
+		/// <summary>
+		/// Another manager that a form may hand its talk forms to; none is set, so the forms
+		/// push on their own manager.
+		/// </summary>
+		internal FormManager formManager_;
 		/** サーフェイス */
 		internal surface.GameView view_;
 
@@ -83,6 +88,13 @@ namespace form {
 		/** 復帰処理を行う */
 		public override bool Resume() {
 			return true;
+		}
+		/// <summary>
+		/// Sets the frame rate that Main reads from save slot 116 each frame: the normal 20 fps,
+		/// as the form manager starts with, or 10 fps.
+		/// </summary>
+		internal void SetFrameRate(bool normal) {
+			apdat_.save_.ints[116] = normal ? 20 : 10;
 		}
 		/** 終了処理を行う */
 		public override bool Finish() {

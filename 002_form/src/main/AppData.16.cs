@@ -13,7 +13,6 @@ using data;
 using game;
 using game.map;
 using game.multiplay;
-using util;
 using bririlin.unity.system;
 using system;
 using System.Linq;
@@ -29,7 +28,7 @@ namespace main
 		/// </summary>
 		public int[] GetBoostPosition(CarData car, int rot)
 		{
-			int[] result_ = this.GetBoostPosition_Result;
+			int[] result_ = GetBoostPosition_Result;
 			System.Array.Copy(Car.NITROBOOST[rot], 0, result_, 0, result_.Length);
 			int imgId = 0;
 			// Maps the rotation index to an offset slot. Values of 10 or more stand for a mirrored
