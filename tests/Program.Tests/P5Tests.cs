@@ -118,6 +118,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Config_tables_load_from_the_packaged_files()
+        {
+            Engine.Reset();
+            Starter.CreateGlobalScript();
+            DataTableManager tables = Globals.Instance.MDataTableManager;
+            Assert.Equal(new[] { 100, 200, 300, 400, 500 }, tables.GetConfig<GameSettingConfig>().GetConvoyCoinList());
+            Assert.Equal(60, tables.GetConfig<PayConfig>()._mTaskObjectDic["gp60"].game_num);
+            Assert.Equal(2, tables.GetConfig<HelpConfig>().GetSecondHelpObjList(1).Count);
+        }
+
+        [Fact]
         public void Order_stays_unpaid()
         {
             Assert.True(Login("f57721566x").HasEnterGS);
