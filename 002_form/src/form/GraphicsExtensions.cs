@@ -9,6 +9,14 @@ namespace form
 	public static class GraphicsExtensions
 	{
 		/// <summary>
+		/// Draws the thing's name at x, y, in the current colour and font.
+		/// </summary>
+		public static void DrawString(this Graphics g, IName name, float x, float y)
+		{
+			g.DrawString(name.GetName(), x, y);
+		}
+
+		/// <summary>
 		/// Draws the thing's name at x, y with the anchor, in the current colour and font.
 		/// </summary>
 		public static void DrawString(this Graphics g, IName name, float x, float y, int anchor)

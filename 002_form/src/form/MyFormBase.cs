@@ -551,6 +551,15 @@ namespace form {
 		public virtual int[] DrawCommand(Graphics g, string str, int x, int y, bool active, bool cursor) {
 			return DrawCommand(g, str, x, y, 0, active, 1, cursor);
 		}
+		/// <summary>
+		/// A command button without the cursor mark.
+		/// </summary>
+		public int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active) {
+			return DrawCommand(g, str, x, y, anchor, active, false);
+		}
+		public int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active, int margin) {
+			return DrawCommand(g, str, x, y, anchor, active, margin, false);
+		}
 		public virtual int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active, bool cursor) {
 			return DrawCommand(g, str, x, y, anchor, active, 1, cursor);
 		}
