@@ -19,6 +19,7 @@ using UnityEngine;
 
 using java.io;
 using java.lang;
+using java.net;
 
 
 using bririlin.unity.surface;

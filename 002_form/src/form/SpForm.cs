@@ -3,6 +3,7 @@ namespace form
 	using java;
 	using java.io;
 	using java.lang;
+	using java.net;
 	using java.util;
 	using bririlin;
 	using bririlin.common;

@@ -6,6 +6,7 @@ using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using Aliyun.OSS;
+using Aliyun.OSS.Util;
 using main;
 using game;
 

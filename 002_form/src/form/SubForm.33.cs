@@ -5,6 +5,7 @@ using game;
 using game.ui;
 using game.paint;
 using java.lang;
+using java.net;
 using bririlin.unity;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;
