@@ -10,7 +10,6 @@ using bririlin.unity.ui;
 using bririlin.unity.surface;
 using UnityEngine;
 using Store = game.Store;
-using Text = bririlin.unity.ui.Text;
 using Graphics = bririlin.unity.ui.Graphics;
 using Util = main.Util;
 using Vector = System.Collections.ArrayList;
