@@ -829,7 +829,7 @@ namespace form
 				return;
 			}
 
-            if (Assets.MonkeyScript.MonkeyNotice.MailManager.MailsDataGet == -1)
+            if (MailManager.MailsDataGet == -1)
             {
                 system.form.ConnectForm.DrawConnect(g);
                 return;

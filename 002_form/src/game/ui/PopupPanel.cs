@@ -207,8 +207,8 @@ public class PopupPanel {
 		// A running speed-up draws frame 17 in place of the frame chosen by popup type; every
 		// other tile uses its enum value as the frame, so reordering PopupType changes the
 		// artwork.
-		app.resGame_.DrawSeb(g, x, y, (int)SebId.TILE_PIECE, isSpeedUp ? 17 : (int)popup.Type, 0);
-		app.resGame_.DrawSeb(g, x, y, (int)SebId.TILE_PIECE, isSpeedUp ? 17 : (int)popup.Type, 1);
+		app.resGame_.DrawSeb(g, x, y, (int)AppData.RESGAME_POPUP_ICON, isSpeedUp ? 17 : (int)popup.Type, 0);
+		app.resGame_.DrawSeb(g, x, y, (int)AppData.RESGAME_POPUP_ICON, isSpeedUp ? 17 : (int)popup.Type, 1);
 
 		if (!isEnable) {
 	        g.PopBlendMode();
@@ -243,7 +243,7 @@ public class PopupPanel {
 				if (select) {
 					anchorX ++;
 				}
-				app.resGame_.DrawSebAnchor(g, anchorX, anchorY, (int)SebId.ICON_WORK_STR, frame, 2);
+				app.resGame_.DrawSebAnchor(g, anchorX, anchorY, (int)AppData.RESGAME_WORKSTR, frame, 2);
 			}
 		}
 		if (popup.Type == PopupType.Car) {
@@ -342,7 +342,7 @@ public class PopupPanel {
 		if (select) {
 	        g.PushBlendMode(1, 255, 255, 255, 255);
 	        g.PushRenderMode(1, 128, 128);
-			app.resGame_.DrawSeb(g, (float)x, (float)y, (int)SebId.TILE_PIECE, (int)popup.Type);
+			app.resGame_.DrawSeb(g, (float)x, (float)y, (int)AppData.RESGAME_POPUP_ICON, (int)popup.Type);
 	        g.PopRenderMode();
 	        g.PopBlendMode();
 			g.PopMatrix();
