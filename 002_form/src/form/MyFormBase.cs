@@ -385,6 +385,16 @@ namespace form {
 		public static string LT(string text, long arg) {
 			return Replace(Language.TranslateText(text, true), JString.ValueOf(arg));
 		}
+		/// <summary>
+		/// The text translated, with &lt;0&gt;, &lt;1&gt;, ... filled by args in order.
+		/// </summary>
+		public static string LT(string text, object[] args) {
+			string[] values = new string[args.Length];
+			for (int i = 0; i < args.Length; i++) {
+				values[i] = args[i] == null ? string.Empty : args[i].ToString();
+			}
+			return LT(text, string.Join("\t", values));
+		}
 		public TextFormat LF(string format) {
 			return TextFormat.Create(format);
 		}
@@ -540,6 +550,15 @@ namespace form {
 
 		public virtual int[] DrawCommand(Graphics g, string str, int x, int y, bool active, bool cursor) {
 			return DrawCommand(g, str, x, y, 0, active, 1, cursor);
+		}
+		/// <summary>
+		/// A command button without the cursor mark.
+		/// </summary>
+		public int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active) {
+			return DrawCommand(g, str, x, y, anchor, active, false);
+		}
+		public int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active, int margin) {
+			return DrawCommand(g, str, x, y, anchor, active, margin, false);
 		}
 		public virtual int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active, bool cursor) {
 			return DrawCommand(g, str, x, y, anchor, active, 1, cursor);
