@@ -126,3 +126,26 @@ namespace TapjoyUnity
 		}
 	}
 }
+
+namespace TapjoyUnity.Internal
+{
+	/// <summary>
+	/// The SDK's component on the "TapjoyUnity" object, holding the settings made in the editor.
+	/// </summary>
+	public partial class TapjoyComponent : UnityEngine.MonoBehaviour
+	{
+		public partial class PlatformSettings
+		{
+			public string SdkKey = string.Empty;
+			public string PushKey = string.Empty;
+		}
+
+		public partial class Settings
+		{
+			public PlatformSettings AndroidSettings = new PlatformSettings();
+			public PlatformSettings IosSettings = new PlatformSettings();
+		}
+
+		public Settings settings = new Settings();
+	}
+}

@@ -6,6 +6,7 @@ using bririlin.unity.io;
 using bririlin.unity.system;
 using game;
 using form;
+using game.paint;
 using java.lang;
 using bririlin.unity.graph;
 using System.Collections.Generic;

@@ -29,6 +29,21 @@ namespace bririlin.unity.util
             return Get().Length;
         }
 
+        public bool StartsWith(string value)
+        {
+            return Get().StartsWith(value, System.StringComparison.Ordinal);
+        }
+
+        public int IndexOf(char value)
+        {
+            return Get().IndexOf(value);
+        }
+
+        public static implicit operator SecureString(string s)
+        {
+            return ValueOf(s);
+        }
+
         public static implicit operator string(SecureString s)
         {
             return ToString(s);
@@ -62,6 +77,10 @@ namespace bririlin.unity.util
             if (obj is SecureString)
             {
                 return Get() == ((SecureString)obj).Get();
+            }
+            if (obj is string)
+            {
+                return Get() == (string)obj;
             }
             return object.ReferenceEquals(this, obj);
         }

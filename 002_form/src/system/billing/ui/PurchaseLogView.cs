@@ -1,7 +1,6 @@
 namespace system.billing.ui
 {
 
-	using BillingManager = system.billing.ui.BillingManager;
 	using BririlinBase = bririlin.unity.system.BririlinBase;
 	using IApplication = bririlin.unity.ui.IApplication;
 	using ClockTime = bririlin.unity.util.ClockTime;

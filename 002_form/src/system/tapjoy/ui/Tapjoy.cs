@@ -19,7 +19,9 @@ namespace system.tapjoy.ui
             None,
             Start,
             Failed,
-            Disp
+            Disp,
+            Closed = None,
+            Success = None
         }
 
         /// <summary>
