@@ -50,6 +50,11 @@ namespace TapjoyUnity
 		public static void ShowDefaultEarnedCurrencyAlert()
 		{
 		}
+
+		/// <summary>Analytics event; nothing records it here.</summary>
+		public static void TrackEvent(string category, string name, string parameter1, string parameter2, long value)
+		{
+		}
 	}
 
 	public partial class TJActionRequest

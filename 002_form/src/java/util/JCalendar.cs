@@ -170,5 +170,20 @@ namespace java.util
 			DateTime utc = TimeZoneInfo.ConvertTimeToUtc(local, zone_.info_);
 			time_ = (long)(utc - JDate.EPOCH).TotalMilliseconds;
 		}
+
+		/// <summary>
+		/// Sets year, month, date, hour of day, minute and second, leniently like Set(field, value).
+		/// </summary>
+		public void Set(int year, int month, int date, int hourOfDay, int minute, int second)
+		{
+			Set(YEAR, year);
+			Set(MONTH, 0);
+			Set(DATE, 1);
+			Set(HOUR_OF_DAY, hourOfDay);
+			Set(MINUTE, minute);
+			Set(SECOND, second);
+			Set(MONTH, month);
+			Set(DATE, date);
+		}
 	}
 }
