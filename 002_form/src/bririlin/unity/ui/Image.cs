@@ -98,6 +98,9 @@ namespace bririlin.unity.ui {
 		private int width_;
 		private int height_;
 
+		/** A value the game keeps with the image (the touch value of a banner). */
+		public int Event_Value;
+
 		internal int standardWidth_;
 		internal int standardHeight_;
 		internal int checkCount_;
@@ -192,6 +195,10 @@ namespace bririlin.unity.ui {
 			image.filter_ = filterMode;
 			image.alphaType_ = IsAlphaFormat(format) ? 1 : 0;
 			return image;
+		}
+
+		public static Image Load(byte[] src) {
+			return Load(src, Format.Default);
 		}
 
 		public static Image Load(byte[] src, Format format, Filter filterMode = Filter.Default) {
