@@ -620,7 +620,7 @@ namespace data
 						List< SkillData > candList = new List< SkillData >();
 						foreach ( SkillData sd in apdat_.skillData_)
 						{
-							if ( sd == null || sd.type_ != SkillData.TYPE_SPECIAL )
+							if ( sd == null || sd.type_ != SkillData.TYPE_SKILL )
 								continue;
 
 							// A character with both role flags only gets skills that both roles
@@ -1044,13 +1044,13 @@ namespace data
 				for (int i = 0; i < skillLevels_.Length; ++i )
 				{
 					if ( skillLevels_[ i ] != -1 &&
-						apdat_.skillData_[ i ].type_ == SkillData.TYPE_SPECIAL )
+						apdat_.skillData_[ i ].type_ == SkillData.TYPE_SKILL )
 						equipNum += 1;
 				}
 				for ( int i = 0; i < firstSkills_.Length; ++i )
 				{
 					int sid = firstSkills_[ i ];
-					if ( apdat_.skillData_[ sid ].type_ == SkillData.TYPE_SPECIAL && equipNum >= 2 )
+					if ( apdat_.skillData_[ sid ].type_ == SkillData.TYPE_SKILL && equipNum >= 2 )
 						continue;
 					if ( skillLevels_[ sid ] == -1 )
 						skillLevels_[ sid ] = 0;
@@ -1653,7 +1653,7 @@ namespace data
 				{
 					if ( skillLevels_[ i ] == -1 )
 						continue;
-					if ( apdat_.skillData_[ i ].type_ != SkillData.TYPE_SPECIAL )
+					if ( apdat_.skillData_[ i ].type_ != SkillData.TYPE_SKILL )
 						continue;
 					GetSkillSlots_skillSlotBuffer_[ set ] = i;
 					set++;
@@ -1727,13 +1727,13 @@ namespace data
 		
 		public int GetSkillValue( CarData car , bool includeTeamSkill = true )
 		{
-			if ( car.bodyStyle_ == CarData.BODYSTYLE_GTCAR )
+			if ( car.bodyStyle_ == BodyStyleData.ID_GT )
 				return GetSkillValue( SkillData.Script.GTCar , includeTeamSkill );
-			if ( car.bodyStyle_ == CarData.BODYSTYLE_SPORTSCAR )
+			if ( car.bodyStyle_ == BodyStyleData.ID_SPORTS )
 				return GetSkillValue( SkillData.Script.SportsCar , includeTeamSkill );
-			if ( car.bodyStyle_ == CarData.BODYSTYLE_RACINGCAR )
+			if ( car.bodyStyle_ == BodyStyleData.ID_RACING )
 				return GetSkillValue( SkillData.Script.RacingCar , includeTeamSkill );
-			if ( car.bodyStyle_ == CarData.BODYSTYLE_RALLYCAR )
+			if ( car.bodyStyle_ == BodyStyleData.ID_RALLY )
 				return GetSkillValue( SkillData.Script.RallyCar , includeTeamSkill );
 			return 0;
 		}

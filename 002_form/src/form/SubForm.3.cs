@@ -492,7 +492,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             for(int i = 0; i < apdat_.carData_.Length; i++) {
                 data.CarData cardata = apdat_.carData_[i];
                 if(cardata == null)continue;
-                if(cardata.Check(data.CarData.FLAG_NOTS_FIND) && !cardata.acquired_ && !cardata.CheckSpecialLotteryTerm())continue;
+                if(cardata.Check(data.CarData.FLAG_HIDE) && !cardata.acquired_ && !cardata.CheckSpecialLotteryTerm())continue;
                 if(cardata.acquired_)sharehave++;
                 sharedata++;
             }

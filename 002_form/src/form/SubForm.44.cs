@@ -146,7 +146,7 @@ namespace form
 			// restarts the whole sequence from page 0.
 			if (character.auraLevel_ != -1 && (this.page_ < 3 || (this.page_ == 3 && this.frame_ < 10)) && base.canvas_.CheckKeyPulse(33554432))
 			{
-				AppData.apdat_.PlaySe(TYPE_RESEARCH_GROUP);
+				apdat_.PlaySe(TYPE_RESEARCH_GROUP);
                 AppData.Vibrator((long)50);
 				this.page_ = 0;
 				this.frame_ = 13;
@@ -160,7 +160,7 @@ namespace form
 				int num9 = 4;
 				// Each retry adds 5 to slot 4, which is the base that slot 2 copies every frame.
 				array4[num9] += 5;
-				data.EntryData entryData = AppData.apdat_.entryData_[AppData.apdat_.save_.ints[24]];
+				data.EntryData entryData = apdat_.entryData_[apdat_.save_.ints[24]];
 				data.Character driver_ = this.human_.driver_;
 				game.Car car_ = this.human_.car_;
 				int[] array5 = new int[]
@@ -230,7 +230,7 @@ namespace form
 				this.human_.baseMaxRapid_ = this.human_.GetMaxRapid(false);
 				// The preliminary time is worked out again from the new drive bonuses, so the
 				// result page matches the retried setup.
-				this.result_ = AppData.apdat_.circuitData_[(int)this.arg1_].GetPreliminary(entryData, 0, car_, true, this.human_);
+				this.result_ = apdat_.circuitData_[(int)this.arg1_].GetPreliminary(entryData, 0, car_, true, this.human_);
 				this.result_ = this.RevisePreliminaryTime(entryData, this.result_);
 				for (int num12 = 0; num12 < this.list4_.Length; num12++)
 				{
@@ -272,7 +272,7 @@ namespace form
 						{
 							this.qlist3_[num13][0] = 0;
 							this.qlist3_[num13][1] = 3;
-							AppData.apdat_.PlaySe(TYPE_RACE_MACHINE);
+							apdat_.PlaySe(TYPE_RACE_MACHINE);
 						}
 					}
 					for (int num16 = 0; num16 < this.qlist2_[num13].Length; num16++)
@@ -353,8 +353,8 @@ namespace form
                 {
                     // Each saved best value is only raised, never lowered, when the new setup
                     // beats it.
-                    if (AppData.apdat_.save_.ints[TYPE_LEVELUP + o] < list1_[o]) {
-                        AppData.apdat_.save_.ints[TYPE_LEVELUP + o] = list1_[o];
+                    if (apdat_.save_.ints[TYPE_LEVELUP + o] < list1_[o]) {
+                        apdat_.save_.ints[TYPE_LEVELUP + o] = list1_[o];
                     }
                 }
                 this.human_.ResetCornerSpeed();
@@ -370,7 +370,7 @@ namespace form
 		/// </summary>
 		private bool TYPE_GROUPINFO_Update()
 		{
-			game.Group group = AppData.apdat_.groups_[this.value1_];
+			game.Group group = apdat_.groups_[this.value1_];
 			if (this.dialog_ != null)
 			{
 				// The training and repair screens close this one once they finish with result 0.
@@ -419,11 +419,11 @@ namespace form
 					{
 						vector.AddElement(group.mechanic_.ElementAt(i));
 					}
-					if (group.mechanic_.Size() < AppData.apdat_.GetMechanicMax())
+					if (group.mechanic_.Size() < apdat_.GetMechanicMax())
 					{
 						vector.AddElement(new java.lang.JInteger(-2));
 					}
-					this.list1_ = AppData.apdat_.IntegerVectorToIntAry(vector);
+					this.list1_ = apdat_.IntegerVectorToIntAry(vector);
 					this.select_ = AppData.ClampMax(this.select_, 1 + this.list1_.Length - 1);
 				}
 				this.dialog_ = null;
@@ -461,7 +461,7 @@ namespace form
 			// type 50, and through group pages in any other type.
 			if (this.type_ == TYPE_GROUPINFO)
 			{
-				num2 = AppData.apdat_.groups_.Length;
+				num2 = apdat_.groups_.Length;
 				num3 = this.value1_;
 			}
 			else if (this.type_ == 50)
@@ -471,7 +471,7 @@ namespace form
 			}
 			else
 			{
-				num2 = AppData.apdat_.groups_.Length;
+				num2 = apdat_.groups_.Length;
 				num3 = this.page_;
 			}
 			if (base.canvas_.CheckKeyRepeat(65536))
@@ -487,7 +487,7 @@ namespace form
 				if (this.value1_ != num3)
 				{
 					this.value1_ = num3;
-					group = AppData.apdat_.groups_[this.value1_];
+					group = apdat_.groups_[this.value1_];
 					Vector vector2 = new Vector();
 					if (group.driver_ == -1)
 					{
@@ -501,11 +501,11 @@ namespace form
 					{
 						vector2.AddElement(group.mechanic_.ElementAt(j));
 					}
-					if (group.mechanic_.Size() < AppData.apdat_.GetMechanicMax())
+					if (group.mechanic_.Size() < apdat_.GetMechanicMax())
 					{
 						vector2.AddElement(new java.lang.JInteger(-2));
 					}
-					this.list1_ = AppData.apdat_.IntegerVectorToIntAry(vector2);
+					this.list1_ = apdat_.IntegerVectorToIntAry(vector2);
 					// Switching groups puts the cursor on that group's first member.
 					this.select_ = 1;
 				}
@@ -550,7 +550,7 @@ namespace form
 							{
 								return base.Push(MakeDialog(MyFormBase.LT("所属している人がいません")));
 							}
-							if (AppData.apdat_.GetRepairCars() == 0)
+							if (apdat_.GetRepairCars() == 0)
 							{
 								return base.Push(MakeDialog(MyFormBase.LT("修理可能な車がありません")));
 							}
@@ -564,7 +564,7 @@ namespace form
 						}
 					}
 				}
-				else if (AppData.apdat_.IsPushSoftLabel(3))
+				else if (apdat_.IsPushSoftLabel(3))
 				{
 					return base.Pop();
 				}
@@ -655,7 +655,7 @@ namespace form
 						}
 					}
 					SubForm subForm2 = new SubForm(TYPE_MEMBER);
-					subForm2.list1_ = AppData.apdat_.IntegerVectorToIntAry(vector3);
+					subForm2.list1_ = apdat_.IntegerVectorToIntAry(vector3);
 					for (int num8 = 0; num8 < subForm2.list1_.Length; num8++)
 					{
 						if (subForm2.list1_[num8] == num7)
@@ -665,7 +665,7 @@ namespace form
 					}
 					return base.Push(subForm2);
 				}
-				if (AppData.apdat_.IsPushSoftLabel(3))
+				if (apdat_.IsPushSoftLabel(3))
 				{
 					return base.Pop();
 				}
@@ -685,7 +685,7 @@ namespace form
 					if (this.chara_ == null)
 					{
 						int num = this.list1_[this.page_];
-						this.Layoff(AppData.apdat_.characters_[num]);
+						this.Layoff(apdat_.characters_[num]);
 						Vector vector = new Vector();
 						for (int i = 0; i < this.list1_.Length; i++)
 						{
@@ -694,7 +694,7 @@ namespace form
 								vector.AddElement(new java.lang.JInteger(this.list1_[i]));
 							}
 						}
-						this.list1_ = AppData.apdat_.IntegerVectorToIntAry(vector);
+						this.list1_ = apdat_.IntegerVectorToIntAry(vector);
 						// The page is kept in range after removal. Once the list is empty the
 						// screen closes, before the modulo below would divide by zero.
 						this.page_ = AppData.ClampMax(this.page_, this.list1_.Length - 1);
@@ -721,8 +721,8 @@ namespace form
 			}
 			if (base.canvas_.CheckKeyPulse(1048576))
 			{
-				data.Character character = AppData.apdat_.characters_[this.list1_[this.page_]];
-				game.Group group = AppData.apdat_.groups_[character.GetGroup()];
+				data.Character character = apdat_.characters_[this.list1_[this.page_]];
+				game.Group group = apdat_.groups_[character.GetGroup()];
 				// The last member of a busy group is not dismissed while arg1_ is 0. An event
 				// naming the current work is shown instead.
 				if (group.GetMemberNum() == 1 && group.CheckWorkOccupy() && this.arg1_ == 0)
@@ -752,7 +752,7 @@ namespace form
 					{
 						text = MyFormBase.LT("進化");
 					}
-					AppData.apdat_.ExecEvent(264, character.name_ + "\t" + text, null);
+					apdat_.ExecEvent(264, character.name_ + "\t" + text, null);
 				}
 				else
 				{
@@ -765,14 +765,14 @@ namespace form
 			}
 			else
 			{
-				if (AppData.apdat_.IsPushSoftLabel(3))
+				if (apdat_.IsPushSoftLabel(3))
 				{
 					return base.Pop();
 				}
 				if (base.canvas_.CheckKeyPulse(33554432))
 				{
 					SubForm subForm = new SubForm(TYPE_SKILL_INFO);
-					subForm.chara_ = AppData.apdat_.characters_[this.list1_[this.page_]];
+					subForm.chara_ = apdat_.characters_[this.list1_[this.page_]];
 					return base.Push(subForm);
 				}
 			}
@@ -789,7 +789,7 @@ namespace form
 			}
 			if (this.frame_ >= 17)
 			{
-				AppData.apdat_.resCom_.seb[4].Frame();
+				apdat_.resCom_.seb[4].Frame();
                 if (base.canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && base.canvas_.CheckKeyState(64)))
 				{
 					this.page_++;
@@ -833,9 +833,9 @@ namespace form
 					if (this.dialog_.result_ != -1)
 					{
 						this.group_ = this.dialog_.group_;
-						if (!AppData.apdat_.CheckAlreadyEvent(198))
+						if (!apdat_.CheckAlreadyEvent(198))
 						{
-							AppData.apdat_.ExecEvent(198, null, null);
+							apdat_.ExecEvent(198, null, null);
 						}
 						// Once a group is picked, the screen closes with result 0 so the caller
 						// can start development.
@@ -884,26 +884,26 @@ namespace form
 				if (switch1_)
 				{
 					switch1_ = false;
-					if (!AppData.apdat_.CheckAlreadyEvent(195) && !AppData.apdat_.CheckAlreadyEvent(209))
+					if (!apdat_.CheckAlreadyEvent(195) && !apdat_.CheckAlreadyEvent(209))
 					{
 						if (dataTable_[0].List.Count == 1)
 						{
-                            AppData.apdat_.ExecEvent(195, MyFormBase.LT(dataTable_[0].List[list1_[0]].GetName()), null);
+                            apdat_.ExecEvent(195, MyFormBase.LT(dataTable_[0].List[list1_[0]].GetName()), null);
 						}
 						else
 						{
-							AppData.apdat_.ExecEvent(209, null, null);
+							apdat_.ExecEvent(209, null, null);
 						}
 					}
                     else
                     {
-                        AppData.apdat_.ExecEvent(TYPE_SKILL_INFO, null, null);
+                        apdat_.ExecEvent(TYPE_SKILL_INFO, null, null);
                     }
 				}
 				else if (num != -1)
 				{
-					long developCarCost = AppData.apdat_.GetDevelopCarCost(this.dataTable_[0].List[this.list1_[0]], -1);
-					if (!AppData.apdat_.CheckMoney(developCarCost))
+					long developCarCost = apdat_.GetDevelopCarCost(this.dataTable_[0].List[this.list1_[0]], -1);
+					if (!apdat_.CheckMoney(developCarCost))
 					{
                         return Push(MyFormBase.LT("お金が足りません"), 0, developCarCost);
 					}
@@ -926,7 +926,7 @@ namespace form
 						this.swipeBox_.SetMarker(this.list1_[this.mode_]);
 					}
 				}
-				else if (AppData.apdat_.IsPushSoftLabel(3))
+				else if (apdat_.IsPushSoftLabel(3))
 				{
 					return base.Pop();
 				}
@@ -936,31 +936,31 @@ namespace form
 				if (switch1_)
 				{
 					switch1_ = false;
-					if (!AppData.apdat_.CheckAlreadyEvent(196))
+					if (!apdat_.CheckAlreadyEvent(196))
 					{
-						AppData.apdat_.ExecEvent(196, null, null);
+						apdat_.ExecEvent(196, null, null);
 					}
 					else if (dataTable_[0].List[list1_[0]].Get<data.CarData>().devcnt_ == 0)
 					{
-                        AppData.apdat_.ExecEvent(270, MyFormBase.LT(dataTable_[0].List[list1_[0]].GetName()), null);
+                        apdat_.ExecEvent(270, MyFormBase.LT(dataTable_[0].List[list1_[0]].GetName()), null);
 					}
 					else
 					{
-						AppData.apdat_.ExecEvent(TYPE_PARTS_INFO, null, null);
+						apdat_.ExecEvent(TYPE_PARTS_INFO, null, null);
 					}
 				}
 				else if (num != -1)
 				{
 					// The cost here includes the chosen drive, unlike the cost check in mode 0,
 					// which passes -1.
-					long developCarCost2 = AppData.apdat_.GetDevelopCarCost(this.dataTable_[0].List[this.list1_[0]], this.dataTable_[1].List[this.list1_[1]].Get<data.DriveData>().id_);
-					if (!AppData.apdat_.CheckMoney(developCarCost2))
+					long developCarCost2 = apdat_.GetDevelopCarCost(this.dataTable_[0].List[this.list1_[0]], this.dataTable_[1].List[this.list1_[1]].Get<data.DriveData>().id_);
+					if (!apdat_.CheckMoney(developCarCost2))
 					{
                         return Push(MyFormBase.LT("お金が足りません"), 0, developCarCost2);
 					}
 					flag = true;
 				}
-				else if (AppData.apdat_.IsPushSoftLabel(3))
+				else if (apdat_.IsPushSoftLabel(3))
 				{
 					if (this.arg1_ == 1)
 					{
@@ -977,20 +977,20 @@ namespace form
 			}
 			if (flag)
 			{
-				if (!AppData.apdat_.CheckAlreadyEvent(197))
+				if (!apdat_.CheckAlreadyEvent(197))
 				{
-					AppData.apdat_.ExecEvent(197, null, null);
+					apdat_.ExecEvent(197, null, null);
 				}
 				else
 				{
-                    AppData.apdat_.ExecEvent(TYPE_MODELCAR_INFO, MyFormBase.LT(dataTable_[0].List[list1_[0]].GetName()), null);
+                    apdat_.ExecEvent(TYPE_MODELCAR_INFO, MyFormBase.LT(dataTable_[0].List[list1_[0]].GetName()), null);
 				}
-				if (!AppData.apdat_.CheckAlreadyEvent(271))
+				if (!apdat_.CheckAlreadyEvent(271))
 				{
-					int mainTalkChara = AppData.apdat_.groups_[0].GetMainTalkChara();
+					int mainTalkChara = apdat_.groups_[0].GetMainTalkChara();
 					if (mainTalkChara != -1)
 					{
-                        AppData.apdat_.ExecEvent(271, MyFormBase.LT(AppData.apdat_.characters_[mainTalkChara].name_), null);
+                        apdat_.ExecEvent(271, MyFormBase.LT(apdat_.characters_[mainTalkChara].name_), null);
 					}
 				}
                 this.dialog_ = new SubForm(TYPE_DEVCAR_GROUP);
@@ -1000,7 +1000,7 @@ namespace form
                 this.dialog_.data_ = this.dataTable_[0].List[this.list1_[0]];
                 return base.Push(this.dialog_);
 			}
-			if (AppData.apdat_.IsPushSoftLabel(26))
+			if (apdat_.IsPushSoftLabel(26))
 			{
 				this.value1_ = (this.value1_ + 1) % 2;
 			}
@@ -1013,9 +1013,9 @@ namespace form
 		/// </summary>
 		private bool TYPE_TALK_Update()
 		{
-			data.Character character = AppData.apdat_.characters_[this.humanCharaIndex_];
+			data.Character character = apdat_.characters_[this.humanCharaIndex_];
 			this.textLay_.Frame();
-			AppData.apdat_.resCom_.seb[4].Frame();
+			apdat_.resCom_.seb[4].Frame();
             if (base.canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && base.canvas_.CheckKeyState(64)))
 			{
 				if (this.textLay_.IsEnd())
@@ -1035,7 +1035,7 @@ namespace form
                         
                         if (this.talkArg_ != null)
                         {
-                            text = AppData.apdat_.Replace(text, this.talkArg_);
+                            text = apdat_.Replace(text, this.talkArg_);
                         }
                         string[] array = StringUtil.Split(text, "\t");
                         int num = JInteger.ParseInt(array[0]);
@@ -1044,14 +1044,14 @@ namespace form
                         // the character at index 0 is used.
                         if (num == -1)
                         {
-                            num = AppData.apdat_.save_.ints[8];
+                            num = apdat_.save_.ints[8];
                         }
                         if (num == -1)
                         {
                             num = 0;
                             num2 = 0;
                         }
-                        character = AppData.apdat_.characters_[num];
+                        character = apdat_.characters_[num];
                         this.humanCharaIndex_ = num;
                         this.nextIndex_ = JInteger.ParseInt(array[1]);
                         this.textAry_ = new string[array.Length - 2];
@@ -1158,7 +1158,7 @@ namespace form
 				if (base.canvas_.CheckKeyPulse(1048576))
 				{
 					int num3 = this.qlist1_[this.selects_[0]][this.selects_[1]];
-					if (num3 != -1 && AppData.apdat_.carData_[num3].acquired_)
+					if (num3 != -1 && apdat_.carData_[num3].acquired_)
 					{
 						System.Collections.Generic.List<int> list = new System.Collections.Generic.List<int>();
 						int num4 = -1;
@@ -1170,7 +1170,7 @@ namespace form
 							{
 								if (this.qlist1_[k][l] != -1)
 								{
-									data.CarData carData = AppData.apdat_.carData_[this.qlist1_[k][l]];
+									data.CarData carData = apdat_.carData_[this.qlist1_[k][l]];
 									if (carData.acquired_)
 									{
 										list.Add(carData.id_);
@@ -1197,7 +1197,7 @@ namespace form
 			{
 				this.ScrollControl(this.ary2_.Size(), 7);
 			}
-			if (AppData.apdat_.IsPushSoftLabel(3))
+			if (apdat_.IsPushSoftLabel(3))
 			{
 				return base.Pop();
 			}
@@ -1210,7 +1210,7 @@ namespace form
 			{
 				int num = array[0];
 				int num2 = array[1];
-				return AppData.apdat_.RemoveAllMenuForms();
+				return apdat_.RemoveAllMenuForms();
 			}
 			return true;
 		}
@@ -1221,7 +1221,7 @@ namespace form
 			{
 				int num = array[0];
 				int num2 = array[1];
-				return AppData.apdat_.RemoveAllMenuForms();
+				return apdat_.RemoveAllMenuForms();
 			}
 			return true;
 		}
@@ -1235,13 +1235,13 @@ namespace form
 			{
 				if (this.dialog_.result_ == 0)
 				{
-					int group = AppData.apdat_.characters_[this.value1_].GetGroup();
+					int group = apdat_.characters_[this.value1_].GetGroup();
 					if (group != -1)
 					{
-						AppData.apdat_.groups_[group].Layoff(AppData.apdat_.characters_[this.value1_]);
-						AppData.apdat_.save_.ints[8] = this.value1_;
-						AppData.apdat_.ExecEvent(TYPE_LICENSE, null, null);
-						AppData.apdat_.ResetRoomObjects(group);
+						apdat_.groups_[group].Layoff(apdat_.characters_[this.value1_]);
+						apdat_.save_.ints[8] = this.value1_;
+						apdat_.ExecEvent(TYPE_LICENSE, null, null);
+						apdat_.ResetRoomObjects(group);
 					}
 					this.result_ = 0;
 				}
@@ -1252,7 +1252,7 @@ namespace form
 			{
 				int num = array[0];
 				int num2 = array[1];
-				return AppData.apdat_.RemoveAllMenuForms();
+				return apdat_.RemoveAllMenuForms();
 			}
 			return true;
 		}
@@ -1318,17 +1318,17 @@ namespace form
 					else if (num == 34)
 					{
 						Canvas.OpenBrowser("https://social.example/studio");
-						AppData.apdat_.SaveGame(false, true);
+						apdat_.SaveGame(false, true);
 					}
 					else if (num == 9)
 					{
-						return this.formMan_.ChangeCurrentForm(AppData.apdat_.frmTitle_, false);
+						return this.formMan_.ChangeCurrentForm(apdat_.frmTitle_, false);
 					}
 				}
 				// Every choice that does not return above also closes the whole menu stack.
-				return AppData.apdat_.RemoveAllMenuForms();
+				return apdat_.RemoveAllMenuForms();
 			}
-			if (AppData.apdat_.IsPushSoftLabel(11))
+			if (apdat_.IsPushSoftLabel(11))
 			{
 				Canvas.OpenBrowser(Config.URL_SITE);
 				return true;
