@@ -107,7 +107,7 @@ namespace bririlin.unity.graph {
     /// the result is clamped to the range [v0, v1] so the bulge never overshoots. Frames outside
     /// 0..length return the endpoints.
     /// </summary>
-    public static int Easing(int v0, int v1, int length, int frame, int edging)
+    public static int Easing(int v0, int v1, int length, int frame, int edging = 0)
     {
       if (frame < 0) {
         return v0;
@@ -150,7 +150,7 @@ namespace bririlin.unity.graph {
     /// Same as the int version, but the arithmetic goes through float, so values above 2^24 lose
     /// precision.
     /// </summary>
-    public static long Easing(long v0, long v1, long length, long frame, int edging)
+    public static long Easing(long v0, long v1, long length, long frame, int edging = 0)
     {
       if (frame < 0) {
         return v0;
@@ -188,7 +188,7 @@ namespace bririlin.unity.graph {
     /// Float version of the same easing, with no truncation of the result.
     /// </summary>
     public static float Easing(
-      float v0, float v1, float length, float frame, float edging) {
+      float v0, float v1, float length, float frame, float edging = 0) {
       if (frame < 0) {
         return v0;
       } else if (frame >= length) {

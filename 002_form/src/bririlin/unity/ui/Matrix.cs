@@ -252,6 +252,10 @@ public class Matrix {
 		return ScaleTemporaryMatrix_.SetScale(x, y, px, py);
 	}
 
+	public static Matrix ScaleTemporary(float scale) {
+		return ScaleTemporary(scale, scale);
+	}
+
 	public Matrix PostTranslate(float x, float y) {
 		if (float.IsNaN(x) || float.IsNaN(y)) {
 			throw new ArgumentException();
