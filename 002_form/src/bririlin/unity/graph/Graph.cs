@@ -188,7 +188,7 @@ namespace bririlin.unity.graph {
     /// Float version of the same easing, with no truncation of the result.
     /// </summary>
     public static float Easing(
-      float v0, float v1, float length, float frame, float edging) {
+      float v0, float v1, float length, float frame, float edging = 0) {
       if (frame < 0) {
         return v0;
       } else if (frame >= length) {
