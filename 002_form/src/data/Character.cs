@@ -620,14 +620,14 @@ namespace data
 						List< SkillData > candList = new List< SkillData >();
 						foreach ( SkillData sd in apdat_.skillData_)
 						{
-							if ( sd == null || sd.type_ != SkillData.TYPE_SPECIAL )
+							if ( sd == null || sd.type_ != SkillData.TYPE_SKILL )
 								continue;
 
 							// A character with both role flags only gets skills that both roles
 							// can learn.
-							if ( Check( FLAG_DRIVER ) && !BitUtil.Check( sd.learners_ , SkillData.LEARNER_DRIVER))
+							if ( Check( FLAG_DRIVER ) && !BitUtil.Check( sd.learners_ , SkillData.LEARN_DRIVER))
 								continue;
-							if ( Check( FLAG_MECHANIC ) && !BitUtil.Check( sd.learners_ , SkillData.LEARNER_MECHANIC))
+							if ( Check( FLAG_MECHANIC ) && !BitUtil.Check( sd.learners_ , SkillData.LEARN_MECHANIC))
 								continue;
 							
 							candList.Add( sd );	
@@ -1044,13 +1044,13 @@ namespace data
 				for (int i = 0; i < skillLevels_.Length; ++i )
 				{
 					if ( skillLevels_[ i ] != -1 &&
-						apdat_.skillData_[ i ].type_ == SkillData.TYPE_SPECIAL )
+						apdat_.skillData_[ i ].type_ == SkillData.TYPE_SKILL )
 						equipNum += 1;
 				}
 				for ( int i = 0; i < firstSkills_.Length; ++i )
 				{
 					int sid = firstSkills_[ i ];
-					if ( apdat_.skillData_[ sid ].type_ == SkillData.TYPE_SPECIAL && equipNum >= 2 )
+					if ( apdat_.skillData_[ sid ].type_ == SkillData.TYPE_SKILL && equipNum >= 2 )
 						continue;
 					if ( skillLevels_[ sid ] == -1 )
 						skillLevels_[ sid ] = 0;
@@ -1172,13 +1172,13 @@ namespace data
 			if( firstCost_ < 0 )
 				return firstCost_;
 			int cost = firstCost_;
-			return cost.GetRoundValue();
+			return main.Util.GetRoundValue(cost);
 		}
 
 		public int GetReContractCost()
 		{
 			int cost = GetContractCost();
-			return ( cost / 2 ).GetRoundValue();
+			return main.Util.GetRoundValue( cost / 2 );
 		}
 		
 		public void AddRaceRecord( int entry , int circuit , int rank )
@@ -1653,7 +1653,7 @@ namespace data
 				{
 					if ( skillLevels_[ i ] == -1 )
 						continue;
-					if ( apdat_.skillData_[ i ].type_ != SkillData.TYPE_SPECIAL )
+					if ( apdat_.skillData_[ i ].type_ != SkillData.TYPE_SKILL )
 						continue;
 					GetSkillSlots_skillSlotBuffer_[ set ] = i;
 					set++;
@@ -1673,8 +1673,8 @@ namespace data
 			//デバッグ用
 			if ( skill != null && skill.debug_ && GetTeamId() == 0 )
 			{
-				if ( BitUtil.Check( skill.learners_ , SkillData.LEARNER_DRIVER ) && Check( FLAG_DRIVER ) ||
-					BitUtil.Check( skill.learners_ , SkillData.LEARNER_MECHANIC ) && Check( FLAG_MECHANIC ))
+				if ( BitUtil.Check( skill.learners_ , SkillData.LEARN_DRIVER ) && Check( FLAG_DRIVER ) ||
+					BitUtil.Check( skill.learners_ , SkillData.LEARN_MECHANIC ) && Check( FLAG_MECHANIC ))
 				{
 					if ( skill.Check( 8 ))
 					{
@@ -1703,8 +1703,8 @@ namespace data
 				SkillData skill = apdat_.skillData_[ i ];
 				if ( skill != null && skill.debug_ && GetTeamId() == 0 )
 				{
-					if ( BitUtil.Check( skill.learners_ , SkillData.LEARNER_DRIVER ) && Check( FLAG_DRIVER ) ||
-						BitUtil.Check( skill.learners_ , SkillData.LEARNER_MECHANIC ) && Check( FLAG_MECHANIC ))
+					if ( BitUtil.Check( skill.learners_ , SkillData.LEARN_DRIVER ) && Check( FLAG_DRIVER ) ||
+						BitUtil.Check( skill.learners_ , SkillData.LEARN_MECHANIC ) && Check( FLAG_MECHANIC ))
 					{
 						level = 9;
 					}
@@ -1727,13 +1727,13 @@ namespace data
 		
 		public int GetSkillValue( CarData car , bool includeTeamSkill = true )
 		{
-			if ( car.bodyStyle_ == CarData.BODYSTYLE_GTCAR )
+			if ( car.bodyStyle_ == BodyStyleData.ID_GT )
 				return GetSkillValue( SkillData.Script.GTCar , includeTeamSkill );
-			if ( car.bodyStyle_ == CarData.BODYSTYLE_SPORTSCAR )
+			if ( car.bodyStyle_ == BodyStyleData.ID_SPORTS )
 				return GetSkillValue( SkillData.Script.SportsCar , includeTeamSkill );
-			if ( car.bodyStyle_ == CarData.BODYSTYLE_RACINGCAR )
+			if ( car.bodyStyle_ == BodyStyleData.ID_RACING )
 				return GetSkillValue( SkillData.Script.RacingCar , includeTeamSkill );
-			if ( car.bodyStyle_ == CarData.BODYSTYLE_RALLYCAR )
+			if ( car.bodyStyle_ == BodyStyleData.ID_RALLY )
 				return GetSkillValue( SkillData.Script.RallyCar , includeTeamSkill );
 			return 0;
 		}
@@ -2025,7 +2025,7 @@ namespace data
 				// Example: cost 100 at level 11 gives 100 + 10 + 200 = 310 before rounding.
 				ret = training.cost_ + ( lvideal * training.cost_ / 100 ) + ( lvideal * lvideal * 2 );
 			}
-			return ( ( int)ret ).GetRoundValue();
+			return main.Util.GetRoundValue( ( int)ret );
 		}
 	}
 }

@@ -1,9 +1,9 @@
 using System;
 using java.io;
+using java.lang;
 using game;
 using java.util;
 using bririlin.common.cfg;
-using bririlin.common.util;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using game.map;

@@ -12,12 +12,12 @@ namespace game.map {
 	/// route searches read: neighborRouteCost_[search][direction], -1 where there is no way.
 	/// </summary>
 	public class MapChipF : MapChip {
-		private Building building_;
+		public Building building_;
 
 		/// <summary>
 		/// [RouteMap.NROUTE_DFS or NROUTE_DIJKSTRA][AppData.DIRECT1 index].
 		/// </summary>
-		public int[][] neighborRouteCost_ = new int[][] { new int[] { -1, -1, -1, -1 }, new int[] { -1, -1, -1, -1 } };
+		public short[][] neighborRouteCost_ = new short[][] { new short[] { -1, -1, -1, -1 }, new short[] { -1, -1, -1, -1 } };
 
 		private MapChipF[] neighborChips_ = new MapChipF[4];
 
@@ -53,7 +53,7 @@ namespace game.map {
 			return GetModel();
 		}
 
-		public bool IsConstructing() {
+		public override bool IsConstructing() {
 			return building_ != null && building_.isConstruct_;
 		}
 
@@ -162,8 +162,8 @@ namespace game.map {
 				MapChipF n = neighborChips_[d];
 				bool open = n != null && way[1 + dy][1 + dx] && n.GetWayMap()[1 - dy][1 - dx]
 					&& !IsConstructing() && !n.IsConstructing();
-				neighborRouteCost_[0][d] = open ? Map.ONE_STEP_COST : -1;
-				neighborRouteCost_[1][d] = open ? ((road && n.IsRoad()) ? Map.ONE_STEP_COST : Map.ONE_STEP_COST * 3) : -1;
+				neighborRouteCost_[0][d] = (short)(open ? Map.ONE_STEP_COST : -1);
+				neighborRouteCost_[1][d] = (short)(open ? ((road && n.IsRoad()) ? Map.ONE_STEP_COST : Map.ONE_STEP_COST * 3) : -1);
 			}
 		}
 
@@ -176,6 +176,26 @@ namespace game.map {
 			for (int d = 0; d < neighborChips_.Length; d++) {
 				if (neighborChips_[d] != null) {
 					neighborChips_[d].UpdateNeighborRouteCost();
+				}
+			}
+		}
+
+		/// <summary>
+		/// The cell changed what it gives its surroundings: the buildings within two cells
+		/// work out their environment again.
+		/// </summary>
+		public void UpdateAroundInfluence() {
+			for (int y = yi_ - 2; y <= yi_ + 2; y++) {
+				for (int x = xi_ - 2; x <= xi_ + 2; x++) {
+					if (y < 0 || map_.mapchips_.Length <= y || x < 0 || map_.mapchips_[y].Length <= x
+						|| map_.mapchips_[y][x] == null || map_.mapchips_[y][x].Length == 0) {
+						continue;
+					}
+					MapChipF chip = map_.mapchips_[y][x][0] as MapChipF;
+					Building building = (chip == null) ? null : chip.GetBuilding();
+					if (building != null && building != building_) {
+						building.UpdateAroundInfluence(true);
+					}
 				}
 			}
 		}
