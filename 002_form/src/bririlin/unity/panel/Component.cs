@@ -18,9 +18,6 @@ namespace bririlin.unity.panel
 			y_ = y;
 		}
 
-		public int GetX() { return x_; }
-		public int GetY() { return y_; }
-
 		public int GetWidth()
 		{
 			return width_;
