@@ -243,8 +243,13 @@ namespace UnityEngine
             foreach (var mb in Behaviours()) Call(mb, "Update");
             foreach (var co in coroutines.ToArray()) { if (co.done || co.owner.destroyed) { coroutines.Remove(co); continue; } Advance(co); if (co.done) coroutines.Remove(co); }
             foreach (var mb in Behaviours()) Call(mb, "LateUpdate");
-            FrameText.Clear();
-            foreach (var mb in Behaviours()) Call(mb, "OnGUI");
+            // OnGUI runs once for the frame's mouse event, if any, and once to repaint.
+            foreach (var type in Event.FrameEvents())
+            {
+                Event.current.type = type;
+                if (type == EventType.Repaint) FrameText.Clear();
+                foreach (var mb in Behaviours()) Call(mb, "OnGUI");
+            }
             foreach (var d in pendingDestroy.ToArray()) if (Time.time >= d.at) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
             Input.EndFrame();
         }

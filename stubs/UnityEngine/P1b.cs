@@ -70,6 +70,15 @@ namespace UnityEngine
     {
         public EventType type = EventType.Repaint;
         public static Event current { get; set; } = new Event();
+
+        /// <summary>The GUI events of this frame: the mouse's (down, drag or up), then Repaint.</summary>
+        internal static EventType[] FrameEvents()
+        {
+            if (Input.GetMouseButtonDown(0)) return new[] { EventType.MouseDown, EventType.Repaint };
+            if (Input.GetMouseButtonUp(0)) return new[] { EventType.MouseUp, EventType.Repaint };
+            if (Input.GetMouseButton(0)) return new[] { EventType.MouseDrag, EventType.Repaint };
+            return new[] { EventType.Repaint };
+        }
     }
 
     public partial struct Quaternion

@@ -31,6 +31,11 @@ namespace UnityEngine
         static float? fixedDeltaTime_;
     }
 
+    public static partial class Debug
+    {
+        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
+    }
+
     public static partial class Random
     {
         public static int seed { get; set; }

@@ -140,7 +140,7 @@ namespace Program.Tests
         {
             public Pad Pad;
             public ButtonForm(Pad pad) : base(4) { Pad = pad; }
-            public override void Draw(Graphics g) { Pad.AddTouchComponent(3, 100, 100, 50, 50, 0, null); }
+            public override void Draw(Graphics g) { Pad.AddTouchComponent(3, 0, 0, Screen.width, Screen.height, 0, null); }
         }
 
         [Fact]
@@ -150,17 +150,16 @@ namespace Program.Tests
             var pad = new Pad();
             m.Push(new ButtonForm(pad));
             Canvas.GetInstance().SetSurfaceManager(new Surfaces(pad));
+            for (int i = 0; i < 12; i++) Engine.Step(0.05f);
+            Input.MouseDown(Screen.width / 2, Screen.height / 2);
             Engine.Step(0.05f);
-            float y = 120 - pad.GetTouchOffset();
-            Canvas.GetInstance().OnTouchEvent(new MotionEvent(MotionEvent.ACTION_DOWN, new[] { 0 }, new[] { 120f, y }, new float[3], false));
+            Input.MouseUp();
             Engine.Step(0.05f);
-            Canvas.GetInstance().OnTouchEvent(new MotionEvent(MotionEvent.ACTION_UP, new[] { 0 }, new[] { 121f, y }, new float[3], false));
             Engine.Step(0.05f);
 
             Assert.Contains(TouchEvent.DOWN, pad.Events);
             Assert.Contains(TouchEvent.CLICK, pad.Events);
             Assert.True(pad.Events.IndexOf(TouchEvent.DOWN) < pad.Events.IndexOf(TouchEvent.CLICK));
-            Assert.DoesNotContain(TouchEvent.CLICK, pad.Events.GetRange(0, pad.Events.IndexOf(TouchEvent.DOWN)));
         }
 
         [Fact]
