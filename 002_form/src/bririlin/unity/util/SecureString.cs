@@ -19,6 +19,16 @@ namespace bririlin.unity.util
             return Encoding.UTF8.GetString(value_.Get());
         }
 
+        public bool StartsWith(string value)
+        {
+            return Get().StartsWith(value, System.StringComparison.Ordinal);
+        }
+
+        public int IndexOf(char value)
+        {
+            return Get().IndexOf(value);
+        }
+
         public bool EndsWith(string value)
         {
             return Get().EndsWith(value, System.StringComparison.Ordinal);
@@ -27,6 +37,11 @@ namespace bririlin.unity.util
         public int Length()
         {
             return Get().Length;
+        }
+
+        public static implicit operator SecureString(string s)
+        {
+            return ValueOf(s);
         }
 
         public static implicit operator string(SecureString s)
@@ -62,6 +77,10 @@ namespace bririlin.unity.util
             if (obj is SecureString)
             {
                 return Get() == ((SecureString)obj).Get();
+            }
+            if (obj is string)
+            {
+                return Get() == (string)obj;
             }
             return object.ReferenceEquals(this, obj);
         }
