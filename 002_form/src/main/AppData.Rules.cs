@@ -44,6 +44,55 @@ namespace main
 		}
 
 		/// <summary>
+		/// Every record of the data tables (GetDataList) back to its state at the start of a
+		/// game; a loaded save then reads its own state over them.
+		/// </summary>
+		public void NewData()
+		{
+			foreach (object[] row in GetDataList())
+			{
+				data.BaseData[] list = (data.BaseData[])row[0];
+				if (list == null) continue;
+				foreach (data.BaseData d in list)
+				{
+					if (d != null) d.NewGame();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Sorts the records of the data tables by the timing their terms are checked at
+		/// (BaseData.GetTiming, a TIMING_ value) into checkScriptData_, and starts every scan
+		/// from the first record.
+		/// </summary>
+		public void InitCheckScriptData()
+		{
+			List<data.BaseData>[] lists = new List<data.BaseData>[TIMING_END];
+			for (int i = 0; i < lists.Length; i++)
+			{
+				lists[i] = new List<data.BaseData>();
+			}
+			foreach (object[] row in GetDataList())
+			{
+				data.BaseData[] list = (data.BaseData[])row[0];
+				if (list == null) continue;
+				foreach (data.BaseData d in list)
+				{
+					if (d == null) continue;
+					int timing = d.GetTiming();
+					if (0 <= timing && timing < TIMING_END) lists[timing].Add(d);
+				}
+			}
+			checkScriptData_ = new data.BaseData[TIMING_END][];
+			for (int i = 0; i < lists.Length; i++)
+			{
+				checkScriptData_[i] = lists[i].ToArray();
+			}
+			checkScriptIndex_ = new int[TIMING_END];
+			checkScriptWait_ = 0;
+		}
+
+		/// <summary>
 		/// Asks for an auto save, which runs in the background.
 		/// </summary>
 		public void AutoSave()
