@@ -61,6 +61,18 @@ namespace main
 		}
 
 		/// <summary>
+		/// Rolls the starting status of every driver and mechanic (Character.ResetInitialStatus),
+		/// spread by the character's place in characters_.
+		/// </summary>
+		public void ResetCharaStatus()
+		{
+			for (int i = 0; i < characters_.Length; i++)
+			{
+				if (characters_[i] != null) characters_[i].ResetInitialStatus(i, characters_.Length);
+			}
+		}
+
+		/// <summary>
 		/// Sorts the records of the data tables by the timing their terms are checked at
 		/// (BaseData.GetTiming, a TIMING_ value) into checkScriptData_, and starts every scan
 		/// from the first record.
