@@ -50,6 +50,11 @@ namespace TapjoyUnity
 		public static void ShowDefaultEarnedCurrencyAlert()
 		{
 		}
+
+		/// <summary>Analytics event; nothing records it here.</summary>
+		public static void TrackEvent(string category, string name, string parameter1, string parameter2, long value)
+		{
+		}
 	}
 
 	public partial class TJActionRequest
@@ -124,5 +129,28 @@ namespace TapjoyUnity
 		{
 			return "TJPlacement(" + name_ + ")";
 		}
+	}
+}
+
+namespace TapjoyUnity.Internal
+{
+	/// <summary>
+	/// The SDK's component on the "TapjoyUnity" object, holding the settings made in the editor.
+	/// </summary>
+	public partial class TapjoyComponent : UnityEngine.MonoBehaviour
+	{
+		public partial class PlatformSettings
+		{
+			public string SdkKey = string.Empty;
+			public string PushKey = string.Empty;
+		}
+
+		public partial class Settings
+		{
+			public PlatformSettings AndroidSettings = new PlatformSettings();
+			public PlatformSettings IosSettings = new PlatformSettings();
+		}
+
+		public Settings settings = new Settings();
 	}
 }
