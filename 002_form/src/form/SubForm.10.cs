@@ -80,7 +80,7 @@ public partial class SubForm : MyFormBase, JRunnable
         public static int[] DrawButton(bririlin.unity.ui.Graphics g, string text, int x, int y, Seb seb, int frame,
             int scale = 100, bool focus = false, int anchor = 17)
         {
-            int[] boundingRect = seb.GetBoundingRect();
+            short[] boundingRect = seb.GetBoundingRect();
 
             float scale_f = scale / 100.0f;
             float[] pos = Graphics.GetAnchorPositionF(x, y, boundingRect[2] * scale_f, boundingRect[3] * scale_f, anchor);

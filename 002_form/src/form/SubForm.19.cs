@@ -735,7 +735,7 @@ namespace form
 				for (int num33 = 0; num33 < 2; num33++)
 				{
 					int[] array7 = this.apdat_.GetEvenlyDivisionArea(a2 + 10, num - 10, 0, num33, 2, true);
-					int[] array8 = this.DrawButton(g, delegate(Graphics btnG, int btnX, int btnY, int btnW, int btnH)
+					int[] array8 = DrawButton(g, delegate(Graphics btnG, int btnX, int btnY, int btnW, int btnH)
 					{
 						btnG.PushFont(8);
 						int num34 = btnX + btnW / 2;
