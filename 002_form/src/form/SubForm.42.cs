@@ -454,7 +454,7 @@ namespace form
             this.apdat_.lastPlayPoint_ = this.valueL1_;
             for (int j = 0; j < this.qlistL1_.Length; j++)
             {
-                JSystem.Arraycopy(playPointDetails[j], 0, (object) this.apdat_.lastPlayPointDetails_[j], 0, playPointDetails[j].Length);
+                JSystem.Arraycopy(playPointDetails[j], 0, this.apdat_.lastPlayPointDetails_[j], 0, playPointDetails[j].Length);
             }
         }
 
