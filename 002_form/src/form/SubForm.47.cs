@@ -560,7 +560,7 @@ namespace form
 						}
 						if (num6 == 0)
 						{
-							return this.Push(MyFormBase.LT("メカニックをタッチして\n登録しましょう"), new int[0]);
+							return this.Push(MyFormBase.LT("メカニックをタッチして\n登録しましょう"));
 						}
 						return this.Pop(1);
 					}
