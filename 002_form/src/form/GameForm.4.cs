@@ -359,7 +359,7 @@ namespace form
 					float drawY = (float)(mapY + mapH / 2) - (float)mapInfo[4] * mapScale / 2f + (float)this.mapViewY_;
 					if (mapImage != null)
 					{
-						g.DrawScaledImage(mapImage, drawX, drawY - 5f, (float)mapInfo[3] * mapScale, (float)mapInfo[4] * mapScale, (float)mapInfo[1], (float)mapInfo[2], (float)mapInfo[3], (float)mapInfo[4]);
+						g.DrawScaledImage(mapImage, drawX, drawY - 5f, (float)mapInfo[3] * mapScale, (float)mapInfo[4] * mapScale, mapInfo[1], mapInfo[2], mapInfo[3], mapInfo[4]);
 					}
 				}
 				int circuitIndex = entryData.nextCircuit_;
