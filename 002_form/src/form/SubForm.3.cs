@@ -38,7 +38,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                         SubForm bgForm_Sub = null;
                         // Only a SubForm has waitArg_, so other form types beneath are drawn
                         // without the flag.
-                        if(bgForm.GetId() == main.AppData.FORM_ID_SUB) {
+                        if(bgForm.GetId() == main.AppData.FORMID_SUB) {
                             bgForm_Sub = (SubForm)bgForm;
                         }
                         // The form beneath gets waitArg_ 1 only while it draws. This skips its own
@@ -67,7 +67,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             if(waitArg_ == 0) {
                 if(!IsMenu() && !apdat_.IsTopForm(this) && type_ != TYPE_LOTTERY) {
                     var topForm = formMan_.GetTopForm();
-                    if(topForm.GetId() != main.AppData.FORM_ID_SUB) {
+                    if(topForm.GetId() != main.AppData.FORMID_SUB) {
                         return;
                     }
                     var topForm_Sub = (SubForm)topForm;

@@ -543,7 +543,7 @@ namespace game
 		{
 			AppData appData = AppData.GetInstance();
 
-			Character[][] tables = new Character[AppData.RANKMAX][];
+			Character[][] tables = new Character[AppData.RANK_MAX][];
 			for ( int i = 0; i < tables.Length; i++ ) tables[i] = new Character[2];
 			foreach ( Character chr in appData.characters_ )
 			{

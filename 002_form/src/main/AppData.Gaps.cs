@@ -1,7 +1,9 @@
 using data;
 using game;
 using game.map;
+using bririlin.unity.form;
 using bririlin.unity.ui;
+using form;
 using Graphics = bririlin.unity.ui.Graphics;
 
 namespace main
@@ -204,6 +206,134 @@ namespace main
 		public void DrawWorkEvolutionMark(Graphics g, float x, float y, object target, int anchor = 0)
 		{
 			resGame_.DrawSebAnchor(g, x, y, RESGAME_WORK_MARK, Group.MECWORK_EVOLUTION, anchor);
+		}
+
+		/// <summary>
+		/// The nearest open SubForm of a type, from the top of the form stack down; null when none
+		/// is open.
+		/// </summary>
+		public SubForm GetSubForm(int type)
+		{
+			FormManager instance = FormManager.GetInstance();
+			for (int i = instance.GetFormsNum() - 1; i >= 0; i--)
+			{
+				FormBase form = instance.GetForm(i);
+				if (form.GetId() == 5 && ((SubForm)form).type_ == type)
+				{
+					return (SubForm)form;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Rank points needed to go up from each rank (index: the rank), growing with the rank.
+		/// </summary>
+		private int[] rankPointTable_;
+
+		/// <summary>
+		/// Fills the rank point table, and the points from rank 1 to ranks 99, 120 and 150.
+		/// </summary>
+		public void InitRankPointTable()
+		{
+			rankPointTable_ = new int[RANK_MAX];
+			int total = 0;
+			for (int rank = 1; rank < RANK_MAX; rank++)
+			{
+				rankPointTable_[rank] = 30 + rank * 10 + rank * rank / 4;
+				total += rankPointTable_[rank];
+				if (rank == 98)
+				{
+					totalRankPoints99_ = total;
+				}
+				if (rank == 119)
+				{
+					totalRankPoints120_ = total;
+				}
+				if (rank == 149)
+				{
+					totalRankPoints150_ = total;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The rank points needed to go up from a rank (-1: the team's rank, save_.ints[SAVEI_RANK]);
+		/// -1 at the top rank.
+		/// </summary>
+		public int GetNextRankPoint(int rank)
+		{
+			if (rankPointTable_ == null)
+			{
+				InitRankPointTable();
+			}
+			if (rank == -1)
+			{
+				rank = save_.ints[SAVEI_RANK];
+			}
+			if (rank >= RANK_MAX)
+			{
+				return -1;
+			}
+			return rankPointTable_[ClampMin(rank, 1)];
+		}
+
+		/// <summary>
+		/// Raises the team's rank by ranks (up to RANK_MAX), keeps it in the history and shows the
+		/// rank-up window.
+		/// </summary>
+		public void RankUp(int ranks)
+		{
+			int rank = ClampMax(save_.ints[SAVEI_RANK] + ranks, RANK_MAX);
+			if (rank == save_.ints[SAVEI_RANK])
+			{
+				return;
+			}
+			save_.ints[SAVEI_RANK] = rank;
+			history_.RankUp(rank);
+			FormManager.GetInstance().GetCurrentForm().Push(new SubForm(SubForm.TYPE_RANKUP));
+		}
+
+		/// <summary>
+		/// Hands out every rank-up reward whose rank and technology levels are now reached and that
+		/// was not handed out yet.
+		/// </summary>
+		public void ExecuteRankupBonus(bool popup)
+		{
+			foreach (RankBonusData bonus in rankBonusData_)
+			{
+				if (bonus == null || bonus.state_ == RankBonusData.STATE_COMPLETE || !bonus.CheckPass())
+				{
+					continue;
+				}
+				bonus.Execute(popup);
+			}
+		}
+
+		/// <summary>
+		/// Whether a car of this id stands in one of the factory's buildings.
+		/// </summary>
+		public bool ExistFactoryCar(int carId)
+		{
+			if (mapFactory_ == null || mapFactory_.modelBuildings_ == null)
+			{
+				return false;
+			}
+			foreach (System.Collections.Generic.List<Building> buildings in mapFactory_.modelBuildings_)
+			{
+				if (buildings == null)
+				{
+					continue;
+				}
+				foreach (Building b in buildings)
+				{
+					if (b.car_ != null && b.car_.id_ == carId)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 	}
 }
