@@ -471,7 +471,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 						g.SetColor( 255, 0, 0 );
 						g.DrawString( text, fx, fy );
 						g.PopFont();
-					}else if( apdat_.Check( AppData.FS_KERS ) ){
+					}else if( apdat_.Check( AppData.FLAG_KERS ) ){
 						apdat_.DrawCarKers( g, col - 20, window[6] + 7, car, car.kers_, 0.0f, TOP|LEFT, 0.5f, 0 );
 					}
 				}

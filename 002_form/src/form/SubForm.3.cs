@@ -739,7 +739,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 // The experience gauge fills what is left of the row up to 24 px from the right
                 // edge.
                 textW = listarea[7] - 10 - 24 - textX;
-                apdat_.DrawSebGauge(g, textX, posY + 1, textW, AppData.SEB_GAUGE_ID, ai.exp_, ai.GetNextExp(), 0, 3);
+                apdat_.DrawSebGauge(g, textX, posY + 1, textW, AppData.RESCOM_EXP_GAUGE, ai.exp_, ai.GetNextExp(), 0, 3);
                 textX += textW;
                 posY += 17;
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using data;
 using game;
 using game.map;
@@ -334,6 +335,152 @@ namespace main
 				}
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// Puts on sale every car, part and item whose sale terms are now met.
+		/// </summary>
+		public void UpdateShopSale(bool popup)
+		{
+			foreach (CarData car in carData_)
+			{
+				if (car != null)
+				{
+					car.UpdateShopSale(popup);
+				}
+			}
+			foreach (PartsData parts in partsData_)
+			{
+				if (parts != null)
+				{
+					parts.UpdateShopSale(popup);
+				}
+			}
+			foreach (ItemData item in itemData_)
+			{
+				if (item != null)
+				{
+					item.UpdateShopSale(popup);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Medals worth an amount of a stock that has a full size: a full stock is worth
+		/// medals, any part of it at least one medal.
+		/// </summary>
+		private static int GetMedalOfShare(long value, long full, int medals)
+		{
+			if (value <= 0)
+			{
+				return 0;
+			}
+			if (full <= 0)
+			{
+				return medals;
+			}
+			return (int)ClampMin((value * medals + full - 1) / full, 1L);
+		}
+
+		/// <summary>Medals worth some fuel: a full tank is 10 medals.</summary>
+		public int GetMedalOfFuel(int fuel)
+		{
+			return GetMedalOfShare(fuel, GetFuelMax(), 10);
+		}
+
+		/// <summary>Medals worth some nitro: a full tank is 10 medals.</summary>
+		public int GetMedalOfNitro(int nitro)
+		{
+			return GetMedalOfShare(nitro, GetNitroMax(), 10);
+		}
+
+		/// <summary>Medals worth some grain: a full store is 10 medals.</summary>
+		public int GetMedalOfGrain(int grain)
+		{
+			return GetMedalOfShare(grain, GetGrainMax(), 10);
+		}
+
+		/// <summary>Medals worth some money: one medal for each 10000 begun.</summary>
+		public int GetMedalOfMoney(long money)
+		{
+			return GetMedalOfShare(money, 10000L, 1);
+		}
+
+		/// <summary>Medals worth some research points: one medal for each 100 begun.</summary>
+		public int GetMedalOfPoint(int point)
+		{
+			return GetMedalOfShare(point, 100L, 1);
+		}
+
+		/// <summary>
+		/// Medals worth an amount of a kind the team is short of: 0 money, 1 research points,
+		/// 3 fuel, 4 nitro, 5 grain; other kinds are counted in medals already.
+		/// </summary>
+		public int GetMedalOfItem(int kind, int value)
+		{
+			switch (kind)
+			{
+				case 0:
+					return GetMedalOfMoney(value);
+				case 1:
+					return GetMedalOfPoint(value);
+				case 3:
+					return GetMedalOfFuel(value);
+				case 4:
+					return GetMedalOfNitro(value);
+				case 5:
+					return GetMedalOfGrain(value);
+			}
+			return value;
+		}
+
+		/// <summary>
+		/// The file (without extension) in the body pack of the body of a color and gender.
+		/// </summary>
+		public static string GetBodyFile(int color, int gender)
+		{
+			return "body_" + color + "_" + gender;
+		}
+
+		/// <summary>
+		/// A part body found by the team, of a rarity (-1: any), at random; null when none is.
+		/// </summary>
+		public PartsData RandomChoiceParts(int rare, bool lottery, bool premium)
+		{
+			List<PartsData> list = new List<PartsData>();
+			foreach (PartsData parts in partsData_)
+			{
+				if (parts == null || parts.state_ != PartsData.STATE_FINDED)
+				{
+					continue;
+				}
+				if (rare != -1 && parts.rare_ != rare)
+				{
+					continue;
+				}
+				list.Add(parts);
+			}
+			if (list.Count <= 0)
+			{
+				return null;
+			}
+			return list[Util.Random(list.Count)];
+		}
+
+		/// <summary>
+		/// The cars in the garage that could evolve now, with a partner of the same body and grade.
+		/// </summary>
+		public int GetEvolutionable()
+		{
+			int count = 0;
+			foreach (Car car in garage_)
+			{
+				if (car.state_ == Car.STATE_NORMAL && !car.lock_ && car.GetEvolutionCars().Count > 0)
+				{
+					count++;
+				}
+			}
+			return count;
 		}
 	}
 }
