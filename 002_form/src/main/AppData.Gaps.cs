@@ -482,5 +482,196 @@ namespace main
 			}
 			return count;
 		}
+
+		/// <summary>
+		/// How many cars (kind 0) or items (kind 1) the shop has on sale now, and whether any of
+		/// them is new in the shop.
+		/// </summary>
+		public int GetShopItems(int kind, out bool isNew)
+		{
+			isNew = false;
+			int count = 0;
+			if (kind == 0)
+			{
+				foreach (CarData car in carData_)
+				{
+					if (car == null || !car.shopSale_)
+					{
+						continue;
+					}
+					count++;
+					isNew |= car.shopNew_;
+				}
+			}
+			else
+			{
+				foreach (ItemData item in itemData_)
+				{
+					if (item == null || !item.shopSale_)
+					{
+						continue;
+					}
+					count++;
+					isNew |= item.shopNew_;
+				}
+			}
+			return count;
+		}
+
+		/// <summary>
+		/// What a car with its driver brings to a race on a road: its speed, acceleration and
+		/// cornering as the road lets them through, and half the driver's matching status.
+		/// </summary>
+		private int GetRacePower(Car car, Character driver, int road)
+		{
+			if (car == null)
+			{
+				return 1;
+			}
+			int power = 0;
+			for (int i = 0; i < 3; i++)
+			{
+				int speck = car.GetSpeck(CarData.SPECK_SPEED + i, true, true);
+				if (driver != null && driver.status_ != null)
+				{
+					speck += driver.GetStatus(i) / 2;
+				}
+				power += speck;
+			}
+			if (road >= 0)
+			{
+				power = power * ClampMin(car.GetSpeck(CarData.SPECK_ONROAD + road, true, true), 1) / 100;
+			}
+			return ClampMin(power, 1);
+		}
+
+		/// <summary>
+		/// The chance in percent (1 to 99) that the team's car beats a rival's, from what each
+		/// brings to the race (GetRacePower); even cars give 50.
+		/// </summary>
+		private static int GetWinningPercentage(int power, int rivalPower)
+		{
+			return Clamp(power * 100 / (power + rivalPower), 1, 99);
+		}
+
+		/// <summary>
+		/// The chance that the group's car wins against an online team on the entry's road.
+		/// </summary>
+		public int GetWinningPercentage(EntryData entry, Car rivalCar, game.multiplay.OnlineTeam rival, int road, int weather, int temperature, int timeZone, Group group, Car car)
+		{
+			int power = GetRacePower(car, group == null ? null : group.GetDriver(), road);
+			int rivalPower = GetRacePower(rivalCar, rival == null ? null : rival.driver_, road);
+			return GetWinningPercentage(power, rivalPower);
+		}
+
+		/// <summary>
+		/// The chance that the team's racing car (the first saved group and car of the entry
+		/// selection when none is given) wins a match against an online team.
+		/// </summary>
+		public int GetWinningPercentage(EntryData entry, game.multiplay.OnlineTeam rival, int road, int weather, int temperature, int laps, Group group, Car car)
+		{
+			if (group == null && save_.ints[SAVEI_RACE_GROUP1] != -1)
+			{
+				group = groups_[save_.ints[SAVEI_RACE_GROUP1]];
+			}
+			if (car == null && save_.ints[SAVEI_RACE_MACHINE1] != -1)
+			{
+				car = SearchGarage(save_.ints[SAVEI_RACE_MACHINE1]);
+			}
+			return GetWinningPercentage(entry, rival == null ? null : rival.car_, rival, road, weather, temperature, 0, group, car);
+		}
+
+		/// <summary>
+		/// The chance that the group's car beats the entry's leading racer on its road.
+		/// </summary>
+		public int GetWinningPercentage(EntryData entry, Group group, Car car)
+		{
+			if (group == null && save_.ints[SAVEI_RACE_GROUP1] != -1)
+			{
+				group = groups_[save_.ints[SAVEI_RACE_GROUP1]];
+			}
+			if (car == null && save_.ints[SAVEI_RACE_MACHINE1] != -1)
+			{
+				car = SearchGarage(save_.ints[SAVEI_RACE_MACHINE1]);
+			}
+			int road = entry.GetRoad(-1);
+			int power = GetRacePower(car, group == null ? null : group.GetDriver(), road);
+			int rivalPower = 1;
+			if (entry.racers_ != null && entry.racers_.Length > 0)
+			{
+				int[] top = entry.racers_[0];
+				rivalPower = ClampMin(top[EntryData.RACER_SPEED] + top[EntryData.RACER_ACCEL] + top[EntryData.RACER_CURVE], 1);
+			}
+			return GetWinningPercentage(power, rivalPower);
+		}
+
+		/// <summary>
+		/// The count of an item ("x" and the number) to the left or right of x as anchor says;
+		/// returns its width, so the item's icon can stand before it.
+		/// </summary>
+		public int DrawItemNum(Graphics g, float x, float y, ItemData item, int num, int anchor)
+		{
+			int glyph = resCom_.seb[26].GetSprite(0, 0)[4];
+			int width = (Util.GetNumFigures(num) + 1) * (glyph + 1) - 1;
+			DrawNumImage(g, 26, ":", num, string.Empty, x, y, 1f, anchor);
+			return width;
+		}
+
+		/// <summary>
+		/// The fill of a tank (value of max) as a gauge, with the amount above it; the nitro
+		/// tank (chip 207) in the second gauge color.
+		/// </summary>
+		public void DrawTankGauge(Graphics g, int x, int y, int value, int max, int chip)
+		{
+			DrawGauge(g, x, y, 40, value, max, chip == 207 ? 1 : 0);
+			DrawNumImage(g, RESCOM_NUM_FUEL, (long)value, x + 20, y, 0, 2 | 64);
+		}
+
+		/// <summary>
+		/// The gauge of a finished tank building on the map: what the team's tanks of its kind
+		/// hold of what they can.
+		/// </summary>
+		public void DrawTankGauge(Graphics g, int x, int y, Building building)
+		{
+			if (building == null || building.IsConstructing())
+			{
+				return;
+			}
+			int chip = building.model_.id_;
+			DrawTankGauge(g, x - 20, y, GetTankTotal(chip), GetTankMax(chip), chip);
+		}
+
+		/// <summary>
+		/// The strip behind a notice line (RESGAME_RIREKI): its two ends with the middle
+		/// repeated to the width.
+		/// </summary>
+		public void DrawRirekiBox(Graphics g, int x, int y, int w)
+		{
+			Seb seb = resGame_.seb[RESGAME_RIREKI];
+			int lw = seb.GetSprite(0, 0)[4];
+			int rw = seb.GetSprite(2, 0)[4];
+			seb.DrawFrame(g, x, y, resGame_.img, 0, -1);
+			DrawSebRepeat(g, resGame_, x + lw, y, RESGAME_RIREKI, 1, w - lw - rw);
+			seb.DrawFrame(g, x + w - rw, y, resGame_.img, 2, -1);
+		}
+
+		/// <summary>
+		/// The share button; a tap on it comes to the form as its member menu touch, which opens
+		/// the share window.
+		/// </summary>
+		public void DrawShareButton(Graphics g, int x, int y)
+		{
+			resCom_.DrawSeb(g, x, y, RESCOM_SHARE_BUTTON, 0);
+			short[] rect = resCom_.seb[RESCOM_SHARE_BUTTON].GetBoundingRect(0);
+			surface.GameView.AddTouch(g, SubForm.TYPE_MEMBER_MENU, x + rect[0], y + rect[1], rect[2], rect[3]);
+		}
+
+		/// <summary>
+		/// The chat mark of the race list.
+		/// </summary>
+		public void DrawChatButton(Graphics g, int x, int y)
+		{
+			resGame_.DrawSeb(g, x, y, RESGAME_CHAT, 0);
+		}
 	}
 }

@@ -234,7 +234,7 @@ namespace game.ui
 			g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f));
 				int footerWidth = apdat_.resLottery_.seb[24].GetBoundingRect(category.category_)[2] / 2;
 				if(category.Check(2))
-					apdat_.DrawSebShine(g, x + w / 2 - footerWidth / 2, y + 4, apdat_.resLottery_.seb[24], category.category_, scroll_, 1);
+					Util.DrawShine(g, x + w / 2 - footerWidth / 2, y + 4, apdat_.resLottery_.seb[24], category.category_, scroll_, 1);
 				else
 					apdat_.resLottery_.DrawSeb(g, x + w / 2 - footerWidth / 2, y + 4, 24, category.category_);
 			g.PopMatrix();
