@@ -823,7 +823,7 @@ namespace data {
 					}
 				}
 			} else if (BitUtil.Check(SPECKPARAMS[speckId][SPECKPARAM_FLAG], SPECKFLAG_DECIMAL)) {
-				text = Util.GetDecimalInt(value);
+				text = Util.GetDecimalInt(value, 1);
 			} else if (BitUtil.Check(SPECKPARAMS[speckId][SPECKPARAM_FLAG], SPECKFLAG_COMMA)) {
 				text = MyFormBase.Comma(value);
 			} else {

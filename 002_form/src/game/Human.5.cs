@@ -152,7 +152,7 @@ namespace game
                     lastX = cellLocation[0];
                     lastY = cellLocation[1];
                 }
-                int dot = global::bririlin.unity.math.BririlinMath.DotProduct(lastX, lastY, prevX, prevY, queue[0], queue[1]);
+                int dot = (int)global::bririlin.unity.math.BririlinMath.DotProduct(lastX, lastY, prevX, prevY, queue[0], queue[1]);
                 if (dot >= 0)
                 {
                     points.AddElement(queue);

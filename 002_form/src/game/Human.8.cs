@@ -649,7 +649,7 @@ namespace game {
 					// is dropped. This only applies where the current cell has no evade map.
 					if ( i + 1 < lines.Size() && ((MapChipF) apdat_.mapFactory_.mapchips_[baseCell[1]][baseCell[0]][0]).GetEvadeMap() == null ) {
 						int[] xy2 = (int[]) lines.ElementAt(i + 1);
-						int dot = BririlinMath.DotProduct(x, y, xy[0], xy[1], xy2[0], xy2[1]);
+						int dot = (int)BririlinMath.DotProduct(x, y, xy[0], xy[1], xy2[0], xy2[1]);
 						if ( dot < 0 ) {
 							int bx = baseCell[0];
 							int by = baseCell[1];

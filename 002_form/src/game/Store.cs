@@ -185,7 +185,7 @@ namespace game {
             }
 
             if (item.id_ == 2) {
-                apdat_.SubMedal(num);
+                apdat_.SubMedal(num, main.AppData.TRACKEVENT_USEMEDAL_BUY_ETC);
             }
 
             if (item.id_ == 150) {

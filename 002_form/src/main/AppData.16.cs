@@ -329,9 +329,9 @@ namespace main
 					}
 				}
 				int[] p_buildPoints_ = power;
-				ArrayUtil.Sort(p_buildPoints_, delegate(DValue<int> o)
+				ArrayUtil.Sort(p_buildPoints_, delegate(int a, int b)
 				{
-					return o.value_;
+					return b - a;
 				});
 				int mul = 100;
 				// The property is reset before the sum, so repeated calls do not pile up.
@@ -856,9 +856,9 @@ namespace main
 					power[j] = mapFactory_.modelBuildings_[model.id_][j].GetValue(true); 
 				}
 				int[] p_buildPoints_ = power;
-				ArrayUtil.Sort(p_buildPoints_, delegate(DValue<int> o)
+				ArrayUtil.Sort(p_buildPoints_, delegate(int a, int b)
 				{
-					return o.value_;
+					return b - a;
 				});
 				int ret = 0;
 				int mul = 100;

@@ -744,7 +744,7 @@ namespace main
                     this.itemData_[85].AddStock(1);
                     this.itemData_[85].new_ = true;
                     this.AddMoney(3000000, true);
-                    this.AddPopupMessage(0, Language.LT("<co=60,100,200><0></co>と引っ越し費用を復旧", new string[] { this.itemData_[85].name_ }), null, -1, null, 88);
+                    this.AddPopupMessage(0, Language.LT("<co=60,100,200><0></co>と引っ越し費用を復旧", this.itemData_[85].name_), null, -1, null, 88);
                     this.EndEvent(EVENT_MOVING2_NG);
                 }
             }

@@ -651,7 +651,7 @@ namespace main {
                 // Walks from the top of the stack downward so that Pop does not shift forms that
                 // have not been visited yet. Only SUB forms that report IsMenu are removed. The
                 // result is always true.
-                if (f.GetId() != (int)form.FormManager.FormID.SUB) continue;
+                if (f.GetId() != FORMID_SUB) continue;
                 var fs = (form.SubForm)f;
                 if (fs.IsMenu()) fm.Pop(fs);
             }
@@ -778,7 +778,7 @@ namespace main {
 
             //全体から描画矩形を作る。
             for (int i = 1; i < seb.Length; i++) {
-                int[] rect = seb[i].GetBoundingRect();
+                var rect = seb[i].GetBoundingRect();
                 int left = rect[0] + offset[i][0];
                 int top = rect[1] + offset[i][1];
                 int right = rect[2] + offset[i][0];
@@ -874,7 +874,7 @@ namespace main {
         //既存のボーダーを利用したいときはこれもしくはこれを元に作るしかない。
         public void DrawOutline(Graphics g, int x, int y, Seb seb, Image[] images, int frame, int lineWidth, int color) {
             //描画範囲を取る。
-            int[] range = seb.GetBoundingRect();
+            var range = seb.GetBoundingRect();
             //横幅と縦幅
             int areaWidth = range[2] - range[0] + lineWidth * 2;
             int areaHeight = range[3] - range[1] + lineWidth * 2;

@@ -671,7 +671,7 @@ namespace main
 			int drawY = GetFukidashiY( y, fukidashiId, time ); 
 		
 			if (fukidashiId == 32) {
-				int[] rect = resCom_.seb [56].GetBoundingRect ();
+				var rect = resCom_.seb [56].GetBoundingRect ();
 				float textMaxWidth = rect [2] * 0.8f;
 
 				Balloon fukidashi = new Balloon (String.Empty, -15972869);

@@ -673,5 +673,42 @@ namespace main
 		{
 			resGame_.DrawSeb(g, x, y, RESGAME_CHAT, 0);
 		}
+
+		/// <summary>
+		/// The left space of a human's experience balloon: the exp mark and the experience won,
+		/// lifted by jump pixels while it hops.
+		/// </summary>
+		private static void draw(Graphics g, float y, bririlin.unity.graphics.RectangleF left, bririlin.unity.graphics.RectangleF right, int exp, int jump)
+		{
+			AppData app = GetInstance();
+			float x = left.left;
+			app.resCom_.DrawSeb(g, x, y - jump, RESCOM_EXP, 0);
+			x += app.resCom_.seb[RESCOM_EXP].GetBoundingRect()[2];
+			app.DrawNumImage(g, RESCOM_NUM18, (long)exp, x, y - jump, 0, 0);
+		}
+
+		/// <summary>
+		/// The down force glow under a car in a race (RESRACE_EFFECT_DOWNFORCE), animated by
+		/// frame and added to the screen as strongly as power (0 to 255). The glow is round, so it
+		/// is the same whichever way the car (dir) faces.
+		/// </summary>
+		public void DrawDownForce(Graphics g, float x, float y, int dir, int frame, int power)
+		{
+			if (resRace_ == null || power <= 0)
+			{
+				return;
+			}
+			Seb seb = resRace_.seb[RESRACE_EFFECT_DOWNFORCE];
+			int frames = seb.GetMaxFrame();
+			g.PushRenderMode(1, Clamp(power, 0, 255), 255);
+			try
+			{
+				seb.DrawFrame(g, x, y, resRace_.img, frames > 0 ? frame % frames : 0, -1);
+			}
+			finally
+			{
+				g.PopRenderMode();
+			}
+		}
 	}
 }

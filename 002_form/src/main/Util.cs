@@ -1787,7 +1787,7 @@ namespace main
             }
             else
             {
-                int[] rect = seb.GetBoundingRect();
+                var rect = seb.GetBoundingRect();
                 result[0] = rect[0];
                 result[1] = rect[1];
                 result[2] = rect[2];

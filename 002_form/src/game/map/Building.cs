@@ -500,7 +500,7 @@ namespace game.map
 					int y = mapchip_.GetYi() - i;
 					MapChipF mapchip = (MapChipF)mapchips[y][x][0];
 					if (mapchip == null) {
-						map_.Build((int)IModel.SubId.Ground, x, y, (ChipModel.Stock)null, true);
+						map_.Build(AppData.CHIP_GROUND, x, y, (ChipModel.Stock)null, true);
 					} else {
 						mapchip.BuildEnd(skip);
 					}
@@ -1544,7 +1544,7 @@ namespace game.map
 				}
 			}
 
-			float paint = apdat_.aubBonusData_[(int)AUBBonusData.ID.PAINT].GetValue();
+			float paint = apdat_.aubBonusData_[AubBonusData.ID_FACILITY].GetValue();
 			// Whenever the paint bonus is positive it adds at least 1 point.
 			if (paint > 0) environment_ += AppData.ClampMin((int)(environment_ * paint / 100.0f), 1);
 			
