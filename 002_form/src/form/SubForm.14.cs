@@ -73,7 +73,7 @@ namespace form {
 		// レースメニュー描画：プレイ中.
 		private void TYPE_RACE_MENU_Draw(Graphics g) {
 			Rect r = GetMenuRect(g, 1);
-			apdat_.DrawShareButton(g, 0, (int)r.bottom + 5);
+			apdat_.DrawShareButton(g, 0, (int)r.yMax + 5);
 			DrawMenu(g, 1);
 			GameView.AddTouch(4, 22, TouchOption.Create(2));
 		}

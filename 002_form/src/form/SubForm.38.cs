@@ -36,7 +36,7 @@ namespace form
 				dat.read_ = true;
 				string text = string.Empty;
 				var service = system.BririlinService.GetInstance();
-				bool b = (service.GetUserIdInt() % 2) == 0;
+				bool b = (service.GetFriendIdInt() % 2) == 0;
 				if ((main.AppData.GetTimeMillis() - dat.startDate_) >= (3 * 24 * 60 * 60 * 1000L)) b = true;
 				if ((dat.banner_[0].type_ == 0) && ((dat.banner_[0].contents_) == TYPE_GARAGE) && (movieWait_ <= 0) && b)
 				{

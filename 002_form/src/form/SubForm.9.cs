@@ -66,7 +66,7 @@ namespace form
 						system.BririlinService svc = system.BririlinService.GetInstance();
 						if (svc != null && !svc.IsCheater())
 						{
-							AnalyticsTracker.TrackPageView(true, new string[] { (bririlin.common.cfg.Config.DEBUG ? "D_" : "") + "Sﾗﾝｸ", (svc.GetUserIdInt() % 2 == 0 ? "偶数" : "奇数"), "car" + carData.id_, carData.GetName(0) });
+							AnalyticsTracker.TrackPageView(true, new string[] { (bririlin.common.cfg.Config.DEBUG ? "D_" : "") + "Sﾗﾝｸ", (svc.GetFriendIdInt() % 2 == 0 ? "偶数" : "奇数"), "car" + carData.id_, carData.GetName(0) });
 						}
 					}
 					CarData car = gift.Get<CarKit>().car_;

@@ -124,6 +124,11 @@ namespace java.util
 			return time_;
 		}
 
+		public JDate GetTime()
+		{
+			return new JDate(time_);
+		}
+
 		private DateTime Local()
 		{
 			return TimeZoneInfo.ConvertTimeFromUtc(JDate.EPOCH.AddMilliseconds(time_), zone_.info_);
@@ -164,6 +169,20 @@ namespace java.util
 			case MILLISECOND: f[6] = value; break;
 			default: throw new ArgumentException("field " + field);
 			}
+			SetFields(f);
+		}
+
+		/// <summary>
+		/// Sets the date and the time of day at once (milliseconds kept); values past their range
+		/// carry as in Set.
+		/// </summary>
+		public void Set(int year, int month, int date, int hourOfDay, int minute, int second)
+		{
+			SetFields(new int[] { year, month, date, hourOfDay, minute, second, Local().Millisecond });
+		}
+
+		private void SetFields(int[] f)
+		{
 			DateTime local = new DateTime(f[0], 1, 1, 0, 0, 0, DateTimeKind.Unspecified)
 				.AddMonths(f[1]).AddDays(f[2] - 1).AddHours(f[3]).AddMinutes(f[4])
 				.AddSeconds(f[5]).AddMilliseconds(f[6]);

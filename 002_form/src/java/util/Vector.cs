@@ -10,7 +10,7 @@ namespace java.util
 	{
 		private List<object> list_ = new List<object>();
 
-		List<object> IVector.List { get { return list_; } }
+		public List<object> List { get { return list_; } }
 
 		public Vector()
 		{
@@ -82,6 +82,19 @@ namespace java.util
 		public void Clear()
 		{
 			list_.Clear();
+		}
+
+		/// <summary>Cuts the list to size, or fills it up to size with nulls.</summary>
+		public void SetSize(int size)
+		{
+			if (size < list_.Count)
+			{
+				list_.RemoveRange(size, list_.Count - size);
+			}
+			while (list_.Count < size)
+			{
+				list_.Add(null);
+			}
 		}
 
 		public int IndexOf(object obj)

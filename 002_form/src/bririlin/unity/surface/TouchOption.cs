@@ -63,6 +63,14 @@ namespace bririlin.unity.surface
 			return option;
 		}
 
+		/// <summary>Drag steps by cells: the area x, y, width, height cut into columns and rows.</summary>
+		public static TouchOption Drag(int x, int y, int width, int height, int columns, int rows)
+		{
+			TouchOption option = new TouchOption();
+			option.dragCell = new int[] { x, y, width, height, columns, rows };
+			return option;
+		}
+
 		public TouchOption Flag(int flag)
 		{
 			this.flag |= flag;

@@ -21,7 +21,7 @@ namespace bririlin.unity.system
 	/// carries the common query: uid (this device), fid (the friend id the server gave it), pid and
 	/// ver.
 	/// </summary>
-	public abstract class BririlinBase
+	public abstract partial class BririlinBase
 	{
 		protected static BririlinBase instance_;
 
@@ -113,7 +113,10 @@ namespace bririlin.unity.system
 		/// <summary>
 		/// Called after every request with the script, what was sent and whether the reply was split.
 		/// </summary>
-		protected virtual void Connected(string cgi, byte[] send, bool split) { }
+		protected virtual void Connected(string cgi, byte[] send, bool split)
+		{
+			LogConnect(cgi, 0, send == null ? "get" : "post " + send.Length);
+		}
 
 		protected void SetOnStartProgress(int progress)
 		{
@@ -158,6 +161,10 @@ namespace bririlin.unity.system
 
 		public void SetCheater(bool cheater)
 		{
+			if (cheater && !cheater_)
+			{
+				cheatCount_++;
+			}
 			cheater_ = cheater;
 		}
 
@@ -293,7 +300,9 @@ namespace bririlin.unity.system
 			}
 			SetUserId();
 			byte[] res = Connect("login.php");
-			friendId_ = int.Parse(Encoding.UTF8.GetString(res).Trim());
+			string[] lines = Encoding.UTF8.GetString(res).Trim().Split('\n');
+			friendId_ = int.Parse(lines[0].Trim());
+			ReadLoginMarks(lines);
 			login_ = true;
 		}
 

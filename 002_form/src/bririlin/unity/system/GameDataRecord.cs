@@ -68,6 +68,22 @@ namespace bririlin.unity.system
 			writes_[column] = "b:" + Convert.ToBase64String(data ?? new byte[0]);
 		}
 
+		/// <summary>
+		/// The columns the record asks for or sends.
+		/// </summary>
+		public string[] GetNames()
+		{
+			List<string> names = new List<string>(reads_);
+			foreach (string column in writes_.Keys)
+			{
+				if (!names.Contains(column))
+				{
+					names.Add(column);
+				}
+			}
+			return names.ToArray();
+		}
+
 		public int GetFriendId()
 		{
 			return friendId_;
