@@ -907,8 +907,8 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 		}
 		Matrix m = g.GetLocalMatrix(null);
 		int[] numImage = resCom_.seb[p].GetSprite(0, 0);
-		float numWidth = numImage[SpriteInfo.SPTI_W];
-		float numHeight = numImage[SpriteInfo.SPTI_H];
+		float numWidth = numImage[bririlin.unity.ui.Graphics.SPR_W];
+		float numHeight = numImage[bririlin.unity.ui.Graphics.SPR_H];
 		int valueFigure = Util.GetNumFigures(value);
 		int valueComma = (valueFigure - 1) / 3;
 		int max2 = 0;
@@ -922,14 +922,14 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 		float width = valueFigure * numWidth + valueComma * commaWidth;
 		if (max != -1)
 		{
-			width += max2 * numWidth + maxC * commaWidth + resCom_.seb[p].GetSprite(10 + 2, 0)[SpriteInfo.SPTI_W] + 2;
+			width += max2 * numWidth + maxC * commaWidth + resCom_.seb[p].GetSprite(10 + 2, 0)[bririlin.unity.ui.Graphics.SPR_W] + 2;
 		}
 		for (int i = 0; i < header.Length; i++)
 		{
 			// Header and footer characters are drawn as sprite index char - 48, so they must map
 			// onto digit-sheet frames. Frame 10 is the comma and 12 is the separator before the
 			// maximum.
-			width += resCom_.seb[p].GetSprite((int)(header[i]) - 48, 0)[SpriteInfo.SPTI_W];
+			width += resCom_.seb[p].GetSprite((int)(header[i]) - 48, 0)[bririlin.unity.ui.Graphics.SPR_W];
 		}
 		if (header.Length > 0)
 		{
@@ -941,7 +941,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 		}
 		for (int i = 0; i < footer.Length; i++)
 		{
-			width += resCom_.seb[p].GetSprite((int)(footer[i]) - 48, 0)[SpriteInfo.SPTI_W];
+			width += resCom_.seb[p].GetSprite((int)(footer[i]) - 48, 0)[bririlin.unity.ui.Graphics.SPR_W];
 		}
 		float tmpX = x;
 		float tmpY = y;
@@ -971,7 +971,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 		{
 			g.SetMatrix(Matrix.Translate(x, y));
 			resCom_.DrawSebAnchor(g, tmpX, tmpY, p, (int)(footer[i]) - 48, bririlin.unity.ui.Graphics.RIGHT);
-			x -= resCom_.seb[p].GetSprite((int)(footer[i]) - 48, 0)[SpriteInfo.SPTI_W];
+			x -= resCom_.seb[p].GetSprite((int)(footer[i]) - 48, 0)[bririlin.unity.ui.Graphics.SPR_W];
 		}
 		if (footer.Length > 0)
 		{
@@ -997,7 +997,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 			x -= 1;
 			g.SetMatrix(Matrix.Translate(x, y));
 			resCom_.DrawSebAnchor(g, tmpX, tmpY, p, 10 + 2, bririlin.unity.ui.Graphics.RIGHT);
-			x -= resCom_.seb[p].GetSprite(10 + 2, 0)[SpriteInfo.SPTI_W];
+			x -= resCom_.seb[p].GetSprite(10 + 2, 0)[bririlin.unity.ui.Graphics.SPR_W];
 			x -= 1;
 		}
 		c = value;
@@ -1022,7 +1022,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 		{
 			g.SetMatrix(Matrix.Translate(x, y));
 			resCom_.DrawSebAnchor(g, tmpX, tmpY, p, (int)(header[i]) - 48, bririlin.unity.ui.Graphics.RIGHT);
-			x -= resCom_.seb[p].GetSprite((int)(header[i]) - 48, 0)[SpriteInfo.SPTI_W];
+			x -= resCom_.seb[p].GetSprite((int)(header[i]) - 48, 0)[bririlin.unity.ui.Graphics.SPR_W];
 		}
 		g.PopMatrix();
 	}
@@ -1034,9 +1034,9 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
 		int p = 140;
 		Matrix m = g.GetLocalMatrix(null);
 		int[] numImage = resCom_.seb[p].GetSprite(0, 0);
-		float numWidth = numImage[SpriteInfo.SPTI_W] - 2;
-		float numHeight = numImage[SpriteInfo.SPTI_H];
-		float ccWidth = resCom_.seb[p].GetSprite(10, 0)[SpriteInfo.SPTI_W] - 2;
+		float numWidth = numImage[bririlin.unity.ui.Graphics.SPR_W] - 2;
+		float numHeight = numImage[bririlin.unity.ui.Graphics.SPR_H];
+		float ccWidth = resCom_.seb[p].GetSprite(10, 0)[bririlin.unity.ui.Graphics.SPR_W] - 2;
 		int valueFigure = Util.GetNumFigures(value);
 		// The width is narrowed by 2 per glyph so the digits overlap a little, and the cc mark is
 		// drawn at the far right before the digits.

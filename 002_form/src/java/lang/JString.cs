@@ -22,6 +22,12 @@ namespace java.lang
 			return Encoding.UTF8.GetString(bytes);
 		}
 
+		/// <summary>A copy of the string, as new String(str).</summary>
+		public static string New(string value)
+		{
+			return new string(value.ToCharArray());
+		}
+
 		public static string New(byte[] bytes, string charsetName)
 		{
 			return Encoding.GetEncoding(charsetName).GetString(bytes);

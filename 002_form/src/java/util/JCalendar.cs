@@ -169,20 +169,6 @@ namespace java.util
 			case MILLISECOND: f[6] = value; break;
 			default: throw new ArgumentException("field " + field);
 			}
-			SetFields(f);
-		}
-
-		/// <summary>
-		/// Sets the date and the time of day at once (milliseconds kept); values past their range
-		/// carry as in Set.
-		/// </summary>
-		public void Set(int year, int month, int date, int hourOfDay, int minute, int second)
-		{
-			SetFields(new int[] { year, month, date, hourOfDay, minute, second, Local().Millisecond });
-		}
-
-		private void SetFields(int[] f)
-		{
 			DateTime local = new DateTime(f[0], 1, 1, 0, 0, 0, DateTimeKind.Unspecified)
 				.AddMonths(f[1]).AddDays(f[2] - 1).AddHours(f[3]).AddMinutes(f[4])
 				.AddSeconds(f[5]).AddMilliseconds(f[6]);

@@ -336,6 +336,10 @@ namespace bririlin.unity.ui {
 			height_ = height;
 		}
 
+		public void SetSize(float width, float height) {
+			SetSize((int)width, (int)height);
+		}
+
 		public void SetLineSpace(int space) {
 			lineSpace_ = space;
 		}

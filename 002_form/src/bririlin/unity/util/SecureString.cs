@@ -39,15 +39,6 @@ namespace bririlin.unity.util
             return Get().Length;
         }
 
-        public bool StartsWith(string value)
-        {
-            return Get().StartsWith(value, System.StringComparison.Ordinal);
-        }
-
-        public int IndexOf(char value)
-        {
-            return Get().IndexOf(value);
-        }
 
         public static implicit operator SecureString(string s)
         {
