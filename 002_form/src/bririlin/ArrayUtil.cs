@@ -17,6 +17,8 @@ public class ArrayUtil
     public delegate long CompareMethod<T>(T x,T y);
     public delegate bool EqualsMethod<TVal,TKey>(TVal x,TKey y);
     public delegate void ChangeMethod(int x,int y);
+    /// <summary>True when x (at index0) belongs before y (at index1).</summary>
+    public delegate bool OrderMethod<T>(int index0,T x,int index1,T y);
     private ArrayUtil(){}
 
     private static object lock_;
@@ -67,6 +69,29 @@ public class ArrayUtil
                         ary[inner] = ary[inner-1];
                         ary[inner-1] = T1;
                     }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Bubble sort by an order: two neighbours swap when the later one belongs before the earlier.
+    /// </summary>
+    public static void Sort<T>(IList<T> ary,OrderMethod<T> before)
+    {
+        if(ary == null)
+        {
+            return;
+        }
+        for(int end = ary.Count - 1, start = 0;start < end;start++)
+        {
+            for(int inner = end;inner > start;inner--)
+            {
+                if(before(inner,ary[inner],inner - 1,ary[inner - 1]))
+                {
+                    T T1 = ary[inner];
+                    ary[inner] = ary[inner-1];
+                    ary[inner-1] = T1;
                 }
             }
         }

@@ -173,6 +173,9 @@ namespace bririlin.unity.ui {
 			filter_ = filterMode;
 		}
 
+		public Image(string path, Format format, Filter filterMode) : this(path, null, format, filterMode) {
+		}
+
 		/// <summary>An image of a file in a resource archive kept in the record store; made when first used.</summary>
 		public Image(int rsId, int rcId, string file, string paletteFile, Format format, Filter filterMode) {
 			rsId_ = rsId;
