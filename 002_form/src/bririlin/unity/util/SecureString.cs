@@ -39,7 +39,6 @@ namespace bririlin.unity.util
             return Get().Length;
         }
 
-
         public static implicit operator SecureString(string s)
         {
             return ValueOf(s);
