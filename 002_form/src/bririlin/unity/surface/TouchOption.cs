@@ -48,6 +48,13 @@ namespace bririlin.unity.surface
 			return option;
 		}
 
+		public static TouchOption Create(int[] args)
+		{
+			TouchOption option = new TouchOption();
+			option.args = args;
+			return option;
+		}
+
 		public static TouchOption Create(Anchor anchor)
 		{
 			TouchOption option = new TouchOption();
@@ -60,6 +67,14 @@ namespace bririlin.unity.surface
 			TouchOption option = new TouchOption();
 			option.dragGridW = gridW;
 			option.dragGridH = gridH;
+			return option;
+		}
+
+		/// <summary>Drag steps by cells: the area x, y, width, height cut into columns and rows.</summary>
+		public static TouchOption Drag(int x, int y, int width, int height, int columns, int rows)
+		{
+			TouchOption option = new TouchOption();
+			option.dragCell = new int[] { x, y, width, height, columns, rows };
 			return option;
 		}
 
