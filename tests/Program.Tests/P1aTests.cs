@@ -118,5 +118,17 @@ namespace Program.Tests
             n = map.GetRange(55, 0, 20, 20, out found);
             Assert.Equal(new[] { near }, found[..n]);
         }
+
+        [Fact]
+        public void SecureInt_arraycopy_fills_empty_slots_and_keeps_the_values()
+        {
+            var src = new bririlin.unity.util.SecureInt[] { 7, -3 };
+            var dst = new bririlin.unity.util.SecureInt[3];
+            bririlin.unity.util.SecureInt.Arraycopy(src, 0, dst, 1, 2);
+            Assert.Equal(new[] { 0, 7, -3 }, Array.ConvertAll(dst, v => v.Get()));
+            src[0]++;
+            Assert.Equal(8, (int)src[0]);
+            Assert.Equal(7, (int)dst[1]);
+        }
     }
 }
