@@ -169,7 +169,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			}
 		}
 		surface.GameView.AddTouch(g, 14, x + 64 + 164 - 6 + 1, y + 46 + 1, 3, 163, 0x40000,
-			TouchOption.Create(new int[]{(buildList_[buildCategory_].Length + 1) / 2, 3, 0x20000}));
+			TouchOption.Create().Arg(new int[]{(buildList_[buildCategory_].Length + 1) / 2, 3, 0x20000}));
 
 		for (int j = 0; j < 3; j++) {
 			var tx = x + 66 + 53 * j;

@@ -505,12 +505,12 @@ namespace form
                 offsetY = -15;
                 extraHeight = 15;
             }
-            GameView.AddTouch(g, 0xc, wnd[7] + 2, (wnd[6] + 1) + offsetY, 3, ((wnd[8] - wnd[6]) - 2) + expand + extraHeight, 0x40000, TouchOption.Create(new int[] { num, showMax, selectValueType }));
+            GameView.AddTouch(g, 0xc, wnd[7] + 2, (wnd[6] + 1) + offsetY, 3, ((wnd[8] - wnd[6]) - 2) + expand + extraHeight, 0x40000, TouchOption.Create().Arg(new int[] { num, showMax, selectValueType }));
         }
 
         private void DrawScroll(Graphics g, int[] wnd, int num, int showMax, int expand, int value, int selectValueType)
         {
-            GameView.AddTouch(g, 0xc, wnd[7] + 2, wnd[6] + 1, 3, ((wnd[8] - wnd[6]) - 2) + expand, 0x40000, TouchOption.Create(new int[] { num, showMax, selectValueType }));
+            GameView.AddTouch(g, 0xc, wnd[7] + 2, wnd[6] + 1, 3, ((wnd[8] - wnd[6]) - 2) + expand, 0x40000, TouchOption.Create().Arg(new int[] { num, showMax, selectValueType }));
         }
 
         private void DrawHorizontalScroll(Graphics g, int[] wnd, int y, int num, int showMax)
