@@ -29,6 +29,8 @@ namespace GameServer
 		sealed class Bonus { public int Result { get; set; } public string Text { get; set; } public string Item { get; set; } }
 		sealed class Notice { public int From { get; set; } public string To { get; set; } public string Text { get; set; } public string Id { get; set; } public long Time { get; set; } }
 
+		sealed class Hand { public string Data { get; set; } public int State { get; set; } }
+
 		sealed class State
 		{
 			public List<User> Users { get; set; } = new List<User>();
@@ -53,6 +55,9 @@ namespace GameServer
 			public Dictionary<string, string> Gifts { get; set; } = new Dictionary<string, string>();
 			public Dictionary<string, int> Counters { get; set; } = new Dictionary<string, int>();
 			public string AppList { get; set; }
+			public Dictionary<string, string> Backups { get; set; } = new Dictionary<string, string>();
+			public List<string> MarketPurchases { get; set; } = new List<string>();
+			public Dictionary<string, Hand> Migrations { get; set; } = new Dictionary<string, Hand>();
 			public int NextFid { get; set; } = 100001;
 			public int NextToken { get; set; } = 1;
 		}
@@ -265,6 +270,9 @@ namespace GameServer
 				case "arena_log.php": return Arena;
 				case "game_data.php": return GameData;
 				case "app_list.php": return AppList;
+				case "backup.php": return Backup;
+				case "market_purchase.php": return MarketPurchase;
+				case "migration.php": return Migration;
 				case "verify_receipt.php": return VerifyReceipt;
 				case "save.php": return Save;
 				case "lineup_list.php": return LineupList;
@@ -748,6 +756,60 @@ namespace GameServer
 		{
 			if (r.Ctx.Request.HttpMethod == "POST") { Data().AppList = Encoding.UTF8.GetString(r.Body); Ok(r); return; }
 			Ok(r, Data().AppList ?? string.Empty);
+		}
+
+		// The last backup of each device; mode=read answers it.
+		static void Backup(Req r)
+		{
+			User u = Caller(r, false);
+			if (u == null) { Ng(r, -1, "no user id"); return; }
+			if (r.Q1("mode") == "upload") { Data().Backups[u.Fid.ToString()] = Convert.ToBase64String(r.Body); Ok(r); return; }
+			Ok(r, Data().Backups.TryGetValue(u.Fid.ToString(), out string b) ? Convert.FromBase64String(b) : new byte[0]);
+		}
+
+		// Data handed from one device to another under a code: start keeps it (state 1), read
+		// answers it, complete marks it done (2), cancel takes it back (0); state tells which.
+		static void Migration(Req r)
+		{
+			Dictionary<string, Hand> hands = Data().Migrations;
+			string code = r.Q1("code") ?? string.Empty;
+			hands.TryGetValue(code, out Hand h);
+			switch (r.Q1("mode"))
+			{
+				case "start":
+					code = random_.Next(100000000, 999999999).ToString();
+					hands[code] = new Hand { Data = Convert.ToBase64String(r.Body), State = 1 };
+					Ok(r, code);
+					return;
+				case "read":
+					if (h == null || h.State != 1) { Ng(r, -30, "コードが違います。"); return; }
+					Ok(r, Convert.FromBase64String(h.Data));
+					return;
+				case "complete":
+					if (h == null || h.State != 1) { Ng(r, -30, "コードが違います。"); return; }
+					h.State = 2;
+					Ok(r);
+					return;
+				case "cancel":
+					if (h != null && h.State == 1) h.State = 0;
+					Ok(r, (h == null ? 0 : h.State).ToString());
+					return;
+				case "state":
+					Ok(r, (h == null ? 0 : h.State).ToString());
+					return;
+			}
+			Ng(r, -1, "mode");
+		}
+
+		// The purchase records the client reports ("fid,product,order,state"); the list of the
+		// caller's comes back.
+		static void MarketPurchase(Req r)
+		{
+			User u = Caller(r, false);
+			if (u == null) { Ng(r, -1, "no user id"); return; }
+			string line = u.Fid + "," + (r.Q1("product") ?? string.Empty) + "," + (r.Q1("order") ?? string.Empty) + "," + r.Int("state");
+			Data().MarketPurchases.Add(line);
+			Ok(r, string.Join("\n", Data().MarketPurchases.Where(x => x.StartsWith(u.Fid + ","))));
 		}
 
 		// No store tells this server of payments, so no receipt is ever confirmed.

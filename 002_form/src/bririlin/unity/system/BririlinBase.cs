@@ -40,6 +40,12 @@ namespace bririlin.unity.system
 		private int appearFrame_;
 		private string[] arguments_ = new string[0];
 		private GameAppli[] appList_;
+		private int cheatCount_;
+		private bool illegalCountry_;
+		private bool illegalPackage_;
+		private long lastBackupTime_;
+		private Func<byte[]> backupMethod_;
+		private readonly Dictionary<string, int[]> logLevels_ = new Dictionary<string, int[]>();
 
 		private static readonly object connectLock_ = new object();
 		private static readonly List<string> asyncConnects_ = new List<string>();
@@ -158,7 +164,55 @@ namespace bririlin.unity.system
 
 		public void SetCheater(bool cheater)
 		{
+			if (cheater && !cheater_)
+			{
+				cheatCount_++;
+			}
 			cheater_ = cheater;
+		}
+
+		/// <summary>
+		/// How many times the cheater flag was raised.
+		/// </summary>
+		public int GetCheatCount()
+		{
+			return cheatCount_;
+		}
+
+		/// <summary>
+		/// What the server said of this device's country at login.
+		/// </summary>
+		public bool IsIllegalCountry()
+		{
+			return illegalCountry_;
+		}
+
+		/// <summary>
+		/// What the server said of this build's package at login.
+		/// </summary>
+		public bool IsIllegalPackage()
+		{
+			return illegalPackage_;
+		}
+
+		/// <summary>
+		/// Log levels of a script's requests (request, reply, error); 2 and above are printed when
+		/// Config.PRINT is set.
+		/// </summary>
+		public void SetLogLevel(string cgi, int request, int reply, int error)
+		{
+			logLevels_[cgi] = new int[] { request, reply, error };
+		}
+
+		/// <summary>
+		/// Starts the service over: the next Start logs in again.
+		/// </summary>
+		public void Reboot()
+		{
+			login_ = false;
+			start_ = false;
+			latestVersion_ = -1;
+			appList_ = null;
 		}
 
 		// ------------------------------------------------------------------ shared data
@@ -178,6 +232,8 @@ namespace bririlin.unity.system
 				StreamUtil.WriteInt(os, flags_);
 				StreamUtil.WriteBoolean(os, cheater_);
 				StreamUtil.WriteBoolean(os, IsAutoBackup);
+				StreamUtil.WriteInt(os, cheatCount_);
+				StreamUtil.WriteLong(os, lastBackupTime_);
 				OnWrite(os);
 				return os.ToByteArray();
 			}
@@ -199,6 +255,8 @@ namespace bririlin.unity.system
 				flags_ = StreamUtil.ReadInt(stream);
 				cheater_ = StreamUtil.ReadBoolean(stream);
 				IsAutoBackup = StreamUtil.ReadBoolean(stream);
+				cheatCount_ = StreamUtil.ReadInt(stream);
+				lastBackupTime_ = StreamUtil.ReadLong(stream);
 				OnLoad(stream);
 			}
 			finally
@@ -262,6 +320,19 @@ namespace bririlin.unity.system
 			return userId_;
 		}
 
+		/// <summary>
+		/// A number made from the device id, the same on every start.
+		/// </summary>
+		public int GetUserIdInt()
+		{
+			int h = 0;
+			foreach (char c in userId_ ?? string.Empty)
+			{
+				h = h * 31 + c;
+			}
+			return h & int.MaxValue;
+		}
+
 		public bool CheckUserId()
 		{
 			return userId_ != null && friendId_ != -1;
@@ -292,8 +363,15 @@ namespace bririlin.unity.system
 				return;
 			}
 			SetUserId();
-			byte[] res = Connect("login.php");
-			friendId_ = int.Parse(Encoding.UTF8.GetString(res).Trim());
+			// The reply is the friend id, then optionally "country,package" flags (1 for illegal).
+			string[] lines = Encoding.UTF8.GetString(Connect("login.php")).Trim().Split('\n');
+			friendId_ = int.Parse(lines[0].Trim());
+			if (lines.Length > 1)
+			{
+				string[] flags = lines[1].Trim().Split(',');
+				illegalCountry_ = flags[0] == "1";
+				illegalPackage_ = flags.Length > 1 && flags[1] == "1";
+			}
 			login_ = true;
 		}
 
@@ -455,12 +533,34 @@ namespace bririlin.unity.system
 		{
 			BririlinBase b = instance_;
 			string url = b != null ? b.MakeUrl(path) : path;
+			if (b != null && Config.PRINT && b.LogLevel(path, 0) >= 2)
+			{
+				Log.Info("[" + path + "] " + url);
+			}
 			byte[][] res = Http.Connect(url, send, check, split);
 			if (b != null)
 			{
 				b.Connected(path, send, split);
 			}
 			return res;
+		}
+
+		private int LogLevel(string path, int kind)
+		{
+			string name = path.StartsWith("http") ? path.Substring(path.LastIndexOf('/') + 1) : path;
+			int end = name.IndexOfAny(new char[] { '.', '&', '?' });
+			name = end == -1 ? name : name.Substring(0, end);
+			name = name.Substring(name.LastIndexOf('/') + 1);
+			int[] levels;
+			return logLevels_.TryGetValue(name, out levels) ? levels[kind] : 0;
+		}
+
+		/// <summary>
+		/// Sends the requests queued while the load ran.
+		/// </summary>
+		public void EndConnectBatching()
+		{
+			ExecuteAsyncConnects();
 		}
 
 		/// <summary>
@@ -580,6 +680,70 @@ namespace bririlin.unity.system
 				if (Config.PRINT) Log.Info(e);
 				return null;
 			}
+		}
+
+		// ------------------------------------------------------------------ backup and data migration
+		/// <summary>
+		/// The method that gives the data BackupUpload sends (null: nothing to back up).
+		/// </summary>
+		public void SetBackupMethod(Func<byte[]> method)
+		{
+			backupMethod_ = method;
+		}
+
+		public long GetLastBackupTime()
+		{
+			return lastBackupTime_;
+		}
+
+		/// <summary>
+		/// Sends the backup data to the server and keeps the time it went.
+		/// </summary>
+		public void BackupUpload()
+		{
+			byte[] data = backupMethod_ == null ? null : backupMethod_();
+			if (data == null)
+			{
+				return;
+			}
+			Connect("backup.php" + MakeQuery("mode", "upload"), data);
+			lastBackupTime_ = java.lang.JSystem.CurrentTimeMillis();
+			Save();
+		}
+
+		/// <summary>
+		/// Hands the data to the server for moving to another device; the reply is the code the
+		/// other device enters.
+		/// </summary>
+		public string ConnectMigrationStart(byte[] data)
+		{
+			return Encoding.UTF8.GetString(Connect("migration.php" + MakeQuery("mode", "start"), data)).Trim();
+		}
+
+		/// <summary>
+		/// The data handed over under code.
+		/// </summary>
+		public byte[] ConnectMigrationRead(string code)
+		{
+			return Connect("migration.php" + MakeQuery("mode", "read") + MakeQuery("code", code));
+		}
+
+		public void ConnectMigrationComplete(string code)
+		{
+			Connect("migration.php" + MakeQuery("mode", "complete") + MakeQuery("code", code));
+		}
+
+		/// <summary>
+		/// Takes the hand-over back; the reply is its state (0 none, 1 waiting, 2 done).
+		/// </summary>
+		public int ConnectMigrationCancel(string code)
+		{
+			return int.Parse(Encoding.UTF8.GetString(Connect("migration.php" + MakeQuery("mode", "cancel") + MakeQuery("code", code))).Trim());
+		}
+
+		public int ConnectMigrationState(string code)
+		{
+			return int.Parse(Encoding.UTF8.GetString(Connect("migration.php" + MakeQuery("mode", "state") + MakeQuery("code", code))).Trim());
 		}
 
 		// ------------------------------------------------------------------ game data records

@@ -68,6 +68,16 @@ namespace bririlin.unity.system
 			writes_[column] = "b:" + Convert.ToBase64String(data ?? new byte[0]);
 		}
 
+		/// <summary>
+		/// The columns written to this record.
+		/// </summary>
+		public string[] GetNames()
+		{
+			string[] names = new string[writes_.Count];
+			writes_.Keys.CopyTo(names, 0);
+			return names;
+		}
+
 		public int GetFriendId()
 		{
 			return friendId_;

@@ -101,6 +101,14 @@ namespace system.billing.ui
 			return int.TryParse(text, out value) ? value : 0;
 		}
 
+		/// <summary>
+		/// The price as the store shows it; empty for items not sold for money.
+		/// </summary>
+		public string GetPrice()
+		{
+			return price_;
+		}
+
 		public string GetName()
 		{
 			string[] parts = bririlin.unity.util.StringUtil.Split(name_, "|");

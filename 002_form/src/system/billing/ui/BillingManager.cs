@@ -256,21 +256,18 @@ namespace system.billing.ui
 		}
 
 		/// <summary>
-		/// Queues a gift ("productId[,name]", "@script" or "charaId\ttext").
+		/// Queues a task (a gift: "productId[,name]", "@script" or "charaId\ttext"); with execute it
+		/// is handed on at once when the game can take it.
 		/// </summary>
-		public void AddGift(string gift)
+		public void AddApplyTask(ApplyTask task, bool execute)
 		{
 			lock (lock_)
 			{
-				tasks_.Add(new ApplyTask(gift));
+				tasks_.Add(task);
 			}
-		}
-
-		public int GetApplyTaskNum()
-		{
-			lock (lock_)
+			if (execute)
 			{
-				return tasks_.Count;
+				UpdateApplyTask(true);
 			}
 		}
 
