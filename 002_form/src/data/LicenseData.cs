@@ -156,11 +156,11 @@ namespace data
                     switch (e.type_)
                     {
                         case EntryData.TYPE_GRANDPRIX:
-                        case EntryData.TYPE_EVENT:
+                        case EntryData.TYPE_SPECIAL:
 
                             if (e.license_ == this.id_ &&
                                 apdat_.CheckTermScript(e.termsScript_) &&
-                                e.GetTiming() == EntryData.TIMING_IN_PERIOD)
+                                e.CheckEntryPeriod())
                             {
                                 if (e.type_ == EntryData.TYPE_GRANDPRIX)
                                     list.Insert(0, e);  //ＧＰはイベントより優先

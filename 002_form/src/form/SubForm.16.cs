@@ -92,7 +92,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		}
 		// コマンド
 		y = GetBoxFooterY( window[8] );
-		if( entry.Check( EntryData.SP_FAME_RECORD ) ){
+		if( entry.Check( EntryData.FLAG_FAME ) ){
 			int total = 0;
 			int fame = 0;
 			int possible = 0;
@@ -184,7 +184,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		}
 		if( car.IsFameEntry() ){
 			g.PushMatrix(Matrix.ScaleTemporary(0.67f, 0.67f));
-			apdat_.DrawIcon( g, window[9]+5-12, y+1+12+10, apdat_.entryData_[EntryData.ET_FAME_RECORD] );
+			apdat_.DrawIcon( g, window[9]+5-12, y+1+12+10, apdat_.entryData_[EntryData.ID_FAME_GP] );
 			g.PopMatrix();
 		}
 		g.SetColor( Graphics.GetColorOfRGB( 60, 100, 200 ) );
@@ -562,7 +562,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 			if( type_ == TYPE_RACE_MACHINE || type_ == TYPE_FAME_CAR_SELECT ){
 				if( !entry_.CheckQualification( car ) && frame_ / 20 % 2 == 0 ){
 					string qualification = string.Empty;
-					if( entry_.Check( EntryData.SP_FAME_RECORD ) 
+					if( entry_.Check( EntryData.FLAG_FAME ) 
 							&& car.GetData().fameRecord_ != null ){
 						qualification = LT("この車種は殿堂入り済みです");
 					}else{

@@ -656,7 +656,7 @@ namespace form
 				top = GetBoxFooterY(draw[8]);
 
 				//受験するボタン
-				if (license.state_ == (int)data.LicenseData.STATE.ACTIVE)
+				if (license.state_ == data.LicenseData.STATE_ACQUIRE)
 				{
 					int[] rect = DrawCommand(g, LT("試験を受ける"), 120, top, 2, true, true);
 					GameView.AddTouch(g, 2, rect[0], rect[1], rect[2], rect[3]);

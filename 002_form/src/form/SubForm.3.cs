@@ -289,15 +289,15 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 // The clip keeps car and chip model drawings from spilling outside the 36 px
                 // picture square.
                 g.PushClip(charaX + 1, charaY + 1, charaW - 2, charaH - 2);
-                if(buyData.category_ == ItemData.TYPE_ITEMOBJ) {
+                if(buyData.category_ == ItemData.CATEGORY_ITEM) {
                     apdat_.resCom_.DrawSebAnchor(g, charaX + (charaW / 2), charaY + (charaH / 2), 8, buyData.GetIcon(), 34);
-                }else if(buyData.category_ == ItemData.TYPE_CAR) {
+                }else if(buyData.category_ == ItemData.CATEGORY_SPECIAL) {
                     var modelCar = apdat_.UnpackElementsInfo(buyData.execsScript_[0][1]);
                     var carData = apdat_.carData_[modelCar[3]];
                     // Cars are drawn at 55 % of the square's height, so the wheels sit below the
                     // centre.
                     apdat_.DrawCar(g, charaX + (charaW / 2), charaY + (charaH * 55 / 100), new PaintCar(carData, 4), 0, -1);
-                }else if(buyData.category_ == ItemData.TYPE_CHIPMODEL) {
+                }else if(buyData.category_ == ItemData.CATEGORY_BUILD) {
                     var info = apdat_.chipModels_[buyData.execsScript_[0][1]];
                     apdat_.DrawChipModel(g, info, charaX + (charaW / 2) - 30, charaY + (charaH * 55 / 100) - 15);
                 }
@@ -530,7 +530,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 armd.head_ = apdat_.owner_.head_;
                 armd.body_ = main.Util.ArrayCopy(Samplecarp.body_);
                 armd.talk_ = -1;
-                if(armd.gender_ == Character.GENDER_WOMAN) {
+                if(armd.gender_ == Character.GENDER_FEMALE) {
                     // Female characters get headHeight_ -1 before NewGame.
                     armd.headHeight_ = -1;
                 }

@@ -515,7 +515,7 @@ namespace form
                                     apdat_.DrawIcon(g, sx, sy, datpk.Get<Parts>(), false, false, 50);
                                 }
                                 else
-                                if (datpk.type_ == DataPack.TYPE_ITEM)
+                                if (datpk.type_ == DataPack.TYPE_ITEM_DATA)
                                 {
                                     apdat_.DrawIcon(g, sx, sy, datpk.Get<ItemData>(), false, false);
                                 }

@@ -118,7 +118,7 @@ namespace form
 						chipMdl.PushStock(1, 0, string.Empty);
 						if (chipMdl.state_ == 0)
 						{
-							chipMdl.ChangeState(ChipModel.State.VIEW_NOW);
+							chipMdl.ChangeState(ChipModel.STATE_FINDED);
 							chipMdl.new_ = true;
 						}
 						item.stock_++;

@@ -39,7 +39,7 @@ namespace game
 				int num = 0;
 				foreach ( Character chr in appData.characters_ )
 				{
-					if ( chr == null || !chr.Check( Character.FLAGS.AUDIENCE ) ) continue;
+					if ( chr == null || !chr.Check( Character.FLAG_AUDIENCE ) ) continue;
 
 					ItemData data = appData.itemData_[chr.audienceCompGift_[0]];
 					if ( data.id_ == 200 ) num += chr.audienceCompGift_[1];
@@ -57,7 +57,7 @@ namespace game
 
 					DataPack pack = data.GetPrizeItem();
 					if ( pack == null ) continue;
-					if ( pack.type_ != ( int )DataPack.TYPES.ITEM ) continue;
+					if ( pack.type_ != DataPack.TYPE_ITEM_DATA ) continue;
 
 					if ( pack.Get<ItemData>().id_ == 200 ) num += pack.opt_[0];
 				}
@@ -510,11 +510,11 @@ namespace game
 			for ( int p = 0; p < tables.Length; p++ )
 			{
 				//ヘッダーを作る
-				for ( int i = 0; i < Character.STATUSMAX; i++ )
+				for ( int i = 0; i < Character.STATUS_END; i++ )
 				{
 					str = str + "\t" + Character.STATUSNAME[i];
 				}
-				for ( int i = 0; i < Character.STATUSMAX; i++ )
+				for ( int i = 0; i < Character.STATUS_END; i++ )
 				{
 					str = str + "\t" + Character.STATUSNAME[i];
 				}
@@ -523,12 +523,12 @@ namespace game
 				for ( int i = 0; i < tables[p].Count; i++ )
 				{
 					str += tables[p][i].name_;
-					for ( int j = 0; j < Character.STATUSMAX; j++ )
+					for ( int j = 0; j < Character.STATUS_END; j++ )
 					{
 						str = str + "\t" + tables[p][i].status_[j];
 					}
 					while ( tables[p][i].level_ < 60 ) tables[p][i].LevelUp();
-					for ( int j = 0; j < Character.STATUSMAX; j++ )
+					for ( int j = 0; j < Character.STATUS_END; j++ )
 					{
 						str = str + "\t" + tables[p][i].status_[j];
 					}
@@ -567,7 +567,7 @@ namespace game
 					{
 						Character chr = tables[i][j];
 						if ( chr == null ) continue;
-						for ( int k = 0; k < Character.STATUSMAX + 1; k++ )
+						for ( int k = 0; k < Character.STATUS_END + 1; k++ )
 						{
 							if ( p == 0 )
 							{
@@ -575,7 +575,7 @@ namespace game
 							}
 							else
 							{
-								if ( k < Character.STATUSMAX ) str = str + Character.STATUSNAME[k];
+								if ( k < Character.STATUS_END ) str = str + Character.STATUSNAME[k];
 								else str = str + Language.LT( "気力", string.Empty );
 							}
 							str += "\t";
@@ -594,9 +594,9 @@ namespace game
 						{
 							Character chr = tables[i][k];
 							if ( chr == null ) continue;
-							for ( int l = 0; l < Character.STATUSMAX + 1; l++ )
+							for ( int l = 0; l < Character.STATUS_END + 1; l++ )
 							{
-								if ( l < Character.STATUSMAX ) str = str + chr.lvupStatusRange_[l][0] + " - " + chr.lvupStatusRange_[l][1];
+								if ( l < Character.STATUS_END ) str = str + chr.lvupStatusRange_[l][0] + " - " + chr.lvupStatusRange_[l][1];
 								else str = str + string.Empty;
 								str += "\t";
 							}
@@ -610,9 +610,9 @@ namespace game
 						Character chr = tables[i][k];
 						if ( chr == null ) continue;
 						while ( chr.level_ < level ) chr.LevelUp();
-						for ( int l = 0; l < Character.STATUSMAX + 1; l++ )
+						for ( int l = 0; l < Character.STATUS_END + 1; l++ )
 						{
-							if ( l < Character.STATUSMAX ) str += chr.GetStatus( l );
+							if ( l < Character.STATUS_END ) str += chr.GetStatus( l );
 							else str += chr.GetEnergyMax();
 							str += "\t";
 						}

@@ -710,5 +710,107 @@ namespace main
 				g.PopRenderMode();
 			}
 		}
+
+		/// <summary>
+		/// Support items (ItemData.CATEGORY_AUB) that came into the store turn into the team's
+		/// support points of their kind (save_.ints[SAVEI_AUB_SPHERE + data_[0][0]]), ten a piece,
+		/// the amount a support slot costs.
+		/// </summary>
+		public void UpdateFriendAub()
+		{
+			if (aubItemData_ == null)
+			{
+				return;
+			}
+			if (UpdateFriendAub_Buffer == null)
+			{
+				UpdateFriendAub_Buffer = new int[3];
+			}
+			System.Array.Clear(UpdateFriendAub_Buffer, 0, UpdateFriendAub_Buffer.Length);
+			foreach (ItemData item in aubItemData_)
+			{
+				if (item == null || item.stock_ <= 0)
+				{
+					continue;
+				}
+				UpdateFriendAub_Buffer[item.data_[0][0]] += item.stock_ * 10;
+				item.stock_ = 0;
+			}
+			for (int i = 0; i < UpdateFriendAub_Buffer.Length; i++)
+			{
+				save_.ints[SAVEI_AUB_SPHERE + i] += UpdateFriendAub_Buffer[i];
+			}
+		}
+
+		/// <summary>
+		/// Keeps the team's friends in the history (History.Friend takes them until play starts).
+		/// </summary>
+		public void UpdateFriendHistory()
+		{
+			system.friend.MyFriend mf = system.friend.MyFriend.GetInstance();
+			game.friend.GameFriendManager manager = game.friend.GameFriendManager.GetInstance();
+			for (int i = 0; i < mf.friendList_.Size(); i++)
+			{
+				system.friend.ui.Friend friend = (system.friend.ui.Friend)mf.friendList_.ElementAt(i);
+				int friendId = int.Parse(friend.friendId_.Get());
+				game.friend.GameFriend gf = manager.Get(friendId);
+				history_.Friend(friendId, gf != null ? gf.name_ : friend.name_.Get(), gf != null ? gf.owner_ : null);
+			}
+		}
+
+		/// <summary>
+		/// A friend's name with each badge picture (gold, platinum) at most once: the name the
+		/// server keeps may already carry the badge that GameFriend.GetName puts before it.
+		/// </summary>
+		public string RemoveDoubleWappenPhotoGraph(string name)
+		{
+			if (name == null)
+			{
+				return null;
+			}
+			foreach (string pic in new string[] { "<pic=gldwpn>", "<pic=pltwpn>" })
+			{
+				int first = name.IndexOf(pic, System.StringComparison.Ordinal);
+				if (first < 0)
+				{
+					continue;
+				}
+				int next;
+				while ((next = name.IndexOf(pic, first + pic.Length, System.StringComparison.Ordinal)) >= 0)
+				{
+					name = name.Remove(next, pic.Length);
+				}
+			}
+			return name;
+		}
+
+		/// <summary>
+		/// The top speed a car developed at each development rank reaches.
+		/// </summary>
+		private static readonly int[] DEVELOPRANK_SPEED = new int[] { 100, 120, 140, 160, 180, 200, 220, 240, 260, 280, 300, 320 };
+
+		/// <summary>
+		/// The tension of the groups' drivers goes round once a day: each driver's tension angle
+		/// moves on by the time since the last update (save_.lngs[SAVEL_LAST_TENSION_TIME]).
+		/// </summary>
+		public void UpdateDriverTension()
+		{
+			long now = GetTimeMillis();
+			long last = save_.lngs[SAVEL_LAST_TENSION_TIME];
+			save_.lngs[SAVEL_LAST_TENSION_TIME] = now;
+			if (last <= 0 || now <= last)
+			{
+				return;
+			}
+			float r = (float)((now - last) % GM.MILLISEC_OF_DAY) * 360f / GM.MILLISEC_OF_DAY;
+			foreach (Group group in groups_)
+			{
+				Character driver = group == null ? null : group.GetDriver();
+				if (driver != null)
+				{
+					driver.AddTensionR(r);
+				}
+			}
+		}
 	}
 }
