@@ -39,7 +39,7 @@ namespace game
 				int num = 0;
 				foreach ( Character chr in appData.characters_ )
 				{
-					if ( chr == null || !chr.Check( Character.FLAGS.AUDIENCE ) ) continue;
+					if ( chr == null || !chr.Check( Character.FLAG_AUDIENCE ) ) continue;
 
 					ItemData data = appData.itemData_[chr.audienceCompGift_[0]];
 					if ( data.id_ == 200 ) num += chr.audienceCompGift_[1];
@@ -57,7 +57,7 @@ namespace game
 
 					DataPack pack = data.GetPrizeItem();
 					if ( pack == null ) continue;
-					if ( pack.type_ != ( int )DataPack.TYPES.ITEM ) continue;
+					if ( pack.type_ != DataPack.TYPE_ITEM_DATA ) continue;
 
 					if ( pack.Get<ItemData>().id_ == 200 ) num += pack.opt_[0];
 				}
@@ -162,16 +162,16 @@ namespace game
 			{
 				if ( carData == null ) continue;
 				if ( carData.bodyStyle_ != ( int )BodyStyleData.TYPES.CAR ) continue;
-				if ( carModalData[carData.GetValue( CarData.VALUES.NAME )] != null ) continue;
-				carModalData[carData.GetValue( CarData.VALUES.NAME )] = carData;
+				if ( carModalData[carData.GetValue()] != null ) continue;
+				carModalData[carData.GetValue()] = carData;
 			}
 
 			foreach ( PartsData partsData in appData.partsData_ )
 			{
 				if ( partsData == null ) continue;
 				if ( partsData.type_ != ( int )PartsTypeData.TYPES.DENBA ) continue;
-				if ( partsTypeData[partsData.GetValue( PartsData.VALUES.TYPE_INDEX )] != null ) continue;
-				partsTypeData[partsData.GetValue( PartsData.VALUES.TYPE_INDEX )] = partsData;
+				if ( partsTypeData[partsData.GetValue()] != null ) continue;
+				partsTypeData[partsData.GetValue()] = partsData;
 			}
 
 			int[] attribute = new int[] { 1, 2, 3, 7, -1 };
@@ -195,7 +195,7 @@ namespace game
 						int num = attribute[i];
 						if ( level == -1 )
 						{
-							if ( i == 0 ) str = str + "\t" + carData.GetValue( CarData.VALUES.NAME ) + " " + carData.name_;
+							if ( i == 0 ) str = str + "\t" + carData.GetValue() + " " + carData.name_;
 							else str = str + "\t";
 						}
 						else if ( level == 0 )
@@ -258,7 +258,7 @@ namespace game
 				string str2 = string.Empty;
 				foreach ( int[] item in tables )
 				{
-					if ( i == 0 ) str2 = str2 + "\t" + appData.carData_[item[0]].GetValue( CarData.VALUES.NAME ) + ":" + appData.carData_[item[0]].name_;
+					if ( i == 0 ) str2 = str2 + "\t" + appData.carData_[item[0]].GetValue() + ":" + appData.carData_[item[0]].name_;
 					else
 					{
 						if ( str2.Length == 0 ) str2 += i;
@@ -384,21 +384,21 @@ namespace game
 			foreach ( CarData item in appData.carData_ )
 			{
 				if ( item == null ) continue;
-				if ( carModalData[item.GetValue( CarData.VALUES.NAME )] != null ) continue;
-				carModalData[item.GetValue( CarData.VALUES.NAME )] = item;
+				if ( carModalData[item.GetValue()] != null ) continue;
+				carModalData[item.GetValue()] = item;
 			}
 
 			foreach ( PartsData item in appData.partsData_ )
 			{
 				if ( item == null ) continue;
-				if ( partsTypeData[item.GetValue( PartsData.VALUES.TYPE_INDEX )] != null ) continue;
-				partsTypeData[item.GetValue( PartsData.VALUES.TYPE_INDEX )] = item;
+				if ( partsTypeData[item.GetValue()] != null ) continue;
+				partsTypeData[item.GetValue()] = item;
 			}
 
 			foreach ( ItemData item in appData.itemData_ )
 			{
 				if ( item == null ) continue;
-				if ( !item.Check( ItemData.FLAGS.COMPOSE ) ) continue;
+				if ( !item.Check( ItemData.FLAG_COMPOSE ) ) continue;
 
 				if ( item.Check( ItemData.FLAGS.COMPOSE_ONLY_ONE ) )
 				{
@@ -420,7 +420,7 @@ namespace game
 				if ( data == null ) continue;
 				for ( int i = 0; i <= 100; )
 				{
-					if ( i == 0 ) str += data.GetValue( CarData.VALUES.NAME ) + " " + data.name_;
+					if ( i == 0 ) str += data.GetValue() + " " + data.name_;
 					else str += i;
 
 					Car data2 = new Car( 0, 0, data.id_ );
@@ -430,7 +430,7 @@ namespace game
 					foreach ( CarData data3 in carModalData )
 					{
 						if ( data3 == null ) continue;
-						if ( i == 0 ) { str += Language.LT( "\t<0> 車", data3.GetValue( CarData.VALUES.NAME ) ); continue; }
+						if ( i == 0 ) { str += Language.LT( "\t<0> 車", data3.GetValue() ); continue; }
 
 						Car target = new Car( 0, 0, data3.id_ );
 						str = str + "\t" + appData.GetComposeCost( data2, null, new DataPack( target ) );
@@ -457,7 +457,7 @@ namespace game
 				if ( data == null ) continue;
 				for ( int i = 0; i <= 100; )
 				{
-					if ( i == 0 ) str += data.GetValue( PartsData.VALUES.TYPE_INDEX ) + " " + data.name_;
+					if ( i == 0 ) str += data.GetValue() + " " + data.name_;
 					else str += i;
 
 					Parts data2 = new Parts( data, null );
@@ -467,7 +467,7 @@ namespace game
 					foreach ( PartsData data3 in partsTypeData )
 					{
 						if ( data3 == null ) continue;
-						if ( i == 0 ) { str += Language.LT( "\t<0> ﾊﾟｰﾂ", data3.GetValue( PartsData.VALUES.TYPE_INDEX ) ); continue; }
+						if ( i == 0 ) { str += Language.LT( "\t<0> ﾊﾟｰﾂ", data3.GetValue() ); continue; }
 
 						Parts target = new Parts( data3, null );
 						str = str + "\t" + appData.GetComposeCost( null, data2, new DataPack( target ) );
@@ -500,7 +500,7 @@ namespace game
 			for ( int i = 0; i < tables.Length; i++ ) tables[i] = new List<Character>();
 			foreach ( Character chr in appData.characters_ )
 			{
-				if ( chr == null || !chr.Check( Character.FLAGS.RECRUIT ) ) continue;
+				if ( chr == null || !chr.Check( Character.FLAG_EMPLOY ) ) continue;
 
 				if ( chr.Check( Character.FLAGS.PLAYER ) ) tables[0].Add( chr );
 				if ( chr.Check( Character.FLAGS.COMP ) ) tables[1].Add( chr );
@@ -510,11 +510,11 @@ namespace game
 			for ( int p = 0; p < tables.Length; p++ )
 			{
 				//ヘッダーを作る
-				for ( int i = 0; i < Character.STATUSMAX; i++ )
+				for ( int i = 0; i < Character.STATUS_END; i++ )
 				{
 					str = str + "\t" + Character.STATUSNAME[i];
 				}
-				for ( int i = 0; i < Character.STATUSMAX; i++ )
+				for ( int i = 0; i < Character.STATUS_END; i++ )
 				{
 					str = str + "\t" + Character.STATUSNAME[i];
 				}
@@ -523,12 +523,12 @@ namespace game
 				for ( int i = 0; i < tables[p].Count; i++ )
 				{
 					str += tables[p][i].name_;
-					for ( int j = 0; j < Character.STATUSMAX; j++ )
+					for ( int j = 0; j < Character.STATUS_END; j++ )
 					{
 						str = str + "\t" + tables[p][i].status_[j];
 					}
 					while ( tables[p][i].level_ < 60 ) tables[p][i].LevelUp();
-					for ( int j = 0; j < Character.STATUSMAX; j++ )
+					for ( int j = 0; j < Character.STATUS_END; j++ )
 					{
 						str = str + "\t" + tables[p][i].status_[j];
 					}
@@ -547,7 +547,7 @@ namespace game
 			for ( int i = 0; i < tables.Length; i++ ) tables[i] = new Character[2];
 			foreach ( Character chr in appData.characters_ )
 			{
-				if ( chr == null || !chr.Check( Character.FLAGS.RECRUIT ) || chr.level_ > 1 ) continue;
+				if ( chr == null || !chr.Check( Character.FLAG_EMPLOY ) || chr.level_ > 1 ) continue;
 
 				int pot = chr.potential_ / 2;
 				if ( chr.Check( Character.FLAGS.PLAYER ) && tables[pot][0] == null ) tables[pot][0] = chr;
@@ -567,7 +567,7 @@ namespace game
 					{
 						Character chr = tables[i][j];
 						if ( chr == null ) continue;
-						for ( int k = 0; k < Character.STATUSMAX + 1; k++ )
+						for ( int k = 0; k < Character.STATUS_END + 1; k++ )
 						{
 							if ( p == 0 )
 							{
@@ -575,7 +575,7 @@ namespace game
 							}
 							else
 							{
-								if ( k < Character.STATUSMAX ) str = str + Character.STATUSNAME[k];
+								if ( k < Character.STATUS_END ) str = str + Character.STATUSNAME[k];
 								else str = str + Language.LT( "気力", string.Empty );
 							}
 							str += "\t";
@@ -594,9 +594,9 @@ namespace game
 						{
 							Character chr = tables[i][k];
 							if ( chr == null ) continue;
-							for ( int l = 0; l < Character.STATUSMAX + 1; l++ )
+							for ( int l = 0; l < Character.STATUS_END + 1; l++ )
 							{
-								if ( l < Character.STATUSMAX ) str = str + chr.lvupStatusRange_[l][0] + " - " + chr.lvupStatusRange_[l][1];
+								if ( l < Character.STATUS_END ) str = str + chr.lvupStatusRange_[l][0] + " - " + chr.lvupStatusRange_[l][1];
 								else str = str + string.Empty;
 								str += "\t";
 							}
@@ -610,9 +610,9 @@ namespace game
 						Character chr = tables[i][k];
 						if ( chr == null ) continue;
 						while ( chr.level_ < level ) chr.LevelUp();
-						for ( int l = 0; l < Character.STATUSMAX + 1; l++ )
+						for ( int l = 0; l < Character.STATUS_END + 1; l++ )
 						{
-							if ( l < Character.STATUSMAX ) str += chr.GetStatus( l );
+							if ( l < Character.STATUS_END ) str += chr.GetStatus( l );
 							else str += chr.GetEnergyMax();
 							str += "\t";
 						}
@@ -672,7 +672,7 @@ namespace game
 				string str2 = string.Empty;
 				foreach ( int[] item in tables )
 				{
-					if ( i == 0 ) str2 = str2 + "\t" + appData.partsData_[item[0]].GetValue( PartsData.VALUES.TYPE_INDEX ) + ":" + appData.partsData_[item[0]].name_;
+					if ( i == 0 ) str2 = str2 + "\t" + appData.partsData_[item[0]].GetValue() + ":" + appData.partsData_[item[0]].name_;
 					else
 					{
 						if ( str2.Length == 0 ) str2 += i;
@@ -713,7 +713,7 @@ namespace game
 			{
 				if ( item == null ) continue;
 
-				if ( item.Check( Character.FLAGS.COMP ) && item.Check( Character.FLAGS.RECRUIT ) )
+				if ( item.Check( Character.FLAGS.COMP ) && item.Check( Character.FLAG_EMPLOY ) )
 				{
 					str += "[" + item.recruitEnv_ + "] " + item.name_;
 					for ( int i = 0; i < item.statusInit_.Length; i++ ) str = str + "\t" + item.statusInit_[i];
@@ -726,7 +726,7 @@ namespace game
 			{
 				if ( item == null ) continue;
 
-				if ( item.Check( Character.FLAGS.PLAYER ) && item.Check( Character.FLAGS.RECRUIT ) )
+				if ( item.Check( Character.FLAGS.PLAYER ) && item.Check( Character.FLAG_EMPLOY ) )
 				{
 					str += "[" + item.recruitEnv_ + "] " + item.name_;
 					for ( int i = 0; i < item.statusInit_.Length; i++ ) str = str + "\t" + item.statusInit_[i];
@@ -745,7 +745,7 @@ namespace game
 			foreach ( ChipModel chip in appData.chipModels_ )
 			{
 				if ( chip == null ) continue;
-				if ( chip.GetValue( ChipModel.VALUES.ACTION ) > 0 ) models.Add( chip );
+				if ( chip.GetValue() > 0 ) models.Add( chip );
 			}
 
 			string str = string.Empty;
@@ -783,13 +783,13 @@ namespace game
 				{
 					int sp2 = spd[saj];
 					float gery = Human.GetMaxRapid( sp1 );
-					float gera = Human.GetAccel( sp2 );
+					float gera = Human.GetAccel( sp2, 100 );
 					float[] kara = new float[2];
 					for ( int i = 0; i < kara.Length; i++ )
 					{
 						int cond = 0;
 						if ( i == 1 ) cond = 100;
-						kara[i] = Human.GetSteering( sp1, cond );
+						kara[i] = Human.GetSteering( sp1, cond, 100 );
 					}
 
 					if ( saj == 0 ) str += sp1;
