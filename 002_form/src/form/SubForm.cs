@@ -20,7 +20,6 @@ namespace form
     using system;
     using __MyForm = MyFormBase;
     using __MySaveData = main.AppData;
-    using DebugUtil = game.Debug;
     using data;
 
     public partial class SubForm : MyFormBase, java.lang.JRunnable
