@@ -272,7 +272,11 @@ namespace GameServer
 				case "app_list.php": return AppList;
 				case "backup.php": return Backup;
 				case "market_purchase.php": return MarketPurchase;
-				case "migration.php": return Migration;
+				case "migration_start.php": return r => Migration(r, "start");
+				case "migration_read.php": return r => Migration(r, "read");
+				case "migration_complete.php": return r => Migration(r, "complete");
+				case "migration_cancel.php": return r => Migration(r, "cancel");
+				case "migration_state.php": return r => Migration(r, "state");
 				case "verify_receipt.php": return VerifyReceipt;
 				case "save.php": return Save;
 				case "lineup_list.php": return LineupList;
@@ -758,47 +762,46 @@ namespace GameServer
 			Ok(r, Data().AppList ?? string.Empty);
 		}
 
-		// The last backup of each device; mode=read answers it.
+		// The last backup of each device: a post keeps it, a get answers it.
 		static void Backup(Req r)
 		{
 			User u = Caller(r, false);
 			if (u == null) { Ng(r, -1, "no user id"); return; }
-			if (r.Q1("mode") == "upload") { Data().Backups[u.Fid.ToString()] = Convert.ToBase64String(r.Body); Ok(r); return; }
+			if (r.Ctx.Request.HttpMethod == "POST") { Data().Backups[u.Fid.ToString()] = Convert.ToBase64String(r.Body); Ok(r); return; }
 			Ok(r, Data().Backups.TryGetValue(u.Fid.ToString(), out string b) ? Convert.FromBase64String(b) : new byte[0]);
 		}
 
-		// Data handed from one device to another under a code: start keeps it (state 1), read
-		// answers it, complete marks it done (2), cancel takes it back (0); state tells which.
-		static void Migration(Req r)
+		// Save data handed from one device to another under a code. State: 0 waiting for the
+		// other device, 1 arrived, 2 withdrawn, -1 no such code.
+		static void Migration(Req r, string mode)
 		{
 			Dictionary<string, Hand> hands = Data().Migrations;
 			string code = r.Q1("code") ?? string.Empty;
 			hands.TryGetValue(code, out Hand h);
-			switch (r.Q1("mode"))
+			switch (mode)
 			{
 				case "start":
-					code = random_.Next(100000000, 999999999).ToString();
-					hands[code] = new Hand { Data = Convert.ToBase64String(r.Body), State = 1 };
+					do { code = random_.Next(100000000, 999999999).ToString(); } while (hands.ContainsKey(code));
+					hands[code] = new Hand { Data = Convert.ToBase64String(r.Body), State = 0 };
 					Ok(r, code);
 					return;
 				case "read":
-					if (h == null || h.State != 1) { Ng(r, -30, "コードが違います。"); return; }
+					if (h == null || h.State != 0) { Ng(r, -30, "コードが違います。"); return; }
 					Ok(r, Convert.FromBase64String(h.Data));
 					return;
 				case "complete":
-					if (h == null || h.State != 1) { Ng(r, -30, "コードが違います。"); return; }
-					h.State = 2;
+					if (h == null || h.State != 0) { Ng(r, -30, "コードが違います。"); return; }
+					h.State = 1;
 					Ok(r);
 					return;
 				case "cancel":
-					if (h != null && h.State == 1) h.State = 0;
-					Ok(r, (h == null ? 0 : h.State).ToString());
+					if (h != null && h.State == 0) h.State = 2;
+					Ok(r, (h == null ? -1 : h.State).ToString());
 					return;
-				case "state":
-					Ok(r, (h == null ? 0 : h.State).ToString());
+				default:
+					Ok(r, (h == null ? -1 : h.State).ToString());
 					return;
 			}
-			Ng(r, -1, "mode");
 		}
 
 		// The purchase records the client reports ("fid,product,order,state"); the list of the

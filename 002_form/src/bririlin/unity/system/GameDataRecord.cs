@@ -69,13 +69,19 @@ namespace bririlin.unity.system
 		}
 
 		/// <summary>
-		/// The columns written to this record.
+		/// The columns the record asks for or sends.
 		/// </summary>
 		public string[] GetNames()
 		{
-			string[] names = new string[writes_.Count];
-			writes_.Keys.CopyTo(names, 0);
-			return names;
+			List<string> names = new List<string>(reads_);
+			foreach (string column in writes_.Keys)
+			{
+				if (!names.Contains(column))
+				{
+					names.Add(column);
+				}
+			}
+			return names.ToArray();
 		}
 
 		public int GetFriendId()
