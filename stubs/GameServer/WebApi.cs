@@ -272,6 +272,7 @@ namespace GameServer
 				case "app_list.php": return AppList;
 				case "backup.php": return Backup;
 				case "market_purchase.php": return MarketPurchase;
+				case "migration.php": return r => Migration(r, r.Q1("mode"));
 				case "migration_start.php": return r => Migration(r, "start");
 				case "migration_read.php": return r => Migration(r, "read");
 				case "migration_complete.php": return r => Migration(r, "complete");
@@ -771,8 +772,9 @@ namespace GameServer
 			Ok(r, Data().Backups.TryGetValue(u.Fid.ToString(), out string b) ? Convert.FromBase64String(b) : new byte[0]);
 		}
 
-		// Save data handed from one device to another under a code. State: 0 waiting for the
-		// other device, 1 arrived, 2 withdrawn, -1 no such code.
+		// Save data handed from one device to another under a code (migration.php?mode=... or
+		// migration_<mode>.php). State: 1 waiting for the other device, 2 arrived, 0 withdrawn or
+		// no such code.
 		static void Migration(Req r, string mode)
 		{
 			Dictionary<string, Hand> hands = Data().Migrations;
@@ -782,26 +784,27 @@ namespace GameServer
 			{
 				case "start":
 					do { code = random_.Next(100000000, 999999999).ToString(); } while (hands.ContainsKey(code));
-					hands[code] = new Hand { Data = Convert.ToBase64String(r.Body), State = 0 };
+					hands[code] = new Hand { Data = Convert.ToBase64String(r.Body), State = 1 };
 					Ok(r, code);
 					return;
 				case "read":
-					if (h == null || h.State != 0) { Ng(r, -30, "コードが違います。"); return; }
+					if (h == null || h.State != 1) { Ng(r, -30, "コードが違います。"); return; }
 					Ok(r, Convert.FromBase64String(h.Data));
 					return;
 				case "complete":
-					if (h == null || h.State != 0) { Ng(r, -30, "コードが違います。"); return; }
-					h.State = 1;
+					if (h == null || h.State != 1) { Ng(r, -30, "コードが違います。"); return; }
+					h.State = 2;
 					Ok(r);
 					return;
 				case "cancel":
-					if (h != null && h.State == 0) h.State = 2;
-					Ok(r, (h == null ? -1 : h.State).ToString());
+					if (h != null && h.State == 1) h.State = 0;
+					Ok(r, (h == null ? 0 : h.State).ToString());
 					return;
-				default:
-					Ok(r, (h == null ? -1 : h.State).ToString());
+				case "state":
+					Ok(r, (h == null ? 0 : h.State).ToString());
 					return;
 			}
+			Ng(r, -1, "mode");
 		}
 
 		// The purchase records the client reports ("fid,product,order,state"); the list of the
