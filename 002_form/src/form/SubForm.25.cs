@@ -501,11 +501,11 @@ namespace form
 					int iconW = 17;
 					int rowW = iconW + Util.GetNumFigures(value1_) * 8 + 5;
 					data.ItemData item = pack.Get<data.ItemData>();
-					if (item.id_ == (int)data.ItemData.TYPE.LOGIN_WEEKDAY)
+					if (item.id_ == data.ItemData.ID_POINT)
 						apdat_.resCom_.DrawSeb(g, weekdayResoX + weekdayResoW / 2 - rowW / 2 - 3, itemY - 2, 45);
-					else if (item.id_ == (int)data.ItemData.TYPE.MEDAL)
+					else if (item.id_ == data.ItemData.ID_MEDAL)
 						apdat_.DrawMedal(g, weekdayResoX + weekdayResoW / 2 - rowW / 2 - 1.5f, itemY - 2, 0.5f);
-					apdat_.DrawNumImage(g, item.id_ == (int)data.ItemData.TYPE.MEDAL ? 92 : 139, (long)pack.opt_[0], weekdayResoX + weekdayResoW / 2 + rowW / 2, itemY, 0, Graphics.ANCHOR_RIGHT);
+					apdat_.DrawNumImage(g, item.id_ == data.ItemData.ID_MEDAL ? 92 : 139, (long)pack.opt_[0], weekdayResoX + weekdayResoW / 2 + rowW / 2, itemY, 0, Graphics.ANCHOR_RIGHT);
 					itemY += ITEM_HEIGHT;
 				}
 				cellH += (ary2_.Size() - 1) * ITEM_HEIGHT;
