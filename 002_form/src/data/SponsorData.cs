@@ -266,7 +266,7 @@ namespace data
 			if (benefitType_ == -1) {
 				return null;
 			}
-			return Language.LT (TextLayout.RemovePositionTag(benefitText_), benefitValue_);
+			return Language.LT (bririlin.unity.ui.TextLayout.RemovePositionTag(benefitText_), benefitValue_);
 		}
 
 		public Building GetPublicity ()

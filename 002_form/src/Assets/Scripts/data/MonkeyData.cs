@@ -6,6 +6,8 @@ using java.io;
 using bririlin.common.cfg;
 using UnityEngine;
 using bririlin.unity.io;
+using PlayerPrefs = bririlin.unity.io.PlayerPrefs;
+using Debug = UnityEngine.Debug;
 using Assets.MonkeyScript;
 using bririlin.unity.util;
 using game;

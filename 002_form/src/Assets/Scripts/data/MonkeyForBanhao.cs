@@ -1,6 +1,7 @@
 using bririlin.unity.util;
 using bririlin.unity.ui;
 using bririlin.unity.io;
+using PlayerPrefs = bririlin.unity.io.PlayerPrefs;
 using System.Collections;
 using System;
 using UnityEngine;
