@@ -38,7 +38,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                         SubForm bgForm_Sub = null;
                         // Only a SubForm has waitArg_, so other form types beneath are drawn
                         // without the flag.
-                        if(bgForm.GetId() == main.AppData.FORM_ID_SUB) {
+                        if(bgForm.GetId() == main.AppData.FORMID_SUB) {
                             bgForm_Sub = (SubForm)bgForm;
                         }
                         // The form beneath gets waitArg_ 1 only while it draws. This skips its own
@@ -67,7 +67,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             if(waitArg_ == 0) {
                 if(!IsMenu() && !apdat_.IsTopForm(this) && type_ != TYPE_LOTTERY) {
                     var topForm = formMan_.GetTopForm();
-                    if(topForm.GetId() != main.AppData.FORM_ID_SUB) {
+                    if(topForm.GetId() != main.AppData.FORMID_SUB) {
                         return;
                     }
                     var topForm_Sub = (SubForm)topForm;
@@ -289,15 +289,15 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 // The clip keeps car and chip model drawings from spilling outside the 36 px
                 // picture square.
                 g.PushClip(charaX + 1, charaY + 1, charaW - 2, charaH - 2);
-                if(buyData.category_ == ItemData.TYPE_ITEMOBJ) {
+                if(buyData.category_ == ItemData.CATEGORY_ITEM) {
                     apdat_.resCom_.DrawSebAnchor(g, charaX + (charaW / 2), charaY + (charaH / 2), 8, buyData.GetIcon(), 34);
-                }else if(buyData.category_ == ItemData.TYPE_CAR) {
+                }else if(buyData.category_ == ItemData.CATEGORY_SPECIAL) {
                     var modelCar = apdat_.UnpackElementsInfo(buyData.execsScript_[0][1]);
                     var carData = apdat_.carData_[modelCar[3]];
                     // Cars are drawn at 55 % of the square's height, so the wheels sit below the
                     // centre.
                     apdat_.DrawCar(g, charaX + (charaW / 2), charaY + (charaH * 55 / 100), new PaintCar(carData, 4), 0, -1);
-                }else if(buyData.category_ == ItemData.TYPE_CHIPMODEL) {
+                }else if(buyData.category_ == ItemData.CATEGORY_BUILD) {
                     var info = apdat_.chipModels_[buyData.execsScript_[0][1]];
                     apdat_.DrawChipModel(g, info, charaX + (charaW / 2) - 30, charaY + (charaH * 55 / 100) - 15);
                 }
@@ -530,7 +530,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 armd.head_ = apdat_.owner_.head_;
                 armd.body_ = main.Util.ArrayCopy(Samplecarp.body_);
                 armd.talk_ = -1;
-                if(armd.gender_ == Character.GENDER_WOMAN) {
+                if(armd.gender_ == Character.GENDER_FEMALE) {
                     // Female characters get headHeight_ -1 before NewGame.
                     armd.headHeight_ = -1;
                 }
@@ -739,7 +739,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 // The experience gauge fills what is left of the row up to 24 px from the right
                 // edge.
                 textW = listarea[7] - 10 - 24 - textX;
-                apdat_.DrawSebGauge(g, textX, posY + 1, textW, AppData.SEB_GAUGE_ID, ai.exp_, ai.GetNextExp(), 0, 3);
+                apdat_.DrawSebGauge(g, textX, posY + 1, textW, AppData.RESCOM_EXP_GAUGE, ai.exp_, ai.GetNextExp(), 0, 3);
                 textX += textW;
                 posY += 17;
             }
