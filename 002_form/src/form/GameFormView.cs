@@ -240,6 +240,19 @@ namespace form
 		}
 
 		/// <summary>
+		/// 1 (list 0) when the rect x, y, w, h touches the clip rect {x, y, w, h}, edges
+		/// included; otherwise 0.
+		/// </summary>
+		public int GetZListBitsFront(int[] frontClips, int x, int y, int w, int h)
+		{
+			if (frontClips[0] <= x + w && frontClips[1] <= y + h && frontClips[0] + frontClips[2] >= x && frontClips[1] + frontClips[3] >= y)
+			{
+				return 1;
+			}
+			return 0;
+		}
+
+		/// <summary>
 		/// One chip, layer by layer; higher layers sort a quarter row behind.
 		/// </summary>
 		private void MakeZMapChip(game.map.MapChip chip, int zlistBits)

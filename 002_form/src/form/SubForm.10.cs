@@ -80,7 +80,7 @@ public partial class SubForm : MyFormBase, JRunnable
         public static int[] DrawButton(bririlin.unity.ui.Graphics g, string text, int x, int y, Seb seb, int frame,
             int scale = 100, bool focus = false, int anchor = 17)
         {
-            short[] boundingRect = seb.GetBoundingRect();
+            int[] boundingRect = seb.GetBoundingRect();
 
             float scale_f = scale / 100.0f;
             float[] pos = Graphics.GetAnchorPositionF(x, y, boundingRect[2] * scale_f, boundingRect[3] * scale_f, anchor);
@@ -165,22 +165,22 @@ public partial class SubForm : MyFormBase, JRunnable
             if (group.mecWork_ == 2)
             {
                 ItemData primary = apdat_.itemData_[group.mecResearchItem_];
-                medalCost = TimeManager.GetSkipTimeMedal(group.GetResearchTime(primary, primary.GetResearchProgressMax() - group.mecProgress_));
+                medalCost = TimeManager.GetSkipTimeMedal(group.GetResearchTime(primary, (long)(primary.GetResearchProgressMax() - group.mecProgress_)));
             }
             if (group.mecWork_ == 4)
             {
                 CarData carData = apdat_.carData_[group.mecCar_];
-                medalCost = TimeManager.GetSkipTimeMedal(group.GetTuneTime(carData, group.mecCarTune_, carData.GetTuneProgressMax(group.mecCarTune_) - group.mecProgress_));
+                medalCost = TimeManager.GetSkipTimeMedal(group.GetTuneTime(carData, group.mecCarTune_, (long)(carData.GetTuneProgressMax(group.mecCarTune_) - group.mecProgress_)));
             }
             if (group.mecWork_ == 6)
             {
                 Car car = group.car_;
-                medalCost = TimeManager.GetSkipTimeMedal(group.GetAnalysisTime(car, car.GetAnalysisProgressMax() - group.mecProgress_));
+                medalCost = TimeManager.GetSkipTimeMedal(group.GetAnalysisTime(car, (long)(car.GetAnalysisProgressMax() - group.mecProgress_)));
             }
             if (group.mecWork_ == 7)
             {
                 DataPack data = group.mecData_;
-                medalCost = TimeManager.GetSkipTimeMedal(group.GetEvolutionTime(data, apdat_.GetEvolutionTime(data) - group.mecProgress_));
+                medalCost = TimeManager.GetSkipTimeMedal(group.GetEvolutionTime(data, (long)(apdat_.GetEvolutionTime(data) - group.mecProgress_)));
             }
             if (!apdat_.CheckMedal(medalCost))
             {
@@ -198,25 +198,25 @@ public partial class SubForm : MyFormBase, JRunnable
             if (group.mecWork_ == 2)
             {
                 ItemData primary = apdat_.itemData_[group.mecResearchItem_];
-                medalCost = TimeManager.GetSkipTimeMedal(group.GetResearchTime(primary, primary.GetResearchProgressMax() - group.mecProgress_));
+                medalCost = TimeManager.GetSkipTimeMedal(group.GetResearchTime(primary, (long)(primary.GetResearchProgressMax() - group.mecProgress_)));
                 paymentSource = 10;
             }
             if (group.mecWork_ == 4)
             {
                 CarData carData = apdat_.carData_[group.mecCar_];
-                medalCost = TimeManager.GetSkipTimeMedal(group.GetTuneTime(carData, group.mecCarTune_, carData.GetTuneProgressMax(group.mecCarTune_) - group.mecProgress_));
+                medalCost = TimeManager.GetSkipTimeMedal(group.GetTuneTime(carData, group.mecCarTune_, (long)(carData.GetTuneProgressMax(group.mecCarTune_) - group.mecProgress_)));
                 paymentSource = 11;
             }
             if (group.mecWork_ == 6)
             {
                 Car car = group.car_;
-                medalCost = TimeManager.GetSkipTimeMedal(group.GetAnalysisTime(car, car.GetAnalysisProgressMax() - group.mecProgress_));
+                medalCost = TimeManager.GetSkipTimeMedal(group.GetAnalysisTime(car, (long)(car.GetAnalysisProgressMax() - group.mecProgress_)));
                 paymentSource = 12;
             }
             if (group.mecWork_ == 7)
             {
                 DataPack data = group.mecData_;
-                medalCost = TimeManager.GetSkipTimeMedal(group.GetEvolutionTime(data, apdat_.GetEvolutionTime(data) - group.mecProgress_));
+                medalCost = TimeManager.GetSkipTimeMedal(group.GetEvolutionTime(data, (long)(apdat_.GetEvolutionTime(data) - group.mecProgress_)));
                 paymentSource = 13;
             }
             apdat_.SubMedal(medalCost, paymentSource, 4, new int[0]);

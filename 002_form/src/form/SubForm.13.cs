@@ -443,7 +443,7 @@ namespace form {
 			}
 			else if (list1_[0] == 4) {
 				data.ChipModel chipModel_ = apdat_.chipModels_[list1_[1]];
-				short[] rect_ = resEvents_[eventIndex_].seb[1].GetBoundingRect();
+				int[] rect_ = resEvents_[eventIndex_].seb[1].GetBoundingRect();
 				// The model is clipped to the event frame's bounding rect shrunk by 3 px on each
 				// side. PopClip must follow.
 				g.PushClip(x1_ + rect_[0] + 3, y1_ + rect_[1] + 3, rect_[2] - 6, rect_[3] - 6);

@@ -113,7 +113,7 @@ namespace form {
 			GameView.AddTouch(4, 22, TouchOption.Create(2));
 
 			Seb seb = apdat_.resCom_.seb[187];
-			short[] bounding = seb.GetBoundingRect();
+			int[] bounding = seb.GetBoundingRect();
 
 			Rect r = GetMenuRect(g, 0);
 			int bx = 0;

@@ -777,7 +777,7 @@ namespace form
 			}
 			g.SetClip(clipX - 1, clipY - 2, width + 2, height + 5);
 			resEvents_[eventId].DrawSeb(g, (float)120, (float)(clipY + height - SubForm.TYPE_TRAINING), 1, 0);
-			short[] boundingRect = resEvents_[eventId].seb[1].GetBoundingRect();
+			int[] boundingRect = resEvents_[eventId].seb[1].GetBoundingRect();
 			g.PushClip((float)(SubForm.TYPE_PARTS_INFO + boundingRect[0] + 3), (float)(clipY + height - SubForm.TYPE_TRAINING + boundingRect[1] + 3), (float)(boundingRect[2] - 6), (float)(boundingRect[3] - 6));
 			apdat_.DrawChipModel(g, building_, SubForm.TYPE_PARTS_INFO, clipY + height - 35, true);
 			g.PopClip();

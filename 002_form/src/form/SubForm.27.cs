@@ -177,7 +177,7 @@ namespace form{
 				// Wheel animation speeds up by one step for every 8 points of list1_[12].
 				if(flag1) paintCar1.SetLoop(loopCounter_*(1+list1_[12]/8));
 				g.SetClip(bx2,by2,bx,h);
-				short[] sp=apdat_.resDevCar_.seb[2].GetBoundingRect();
+				int[] sp=apdat_.resDevCar_.seb[2].GetBoundingRect();
 				// The track tile starts one tile width left of the box and is shifted by
 				// list1_[10] modulo the tile width, so the ground scrolls without gaps; the clip
 				// hides the overflow.

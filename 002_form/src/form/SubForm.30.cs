@@ -85,7 +85,7 @@ namespace form {
 				if (data_ != null && data_.type_ == 4 && data_.Get<data.ItemData>().category_ == 12) {
 					data.ItemData itemData = data_.Get<data.ItemData>();
 					data.ChipModel model = apdat_.chipModels_[itemData.execsScript_[0][1]];
-					short[] boundingRect = resEvents_[eventIndex].seb[1].GetBoundingRect();
+					int[] boundingRect = resEvents_[eventIndex].seb[1].GetBoundingRect();
 					g.PushClip((float)(x + boundingRect[0] + 3), (float)(y + boundingRect[1] + 3), (float)(boundingRect[2] - 6), (float)(boundingRect[3] - 6));
 					int widthNum = model.GetWidthNum() - 1;
 					int heightNum = model.GetHeightNum() - 1;

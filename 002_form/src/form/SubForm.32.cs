@@ -779,7 +779,7 @@ namespace form
 				} else if(apdat_.GetIdleCarpenters() <= 0) {
 					baseFrame = 3;
 				}
-				short[] rect = apdat_.resGame_.seb[TYPE_ENTRY_RACE].GetBoundingRect();
+				int[] rect = apdat_.resGame_.seb[TYPE_ENTRY_RACE].GetBoundingRect();
 				drawX = stageX+stageW+10;
 				drawY = stageY+stageH-31;
 				

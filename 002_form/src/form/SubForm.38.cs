@@ -38,10 +38,10 @@ namespace form
 				var service = system.BririlinService.GetInstance();
 				bool b = (service.GetFriendIdInt() % 2) == 0;
 				if ((main.AppData.GetTimeMillis() - dat.startDate_) >= (3 * 24 * 60 * 60 * 1000L)) b = true;
-				if ((dat.banner_[0].type_ == 0) && ((dat.banner_[0].contents_) == TYPE_GARAGE) && (movieWait_ <= 0) && b)
+				if ((dat.banner_[0].type_ == 0) && ((int)(dat.banner_[0].contents_) == TYPE_GARAGE) && (movieWait_ <= 0) && b)
 				{
 					apdat_.resGame_.DrawSeb(g, x, y2, TYPE_SPONSOR_REWARDS, 2);
-					var data2 = apdat_.carData_[dat.banner_[0].contents_];
+					var data2 = apdat_.carData_[(int)dat.banner_[0].contents_];
 					text = data2.GetName(0);
 					if ((movie_ == null))
 					{
@@ -59,7 +59,7 @@ namespace form
 				}
 				else
 				{
-					if ((dat.banner_[0].type_ == 0) && ((dat.banner_[0].contents_) == TYPE_GARAGE))
+					if ((dat.banner_[0].type_ == 0) && ((int)(dat.banner_[0].contents_) == TYPE_GARAGE))
 					{
 						movieWait_ = (movieWait_ + 1) % TYPE_PARTS_INFO;
 					}
@@ -72,7 +72,7 @@ namespace form
 						var bner = dat.banner_[j];
 						if ((bner.type_ == 0))
 						{
-							var carData2 = apdat_.carData_[bner.contents_];
+							var carData2 = apdat_.carData_[(int)bner.contents_];
 							var paint = new game.paint.PaintChara();
 							if (bner.chara_ != -1)
 							{
@@ -98,7 +98,7 @@ namespace form
 						}
 						else if ((bner.type_ == 3))
 						{
-							var itemData2 = apdat_.itemData_[bner.contents_];
+							var itemData2 = apdat_.itemData_[(int)bner.contents_];
 							data.ChipModel chipModel = null;
 							if ((itemData2.category_ == 12))
 							{
@@ -158,7 +158,7 @@ namespace form
 					}
 					if (((dat.max_ != -1) && (dat.banner_[0].type_ == 3)))
 					{
-						var itemData3 = apdat_.itemData_[dat.banner_[0].contents_];
+						var itemData3 = apdat_.itemData_[(int)dat.banner_[0].contents_];
 						var n = dat.max_ - itemData3.stock_;
 						bririlin.unity.ui.Balloon b4;
 						if (n > 0)

@@ -606,13 +606,13 @@ namespace form
 
             list2_ = new int[apdat_.itemData_.Length];
 
-            apdat_.ClearTouchGuide((int)MainForm.TGuide.TS_ITEM);
+            apdat_.ClearTouchGuide(main.AppData.TGUIDE_ITEM_SHOP);
         }
 
         // 画像表示テーブル
         private void TYPE_CREATE_CAR_Init()
         {
-            apdat_.ClearTouchGuide((int)MainForm.TGuide.TS_CARSHOP);
+            apdat_.ClearTouchGuide(main.AppData.TGUIDE_CAR_SHOP);
 
             dataTable_ = new System.Collections.Generic.List<game.map.DataTable>();
 
@@ -845,7 +845,7 @@ namespace form
             }
 
             tabs_ = apdat_.IntegerVectorToIntAry(ary);
-            apdat_.ClearTouchGuide((int)MainForm.TGuide.TEAMSTAFF);
+            apdat_.ClearTouchGuide(main.AppData.TGUIDE_TEAM);
 
             popupPanel_ = new PopupPanel();
             popupPanel_.Open(view_.GetGameWidth() / 2 + view_.GetGameWidth() / 3,

@@ -351,12 +351,6 @@ namespace form {
 						monies_.Add((int)basePrize);
 						prizes_.Add(prize.ToArray());
 					}
-					// The fight-select form is updated on the update thread, because this code
-					// runs off the UI thread. The same lists are also returned through thResult_.
-					IApplication.GetCurrentApp().RunOnUpdate(new ThreadStart(() => {
-						FormBase[] f0 = GetFormList(FormBase.FORM_FIGHT_SELECT);
-						f0[f0.Length - 1].SetData(teams, circuitParams_, prizes_, monies_);
-					}));
 
 					thResult_ = new object[] { teams, circuitParams_, prizes_, monies_ };
 				} else if (thMode_ == 4) {

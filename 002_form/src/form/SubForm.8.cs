@@ -650,7 +650,7 @@ namespace form
 		{
 			int height = 33;
 			int width = 44;
-			short[] boundingRect = apdat_.resGame_.seb[138].GetBoundingRect();
+			int[] boundingRect = apdat_.resGame_.seb[138].GetBoundingRect();
 			int w = boundingRect[2];
 			int h = boundingRect[3];
 			int[] anchorPosition = Graphics.GetAnchorPosition(x, y, w, h, anchor);

@@ -87,7 +87,7 @@ namespace system
 
 				// Blocks this thread until the update dialog is closed, polling every 10 ms;
 				// nothing below runs while it is open.
-				while (f.CheckUsable())
+				while (f.IsAlive())
 				{
 					try { java.lang.JThread.Sleep(10L); }
 					catch (System.Exception e) { }

@@ -140,7 +140,7 @@ public class PopupPanel {
 			items[i].Visible = true;
 			// The easing step is capped at n/2+2 = 8 of 13, so each tile's offset stops at that
 			// point on the curve instead of running to the end.
-			items[i].OffsetY = Util.Easing2(boxHeight_, 0, n, AppData.ClampMax(m, n / 2 + 2));
+			items[i].OffsetY = Util.Easing2(boxHeight_, 0, n, AppData.ClampMax(m, n / 2 + 2), 0);
 
 			bool isN, isE;
 			this.GetPopupItems(popups_[i], out isN, out isE);
@@ -361,7 +361,7 @@ public class PopupPanel {
 			if (popup.Type == PopupType.Parts && app.showTouchGuideFrames_ == IApplication.GetCurrentApp().GetTotalFrames()) {
 				return;
 			}
-			app.DrawTouchGuide(g, x + boxWidth_/2 - 2, y + 7);
+			app.DrawTouchGuide(g, x + boxWidth_/2 - 2, y + 7, 2);
 		}
 	}
 
@@ -369,17 +369,17 @@ public class PopupPanel {
 		AppData app = AppData.GetInstance();
 		// A tile shows a guide when a visible EV guide targets its type. The building guide is
 		// withdrawn once a factory car exists for the saved car id.
-		for (int j = 0; j < (int)TouchGuideId.TOTAL; j++) {
+		for (int j = 0; j < AppData.TGUIDE_END; j++) {
 			int[] param = AppData.TOUCHGUIDE_PARAMS[j];
-			if (param[0] == (int)TouchGuideType.EV && param[1] == (int)popup.Type && app.IsTouchGuideVisible((TouchGuideId)j)) {
-				if (j == (int)TouchGuideId.EV_BUILDING && app.ExistFactoryCar(app.save_.ints[90])) {
+			if (param[0] == 2 && param[1] == (int)popup.Type && app.IsTouchGuideVisible(j)) {
+				if (j == AppData.TGUIDE_ANALYZE && app.ExistFactoryCar(app.save_.ints[90])) {
 					return false;
 				}
 				return true;
 			}
 		}
 		// A Car tile also shows the building guide when its car id matches the saved car id.
-		if (popup.Type == PopupType.Car && app.IsTouchGuideVisible(TouchGuideId.EV_BUILDING) && app.garage_[popup.Value].id_ == app.save_.ints[90]) {
+		if (popup.Type == PopupType.Car && app.IsTouchGuideVisible(AppData.TGUIDE_ANALYZE) && app.garage_[popup.Value].id_ == app.save_.ints[90]) {
 			if (app.ExistFactoryCar(app.save_.ints[90])) {
 				return false;
 			}
@@ -395,17 +395,17 @@ public class PopupPanel {
 		AppData app = AppData.GetInstance();
 		for (int i = 0; i < HIERARCHY[index].Length; i++) {
 			PopupType type = HIERARCHY[index][i];
-			for (int j = 0; j < (int)TouchGuideId.TOTAL; j++) {
+			for (int j = 0; j < AppData.TGUIDE_END; j++) {
 				int[] param = AppData.TOUCHGUIDE_PARAMS[j];
-				if (param[0] == (int)TouchGuideType.EV && param[1] == (int)type && app.IsTouchGuideVisible((TouchGuideId)j)) {
-					if (j == (int)TouchGuideId.EV_BUILDING && app.ExistFactoryCar(app.save_.ints[90])) {
+				if (param[0] == 2 && param[1] == (int)type && app.IsTouchGuideVisible(j)) {
+					if (j == AppData.TGUIDE_ANALYZE && app.ExistFactoryCar(app.save_.ints[90])) {
 						return false;
 					}
 					return true;
 				}
 			}
 		}
-		if (index == 1 && app.IsTouchGuideVisible(TouchGuideId.EV_BUILDING)) {
+		if (index == 1 && app.IsTouchGuideVisible(AppData.TGUIDE_ANALYZE)) {
 			if (app.ExistFactoryCar(app.save_.ints[90])) {
 				return false;
 			}

@@ -135,7 +135,7 @@ namespace system.billing
 				// left to that form.
 				if(task.notice_)
 				{
-					global::form.SubForm form = new global::form.SubForm((int)global::form.SubForm.FORM_NO.MSG_BILLING_NOTIFY);
+					global::form.SubForm form = new global::form.SubForm(global::form.SubForm.TYPE_RECEIVED_MARKET);
 					
 					form.applyTask_ = task;
 					fm_.Push(form);
@@ -181,7 +181,7 @@ namespace system.billing
 			{
 				// The leading "@" is removed before the script is stored as a compensation.
 				apdat_.compensations_.Add(task.gift_.Get().Substring(1));
-				apdat_.Push(new global::form.SubForm((int)global::form.SubForm.FORM_NO.MSG_COMPENSATION));
+				apdat_.Push(new global::form.SubForm(global::form.SubForm.TYPE_COMPENSATION));
 			}
 			else if (productType.Equals(AD_PRODUCT))
 			{
@@ -238,8 +238,8 @@ namespace system.billing
 				int id = form.GetId();
 				// Any live top form other than the wait and step forms counts as a place where
 				// granting may happen; otherwise it is tried again later.
-				if (id != (int)global::form.FormManager.FORM_ID.WAIT
-					&& id != (int)global::form.FormManager.FORM_ID.STEP)
+				if (id != main.AppData.FORMID_BOOT
+					&& id != main.AppData.FORMID_TITLE)
 				{
 					return true;
 				}

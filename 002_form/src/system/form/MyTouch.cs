@@ -3,7 +3,7 @@ namespace system.form
 	/// <summary>
 	/// Touch ids of the system screens' buttons: FORM_SELECT is the select touch the screens
 	/// answer with their touch values (the id the other screens' select rows use), LOGIN_BUTTON
-	/// the account-link button, an id of its own.
+	/// the account-link button and LANGUAGE_BUTTON the title's language button, ids of their own.
 	/// </summary>
 	public class MyTouch
 	{
@@ -11,6 +11,7 @@ namespace system.form
 		{
 			FORM_SELECT = 3,
 			LOGIN_BUTTON = 911,
+			LANGUAGE_BUTTON = 914,
 		}
 	}
 }
