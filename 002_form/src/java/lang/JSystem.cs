@@ -11,9 +11,9 @@ namespace java.lang
 			return (long)(DateTime.UtcNow - EPOCH).TotalMilliseconds;
 		}
 
-		public static void Arraycopy(object src, int srcPos, object dest, int destPos, int length)
+		public static void Arraycopy(Array src, int srcPos, Array dest, int destPos, int length)
 		{
-			Array.Copy((Array)src, srcPos, (Array)dest, destPos, length);
+			Array.Copy(src, srcPos, dest, destPos, length);
 		}
 
 		public static void Gc()

@@ -37,11 +37,6 @@ namespace bririlin.unity.math
 			return (x2 - x1) * (x3 - x1) + (y2 - y1) * (y3 - y1);
 		}
 
-		public static int DotProduct(int x1, int y1, int x2, int y2, int x3, int y3)
-		{
-			return (x2 - x1) * (x3 - x1) + (y2 - y1) * (y3 - y1);
-		}
-
 		/// <summary>
 		/// The side of the line from a to b on which p lies: 1 where the cross product of b - a and
 		/// p - a is positive, -1 where it is negative, 0 on the line.

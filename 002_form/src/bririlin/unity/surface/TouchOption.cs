@@ -48,13 +48,6 @@ namespace bririlin.unity.surface
 			return option;
 		}
 
-		public static TouchOption Create(int[] args)
-		{
-			TouchOption option = new TouchOption();
-			option.args = args;
-			return option;
-		}
-
 		public static TouchOption Create(Anchor anchor)
 		{
 			TouchOption option = new TouchOption();

@@ -33,12 +33,6 @@ namespace bririlin.unity.ui
 		public const int CLIP_W = 2;
 		public const int CLIP_H = 3;
 
-		/// <summary>Draws the part of the image from source x, y, width, height (whole pixels) scaled to the given size.</summary>
-		public void DrawScaledImage(Image image, float dx, float dy, float width, float height, float sx, float sy, float swidth, float sheight)
-		{
-			DrawScaledImage(image, dx, dy, width, height, (int)sx, (int)sy, (int)swidth, (int)sheight);
-		}
-
 		/// <summary>Switches the figure clip between adding to the area and cutting out of it.</summary>
 		public void SetFigureClipMode()
 		{
