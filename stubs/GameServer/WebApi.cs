@@ -272,7 +272,12 @@ namespace GameServer
 				case "app_list.php": return AppList;
 				case "backup.php": return Backup;
 				case "market_purchase.php": return MarketPurchase;
-				case "migration.php": return Migration;
+				case "migration.php": return r => Migration(r, r.Q1("mode"));
+				case "migration_start.php": return r => Migration(r, "start");
+				case "migration_read.php": return r => Migration(r, "read");
+				case "migration_complete.php": return r => Migration(r, "complete");
+				case "migration_cancel.php": return r => Migration(r, "cancel");
+				case "migration_state.php": return r => Migration(r, "state");
 				case "verify_receipt.php": return VerifyReceipt;
 				case "save.php": return Save;
 				case "lineup_list.php": return LineupList;
@@ -758,26 +763,27 @@ namespace GameServer
 			Ok(r, Data().AppList ?? string.Empty);
 		}
 
-		// The last backup of each device; mode=read answers it.
+		// The last backup of each device: a post keeps it, a get answers it.
 		static void Backup(Req r)
 		{
 			User u = Caller(r, false);
 			if (u == null) { Ng(r, -1, "no user id"); return; }
-			if (r.Q1("mode") == "upload") { Data().Backups[u.Fid.ToString()] = Convert.ToBase64String(r.Body); Ok(r); return; }
+			if (r.Ctx.Request.HttpMethod == "POST") { Data().Backups[u.Fid.ToString()] = Convert.ToBase64String(r.Body); Ok(r); return; }
 			Ok(r, Data().Backups.TryGetValue(u.Fid.ToString(), out string b) ? Convert.FromBase64String(b) : new byte[0]);
 		}
 
-		// Data handed from one device to another under a code: start keeps it (state 1), read
-		// answers it, complete marks it done (2), cancel takes it back (0); state tells which.
-		static void Migration(Req r)
+		// Save data handed from one device to another under a code (migration.php?mode=... or
+		// migration_<mode>.php). State: 1 waiting for the other device, 2 arrived, 0 withdrawn or
+		// no such code.
+		static void Migration(Req r, string mode)
 		{
 			Dictionary<string, Hand> hands = Data().Migrations;
 			string code = r.Q1("code") ?? string.Empty;
 			hands.TryGetValue(code, out Hand h);
-			switch (r.Q1("mode"))
+			switch (mode)
 			{
 				case "start":
-					code = random_.Next(100000000, 999999999).ToString();
+					do { code = random_.Next(100000000, 999999999).ToString(); } while (hands.ContainsKey(code));
 					hands[code] = new Hand { Data = Convert.ToBase64String(r.Body), State = 1 };
 					Ok(r, code);
 					return;
