@@ -91,21 +91,9 @@ namespace form
 					{
 						showCarStatus_[group.id_][2] = group.car_.GetSpeck(3, true, true);
 					}
-					apdat_.DrawNumImage(g, 57, showCarStatus_[group.id_][0], boxX + 41, boxY + 2, new object[2]
-					{
-					0,
-					4
-					});
-					apdat_.DrawNumImage(g, 57, showCarStatus_[group.id_][1], boxX + 41, boxY + 2 + 12, new object[2]
-					{
-					0,
-					4
-					});
-					apdat_.DrawNumImage(g, 57, showCarStatus_[group.id_][2], boxX + 41, boxY + 2 + 24, new object[2]
-					{
-					0,
-					4
-					});
+					apdat_.DrawNumImage(g, 57, showCarStatus_[group.id_][0], boxX + 41, boxY + 2, 0, 4);
+					apdat_.DrawNumImage(g, 57, showCarStatus_[group.id_][1], boxX + 41, boxY + 2 + 12, 0, 4);
+					apdat_.DrawNumImage(g, 57, showCarStatus_[group.id_][2], boxX + 41, boxY + 2 + 24, 0, 4);
 					int k = 0;
 					int l = showCarStatusAdd_[group.id_].Length;
 					while (k < l)
@@ -170,10 +158,7 @@ namespace form
 						iconId = 250;
 						checkFlag = 512;
 					}
-					apdat_.DrawFuelNitroBox(g, barX, barY, barWidth, current, max, iconId, Active() && apdat_.Check(checkFlag) && current < max, new object[1]
-					{
-					4
-					});
+					apdat_.DrawFuelNitroBox(g, barX, barY, barWidth, current, max, iconId, Active() && apdat_.Check(checkFlag) && current < max, 4);
 					barY += 15;
 				}
 				for (int itemIndex = apdat_.usingItems_.Count - 1; itemIndex >= 0; itemIndex--)
@@ -260,11 +245,7 @@ namespace form
 				}
 				apdat_.resGame_.DrawSeb(g, 0f, barTop, DLGID_TESTLIMIT, challengerFrame);
 				apdat_.resCom_.DrawSeb(g, 1f, barTop, 135);
-				apdat_.DrawNumImage(g, 136, apdat_.GetLeaguePoint(), 20f, barTop + 2, new object[2]
-				{
-				0,
-				0
-				});
+				apdat_.DrawNumImage(g, 136, apdat_.GetLeaguePoint(), 20f, barTop + 2, 0, 0);
 				int friendId = (matchChallenger != null) ? matchChallenger.vsFriendid_ : (-1);
 				if (vsFriendId_ != friendId)
 				{
@@ -316,11 +297,7 @@ namespace form
 				}
 				if (hasNew)
 				{
-					apdat_.DrawNew(g, 37f, barTop - 1, new object[2]
-					{
-					0,
-					0.67f
-					});
+					apdat_.DrawNew(g, 37f, barTop - 1, 0, 0.67f);
 				}
 				surface.GameView.AddTouch(g, 43, 0, barTop, matchChallenger == null ? 50 : 100, 14, 1310720, TouchOption.Create(4).Margin(10, 10, 10, 10));
 			}

@@ -742,7 +742,7 @@ namespace form
 			List<Group> groups = new List<Group>();
 
 			foreach(Car car in apdat_.garage_) {
-				if(car.durability_ < car.GetSpeck() && car.state_ != 5) {
+				if(car.durability_ < car.GetSpeck(0) && car.state_ != 5) {
 					cars.Add(car);
 				}
 			}
@@ -780,7 +780,7 @@ namespace form
 					else if(group.mecWork_ == 3){
 						// 修理を完了させるのに、かかる時間.
 						Car car = group.car_;
-						long time = group.GetRepairTime(car, car.GetSpeck() - car.durability_) -
+						long time = group.GetRepairTime(car, car.GetSpeck(0) - car.durability_) -
 							(long)(group.GetRepairTime(car, 1.0f) * car.repair_);
 						// 時間が足りなかった.
 						if(nowTime -  nextTime < time) {
@@ -788,7 +788,7 @@ namespace form
 							break;
 						}
 						// 修理終了.
-						car.durability_ = car.GetSpeck();
+						car.durability_ = car.GetSpeck(0);
 						car.repair_ = 0.0f;
 						nextTime += time;
 						group.SetMechanicWork(0);

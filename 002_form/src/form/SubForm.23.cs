@@ -98,7 +98,7 @@ namespace form {
 				// refill time, minus the time since skillTime_. With max 300, gauge 150 and a full
 				// time of 600000, that is 300000 minus the elapsed time; the value can be negative
 				// once that time has passed.
-				long t = (owner_.GetSkillGaugeMax() - owner_.skillGauge_) * owner_.GetSkillGaugeTime() / owner_.GetSkillGaugeMax() - (AppData.GetTimeMillis() - owner_.skillTime_);
+				long t = (long)((owner_.GetSkillGaugeMax() - owner_.skillGauge_) * owner_.GetSkillGaugeTime() / owner_.GetSkillGaugeMax()) - (AppData.GetTimeMillis() - owner_.skillTime_);
 				apdat_.DrawTimeDigital(g, dx + 2, top + 4, t, 4);
 			} else {
 				apdat_.resCom_.DrawSebAnchor(g, dx + 2, top + 4, 58, 4);

@@ -673,7 +673,7 @@ namespace form
 			if (task.type_ == 0)
 			{
 				data.TechnologyData tech = task.target_.Get<data.TechnologyData>();
-				apdat_.ExecEvent(311, tech.name_ + "\t" + (tech.level_ + 1), tech.id_);
+				apdat_.ExecEvent(311, tech.name_ + "\t" + (tech.level_ + 1), new int[]{tech.id_});
 				task.Stop(false);
 			}
 			else if (task.type_ == 1)

@@ -301,7 +301,7 @@ public class GameObject {
 			if( frontClips == null ) {
 				continue;
 			}
-			int flags = form_.GetZListBitsFront(frontClips, x+bound[0], y+bound[1], bound[2], bound[3]);
+			int flags = apdat_.frmRace_.GetZListBitsFront(frontClips, new int[]{x+bound[0], y+bound[1], bound[2], bound[3]});
 			if( flags == 0 ) {
 				continue;
 			}

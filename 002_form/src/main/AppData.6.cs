@@ -40,7 +40,7 @@ namespace main {
 		/// Queues the whole script from its first line after wait. It is added directly, with no
 		/// spacing against other queued events.
 		/// </summary>
-		public void AddDelayScript(int[][] script, String args, int[] argi, int wait) {
+		public void AddDelayScript(int[][] script, String args, int[] argi = null, int wait = 0) {
 			DelayEvent evt = new DelayEvent(
 				GetDelayId(script),
 				0, wait, -1, save_.ints[8],

@@ -812,5 +812,104 @@ namespace main
 				}
 			}
 		}
+
+		/// <summary>
+		/// The shop's goods of one shop (kind: ItemData.saleShop_, 0 car shop, 1 item shop,
+		/// 2 treasure shop) that are on sale now, added to list in the items' sort order. isNew
+		/// tells whether any of them is new in the shop. Returns how many were added.
+		/// </summary>
+		public int GetShopItems(int kind, out bool isNew, List<DataPack> list)
+		{
+			isNew = false;
+			List<ItemData> items = new List<ItemData>();
+			foreach (ItemData item in itemData_)
+			{
+				if (item == null || !item.shopSale_ || item.saleShop_ != kind)
+				{
+					continue;
+				}
+				items.Add(item);
+				isNew |= item.shopNew_;
+			}
+			items.Sort((a, b) => a.sort_.CompareTo(b.sort_));
+			foreach (ItemData item in items)
+			{
+				list.Add(new DataPack(item));
+			}
+			return items.Count;
+		}
+
+		/// <summary>
+		/// After the game wakes (it starts on the grounds, or a new boot day begins), every
+		/// check-script scan starts again from its first record, at once.
+		/// </summary>
+		public void WakeUp()
+		{
+			if (checkScriptIndex_ == null)
+			{
+				return;
+			}
+			for (int i = 0; i < checkScriptIndex_.Length; i++)
+			{
+				checkScriptIndex_[i] = 0;
+			}
+			checkScriptWait_ = 0;
+		}
+
+		/// <summary>
+		/// Keeps the player's status within its bounds: the research points between 0 and
+		/// GetPointMax(), with their kept copy in step (SetReportpoint).
+		/// </summary>
+		public void CheckStatus()
+		{
+			if (save_ == null)
+			{
+				return;
+			}
+			int point = save_.ints[21];
+			if (point < 0 || point > GetPointMax())
+			{
+				save_.ints[21] = point < 0 ? 0 : GetPointMax();
+				SetReportpoint();
+			}
+		}
+
+		/// <summary>
+		/// Starts a new game for the owner already chosen (owner_): the staff anew from their
+		/// source records, the team named name, the owner's car in colour color, and the map
+		/// chips' art loaded.
+		/// </summary>
+		public void NewGame(string name, int color)
+		{
+			sysSave_.ints[21] = color * 100 + SubForm.TYPE_EVOLUTION_GROUP;
+			characters_ = new Character[characterSource_.Length];
+			for (int i = 0; i < characterSource_.Length; i++)
+			{
+				characters_[i] = new Character(characterSource_[i]);
+			}
+			characters_ = AdjustDataList(characters_);
+			save_.strs[0] = name;
+			owner_.NewGame();
+			LoadMapChipResource(mapFactory_);
+		}
+
+		/// <summary>
+		/// The friend-invite campaign. No campaign is running: no invite bonuses can be earned
+		/// (GetFriendInviteMax 0), a bonus is worth nothing and no days remain.
+		/// </summary>
+		public int GetFriendInviteMax()
+		{
+			return 0;
+		}
+
+		public int GetFriendInviteBonus()
+		{
+			return 0;
+		}
+
+		public int GetFriendInviteRemainDays()
+		{
+			return 0;
+		}
 	}
 }
