@@ -1,56 +1,82 @@
-using bririlin.unity.surface;
+using System;
 using bririlin.unity.ui;
 using bririlin.unity.util;
+using bririlin.unity.surface;
 using surface;
+using Graphics = bririlin.unity.ui.Graphics;
 
-namespace system.form
-{
-	/// <summary>
-	/// The title's language button: it shows the language in use and, when tapped, switches
-	/// between the built-in Japanese and English tables, then tells the screen that drew it.
-	/// </summary>
-	public static class LanguageForm
-	{
-		const int BUTTON_W = 60;
-		const int BUTTON_H = 20;
+namespace system.form{
+    /// <summary>
+    /// Language choice button of the title. It names the language pack in use; each tap switches
+    /// to the next of the packs the game ships (Language.GetSystemLanguagePackFiles: title, files,
+    /// code), keeps the choice, and calls back so the screen can load its text again. Drawn and
+    /// handled through the static members, as LoginForm's button.
+    /// </summary>
+    public class LanguageForm
+    {
+        public const int FORMID_LANGUAGE = 912;
 
-		/// <summary>What the screen that last drew the button runs after a switch.</summary>
-		static System.Action onChanged_;
+        const int BUTTON_W = 120;
+        const int BUTTON_H = 16;
 
-		/// <summary>
-		/// Draws the button at the right edge, y from the top, in screen coordinates.
-		/// </summary>
-		public static void DrawButton(Graphics g, System.Action onChanged, int y)
-		{
-			onChanged_ = onChanged;
-			GameView gameView = GameView.GetInstance();
-			int x = gameView.GetGameWidth() - BUTTON_W - 4;
+        static Action changed_;
 
-			g.PushOrigin(0, 0, false);
-			g.DrawString(Language.Japanese() ? "日本語" : "English", x + BUTTON_W / 2, y + BUTTON_H / 2, Graphics.ANCHOR_CENTER | Graphics.ANCHOR_MIDDLE);
-			GameView.AddTouch(g, (int)MyTouch.Type.LANGUAGE_BUTTON, x, y, BUTTON_W, BUTTON_H, 1);
-			g.PopOrigin();
-		}
+        /// <summary>
+        /// [static]ボタン描画: centred on the screen, top at y. changed runs after a switch.
+        /// </summary>
+        public static void DrawButton(Graphics g, Action changed, int y)
+        {
+            changed_ = changed;
+            string[][] packs = Language.GetSystemLanguagePackFiles();
+            if (packs == null || packs.Length <= 1)
+            {
+                return;
+            }
+            int x = GameView.GetInstance().GetGameWidth() / 2;
+            int i = GetCurrent(packs);
+            g.PushOrigin(0, 0, false);
+            g.DrawString(i < 0 ? packs[0][0] : packs[i][0], x, y, Graphics.ANCHOR_CENTER | Graphics.ANCHOR_TOP);
+            GameView.AddTouch(g, FORMID_LANGUAGE, x - BUTTON_W / 2, y, BUTTON_W, BUTTON_H, 1);
+            g.PopOrigin();
+        }
 
-		/// <summary>
-		/// False when the touch was the button's (a release switches the language); true lets
-		/// the screen go on handling it.
-		/// </summary>
-		public static bool OnTouchEvent(TouchEvent e)
-		{
-			TouchComponent component = e.component;
-			if (component == null || component.id != (int)MyTouch.Type.LANGUAGE_BUTTON)
-			{
-				return true;
-			}
-			if (e.type == TouchEvent.RELEASE)
-			{
-				if (Language.SetLanguagePack(Language.Japanese() ? "*English" : "*Japanese") && onChanged_ != null)
-				{
-					onChanged_();
-				}
-			}
-			return false;
-		}
-	}
+        /// <summary>
+        /// [static]ボタン用のタッチイベント: false when the touch was the button's (the caller stops).
+        /// </summary>
+        public static bool OnTouchEvent(TouchEvent e)
+        {
+            TouchComponent component = e.component;
+            if (component == null || component.id != FORMID_LANGUAGE || component.value != 1)
+            {
+                return true;
+            }
+            if (e.type == 1)
+            {
+                string[][] packs = Language.GetSystemLanguagePackFiles();
+                if (packs != null && packs.Length > 0)
+                {
+                    int next = (GetCurrent(packs) + 1) % packs.Length;
+                    if (Language.SetLanguagePack(packs[next][1]) && changed_ != null)
+                    {
+                        changed_();
+                    }
+                }
+            }
+            return false;
+        }
+
+        // The pack in use, by its files; -1 when none of the shipped packs is in use.
+        static int GetCurrent(string[][] packs)
+        {
+            string file = Language.GetLanguagePackFile();
+            for (int i = 0; i < packs.Length; i++)
+            {
+                if (packs[i][1] == file)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+    }
 }
