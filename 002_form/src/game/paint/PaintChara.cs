@@ -26,14 +26,14 @@ namespace game.paint
 			HeadDir = headDir;
 		}
 
-		public PaintChara(Owner owner, int seb, int frame, int flag, int headDir) : this(null, seb, frame, flag, headDir)
+		public PaintChara(Owner owner, int seb, int frame, int flag, int headDir) : this((Character)null, seb, frame, flag, headDir)
 		{
 			Owner = owner;
 		}
 
 		public static PaintChara New()
 		{
-			return new PaintChara(null, -1, -1, 0, -1);
+			return new PaintChara((Character)null, -1, -1, 0, -1);
 		}
 
 		public bool IsEmpty()
