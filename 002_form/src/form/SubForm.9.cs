@@ -66,7 +66,7 @@ namespace form
 						system.BririlinService svc = system.BririlinService.GetInstance();
 						if (svc != null && !svc.IsCheater())
 						{
-							AnalyticsTracker.TrackPageView(true, new string[] { (bririlin.common.cfg.Config.DEBUG ? "D_" : "") + "Sﾗﾝｸ", (svc.GetUserIdInt() % 2 == 0 ? "偶数" : "奇数"), "car" + carData.id_, carData.GetName(0) });
+							AnalyticsTracker.TrackPageView(true, new string[] { (bririlin.common.cfg.Config.DEBUG ? "D_" : "") + "Sﾗﾝｸ", (svc.GetFriendIdInt() % 2 == 0 ? "偶数" : "奇数"), "car" + carData.id_, carData.GetName(0) });
 						}
 					}
 					CarData car = gift.Get<CarKit>().car_;
@@ -118,7 +118,7 @@ namespace form
 						chipMdl.PushStock(1, 0, string.Empty);
 						if (chipMdl.state_ == 0)
 						{
-							chipMdl.ChangeState(ChipModel.State.VIEW_NOW);
+							chipMdl.ChangeState(ChipModel.STATE_FINDED);
 							chipMdl.new_ = true;
 						}
 						item.stock_++;
@@ -673,7 +673,7 @@ namespace form
 			if (task.type_ == 0)
 			{
 				data.TechnologyData tech = task.target_.Get<data.TechnologyData>();
-				apdat_.ExecEvent(311, tech.name_ + "\t" + (tech.level_ + 1), tech.id_);
+				apdat_.ExecEvent(311, tech.name_ + "\t" + (tech.level_ + 1), new int[]{tech.id_});
 				task.Stop(false);
 			}
 			else if (task.type_ == 1)

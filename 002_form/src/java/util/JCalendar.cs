@@ -124,6 +124,11 @@ namespace java.util
 			return time_;
 		}
 
+		public JDate GetTime()
+		{
+			return new JDate(time_);
+		}
+
 		private DateTime Local()
 		{
 			return TimeZoneInfo.ConvertTimeFromUtc(JDate.EPOCH.AddMilliseconds(time_), zone_.info_);
