@@ -131,4 +131,79 @@ namespace Program.Tests
             Assert.Equal(7, (int)dst[1]);
         }
     }
+
+    [Collection("engine")]
+    public class P1aStorageTests
+    {
+        private class TestApp : bririlin.unity.ui.IApplication
+        {
+            public TestApp() { Init(this); }
+            protected override void OnUpdate() { }
+            protected override void OnDraw() { }
+        }
+
+        /// <summary>Starts the application anew over the given data folder.</summary>
+        private static void Start(string dataPath)
+        {
+            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
+            UnityEngine.Engine.Reset();
+            new UnityEngine.GameObject("app").AddComponent<TestApp>();
+            bririlin.unity.io.RecordStore.Setup();
+        }
+
+        private static string NewFolder()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p1a-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void RecordStore_record_reads_back_and_a_damaged_one_is_refused()
+        {
+            string dir = NewFolder();
+            Start(dir);
+            byte[] data = System.Text.Encoding.UTF8.GetBytes("team save");
+            bririlin.unity.io.RecordStore.WriteRecord(2, 5, data);
+            Assert.Equal(data, bririlin.unity.io.RecordStore.ReadRecord(2, 5));
+
+            string file = System.IO.Directory.GetFiles(dir, "2005", System.IO.SearchOption.AllDirectories)[0];
+            byte[] stored = System.IO.File.ReadAllBytes(file);
+            stored[stored.Length - 1] ^= 0xff;
+            System.IO.File.WriteAllBytes(file, stored);
+            Assert.Throws<bririlin.unity.util.IllegalFileException>(() => bririlin.unity.io.RecordStore.ReadRecord(2, 5));
+        }
+
+        [Fact]
+        public void Storage_keeps_a_file_across_a_restart()
+        {
+            string dir = NewFolder();
+            Start(dir);
+            bririlin.unity.io.Storage.Write(bririlin.unity.io.Storage.MAIN, false, "text.txt", new byte[] { 1, 2, 3 });
+            Start(dir);
+            Assert.True(bririlin.unity.io.Storage.Exists(bririlin.unity.io.Storage.MAIN, "text.txt"));
+            Assert.Equal(new byte[] { 1, 2, 3 }, bririlin.unity.io.Storage.Read(bririlin.unity.io.Storage.MAIN, false, "text.txt"));
+        }
+
+        [Fact]
+        public void JarInflater_pack_gives_its_entries()
+        {
+            var ms = new System.IO.MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
+            {
+                foreach (var (name, text) in new[] { ("charas.txt", "1\tAce\r\n\r\n2\tBlue\n"), ("map/info.csv", "a,b") })
+                {
+                    using var w = new System.IO.StreamWriter(zip.CreateEntry(name).Open());
+                    w.Write(text);
+                }
+            }
+            var jar = new bririlin.unity.util.JarInflater(ms.ToArray());
+            Assert.True(jar.Exist("map/info.csv"));
+            Assert.Equal("a,b", java.lang.JString.New(jar.GetData("map/info.csv")));
+            Assert.Equal(new[] { "1\tAce", "2\tBlue" }, bririlin.unity.util.StringUtil.LoadStringArray(jar, "charas.txt"));
+            Assert.Null(jar.GetData("none.txt"));
+            Assert.Equal(-1, jar.GetSize("none.txt"));
+            jar.Close();
+        }
+    }
 }

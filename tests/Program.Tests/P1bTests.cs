@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-#if P1B_FRAMEWORK
 using bririlin.unity.form;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using Graphics = bririlin.unity.ui.Graphics;
-#endif
 
 namespace Program.Tests
 {
@@ -32,9 +30,7 @@ namespace Program.Tests
         }
 
         // The tests below drive the framework (forms, touch, text layout) on the engine's frame
-        // loop. Its files enter the build together with the game classes they call (main.AppData,
-        // the system services); define P1B_FRAMEWORK in the test project once they do.
-#if P1B_FRAMEWORK
+        // loop.
         class Manager : FormManagerBase { }
 
         class App : IApplication
@@ -180,6 +176,5 @@ namespace Program.Tests
             public MarkupForm() : base(9) { }
             public override void Draw(Graphics g) => TextLayout.Draw(g, "<co=255,0,0>red</co> car<br>next", 0, 0, 200, 40, Graphics.GetColorOfRGB(0, 0, 0));
         }
-#endif
     }
 }

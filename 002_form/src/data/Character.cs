@@ -187,6 +187,8 @@ namespace data
 		public const int FLAG_FORCE_AUDIENCE = 0x400;
 		public const int FLAG_CHINDON= 0x800;
 		public const int FLAG_GUMBALL = 0x1000;
+		public const int FLAG_RM_LINEUP = 0x2000;
+		public const int FLAG_REMAIN = 0x4000;
 
 		//ギフト
 		public int totalGift_;

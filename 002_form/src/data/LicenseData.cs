@@ -26,6 +26,7 @@ namespace data
         /// </summary>
         public int[][] termRace_;
         public int[][] termScript_;
+        public int[] carCategory_ = new int[2];   // no table column gives it
         public int cost_;
         public int entry_;
         public int passTime_;

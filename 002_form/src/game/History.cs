@@ -254,6 +254,8 @@ public class History : bririlin.unity.util.ISerializable
 		}
 	}
 	
+	/// <summary>Record kinds the screens ask for that History keeps no list of.</summary>
+	public enum Type { Information = RecordType.End + 1, RaceEntry, CourseEntry, Ranking }
 	public enum RecordType
 	{
 		Rank,

@@ -11,6 +11,11 @@ namespace main
 {
 	public partial class AppData : SaveRecorder
 	{
+		/// <summary>Called once on the UI thread when a new game is made; nothing here says what account it sets.</summary>
+		public void SetRandomAccount()
+		{
+		}
+
 		/// <summary>
 		/// Draws a chip model's sprite with its frame, as the map draws the chip (unlit). x, y is
 		/// the top left of the model's first cell (MapChip.GetDrawX/Y); with center it is the
