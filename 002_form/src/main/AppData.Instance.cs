@@ -24,6 +24,10 @@ namespace main
 					"share",
 				},
 			};
+			BGM = new int[] {
+				RESSOUND_MAIN1, RESSOUND_MAIN2, RESSOUND_RACE1, RESSOUND_RACE2, RESSOUND_MAIN3, RESSOUND_RACE3,
+				RESSOUND_TITLE_MAE, RESSOUND_TITLE_USHIRO, RESSOUND_RACE4,
+			};
 
 			// DIRECT1 is the step to the cell above, right, below and left; (d + 2) % 4 is the
 			// opposite side. DIRECT3 walks the same four steps, DIRECT3_DIR naming each one's
