@@ -64,6 +64,7 @@ namespace main
             canvas.SetBackground(Graphics.GetColorOfRGB(0, 0, 0));
             FormManager formManager = FormManager.GetInstance();
             canvas.SetDisplayCurrent(this);
+            surface.SurfaceManager.Setup();
             formManager.ChangeCurrentForm(appData.frmTitle_, false);
 
             Language.LoadTranslateTable();
