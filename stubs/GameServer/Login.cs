@@ -307,7 +307,7 @@ namespace GameServer
                 }
                 online[role.Id] = this;
                 roleId = role.Id;
-                GameId = req.gameId;
+                GameId = gameIds[role.Id] = req.gameId;
             }
             Send(PacketOpcode.GS2C_LOGIN_GAME_SERVER_RES, res);
             if (res.errorCode == OK)
@@ -335,6 +335,7 @@ namespace GameServer
             }
             online[role.Id] = this;
             roleId = role.Id;
+            gameIds.TryGetValue(role.Id, out GameId);
             account = Store.S.Accounts.FirstOrDefault(a => a.Id == role.Id);
             Send(PacketOpcode.GS2C_RECONNECT_RES, new GS2C_Reconnection_Res { errorCode = OK });
             StartCrypt(key);

@@ -24,6 +24,8 @@ namespace GameServer
         static readonly Dictionary<long, Session> online = new Dictionary<long, Session>();
         /// <summary>SRP session keys of roles that logged in, for reconnection.</summary>
         static readonly Dictionary<long, byte[]> keys = new Dictionary<long, byte[]>();
+        /// <summary>The game id each role entered with, kept for its reconnections.</summary>
+        static readonly Dictionary<long, int> gameIds = new Dictionary<long, int>();
 
         readonly Socket sock;
         readonly object sendLock = new object();
