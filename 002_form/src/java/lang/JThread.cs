@@ -19,9 +19,17 @@ namespace java.lang
 		{
 		}
 
+		/// <summary>As in Java, an exception the body does not catch ends only this thread and is
+		/// printed to the error stream.</summary>
 		public JThread(ThreadStart start)
 		{
-			thread_ = new Thread(start);
+			thread_ = new Thread(delegate() {
+				try {
+					start();
+				} catch (System.Exception e) {
+					System.Console.Error.WriteLine("Exception in thread: " + e);
+				}
+			});
 			thread_.IsBackground = true;
 		}
 
