@@ -91,7 +91,7 @@ namespace Program.Tests
             Assert.True(Run(() => mails.InBoxMailList.Count == 0, 100));
         }
 
-        [Fact(Skip = "The save that MonkeyData queues does not reach the server's OSS list yet.")]
+        [Fact]
         public void Save_is_uploaded_to_oss_downloaded_and_deleted()
         {
             Assert.True(Login("e14142135x").HasEnterGS);
