@@ -65,6 +65,12 @@ static class Player
 
     static void Run(int frames)
     {
-        for (int i = 0; i < frames && !Application.quitRequested; i++) Engine.Step(Dt);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (int i = 0; i < frames && !Application.quitRequested; i++)
+        {
+            Engine.Step(Dt);
+            int ahead = (int)((i + 1) * Dt * 1000 - clock.ElapsedMilliseconds);
+            if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+        }
     }
 }

@@ -25,6 +25,12 @@ public class CYReceiver : MonoBehaviour
 		_openOrders[orderId] = goodsId;
 	}
 
+	/// <summary>The platform's notice is up: the next tap enters the login server.</summary>
+	public void NoticeLoginServer()
+	{
+		ThirdPartyPlatform.NoticeContralLoginServer = true;
+	}
+
 	public void FinishPayOrder(string orderId)
 	{
 		_openOrders.Remove(orderId);

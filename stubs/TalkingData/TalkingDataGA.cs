@@ -1,6 +1,6 @@
 // Stand-in for the TalkingData analytics SDK bridge (TalkingDataGA) and the platform SDK calls
 // the game routes through it (SDK login, ads, the native OSS client). It sends nothing and
-// shows nothing: each call is only written to the console.
+// shows nothing: each call is written to the console; the login entry answers the game's receiver.
 using System;
 
 public static class TalkingDataGA
@@ -11,7 +11,15 @@ public static class TalkingDataGA
     public static void CY_OnBackButton() => Log("CY_OnBackButton");
     public static void AskIfUseSDKLogin() => Log("AskIfUseSDKLogin");
     public static void Login() => Log("Login");
-    public static void LoginAg() => Log("LoginAg");
+    /// <summary>
+    /// The platform's login entry: with no platform account behind it, the SDK answers the game's
+    /// receiver at once that its notice is up and the login server may be entered.
+    /// </summary>
+    public static void LoginAg()
+    {
+        Log("LoginAg");
+        UnityEngine.GameObject.Find("GlobalScripts")?.SendMessage("NoticeLoginServer");
+    }
     public static void FirstLogin() => Log("FirstLogin");
     public static void Logout() => Log("Logout");
     public static void TalkingDataCreatRole(string roleId, string roleName, string level) => Log("TalkingDataCreatRole " + roleId);

@@ -247,7 +247,7 @@ namespace UnityEngine
             foreach (var type in Event.FrameEvents())
             {
                 Event.current.type = type;
-                if (type == EventType.Repaint) FrameText.Clear();
+                if (type == EventType.Repaint) { FrameText.Clear(); lastText = default; }
                 foreach (var mb in Behaviours()) Call(mb, "OnGUI");
             }
             foreach (var d in pendingDestroy.ToArray()) if (Time.time >= d.at) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
@@ -263,8 +263,20 @@ namespace UnityEngine
             return list;
         }
 
-        /// <summary>The strings handed to be drawn in the last frame, in order.</summary>
+        /// <summary>The strings handed to be drawn in the last frame, in order; glyphs drawn one
+        /// after another on one line are joined into one string.</summary>
         public static readonly List<string> FrameText = new List<string>();
+        static Rect lastText;
+
+        internal static void AddFrameText(Rect position, string text)
+        {
+            bool sameLine = position.y == lastText.y || (float.IsNaN(position.y) && float.IsNaN(lastText.y));
+            if (FrameText.Count > 0 && sameLine && !(position.x < lastText.x))
+                FrameText[FrameText.Count - 1] += text;
+            else
+                FrameText.Add(text);
+            lastText = position;
+        }
     }
 
     /// <summary>Base of yield objects that wait while keepWaiting is true.</summary>

@@ -57,8 +57,8 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static int depth { get; set; }
-        public static void Label(Rect position, string text) => Engine.FrameText.Add(text);
-        public static void Label(Rect position, string text, GUIStyle style) => Engine.FrameText.Add(text);
+        public static void Label(Rect position, string text) => Engine.AddFrameText(position, text);
+        public static void Label(Rect position, string text, GUIStyle style) => Engine.AddFrameText(position, text);
         public static void BeginGroup(Rect position) { }
         public static void EndGroup() { }
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }

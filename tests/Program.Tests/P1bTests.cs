@@ -165,8 +165,7 @@ namespace Program.Tests
             var form = new MarkupForm();
             m.Push(form);
             Engine.Step(0.05f);
-            Assert.Contains("red", Engine.FrameText);
-            Assert.Contains(" car", Engine.FrameText);
+            Assert.Contains("red car", Engine.FrameText);
             Assert.Contains("next", Engine.FrameText);
             Assert.DoesNotContain(Engine.FrameText, t => t.Contains("<"));
         }

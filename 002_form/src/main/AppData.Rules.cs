@@ -114,10 +114,12 @@ namespace main
 
 		/// <summary>
 		/// The play time so far is added to save_.lngs[SAVEL_PLAYTIME], and the count starts again
-		/// from now (save_.lngs[SAVEL_BEGIN_TIME]).
+		/// from now (save_.lngs[SAVEL_BEGIN_TIME]). Before a game is loaded (dialogs over the
+		/// title) there is no play time to count.
 		/// </summary>
 		public void UpdatePlayTime()
 		{
+			if (save_ == null) return;
 			long now = GetTimeMillis();
 			save_.lngs[SAVEL_PLAYTIME] += now - save_.lngs[SAVEL_BEGIN_TIME];
 			save_.lngs[SAVEL_BEGIN_TIME] = now;
