@@ -16,13 +16,18 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-static class Player
+public static class Player
 {
     const float Dt = 1f / 30f;
 
     static int Main(string[] args)
     {
-        var lines = args.Length > 0 ? File.ReadAllLines(args[0]) : new[] { "start", "wait 3", "text" };
+        return RunScript(args.Length > 0 ? File.ReadAllLines(args[0]) : new[] { "start", "wait 3", "text" });
+    }
+
+    /// <summary>Runs the lines of an input script (the tests run theirs through this too).</summary>
+    public static int RunScript(string[] lines)
+    {
         foreach (var raw in lines)
         {
             var line = raw.Trim();
