@@ -230,9 +230,16 @@ public abstract class NetManager : MonoBehaviour
 
     private void OnEndConnect ( IAsyncResult ar)
     {
-        if (m_socket != null)
+        // A refused connect throws here, on the socket's own thread: it is logged, as
+        // BeginConnect's is, and StartConnect sees the socket unconnected.
+        try
         {
-            m_socket.EndConnect(ar);
+            if (m_socket != null)
+            {
+                m_socket.EndConnect(ar);
+            }
+        } catch (Exception e) {
+            Debug.LogError("m_socket.EndConnect Exception:" + e.Message);
         }
     }
 

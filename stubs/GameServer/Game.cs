@@ -38,7 +38,7 @@ namespace GameServer
                 case PacketOpcode.C2GS_UpdateGameData_REQ: UpdateGameData(Read<C2GS_UpdateGameData_Req>(body)); break;
                 case PacketOpcode.C2GS_Md_Log_Req:
                     C2GS_Md_Log_Req log = Read<C2GS_Md_Log_Req>(body);
-                    Store.AppendLog("gamelog.txt", Store.Now() + "\t" + roleId + "\t" + log.logType + "\t" + (log.logBody ?? "").Replace('\n', ' '));
+                    Store.AppendLog("gamelog.txt", Store.Now() + "\t" + (roleId != 0 ? roleId : account != null ? account.Id : 0) + "\t" + log.logType + "\t" + (log.logBody ?? "").Replace('\n', ' '));
                     break;
                 case PacketOpcode.C2GS_Url_List_Req: UrlList(Read<C2GS_Url_List_Req>(body)); break;
                 default:

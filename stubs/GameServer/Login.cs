@@ -40,6 +40,10 @@ namespace GameServer
                     Read<C2GS_Heartbeat_Req>(body);
                     Send(op, new GS2C_Heartbeat_Res { errorCode = OK, curSerTime = Store.Now() });
                     break;
+                case PacketOpcode.C2GS_Md_Log_Req:
+                    // The client sends its game log whenever it is connected, in the game or not.
+                    HandleGame(op, body);
+                    break;
                 default:
                     if (roleId == 0)
                     {

@@ -176,6 +176,7 @@ namespace UnityEngine
         {
             Objects.Clear(); coroutines.Clear(); pendingDestroy.Clear(); waits.Clear();
             Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0;
+            Application.quitRequested = false;
         }
 
         internal static void Awake(MonoBehaviour mb) => Call(mb, "Awake");

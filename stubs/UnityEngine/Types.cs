@@ -175,7 +175,7 @@ namespace UnityEngine
         public static string version => "1.0";
         public static int targetFrameRate { get; set; } = 30;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool quitRequested { get; private set; }
+        public static bool quitRequested { get; internal set; }
         public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
         public static void LoadLevel(int index) => Debug.Log("LoadLevel " + index);

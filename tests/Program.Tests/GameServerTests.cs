@@ -21,7 +21,7 @@ namespace Program.Tests
             OssPut = 8193, OssDel = 8195, OssEnd = 8197, PayAddOrder = 12289, PayConfirm = 8707,
             PaySendStatus = 12295, PayInfo = 8706, Redeem = 12296, UpdateGameData = 8448, MdLog = 8449;
 
-        class Wire : IDisposable
+        internal class Wire : IDisposable
         {
             readonly Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             public PacketCrypt Crypt;
@@ -88,9 +88,9 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>The client's login: the account is the digits of the device id, the password
-        /// the MD5 the client derives from it (GSNetManager.RequestLoginChallenge).</summary>
-        static Wire Login(int port, string device, string version = "1.0", int expectProof = 10000, Action<Wire> beforeEnter = null)
+        /// <summary>The client's login: the account is the first nine digits of the device id, the
+        /// password the MD5 the client derives from it (GSNetManager.RequestLoginChallenge).</summary>
+        internal static Wire Login(int port, string device, string version = "1.0", int expectProof = 10000, Action<Wire> beforeEnter = null)
         {
             Wire w = new Wire(port);
             Assert.Equal(10000, w.Ask<LS2C_Channel_And_Version_Res>(ChannelAndVersion,
@@ -98,7 +98,7 @@ namespace Program.Tests
             Assert.Equal(10000, w.Ask<LS2C_Verify_Session_Res>(VerifySession,
                 new C2LS_Verify_Session_Req { channelId = "lordalix_in", sessionId = "", deviceUniqueID = device }).errorCode);
             string account = "";
-            foreach (char c in device) if (char.IsDigit(c)) account += c;
+            foreach (char c in device) if (char.IsDigit(c) && account.Length < 9) account += c;
             SecureRemotePassword srp = new SecureRemotePassword(account.ToUpper(),
                 HashUtilities.CalculateMD5Hash(device + "SALT_PLACEHOLDER" + device.Substring(1, 3)));
             LS2C_Login_Challenge_Res ch = w.Ask<LS2C_Login_Challenge_Res>(Challenge,

@@ -108,8 +108,15 @@ namespace bririlin.unity.ui {
 		/// <summary>The width of the widest line of the text (unwrapped) in the font.</summary>
 		public static float StringWidthF(TextFormat lf, Font font, string text) {
 			float max = 0;
-			foreach (Line line in Layout(delegate(string s) { return font.StringWidthF(lf, s); }, text, 0, 0)) {
-				max = Math.Max(max, line.Width);
+			// The runs are measured plainly, as DrawLines draws them: with the auto layout on, a
+			// run that keeps a '<' (no tag) would be laid out again without end.
+			Graphics.PushAutoTextLayout(false);
+			try {
+				foreach (Line line in Layout(delegate(string s) { return font.StringWidthF(lf, s); }, text, 0, 0)) {
+					max = Math.Max(max, line.Width);
+				}
+			} finally {
+				Graphics.PopAutoTextLayout();
 			}
 			return max;
 		}
