@@ -61,6 +61,8 @@ namespace main
 			defSysSaveI_ = new int[SYSSAVEI_END];
 			defSysSaveI_[SYSSAVEI_VER] = APPLI_VERSION;
 			defSysSaveI_[SYSSAVEI_REGIST_WAIT] = REGIST_WAIT;
+			// -1: no data migration started (TitleForm: 0 waits for the new device, 1 is done).
+			defSysSaveI_[SYSSAVEI_MIGRATION_STATE] = -1;
 			defSysSaveL_ = new long[SYSSAVEL_END];
 			defSysSaveS_ = NewStrings(SYSSAVES_END);
 			defSysSaveB_ = NewBins(SYSSAVEB_END);

@@ -168,6 +168,12 @@ namespace bririlin.unity.ui {
 
 		/// <summary>Splits the text into lines of runs; a width above 0 wraps there.</summary>
 		private static List<Line> Layout(Func<string, float> measure, string text, float width, int color) {
+			// A run is plain text: it is measured with the markup layout off, as it is drawn.
+			Func<string, float> measureMarkup = measure;
+			measure = delegate(string s) {
+				Graphics.PushAutoTextLayout(false);
+				try { return measureMarkup(s); } finally { Graphics.PopAutoTextLayout(); }
+			};
 			List<Line> lines = new List<Line>();
 			Line line = new Line();
 			lines.Add(line);

@@ -73,7 +73,8 @@ namespace bririlin.unity.util
 		}
 
 		/// <summary>
-		/// The lines of a text file in the pack, without line ends; empty lines are left out.
+		/// The lines of a text file in the pack, without line ends; empty lines are left out. Null
+		/// when the pack has no such file.
 		/// </summary>
 		public static string[] LoadStringArray(JarInflater jar, string name)
 		{
@@ -85,7 +86,9 @@ namespace bririlin.unity.util
 		/// </summary>
 		public static string[] LoadStringArray(JarInflater jar, string name, bool trim)
 		{
-			string text = GetString(jar.GetData(name));
+			byte[] data = jar.GetData(name);
+			if (data == null) return null;
+			string text = GetString(data);
 			List<string> lines = new List<string>();
 			foreach (string l in text.Replace("\r", string.Empty).Split('\n'))
 			{

@@ -1,0 +1,59 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The title from the start, as the player's script drives it: after the login, the menu and
+    /// the new game's make-team dialog.
+    /// </summary>
+    [Collection("engine")]
+    public class TitleTests : IDisposable
+    {
+        readonly string webServer = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test starts the app anew, as a new process would: the title's login
+        /// button is up again and the web address is the setting's.</summary>
+        public void Dispose()
+        {
+            main.AppData.IsShowLoginBTN = true;
+            bririlin.common.cfg.Config.WEB_SERVER = webServer;
+        }
+
+        /// <summary>A game pointed at its own server, the web calls too, logged in through the
+        /// title; then frames (at most ten seconds) until the title shows its menu (state 1, as
+        /// its ToString tells).</summary>
+        internal static GameRun LoggedIn(ServerProcess server = null)
+        {
+            GameRun game = new GameRun(server);
+            PlayerPrefs.SetString("PHP_Server_Name", "http://127.0.0.1:" + game.Server.HttpPort);
+            bririlin.common.cfg.Config.WEB_SERVER = "http://127.0.0.1:" + game.Server.HttpPort;
+            game.Login();
+            form.FormManager fm = form.FormManager.GetInstance();
+            for (int i = 0; i < 20 && fm.GetTopForm().ToString() != "TitleForm:1"; i++)
+            {
+                game.Run("wait 0.5");
+            }
+            return game;
+        }
+
+        [Fact]
+        public void New_player_reaches_the_menu_and_new_game_asks_for_a_team()
+        {
+            using (GameRun game = LoggedIn())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                // The menu (state 1), not the migration screen, with no dialog over it.
+                var title = Assert.IsType<form.TitleForm>(fm.GetTopForm());
+                Assert.Equal("TitleForm:1", title.ToString());
+                Assert.Equal(-1, main.AppData.GetInstance().sysSave_.ints[main.AppData.SYSSAVEI_MIGRATION_STATE]);
+                Assert.DoesNotContain("ﾃﾞｰﾀｺｰﾄﾞ", game.Screen);
+
+                game.Run("key Return", "frames 2");
+                var make = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_MAKE_TEAM, make.type_);
+            }
+        }
+    }
+}
