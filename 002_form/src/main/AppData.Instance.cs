@@ -155,11 +155,19 @@ namespace main
 			return true;
 		}
 
+		/// <summary>
+		/// Writes the system save; the online service's shared data (receipts, purchase log,
+		/// friends, coins) goes in with it, where the title hands it back to the service.
+		/// </summary>
 		public override void OnSaveSystem()
 		{
 			if (sysSave_ == null)
 			{
 				return;
+			}
+			if (bririlin.unity.system.BririlinBase.GetInstance() != null)
+			{
+				sysSave_.bins[SYSSAVEB_BRIRILIN_SERVICE] = bririlin.unity.system.BririlinBase.GetInstance().Write();
 			}
 			SaveData(sysSave_.ToByteArray(), 1);
 		}

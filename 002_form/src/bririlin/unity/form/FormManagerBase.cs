@@ -337,10 +337,14 @@ namespace bririlin.unity.form {
 			RemoveAllForms();
 		}
 
-		/// <summary>One frame of processing: the top form's Update, unless paused or changing forms.</summary>
+		/// <summary>One frame of processing: the online service's Update, then the top form's Update, unless paused or changing forms.</summary>
 		public void Execute() {
 			frameSkipped_ = !drawnSinceUpdate_;
 			drawnSinceUpdate_ = false;
+			bririlin.unity.system.BririlinBase service = bririlin.unity.system.BririlinBase.GetInstance();
+			if (service != null) {
+				service.Update();
+			}
 			if (formChanging_ || pause_ || GetTopForm() == null) {
 				return;
 			}

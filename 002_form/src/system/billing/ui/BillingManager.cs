@@ -392,7 +392,9 @@ namespace system.billing.ui
 		}
 
 		/// <summary>
-		/// Sends the records not sent yet to the server.
+		/// Sends the records not sent yet to the server. A record counts as sent from the moment it
+		/// goes (the service calls this again after every request, this one's too); one that fails
+		/// stays to be sent.
 		/// </summary>
 		public void ConnectRegistMarketPurchase()
 		{
@@ -403,11 +405,19 @@ namespace system.billing.ui
 				{
 					continue;
 				}
-				bririlin.unity.system.BririlinBase.Connect("market_purchase.php"
-					+ bririlin.unity.system.BririlinBase.MakeQuery("product", record.GetProductId())
-					+ bririlin.unity.system.BririlinBase.MakeQuery("order", record.GetOrderId())
-					+ bririlin.unity.system.BririlinBase.MakeQuery("state", record.GetState()));
 				record.send_ = false;
+				try
+				{
+					bririlin.unity.system.BririlinBase.Connect("market_purchase.php"
+						+ bririlin.unity.system.BririlinBase.MakeQuery("product", record.GetProductId())
+						+ bririlin.unity.system.BririlinBase.MakeQuery("order", record.GetOrderId())
+						+ bririlin.unity.system.BririlinBase.MakeQuery("state", record.GetState()));
+				}
+				catch
+				{
+					record.send_ = true;
+					throw;
+				}
 			}
 		}
 
