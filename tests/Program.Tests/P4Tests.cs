@@ -33,9 +33,9 @@ namespace Program.Tests
             return game;
         }
 
-        /// <summary>From the start through the title's login; the title has handed the service
-        /// its server (BririlinService.Init). The title's load then starts the service; on this
-        /// title that load stops before it, so the test makes that step (BririlinService.Start).</summary>
+        /// <summary>From the start through the title's login, then the title's two service steps:
+        /// Init with its server (the title makes it once a process, and its form outlives the
+        /// restarts of one test run) and Start (its load stops before that step on this title).</summary>
         static GameRun LoggedIn(out system.BririlinService service)
         {
             GameRun game = Start().Login();
