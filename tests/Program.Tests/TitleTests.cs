@@ -39,20 +39,33 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void New_player_reaches_the_menu_and_new_game_asks_for_a_team()
+        public void New_player_reaches_the_menu_and_new_game_registers_a_team()
         {
             using (GameRun game = LoggedIn())
             {
                 form.FormManager fm = form.FormManager.GetInstance();
-                // The menu (state 1), not the migration screen, with no dialog over it.
+                // The menu, not the migration screen, with no dialog over it.
                 var title = Assert.IsType<form.TitleForm>(fm.GetTopForm());
                 Assert.Equal("TitleForm:1", title.ToString());
                 Assert.Equal(-1, main.AppData.GetInstance().sysSave_.ints[main.AppData.SYSSAVEI_MIGRATION_STATE]);
                 Assert.DoesNotContain("ﾃﾞｰﾀｺｰﾄﾞ", game.Screen);
 
+                // Start: no save, so the team's registration (name, colour, decide).
                 game.Run("key Return", "frames 2");
                 var make = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_MAKE_TEAM, make.type_);
+                Assert.Contains("ﾚｰｼﾝｸﾞﾁｰﾑの登録", game.Screen);
+
+                // Decide with no name: refused, the name's input panel opens instead.
+                game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2");
+                Assert.Equal(0, make.mode_);
+                Assert.IsType<panel.MainPanel>(bririlin.unity.panel.FepPanel.Current);
+
+                // The name typed into the panel, then decide: the owner's page.
+                game.Run("type Rennteam", "frames 2", "key Return", "frames 2");
+                Assert.Equal("Rennteam", make.text_.TrimEnd('\b'));
+                Assert.Equal(1, make.mode_);
+                Assert.Contains("ﾁｰﾑｵｰﾅｰの登録", game.Screen);
             }
         }
     }
