@@ -814,7 +814,7 @@ namespace bririlin.unity.native
 				return (long)app_.RunOnUiThread(delegate()
 				{
 					return _getClockTime();
-				});
+				}, true);
 			}
 		}
 

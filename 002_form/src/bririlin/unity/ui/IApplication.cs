@@ -119,6 +119,7 @@ namespace bririlin.unity.ui {
 					}
 				}
 				Config.Create(ctype);
+				Config.Init(null);
 				
 				if (Config.UNITY_EDITOR) {
 					dataPath_ = UnityEngine.Application.persistentDataPath + "/" + UnityEngine.Application.productName;
@@ -190,6 +191,7 @@ namespace bririlin.unity.ui {
 				// Androidのみ、stop中に飛んできた通知をドロワーに表示/表示しないorアプリ起動でフォアグラウンド必須
 				BririlinPlugin.SetNotificationBackground(false);
 				AnalyticsTracker.Setup();
+				bririlin.unity.io.RecordStore.Setup();
 				
 				if (Config.FULLSCREEN) {
 					if (UnityEngine.Screen.orientation == ScreenOrientation.LandscapeLeft ||
