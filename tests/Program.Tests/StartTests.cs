@@ -24,6 +24,11 @@ namespace Program.Tests
             PlayerPrefs.SetString("ServerAddress", "127.0.0.1");
             PlayerPrefs.SetInt("ServerPort", Server.LoginPort);
             GameDefines.loginFinish = false;
+            // As a new process starts: the title's login button is up, no platform notice yet.
+            main.AppData.IsShowLoginBTN = true;
+            ThirdPartyPlatform.NoticeContralLoginServer = false;
+            GameDefines.waitLoadingLogin = false;
+            GameDefines.hasAsksdkLogin = false;
         }
 
         /// <summary>Runs script lines (see the head of player/Player.cs).</summary>
