@@ -39,10 +39,12 @@ namespace Program.Tests
         }
 
         /// <summary>From the start to a login through the title: the login button, then the
-        /// platform's notice.</summary>
+        /// platform's notice; then frames (at most ten seconds more) until the login is done.</summary>
         public GameRun Login()
         {
-            return Run("start", "wait 1", "key Return", "wait 1", "key Return", "wait 3");
+            Run("start", "wait 1", "key Return", "wait 1", "key Return", "wait 2");
+            for (int i = 0; i < 20 && !(GameDefines.loginFinish && Globals.Instance.MGSNetManager.HasEnterGS); i++) Run("wait 0.5");
+            return this;
         }
 
         public string Screen => string.Join("\n", Engine.FrameText);
