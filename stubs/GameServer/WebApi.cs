@@ -143,8 +143,11 @@ namespace GameServer
 
 		static int BE(byte[] b, int at) { return (b[at] << 24) | (b[at + 1] << 16) | (b[at + 2] << 8) | b[at + 3]; }
 
+		// What the request changed is kept before the answer goes, so a client that has its
+		// answer finds it kept.
 		static void Send(Req r, byte[] body, string type = "text/plain; charset=utf-8")
 		{
+			Keep();
 			r.Ctx.Response.StatusCode = 200;
 			r.Ctx.Response.ContentType = type;
 			r.Ctx.Response.ContentLength64 = body.Length;
@@ -212,7 +215,6 @@ namespace GameServer
 				{
 					Ng(r, -98, e.Message);
 				}
-				Keep();
 			}
 		}
 
