@@ -20,8 +20,8 @@ namespace Program.Tests
     {
         static readonly Type GameLog = typeof(NetSender).Assembly.GetType("Assets.MonkeyScript.MonkeyGameLog");
 
-        /// <summary>Each test is a new start of the game: the statics a new process starts with
-        /// (the title's login button among them).</summary>
+        /// <summary>Each test is a new start of the game: the statics of the jobs here that a new
+        /// process starts with (GameRun sets the title's).</summary>
         public NetJobsTests()
         {
             Dispose();
@@ -29,10 +29,6 @@ namespace Program.Tests
 
         public void Dispose()
         {
-            main.AppData.IsShowLoginBTN = true;
-            ThirdPartyPlatform.NoticeContralLoginServer = false;
-            GameDefines.waitLoadingLogin = false;
-            GameDefines.hasAsksdkLogin = false;
             CYReceiver.IsKickOutByServer = false;
             CYReceiver.RealTimeError = false;
             GameDefines.isMultiPlayerLogin = false;
@@ -69,20 +65,6 @@ namespace Program.Tests
                 Thread.Sleep(1);
             }
             return done();
-        }
-
-        /// <summary>GameRun.Login, with the platform's notice answered until the title takes it
-        /// (a dialog over the title may take the first key), then the login through to the game
-        /// server.</summary>
-        static GameRun LogIn(GameRun game)
-        {
-            game.Run("start", "wait 1", "key Return", "wait 1");
-            for (int i = 0; i < 3 && ThirdPartyPlatform.NoticeContralLoginServer; i++)
-            {
-                game.Run("key Return", "wait 1");
-            }
-            Assert.True(Until(() => GameDefines.loginFinish, 5));
-            return game;
         }
 
         static GSNetManager Net => Globals.Instance.MGSNetManager;
@@ -193,7 +175,7 @@ namespace Program.Tests
             using (Relay net = new Relay(game.Server.LoginPort))
             {
                 PlayerPrefs.SetInt("ServerPort", net.Port);
-                LogIn(game);
+                game.Login();
                 Assert.True(Net.HasEnterGS);
 
                 net.Drop();
@@ -220,7 +202,7 @@ namespace Program.Tests
             // The first account made gets id 1001.
             string seed = "{\"Mails\":[{\"Id\":5,\"To\":1001,\"Title\":\"gift\",\"Text\":\"five medals\",\"SendTime\":1,"
                 + "\"Items\":[{\"ItemId\":100,\"Num\":5}]}]}";
-            using (GameRun game = LogIn(new GameRun(new ServerProcess(state: seed))))
+            using (GameRun game = new GameRun(new ServerProcess(state: seed)).Login())
             {
                 system.BririlinService.GetInstance().NewGame(false);
                 // The mail form, as the menu opens it.
@@ -261,11 +243,10 @@ namespace Program.Tests
         {
             ServerProcess server = new ServerProcess();
             long id;
-            LogIn(new GameRun(server));
+            new GameRun(server).Login();
             id = RoleId;
-            // As a new process starts.
             Dispose();
-            using (GameRun again = LogIn(new GameRun(server)))
+            using (GameRun again = new GameRun(server).Login())
             {
                 Assert.True(Net.HasEnterGS);
                 Assert.True(GameDefines.loginFinish);
@@ -277,7 +258,7 @@ namespace Program.Tests
         [Fact]
         public void The_heartbeat_is_answered()
         {
-            using (GameRun game = LogIn(new GameRun()))
+            using (GameRun game = new GameRun().Login())
             {
                 Globals.Instance.MOssManager.CurrServerTime = 0;
                 // The game's clock past the heartbeat interval.
@@ -289,7 +270,7 @@ namespace Program.Tests
         [Fact]
         public void A_second_login_of_the_account_is_noticed_and_not_fought_back()
         {
-            using (GameRun game = LogIn(new GameRun()))
+            using (GameRun game = new GameRun().Login())
             using (GameServerTests.Wire other = GameServerTests.Login(game.Server.LoginPort, SystemInfo.deviceUniqueIdentifier))
             {
                 Assert.Equal(RoleId, other.RoleId);
@@ -303,7 +284,7 @@ namespace Program.Tests
         [Fact]
         public void A_managers_kick_ends_the_game()
         {
-            using (GameRun game = LogIn(new GameRun()))
+            using (GameRun game = new GameRun().Login())
             using (GameServerTests.Wire gm = new GameServerTests.Wire(game.Server.GamePort))
             {
                 Assert.Equal(10000, gm.Ask<GS2C_Gm_Kick_Out_Res>((int)PacketOpcode.GS2C_MANAGER_KICK_OUT, new C2GS_Gm_Kick_Out_Req { roleId = RoleId }).errorCode);
@@ -316,7 +297,7 @@ namespace Program.Tests
         [Fact]
         public void The_login_step_of_the_game_log_reaches_the_server()
         {
-            using (GameRun game = LogIn(new GameRun()))
+            using (GameRun game = new GameRun().Login())
             {
                 string log = Path.Combine(game.Server.DataDir, "gamelog.txt");
                 Assert.True(Until(() => File.Exists(log), 3));
@@ -330,7 +311,7 @@ namespace Program.Tests
         {
             // Goods 100000: category 100 (currency), index 0 (medals).
             string seed = "{\"RedeemCodes\":{\"RACE1\":[{\"ItemId\":100000,\"Num\":10}]}}";
-            using (GameRun game = LogIn(new GameRun(new ServerProcess(state: seed))))
+            using (GameRun game = new GameRun(new ServerProcess(state: seed)).Login())
             {
                 system.BririlinService.GetInstance().NewGame(false);
                 // An open SubForm gives the goods (the office menu, where the code is entered, is
@@ -359,7 +340,7 @@ namespace Program.Tests
         [Fact]
         public void An_account_is_bound_to_a_name_and_unbound()
         {
-            using (GameRun game = LogIn(new GameRun()))
+            using (GameRun game = new GameRun().Login())
             {
                 NetSender.Instance.RequestUserBinding("racer1", "secret");
                 Assert.True(Until(() => State(game.Server).GetProperty("Accounts")[0].GetProperty("BindName").ValueKind == JsonValueKind.String, 3));
@@ -376,7 +357,7 @@ namespace Program.Tests
         [Fact]
         public void The_system_save_is_uploaded_listed_and_deleted()
         {
-            using (GameRun game = LogIn(new GameRun()))
+            using (GameRun game = new GameRun().Login())
             {
                 // Saving opens once the grounds are entered (GameForm), which the title does not
                 // reach from the player yet.
