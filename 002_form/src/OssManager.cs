@@ -736,14 +736,24 @@ public class OssManager : MonoBehaviour
                 // The cast limits the download to int range, about 2 GB. The whole object is kept
                 // in memory.
                 int hadLen = (int)resStream.Length;
-                MonkeyData.TestDownloadNetPlayerData = new byte[hadLen];
+                byte[] data = new byte[hadLen];
                 resStream.Seek(0, SeekOrigin.Begin);
-                resStream.Read(MonkeyData.TestDownloadNetPlayerData, 0, (int)resStream.Length);
+                resStream.Read(data, 0, (int)resStream.Length);
                 resStream.Close();
 
                 // Set only after the bytes have been copied, so readers never see a half-filled
-                // buffer.
-                Globals.Instance.MOssManager.isDownLoadDataPrepared = true;
+                // buffer. A game save (type 2) is what TitleForm.LoadGame reads; the rest is the
+                // system data that TitleForm.OnOssDownLoadSysSuccess reads.
+                if (pStru._type == 2)
+                {
+                    MonkeyData.TestDownloadNetPlayerData_Save = data;
+                    Globals.Instance.MOssManager.isDownLoadDataPrepared_Save = true;
+                }
+                else
+                {
+                    MonkeyData.TestDownloadNetPlayerData = data;
+                    Globals.Instance.MOssManager.isDownLoadDataPrepared = true;
+                }
             }
         }
 

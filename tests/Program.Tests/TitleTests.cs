@@ -50,8 +50,13 @@ namespace Program.Tests
                 Assert.Equal(-1, main.AppData.GetInstance().sysSave_.ints[main.AppData.SYSSAVEI_MIGRATION_STATE]);
                 Assert.DoesNotContain("ﾃﾞｰﾀｺｰﾄﾞ", game.Screen);
 
-                // Start: no save, so the team's registration (name, colour, decide).
+                // Start: no save, so the team's registration (name, colour, decide); a press
+                // before the title's background load has ended waits for it.
                 game.Run("key Return", "frames 2");
+                for (int i = 0; i < 20 && !(fm.GetTopForm() is form.SubForm); i++)
+                {
+                    game.Run("wait 0.5");
+                }
                 var make = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_MAKE_TEAM, make.type_);
                 Assert.Contains("ﾚｰｼﾝｸﾞﾁｰﾑの登録", game.Screen);

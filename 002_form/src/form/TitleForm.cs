@@ -3576,6 +3576,9 @@ namespace form
 				{				
 					sysdata = MonkeyData.LoadDataFromLocal(gamavaluedataId);
 				}
+				// The cloud keeps the data compressed (MonkeyData.SaveData), as AppData.LoadGame
+				// reads a save.
+				sysdata = CompressioManager.Instance.DecompressionMemoryData(sysdata);
 				// This is an assignment, not a comparison: the result of LoadSystem sets
 				// loginFinish and also decides whether to go on.
 				if(GameDefines.loginFinish = apdat_.LoadSystem(sysdata, true))
