@@ -11,8 +11,8 @@ namespace Program.Tests
 {
     /// <summary>
     /// The system jobs as the program joins them, run from the start through the player's script
-    /// runner against a server stand-in: news, Tapjoy offers, Lobi, notifications, restore and the
-    /// player's scene script line.
+    /// runner against a server stand-in: news, install bonus, Tapjoy offers, Lobi, notifications,
+    /// restore, the save upload of SpForm and the player's scene script line.
     /// </summary>
     [Collection("engine")]
     public class SystemJobsTests : IDisposable
@@ -23,6 +23,7 @@ namespace Program.Tests
         /// <summary>The web addresses go back to the setting's, for the tests that follow.</summary>
         public void Dispose()
         {
+            main.AppData.IsShowLoginBTN = true;
             Config.WEB_SERVER = webServer;
             Config.Init(null);
         }
@@ -98,6 +99,71 @@ namespace Program.Tests
             b[19] = (byte)w;
             b[23] = (byte)h;
             return b;
+        }
+
+        /// <summary>Runs a coroutine of the program on main.Main until it has finished.</summary>
+        static void RunCoroutine(System.Collections.IEnumerator routine)
+        {
+            bool done = false;
+            main.Main.GetInstance().StartCoroutine(Then(routine, () => done = true));
+            RunUntil(() => done, 10);
+        }
+
+        static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action after)
+        {
+            yield return main.Main.GetInstance().StartCoroutine(routine);
+            after();
+        }
+
+        [Fact]
+        public void Install_bonus_of_a_signed_in_player_sends_the_install_data_and_opens_the_install_page()
+        {
+            var opened = new System.Collections.Generic.List<string>();
+            Action<string> onLog = line => { if (line.StartsWith("OpenURL ")) lock (opened) opened.Add(line.Substring(8)); };
+            Debug.Logged += onLog;
+            try
+            {
+                using (var game = Start())
+                {
+                    game.Run("start", "wait 1");
+                    Config.Init(null);
+                    system.BririlinService service = system.BririlinService.GetInstance();
+                    service.Init(0, Web(game), Web(game), null, 2, false);
+                    service.ConnectLogin(true, false);
+                    system.form.LoginForm.SetKey();
+                    var login = new system.form.LoginForm();
+                    RunCoroutine(login.OpenLoginPage());
+                    http.GetStringAsync(opened.Single()).Wait(); // the player signs in on the page the game opened
+                    RunCoroutine(login.GetUsrObjIdFromSrv(system.form.LoginForm.GetKey()));
+                    Assert.True(system.form.LoginForm.IsLogined());
+
+                    Assert.True(Forms.Push(new system.form.InstallForm(system.form.InstallForm.TYPE_INSTALL_BONUS)));
+                    RunUntil(() => Forms.GetTopForm().ToString() == "InstallForm:" + system.form.InstallForm.TYPE_WEB_VIEW, 10);
+                    // The server keeps the install data, the player's id in it, under a new code.
+                    var codes = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(game.Server.DataDir, "webapi.json")))
+                        .RootElement.GetProperty("InstallCodes").EnumerateObject().ToList();
+                    Assert.Single(codes);
+                    Assert.Contains(system.form.LoginForm.GetUsrObjId(), Encoding.UTF8.GetString(Convert.FromBase64String(codes[0].Value.GetString())));
+                }
+            }
+            finally
+            {
+                Debug.Logged -= onLog;
+            }
+        }
+
+        [Fact]
+        public void SpForm_sends_all_data_to_the_save_upload()
+        {
+            using (var game = TitleTests.LoggedIn())
+            {
+                Assert.True(Forms.Push(new form.SpForm()));
+                // Return on "send all data", then Return on the dialog's "yes".
+                game.Run("frames 2", "key Return", "frames 3", "key Return", "frames 3");
+                RunUntil(() => !(Forms.GetTopForm() is form.SpForm), 10);
+                byte[] saved = http.GetByteArrayAsync(Web(game) + "/x/save.php?load=save").Result;
+                Assert.Equal("save", Encoding.ASCII.GetString(saved, 0, 4));
+            }
         }
 
         [Fact]

@@ -401,7 +401,7 @@ namespace bririlin.unity.form {
 		/// <summary>Draws every form at once, outside the frame's draw (for a screen kept during long work).</summary>
 		public void DrawAllForms() {
 			Canvas canvas = Canvas.GetInstance();
-			Graphics g = canvas.BeginPaint();
+			Graphics g = canvas.BeginPaint(null);
 			if (g == null) {
 				return;
 			}
