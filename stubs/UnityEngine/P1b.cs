@@ -321,7 +321,7 @@ namespace UnityEngine
 
     /// <summary>The device plug-in bridge. Off a device there is no Java side: calls do nothing
     /// and answer empty values (an empty string or array, else the type's default), but for the
-    /// text input panel (InputPanel).</summary>
+    /// text input panel (InputPanel) and the screen's size and scale (DeviceScreen).</summary>
     public partial class AndroidJavaObject : IDisposable
     {
         public string className { get; }
@@ -329,7 +329,7 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) => Empty<T>();
         public void CallStatic(string methodName, params object[] args) { InputPanel.Call(methodName); }
-        public T CallStatic<T>(string methodName, params object[] args) => InputPanel.Answers(methodName) ? (T)InputPanel.Answer(methodName) : Empty<T>();
+        public T CallStatic<T>(string methodName, params object[] args) => InputPanel.Answers(methodName) ? (T)InputPanel.Answer(methodName) : DeviceScreen.Answers(methodName) ? (T)DeviceScreen.Answer(methodName, args) : Empty<T>();
         public T Get<T>(string fieldName) => Empty<T>();
         public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) => Empty<T>();

@@ -69,7 +69,11 @@ namespace surface
 		public static TouchComponent AddTouch(int id, int value, TouchOption option)
 		{
 			GameView view = GetInstance();
-			return view.AddTouchComponent(id, 0, 0, view.GetGameWidth(), view.GetGameHeight(), value, option);
+			TouchComponent component = view.AddTouchComponent(id, 0, 0, view.GetGameWidth(), view.GetGameHeight(), value, option);
+			if (component != null && component.Check(TouchComponent.FLAG_EXCLUSIVE)) {
+				component.priority = -1;
+			}
+			return component;
 		}
 
 		public static TouchComponent AddTouch(Graphics g, int id, int x, int y, int width, int height)
@@ -82,9 +86,26 @@ namespace surface
 			return AddTouch(g, id, x, y, width, height, value, null);
 		}
 
+		/// <summary>
+		/// A touch area drawn at x, y of g (moved by g's origin). The option's margin (left, right,
+		/// top, bottom) widens it, and an exclusive area (a tap anywhere behind a menu or the
+		/// title's buttons) is tried after the areas drawn over it.
+		/// </summary>
 		public static TouchComponent AddTouch(Graphics g, int id, int x, int y, int width, int height, int value, TouchOption option)
 		{
-			return GetInstance().AddTouchComponent(id, x, y, width, height, value, option);
+			x += g.GetOriginX();
+			y += g.GetOriginY();
+			if (option != null && option.margin != null) {
+				x -= option.margin[0];
+				width += option.margin[0] + option.margin[1];
+				y -= option.margin[2];
+				height += option.margin[2] + option.margin[3];
+			}
+			TouchComponent component = GetInstance().AddTouchComponent(id, x, y, width, height, value, option);
+			if (component != null && component.Check(TouchComponent.FLAG_EXCLUSIVE)) {
+				component.priority = -1;
+			}
+			return component;
 		}
 
 		/// <summary>
@@ -154,11 +175,49 @@ namespace surface
 			return 0;
 		}
 
+		/// <summary>
+		/// A touch event goes to the top form first; when the form lets it pass (true), a tap
+		/// (click) on an area does what its id stands for:
+		/// 1 an arrow: the key whose bit number is the value;
+		/// 4 the whole view: SELECT, or the key whose bit number is the value;
+		/// 2 a button, 3 a value: the option's extra value and the area's value are set on the form
+		/// (kind in the high 16 bits, e.g. 0x20000 | row), then the option's keys, else SELECT;
+		/// 8, 9, 10, 11 a row of a menu or list: the row is chosen, and a tap on the chosen row
+		/// decides it (SELECT).
+		/// </summary>
 		protected override void OnTouchEvent(TouchEvent evt)
 		{
 			global::form.MyFormBase top = global::form.FormManager.GetInstance().GetTopForm() as global::form.MyFormBase;
-			if (top != null) {
-				top.OnTouchEvent(evt);
+			if (top == null || !top.OnTouchEvent(evt) || evt.type != TouchEvent.CLICK) {
+				return;
+			}
+			TouchComponent c = evt.component;
+			Canvas canvas = Canvas.GetInstance();
+			switch (c.id) {
+			case 1:
+				canvas.KeyClick(1 << c.value);
+				break;
+			case 4:
+				canvas.KeyClick(c.value == 0 ? Canvas.KEY_SELECT : 1 << c.value);
+				break;
+			case 2:
+			case 3:
+				if (c.option != null && c.option.extendValues != 0) {
+					Set(c.option.extendValues, c);
+				}
+				Set(c.value, c);
+				canvas.KeyClick(c.option != null && c.option.keys != 0 ? c.option.keys : Canvas.KEY_SELECT);
+				break;
+			case 8:
+			case 9:
+			case 10:
+			case 11:
+				bool chosen = top.GetTouchValue(c.value & ~0xffff, 0) == (c.value & 0xffff);
+				Set(c.value, c);
+				if (chosen) {
+					canvas.KeyClick(Canvas.KEY_SELECT);
+				}
+				break;
 			}
 		}
 

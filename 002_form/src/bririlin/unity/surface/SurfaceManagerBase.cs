@@ -27,13 +27,15 @@ namespace bririlin.unity.surface
 		}
 
 		/// <summary>
-		/// Starts a frame, before the forms draw: each surface turns the frame's touch input into
+		/// Starts a frame, before the forms draw: the surfaces are laid out on the screen, then each
+		/// surface turns the frame's touch input into
 		/// touch events against the areas registered in the frame before (the area registered
 		/// last, on top, is tried first, and a hit stops the search unless the area lets the touch
 		/// through), hands them out, and opens the registration of this frame's areas.
 		/// </summary>
 		internal void BeginDraw(Graphics g)
 		{
+			AdjustSurfaceLayout();
 			for (int i = 0; i < surfaceList_.Size(); i++)
 			{
 				SurfaceBase s = surfaceList_.ElementAt(i);

@@ -95,9 +95,10 @@ namespace bririlin.unity.surface
 			return this;
 		}
 
-		public TouchOption Margin(int left, int top, int right, int bottom)
+		/// <summary>Widens the area by these on each side (the two across first).</summary>
+		public TouchOption Margin(int left, int right, int top, int bottom)
 		{
-			margin = new int[] { left, top, right, bottom };
+			margin = new int[] { left, right, top, bottom };
 			return this;
 		}
 

@@ -1,0 +1,60 @@
+using System;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Taps on the game's view (screen pixels, 640x960; the view is 240 game units wide) from the
+    /// start, as the player's script gives them.
+    /// </summary>
+    [Collection("engine")]
+    public class TouchTests : IDisposable
+    {
+        readonly string webServer = bririlin.common.cfg.Config.WEB_SERVER;
+
+        public void Dispose()
+        {
+            main.AppData.IsShowLoginBTN = true;
+            bririlin.common.cfg.Config.WEB_SERVER = webServer;
+        }
+
+        [Fact]
+        public void Title_login_by_taps_enters_the_game_server()
+        {
+            // The login button is drawn at 90,202 (60x17) of the view: 240,539 on the screen;
+            // then the platform's notice (drawn, and so touched, some 50 frames after it comes),
+            // a tap anywhere.
+            using (GameRun game = new GameRun().Run("start", "wait 1", "tap 320 560", "wait 2", "tap 320 480", "wait 3"))
+            {
+                Assert.True(Globals.Instance.MGSNetManager.HasEnterGS);
+                Assert.True(GameDefines.loginFinish);
+            }
+        }
+
+        [Fact]
+        public void A_tap_on_a_dialog_button_chooses_it_and_decides()
+        {
+            using (GameRun game = TitleTests.LoggedIn())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
+                // A yes/no dialog over the title's menu, "no" chosen at first.
+                form.SubForm dialog = form.SubForm.MakeDialog("?", "はい\tいいえ", 1);
+                fm.Push(dialog);
+                game.Run("frames 3");
+                Assert.Same(dialog, fm.GetTopForm());
+
+                // One tap on "yes", where the dialog drew its button.
+                surface.GameView view = surface.SurfaceManager.view_;
+                bririlin.unity.surface.TouchComponent yes = view.GetComponent(3, 0x20000 | 0);
+                float scale = view.GetScaleRatio() / 100;
+                int x = (int)(view.GetX() + (yes.x + yes.width / 2) * scale);
+                int y = (int)(view.GetY() + (yes.y + yes.height / 2) * scale);
+                game.Run("tap " + x + " " + y, "frames 3");
+                Assert.Equal(0, dialog.select_);
+                Assert.Equal(0, dialog.result_);
+                Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
+            }
+        }
+    }
+}
