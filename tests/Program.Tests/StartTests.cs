@@ -24,6 +24,11 @@ namespace Program.Tests
             PlayerPrefs.SetString("ServerAddress", "127.0.0.1");
             PlayerPrefs.SetInt("ServerPort", Server.LoginPort);
             GameDefines.loginFinish = false;
+            // As a new process starts: the title's login button is up, no platform notice yet.
+            main.AppData.IsShowLoginBTN = true;
+            ThirdPartyPlatform.NoticeContralLoginServer = false;
+            GameDefines.waitLoadingLogin = false;
+            GameDefines.hasAsksdkLogin = false;
         }
 
         /// <summary>Runs script lines (see the head of player/Player.cs).</summary>
@@ -34,10 +39,12 @@ namespace Program.Tests
         }
 
         /// <summary>From the start to a login through the title: the login button, then the
-        /// platform's notice.</summary>
+        /// platform's notice; then frames (at most ten seconds more) until the login is done.</summary>
         public GameRun Login()
         {
-            return Run("start", "wait 1", "key Return", "wait 1", "key Return", "wait 3");
+            Run("start", "wait 1", "key Return", "wait 1", "key Return", "wait 2");
+            for (int i = 0; i < 20 && !(GameDefines.loginFinish && Globals.Instance.MGSNetManager.HasEnterGS); i++) Run("wait 0.5");
+            return this;
         }
 
         public string Screen => string.Join("\n", Engine.FrameText);
