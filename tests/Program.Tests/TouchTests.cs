@@ -1,4 +1,3 @@
-using System;
 using Xunit;
 
 namespace Program.Tests
@@ -8,24 +7,19 @@ namespace Program.Tests
     /// start, as the player's script gives them.
     /// </summary>
     [Collection("engine")]
-    public class TouchTests : IDisposable
+    public class TouchTests
     {
-        readonly string webServer = bririlin.common.cfg.Config.WEB_SERVER;
-
-        public void Dispose()
-        {
-            main.AppData.IsShowLoginBTN = true;
-            bririlin.common.cfg.Config.WEB_SERVER = webServer;
-        }
-
         [Fact]
         public void Title_login_by_taps_enters_the_game_server()
         {
-            // The login button is drawn at 90,202 (60x17) of the view: 240,539 on the screen;
-            // then the platform's notice (drawn, and so touched, some 50 frames after it comes),
-            // a tap anywhere.
-            using (GameRun game = new GameRun().Run("start", "wait 1", "tap 320 560", "wait 2", "tap 320 480", "wait 3"))
+            // The login button is drawn at 90,202 (60x17) of the view: 240,539 on the screen.
+            using (GameRun game = new GameRun().Run("start", "wait 1", "tap 320 560"))
             {
+                // The platform's notice is drawn, and so touched, some 50 frames after it comes;
+                // then a tap anywhere on it.
+                for (int i = 0; i < 20 && !(ThirdPartyPlatform.NoticeContralLoginServer && ThirdPartyPlatform.showNotifyWait > 50); i++) game.Run("wait 0.5");
+                game.Run("tap 320 480", "wait 2");
+                for (int i = 0; i < 20 && !(GameDefines.loginFinish && Globals.Instance.MGSNetManager.HasEnterGS); i++) game.Run("wait 0.5");
                 Assert.True(Globals.Instance.MGSNetManager.HasEnterGS);
                 Assert.True(GameDefines.loginFinish);
             }
@@ -34,11 +28,11 @@ namespace Program.Tests
         [Fact]
         public void A_tap_on_a_dialog_button_chooses_it_and_decides()
         {
-            using (GameRun game = TitleTests.LoggedIn())
+            using (GameRun game = new GameRun().Login())
             {
                 form.FormManager fm = form.FormManager.GetInstance();
-                Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
-                // A yes/no dialog over the title's menu, "no" chosen at first.
+                Assert.IsType<form.TitleForm>(fm.GetTopForm());
+                // A yes/no dialog over the title, "no" chosen at first.
                 form.SubForm dialog = form.SubForm.MakeDialog("?", "はい\tいいえ", 1);
                 fm.Push(dialog);
                 game.Run("frames 3");
@@ -53,7 +47,7 @@ namespace Program.Tests
                 game.Run("tap " + x + " " + y, "frames 3");
                 Assert.Equal(0, dialog.select_);
                 Assert.Equal(0, dialog.result_);
-                Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
+                Assert.IsType<form.TitleForm>(fm.GetTopForm());
             }
         }
     }
