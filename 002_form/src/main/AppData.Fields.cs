@@ -25,9 +25,10 @@ namespace main
 
 		/// <summary>
 		/// Chip resources by the set of a chip model's seb (the thousands) and, for set 1, its
-		/// index 0..2 (data.ChipModel.GetResource).
+		/// index 0..2 (data.ChipModel.GetResource); sets 3 and 4 are the title's fchip and
+		/// season records.
 		/// </summary>
-		public ResourceManager[][] resChip_ = new ResourceManager[][] { new ResourceManager[1], new ResourceManager[3], new ResourceManager[1] };
+		public ResourceManager[][] resChip_ = new ResourceManager[][] { new ResourceManager[1], new ResourceManager[3], new ResourceManager[1], new ResourceManager[1], new ResourceManager[1] };
 		/// <summary>
 		/// Colored body images by body (0..99), color and gender.
 		/// </summary>

@@ -880,21 +880,77 @@ namespace main
 		}
 
 		/// <summary>
-		/// Starts a new game for the owner already chosen (owner_): the staff anew from their
-		/// source records, the team named name, the owner's car in colour color, and the map
-		/// chips' art loaded.
+		/// Starts a new game for the owner already chosen (owner_): the save of the defaults for
+		/// the logged-in player, every table at its start (NewData), the staff anew from their
+		/// source records, one group, an empty garage, store and history, the first factory map
+		/// (LoadGame's state with nothing read), the team named name, the owner's car in colour
+		/// color, and the map chips' art loaded.
 		/// </summary>
 		public void NewGame(string name, int color)
 		{
 			sysSave_.ints[21] = color * 100 + SubForm.TYPE_EVOLUTION_GROUP;
+			save_ = new bririlin.unity.util.Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_, defSaveB_);
+			save_.lngs[21] = Singleton<Globals>.Instance.MGameDataManager.MActorData.PlayerID;
+			NewData();
+			strTable_ = new java.util.Vector();
+			popupScriptBuffer_ = new java.util.Vector();
 			characters_ = new Character[characterSource_.Length];
 			for (int i = 0; i < characterSource_.Length; i++)
 			{
 				characters_[i] = new Character(characterSource_[i]);
 			}
 			characters_ = AdjustDataList(characters_);
-			save_.strs[0] = name;
+			ResetCharaStatus();
+			foreach (Character chara in characters_)
+			{
+				if (chara != null) chara.NewGame();
+			}
+			allHumans_ = new java.util.Vector();
+			keepChindons_ = new List<Human>();
+			humans_ = new java.util.Vector[5];
+			for (int i = 0; i < humans_.Length; i++)
+			{
+				humans_[i] = new java.util.Vector();
+			}
+			eventNum_ = new int[eventData_.Length];
+			delayEvents_ = new List<DelayEvent>();
+			recordReports_ = java.util.JTool.MakeArray<long[][][]>(2, 2, 6);
+			groups_ = new Group[] { new Group(0) };
+			history_ = new History();
+			garage_ = new List<Car>();
+			store_.Init();
+			if (owner_ == null) owner_ = new Owner();
 			owner_.NewGame();
+			lotteryGiftBuffer_ = new List<DataPack>();
+			usingItems_ = new List<long[]>();
+			touchGuide_ = java.util.JTool.MakeArray<int[][]>(25, 4);
+			audienceGifts_ = new List<object[]>();
+			for (int i = 0; i < matchLog_.Length; i++)
+			{
+				matchLog_[i] = new List<game.multiplay.BattleLog>();
+			}
+			reserveTask_ = new List<ReserveTask>();
+			salePartsList_ = new List<Parts>();
+			compensations_ = new List<string>();
+			lastPlayPoint_ = GetPlayPoint();
+			lastPlayPointDetails_ = GetPlayPointDetails();
+			playPointHighScore_ = 0L;
+			mapFactory_ = LoadMap("factory0" + save_.ints[16] + ".mab", true);
+			mapFactory_.Setup(0, false);
+			InitCheckScriptData();
+			// The racers of the leagues and grand prix drive for their teams, as LoadGame sets them.
+			foreach (EntryData entry in entryData_)
+			{
+				if (entry == null || (entry.type_ != 0 && entry.type_ != 1)) continue;
+				foreach (int[] racer in entry.racers_)
+				{
+					if (racer[2] >= 0 && racer[2] < characters_.Length) characters_[racer[2]].team_ = GetTeam(racer[0]);
+				}
+			}
+			save_.strs[0] = name;
+			history_.Start(owner_);
+			SetMoney();
+			SetReportpoint();
 			LoadMapChipResource(mapFactory_);
 		}
 

@@ -74,6 +74,13 @@ namespace main
 			// Main runs at 20 fps until a save says otherwise; no collaboration is active.
 			defSaveI_[116] = 20;
 			defSaveI_[SAVEI_COLLABO] = -1;
+			// The slots the code reads as "none" when -1: the race rank and entry of a result
+			// (17, 24), the entries held (22, 23), the race groups and machines (25 to 28), and the
+			// pending season, offers, license and prizes (59, 88, 89, 122, 128, 147, 151).
+			foreach (int i in new int[] { 17, 22, 23, 24, 25, 26, 27, 28, 59, 88, 89, 122, 128, 147, 151 })
+			{
+				defSaveI_[i] = -1;
+			}
 			defSaveL_ = new long[SAVEL_END];
 			// -1: there has never been a login (GameForm).
 			defSaveL_[SAVEL_LAST_BOOT_TIME] = -1;
@@ -102,8 +109,10 @@ namespace main
 		}
 
 		/// <summary>
-		/// The one AppData, made on the first call. It registers the resource records and makes
-		/// the title and race forms.
+		/// The one AppData, made on the first call. It opens the record store (the saves under the
+		/// data path), registers the resource records, joins the store (store_, which LoadGame
+		/// reads into) and makes the title, grounds and race forms (a map's Setup marks its form's
+		/// offscreen for redrawing).
 		/// </summary>
 		public static AppData GetInstance()
 		{
@@ -118,8 +127,11 @@ namespace main
 		{
 			instance_ = this;
 			canvas_ = Canvas.GetInstance();
+			store_ = game.Store.GetInstance();
+			RecordStore.Setup();
 			RecordStore.SetResourceFiles(RSFILENAMESS[RS_RESOURCE]);
 			frmTitle_ = new TitleForm();
+			frmGame_ = new GameForm();
 			frmRace_ = new RaceForm();
 		}
 

@@ -126,12 +126,19 @@ namespace main
 		}
 
 		/// <summary>
-		/// Rank points won wait in save_.ints[62] until the grounds move them over to the
-		/// rank's points (save_.ints[61]) and raise the rank (save_.ints[53]).
+		/// Rank points won fill the rank's gauge (save_.ints[61], which the screens draw against
+		/// GetNextRankPoint); each full gauge raises the rank (save_.ints[53]) by one and the rest
+		/// carries over.
 		/// </summary>
 		public void AddRankPoint(int point)
 		{
-			save_.ints[62] += point;
+			save_.ints[61] += point;
+			int next;
+			while ((next = GetNextRankPoint(-1)) > 0 && save_.ints[61] >= next)
+			{
+				save_.ints[61] -= next;
+				RankUp(1);
+			}
 		}
 
 		/// <summary>

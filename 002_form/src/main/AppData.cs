@@ -2505,7 +2505,7 @@ namespace main
 		private Image imgOutline2_;
 		private Graphics graOutline2_;
 		public static bool enableTouchMargin;
-		private static int[] drawFukidashiWindow_result;
+		private static int[] drawFukidashiWindow_result = new int[4];
 
 		public const int FUKIDASHI_YATTA = 0;
 		public const int FUKIDASHI_EI = 1;
@@ -2592,7 +2592,7 @@ namespace main
 		private static float[] getCircumscribedCircle_result;
 		private static float[] getEscribedCircle_result;
 		public Vector updateResourceHumans_;
-		private static int[] GetGroupPosition_Result;
+		private static int[] GetGroupPosition_Result = new int[2];
 		public static readonly string[] RANKS;
 		private Image imgTemporary_;
 		private Graphics graTemporary_;

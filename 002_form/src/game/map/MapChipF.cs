@@ -15,9 +15,10 @@ namespace game.map {
 		public Building building_;
 
 		/// <summary>
-		/// [RouteMap.NROUTE_DFS or NROUTE_DIJKSTRA][AppData.DIRECT1 index].
+		/// [search][AppData.DIRECT1 index]: the map's route searches read rows 0 (whether a car
+		/// passes) and 1 (its cost) for cars, rows 2 and 3 for people on foot.
 		/// </summary>
-		public short[][] neighborRouteCost_ = new short[][] { new short[] { -1, -1, -1, -1 }, new short[] { -1, -1, -1, -1 } };
+		public short[][] neighborRouteCost_ = new short[][] { new short[] { -1, -1, -1, -1 }, new short[] { -1, -1, -1, -1 }, new short[] { -1, -1, -1, -1 }, new short[] { -1, -1, -1, -1 } };
 
 		private MapChipF[] neighborChips_ = new MapChipF[4];
 
@@ -149,8 +150,8 @@ namespace game.map {
 		/// <summary>
 		/// Works out the route costs to the four sides: a step is open when this cell's way map
 		/// opens to that side and the neighbour's opens back, and no building is going up on
-		/// either. It costs Map.ONE_STEP_COST; the car search (NROUTE_DIJKSTRA) pays three steps
-		/// off the road (chip models with edit 8 are road).
+		/// either. It costs Map.ONE_STEP_COST; a car pays three steps off the road (chip models with
+		/// edit 8 are road).
 		/// </summary>
 		public void UpdateNeighborRouteCost() {
 			UpdateNeighborChips();
@@ -164,6 +165,8 @@ namespace game.map {
 					&& !IsConstructing() && !n.IsConstructing();
 				neighborRouteCost_[0][d] = (short)(open ? Map.ONE_STEP_COST : -1);
 				neighborRouteCost_[1][d] = (short)(open ? ((road && n.IsRoad()) ? Map.ONE_STEP_COST : Map.ONE_STEP_COST * 3) : -1);
+				neighborRouteCost_[2][d] = neighborRouteCost_[0][d];
+				neighborRouteCost_[3][d] = neighborRouteCost_[0][d];
 			}
 		}
 

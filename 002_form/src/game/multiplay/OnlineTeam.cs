@@ -121,6 +121,10 @@ namespace game.multiplay
 			return (carSpeck_[1] + carSpeck_[2] + carSpeck_[3]) / 3;
 		}
 
+		/// <summary>
+		/// The driver goes as it is uploaded for other players (Character.SerializeUpload): it
+		/// belongs to no team of ours, so it leaves nothing for the characters' team pass.
+		/// </summary>
 		public void Serialize(OutputStream stream)
 		{
 			StreamUtil.WriteInt(stream, id_);
@@ -131,7 +135,7 @@ namespace game.multiplay
 			StreamUtil.WriteLong(stream, defensed_);
 			owner_.Serialize(stream);
 			car_.Serialize(stream);
-			driver_.Serialize(stream);
+			driver_.SerializeUpload(stream);
 			for (int i = 0; i < carSpeck_.Length; i++)
 				StreamUtil.WriteInt(stream, carSpeck_[i]);
 			for (int i = 0; i < simulator_.Length; i++)
@@ -148,7 +152,7 @@ namespace game.multiplay
 			defensed_ = StreamUtil.ReadLong(stream);
 			owner_.Deserialize(stream);
 			car_.Deserialize(stream);
-			driver_.Deserialize(stream);
+			driver_.DeserializeUpload(stream);
 			for (int i = 0; i < carSpeck_.Length; i++)
 				carSpeck_[i] = StreamUtil.ReadInt(stream);
 			for (int i = 0; i < simulator_.Length; i++)
@@ -156,11 +160,11 @@ namespace game.multiplay
 		}
 
 		/// <summary>
-		/// Called when all of the save is read: the driver resolves its team.
+		/// Called when all of the save is read (TeamData.DeserializeFinal); the driver as
+		/// uploaded has no team to resolve.
 		/// </summary>
 		public void DeserializeFinal()
 		{
-			driver_.DeserializeFinal();
 		}
 	}
 }

@@ -108,8 +108,15 @@ namespace bririlin.unity.ui {
 		/// <summary>The width of the widest line of the text (unwrapped) in the font.</summary>
 		public static float StringWidthF(TextFormat lf, Font font, string text) {
 			float max = 0;
-			foreach (Line line in Layout(delegate(string s) { return font.StringWidthF(lf, s); }, text, 0, 0)) {
-				max = Math.Max(max, line.Width);
+			// The runs are plain text (an unknown tag such as "<0>" stays in one): they are
+			// measured without being laid out again.
+			Graphics.PushAutoTextLayout(false);
+			try {
+				foreach (Line line in Layout(delegate(string s) { return font.StringWidthF(lf, s); }, text, 0, 0)) {
+					max = Math.Max(max, line.Width);
+				}
+			} finally {
+				Graphics.PopAutoTextLayout();
 			}
 			return max;
 		}

@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The rules the jobs rest on, through main.AppData and the game classes it joins, on a new
+    /// game made as the program makes it: the app started as the player starts it, the title's
+    /// data load, and AppData.NewGame as the make-team dialog calls it.
+    /// </summary>
+    [Collection("engine")]
+    public class P2RulesTests
+    {
+        const float Dt = 0.05f;
+
+        /// <summary>The tables stay loaded in the one AppData for the rest of the run.</summary>
+        static bool loaded;
+
+        /// <summary>
+        /// Starts the app, runs the title's data load once (TitleForm.Load, on a worker as the title's
+        /// load thread runs it, with frames going on), then a new game for a logged-in player,
+        /// saving enabled and the grounds' counters set as GameForm.Init sets them.
+        /// </summary>
+        static main.AppData NewGame()
+        {
+            Engine.Reset();
+            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "p2rules-" + Guid.NewGuid().ToString("N")));
+            PlayerPrefs.Reload();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("Main").AddComponent<main.Main>();
+            form.FormManager fm = form.FormManager.GetInstance();
+            for (int i = 0; i < 200 && !(fm.GetTopForm() is form.TitleForm); i++) Engine.Step(Dt);
+            var title = Assert.IsType<form.TitleForm>(fm.GetTopForm());
+            if (!loaded)
+            {
+                Task load = Task.Run(() => title.Load());
+                DateTime until = DateTime.Now.AddSeconds(30);
+                while (!load.IsCompleted && DateTime.Now < until) { Engine.Step(Dt); System.Threading.Thread.Sleep(1); }
+                load.Wait();
+                loaded = true;
+            }
+
+            main.AppData a = main.AppData.GetInstance();
+            GameDefines.loginFinish = true;
+            a.owner_ = new game.Owner(0, 0, 0);
+            a.NewGame("Rennteam", 2);
+            GameDefines.IsEnableSave = true;
+            main.AppData.isStartGameform = true;
+            a.frmGame_.displayValue_ = new int[] { a.GetPoint(), a.GetFuel(), a.GetNitro(), a.GetGrain() };
+            a.frmGame_.displayBegin_ = (int[])a.frmGame_.displayValue_.Clone();
+            a.frmGame_.displayTime_ = new long[4];
+            return a;
+        }
+
+        /// <summary>The newest save the game queued for upload (MonkeyData.SaveData).</summary>
+        static byte[] LastQueuedSave()
+        {
+            Type monkeyData = typeof(OssManager).Assembly.GetType("Assets.Scripts.data.MonkeyData");
+            var queue = (System.Collections.IDictionary)monkeyData.GetField("OssUpdateListDic").GetValue(null);
+            return queue.Values.Cast<object>()
+                .OrderBy(item => (int)item.GetType().GetField("index").GetValue(item))
+                .Select(item => (byte[])item.GetType().GetField("_data").GetValue(item)).Last();
+        }
+
+        static data.Character Staff(main.AppData a, int flag) =>
+            a.characters_.First(c => c != null && c.Check(flag));
+
+        [Fact]
+        public void Save_written_by_the_game_loads_back_equal()
+        {
+            main.AppData a = NewGame();
+            a.AddMoney(12345);
+            a.AddResearch(40);
+            a.groups_[0].Emproy(Staff(a, data.Character.FLAG_MECHANIC));
+            // The first load settles what a load sets itself (the fence on the grounds, the
+            // free races' table prizes, the one-time fixes); from then on a save loads back as
+            // it was written.
+            a.SaveGame(false);
+            a.LoadGame(LastQueuedSave());
+            a.SaveGame(false);
+            byte[] save = LastQueuedSave();
+            byte[][] packs = Enumerable.Range(1, main.AppData.SAVEB_END - 1).Select(a.PackSave).ToArray();
+            int[] ints = (int[])a.save_.ints.Clone();
+            long[] lngs = (long[])a.save_.lngs.Clone();
+
+            a.LoadGame(save);
+            Assert.Equal(ints, a.save_.ints);
+            Assert.Equal(lngs, a.save_.lngs);
+            Assert.Equal("Rennteam", a.save_.strs[0]);
+            for (int i = 1; i < main.AppData.SAVEB_END; i++)
+                Assert.True(packs[i - 1].SequenceEqual(a.PackSave(i)), "save record " + i);
+            Assert.Equal(12345, a.save_.lngs[0]);
+            Assert.Same(a.teamData_[0], Staff(a, data.Character.FLAG_MECHANIC).team_);
+
+            // The system save goes to record 0 of the record store and reads back from it.
+            a.sysSave_.ints[main.AppData.SYSSAVEI_OWNER_CAR] = 7;
+            byte[] sys = a.sysSave_.ToByteArray();
+            Assert.True(a.LoadSystem(sys, true));
+            a.sysSave_.ints[main.AppData.SYSSAVEI_OWNER_CAR] = 0;
+            Assert.True(a.LoadSystem(null, false));
+            Assert.Equal(7, a.sysSave_.ints[main.AppData.SYSSAVEI_OWNER_CAR]);
+        }
+
+        [Fact]
+        public void Money_and_research_points_move_and_guard_their_bounds()
+        {
+            main.AppData a = NewGame();
+            Assert.Equal(500, a.AddMoney(500));
+            Assert.True(a.CheckMoney(500));
+            Assert.False(a.CheckMoney(501));
+            // Spending more than there is leaves a debt; nothing stops it here.
+            Assert.Equal(-100, a.SubMoney(600));
+            // A value changed behind the game's back is put back from its kept copy.
+            a.save_.lngs[0] = 999999;
+            Assert.Equal(-90, a.AddMoney(10));
+
+            Assert.Equal(a.GetPointMax(), a.AddPoint(a.GetPointMax() + 50));
+            Assert.Equal(0, a.SubPoint(a.GetPointMax() + 1));
+            Assert.False(a.CheckPoint(1));
+        }
+
+        [Fact]
+        public void Staff_hired_work_in_the_group_and_a_layoff_blocks_them_three_days()
+        {
+            main.AppData a = NewGame();
+            game.Group group = a.groups_[0];
+            data.Character driver = Staff(a, data.Character.FLAG_DRIVER);
+            data.Character mechanic = Staff(a, data.Character.FLAG_MECHANIC);
+            group.Emproy(driver);
+            group.Emproy(mechanic);
+            Assert.Equal(driver.id_, group.driver_);
+            Assert.Equal(2, group.GetMemberNum());
+            Assert.Same(a.teamData_[0], mechanic.team_);
+            Assert.Equal(mechanic.GetEnergyMax(), mechanic.energy_);
+            a.UpdateAvgLevel();
+            Assert.Equal(mechanic.level_, a.save_.ints[main.AppData.SAVEI_AVG_MECHANINC_LEVEL]);
+
+            // Only a member can be laid off.
+            Assert.False(group.Layoff(a.characters_.Last(c => c != null && c.Check(data.Character.FLAG_MECHANIC))));
+            long before = main.AppData.GetTimeMillis();
+            Assert.True(group.Layoff(mechanic));
+            Assert.Null(mechanic.team_);
+            Assert.Equal(1, group.GetMemberNum());
+            Assert.InRange(mechanic.layoffWaitTime_ - before, 3 * game.GM.MILLISEC_OF_DAY, 3 * game.GM.MILLISEC_OF_DAY + 60000);
+        }
+
+        [Fact]
+        public void Research_completes_after_its_time_and_gives_what_it_says()
+        {
+            main.AppData a = NewGame();
+            game.Group group = a.groups_[0];
+            group.Emproy(Staff(a, data.Character.FLAG_MECHANIC));
+            data.ItemData kit = a.researchItemData_[0];
+            data.PartsTypeData type = a.partsTypeData_[kit.execsScript_[0][1]];
+            int gradeLimit = type.gradeLimit_;
+            a.AddResearch(kit.devPoint_ + 5);
+
+            // As the laboratory starts it (SubForm TYPE_LABORATORY).
+            kit.ChangeState(data.ItemData.STATE_RESEARCH);
+            group.SetMechanicWork(game.Group.MECWORK_RESEARCH, 0, true);
+            group.mecResearchItem_ = kit.id_;
+            group.mecCostPoint_ = kit.devPoint_;
+            a.SubResearch(kit.devPoint_);
+            Assert.Equal(5, a.GetPoint());
+
+            // Cancelled, the points come back and the item can be researched again.
+            group.CancelWork();
+            Assert.Equal(kit.devPoint_ + 5, a.GetPoint());
+            Assert.Equal(data.ItemData.STATE_FINDED, kit.state_);
+
+            kit.ChangeState(data.ItemData.STATE_RESEARCH);
+            group.SetMechanicWork(game.Group.MECWORK_RESEARCH, 0, true);
+            group.mecResearchItem_ = kit.id_;
+            long max = kit.GetResearchProgressMax();
+            long time = group.GetResearchTime(kit, max);
+            Assert.True(group.GetResearchProgress(kit, time - 1000) < max);
+            Assert.True(group.GetResearchProgress(kit, time) >= max);
+            int researched = a.save_.ints[33];
+            group.CompleteWork();
+            Assert.Equal(data.ItemData.STATE_COMPLETE, kit.state_);
+            Assert.Equal(gradeLimit + 1, type.gradeLimit_);
+            Assert.Equal(researched + 1, a.save_.ints[33]);
+            Assert.Equal(game.Group.MECWORK_NOTHING, group.mecWork_);
+        }
+
+        [Fact]
+        public void Time_passing_adds_play_time_and_fills_the_owner_gauge()
+        {
+            main.AppData a = NewGame();
+            long now = main.AppData.GetTimeMillis();
+            a.save_.lngs[main.AppData.SAVEL_BEGIN_TIME] = now - 5000;
+            a.UpdatePlayTime();
+            Assert.InRange(a.save_.lngs[main.AppData.SAVEL_PLAYTIME], 5000, 65000);
+
+            // The owner's skill gauge fills 300 in 120 hours: a day gives 60, a level every 100.
+            a.owner_.skillTime_ = now - game.GM.MILLISEC_OF_DAY;
+            a.owner_.UpdateSkillGague();
+            Assert.Equal(60f, a.owner_.skillGauge_, 0);
+            Assert.Equal(0, a.owner_.GetSkillLevel());
+            a.owner_.skillTime_ = main.AppData.GetTimeMillis() - 5 * game.GM.MILLISEC_OF_DAY;
+            a.owner_.UpdateSkillGague();
+            Assert.Equal(game.Owner.SKILL_LEVEL_MAX, a.owner_.GetSkillLevel());
+        }
+
+        [Fact]
+        public void Rank_points_of_a_race_fill_the_rank_gauge_and_raise_the_rank()
+        {
+            main.AppData a = NewGame();
+            int rank = a.save_.ints[main.AppData.SAVEI_RANK];
+            int next = a.GetNextRankPoint(-1);
+            a.AddRankPoint(next - 1);
+            Assert.Equal(next - 1, a.save_.ints[61]);
+            Assert.Equal(rank, a.save_.ints[main.AppData.SAVEI_RANK]);
+            a.AddRankPoint(3);
+            Assert.Equal(rank + 1, a.save_.ints[main.AppData.SAVEI_RANK]);
+            Assert.Equal(2, a.save_.ints[61]);
+        }
+    }
+}
