@@ -327,8 +327,8 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) => Empty<T>();
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => Empty<T>();
+        public void CallStatic(string methodName, params object[] args) { if (methodName == "startInputPanel") InputPanel.Open(); }
+        public T CallStatic<T>(string methodName, params object[] args) => InputPanel.Answers(methodName) ? (T)InputPanel.Answer(methodName) : Empty<T>();
         public T Get<T>(string fieldName) => Empty<T>();
         public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) => Empty<T>();
@@ -340,6 +340,22 @@ namespace UnityEngine
         }
         public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
+    }
+
+    /// <summary>The device's text input panel (the plug-in's startInputPanel): it is answered by
+    /// the text typed while it is open (Input.inputString), and finishes with it.</summary>
+    static class InputPanel
+    {
+        static bool open;
+        static string result;
+        internal static void Open() { open = true; result = null; }
+        internal static bool Answers(string methodName) => methodName == "isInputPanelFinish" || methodName == "getInputPanelResult";
+        internal static object Answer(string methodName)
+        {
+            if (methodName == "getInputPanelResult") return result;
+            if (open && Input.inputString.Length > 0) { result = Input.inputString; open = false; }
+            return !open;
+        }
     }
 
     public partial class AndroidJavaClass : AndroidJavaObject

@@ -148,10 +148,15 @@ namespace bririlin.unity.form {
 			return frameSkipped_;
 		}
 
-		/// <summary>Puts a form on top and runs its Init; a form whose Init fails is taken off again.</summary>
+		/// <summary>Puts a form on top and runs its Init; a form whose Init fails is taken off again.
+		/// From another thread it is done on the UI thread, between two frames.</summary>
 		public bool Push(FormBase form) {
 			if (form == null) {
 				return false;
+			}
+			IApplication app = IApplication.GetCurrentApp();
+			if (app != null && !app.CheckUiThread()) {
+				return (bool)app.RunOnUiThread(delegate() { return Push(form); }, true);
 			}
 			forms_.Add(form);
 			form.manager_ = this;
@@ -184,6 +189,10 @@ namespace bririlin.unity.form {
 		}
 
 		private bool Remove(FormBase form, bool resume) {
+			IApplication app = IApplication.GetCurrentApp();
+			if (app != null && !app.CheckUiThread()) {
+				return (bool)app.RunOnUiThread(delegate() { return Remove(form, resume); }, true);
+			}
 			int index = forms_.IndexOf(form);
 			if (index < 0) {
 				return false;

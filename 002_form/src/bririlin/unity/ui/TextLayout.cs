@@ -166,8 +166,10 @@ namespace bririlin.unity.ui {
 			return Layout(delegate(string s) { return g.StringWidthF(s); }, text, width, color);
 		}
 
-		/// <summary>Splits the text into lines of runs; a width above 0 wraps there.</summary>
-		private static List<Line> Layout(Func<string, float> measure, string text, float width, int color) {
+		/// <summary>Splits the text into lines of runs; a width above 0 wraps there. A run is
+		/// measured as plain text (auto layout off), as it is drawn.</summary>
+		private static List<Line> Layout(Func<string, float> measureRun, string text, float width, int color) {
+			Func<string, float> measure = delegate(string s) { Graphics.PushAutoTextLayout(false); try { return measureRun(s); } finally { Graphics.PopAutoTextLayout(); } };
 			List<Line> lines = new List<Line>();
 			Line line = new Line();
 			lines.Add(line);
