@@ -1,0 +1,90 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The grounds (GameForm) and what is reached from them, run from the start: the login through
+    /// the title, a new team made from the title's menu, then keys and taps on the grounds.
+    /// </summary>
+    [Collection("engine")]
+    public class GroundsTests : IDisposable
+    {
+        const float Dt = 1f / 30f;
+
+        /// <summary>Why the grounds' tests wait: the new team's registration (SubForm
+        /// TYPE_MAKE_TEAM, its worker in SubForm.Run, thread mode 0) writes the new game into
+        /// AppData.save_ and loads the map chips of AppData.mapFactory_, and no code of the game
+        /// makes either for a new game (only AppData.LoadGame makes them, and the rest of the
+        /// grounds' state, from a save's bins), so the worker throws "ゲーム開始に失敗しました",
+        /// the dialog says "エラーが発生しました" and the title stays up.</summary>
+        const string NoNewGame = "no code makes a new game's save_ and mapFactory_ (see GroundsTests.NoNewGame)";
+
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test starts anew, as a new process would.</summary>
+        public void Dispose()
+        {
+            main.AppData.IsShowLoginBTN = true;
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>From the start to the grounds of a new team: the login (the web calls, URL_*
+        /// and the service's PHP_Server_Name, on the run's server too), frames (at most ten
+        /// seconds) until the title's menu, Start, the team's name typed and decided, the
+        /// owner's page decided; frames (at most twenty seconds, the new game is made on a worker
+        /// thread) until GameForm is on top and in its main state.</summary>
+        static GameRun NewGame()
+        {
+            GameRun game = new GameRun();
+            string web = "http://127.0.0.1:" + game.Server.HttpPort;
+            PlayerPrefs.SetString("PHP_Server_Name", web);
+            bririlin.common.cfg.Config.WEB_SERVER = web;
+            bririlin.common.cfg.Config.Init(null);
+            game.Login();
+            form.FormManager fm = form.FormManager.GetInstance();
+            for (int i = 0; i < 20 && fm.GetTopForm().ToString() != "TitleForm:1"; i++) game.Run("wait 0.5");
+            Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
+            game.Run("key Return", "frames 2",
+                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+                "type Rennteam", "frames 2", "key Return", "frames 2",
+                "key UpArrow", "frames 2", "key Return");
+            Wait(() => fm.GetTopForm() is form.GameForm
+                && ((form.GameForm)fm.GetTopForm()).state_ == form.GameForm.STATE_MAIN, 20000);
+            return game;
+        }
+
+        /// <summary>Runs frames until done holds, for at most ms of real time (the game's worker
+        /// threads run beside the frames); fails if the app ended.</summary>
+        static void Wait(Func<bool> done, int ms)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
+            {
+                Engine.Step(Dt);
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.False(Application.quitRequested);
+            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
+        }
+
+        [Fact(Skip = NoNewGame)]
+        public void Grounds_time_passes_on_the_game_clock()
+        {
+            using (GameRun game = NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                int[] ints = apdat.save_.ints;
+                int week = ints[2], time = ints[3];
+                Console.WriteLine(game.Screen);
+
+                game.Run("frames 60");
+
+                // The clock (save slots 3, time in the week, and 2, the week) has moved on.
+                Assert.True(ints[2] > week || ints[3] > time);
+                Assert.IsType<form.GameForm>(form.FormManager.GetInstance().GetTopForm());
+            }
+        }
+    }
+}
