@@ -23,28 +23,20 @@ namespace Program.Tests
 
         readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
 
-        /// <summary>The next test starts anew, as a new process would.</summary>
+        /// <summary>The next test has the setting's web address again.</summary>
         public void Dispose()
         {
-            main.AppData.IsShowLoginBTN = true;
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
         }
 
-        /// <summary>From the start to the grounds of a new team: the login (the web calls, URL_*
-        /// and the service's PHP_Server_Name, on the run's server too), frames (at most ten
-        /// seconds) until the title's menu, Start, the team's name typed and decided, the
-        /// owner's page decided; frames (at most twenty seconds, the new game is made on a worker
-        /// thread) until GameForm is on top and in its main state.</summary>
+        /// <summary>From the start to the grounds of a new team: the login and the title's menu
+        /// (TitleTests.LoggedIn, the web calls on the run's server too), Start, the team's name
+        /// typed and decided, the owner's page decided; frames (at most twenty seconds, the new
+        /// game is made on a worker thread) until GameForm is on top and in its main state.</summary>
         static GameRun NewGame()
         {
-            GameRun game = new GameRun();
-            string web = "http://127.0.0.1:" + game.Server.HttpPort;
-            PlayerPrefs.SetString("PHP_Server_Name", web);
-            bririlin.common.cfg.Config.WEB_SERVER = web;
-            bririlin.common.cfg.Config.Init(null);
-            game.Login();
+            GameRun game = TitleTests.LoggedIn();
             form.FormManager fm = form.FormManager.GetInstance();
-            for (int i = 0; i < 20 && fm.GetTopForm().ToString() != "TitleForm:1"; i++) game.Run("wait 0.5");
             Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
             game.Run("key Return", "frames 2",
                 "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
