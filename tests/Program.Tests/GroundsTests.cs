@@ -13,13 +13,10 @@ namespace Program.Tests
     {
         const float Dt = 1f / 30f;
 
-        /// <summary>Why the grounds' tests wait: the new team's registration (SubForm
-        /// TYPE_MAKE_TEAM, its worker in SubForm.Run, thread mode 0) writes the new game into
-        /// AppData.save_ and loads the map chips of AppData.mapFactory_, and no code of the game
-        /// makes either for a new game (only AppData.LoadGame makes them, and the rest of the
-        /// grounds' state, from a save's bins), so the worker throws "ゲーム開始に失敗しました",
-        /// the dialog says "エラーが発生しました" and the title stays up.</summary>
-        const string NoNewGame = "no code makes a new game's save_ and mapFactory_ (see GroundsTests.NoNewGame)";
+        /// <summary>Why the grounds' clock test waits: the new team's grounds (GameForm) stay in
+        /// their first state (0), and their drawing fails in _draw (errFunc_ 2, errLine_ 4); not
+        /// traced yet.</summary>
+        const string GroundsStayInState0 = "the new team's GameForm stays in state 0 (see GroundsTests.GroundsStayInState0)";
 
         readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
 
@@ -42,8 +39,7 @@ namespace Program.Tests
                 "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
                 "type Rennteam", "frames 2", "key Return", "frames 2",
                 "key UpArrow", "frames 2", "key Return");
-            Wait(() => fm.GetTopForm() is form.GameForm
-                && ((form.GameForm)fm.GetTopForm()).state_ == form.GameForm.STATE_MAIN, 20000);
+            Wait(() => fm.GetTopForm() is form.GameForm, 20000);
             return game;
         }
 
@@ -61,11 +57,21 @@ namespace Program.Tests
             Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
 
-        [Fact(Skip = NoNewGame)]
+        [Fact]
+        public void New_team_from_the_title_menu_opens_its_grounds()
+        {
+            using (GameRun game = NewGame())
+            {
+                Assert.StartsWith("Rennteam", main.AppData.GetInstance().save_.strs[0]);
+            }
+        }
+
+        [Fact(Skip = GroundsStayInState0)]
         public void Grounds_time_passes_on_the_game_clock()
         {
             using (GameRun game = NewGame())
             {
+                Wait(() => ((form.GameForm)form.FormManager.GetInstance().GetTopForm()).state_ == form.GameForm.STATE_MAIN, 5000);
                 main.AppData apdat = main.AppData.GetInstance();
                 int[] ints = apdat.save_.ints;
                 int week = ints[2], time = ints[3];

@@ -64,6 +64,7 @@ namespace form {
 						IApplication.GetCurrentApp().RunOnUiThread(new ThreadStart(() => { apdat_.SetRandomAccount(); }), true);
 
 						apdat_.owner_ = owner_;
+						StartNewGame();
 						apdat_.save_.strs[0] = text_;
 						owner_.NewGame();
 						apdat_.LoadMapChipResource(apdat_.mapFactory_);
