@@ -23,7 +23,6 @@ namespace Program.Tests
         /// <summary>The web addresses go back to the setting's, for the tests that follow.</summary>
         public void Dispose()
         {
-            main.AppData.IsShowLoginBTN = true;
             Config.WEB_SERVER = webServer;
             Config.Init(null);
         }

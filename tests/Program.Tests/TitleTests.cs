@@ -13,11 +13,9 @@ namespace Program.Tests
     {
         readonly string webServer = bririlin.common.cfg.Config.WEB_SERVER;
 
-        /// <summary>The next test starts the app anew, as a new process would: the title's login
-        /// button is up again and the web address is the setting's.</summary>
+        /// <summary>The next test has the setting's web address again.</summary>
         public void Dispose()
         {
-            main.AppData.IsShowLoginBTN = true;
             bririlin.common.cfg.Config.WEB_SERVER = webServer;
         }
 

@@ -108,15 +108,8 @@ namespace bririlin.unity.ui {
 		/// <summary>The width of the widest line of the text (unwrapped) in the font.</summary>
 		public static float StringWidthF(TextFormat lf, Font font, string text) {
 			float max = 0;
-			// The runs are measured plainly, as DrawLines draws them: with the auto layout on, a
-			// run that keeps a '<' (no tag) would be laid out again without end.
-			Graphics.PushAutoTextLayout(false);
-			try {
-				foreach (Line line in Layout(delegate(string s) { return font.StringWidthF(lf, s); }, text, 0, 0)) {
-					max = Math.Max(max, line.Width);
-				}
-			} finally {
-				Graphics.PopAutoTextLayout();
+			foreach (Line line in Layout(delegate(string s) { return font.StringWidthF(lf, s); }, text, 0, 0)) {
+				max = Math.Max(max, line.Width);
 			}
 			return max;
 		}
@@ -175,7 +168,8 @@ namespace bririlin.unity.ui {
 
 		/// <summary>Splits the text into lines of runs; a width above 0 wraps there.</summary>
 		private static List<Line> Layout(Func<string, float> measure, string text, float width, int color) {
-			// A run is plain text: it is measured with the markup layout off, as it is drawn.
+			// A run is plain text: it is measured with the markup layout off, as it is drawn (with it
+			// on, a run that keeps a '<' with no tag would be laid out again without end).
 			Func<string, float> measureMarkup = measure;
 			measure = delegate(string s) {
 				Graphics.PushAutoTextLayout(false);
