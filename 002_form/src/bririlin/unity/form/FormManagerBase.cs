@@ -398,8 +398,11 @@ namespace bririlin.unity.form {
 			}
 		}
 
-		/// <summary>Draws every form at once, outside the frame's draw (for a screen kept during long work).</summary>
+		/// <summary>Draws every form at once, outside the frame's draw (for a screen kept during long work); nothing while forms change, as in OnDraw.</summary>
 		public void DrawAllForms() {
+			if (formChanging_) {
+				return;
+			}
 			Canvas canvas = Canvas.GetInstance();
 			Graphics g = canvas.BeginPaint(null);
 			if (g == null) {
