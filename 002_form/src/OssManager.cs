@@ -141,7 +141,7 @@ public class OssManager : MonoBehaviour
     Dictionary<int, OssStru> ossBackObjDic = new Dictionary<int, OssStru>();
     private byte[] testContent = new byte[20];
 
-    public static bool IsUseOss = false;
+    public static bool IsUseOss = true;
 
     /// <summary>
     /// Adds or overwrites the path stored for this type.
@@ -695,6 +695,7 @@ public class OssManager : MonoBehaviour
         // FixedUpdate still holds the queued values.
         string bucketName = oss_uploadBucketName;
         string bucketKey = oss_uploadBucketKey;
+        int index = oss_zhixingid;
 
         MemoryStream inStream = new MemoryStream(oss_uploadByte);
 
@@ -705,11 +706,12 @@ public class OssManager : MonoBehaviour
         md5 = PutObjectWithMd5(inStream, bucketKey, bucketName);
         yield return null;
 
-        // Status 1 with the MD5 reports a stored save. Status 0 reports a failure.
+        // Status 1 with the MD5 reports a stored save, under the operate id that the answer to the
+        // save's request gave its queued item. Status 0 reports a failure.
         if (md5.Length > 0)
         {
-            MonkeyData.OssUpdateListDic.Remove(oss_zhixingid);
-            NetSender.Instance.RequestCheckSaveResult(operatId, 1, md5);
+            NetSender.Instance.RequestCheckSaveResult(MonkeyData.getOperateIDFromItem(index), 1, md5);
+            MonkeyData.OnOperateIDUpdateExit(index);
         }
         else
         {
