@@ -13,11 +13,6 @@ namespace Program.Tests
     {
         const float Dt = 1f / 30f;
 
-        /// <summary>Why the grounds' clock test waits: the new team's grounds (GameForm) stay in
-        /// their first state (0), and their drawing fails in _draw (errFunc_ 2, errLine_ 4); not
-        /// traced yet.</summary>
-        const string GroundsStayInState0 = "the new team's GameForm stays in state 0 (see GroundsTests.GroundsStayInState0)";
-
         readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
 
         /// <summary>The next test has the setting's web address again.</summary>
@@ -58,24 +53,15 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void New_team_from_the_title_menu_opens_its_grounds()
-        {
-            using (GameRun game = NewGame())
-            {
-                Assert.StartsWith("Rennteam", main.AppData.GetInstance().save_.strs[0]);
-            }
-        }
-
-        [Fact(Skip = GroundsStayInState0)]
-        public void Grounds_time_passes_on_the_game_clock()
+        public void New_team_from_the_title_menu_opens_its_grounds_where_time_passes()
         {
             using (GameRun game = NewGame())
             {
                 Wait(() => ((form.GameForm)form.FormManager.GetInstance().GetTopForm()).state_ == form.GameForm.STATE_MAIN, 5000);
                 main.AppData apdat = main.AppData.GetInstance();
+                Assert.StartsWith("Rennteam", apdat.save_.strs[0]);
                 int[] ints = apdat.save_.ints;
                 int week = ints[2], time = ints[3];
-                Console.WriteLine(game.Screen);
 
                 game.Run("frames 60");
 

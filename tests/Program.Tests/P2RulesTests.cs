@@ -45,6 +45,9 @@ namespace Program.Tests
             }
 
             main.AppData a = main.AppData.GetInstance();
+            // The found-characters flags of this start's new system save, sized as the title's
+            // load (run once above) sizes them.
+            if (a.sysSave_.bins[0].Length == 0) a.sysSave_.bins[0] = new byte[a.characters_.Length];
             GameDefines.loginFinish = true;
             a.owner_ = new game.Owner(0, 0, 0);
             a.NewGame("Rennteam", 2);

@@ -3061,6 +3061,13 @@ namespace form
 					apdat_.characters_[i] = new Character (apdat_.characterSource_[i]);
 				}
 				apdat_.characters_ = apdat_.AdjustDataList (apdat_.characters_);
+				// The passers-by of the grounds (GameForm.AppearCar, AppearPasser): the characters flagged so.
+				List<int> passers = new List<int> ();
+				for (int i = 0; i < apdat_.characters_.Length; i ++)
+				{
+					if (apdat_.characters_[i] != null && apdat_.characters_[i].Check (Character.FLAG_PASSER)) passers.Add (i);
+				}
+				apdat_.passers_ = passers.ToArray ();
 				
 				lines = StringUtil.LoadStringArray (jar, "chips.txt");
 				apdat_.chipModels_ = new ChipModel[lines.Length];

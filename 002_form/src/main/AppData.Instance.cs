@@ -48,6 +48,77 @@ namespace main
 
 			WEEKS = new string[] { "日", "月", "火", "水", "木", "金", "土" };
 
+			// Each body sheet (RESBODY_ id): its own image (fix), the animation's frame divisor
+			// (speed), no turned-head sheet, height 0, the whole body, no head height.
+			BODY_PARAMS = new int[76][];
+			for (int i = 0; i < BODY_PARAMS.Length; i++)
+			{
+				BODY_PARAMS[i] = new int[] { 1, 4, -1, 0, -1, 0 };
+			}
+
+			// The grounds' objects beside the factory chip, one row per factory layout
+			// (save_.ints[16], 0 to 2): { x, y } from the chip; the desk adds { dx, dy }.
+			FACTORY_GARBAGE = new int[][] { new int[] { -40, 10 }, new int[] { -40, 10 }, new int[] { -40, 10 } };
+			FACTORY_DESK = new int[][] { new int[] { 20, -10, 0, 0 }, new int[] { 20, -10, 0, 0 }, new int[] { 20, -10, 0, 0 } };
+			FACTORY_TRANSPORTER = new int[][] { new int[] { 40, 10 }, new int[] { 40, 10 }, new int[] { 40, 10 } };
+			FACTORY_RQ = new int[][] { new int[] { -20, -20 }, new int[] { -20, -20 }, new int[] { -20, -20 } };
+			FACTORY_COLLABO = new int[][] { new int[] { 0, 30 }, new int[] { 0, 30 }, new int[] { 0, 30 } };
+
+			// Collision lines { x1, y1, x2, y2 } from a chip's isometric point, by chip frame; a
+			// null row has no line (the whole chip counts). Tire gates are crossed at their middle.
+			TIRE_COLLISION = new int[][] { new int[] { -32, 0, 32, 0 } };
+			ROAD_COLLISION = new int[][] { null };
+			TERRAIN_COLLISION = new int[16][];
+
+			// The race sheet of each 3D effect's splash; -1 for the effects that are no splash.
+			EFF3DSPLASH = new int[EFF3D_BOMB + 1];
+			for (int i = 0; i < EFF3DSPLASH.Length; i++)
+			{
+				EFF3DSPLASH[i] = (EFF3D_SPLASH_WATER <= i && i <= EFF3D_SPLASH_SANDGRAIN) ? 0 : -1;
+			}
+
+			// The name's footer of each car grade, as the grades' image files (CarData.GRADEFILES).
+			CAR_GRADE_FOOTER = new string[] { "", "S", "SS", "SSS" };
+			TEAMCOLOR_NAME = new string[] { "赤", "青", "緑", "黒", "黄", "ピンク", "白", "水色", "紺" };
+			TEAMCOLOR_FILE = new string[] { "red", "blue", "green", "black", "yellow", "pink", "white", "aqua", "navy" };
+			ROADNAMES = new string[] { "オンロード", "オフロード", "ウェット", "アイスバーン" };
+			// Each play point's name and its value's format (null: an amount of money).
+			PLAYPOINTTEXTS = new string[][] {
+				new string[] { "ランク", "<0>" }, new string[] { "資金", null }, new string[] { "車", "<0>台" },
+				new string[] { "パーツ", "<0>個" }, new string[] { "チューン", "<0>" }, new string[] { "ファン", "<0>人" },
+				new string[] { "GP", "<0>" }, new string[] { "名声", "<0>" },
+			};
+			// Each touch guide's place { kind (0 menu, 1 shop, 2 popup), id }: none is placed.
+			TOUCHGUIDE_PARAMS = new int[TGUIDE_END][];
+			for (int i = 0; i < TOUCHGUIDE_PARAMS.Length; i++)
+			{
+				TOUCHGUIDE_PARAMS[i] = new int[] { -1, -1 };
+			}
+			// The compatibility ranks of GetCompatiRank, worst first.
+			RANKS = new string[] { "D", "C", "B", "A", "S" };
+			// Each balloon's { effect, warn } (plain, not inverted) and its words.
+			FUKIDASHIPARAM = new int[FUKIDASHI_END][];
+			for (int i = 0; i < FUKIDASHIPARAM.Length; i++)
+			{
+				FUKIDASHIPARAM[i] = new int[] { 0, 0 };
+			}
+			FUKIDASHITEXT = new string[] {
+				"やった!", "えい!", "がんばるぞ!", "絶好調!", "乗ってきた!", "限界…", "研究データ", "よし!", "大成功!", "楽勝!",
+				"しまった!", "失敗…", "難しい…", "あれ?", "加速UP", "シフトUP", "コーナーUP", "魅力UP", "技術UP", "分析UP",
+				"修理完了", "オーラ", "オーラ", "ハッスル!", "交代", "完了!", "お知らせ", "…", "どうぞ", "ふふふ",
+				"プレゼント", "経験値UP", "レベルUP", "環境UP", "環境DOWN", "道がない", "スピードUP", "加速UP", "カーブUP", "!",
+				"勝負!", "しくしく", "燃料切れ", "わっしょい!", "回復", "スキル", "宝箱", "タッチ", "うまい!", "ブラボー!",
+				"ヒューヒュー", "ありゃ", "おお!", "熱い!", "いけ!", "参りました", "ダウンフォース", "UP", "DOWN", "ごめん",
+				"アップグレードOK",
+			};
+			// The medal uses' names the analytics event carries, one per TRACKEVENT_USEMEDAL_ id.
+			TRACKEVENT_USEMEDAL_NAMES = new string[] {
+				"LotCar", "LotPremium", "LotEtc", "BuyFuel", "BuyNitro", "BuyItem", "BuyEtc", "SkipBuild", "SkipLabo",
+				"SkipUpgrade", "SkipResearch", "SkipTuneCar", "SkipAnalysis", "SkipEvolution", "SkipUnknown", "HealChara",
+				"RepairCar", "RaceRetry", "Warehouse", "Instead", "BuyDanceK", "BuyDanceW", "BuyDanceS", "BuyParkingMoney",
+				"BuyParkingMedal", "BuyWork", "BuyCastle",
+			};
+
 			// The soft key labels, one per SOFT_ id, in the words the ids name.
 			softLabels_ = new string[] {
 				"", "決定", "終了", "戻る", "はい", "いいえ", "確認", "ｾｰﾌﾞ", "ﾒﾆｭｰ", "ﾏｲ",
