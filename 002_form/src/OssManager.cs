@@ -707,9 +707,14 @@ public class OssManager : MonoBehaviour
         yield return null;
 
         // Status 1 with the MD5 reports a stored save, under the operate id that the answer to the
-        // save's request gave its queued item. Status 0 reports a failure.
+        // save's request gives its queued item, waited for while the save is pending. Status 0
+        // reports a failure.
         if (md5.Length > 0)
         {
+            while (MonkeyData.getOperateIDFromItem(index) == 0 && OssSaveBucketIng)
+            {
+                yield return null;
+            }
             NetSender.Instance.RequestCheckSaveResult(MonkeyData.getOperateIDFromItem(index), 1, md5);
             MonkeyData.OnOperateIDUpdateExit(index);
         }
