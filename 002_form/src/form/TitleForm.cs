@@ -791,6 +791,11 @@ namespace form
 								else 
 								{
 									ChangeState(STATE_MENU);
+									if (system.lineup.MyLineup.GetInstance ().CheckShowableLineup ())
+									{
+										lineupForm_ = new LineupForm (LineupForm.TYPE_MAIN);
+										lineupForm_.Init ();
+									}
 								}
 							}
 							else if (thMode_ == THMODE_START)

@@ -118,7 +118,7 @@ namespace system
 
 			SetOnStartProgress(40);
 
-			
+			lineup_.Start();
 			SetOnStartProgress(60);
 
 
