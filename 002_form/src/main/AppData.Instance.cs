@@ -77,8 +77,9 @@ namespace main
 				EFF3DSPLASH[i] = (EFF3D_SPLASH_WATER <= i && i <= EFF3D_SPLASH_SANDGRAIN) ? 0 : -1;
 			}
 
-			// The name's footer of each car grade, as the grades' image files (CarData.GRADEFILES).
-			CAR_GRADE_FOOTER = new string[] { "", "S", "SS", "SSS" };
+			// The name's footer of each car grade (CarData.GRADEFILES); one letter each, as
+			// Car.GetEvolutionName takes a footer off.
+			CAR_GRADE_FOOTER = new string[] { "", "Ⅱ", "Ⅲ", "Ⅳ" };
 			TEAMCOLOR_NAME = new string[] { "赤", "青", "緑", "黒", "黄", "ピンク", "白", "水色", "紺" };
 			TEAMCOLOR_FILE = new string[] { "red", "blue", "green", "black", "yellow", "pink", "white", "aqua", "navy" };
 			ROADNAMES = new string[] { "オンロード", "オフロード", "ウェット", "アイスバーン" };
