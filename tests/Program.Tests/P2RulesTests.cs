@@ -22,11 +22,14 @@ namespace Program.Tests
 
         /// <summary>
         /// Starts the app, runs the title's data load once (TitleForm.Load, on a worker as the title's
-        /// load thread runs it, with frames going on), then a new game for a logged-in player,
-        /// saving enabled and the grounds' counters set as GameForm.Init sets them.
+        /// load thread runs it, with frames going on), then a new game for a logged-in player: the
+        /// online service started as the title starts it once the login has finished, saving
+        /// enabled and the grounds' counters set as GameForm.Init sets them.
         /// </summary>
         static main.AppData NewGame()
         {
+            // Not logged in yet, the title's own load thread waits (TitleForm.Run); this load stands for it.
+            GameDefines.loginFinish = false;
             Engine.Reset();
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "p2rules-" + Guid.NewGuid().ToString("N")));
             PlayerPrefs.Reload();
@@ -46,6 +49,9 @@ namespace Program.Tests
 
             main.AppData a = main.AppData.GetInstance();
             GameDefines.loginFinish = true;
+            // TitleForm.Update, on its first frame after the login: the service reads its part of the
+            // system save, which every system save writes back (AppData.OnSaveSystem).
+            system.BririlinService.GetInstance().Init(100, GameDefines.PHP_Server_Name, GameDefines.PHP_Server_Name, a.sysSave_.bins[main.AppData.SYSSAVEB_BRIRILIN_SERVICE], 2, false);
             a.owner_ = new game.Owner(0, 0, 0);
             a.NewGame("Rennteam", 2);
             GameDefines.IsEnableSave = true;
@@ -69,7 +75,7 @@ namespace Program.Tests
         static data.Character Staff(main.AppData a, int flag) =>
             a.characters_.First(c => c != null && c.Check(flag));
 
-        [Fact(Skip = "in a process of its own, the system save that LoadGame writes fails in OnSaveSystem; it passed only after other starts of the game, not traced yet")]
+        [Fact]
         public void Save_written_by_the_game_loads_back_equal()
         {
             main.AppData a = NewGame();
