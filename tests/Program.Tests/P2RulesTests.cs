@@ -225,5 +225,118 @@ namespace Program.Tests
             Assert.Equal(rank + 1, a.save_.ints[main.AppData.SAVEI_RANK]);
             Assert.Equal(2, a.save_.ints[61]);
         }
+
+        [Fact]
+        public void A_race_prize_goes_by_place_in_tens_and_grows_a_tenth_with_each_level_up()
+        {
+            main.AppData a = NewGame();
+            // The tables stay for the next test, and a new game leaves these as they are.
+            data.EntryData cup = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_FREE);
+            int prizeMoney = cup.prizeMoney_;
+            try
+            {
+                cup.prizeMoney_ = 1234;
+                // What the result page pays a racer of the team (RaceForm, EntryData.GetPrize).
+                Assert.Equal(1230, cup.GetPrize(0, 0));
+                Assert.Equal(610, cup.GetPrize(0, 1));
+                Assert.Equal(120, cup.GetPrize(0, 11));
+                cup.levelupCount_ = 2;
+                Assert.Equal(1480, cup.GetPrize(0, 0));
+            }
+            finally
+            {
+                cup.prizeMoney_ = prizeMoney;
+            }
+
+            // A grand prix pays the prize of the round raced.
+            data.EntryData gp = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_GRANDPRIX);
+            int[] roundPrizes = gp.circuits_.Select(c => c[data.EntryData.CIRCUIT_PRIZE]).ToArray();
+            Assert.NotEqual(roundPrizes[0], roundPrizes[1]);
+            Assert.Equal(roundPrizes[1], gp.GetPrize(1, 0));
+        }
+
+        [Fact]
+        public void Rank_points_of_a_result_are_full_only_for_a_win_of_the_last_round()
+        {
+            main.AppData a = NewGame();
+            data.EntryData gp = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_GRANDPRIX);
+            gp.nextCircuit_ = gp.circuits_.Length - 1;
+            int full = gp.GetRankPoint(0);
+            Assert.True(full > 3);
+            Assert.True(gp.GetRankPoint(1) < full * 30 / 100 + 1);
+            // A round before the last, or a race the team won before (GameForm.RaceResult marks
+            // it), gives three tenths.
+            gp.nextCircuit_ = 0;
+            Assert.Equal(full * 30 / 100, gp.GetRankPoint(0));
+            gp.nextCircuit_ = gp.circuits_.Length - 1;
+            gp.rankPointDown_ = true;
+            Assert.Equal(full * 30 / 100, gp.GetRankPoint(0));
+            // A match race gives none.
+            gp.type_ = data.EntryData.TYPE_MATCH;
+            int none = gp.GetRankPoint(0);
+            gp.type_ = data.EntryData.TYPE_GRANDPRIX;
+            Assert.Equal(0, none);
+        }
+
+        [Fact]
+        public void A_car_design_takes_its_cost_and_the_car_is_kept_when_its_time_is_up()
+        {
+            main.AppData a = NewGame();
+            game.Group group = a.groups_[0];
+            data.Character mechanic = Staff(a, data.Character.FLAG_MECHANIC);
+            group.Emproy(mechanic);
+            data.CarData body = a.carData_[0];
+            data.DriveData drive = a.driveData_.First(d => d.price_ > 0);
+            a.AddMoney(10000);
+            // The body's development cost, and the drive's price on top.
+            long cost = a.GetDevelopCarCost(new game.DataPack(body), drive.id_);
+            Assert.Equal(a.GetDevelopCarCost(new game.DataPack(body), -1) + drive.price_, cost);
+
+            // The design page, as the designer's choice (SubForm TYPE_DESIGNER_SELECT) opens it,
+            // pays and puts the group to work on the new car.
+            var design = new form.SubForm(form.SubForm.TYPE_DESIGN);
+            design.data_ = new game.DataPack(body);
+            design.carData_ = body;
+            design.drive_ = drive;
+            design.chara_ = mechanic;
+            design.group_ = group;
+            a.frmTitle_.Push(design);
+            for (int i = 0; i < 3 && a.garage_.Count == 0; i++) Engine.Step(Dt);
+            Assert.Equal(10000 - cost, a.save_.lngs[0]);
+            game.Car car = Assert.Single(a.garage_);
+            Assert.Same(car, group.car_);
+            Assert.Equal(game.Car.STATE_DEVELOP, car.state_);
+            Assert.Equal(game.Group.MECWORK_DEVCAR, group.mecWork_);
+            // Its days become ticks of the grounds (200 a day, GameForm.UpdateGroupWork).
+            Assert.Equal(body.GetDevelopTime(drive.id_) / 432, group.mecMaxTime_);
+            Assert.Equal(1, body.devcnt_);
+
+            // When the grounds see its time up, the car is the team's, without development's extras.
+            int[] speck = (int[])car.speck_.Clone();
+            group.CompleteWork();
+            Assert.Equal(game.Car.STATE_NORMAL, car.state_);
+            Assert.Equal(speck.Select((v, i) => v - car.devExSpeck_[i]), car.speck_);
+            Assert.Equal(game.Group.MECWORK_NOTHING, group.mecWork_);
+            Assert.Same(car, Assert.Single(a.garage_));
+        }
+
+        [Fact]
+        public void Staff_energy_comes_back_one_a_minute_up_to_its_max()
+        {
+            main.AppData a = NewGame();
+            data.Character mechanic = Staff(a, data.Character.FLAG_MECHANIC);
+            a.groups_[0].Emproy(mechanic);
+            long now = main.AppData.GetTimeMillis();
+            mechanic.energy_ = 10;
+            mechanic.energyHealTime_ = now - 150000;
+            mechanic.UpdateEnergy();
+            Assert.Equal(12, mechanic.energy_);
+            // The part minute is kept for the next point.
+            Assert.InRange(mechanic.energyHealTime_ - now, -30000, -29000);
+
+            mechanic.energyHealTime_ = now - 60 * 60000;
+            mechanic.UpdateEnergy();
+            Assert.Equal(mechanic.GetEnergyMax(), mechanic.energy_);
+        }
     }
 }
