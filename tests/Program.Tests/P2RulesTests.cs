@@ -338,5 +338,57 @@ namespace Program.Tests
             mechanic.UpdateEnergy();
             Assert.Equal(mechanic.GetEnergyMax(), mechanic.energy_);
         }
+
+        [Fact]
+        public void A_money_building_fills_its_stock_as_time_passes_and_its_crop_is_paid()
+        {
+            main.AppData a = NewGame();
+            // A stand (chips.txt 210): 30 in stock at most, filled in a minute.
+            a.mapFactory_.Build(210, 3, 3, null, true);
+            game.map.Building stand = a.mapFactory_.modelBuildings_[210].Last();
+            long now = main.AppData.GetTimeMillis();
+            // The grounds bring each building up to now when the player comes back (GameForm.Init).
+            stand.lastUpdateTime_ = now - 5000;
+            stand.Update(false);
+            Assert.Equal(2, stand.stock_);
+            // The odd second counts toward the next one.
+            Assert.Equal(now - 1000, stand.lastUpdateTime_);
+            stand.lastUpdateTime_ = now - 3600000;
+            stand.Update(false);
+            Assert.Equal(30, stand.stock_);
+
+            long money = a.save_.lngs[0];
+            stand.Crop();
+            Assert.Equal(money + 30, a.save_.lngs[0]);
+            Assert.Equal(0, stand.stock_);
+        }
+
+        [Fact]
+        public void Hiring_on_the_offer_page_pays_the_fee_as_a_wage_and_is_refused_without_the_money()
+        {
+            main.AppData a = NewGame();
+            data.Character[] mechanics = a.characters_.Where(c => c != null && c.Check(data.Character.FLAG_MECHANIC) && c.GetContractCost() > 0).Take(2).ToArray();
+            int fee = mechanics[0].GetContractCost();
+            Assert.True(mechanics[1].GetContractCost() > 100);
+            a.AddMoney(fee + 100);
+            // The offer page as the member list opens it (SubForm TYPE_MEMBERLIST).
+            var offer = new form.SubForm(form.SubForm.TYPE_OFFER);
+            offer.list1_ = mechanics.Select(c => c.id_).ToArray();
+            a.frmTitle_.Push(offer);
+            Engine.Step(Dt);
+            Input.Press(KeyCode.Return);
+            Engine.Step(Dt);
+            Assert.Equal(100, a.save_.lngs[0]);
+            Assert.Equal(0, mechanics[0].GetGroup());
+            // Booked in both reports as a mechanic's wage (a driver's goes to the row before).
+            Assert.All(a.recordReports_, report => Assert.Equal(fee, report[1][3]));
+
+            Input.Press(KeyCode.DownArrow);
+            Engine.Step(Dt);
+            Input.Press(KeyCode.Return);
+            Engine.Step(Dt);
+            Assert.Equal(-1, mechanics[1].GetGroup());
+            Assert.Equal(100, a.save_.lngs[0]);
+        }
     }
 }
