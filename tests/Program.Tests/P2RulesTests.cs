@@ -390,5 +390,55 @@ namespace Program.Tests
             Assert.Equal(-1, mechanics[1].GetGroup());
             Assert.Equal(100, a.save_.lngs[0]);
         }
+
+        [Fact]
+        public void A_match_race_counts_as_lost_until_won_and_its_result_moves_the_league_points_once()
+        {
+            main.AppData a = NewGame();
+            // A rival of the league (online_teams.txt) on a team record, as the match pages set it;
+            // the tables stay for the next test, so they are put back.
+            data.TeamData rival = a.teamData_[1];
+            data.EntryData match = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_FREE);
+            int racerTeam = match.racers_[0][data.EntryData.RACER_TEAM];
+            rival.onlineTeam_ = new game.multiplay.OnlineTeam(a.onlineTeamData_[0]);
+            match.racers_[0][data.EntryData.RACER_TEAM] = rival.id_;
+            try
+            {
+                data.Character driver = Staff(a, data.Character.FLAG_DRIVER);
+                a.groups_[0].Emproy(driver);
+                game.Car car = a.MakeSampleCar(new game.DataPack(a.carData_[0]), a.driveData_[0]);
+                int rivalPoint = rival.onlineTeam_.leaguePoint_;
+                Assert.Equal(0, a.GetLeaguePoint());
+
+                // The challenge is logged as lost until the race is won; at no points a loss takes none.
+                a.AddMatchOffenceLog(rival, car, driver);
+                game.multiplay.BattleLog log = a.matchLog_[1].Last();
+                Assert.Equal(0, log.result_);
+                Assert.Equal(0, log.myScore_);
+
+                // Won (RaceForm's match result page): a twenty-fifth of the gap and 400, counted once.
+                a.save_.ints[main.AppData.SAVEI_MATCH_RACE_RESULT_FIN] = 0;
+                a.save_.ints[81] = 1;
+                a.ProcessMatchRaceResult(match);
+                Assert.Equal(1, log.result_);
+                Assert.Equal((rivalPoint + 400) / 25, log.myScore_);
+                Assert.Equal(log.myScore_, a.GetLeaguePoint());
+                a.ProcessMatchRaceResult(match);
+                Assert.Equal(log.myScore_, a.GetLeaguePoint());
+
+                // Lost to a stronger team, a point goes.
+                int point = a.GetLeaguePoint();
+                a.AddMatchOffenceLog(rival, car, driver);
+                a.save_.ints[main.AppData.SAVEI_MATCH_RACE_RESULT_FIN] = 0;
+                a.save_.ints[81] = 0;
+                a.ProcessMatchRaceResult(match);
+                Assert.Equal(point - 1, a.GetLeaguePoint());
+            }
+            finally
+            {
+                match.racers_[0][data.EntryData.RACER_TEAM] = racerTeam;
+                rival.onlineTeam_ = null;
+            }
+        }
     }
 }

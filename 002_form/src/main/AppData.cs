@@ -2646,7 +2646,7 @@ namespace main
 
 		private static int[] _unpackElements_result;
 		private static int[] GetBoostPosition_Result;
-		private static int[] GetArenaScores_Result;
+		private static int[] GetArenaScores_Result = new int[2];
 		private static int[] UpdateSpecialEntry_tmp1;
 		private static int[] UpdateSpecialEntry_tmp2;
 		private static int[] UpdateFriendAub_Buffer;
