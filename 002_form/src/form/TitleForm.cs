@@ -791,6 +791,11 @@ namespace form
 								else 
 								{
 									ChangeState(STATE_MENU);
+									if (system.lineup.MyLineup.GetInstance ().CheckShowableLineup ())
+									{
+										lineupForm_ = new LineupForm (LineupForm.TYPE_MAIN);
+										lineupForm_.Init ();
+									}
 								}
 							}
 							else if (thMode_ == THMODE_START)
@@ -3061,6 +3066,13 @@ namespace form
 					apdat_.characters_[i] = new Character (apdat_.characterSource_[i]);
 				}
 				apdat_.characters_ = apdat_.AdjustDataList (apdat_.characters_);
+				// The passers-by of the grounds (GameForm.AppearCar, AppearPasser): the characters flagged so.
+				List<int> passers = new List<int> ();
+				for (int i = 0; i < apdat_.characters_.Length; i ++)
+				{
+					if (apdat_.characters_[i] != null && apdat_.characters_[i].Check (Character.FLAG_PASSER)) passers.Add (i);
+				}
+				apdat_.passers_ = passers.ToArray ();
 				
 				lines = StringUtil.LoadStringArray (jar, "chips.txt");
 				apdat_.chipModels_ = new ChipModel[lines.Length];
