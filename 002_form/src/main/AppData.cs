@@ -1921,7 +1921,7 @@ namespace main
 		public const int CHARA_GUMBALL_PRESIDENT = 45;
 
 		public CarData[] carData_;
-		public static readonly string[] CAR_GRADE_FOOTER = { string.Empty, "+", "*", "!" };
+		public static readonly string[] CAR_GRADE_FOOTER;
 		public BodyStyleData[] bodyStyleData_;
 		public DriveData[] driveData_;
 		public SkillData[] skillData_;
