@@ -52,8 +52,8 @@ namespace Program.Tests
             // load (run once above) sizes them.
             if (a.sysSave_.bins[0].Length == 0) a.sysSave_.bins[0] = new byte[a.characters_.Length];
             GameDefines.loginFinish = true;
-            // TitleForm.Update, on its first frame after the login: the service reads its part of the
-            // system save, which every system save writes back (AppData.OnSaveSystem).
+            // TitleForm.Update, on its first frame after the login (100: its APPEAR_FRAME): the service
+            // reads its part of the system save, which every system save writes back (AppData.OnSaveSystem).
             system.BririlinService.GetInstance().Init(100, GameDefines.PHP_Server_Name, GameDefines.PHP_Server_Name, a.sysSave_.bins[main.AppData.SYSSAVEB_BRIRILIN_SERVICE], 2, false);
             a.owner_ = new game.Owner(0, 0, 0);
             a.NewGame("Rennteam", 2);
