@@ -22,11 +22,14 @@ namespace Program.Tests
 
         /// <summary>
         /// Starts the app, runs the title's data load once (TitleForm.Load, on a worker as the title's
-        /// load thread runs it, with frames going on), then a new game for a logged-in player,
-        /// saving enabled and the grounds' counters set as GameForm.Init sets them.
+        /// load thread runs it, with frames going on), then a new game for a logged-in player: the
+        /// online service started as the title starts it once the login has finished, saving
+        /// enabled and the grounds' counters set as GameForm.Init sets them.
         /// </summary>
         static main.AppData NewGame()
         {
+            // Not logged in yet, the title's own load thread waits (TitleForm.Run); this load stands for it.
+            GameDefines.loginFinish = false;
             Engine.Reset();
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "p2rules-" + Guid.NewGuid().ToString("N")));
             PlayerPrefs.Reload();
@@ -49,6 +52,9 @@ namespace Program.Tests
             // load (run once above) sizes them.
             if (a.sysSave_.bins[0].Length == 0) a.sysSave_.bins[0] = new byte[a.characters_.Length];
             GameDefines.loginFinish = true;
+            // TitleForm.Update, on its first frame after the login (100: its APPEAR_FRAME): the service
+            // reads its part of the system save, which every system save writes back (AppData.OnSaveSystem).
+            system.BririlinService.GetInstance().Init(100, GameDefines.PHP_Server_Name, GameDefines.PHP_Server_Name, a.sysSave_.bins[main.AppData.SYSSAVEB_BRIRILIN_SERVICE], 2, false);
             a.owner_ = new game.Owner(0, 0, 0);
             a.NewGame("Rennteam", 2);
             GameDefines.IsEnableSave = true;
@@ -72,7 +78,7 @@ namespace Program.Tests
         static data.Character Staff(main.AppData a, int flag) =>
             a.characters_.First(c => c != null && c.Check(flag));
 
-        [Fact(Skip = "in a process of its own, the system save that LoadGame writes fails in OnSaveSystem; it passed only after other starts of the game, not traced yet")]
+        [Fact]
         public void Save_written_by_the_game_loads_back_equal()
         {
             main.AppData a = NewGame();
@@ -221,6 +227,221 @@ namespace Program.Tests
             a.AddRankPoint(3);
             Assert.Equal(rank + 1, a.save_.ints[main.AppData.SAVEI_RANK]);
             Assert.Equal(2, a.save_.ints[61]);
+        }
+
+        [Fact]
+        public void A_race_prize_goes_by_place_in_tens_and_grows_a_tenth_with_each_level_up()
+        {
+            main.AppData a = NewGame();
+            // The tables stay for the next test, and a new game leaves these as they are.
+            data.EntryData cup = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_FREE);
+            int prizeMoney = cup.prizeMoney_;
+            try
+            {
+                cup.prizeMoney_ = 1234;
+                // What the result page pays a racer of the team (RaceForm, EntryData.GetPrize).
+                Assert.Equal(1230, cup.GetPrize(0, 0));
+                Assert.Equal(610, cup.GetPrize(0, 1));
+                Assert.Equal(120, cup.GetPrize(0, 11));
+                cup.levelupCount_ = 2;
+                Assert.Equal(1480, cup.GetPrize(0, 0));
+            }
+            finally
+            {
+                cup.prizeMoney_ = prizeMoney;
+            }
+
+            // A grand prix pays the prize of the round raced.
+            data.EntryData gp = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_GRANDPRIX);
+            int[] roundPrizes = gp.circuits_.Select(c => c[data.EntryData.CIRCUIT_PRIZE]).ToArray();
+            Assert.NotEqual(roundPrizes[0], roundPrizes[1]);
+            Assert.Equal(roundPrizes[1], gp.GetPrize(1, 0));
+        }
+
+        [Fact]
+        public void Rank_points_of_a_result_are_full_only_for_a_win_of_the_last_round()
+        {
+            main.AppData a = NewGame();
+            data.EntryData gp = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_GRANDPRIX);
+            gp.nextCircuit_ = gp.circuits_.Length - 1;
+            int full = gp.GetRankPoint(0);
+            Assert.True(full > 3);
+            Assert.True(gp.GetRankPoint(1) < full * 30 / 100 + 1);
+            // A round before the last, or a race the team won before (GameForm.RaceResult marks
+            // it), gives three tenths.
+            gp.nextCircuit_ = 0;
+            Assert.Equal(full * 30 / 100, gp.GetRankPoint(0));
+            gp.nextCircuit_ = gp.circuits_.Length - 1;
+            gp.rankPointDown_ = true;
+            Assert.Equal(full * 30 / 100, gp.GetRankPoint(0));
+            // A match race gives none.
+            gp.type_ = data.EntryData.TYPE_MATCH;
+            int none = gp.GetRankPoint(0);
+            gp.type_ = data.EntryData.TYPE_GRANDPRIX;
+            Assert.Equal(0, none);
+        }
+
+        [Fact]
+        public void A_car_design_takes_its_cost_and_the_car_is_kept_when_its_time_is_up()
+        {
+            main.AppData a = NewGame();
+            game.Group group = a.groups_[0];
+            data.Character mechanic = Staff(a, data.Character.FLAG_MECHANIC);
+            group.Emproy(mechanic);
+            data.CarData body = a.carData_[0];
+            data.DriveData drive = a.driveData_.First(d => d.price_ > 0);
+            a.AddMoney(10000);
+            // The body's development cost, and the drive's price on top.
+            long cost = a.GetDevelopCarCost(new game.DataPack(body), drive.id_);
+            Assert.Equal(a.GetDevelopCarCost(new game.DataPack(body), -1) + drive.price_, cost);
+
+            // The design page, as the designer's choice (SubForm TYPE_DESIGNER_SELECT) opens it,
+            // pays and puts the group to work on the new car.
+            var design = new form.SubForm(form.SubForm.TYPE_DESIGN);
+            design.data_ = new game.DataPack(body);
+            design.carData_ = body;
+            design.drive_ = drive;
+            design.chara_ = mechanic;
+            design.group_ = group;
+            a.frmTitle_.Push(design);
+            for (int i = 0; i < 3 && a.garage_.Count == 0; i++) Engine.Step(Dt);
+            Assert.Equal(10000 - cost, a.save_.lngs[0]);
+            game.Car car = Assert.Single(a.garage_);
+            Assert.Same(car, group.car_);
+            Assert.Equal(game.Car.STATE_DEVELOP, car.state_);
+            Assert.Equal(game.Group.MECWORK_DEVCAR, group.mecWork_);
+            // Its days become ticks of the grounds (200 a day, GameForm.UpdateGroupWork).
+            Assert.Equal(body.GetDevelopTime(drive.id_) / 432, group.mecMaxTime_);
+            Assert.Equal(1, body.devcnt_);
+
+            // When the grounds see its time up, the car is the team's, without development's extras.
+            int[] speck = (int[])car.speck_.Clone();
+            group.CompleteWork();
+            Assert.Equal(game.Car.STATE_NORMAL, car.state_);
+            Assert.Equal(speck.Select((v, i) => v - car.devExSpeck_[i]), car.speck_);
+            Assert.Equal(game.Group.MECWORK_NOTHING, group.mecWork_);
+            Assert.Same(car, Assert.Single(a.garage_));
+        }
+
+        [Fact]
+        public void Staff_energy_comes_back_one_a_minute_up_to_its_max()
+        {
+            main.AppData a = NewGame();
+            data.Character mechanic = Staff(a, data.Character.FLAG_MECHANIC);
+            a.groups_[0].Emproy(mechanic);
+            long now = main.AppData.GetTimeMillis();
+            mechanic.energy_ = 10;
+            mechanic.energyHealTime_ = now - 150000;
+            mechanic.UpdateEnergy();
+            Assert.Equal(12, mechanic.energy_);
+            // The part minute is kept for the next point.
+            Assert.InRange(mechanic.energyHealTime_ - now, -30000, -29000);
+
+            mechanic.energyHealTime_ = now - 60 * 60000;
+            mechanic.UpdateEnergy();
+            Assert.Equal(mechanic.GetEnergyMax(), mechanic.energy_);
+        }
+
+        [Fact]
+        public void A_money_building_fills_its_stock_as_time_passes_and_its_crop_is_paid()
+        {
+            main.AppData a = NewGame();
+            // A stand (chips.txt 210): 30 in stock at most, filled in a minute.
+            a.mapFactory_.Build(210, 3, 3, null, true);
+            game.map.Building stand = a.mapFactory_.modelBuildings_[210].Last();
+            long now = main.AppData.GetTimeMillis();
+            // The grounds bring each building up to now when the player comes back (GameForm.Init).
+            stand.lastUpdateTime_ = now - 5000;
+            stand.Update(false);
+            Assert.Equal(2, stand.stock_);
+            // The odd second counts toward the next one.
+            Assert.Equal(now - 1000, stand.lastUpdateTime_);
+            stand.lastUpdateTime_ = now - 3600000;
+            stand.Update(false);
+            Assert.Equal(30, stand.stock_);
+
+            long money = a.save_.lngs[0];
+            stand.Crop();
+            Assert.Equal(money + 30, a.save_.lngs[0]);
+            Assert.Equal(0, stand.stock_);
+        }
+
+        [Fact]
+        public void Hiring_on_the_offer_page_pays_the_fee_as_a_wage_and_is_refused_without_the_money()
+        {
+            main.AppData a = NewGame();
+            data.Character[] mechanics = a.characters_.Where(c => c != null && c.Check(data.Character.FLAG_MECHANIC) && c.GetContractCost() > 0).Take(2).ToArray();
+            int fee = mechanics[0].GetContractCost();
+            Assert.True(mechanics[1].GetContractCost() > 100);
+            a.AddMoney(fee + 100);
+            // The offer page as the member list opens it (SubForm TYPE_MEMBERLIST).
+            var offer = new form.SubForm(form.SubForm.TYPE_OFFER);
+            offer.list1_ = mechanics.Select(c => c.id_).ToArray();
+            a.frmTitle_.Push(offer);
+            Engine.Step(Dt);
+            Input.Press(KeyCode.Return);
+            Engine.Step(Dt);
+            Assert.Equal(100, a.save_.lngs[0]);
+            Assert.Equal(0, mechanics[0].GetGroup());
+            // Booked in both reports as a mechanic's wage (a driver's goes to the row before).
+            Assert.All(a.recordReports_, report => Assert.Equal(fee, report[1][3]));
+
+            Input.Press(KeyCode.DownArrow);
+            Engine.Step(Dt);
+            Input.Press(KeyCode.Return);
+            Engine.Step(Dt);
+            Assert.Equal(-1, mechanics[1].GetGroup());
+            Assert.Equal(100, a.save_.lngs[0]);
+        }
+
+        [Fact]
+        public void A_match_race_counts_as_lost_until_won_and_its_result_moves_the_league_points_once()
+        {
+            main.AppData a = NewGame();
+            // A rival of the league (online_teams.txt) on a team record, as the match pages set it;
+            // the tables stay for the next test, so they are put back.
+            data.TeamData rival = a.teamData_[1];
+            data.EntryData match = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_FREE);
+            int racerTeam = match.racers_[0][data.EntryData.RACER_TEAM];
+            rival.onlineTeam_ = new game.multiplay.OnlineTeam(a.onlineTeamData_[0]);
+            match.racers_[0][data.EntryData.RACER_TEAM] = rival.id_;
+            try
+            {
+                data.Character driver = Staff(a, data.Character.FLAG_DRIVER);
+                a.groups_[0].Emproy(driver);
+                game.Car car = a.MakeSampleCar(new game.DataPack(a.carData_[0]), a.driveData_[0]);
+                int rivalPoint = rival.onlineTeam_.leaguePoint_;
+                Assert.Equal(0, a.GetLeaguePoint());
+
+                // The challenge is logged as lost until the race is won; at no points a loss takes none.
+                a.AddMatchOffenceLog(rival, car, driver);
+                game.multiplay.BattleLog log = a.matchLog_[1].Last();
+                Assert.Equal(0, log.result_);
+                Assert.Equal(0, log.myScore_);
+
+                // Won (RaceForm's match result page): a twenty-fifth of the gap and 400, counted once.
+                a.save_.ints[main.AppData.SAVEI_MATCH_RACE_RESULT_FIN] = 0;
+                a.save_.ints[81] = 1;
+                a.ProcessMatchRaceResult(match);
+                Assert.Equal(1, log.result_);
+                Assert.Equal((rivalPoint + 400) / 25, log.myScore_);
+                Assert.Equal(log.myScore_, a.GetLeaguePoint());
+                a.ProcessMatchRaceResult(match);
+                Assert.Equal(log.myScore_, a.GetLeaguePoint());
+
+                // Lost to a stronger team, a point goes.
+                int point = a.GetLeaguePoint();
+                a.AddMatchOffenceLog(rival, car, driver);
+                a.save_.ints[main.AppData.SAVEI_MATCH_RACE_RESULT_FIN] = 0;
+                a.save_.ints[81] = 0;
+                a.ProcessMatchRaceResult(match);
+                Assert.Equal(point - 1, a.GetLeaguePoint());
+            }
+            finally
+            {
+                match.racers_[0][data.EntryData.RACER_TEAM] = racerTeam;
+                rival.onlineTeam_ = null;
+            }
         }
     }
 }
