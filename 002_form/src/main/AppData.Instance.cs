@@ -77,6 +77,11 @@ namespace main
 				EFF3DSPLASH[i] = (EFF3D_SPLASH_WATER <= i && i <= EFF3D_SPLASH_SANDGRAIN) ? 0 : -1;
 			}
 
+			// The shared buffers of a car's drawing: its clip (x, y, w, h) and its boost's
+			// position (a Car.NITROBOOST row).
+			DrawCar_clip = new float[4];
+			GetBoostPosition_Result = new int[3];
+
 			// The name's footer of each car grade (CarData.GRADEFILES); one letter each, as
 			// Car.GetEvolutionName takes a footer off.
 			CAR_GRADE_FOOTER = new string[] { "", "Ⅱ", "Ⅲ", "Ⅳ" };
