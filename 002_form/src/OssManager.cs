@@ -141,7 +141,7 @@ public class OssManager : MonoBehaviour
     Dictionary<int, OssStru> ossBackObjDic = new Dictionary<int, OssStru>();
     private byte[] testContent = new byte[20];
 
-    public static bool IsUseOss = true;
+    public static bool IsUseOss = false;
 
     /// <summary>
     /// Adds or overwrites the path stored for this type.

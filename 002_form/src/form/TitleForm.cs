@@ -3626,6 +3626,8 @@ namespace form
 			}
 			
 			GameDefines.Has_GameSave  = true;
+			// The save to continue is the cloud's (LoadGame reads the download).
+			OssManager.IsUseOss = true;
 			string gamavaluedataId = GameDefines.GAME_ID + "_" + Singleton<Globals>.Instance.MGameDataManager.MActorData.PlayerID+"_slotNum"+1;
 			int operateId = scord.operatId;
 

@@ -223,6 +223,9 @@ namespace main {
 		}
 		//---------------------------------------------
 		public override void OnSaveGame(bool auto){
+			// The system save goes with each save: the title continues a game only when the cloud
+			// holds the system save beside it.
+			SaveSystem();
 			SaveGame(auto, save_, PackSave, PreSaveGame, PostSaveGame, PrePackSave, PostPackSave, Config.DEBUG && !Config.PTW);
 		}
 		//---------------------------------------------------

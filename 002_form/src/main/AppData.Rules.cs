@@ -113,26 +113,6 @@ namespace main
 		}
 
 		/// <summary>
-		/// Before the save is packed (OnSaveGame's pre-save step) the system save is written too:
-		/// the title continues a game only when the cloud holds the system save beside it. A system
-		/// save that fails does not stop the game's.
-		/// </summary>
-		private new void PreSaveGame()
-		{
-			try
-			{
-				SaveSystem();
-			}
-			catch (System.Exception e)
-			{
-				if (Config.PRINT)
-				{
-					bririlin.unity.util.Log.Info(e);
-				}
-			}
-		}
-
-		/// <summary>
 		/// The play time so far is added to save_.lngs[SAVEL_PLAYTIME], and the count starts again
 		/// from now (save_.lngs[SAVEL_BEGIN_TIME]). Before a game is loaded (dialogs over the
 		/// title) there is no play time to count.

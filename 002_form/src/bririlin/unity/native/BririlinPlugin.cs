@@ -693,7 +693,7 @@ namespace bririlin.unity.native
 					packageName_ = (string)app_.RunOnUiThread(delegate()
 					{
 						return _getPackageName();
-					});
+					}, true);
 				}
 			}
 
