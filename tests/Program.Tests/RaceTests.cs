@@ -1,0 +1,114 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    [Collection("engine")]
+    public class RaceTests : IDisposable
+    {
+        const float Dt = 1f / 30f;
+
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        internal static GameRun NewGame()
+        {
+            GameRun game = TitleTests.LoggedIn();
+            form.FormManager fm = form.FormManager.GetInstance();
+            Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
+            game.Run("key Return", "frames 2",
+                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+                "type Rennteam", "frames 2", "key Return", "frames 2",
+                "key UpArrow", "frames 2", "key Return");
+            Wait(() => fm.GetTopForm() is form.GameForm, 20000);
+            Wait(() => ((form.GameForm)fm.GetTopForm()).state_ == form.GameForm.STATE_MAIN, 10000);
+            return game;
+        }
+
+        internal static void Wait(Func<bool> done, int ms)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
+            {
+                Engine.Step(Dt);
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.False(Application.quitRequested);
+            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
+        }
+
+        internal static void Tap(GameRun game, int id, int value)
+        {
+            surface.GameView view = surface.SurfaceManager.view_;
+            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
+            Assert.NotNull(c);
+            float scale = view.GetScaleRatio() / 100;
+            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
+            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
+            game.Run("tap " + x + " " + y, "frames 3");
+        }
+
+        [Fact]
+        public void Entering_a_race_with_an_empty_garage_runs_the_no_car_event_and_closes_the_menu()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                main.AppData apdat = main.AppData.GetInstance();
+                game.Run("frames 60");
+                Assert.Empty(apdat.garage_);
+                Assert.False(apdat.CheckAlreadyEvent(221));
+
+                // The menu key opens the grounds' menu (Build, Race, Team, System); down to Race,
+                // select: no race is entered (slot 22 -1) and the garage holds no car, so the
+                // no-car event runs and every menu closes instead of the entry list opening.
+                game.Run("key M", "frames 3");
+                var menu = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_MAIN_MENU, menu.type_);
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 3");
+
+                Assert.True(apdat.CheckAlreadyEvent(221));
+                Assert.IsType<form.GameForm>(fm.GetTopForm());
+                Assert.Equal(-1, apdat.save_.ints[22]);
+                Assert.Equal(-1, apdat.save_.ints[24]);
+                game.Run("frames 30");
+                Assert.False(Application.quitRequested);
+            }
+        }
+
+        /// <summary>The prize a racer wins (RaceForm's result pays it, EntryData.GetPrize): the
+        /// entry's prize money, ten percent more for each level-up of the entry, by the rank's
+        /// share (all, half, 40%, 30%, 20%, then 10%), rounded down to tens and at least 10.</summary>
+        [Fact]
+        public void Prize_money_goes_by_rank_and_the_entrys_level_ups_in_whole_tens()
+        {
+            using (GameRun game = TitleTests.LoggedIn())
+            {
+                data.EntryData entry = main.AppData.GetInstance().entryData_[0];
+                Assert.Equal("Beginner Cup", entry.name_);
+                Assert.False(entry.Check(data.EntryData.FLAG_PRIZE_REVISE));
+                entry.prizeMoney_ = 5000;
+                entry.levelupCount_ = 0;
+                Assert.Equal(5000, entry.GetPrize(0, 0));
+                Assert.Equal(2500, entry.GetPrize(0, 1));
+                Assert.Equal(1000, entry.GetPrize(0, 4));
+                Assert.Equal(500, entry.GetPrize(0, 11));
+
+                entry.levelupCount_ = 2;
+                Assert.Equal(6000, entry.GetPrize(0, 0));
+                Assert.Equal(3000, entry.GetPrize(0, 1));
+
+                entry.prizeMoney_ = 1234;
+                entry.levelupCount_ = 0;
+                Assert.Equal(610, entry.GetPrize(0, 1));
+                entry.prizeMoney_ = 50;
+                Assert.Equal(10, entry.GetPrize(0, 5));
+            }
+        }
+    }
+}
