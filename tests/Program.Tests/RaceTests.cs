@@ -4,6 +4,10 @@ using Xunit;
 
 namespace Program.Tests
 {
+    /// <summary>
+    /// Entering a race from the grounds (GameForm), run from the start: the login through the
+    /// title, a new team made from the title's menu, then the grounds' menu.
+    /// </summary>
     [Collection("engine")]
     public class RaceTests : IDisposable
     {
@@ -11,18 +15,23 @@ namespace Program.Tests
 
         readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
 
+        /// <summary>The next test has the setting's web address again.</summary>
         public void Dispose()
         {
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
         }
 
-        internal static GameRun NewGame()
+        /// <summary>From the start to the grounds of a new team in their main state (as
+        /// GroundsTests.NewGame).</summary>
+        static GameRun NewGame()
         {
             GameRun game = TitleTests.LoggedIn();
             form.FormManager fm = form.FormManager.GetInstance();
             Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
-            game.Run("key Return", "frames 2",
-                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+            // Start waits for the title's background load, then opens the team's registration.
+            game.Run("key Return", "frames 2");
+            Wait(() => fm.GetTopForm() is form.SubForm make && make.type_ == form.SubForm.TYPE_MAKE_TEAM, 10000);
+            game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
                 "type Rennteam", "frames 2", "key Return", "frames 2",
                 "key UpArrow", "frames 2", "key Return");
             Wait(() => fm.GetTopForm() is form.GameForm, 20000);
@@ -30,7 +39,9 @@ namespace Program.Tests
             return game;
         }
 
-        internal static void Wait(Func<bool> done, int ms)
+        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
+        /// ended.</summary>
+        static void Wait(Func<bool> done, int ms)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
@@ -40,17 +51,6 @@ namespace Program.Tests
             }
             Assert.False(Application.quitRequested);
             Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
-        }
-
-        internal static void Tap(GameRun game, int id, int value)
-        {
-            surface.GameView view = surface.SurfaceManager.view_;
-            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
-            Assert.NotNull(c);
-            float scale = view.GetScaleRatio() / 100;
-            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
-            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
-            game.Run("tap " + x + " " + y, "frames 3");
         }
 
         [Fact]
@@ -79,6 +79,22 @@ namespace Program.Tests
                 game.Run("frames 30");
                 Assert.False(Application.quitRequested);
             }
+        }
+    }
+
+    /// <summary>
+    /// The rules a race's result rests on, on the data the title loads (a class of its own: a
+    /// start of the game per process).
+    /// </summary>
+    [Collection("engine")]
+    public class RacePrizeTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
         }
 
         /// <summary>The prize a racer wins (RaceForm's result pays it, EntryData.GetPrize): the
