@@ -54,7 +54,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Entering_a_race_with_an_empty_garage_runs_the_no_car_event_and_closes_the_menu()
+        public void Race_menu_runs_the_no_car_event_and_with_a_car_leads_to_the_entry_and_its_machine_choice()
         {
             using (GameRun game = NewGame())
             {
@@ -71,12 +71,33 @@ namespace Program.Tests
                 var menu = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_MAIN_MENU, menu.type_);
                 game.Run("key DownArrow", "frames 2", "key Return", "frames 3");
-
                 Assert.True(apdat.CheckAlreadyEvent(221));
                 Assert.IsType<form.GameForm>(fm.GetTopForm());
                 Assert.Equal(-1, apdat.save_.ints[22]);
-                Assert.Equal(-1, apdat.save_.ints[24]);
-                game.Run("frames 30");
+
+                // A car as the design page starts it (StartDevelopCar), its work done: in the
+                // garage, ready. Race again (the menu keeps its choice): the list of the races
+                // found at the start.
+                game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
+                apdat.groups_[0].ResetWork();
+                car.ChangeState(0);
+                game.Run("frames 3", "key M", "frames 3", "key Return", "frames 5");
+                var list = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_ENTRY_LIST, list.type_);
+                Assert.Contains("Beginner Cup", game.Screen);
+                Assert.Contains("Winter Cup", game.Screen);
+
+                // The second race's entry page, then its line-up page, down to the machine: the
+                // garage's cars to pick from, with their specks (the fans' bonuses counted).
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_ENTRY_RACE, ((form.SubForm)fm.GetTopForm()).type_);
+                Assert.Contains("Beginner Cup", game.Screen);
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_ENTRY_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
+                game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_RACE_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
+                Assert.Contains(car.name_, game.Screen);
+                Assert.Contains("耐久10/10", game.Screen);
                 Assert.False(Application.quitRequested);
             }
         }
