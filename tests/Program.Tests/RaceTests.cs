@@ -53,8 +53,20 @@ namespace Program.Tests
             Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
 
+        /// <summary>Taps the middle of the touch area id/value drawn in the last frame.</summary>
+        static void Tap(GameRun game, int id, int value)
+        {
+            surface.GameView view = surface.SurfaceManager.view_;
+            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
+            Assert.NotNull(c);
+            float scale = view.GetScaleRatio() / 100;
+            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
+            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
+            game.Run("tap " + x + " " + y, "frames 3");
+        }
+
         [Fact]
-        public void Race_menu_runs_the_no_car_event_and_with_a_car_leads_to_the_entry_and_its_machine_choice()
+        public void Race_menu_runs_the_no_car_event_and_with_a_car_and_a_driver_enters_a_race_and_sets_off()
         {
             using (GameRun game = NewGame())
             {
@@ -75,6 +87,17 @@ namespace Program.Tests
                 Assert.IsType<form.GameForm>(fm.GetTopForm());
                 Assert.Equal(-1, apdat.save_.ints[22]);
 
+                // The found driver hired as the team's screens do (StaffTests): menu, team tab,
+                // the group's empty driver row, the offer, hired.
+                data.Character ken = apdat.characters_[0];
+                Wait(() => ken.isOffer_, 5000);
+                game.Run("key M", "frames 3");
+                Tap(game, 47, 2);
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3");
+                Wait(() => ken.team_ != null, 3000);
+                game.Run("key Backspace", "frames 3");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+
                 // A car as the design page starts it (StartDevelopCar), its work done: in the
                 // garage, ready. Race again (the menu keeps its choice): the list of the races
                 // found at the start.
@@ -88,7 +111,7 @@ namespace Program.Tests
                 Assert.Contains("Winter Cup", game.Screen);
 
                 // The second race's entry page, then its line-up page, down to the machine: the
-                // garage's cars to pick from, with their specks (the fans' bonuses counted).
+                // garage's cars to pick from, with their specks (the fans' bonuses counted); back.
                 game.Run("key DownArrow", "frames 2", "key Return", "frames 5");
                 Assert.Equal(form.SubForm.TYPE_ENTRY_RACE, ((form.SubForm)fm.GetTopForm()).type_);
                 Assert.Contains("Beginner Cup", game.Screen);
@@ -98,6 +121,23 @@ namespace Program.Tests
                 Assert.Equal(form.SubForm.TYPE_RACE_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
                 Assert.Contains(car.name_, game.Screen);
                 Assert.Contains("耐久10/10", game.Screen);
+                game.Run("key Backspace", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_ENTRY_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
+
+                // Down to Depart: the driver and the car are set; the first time, the notice of
+                // the car's grip on the course's road (event 444) comes first. Depart again: the
+                // opening's fuel covers the race's, so the entry is made (slots 22 and 24 name it)
+                // and the trip to the circuit starts on the grounds' chart (GameForm state 3).
+                Assert.Contains("Ken Aoyama", game.Screen);
+                Assert.Contains("出発する", game.Screen);
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.True(apdat.CheckAlreadyEvent(444));
+                game.Run("key Return", "frames 5");
+                data.EntryData cup = apdat.entryData_[0];
+                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
+                Assert.Equal(1, cup.entryCount_);
+                Assert.Equal(cup.id_, apdat.save_.ints[22]);
+                Assert.Equal(cup.id_, apdat.save_.ints[24]);
                 Assert.False(Application.quitRequested);
             }
         }
