@@ -66,7 +66,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Race_menu_runs_the_no_car_event_and_with_a_car_and_a_driver_enters_a_race_and_sets_off()
+        public void Race_menu_runs_the_no_car_event_and_with_a_car_and_a_driver_enters_a_race_that_the_race_form_takes_over()
         {
             using (GameRun game = NewGame())
             {
@@ -138,6 +138,12 @@ namespace Program.Tests
                 Assert.Equal(1, cup.entryCount_);
                 Assert.Equal(cup.id_, apdat.save_.ints[22]);
                 Assert.Equal(cup.id_, apdat.save_.ints[24]);
+
+                // The trip ends after 150 frames (or a key): the chart is put away and the race
+                // form takes over the screen. (It then loads the circuit's map, course00_0.mab,
+                // which the map pack does not hold yet.)
+                game.Run("key Return");
+                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
                 Assert.False(Application.quitRequested);
             }
         }

@@ -43,6 +43,9 @@ namespace bririlin.unity.form {
 		private volatile bool formChanging_;
 		private long asyncDrawTime_;
 		private volatile bool updating_;
+		private Thread updateThread_;
+		private FormBase changeTo_;
+		private bool changeAsync_;
 		private long updateStartTime_;
 		private SemaphoreSlim updateLock_ = new SemaphoreSlim(1, 1);
 		private long lockStartTime_;
@@ -226,6 +229,13 @@ namespace bririlin.unity.form {
 		/// until it ends; updates wait for it.
 		/// </summary>
 		public bool ChangeCurrentForm(FormBase form, bool async) {
+			// Asked from a form's update, the change waits until that update has returned (the
+			// form goes on to the end of its update with its state not yet finished).
+			if (updating_ && updateThread_ == Thread.CurrentThread) {
+				changeTo_ = form;
+				changeAsync_ = async;
+				return true;
+			}
 			RemoveAllForms();
 			if (!async) {
 				return Push(form);
@@ -352,6 +362,7 @@ namespace bririlin.unity.form {
 			FormBase top = GetTopForm();
 			updateLock_.Wait();
 			updating_ = true;
+			updateThread_ = Thread.CurrentThread;
 			updateStartTime_ = JSystem.CurrentTimeMillis();
 			try {
 				Canvas canvas = Canvas.GetInstance(false);
@@ -362,6 +373,11 @@ namespace bririlin.unity.form {
 			} finally {
 				updating_ = false;
 				updateLock_.Release();
+			}
+			if (changeTo_ != null) {
+				FormBase form = changeTo_;
+				changeTo_ = null;
+				ChangeCurrentForm(form, changeAsync_);
 			}
 			Updated();
 		}
