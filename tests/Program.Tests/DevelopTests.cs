@@ -23,7 +23,7 @@ namespace Program.Tests
 
         /// <summary>From the start to the grounds of a new team in their main state (as
         /// GroundsTests.NewGame).</summary>
-        static GameRun NewGame()
+        internal static GameRun NewGame()
         {
             GameRun game = TitleTests.LoggedIn();
             form.FormManager fm = form.FormManager.GetInstance();
@@ -37,7 +37,7 @@ namespace Program.Tests
 
         /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
         /// ended.</summary>
-        static void Wait(Func<bool> done, int ms)
+        internal static void Wait(Func<bool> done, int ms)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
@@ -50,7 +50,7 @@ namespace Program.Tests
         }
 
         /// <summary>A tap on the middle of the touch area (id, value) drawn in the last frame.</summary>
-        static void Tap(GameRun game, int id, int value)
+        internal static void Tap(GameRun game, int id, int value)
         {
             surface.GameView view = surface.SurfaceManager.view_;
             bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
@@ -61,7 +61,7 @@ namespace Program.Tests
             game.Run("tap " + x + " " + y, "frames 3");
         }
 
-        static form.SubForm TopSub()
+        internal static form.SubForm TopSub()
         {
             return form.FormManager.GetInstance().GetTopForm() as form.SubForm;
         }
@@ -88,6 +88,59 @@ namespace Program.Tests
                 Assert.Equal(form.SubForm.TYPE_CREATE_CAR, TopSub().type_);
                 Assert.Contains("Runabout", game.Screen);
                 Assert.Equal(money, apdat.save_.lngs[0]);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Training from the grounds, from the start (a class of its own: one start of the game a
+    /// process, as the other classes that start it).
+    /// </summary>
+    [Collection("engine")]
+    public class DevelopTrainingTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        static form.SubForm TopSub() => DevelopTests.TopSub();
+
+        [Fact]
+        public void Training_from_the_team_tab_takes_its_cost_and_raises_the_driver()
+        {
+            using (GameRun game = DevelopTests.NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                data.Character ken = apdat.characters_[0];
+                DevelopTests.Wait(() => ken.isOffer_, 5000);
+
+                // The team tab over the menu: the first group's page; the found driver hired into
+                // its empty driver row (as StaffTests), then up to the page's commands: training.
+                game.Run("key M", "frames 3");
+                DevelopTests.Tap(game, 47, 2);
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3");
+                DevelopTests.Wait(() => ken.team_ != null && TopSub() != null && TopSub().type_ == form.SubForm.TYPE_GROUPINFO, 3000);
+                game.Run("key UpArrow", "frames 2", "key Return", "frames 3");
+                Assert.True(TopSub()?.type_ == form.SubForm.TYPE_TRAINING, form.FormManager.GetInstance().GetTopForm() + " quit " + Application.quitRequested + "\n" + game.Screen);
+
+                // The first training chosen: its cost paid, the driver's status raised once it
+                // is shown and closed.
+                data.TrainingData training = apdat.trainingData_[TopSub().list1_[0]];
+                long money = apdat.save_.lngs[0];
+                int cost = training.GetCost(ken);
+                int[] status = (int[])ken.status_.Clone();
+                game.Run("key Return", "frames 3");
+                Assert.Equal(money - cost, apdat.save_.lngs[0]);
+                DevelopTests.Wait(() => TopSub().mode_ == 2, 5000);
+                game.Run("frames 80", "key Return", "frames 3");
+                Assert.Equal(0, TopSub().mode_);
+                int raised = 0;
+                for (int i = 0; i < status.Length; i++) raised += ken.status_[i] - status[i];
+                Assert.True(raised > 0);
             }
         }
     }
