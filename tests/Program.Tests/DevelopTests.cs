@@ -66,28 +66,67 @@ namespace Program.Tests
             return form.FormManager.GetInstance().GetTopForm() as form.SubForm;
         }
 
+        /// <summary>Hires the driver the grounds found into the first group's empty driver row,
+        /// from the team tab over the menu (as StaffTests), and goes back to the grounds.</summary>
+        internal static data.Character HireDriver(GameRun game)
+        {
+            data.Character ken = main.AppData.GetInstance().characters_[0];
+            Wait(() => ken.isOffer_, 5000);
+            game.Run("key M", "frames 3");
+            Tap(game, 47, 2);
+            game.Run("key DownArrow", "frames 2", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3");
+            Wait(() => ken.team_ != null && TopSub() != null && TopSub().type_ == form.SubForm.TYPE_GROUPINFO, 3000);
+            return ken;
+        }
+
         [Fact]
-        public void New_car_from_the_garage_tab_opens_the_body_choice_with_room_in_the_garage()
+        public void New_car_developed_from_the_garage_tab_is_paid_built_in_time_and_kept_in_the_garage()
         {
             using (GameRun game = NewGame())
             {
                 main.AppData apdat = main.AppData.GetInstance();
+                form.FormManager fm = form.FormManager.GetInstance();
+                HireDriver(game);
+                game.Run("key Backspace", "frames 3");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
                 long money = apdat.save_.lngs[0];
+                int week = apdat.save_.ints[2];
 
-                // The menu key opens the grounds' menu; its factory tabs are live over it.
+                // The menu key, then the garage tab over it: its one row is "a new car"; the
+                // starting garage has room, so the body choice opens.
                 game.Run("key M", "frames 5");
-                Assert.Equal(form.SubForm.TYPE_MAIN_MENU, TopSub().type_);
                 Tap(game, 47, 1);
                 Assert.Equal(form.SubForm.TYPE_GARAGE_LIST, TopSub().type_);
-
-                // The one row of an empty garage is "a new car": the starting garage has room,
-                // so the body choice opens (not the "no room" message) with the body for sale.
-                Assert.Equal(0, apdat.GetCarTotal());
-                Assert.True(apdat.GetCarMax() > 0);
+                Assert.True(apdat.GetCarMax() > apdat.GetCarTotal());
                 game.Run("key Return", "frames 10");
                 Assert.Equal(form.SubForm.TYPE_CREATE_CAR, TopSub().type_);
                 Assert.Contains("Runabout", game.Screen);
-                Assert.Equal(money, apdat.save_.lngs[0]);
+
+                // A tap on the marked body (its picture stands at the top of the list's touch
+                // area) decides it; then the group, and the driver to design it: paid, the car
+                // in the garage under development, the group at work.
+                surface.GameView view = surface.SurfaceManager.view_;
+                bririlin.unity.surface.TouchComponent list = view.GetComponentId(20160204);
+                float scale = view.GetScaleRatio() / 100;
+                game.Run("tap " + (int)(view.GetX() + (list.x + list.width / 2f) * scale) + " " + (int)(view.GetY() + (list.y + 1) * scale), "frames 10");
+                Assert.Equal(form.SubForm.TYPE_DEVCAR_GROUP, TopSub().type_);
+                game.Run("key Return", "frames 10");
+                Assert.Equal(form.SubForm.TYPE_DESIGNER_SELECT, TopSub().type_);
+                game.Run("key Return", "frames 10");
+                Assert.Equal(form.SubForm.TYPE_DESIGN, TopSub().type_);
+                Assert.True(apdat.save_.lngs[0] < money);
+                Assert.Single(apdat.garage_);
+                global::game.Car car = apdat.garage_[0];
+                Assert.Equal(1, car.state_);
+                Assert.Equal(global::game.Group.MECWORK_DEVCAR, apdat.groups_[0].mecWork_);
+
+                // The design's talk read on; then the grounds' clock runs until the result.
+                for (int i = 0; i < 30 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Return", "frames 10");
+                Wait(() => TopSub()?.type_ == form.SubForm.TYPE_DEVELOPED_MACHINE, 30000);
+                Assert.True(apdat.save_.ints[2] > week);
+                Assert.Same(car, apdat.garage_[0]);
+                Assert.Equal(0, car.state_);
+                Assert.Equal(global::game.Group.MECWORK_NOTHING, apdat.groups_[0].mecWork_);
             }
         }
     }
@@ -115,15 +154,9 @@ namespace Program.Tests
             using (GameRun game = DevelopTests.NewGame())
             {
                 main.AppData apdat = main.AppData.GetInstance();
-                data.Character ken = apdat.characters_[0];
-                DevelopTests.Wait(() => ken.isOffer_, 5000);
 
-                // The team tab over the menu: the first group's page; the found driver hired into
-                // its empty driver row (as StaffTests), then up to the page's commands: training.
-                game.Run("key M", "frames 3");
-                DevelopTests.Tap(game, 47, 2);
-                game.Run("key DownArrow", "frames 2", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3");
-                DevelopTests.Wait(() => ken.team_ != null && TopSub() != null && TopSub().type_ == form.SubForm.TYPE_GROUPINFO, 3000);
+                // The team tab's page, a driver hired there; up to the page's commands: training.
+                data.Character ken = DevelopTests.HireDriver(game);
                 game.Run("key UpArrow", "frames 2", "key Return", "frames 3");
                 Assert.True(TopSub()?.type_ == form.SubForm.TYPE_TRAINING, form.FormManager.GetInstance().GetTopForm() + " quit " + Application.quitRequested + "\n" + game.Screen);
 

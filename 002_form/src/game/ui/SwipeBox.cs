@@ -660,10 +660,11 @@ public class SwipeBox
 			// 操作中
 			if( decide_ == -1 )
 			{
-				// && binds tighter than ||, so CLICK passes here whether or not scrolling is
-				// enabled.
+				// A click (sent between the press and the release) starts a touch again only in a
+				// box that does not scroll, as at the touch's end below; in a scrolling box it would
+				// clear the marked item the press remembered, so a tap never decided it.
 				if( e.type == TouchEvent.TYPE_PRESSED || 
-				   (!this.scrollEnable_ && e.type == TouchEvent.TYPE_DRAGGED || e.type == TouchEvent.TYPE_CLICK)
+				   (!this.scrollEnable_ && (e.type == TouchEvent.TYPE_DRAGGED || e.type == TouchEvent.TYPE_CLICK))
 				   )
 				{
 					// The marked item is remembered at press time. A release on that same item
