@@ -948,6 +948,8 @@ namespace main
 				}
 			}
 			save_.strs[0] = name;
+			// The service's part of the game (billing, friends, install bonus, coins) starts new too.
+			system.BririlinService.GetInstance().NewGame(false);
 			history_.Start(owner_);
 			SetMoney();
 			SetReportpoint();

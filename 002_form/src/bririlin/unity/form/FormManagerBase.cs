@@ -226,6 +226,16 @@ namespace bririlin.unity.form {
 		/// until it ends; updates wait for it.
 		/// </summary>
 		public bool ChangeCurrentForm(FormBase form, bool async) {
+			// Without async, a form already on the stack stays as it is, in the mode its callers
+			// set (the grounds' build mode): only the other forms are finished, and it resumes.
+			if (!async && forms_.Contains(form)) {
+				for (int i = forms_.Count - 1; i >= 0; i--) {
+					if (forms_[i] != form) {
+						Remove(forms_[i], false);
+					}
+				}
+				return InvokeMethod(form, CallMethodType.Resume, null);
+			}
 			RemoveAllForms();
 			if (!async) {
 				return Push(form);
