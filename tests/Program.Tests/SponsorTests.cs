@@ -23,7 +23,7 @@ namespace Program.Tests
 
         /// <summary>From the start to the grounds of a new team in their main state (as
         /// GroundsTests.NewGame).</summary>
-        static GameRun NewGame()
+        internal static GameRun NewGame()
         {
             GameRun game = TitleTests.LoggedIn();
             form.FormManager fm = form.FormManager.GetInstance();
@@ -116,6 +116,50 @@ namespace Program.Tests
                 Assert.Equal(29900 + pay, apdat.save_.lngs[0]);
                 Assert.Equal(data.SponsorData.STATE_CONTRACT, sponsor.state_);
                 Assert.False(Application.quitRequested);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The game's net ranking, run from the start: a new team's grounds, the HQ's net ranking
+    /// (a class of its own: one start per process).
+    /// </summary>
+    [Collection("engine")]
+    public class NetRankingTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        [Fact]
+        public void The_HQ_net_ranking_registers_the_play_points_and_shows_their_rank_from_the_server()
+        {
+            using (GameRun game = SponsorTests.NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+
+                // The menu's HQ, down to its net ranking: the play points' page; select: register.
+                game.Run("key M", "frames 3", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
+                for (int i = 0; i < 5; i++)
+                {
+                    game.Run("key DownArrow", "frames 2");
+                }
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_CLEARPOINT, ((form.SubForm)fm.GetTopForm()).type_);
+                game.Run("key Return", "frames 5");
+                for (int i = 0; i < 20 && !game.Screen.Contains("今日1/1位"); i++)
+                {
+                    game.Run("wait 0.25");
+                }
+
+                // The server's answer: the only team registered is first today and of all time.
+                Assert.IsType<form.RankForm>(fm.GetTopForm());
+                Assert.Contains("今日1/1位", game.Screen);
+                Assert.Contains("歴代1/1位", game.Screen);
             }
         }
     }
