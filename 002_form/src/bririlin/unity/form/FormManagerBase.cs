@@ -222,10 +222,21 @@ namespace bririlin.unity.form {
 
 		/// <summary>
 		/// Makes the form the only one: every form on the stack is finished and the new form is
-		/// initialised. With async, Init runs on a worker thread and the loading screen is drawn
+		/// initialised (a form already under others resumes instead). With async, Init runs on a worker thread and the loading screen is drawn
 		/// until it ends; updates wait for it.
 		/// </summary>
 		public bool ChangeCurrentForm(FormBase form, bool async) {
+			// A form that is already on the stack under others (the grounds under their menus)
+			// is not started again: the others are finished and it resumes as it was.
+			int index = forms_.IndexOf(form);
+			if (!async && 0 <= index && index < forms_.Count - 1) {
+				for (int i = forms_.Count - 1; i >= 0; i--) {
+					if (forms_[i] != form) {
+						Remove(forms_[i], false);
+					}
+				}
+				return InvokeMethod(form, CallMethodType.Resume, null);
+			}
 			RemoveAllForms();
 			if (!async) {
 				return Push(form);

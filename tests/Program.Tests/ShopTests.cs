@@ -1,0 +1,83 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The grounds' build list, run from the start: a building bought from the menu's build list
+    /// and placed on the grounds with keys.
+    /// </summary>
+    [Collection("engine")]
+    public class ShopTests : IDisposable
+    {
+        const float Dt = 1f / 30f;
+
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>From the start to the grounds of a new team in their main state (as
+        /// GroundsTests.NewGame).</summary>
+        static GameRun NewGame()
+        {
+            GameRun game = TitleTests.LoggedIn();
+            form.FormManager fm = form.FormManager.GetInstance();
+            Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
+            game.Run("key Return", "frames 2",
+                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+                "type Rennteam", "frames 2", "key Return", "frames 2",
+                "key UpArrow", "frames 2", "key Return");
+            Wait(() => fm.GetTopForm() is form.GameForm, 20000);
+            Wait(() => ((form.GameForm)fm.GetTopForm()).state_ == form.GameForm.STATE_MAIN, 5000);
+            return game;
+        }
+
+        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
+        /// ended.</summary>
+        static void Wait(Func<bool> done, int ms)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
+            {
+                Engine.Step(Dt);
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.False(Application.quitRequested);
+            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
+        }
+
+        /// <summary>On the grounds, the menu key opens the menu; Build (its first entry) opens the
+        /// build list, whose first entry is the shed (chips.txt, build cost 1000, built at once);
+        /// deciding it puts the grounds in build mode. The cursor is moved down onto the free lot
+        /// above the factory and the build decided: the money drops by the cost and the shed
+        /// stands on the map.</summary>
+        [Fact]
+        public void A_building_bought_from_the_build_list_is_placed_on_the_grounds()
+        {
+            using (GameRun game = NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                form.GameForm grounds = apdat.frmGame_;
+                data.ChipModel shed = apdat.chipModels_[4];
+                long money = apdat.save_.lngs[0];
+
+                game.Run("key M", "frames 10", "key Return", "frames 10", "key Return", "frames 10");
+                Assert.Equal(form.GameForm.STATE_BUILD, grounds.state_);
+                for (int i = 0; i < 40; i++)
+                {
+                    game.Run("key DownArrow", "frames 1");
+                }
+                game.Run("key Return", "frames 10");
+
+                Assert.Equal(money - shed.buildCost_, apdat.save_.lngs[0]);
+                Assert.Single(apdat.mapFactory_.modelBuildings_[shed.id_]);
+                Assert.False(Application.quitRequested);
+            }
+        }
+    }
+}
