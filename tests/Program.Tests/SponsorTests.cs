@@ -74,9 +74,10 @@ namespace Program.Tests
                 data.SponsorData sponsor = apdat.sponsorData_[0];
                 Assert.Equal(data.SponsorData.STATE_FINDED, sponsor.state_);
 
-                // The menu's Build: the build list, the board (chips.txt 221) first; select: the
-                // grounds in build mode; the cursor down onto the lot, select: built.
-                game.Run("key M", "frames 3", "key Return", "frames 5", "key Return", "frames 5");
+                // The menu's Build: the build list, the board (chips.txt 221) on its second row
+                // (the shed, then removal, on the first); select: the grounds in build mode; the
+                // cursor down onto the lot, select: built.
+                game.Run("key M", "frames 3", "key Return", "frames 5", "key DownArrow", "frames 3", "key Return", "frames 5");
                 Assert.Equal(6, grounds.state_);
                 Func<bool> buildable = () =>
                 {
