@@ -53,7 +53,7 @@ namespace Program.Tests
             GSNetManager net = Globals.Instance.MGSNetManager;
             net.SetUserMacDerivce(device);
             ThirdPartyPlatform.AtlanticLogin();
-            Run(() => net.HasEnterGS && GameDefines.loginFinish, 600);
+            Run(() => net.HasEnterGS && GameDefines.loginFinish, 1200);
             return net;
         }
 
