@@ -321,15 +321,15 @@ namespace UnityEngine
 
     /// <summary>The device plug-in bridge. Off a device there is no Java side: calls do nothing
     /// and answer empty values (an empty string or array, else the type's default), but for the
-    /// text input panel (InputPanel) and the screen's size and scale (DeviceScreen).</summary>
+    /// text input panel (InputPanel), the screen's size and scale (DeviceScreen) and the clock (DeviceClock).</summary>
     public partial class AndroidJavaObject : IDisposable
     {
         public string className { get; }
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) => Empty<T>();
-        public void CallStatic(string methodName, params object[] args) { InputPanel.Call(methodName); }
-        public T CallStatic<T>(string methodName, params object[] args) => InputPanel.Answers(methodName) ? (T)InputPanel.Answer(methodName) : DeviceScreen.Answers(methodName) ? (T)DeviceScreen.Answer(methodName, args) : Empty<T>();
+        public void CallStatic(string methodName, params object[] args) { InputPanel.Call(methodName); DeviceClock.Call(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) => InputPanel.Answers(methodName) ? (T)InputPanel.Answer(methodName) : DeviceScreen.Answers(methodName) ? (T)DeviceScreen.Answer(methodName, args) : DeviceClock.Answers(methodName) ? (T)DeviceClock.Answer() : Empty<T>();
         public T Get<T>(string fieldName) => Empty<T>();
         public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) => Empty<T>();
