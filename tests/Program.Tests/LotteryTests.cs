@@ -1,0 +1,89 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The shop's items and the lotteries, run from the start: a new team's grounds, then the
+    /// lottery drawn the way the player does it.
+    /// </summary>
+    [Collection("engine")]
+    public class LotteryTests : IDisposable
+    {
+        const float Dt = 1f / 30f;
+
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>From the start to the grounds of a new team in their main state (as
+        /// GroundsTests.NewGame).</summary>
+        static GameRun NewGame()
+        {
+            GameRun game = TitleTests.LoggedIn();
+            form.FormManager fm = form.FormManager.GetInstance();
+            game.Run("key Return", "frames 2",
+                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+                "type Rennteam", "frames 2", "key Return", "frames 2",
+                "key UpArrow", "frames 2", "key Return");
+            Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == form.GameForm.STATE_MAIN, 25000);
+            return game;
+        }
+
+        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
+        /// ended.</summary>
+        static void Wait(Func<bool> done, int ms)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
+            {
+                Engine.Step(Dt);
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.False(Application.quitRequested);
+            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
+        }
+
+        /// <summary>Taps the middle of the touch area that the screen drew last under id and
+        /// value, then runs frames.</summary>
+        static void Tap(GameRun game, int id, int value, int frames = 3)
+        {
+            surface.GameView view = surface.SurfaceManager.view_;
+            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
+            Assert.True(c != null, "no touch " + id + "/" + value + " on " + form.FormManager.GetInstance().GetTopForm());
+            float scale = view.GetScaleRatio() / 100;
+            int x = (int)(view.GetX() + (c.x + c.width / 2) * scale);
+            int y = (int)(view.GetY() + (c.y + c.height / 2) * scale);
+            game.Run("tap " + x + " " + y, "frames " + frames);
+        }
+
+        /// <summary>A new team's grounds: once the welcome (event 100) has run, the event after it
+        /// opens the lottery (flag 1024); the menu key opens the grounds' menu with the shop panel,
+        /// its lottery entry opens the lottery, which fades in (15 frames) to its choice of lots.</summary>
+        [Fact]
+        public void The_lottery_opens_from_the_grounds_shop_panel_once_the_game_opens_it()
+        {
+            using (GameRun game = NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                form.FormManager fm = form.FormManager.GetInstance();
+                Wait(() => apdat.Check(main.AppData.FLAG_LOTTEY), 10000);
+                // The new team holds the lottery ticket of the normal lot (items.txt's first stock).
+                Assert.Equal(1, apdat.lotData_[0].GetFreeTicketsNum());
+
+                game.Run("key M", "frames 10");
+                Assert.True(apdat.frmGame_.shopPanel_.IsOpen());
+                Tap(game, 35, (int)global::game.ui.ShopPanel.Menu.Lottery, 5);
+                form.SubForm lottery = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_LOTTERY, lottery.type_);
+                Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_SELECT_CATEGORY, 3000);
+                Assert.Same(lottery, fm.GetTopForm());
+            }
+        }
+    }
+}
