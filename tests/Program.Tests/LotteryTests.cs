@@ -23,7 +23,7 @@ namespace Program.Tests
 
         /// <summary>From the start to the grounds of a new team in their main state (as
         /// GroundsTests.NewGame).</summary>
-        static GameRun NewGame()
+        internal static GameRun NewGame()
         {
             GameRun game = TitleTests.LoggedIn();
             form.FormManager fm = form.FormManager.GetInstance();
@@ -37,7 +37,7 @@ namespace Program.Tests
 
         /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
         /// ended.</summary>
-        static void Wait(Func<bool> done, int ms)
+        internal static void Wait(Func<bool> done, int ms)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
@@ -49,13 +49,13 @@ namespace Program.Tests
             Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
 
-        /// <summary>Taps the middle of the touch area that the screen drew last under id and
-        /// value, then runs frames.</summary>
-        static void Tap(GameRun game, int id, int value, int frames = 3)
+        /// <summary>Runs frames (at most three seconds) until the screen draws the touch area id/value,
+        /// taps its middle, then runs frames.</summary>
+        internal static void Tap(GameRun game, int id, int value, int frames = 3)
         {
             surface.GameView view = surface.SurfaceManager.view_;
+            Wait(() => view.GetComponent(id, value) != null, 3000);
             bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
-            Assert.True(c != null, "no touch " + id + "/" + value + " on " + form.FormManager.GetInstance().GetTopForm());
             float scale = view.GetScaleRatio() / 100;
             int x = (int)(view.GetX() + (c.x + c.width / 2) * scale);
             int y = (int)(view.GetY() + (c.y + c.height / 2) * scale);
@@ -73,8 +73,8 @@ namespace Program.Tests
                 main.AppData apdat = main.AppData.GetInstance();
                 form.FormManager fm = form.FormManager.GetInstance();
                 Wait(() => apdat.Check(main.AppData.FLAG_LOTTEY), 10000);
-                // The new team holds the lottery ticket of the normal lot (items.txt's first stock).
-                Assert.Equal(1, apdat.lotData_[0].GetFreeTicketsNum());
+                // The new team holds the item lot's ticket (items.txt's first stock).
+                Assert.Equal(1, apdat.lotData_[2].GetFreeTicketsNum());
 
                 game.Run("key M", "frames 10");
                 Assert.True(apdat.frmGame_.shopPanel_.IsOpen());
@@ -83,6 +83,40 @@ namespace Program.Tests
                 Assert.Equal(form.SubForm.TYPE_LOTTERY, lottery.type_);
                 Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_SELECT_CATEGORY, 3000);
                 Assert.Same(lottery, fm.GetTopForm());
+            }
+        }
+    }
+
+    /// <summary>
+    /// The team's belongings (the store), in a process of their own: a second new game in one
+    /// process does not reach the grounds.
+    /// </summary>
+    [Collection("engine")]
+    public class BelongingsTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The grounds' menu (menu key): its first tab opens the belongings (the store),
+        /// which list what the team holds and stay open.</summary>
+        [Fact]
+        public void The_belongings_open_from_the_grounds_menu()
+        {
+            using (GameRun game = LotteryTests.NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                game.Run("key M", "frames 10");
+                LotteryTests.Tap(game, 47, 0, 10);
+                form.SubForm store = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_STORE, store.type_);
+                game.Run("frames 30");
+                Assert.False(Application.quitRequested);
+                Assert.Same(store, fm.GetTopForm());
             }
         }
     }
