@@ -57,8 +57,8 @@ namespace Program.Tests
             Wait(() => view.GetComponent(id, value) != null, 3000);
             bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
             float scale = view.GetScaleRatio() / 100;
-            int x = (int)(view.GetX() + (c.x + c.width / 2) * scale);
-            int y = (int)(view.GetY() + (c.y + c.height / 2) * scale);
+            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
+            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
             game.Run("tap " + x + " " + y, "frames " + frames);
         }
 
