@@ -58,31 +58,63 @@ namespace Program.Tests
             bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
             float scale = view.GetScaleRatio() / 100;
             int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
-            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
+            // A finger's touch is moved down by the status bar (when the screen is not full) and by
+            // the view's touch offset; the tap makes up for both.
+            bririlin.unity.ui.Canvas canvas = bririlin.unity.ui.Canvas.GetInstance();
+            int bar = !canvas.IsFullscreen() && canvas.GetStatusBarPosition() == 0 ? (int)(25 * bririlin.unity.ui.DisplayMetrics.Density) : 0;
+            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale) - view.GetTouchOffset() - bar;
             game.Run("tap " + x + " " + y, "frames " + frames);
         }
 
         /// <summary>A new team's grounds: once the welcome (event 100) has run, the event after it
-        /// opens the lottery (flag 1024); the menu key opens the grounds' menu with the shop panel,
-        /// its lottery entry opens the lottery, which fades in (15 frames) to its choice of lots.</summary>
+        /// opens the lottery (flag 1024). The menu key opens the grounds' menu with the shop panel;
+        /// its lottery entry opens the lottery; the item lot's signboard, then its lot; the ropes
+        /// come (mode 4) and select cuts them: the team's ticket pays for the draw (no medals taken)
+        /// and the prize is kept. Drawn again with no ticket and no medals, the lot is refused.</summary>
         [Fact]
-        public void The_lottery_opens_from_the_grounds_shop_panel_once_the_game_opens_it()
+        public void A_lottery_drawn_from_the_grounds_shop_panel_takes_the_ticket_and_keeps_the_prize()
         {
             using (GameRun game = NewGame())
             {
                 main.AppData apdat = main.AppData.GetInstance();
                 form.FormManager fm = form.FormManager.GetInstance();
                 Wait(() => apdat.Check(main.AppData.FLAG_LOTTEY), 10000);
-                // The new team holds the item lot's ticket (items.txt's first stock).
-                Assert.Equal(1, apdat.lotData_[2].GetFreeTicketsNum());
+                data.LotData lot = apdat.lotData_[2];
+                data.ItemData ticket = lot.GetFreeTicket();
+                Func<int> prizes = () => apdat.itemData_[160].GetStock() + apdat.itemData_[161].GetStock();
+                // The new team holds the item lot's ticket (items.txt's first stock), no medals.
+                Assert.Equal(1, ticket.GetStock());
+                Assert.Equal(0, apdat.GetMedal());
+                Assert.Equal(0, prizes());
 
                 game.Run("key M", "frames 10");
-                Assert.True(apdat.frmGame_.shopPanel_.IsOpen());
                 Tap(game, 35, (int)global::game.ui.ShopPanel.Menu.Lottery, 5);
                 form.SubForm lottery = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_LOTTERY, lottery.type_);
                 Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_SELECT_CATEGORY, 3000);
-                Assert.Same(lottery, fm.GetTopForm());
+                Tap(game, 49, 0, 5);
+                Assert.Equal(global::game.ui.LotteryManager.MODE_SELECT_COUNT, lottery.mode_);
+                Tap(game, 20160204, 0, 2);
+                Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_RUN, 3000);
+                game.Run("key Return", "frames 2");
+
+                Assert.Equal(global::game.ui.LotteryManager.MODE_DECIDE, lottery.mode_);
+                Assert.Equal(0, ticket.GetStock());
+                Assert.Equal(0, apdat.GetMedal());
+                Assert.Equal(1, prizes());
+
+                // The boxes open; once they are shown, select closes them and the lots come back.
+                Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_FINISH, 10000);
+                game.Run("frames 60", "key Return");
+                Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_SELECT_COUNT, 3000);
+
+                // No ticket left and fewer medals than the lot costs: refused, nothing taken.
+                Tap(game, 20160204, 0, 5);
+                Assert.NotSame(lottery, fm.GetTopForm());
+                Assert.Equal(global::game.ui.LotteryManager.MODE_SELECT_COUNT, lottery.mode_);
+                Assert.Equal(1, prizes());
+                Assert.Equal(0, apdat.GetMedal());
+                Assert.False(Application.quitRequested);
             }
         }
     }
