@@ -67,7 +67,7 @@ namespace Program.Tests
         }
 
         /// <summary>A new team's grounds: once the welcome (event 100) has run, the event after it
-        /// opens the lottery (flag 1024). The menu key opens the grounds' menu with the shop panel;
+        /// opens the lottery (flag 1024) and gives the team a ticket of the item lot. The menu key opens the grounds' menu with the shop panel;
         /// its lottery entry opens the lottery; the item lot's signboard, then its lot; the ropes
         /// come (mode 4) and select cuts them: the team's ticket pays for the draw (no medals taken)
         /// and the prize is kept. Drawn again with no ticket and no medals, the lot is refused.</summary>
@@ -82,7 +82,7 @@ namespace Program.Tests
                 data.LotData lot = apdat.lotData_[2];
                 data.ItemData ticket = lot.GetFreeTicket();
                 Func<int> prizes = () => apdat.itemData_[160].GetStock() + apdat.itemData_[161].GetStock();
-                // The new team holds the item lot's ticket (items.txt's first stock), no medals.
+                // The team holds the item lot's ticket and no medals.
                 Assert.Equal(1, ticket.GetStock());
                 Assert.Equal(0, apdat.GetMedal());
                 Assert.Equal(0, prizes());
@@ -135,20 +135,36 @@ namespace Program.Tests
         }
 
         /// <summary>The grounds' menu (menu key): its first tab opens the belongings (the store),
-        /// which list what the team holds and stay open.</summary>
+        /// where the lottery ticket that the game gave is listed; its use button opens the lottery
+        /// on the ticket's lot, the ropes come and select cuts them: the ticket is taken, the prize
+        /// kept.</summary>
         [Fact]
-        public void The_belongings_open_from_the_grounds_menu()
+        public void A_lottery_ticket_used_from_the_belongings_draws_its_lot()
         {
             using (GameRun game = LotteryTests.NewGame())
             {
+                main.AppData apdat = main.AppData.GetInstance();
                 form.FormManager fm = form.FormManager.GetInstance();
+                LotteryTests.Wait(() => apdat.Check(main.AppData.FLAG_LOTTEY), 10000);
+                data.ItemData ticket = apdat.itemData_[159];
+                Assert.Equal(1, ticket.GetStock());
+
                 game.Run("key M", "frames 10");
                 LotteryTests.Tap(game, 47, 0, 10);
                 form.SubForm store = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_STORE, store.type_);
+                LotteryTests.Tap(game, 3, 0x20000 | 0, 5);
+                form.SubForm lottery = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_LOTTERY, lottery.type_);
+                LotteryTests.Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_RUN, 5000);
+                game.Run("key Return", "frames 2");
+
+                Assert.Equal(global::game.ui.LotteryManager.MODE_DECIDE, lottery.mode_);
+                Assert.Equal(0, ticket.GetStock());
+                Assert.Equal(1, apdat.itemData_[160].GetStock() + apdat.itemData_[161].GetStock());
+                Assert.Equal(0, apdat.GetMedal());
                 game.Run("frames 30");
                 Assert.False(Application.quitRequested);
-                Assert.Same(store, fm.GetTopForm());
             }
         }
     }
