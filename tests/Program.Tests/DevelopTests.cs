@@ -1,0 +1,180 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Developing from the grounds, run from the start: the login through the title, a new team
+    /// made from the title's menu, then the grounds' menus and tabs as the player opens them.
+    /// </summary>
+    [Collection("engine")]
+    public class DevelopTests : IDisposable
+    {
+        const float Dt = 1f / 30f;
+
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>From the start to the grounds of a new team in their main state (as
+        /// GroundsTests.NewGame).</summary>
+        internal static GameRun NewGame()
+        {
+            GameRun game = TitleTests.LoggedIn();
+            form.FormManager fm = form.FormManager.GetInstance();
+            game.Run("key Return", "frames 2",
+                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+                "type Rennteam", "frames 2", "key Return", "frames 2",
+                "key UpArrow", "frames 2", "key Return");
+            Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == form.GameForm.STATE_MAIN, 25000);
+            return game;
+        }
+
+        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
+        /// ended.</summary>
+        internal static void Wait(Func<bool> done, int ms)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
+            {
+                Engine.Step(Dt);
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.False(Application.quitRequested);
+            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
+        }
+
+        /// <summary>A tap on the middle of the touch area (id, value) drawn in the last frame.</summary>
+        internal static void Tap(GameRun game, int id, int value)
+        {
+            surface.GameView view = surface.SurfaceManager.view_;
+            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
+            Assert.NotNull(c);
+            float scale = view.GetScaleRatio() / 100;
+            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
+            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
+            game.Run("tap " + x + " " + y, "frames 3");
+        }
+
+        internal static form.SubForm TopSub()
+        {
+            return form.FormManager.GetInstance().GetTopForm() as form.SubForm;
+        }
+
+        /// <summary>Hires the driver the grounds found into the first group's empty driver row,
+        /// from the team tab over the menu (as StaffTests), and goes back to the grounds.</summary>
+        internal static data.Character HireDriver(GameRun game)
+        {
+            data.Character ken = main.AppData.GetInstance().characters_[0];
+            Wait(() => ken.isOffer_, 5000);
+            game.Run("key M", "frames 3");
+            Tap(game, 47, 2);
+            game.Run("key DownArrow", "frames 2", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3");
+            Wait(() => ken.team_ != null && TopSub() != null && TopSub().type_ == form.SubForm.TYPE_GROUPINFO, 3000);
+            return ken;
+        }
+
+        [Fact]
+        public void New_car_developed_from_the_garage_tab_is_paid_built_in_time_and_kept_in_the_garage()
+        {
+            using (GameRun game = NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                form.FormManager fm = form.FormManager.GetInstance();
+                HireDriver(game);
+                game.Run("key Backspace", "frames 3");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+                long money = apdat.save_.lngs[0];
+                int week = apdat.save_.ints[2];
+
+                // The menu key, then the garage tab over it: its one row is "a new car"; the
+                // starting garage has room, so the body choice opens.
+                game.Run("key M", "frames 5");
+                Tap(game, 47, 1);
+                Assert.Equal(form.SubForm.TYPE_GARAGE_LIST, TopSub().type_);
+                Assert.True(apdat.GetCarMax() > apdat.GetCarTotal());
+                game.Run("key Return", "frames 10");
+                Assert.Equal(form.SubForm.TYPE_CREATE_CAR, TopSub().type_);
+                Assert.Contains("Runabout", game.Screen);
+
+                // A tap on the marked body (its picture stands at the top of the list's touch
+                // area) decides it; then the group, and the driver to design it: paid, the car
+                // in the garage under development, the group at work.
+                surface.GameView view = surface.SurfaceManager.view_;
+                bririlin.unity.surface.TouchComponent list = view.GetComponentId(20160204);
+                float scale = view.GetScaleRatio() / 100;
+                game.Run("tap " + (int)(view.GetX() + (list.x + list.width / 2f) * scale) + " " + (int)(view.GetY() + (list.y + 1) * scale), "frames 10");
+                Assert.Equal(form.SubForm.TYPE_DEVCAR_GROUP, TopSub().type_);
+                game.Run("key Return", "frames 10");
+                Assert.Equal(form.SubForm.TYPE_DESIGNER_SELECT, TopSub().type_);
+                game.Run("key Return", "frames 10");
+                Assert.Equal(form.SubForm.TYPE_DESIGN, TopSub().type_);
+                Assert.True(apdat.save_.lngs[0] < money);
+                Assert.Single(apdat.garage_);
+                global::game.Car car = apdat.garage_[0];
+                Assert.Equal(1, car.state_);
+                Assert.Equal(global::game.Group.MECWORK_DEVCAR, apdat.groups_[0].mecWork_);
+
+                // The design's talk read on; then the grounds' clock runs until the result.
+                for (int i = 0; i < 30 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Return", "frames 10");
+                Wait(() => TopSub()?.type_ == form.SubForm.TYPE_DEVELOPED_MACHINE, 30000);
+                Assert.True(apdat.save_.ints[2] > week);
+                Assert.Same(car, apdat.garage_[0]);
+                Assert.Equal(0, car.state_);
+                Assert.Equal(global::game.Group.MECWORK_NOTHING, apdat.groups_[0].mecWork_);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Training from the grounds, from the start (a class of its own: one start of the game a
+    /// process, as the other classes that start it).
+    /// </summary>
+    [Collection("engine")]
+    public class DevelopTrainingTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        static form.SubForm TopSub() => DevelopTests.TopSub();
+
+        [Fact]
+        public void Training_from_the_team_tab_takes_its_cost_and_raises_the_driver()
+        {
+            using (GameRun game = DevelopTests.NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+
+                // The team tab's page, a driver hired there; up to the page's commands: training.
+                data.Character ken = DevelopTests.HireDriver(game);
+                game.Run("key UpArrow", "frames 2", "key Return", "frames 3");
+                Assert.True(TopSub()?.type_ == form.SubForm.TYPE_TRAINING, form.FormManager.GetInstance().GetTopForm() + " quit " + Application.quitRequested + "\n" + game.Screen);
+
+                // The first training chosen: its cost paid, the driver's status raised once it
+                // is shown and closed.
+                data.TrainingData training = apdat.trainingData_[TopSub().list1_[0]];
+                long money = apdat.save_.lngs[0];
+                int cost = training.GetCost(ken);
+                int[] status = (int[])ken.status_.Clone();
+                game.Run("key Return", "frames 3");
+                Assert.Equal(money - cost, apdat.save_.lngs[0]);
+                DevelopTests.Wait(() => TopSub().mode_ == 2, 5000);
+                game.Run("frames 80", "key Return", "frames 3");
+                Assert.Equal(0, TopSub().mode_);
+                int raised = 0;
+                for (int i = 0; i < status.Length; i++) raised += ken.status_[i] - status[i];
+                Assert.True(raised > 0);
+            }
+        }
+    }
+}

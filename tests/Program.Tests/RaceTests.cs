@@ -1,0 +1,151 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Entering a race from the grounds (GameForm), run from the start: the login through the
+    /// title, a new team made from the title's menu, then the grounds' menu.
+    /// </summary>
+    [Collection("engine")]
+    public class RaceTests : IDisposable
+    {
+        const float Dt = 1f / 30f;
+
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>From the start to the grounds of a new team in their main state (as
+        /// GroundsTests.NewGame).</summary>
+        static GameRun NewGame()
+        {
+            GameRun game = TitleTests.LoggedIn();
+            form.FormManager fm = form.FormManager.GetInstance();
+            Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
+            // Start waits for the title's background load, then opens the team's registration.
+            game.Run("key Return", "frames 2");
+            Wait(() => fm.GetTopForm() is form.SubForm make && make.type_ == form.SubForm.TYPE_MAKE_TEAM, 10000);
+            game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+                "type Rennteam", "frames 2", "key Return", "frames 2",
+                "key UpArrow", "frames 2", "key Return");
+            Wait(() => fm.GetTopForm() is form.GameForm, 20000);
+            Wait(() => ((form.GameForm)fm.GetTopForm()).state_ == form.GameForm.STATE_MAIN, 10000);
+            return game;
+        }
+
+        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
+        /// ended.</summary>
+        static void Wait(Func<bool> done, int ms)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
+            {
+                Engine.Step(Dt);
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.False(Application.quitRequested);
+            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
+        }
+
+        /// <summary>Taps the middle of the touch area id/value drawn in the last frame.</summary>
+        static void Tap(GameRun game, int id, int value)
+        {
+            surface.GameView view = surface.SurfaceManager.view_;
+            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
+            Assert.NotNull(c);
+            float scale = view.GetScaleRatio() / 100;
+            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
+            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
+            game.Run("tap " + x + " " + y, "frames 3");
+        }
+
+        [Fact]
+        public void Race_menu_runs_the_no_car_event_and_with_a_car_and_a_driver_enters_a_race_that_the_race_form_takes_over()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                main.AppData apdat = main.AppData.GetInstance();
+                game.Run("frames 60");
+                Assert.Empty(apdat.garage_);
+                Assert.False(apdat.CheckAlreadyEvent(221));
+
+                // The menu key opens the grounds' menu (Build, Race, Team, System); down to Race,
+                // select: no race is entered (slot 22 -1) and the garage holds no car, so the
+                // no-car event runs and every menu closes instead of the entry list opening.
+                game.Run("key M", "frames 3");
+                var menu = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_MAIN_MENU, menu.type_);
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 3");
+                Assert.True(apdat.CheckAlreadyEvent(221));
+                Assert.IsType<form.GameForm>(fm.GetTopForm());
+                Assert.Equal(-1, apdat.save_.ints[22]);
+
+                // The found driver hired as the team's screens do (StaffTests): menu, team tab,
+                // the group's empty driver row, the offer, hired.
+                data.Character ken = apdat.characters_[0];
+                Wait(() => ken.isOffer_, 5000);
+                game.Run("key M", "frames 3");
+                Tap(game, 47, 2);
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3");
+                Wait(() => ken.team_ != null, 3000);
+                game.Run("key Backspace", "frames 3");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+
+                // A car as the design page starts it (StartDevelopCar), its work done: in the
+                // garage, ready. Race again (the menu keeps its choice): the list of the races
+                // found at the start.
+                game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
+                apdat.groups_[0].ResetWork();
+                car.ChangeState(0);
+                game.Run("frames 3", "key M", "frames 3", "key Return", "frames 5");
+                var list = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_ENTRY_LIST, list.type_);
+                Assert.Contains("Beginner Cup", game.Screen);
+                Assert.Contains("Winter Cup", game.Screen);
+
+                // The second race's entry page, then its line-up page, down to the machine: the
+                // garage's cars to pick from, with their specks (the fans' bonuses counted); back.
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_ENTRY_RACE, ((form.SubForm)fm.GetTopForm()).type_);
+                Assert.Contains("Beginner Cup", game.Screen);
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_ENTRY_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
+                game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_RACE_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
+                Assert.Contains(car.name_, game.Screen);
+                Assert.Contains("耐久10/10", game.Screen);
+                game.Run("key Backspace", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_ENTRY_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
+
+                // Down to Depart: the driver and the car are set; the first time, the notice of
+                // the car's grip on the course's road (event 444) comes first. Depart again: the
+                // opening's fuel covers the race's, so the entry is made (slots 22 and 24 name it)
+                // and the trip to the circuit starts on the grounds' chart (GameForm state 3).
+                Assert.Contains("Ken Aoyama", game.Screen);
+                Assert.Contains("出発する", game.Screen);
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.True(apdat.CheckAlreadyEvent(444));
+                game.Run("key Return", "frames 5");
+                data.EntryData cup = apdat.entryData_[0];
+                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
+                Assert.Equal(1, cup.entryCount_);
+                Assert.Equal(cup.id_, apdat.save_.ints[22]);
+                Assert.Equal(cup.id_, apdat.save_.ints[24]);
+
+                // The trip ends after 150 frames (or a key): the chart is put away and the race
+                // form takes over the screen. (It then loads the circuit's map, course00_0.mab,
+                // which the map pack does not hold yet.)
+                game.Run("key Return");
+                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
+                Assert.False(Application.quitRequested);
+            }
+        }
+    }
+}
