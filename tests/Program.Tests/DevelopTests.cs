@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.GroundsTests;
 
 namespace Program.Tests
 {
@@ -11,54 +12,12 @@ namespace Program.Tests
     [Collection("engine")]
     public class DevelopTests : IDisposable
     {
-        const float Dt = 1f / 30f;
-
         readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
 
         /// <summary>The next test has the setting's web address again.</summary>
         public void Dispose()
         {
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
-        }
-
-        /// <summary>From the start to the grounds of a new team in their main state (as
-        /// GroundsTests.NewGame).</summary>
-        internal static GameRun NewGame()
-        {
-            GameRun game = TitleTests.LoggedIn();
-            form.FormManager fm = form.FormManager.GetInstance();
-            game.Run("key Return", "frames 2",
-                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
-                "type Rennteam", "frames 2", "key Return", "frames 2",
-                "key UpArrow", "frames 2", "key Return");
-            Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == form.GameForm.STATE_MAIN, 25000);
-            return game;
-        }
-
-        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
-        /// ended.</summary>
-        internal static void Wait(Func<bool> done, int ms)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
-            {
-                Engine.Step(Dt);
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.False(Application.quitRequested);
-            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
-        }
-
-        /// <summary>A tap on the middle of the touch area (id, value) drawn in the last frame.</summary>
-        internal static void Tap(GameRun game, int id, int value)
-        {
-            surface.GameView view = surface.SurfaceManager.view_;
-            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
-            Assert.NotNull(c);
-            float scale = view.GetScaleRatio() / 100;
-            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
-            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
-            game.Run("tap " + x + " " + y, "frames 3");
         }
 
         internal static form.SubForm TopSub()
@@ -151,7 +110,7 @@ namespace Program.Tests
         [Fact]
         public void Training_from_the_team_tab_takes_its_cost_and_raises_the_driver()
         {
-            using (GameRun game = DevelopTests.NewGame())
+            using (GameRun game = NewGame())
             {
                 main.AppData apdat = main.AppData.GetInstance();
 
@@ -168,7 +127,7 @@ namespace Program.Tests
                 int[] status = (int[])ken.status_.Clone();
                 game.Run("key Return", "frames 3");
                 Assert.Equal(money - cost, apdat.save_.lngs[0]);
-                DevelopTests.Wait(() => TopSub().mode_ == 2, 5000);
+                Wait(() => TopSub().mode_ == 2, 5000);
                 game.Run("frames 80", "key Return", "frames 3");
                 Assert.Equal(0, TopSub().mode_);
                 int raised = 0;

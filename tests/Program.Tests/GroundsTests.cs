@@ -22,25 +22,28 @@ namespace Program.Tests
         }
 
         /// <summary>From the start to the grounds of a new team: the login and the title's menu
-        /// (TitleTests.LoggedIn, the web calls on the run's server too), Start, the team's name
-        /// typed and decided, the owner's page decided; frames (at most twenty seconds, the new
-        /// game is made on a worker thread) until GameForm is on top and in its main state.</summary>
-        static GameRun NewGame()
+        /// (TitleTests.LoggedIn, the web calls on the run's server too), Start (it waits for the
+        /// title's background load, then opens the team's registration), the team's name typed
+        /// and decided, the owner's page decided; frames (the new game is made on a worker
+        /// thread) until GameForm is on top and in its main state.</summary>
+        internal static GameRun NewGame()
         {
             GameRun game = TitleTests.LoggedIn();
             form.FormManager fm = form.FormManager.GetInstance();
             Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
-            game.Run("key Return", "frames 2",
-                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+            game.Run("key Return", "frames 2");
+            Wait(() => fm.GetTopForm() is form.SubForm make && make.type_ == form.SubForm.TYPE_MAKE_TEAM, 10000);
+            game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
                 "type Rennteam", "frames 2", "key Return", "frames 2",
                 "key UpArrow", "frames 2", "key Return");
             Wait(() => fm.GetTopForm() is form.GameForm, 20000);
+            Wait(() => ((form.GameForm)fm.GetTopForm()).state_ == form.GameForm.STATE_MAIN, 10000);
             return game;
         }
 
         /// <summary>Runs frames until done holds, for at most ms of real time (the game's worker
         /// threads run beside the frames); fails if the app ended.</summary>
-        static void Wait(Func<bool> done, int ms)
+        internal static void Wait(Func<bool> done, int ms)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
@@ -52,12 +55,23 @@ namespace Program.Tests
             Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
 
+        /// <summary>Taps the middle of the touch area id/value drawn in the last frame.</summary>
+        internal static void Tap(GameRun game, int id, int value)
+        {
+            surface.GameView view = surface.SurfaceManager.view_;
+            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
+            Assert.NotNull(c);
+            float scale = view.GetScaleRatio() / 100;
+            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
+            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
+            game.Run("tap " + x + " " + y, "frames 3");
+        }
+
         [Fact]
         public void New_team_from_the_title_menu_opens_its_grounds_where_time_passes()
         {
             using (GameRun game = NewGame())
             {
-                Wait(() => ((form.GameForm)form.FormManager.GetInstance().GetTopForm()).state_ == form.GameForm.STATE_MAIN, 5000);
                 main.AppData apdat = main.AppData.GetInstance();
                 Assert.StartsWith("Rennteam", apdat.save_.strs[0]);
                 int[] ints = apdat.save_.ints;

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.GroundsTests;
 
 namespace Program.Tests
 {
@@ -11,42 +12,12 @@ namespace Program.Tests
     [Collection("engine")]
     public class LotteryTests : IDisposable
     {
-        const float Dt = 1f / 30f;
-
         readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
 
         /// <summary>The next test has the setting's web address again.</summary>
         public void Dispose()
         {
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
-        }
-
-        /// <summary>From the start to the grounds of a new team in their main state (as
-        /// GroundsTests.NewGame).</summary>
-        internal static GameRun NewGame()
-        {
-            GameRun game = TitleTests.LoggedIn();
-            form.FormManager fm = form.FormManager.GetInstance();
-            game.Run("key Return", "frames 2",
-                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
-                "type Rennteam", "frames 2", "key Return", "frames 2",
-                "key UpArrow", "frames 2", "key Return");
-            Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == form.GameForm.STATE_MAIN, 25000);
-            return game;
-        }
-
-        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
-        /// ended.</summary>
-        internal static void Wait(Func<bool> done, int ms)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
-            {
-                Engine.Step(Dt);
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.False(Application.quitRequested);
-            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
 
         /// <summary>Runs frames (at most three seconds) until the screen draws the touch area id/value,
@@ -141,11 +112,11 @@ namespace Program.Tests
         [Fact]
         public void A_lottery_ticket_used_from_the_belongings_draws_its_lot()
         {
-            using (GameRun game = LotteryTests.NewGame())
+            using (GameRun game = NewGame())
             {
                 main.AppData apdat = main.AppData.GetInstance();
                 form.FormManager fm = form.FormManager.GetInstance();
-                LotteryTests.Wait(() => apdat.Check(main.AppData.FLAG_LOTTEY), 10000);
+                Wait(() => apdat.Check(main.AppData.FLAG_LOTTEY), 10000);
                 data.ItemData ticket = apdat.itemData_[159];
                 Assert.Equal(1, ticket.GetStock());
 
@@ -156,7 +127,7 @@ namespace Program.Tests
                 LotteryTests.Tap(game, 3, 0x20000 | 0, 5);
                 form.SubForm lottery = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_LOTTERY, lottery.type_);
-                LotteryTests.Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_RUN, 5000);
+                Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_RUN, 5000);
                 game.Run("key Return", "frames 2");
 
                 Assert.Equal(global::game.ui.LotteryManager.MODE_DECIDE, lottery.mode_);

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.GroundsTests;
 
 namespace Program.Tests
 {
@@ -11,58 +12,12 @@ namespace Program.Tests
     [Collection("engine")]
     public class RaceTests : IDisposable
     {
-        const float Dt = 1f / 30f;
-
         readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
 
         /// <summary>The next test has the setting's web address again.</summary>
         public void Dispose()
         {
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
-        }
-
-        /// <summary>From the start to the grounds of a new team in their main state (as
-        /// GroundsTests.NewGame).</summary>
-        static GameRun NewGame()
-        {
-            GameRun game = TitleTests.LoggedIn();
-            form.FormManager fm = form.FormManager.GetInstance();
-            Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
-            // Start waits for the title's background load, then opens the team's registration.
-            game.Run("key Return", "frames 2");
-            Wait(() => fm.GetTopForm() is form.SubForm make && make.type_ == form.SubForm.TYPE_MAKE_TEAM, 10000);
-            game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
-                "type Rennteam", "frames 2", "key Return", "frames 2",
-                "key UpArrow", "frames 2", "key Return");
-            Wait(() => fm.GetTopForm() is form.GameForm, 20000);
-            Wait(() => ((form.GameForm)fm.GetTopForm()).state_ == form.GameForm.STATE_MAIN, 10000);
-            return game;
-        }
-
-        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
-        /// ended.</summary>
-        static void Wait(Func<bool> done, int ms)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
-            {
-                Engine.Step(Dt);
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.False(Application.quitRequested);
-            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
-        }
-
-        /// <summary>Taps the middle of the touch area id/value drawn in the last frame.</summary>
-        static void Tap(GameRun game, int id, int value)
-        {
-            surface.GameView view = surface.SurfaceManager.view_;
-            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
-            Assert.NotNull(c);
-            float scale = view.GetScaleRatio() / 100;
-            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
-            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
-            game.Run("tap " + x + " " + y, "frames 3");
         }
 
         [Fact]

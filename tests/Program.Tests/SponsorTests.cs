@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.GroundsTests;
 
 namespace Program.Tests
 {
@@ -11,44 +12,12 @@ namespace Program.Tests
     [Collection("engine")]
     public class SponsorTests : IDisposable
     {
-        const float Dt = 1f / 30f;
-
         readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
 
         /// <summary>The next test has the setting's web address again.</summary>
         public void Dispose()
         {
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
-        }
-
-        /// <summary>From the start to the grounds of a new team in their main state (as
-        /// GroundsTests.NewGame).</summary>
-        internal static GameRun NewGame()
-        {
-            GameRun game = TitleTests.LoggedIn();
-            form.FormManager fm = form.FormManager.GetInstance();
-            Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
-            game.Run("key Return", "frames 2",
-                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
-                "type Rennteam", "frames 2", "key Return", "frames 2",
-                "key UpArrow", "frames 2", "key Return");
-            Wait(() => fm.GetTopForm() is form.GameForm, 20000);
-            Wait(() => ((form.GameForm)fm.GetTopForm()).state_ == form.GameForm.STATE_MAIN, 5000);
-            return game;
-        }
-
-        /// <summary>Runs frames until done holds, for at most ms of real time; fails if the app
-        /// ended.</summary>
-        static void Wait(Func<bool> done, int ms)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms)
-            {
-                Engine.Step(Dt);
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.False(Application.quitRequested);
-            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
 
         /// <summary>Presses Return after frames while the top form is not the awaited one, at
@@ -139,7 +108,7 @@ namespace Program.Tests
         [Fact]
         public void The_HQ_net_ranking_registers_the_play_points_and_shows_their_rank_from_the_server()
         {
-            using (GameRun game = SponsorTests.NewGame())
+            using (GameRun game = NewGame())
             {
                 form.FormManager fm = form.FormManager.GetInstance();
 
