@@ -57,10 +57,9 @@ namespace Program.Tests
             return Assert.Single(apdat.mapFactory_.modelBuildings_[model]);
         }
 
-        /// <summary>From the start: the driver hired, the laboratory (chips.txt 204) and a data
-        /// pump (205) built, a minute on the game's clock, the pump's research data taken on its
-        /// page (the HQ's facility list); then the menu's research list.</summary>
-        internal static void OpenResearch(GameRun game)
+        /// <summary>From the start: the driver hired; the laboratory (chips.txt 204), whose
+        /// first build turns on the laboratory flag, and a data pump (205) built.</summary>
+        internal static game.map.Building BuildLaboratory(GameRun game)
         {
             main.AppData apdat = main.AppData.GetInstance();
             form.FormManager fm = form.FormManager.GetInstance();
@@ -71,8 +70,16 @@ namespace Program.Tests
             Assert.False(apdat.Check(main.AppData.FLAG_LABORATORY));
             Build(game, main.AppData.CHIP_LABORATORY, "DownArrow", "RightArrow");
             Assert.True(apdat.Check(main.AppData.FLAG_LABORATORY));
-            game.map.Building pump = Build(game, main.AppData.CHIP_DATA_PUMP, "DownArrow", "DownArrow");
+            return Build(game, main.AppData.CHIP_DATA_PUMP, "DownArrow", "DownArrow");
+        }
 
+        /// <summary>A minute on the game's clock fills the pump; its research data taken on its
+        /// page (the menu's team, the HQ's facility list, the pump); then the menu's research
+        /// list.</summary>
+        internal static void OpenResearch(GameRun game, game.map.Building pump)
+        {
+            main.AppData apdat = main.AppData.GetInstance();
+            form.FormManager fm = form.FormManager.GetInstance();
             apdat.save_.lngs[main.AppData.SAVEL_OFFSETTIME] += 61 * 1000L;
             Wait(() => pump.stock_ == pump.GetValue(), 3000);
             Menu(game, 3);
@@ -80,8 +87,9 @@ namespace Program.Tests
                 "key DownArrow", "frames 2", "key Return", "frames 5");
             Assert.Equal(form.SubForm.TYPE_BUILD_INFO, TopSub().type_);
             Assert.Same(pump, TopSub().building_);
+            int points = apdat.GetPoint();
             game.Run("key Return", "frames 5");
-            Assert.Equal(pump.GetValue(), apdat.GetPoint());
+            Assert.Equal(points + pump.GetValue(), apdat.GetPoint());
             game.Run("key Backspace", "frames 5");
             Wait(() => fm.GetTopForm() is form.GameForm, 2000);
 
@@ -96,7 +104,21 @@ namespace Program.Tests
             {
                 main.AppData apdat = main.AppData.GetInstance();
                 form.FormManager fm = form.FormManager.GetInstance();
-                OpenResearch(game);
+                game.map.Building pump = BuildLaboratory(game);
+
+                // The menu's research at once: with no research data the first item is refused
+                // (the shortage's dialog), and no group takes it.
+                Menu(game, 2);
+                Assert.Equal(form.SubForm.TYPE_LABORATORY, TopSub().type_);
+                Assert.Equal(0, apdat.GetPoint());
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_DIALOG, TopSub().type_);
+                game.Run("key Backspace", "frames 5", "key Backspace", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+                Assert.Equal(global::game.Group.MECWORK_NOTHING, apdat.groups_[0].mecWork_);
+                Assert.Equal(data.ItemData.STATE_FINDED, apdat.itemData_[5].state_);
+
+                OpenResearch(game, pump);
 
                 // The list holds the research items found (items.txt 5, the research kit, and 6);
                 // the first, select: the group's choice; select: the first group takes it, its
@@ -151,7 +173,7 @@ namespace Program.Tests
             {
                 main.AppData apdat = main.AppData.GetInstance();
                 global::game.Store store = global::game.Store.GetInstance();
-                LabTests.OpenResearch(game);
+                LabTests.OpenResearch(game, LabTests.BuildLaboratory(game));
 
                 // The second row, the turbo's design (items.txt 6: its script gives parts.txt 2),
                 // select; the first group takes it.
