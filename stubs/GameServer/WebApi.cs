@@ -14,6 +14,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 
 namespace GameServer
 {
@@ -657,26 +658,31 @@ namespace GameServer
 			return v != null && v.StartsWith("n:") && long.TryParse(v.Substring(2), out long n) ? n : 0;
 		}
 
-		// Records (friend id, number) that meet every "column=value" of cond.
+		// Records (friend id, number) that meet every "column=value" of cond; "column!=value",
+		// "column<=value", "column>=value", "column<value" and "column>value" compare numbers
+		// (the match search asks "defensed <= <time>, friendid!=<own id>").
 		static IEnumerable<(string fid, string number, Dictionary<string, string> cols)> Matching(Req r)
 		{
-			List<(string, string)> cond = new List<(string, string)>();
+			List<(string, string, string)> cond = new List<(string, string, string)>();
 			foreach (string part in (r.Q1("cond") ?? string.Empty).Split(','))
 			{
-				int eq = part.IndexOf('=');
-				if (eq > 0) cond.Add((part.Substring(0, eq).Trim(), part.Substring(eq + 1).Trim()));
+				Match m = Regex.Match(part, @"^\s*([^<>!=\s]+)\s*(!=|<=|>=|<|>|=)\s*(.*?)\s*$");
+				if (m.Success) cond.Add((m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value));
 			}
 			foreach (var f in Data().GameData)
 			{
 				foreach (var n in f.Value)
 				{
 					bool ok = true;
-					foreach ((string c, string want) in cond)
+					foreach ((string c, string op, string want) in cond)
 					{
 						string v = Column(f.Key, n.Value, c);
 						string have = v == null ? "0" : v.Substring(2);
 						if (v != null && v.StartsWith("s:")) have = WebUtility.UrlDecode(have);
-						if (have != want) { ok = false; break; }
+						long a = Num("n:" + have), b = Num("n:" + want);
+						bool pass = op == "=" ? have == want : op == "!=" ? have != want
+							: op == "<=" ? a <= b : op == ">=" ? a >= b : op == "<" ? a < b : a > b;
+						if (!pass) { ok = false; break; }
 					}
 					if (ok) yield return (f.Key, n.Key, n.Value);
 				}
