@@ -712,7 +712,7 @@ namespace GameServer
 					if (writes.Count > 0)
 					{
 						// A player creates and writes only its own records; others' take only
-						// "column+n" counts.
+						// "column+n" counts and the time a match challenged them ("defensed").
 						bool own = u != null && u.Fid.ToString() == fid;
 						Dictionary<string, string> cols = Record(fid, number, own);
 						if (cols != null)
@@ -729,7 +729,7 @@ namespace GameServer
 								{
 									u.Ban = Num(w.Value) == 1;
 								}
-								else if (own)
+								else if (own || w.Key == "defensed")
 								{
 									cols[w.Key] = w.Value;
 								}

@@ -45,6 +45,50 @@ namespace Program.Tests
             return main.AppData.GetInstance().garage_[0];
         }
 
+        /// <summary>Another player on the server stand-in, as the client's own calls make one:
+        /// its login, its name registered, its team's record uploaded (the columns and the
+        /// owner, car and driver data a match departure uploads); gives its friend id.</summary>
+        static int Rival(GameRun game, main.AppData apdat, global::game.Car car)
+        {
+            string web = "http://127.0.0.1:" + game.Server.HttpPort;
+            string q = "?uid=rival-team&pid=" + bririlin.common.cfg.Config.PID;
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                string fid = http.GetStringAsync(web + "/android/gm" + bririlin.common.cfg.Config.PID + "/cgi/login.php" + q).Result.Split('\n')[1].Trim();
+                http.GetStringAsync(web + "/friend/regist_friend.php" + q + "&name=Blue%20Comets").Wait();
+                global::game.Owner owner = new global::game.Owner(1, 2, 0);
+                data.Character driver = apdat.characters_[0];
+                var bytes = new java.io.ByteArrayOutputStream();
+                owner.SerializeUpload(bytes);
+                car.SerializeUpload(bytes);
+                driver.SerializeUpload(bytes);
+                string info = global::game.multiplay.BattleLog.MakeInfo(apdat.teamData_[0], 0, owner, car, driver, apdat.GetSimulatorPowers());
+                string body = "s_info\ts:" + Uri.EscapeDataString(info) + "\nd0\tb:" + Convert.ToBase64String(bytes.ToByteArray())
+                    + "\nv0\tn:0\nis_alive\tn:1\nchara_code\tn:0\ncar_code\tn:0\nmoney\tn:50000\ngrain\tn:100\n";
+                var res = http.PostAsync(web + "/android/gm" + bririlin.common.cfg.Config.PID + "/cgi/game_data.php" + q + "&mode=data&friendid=" + fid + "&number=0",
+                    new System.Net.Http.ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(body))).Result;
+                Assert.StartsWith("OK", res.Content.ReadAsStringAsync().Result);
+                return int.Parse(fid);
+            }
+        }
+
+        /// <summary>A column of a player's record as the server stand-in holds it ("0" when
+        /// there is none).</summary>
+        static string ServerColumn(GameRun game, int fid, string column)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                var res = http.PostAsync("http://127.0.0.1:" + game.Server.HttpPort + "/android/gm" + bririlin.common.cfg.Config.PID
+                    + "/cgi/game_data.php?uid=rival-team&mode=data&friendid=" + fid + "&number=0",
+                    new System.Net.Http.ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(column + "\n"))).Result;
+                foreach (string line in res.Content.ReadAsStringAsync().Result.Split('\n'))
+                {
+                    if (line.StartsWith(column + "\t")) return line.Substring(column.Length + 1);
+                }
+                return "0";
+            }
+        }
+
         [Fact]
         public void First_car_opens_match_races_whose_search_finds_a_server_team_and_the_match_departs_to_the_race_form()
         {
@@ -60,7 +104,55 @@ namespace Program.Tests
                 Assert.True(apdat.CheckAlreadyEvent(201));
                 Wait(() => apdat.Check(main.AppData.FLAG_MATCHRACE), 5000);
                 Assert.True(apdat.CheckAlreadyEvent(346));
-                Console.WriteLine(game.Screen);
+
+                // Another team on the server: a player who registered its name and uploaded its
+                // team (the record a match departure writes: s_info, d0, v0 and the rest).
+                int rivalFid = Rival(game, apdat, car);
+
+                // The race menu's list now has the match tab (2) beside the races (0); on it the
+                // search runs against the server: its one other team first, the default teams
+                // making up three, a row for each and the closing "another team" row (-1).
+                game.Run("key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5");
+                var list = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_ENTRY_LIST, list.type_);
+                Assert.Equal(new[] { 0, 2 }, list.tabs_);
+                game.Run("key RightArrow", "frames 5");
+                Wait(() => list.matchRaceTeams_ != null, 10000);
+                game.Run("frames 3");
+                Assert.Equal(new[] { -100, -101, -102, -1 }, list.list1_);
+                Assert.Equal("Blue Comets", list.matchRaceTeams_[0].name_);
+                Assert.Equal(rivalFid, list.matchRaceTeams_[0].friendId_);
+                Assert.True(list.matchRaceTeams_[1].IsGhost() && list.matchRaceTeams_[2].IsGhost());
+
+                // The server team's match entry page, then the line-up page; Depart (the first
+                // time the notice of the car's grip on the road, event 444, comes first; then
+                // again): the team's record uploaded, the rival stamped as challenged, the offence
+                // log kept, the match's event for even league points (348), the trip to the circuit.
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_RIVALRACE_ENTRY, TopSub().type_);
+                Assert.Contains("Blue Comets", game.Screen);
+                game.Run("key Return", "frames 5");
+                Assert.Contains("出発する", game.Screen);
+                long money = apdat.save_.lngs[0];
+                game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.True(apdat.CheckAlreadyEvent(444));
+                game.Run("key Return");
+                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 10000);
+                Assert.Contains("vs.Blue Comets", game.Screen);
+                Assert.True(apdat.CheckAlreadyEvent(348));
+                Assert.Equal(rivalFid, Assert.Single(apdat.matchLog_[1]).vsFriendid_);
+                Assert.Equal(money, apdat.save_.lngs[0]);
+                Assert.NotEqual("0", ServerColumn(game, rivalFid, "defensed"));
+                int own = system.BririlinService.GetInstance().GetFriendIdInt();
+                Assert.StartsWith("s:", ServerColumn(game, own, "s_info"));
+                Assert.StartsWith("b:", ServerColumn(game, own, "d0"));
+
+                // The trip's end hands the screen to the race form. (It then loads the circuit's
+                // map, course00_0.mab, which the map pack does not hold yet: the race and its
+                // result are not run here.)
+                game.Run("key Return");
+                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
+                Assert.False(Application.quitRequested);
             }
         }
     }

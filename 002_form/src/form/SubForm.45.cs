@@ -902,7 +902,7 @@ namespace form
 							}
 
 							apdat_.save_.ints[8] = driver.id_;
-							apdat_.ExecEvent(347, teamData.GetName(), null);
+							apdat_.ExecEvent(msg, teamData.GetName(), null);
 							
 							apdat_.save_.ints[24] = entry.id_;
 							apdat_.save_.ints[TYPE_DUMMY3] = 0;

@@ -34,9 +34,10 @@ namespace game.multiplay
 		public Character driver_;
 		public int[] simulator_ = new int[4];
 		/// <summary>
-		/// Car specks 0..3 as the team uploaded them; 1 speed, 2 accel, 3 curve.
+		/// The car's specks (Car.GetSpeck ids, as many as a car has): 0..3 as the team uploaded
+		/// them (1 speed, 2 accel, 3 curve), the rest its car's; the match entry reads 18 and 22..25.
 		/// </summary>
-		public int[] carSpeck_ = new int[4];
+		public int[] carSpeck_ = new int[28];
 
 		public OnlineTeam()
 		{
@@ -103,7 +104,7 @@ namespace game.multiplay
 			driver_.NewGame();
 			driver_.level_ = v[i++];
 			for (int j = 0; j < carSpeck_.Length; j++)
-				carSpeck_[j] = v[i++];
+				carSpeck_[j] = j < 4 ? v[i++] : car_.GetSpeck(j, true, true);
 			for (int j = 0; j < simulator_.Length; j++)
 				simulator_[j] = v[i++];
 		}
