@@ -124,6 +124,16 @@ namespace Program.Tests
                 Assert.Equal(rivalFid, list.matchRaceTeams_[0].friendId_);
                 Assert.True(list.matchRaceTeams_[1].IsGhost() && list.matchRaceTeams_[2].IsGhost());
 
+                // The "another team" row searches again; a repeat search costs 500.
+                var found = list.matchRaceTeams_;
+                long money = apdat.save_.lngs[0];
+                game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 3");
+                Wait(() => list.matchRaceTeams_ != found, 10000);
+                Assert.Equal(money - main.AppData.MATCH_COST, apdat.save_.lngs[0]);
+                Assert.Equal("Blue Comets", list.matchRaceTeams_[0].name_);
+                game.Run("key UpArrow", "frames 2", "key UpArrow", "frames 2", "key UpArrow", "frames 2");
+                Assert.Equal(0, list.select_);
+
                 // The server team's match entry page, then the line-up page; Depart (the first
                 // time the notice of the car's grip on the road, event 444, comes first; then
                 // again): the team's record uploaded, the rival stamped as challenged, the offence
@@ -133,7 +143,7 @@ namespace Program.Tests
                 Assert.Contains("Blue Comets", game.Screen);
                 game.Run("key Return", "frames 5");
                 Assert.Contains("出発する", game.Screen);
-                long money = apdat.save_.lngs[0];
+                money = apdat.save_.lngs[0];
                 game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
                 Assert.True(apdat.CheckAlreadyEvent(444));
                 game.Run("key Return");
