@@ -25,10 +25,11 @@ namespace Program.Tests
         /// (TitleTests.LoggedIn, the web calls on the run's server too), Start (it waits for the
         /// title's background load, then opens the team's registration), the team's name typed
         /// and decided, the owner's page decided; frames (the new game is made on a worker
-        /// thread) until GameForm is on top and in its main state.</summary>
-        internal static GameRun NewGame()
+        /// thread) until GameForm is on top and in its main state. The server, when given, is
+        /// the run's.</summary>
+        internal static GameRun NewGame(ServerProcess server = null)
         {
-            GameRun game = TitleTests.LoggedIn();
+            GameRun game = TitleTests.LoggedIn(server);
             form.FormManager fm = form.FormManager.GetInstance();
             Assert.Equal("TitleForm:1", fm.GetTopForm().ToString());
             game.Run("key Return", "frames 2");
