@@ -193,6 +193,7 @@ namespace Program.Tests
                 game.Run("frames 20", "key Return", "frames 5");
                 global::game.DataPack part = Assert.Single(store.stock_, p => p.type_ == global::game.DataPack.TYPE_PARTS);
                 Assert.Same(turbo, part.Get<global::game.Parts>().GetData());
+                Assert.False(Application.quitRequested);
             }
         }
     }
