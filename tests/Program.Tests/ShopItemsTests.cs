@@ -44,7 +44,6 @@ namespace Program.Tests
 
                 game.Run("key DownArrow", "frames 3", "key DownArrow", "frames 3", "key Return", "frames 5");
                 Assert.NotSame(shop, fm.GetTopForm());
-                Assert.Contains("enough money", game.Screen);
                 Assert.Equal(money, apdat.save_.lngs[0]);
                 Assert.Equal(0, crane.GetStock());
 

@@ -448,7 +448,7 @@ public partial class SubForm : MyFormBase, JRunnable
             }
             else
             {
-                sf = MakeDialog(LT("<0>", text));
+                sf = MakeDialog(LT("", text));
             }
             sf.dialogExtension_ = new int[] { itemId, (int)num };
             sf.dialogId_ = 111;
