@@ -6,8 +6,9 @@ using static Program.Tests.GroundsTests;
 namespace Program.Tests
 {
     /// <summary>
-    /// Entering a race from the grounds (GameForm), run from the start: the login through the
-    /// title, a new team made from the title's menu, then the grounds' menu.
+    /// Entering a race from the grounds (GameForm) and running it to its end in the race form,
+    /// run from the start: the login through the title, a new team made from the title's menu,
+    /// then the grounds' menu.
     /// </summary>
     [Collection("engine")]
     public class RaceTests : IDisposable
@@ -21,7 +22,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Race_menu_runs_the_no_car_event_and_with_a_car_and_a_driver_enters_a_race_that_the_race_form_takes_over()
+        public void Race_menu_runs_the_no_car_event_and_with_a_car_and_a_driver_enters_a_race_that_runs_to_its_end_and_pays_the_prize_of_its_rank()
         {
             using (GameRun game = NewGame())
             {
@@ -75,7 +76,7 @@ namespace Program.Tests
                 game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
                 Assert.Equal(form.SubForm.TYPE_RACE_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
                 Assert.Contains(car.name_, game.Screen);
-                Assert.Contains("耐久10/10", game.Screen);
+                Assert.Contains("耐久100/100", game.Screen);
                 game.Run("key Backspace", "frames 5");
                 Assert.Equal(form.SubForm.TYPE_ENTRY_MACHINE, ((form.SubForm)fm.GetTopForm()).type_);
 
@@ -95,12 +96,49 @@ namespace Program.Tests
                 Assert.Equal(cup.id_, apdat.save_.ints[24]);
 
                 // The trip ends after 150 frames (or a key): the chart is put away and the race
-                // form takes over the screen. (It then loads the circuit's map, course00_0.mab,
-                // which the map pack does not hold yet.)
+                // form takes over the screen; it loads the circuit's map (course00_0.mab).
                 game.Run("key Return");
                 Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
-                Assert.False(Application.quitRequested);
+                var race = (form.RaceForm)fm.GetTopForm();
+
+                // SELECT through the qualifying (its times, the car's setup page, the grid) to
+                // the start; then the three laps run with no input until every player car is in.
+                Run(() => race.state_ >= 1, true, 20000);
+                Run(() => race.state_ == 3, false, 60000);
+                game.Human player = Assert.Single(race.players_);
+                Assert.True(player.goal_);
+                Assert.Equal(3, player.thisLap_);
+
+                // The result's prize page: each team's prize, the cup's prize money times the
+                // rate of its rank (1st 100%, 2nd 50%, 3rd 40%); SELECT pays the player's team.
+                Run(() => race.mode_ == 7, true, 5000);
+                Assert.Contains("Green Park 決勝ﾚｰｽ結果", game.Screen);
+                int prize = cup.prizeMoney_ * new[] { 100, 50, 40 }[player.rank_] / 100;
+                Assert.Contains("My Team" + prize.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "Ｇ", game.Screen);
+                long money = apdat.save_.lngs[0];
+                Run(() => race.mode_ != 7, true, 5000);
+                Assert.Equal(money + prize, apdat.save_.lngs[0]);
+
+                // The experience and fans pages, then the race form hands back to the grounds.
+                Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
             }
+        }
+
+        /// <summary>Runs frames until done holds, for at most ms of real time; with select, SELECT
+        /// (Return) is pressed every tenth frame, as a player taps through the race's pages.</summary>
+        static void Run(Func<bool> done, bool select, int ms)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; !done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms; i++)
+            {
+                if (select && i % 10 == 0)
+                {
+                    Input.Press(KeyCode.Return);
+                }
+                Engine.Step(1f / 30f);
+            }
+            Assert.False(Application.quitRequested);
+            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
     }
 }

@@ -119,10 +119,9 @@ namespace game
 					0.0f,
 					inPt.GetZ() + vecOpen.GetZ() * 1000.0f );
 
-				// Order matters here. cross is clipped onto the inPt line first, and outsideCross
-				// is then clipped using the updated cross. Swapping these two lines changes the
-				// triangle.
-				cross = BririlinMath.GetCrossLine( insideCross, cross, insideLine, outsideLine );
+				// Both ends are clipped onto the inPt line, each from the crossing of the two lines,
+				// as the corner's best circle is made (Map.MakeBestCornerCircle).
+				insideCross = BririlinMath.GetCrossLine( insideCross, cross, insideLine, outsideLine );
 				outsideCross = BririlinMath.GetCrossLine( cross, outsideCross, insideLine, outsideLine );
 
 				// The inscribed circle is the tightest arc and the escribed one the widest. Both
