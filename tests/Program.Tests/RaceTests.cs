@@ -104,7 +104,7 @@ namespace Program.Tests
                 // SELECT through the qualifying (its times, the car's setup page, the grid) to
                 // the start; then the three laps run with no input until every player car is in.
                 Run(() => race.state_ >= 1, true, 20000);
-                Run(() => race.state_ == 3, false, 60000);
+                Run(() => race.state_ == 3, false, 30000);
                 game.Human player = Assert.Single(race.players_);
                 Assert.True(player.goal_);
                 Assert.Equal(3, player.thisLap_);
@@ -120,12 +120,13 @@ namespace Program.Tests
                 Assert.Equal(money + prize, apdat.save_.lngs[0]);
 
                 // The experience and fans pages, then the race form hands back to the grounds.
-                Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
+                Run(() => fm.GetTopForm() is form.GameForm, true, 10000);
             }
         }
 
-        /// <summary>Runs frames until done holds, for at most ms of real time; with select, SELECT
-        /// (Return) is pressed every tenth frame, as a player taps through the race's pages.</summary>
+        /// <summary>Runs frames until done holds, for at most ms of real time, as Wait does (the
+        /// race runs a frame a step); with select, SELECT (Return) is pressed every tenth frame,
+        /// as a player taps through the race's pages.</summary>
         static void Run(Func<bool> done, bool select, int ms)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -136,6 +137,7 @@ namespace Program.Tests
                     Input.Press(KeyCode.Return);
                 }
                 Engine.Step(1f / 30f);
+                System.Threading.Thread.Sleep(2);
             }
             Assert.False(Application.quitRequested);
             Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
