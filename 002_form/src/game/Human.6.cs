@@ -298,9 +298,8 @@ namespace game
 					0.0f,
 					inPt.GetZ() + vecOpen.GetZ() * 1000.0f );
 
-				// Same order as the corner branch: cross is clipped first, then outsideCross is
-				// found from the new cross.
-				cross = BririlinMath.GetCrossLine( insideCross, cross, insideLine, outsideLine );
+				// Same clipping as the corner branch: both ends onto the inPt line.
+				insideCross = BririlinMath.GetCrossLine( insideCross, cross, insideLine, outsideLine );
 				outsideCross = BririlinMath.GetCrossLine( cross, outsideCross, insideLine, outsideLine );
 
 				float[]	cornerCircle = AppData.GetInscribedCircle( insideCross.GetX(), insideCross.GetZ(), cross.GetX(), cross.GetZ(), outsideCross.GetX(), outsideCross.GetZ() );
@@ -549,7 +548,7 @@ namespace game
 				0.0f,
 				inPt.GetZ() + vecOpen.GetZ() * 1000.0f );
 
-			cross = BririlinMath.GetCrossLine( insideCross, cross, insideLine, outsideLine );
+			insideCross = BririlinMath.GetCrossLine( insideCross, cross, insideLine, outsideLine );
 			outsideCross = BririlinMath.GetCrossLine( cross, outsideCross, insideLine, outsideLine );
 
 			float[]	mixArr = AppData.GetInscribedCircle( insideCross.GetX(), insideCross.GetZ(), cross.GetX(), cross.GetZ(), outsideCross.GetX(), outsideCross.GetZ() );
