@@ -1813,9 +1813,9 @@ namespace data
 		
 		public void DeserializeUpload( java.io.InputStream stream )
 		{
-			NewGame();
 			type_ = TYPE_CREATE;
 			flag_ = FLAG_DRIVER;
+			NewGame();
 			int version =  StreamUtil.ReadShort( stream );
 			var bcode = StreamUtil.ReadByte( stream );
 			if ( bcode != UPLOAD_CODE )
