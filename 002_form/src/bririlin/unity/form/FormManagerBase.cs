@@ -464,9 +464,9 @@ namespace bririlin.unity.form {
 			g.DrawString(text, canvas.GetWidth() / 2, canvas.GetHeight() / 2, Graphics.ANCHOR_CENTER | Graphics.ANCHOR_MIDDLE);
 		}
 
-		/// <summary>Waits, from another thread, until the running update ends; false when no form is left.</summary>
+		/// <summary>Waits, from another thread, until the running update ends or waits itself (IApplication.Wait); false when no form is left.</summary>
 		public bool WaitLateUpdate() {
-			while (updating_) {
+			while (updating_ && !IApplication.GetCurrentApp().IsWaiting()) {
 				JThread.Sleep(1);
 			}
 			return forms_.Count > 0;
