@@ -116,17 +116,17 @@ namespace Program.Tests
                 game.Run("key Backspace", "frames 5", "key Backspace", "frames 5");
                 Wait(() => fm.GetTopForm() is form.GameForm, 2000);
                 Assert.Equal(global::game.Group.MECWORK_NOTHING, apdat.groups_[0].mecWork_);
-                Assert.Equal(data.ItemData.STATE_FINDED, apdat.itemData_[5].state_);
+                Assert.Equal(data.ItemData.STATE_FINDED, apdat.itemData_[8].state_);
 
                 OpenResearch(game, pump);
 
-                // The list holds the research items found (items.txt 5, the research kit, and 6);
-                // the first, select: the group's choice; select: the first group takes it, its
-                // research data spent.
-                data.ItemData study = apdat.itemData_[5];
-                Assert.Equal(new[] { 5, 6 }, TopSub().list1_);
+                // The list holds the research items found (items.txt 6, the turbo's design, and 8,
+                // the research kit); the second, select: the group's choice; select: the first
+                // group takes it, its research data spent.
+                data.ItemData study = apdat.itemData_[8];
+                Assert.Equal(new[] { 6, 8 }, TopSub().list1_);
                 int points = apdat.GetPoint();
-                game.Run("key Return", "frames 5");
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 5");
                 Assert.Equal(form.SubForm.TYPE_RESEARCH_GROUP, TopSub().type_);
                 game.Run("key Return", "frames 5");
                 global::game.Group group = apdat.groups_[0];
@@ -175,12 +175,12 @@ namespace Program.Tests
                 global::game.Store store = global::game.Store.GetInstance();
                 LabTests.OpenResearch(game, LabTests.BuildLaboratory(game));
 
-                // The second row, the turbo's design (items.txt 6: its script gives parts.txt 2),
+                // The first row, the turbo's design (items.txt 6: its script gives parts.txt 2),
                 // select; the first group takes it.
                 data.ItemData design = apdat.itemData_[6];
                 data.PartsData turbo = apdat.partsData_[2];
                 Assert.Equal(data.PartsData.STATE_UNFINDED, turbo.state_);
-                game.Run("key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
+                game.Run("key Return", "frames 5", "key Return", "frames 5");
                 Assert.Equal(design.id_, apdat.groups_[0].mecResearchItem_);
                 Assert.DoesNotContain(store.stock_, p => p.type_ == global::game.DataPack.TYPE_PARTS);
 

@@ -163,7 +163,7 @@ namespace Program.Tests
             main.AppData a = NewGame();
             game.Group group = a.groups_[0];
             group.Emproy(Staff(a, data.Character.FLAG_MECHANIC));
-            data.ItemData kit = a.researchItemData_[0];
+            data.ItemData kit = a.itemData_[8];
             data.PartsTypeData type = a.partsTypeData_[kit.execsScript_[0][1]];
             int gradeLimit = type.gradeLimit_;
             a.AddResearch(kit.devPoint_ + 5);
