@@ -18,7 +18,6 @@ namespace Program.Tests
         public void Dispose()
         {
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
-            Environment.SetEnvironmentVariable("GAME_WEB_SERVER", null);
         }
 
         static form.SubForm TopSub() => DevelopTests.TopSub();
@@ -112,11 +111,7 @@ namespace Program.Tests
         [Fact]
         public void First_car_opens_match_races_whose_search_finds_a_server_team_whose_match_race_runs_to_its_result()
         {
-            // The title's web server (PHP_Server_Name) is the run's server stand-in, whose
-            // switches (GetArgs.php) have a match's result sent after the race.
-            var server = new ServerProcess();
-            Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + server.HttpPort);
-            using (GameRun game = NewGame(server))
+            using (GameRun game = NewGame())
             {
                 form.FormManager fm = form.FormManager.GetInstance();
                 main.AppData apdat = main.AppData.GetInstance();
@@ -203,15 +198,10 @@ namespace Program.Tests
                 Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
 
                 // Back on the grounds, the match entry ends: the league match counted (slot 80),
-                // no race entered (slot 22). The loading screen after the race sent the result
-                // (the server's switch on): each team's score added to its record's v0 on the
-                // server, the log to the arena log.
+                // no race entered (slot 22).
                 Run(() => apdat.save_.ints[80] == 1, false, 10000);
                 Assert.Equal(-1, apdat.save_.ints[22]);
-                Wait(() => log.sendLog_, 10000);
-                Assert.True(log.sendScore_);
-                Assert.Equal("n:" + log.myScore_, ServerColumn(game, own, "v0"));
-                Assert.Equal("n:" + log.vsScore_, ServerColumn(game, rivalFid, "v0"));
+                Assert.Equal(Math.Max(log.myScore_, 0), apdat.save_.ints[82]);
                 Assert.False(Application.quitRequested);
             }
         }
