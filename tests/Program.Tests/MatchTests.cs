@@ -89,25 +89,6 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>Runs frames until done holds, for at most ms of real time, as Wait does (the
-        /// race runs a frame a step); with select, SELECT (Return) is pressed every tenth frame,
-        /// as a player taps through the race's pages.</summary>
-        static void Run(Func<bool> done, bool select, int ms)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            for (int i = 0; !done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms; i++)
-            {
-                if (select && i % 10 == 0)
-                {
-                    Input.Press(KeyCode.Return);
-                }
-                Engine.Step(1f / 30f);
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.False(Application.quitRequested);
-            Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
-        }
-
         [Fact]
         public void First_car_opens_match_races_whose_search_finds_a_server_team_whose_match_race_runs_to_its_result()
         {
@@ -181,25 +162,25 @@ namespace Program.Tests
                 game.Run("key Return");
                 Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
                 var race = (form.RaceForm)fm.GetTopForm();
-                Run(() => race.state_ >= 1, true, 20000);
-                Run(() => race.state_ == 3, false, 30000);
+                RaceTests.Run(() => race.state_ >= 1, true, 20000);
+                RaceTests.Run(() => race.state_ == 3, false, 30000);
                 Assert.True(Assert.Single(race.players_).goal_);
                 // The match's result (RaceForm mode 19): won when the player's car came in ahead
                 // of the rival's (slot 81); the offence log takes it, a win its league scores
                 // anew, and the player's score is added to its fame (slot 82); the result page
                 // (128) names the rival; then the grounds.
-                Run(() => race.mode_ == form.RaceForm.MODE_RESULT_MATCH, true, 10000);
-                Run(() => fm.GetForm(fm.GetFormsNum() - 1) is form.SubForm sf && sf.type_ == 128, false, 3000);
+                RaceTests.Run(() => race.mode_ == form.RaceForm.MODE_RESULT_MATCH, true, 10000);
+                RaceTests.Run(() => fm.GetForm(fm.GetFormsNum() - 1) is form.SubForm sf && sf.type_ == 128, false, 3000);
                 Assert.Contains("Blue Comets", game.Screen);
                 global::game.multiplay.BattleLog log = apdat.matchLog_[1][0];
                 Assert.Equal(apdat.save_.ints[81], log.result_);
                 Assert.Equal(Math.Max(log.myScore_, 0), apdat.save_.ints[82]);
                 Assert.Equal(1, apdat.save_.ints[86]);
-                Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
+                RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
 
                 // Back on the grounds, the match entry ends: the league match counted (slot 80),
                 // no race entered (slot 22).
-                Run(() => apdat.save_.ints[80] == 1, false, 10000);
+                RaceTests.Run(() => apdat.save_.ints[80] == 1, false, 10000);
                 Assert.Equal(-1, apdat.save_.ints[22]);
                 Assert.Equal(Math.Max(log.myScore_, 0), apdat.save_.ints[82]);
                 Assert.False(Application.quitRequested);

@@ -127,7 +127,7 @@ namespace Program.Tests
         /// <summary>Runs frames until done holds, for at most ms of real time, as Wait does (the
         /// race runs a frame a step); with select, SELECT (Return) is pressed every tenth frame,
         /// as a player taps through the race's pages.</summary>
-        static void Run(Func<bool> done, bool select, int ms)
+        internal static void Run(Func<bool> done, bool select, int ms)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             for (int i = 0; !done() && !Application.quitRequested && clock.ElapsedMilliseconds < ms; i++)
