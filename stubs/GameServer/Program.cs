@@ -1,7 +1,7 @@
 // The game's server stand-in: starts the login server and the game server (TCP) and the HTTP
 // endpoints on 127.0.0.1 and prints the ports in one line.
 // Settings: --login-port N --game-port N --http-port N (0 or missing: a free port),
-// --oss-endpoint X, --oss-bucket NAME. Data folder: env GAMESERVER_DATA (default a temp folder).
+// --oss-endpoint X, --oss-bucket NAME, --args S (GetArgs.php's switches, default "1_0"). Data folder: env GAMESERVER_DATA (default a temp folder).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +39,7 @@ namespace GameServer
     {
         public static string OssEndpoint;
         public static string OssBucket = "saves";
+        public static string Args = "1_0";
 
         public static int Main(string[] args)
         {
@@ -55,6 +56,7 @@ namespace GameServer
             Store.Load(data);
             OssEndpoint = Get(opt, "oss-endpoint", Path.Combine(data, "oss"));
             OssBucket = Get(opt, "oss-bucket", OssBucket);
+            Args = Get(opt, "args", Args);
 
             TcpListener login = Listen(int.Parse(Get(opt, "login-port", "0")));
             TcpListener game = Listen(int.Parse(Get(opt, "game-port", "0")));

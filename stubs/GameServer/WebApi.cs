@@ -284,6 +284,7 @@ namespace GameServer
 				case "verify_receipt.php": return VerifyReceipt;
 				case "save.php": return Save;
 				case "lineup_list.php": return LineupList;
+				case "GetArgs.php": return GetArgs;
 				case "lineup_image.php": return LineupImage;
 				case "notification_send.php": return NotificationSend;
 				case "lang_pack.php": return LangPack;
@@ -883,6 +884,12 @@ namespace GameServer
 			if (r.Ctx.Request.HttpMethod == "POST") { Data().NewsImages[img] = Convert.ToBase64String(r.Body); Ok(r); return; }
 			Send(r, Data().NewsImages.TryGetValue(img, out string b) ? Convert.FromBase64String(b) : new byte[0], "application/octet-stream");
 		}
+
+		// ------------------------------------------------------------------ switches
+		// GetArgs.php answers the server's switches, "_" between them, bare (no OK line): the first
+		// "1" has a match's result sent from the loading screen after the race, the second "1"
+		// has the client fetch its site page (GetBtSite.php, not served: "0").
+		static void GetArgs(Req r) { Raw(r, Program.Args); }
 
 		// ------------------------------------------------------------------ line-up
 		// A POST to lineup_list.php sets the list; a GET with "time" answers [list, time] when the

@@ -18,6 +18,7 @@ namespace Program.Tests
         public void Dispose()
         {
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+            Environment.SetEnvironmentVariable("GAME_WEB_SERVER", null);
         }
 
         static form.SubForm TopSub() => DevelopTests.TopSub();
@@ -92,7 +93,11 @@ namespace Program.Tests
         [Fact]
         public void First_car_opens_match_races_whose_search_finds_a_server_team_whose_match_race_runs_to_its_result()
         {
-            using (GameRun game = NewGame())
+            // The title's web server (PHP_Server_Name) is the run's server stand-in, whose
+            // switches (GetArgs.php) have a match's result sent after the race.
+            var server = new ServerProcess();
+            Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + server.HttpPort);
+            using (GameRun game = NewGame(server))
             {
                 form.FormManager fm = form.FormManager.GetInstance();
                 main.AppData apdat = main.AppData.GetInstance();
@@ -179,10 +184,15 @@ namespace Program.Tests
                 RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
 
                 // Back on the grounds, the match entry ends: the league match counted (slot 80),
-                // no race entered (slot 22).
+                // no race entered (slot 22). The loading screen after the race sent the result
+                // (the server's switch on): each team's score added to its record's v0 on the
+                // server, the log to the arena log.
                 RaceTests.Run(() => apdat.save_.ints[80] == 1, false, 10000);
                 Assert.Equal(-1, apdat.save_.ints[22]);
-                Assert.Equal(Math.Max(log.myScore_, 0), apdat.save_.ints[82]);
+                Wait(() => log.sendLog_, 10000);
+                Assert.True(log.sendScore_);
+                Assert.Equal("n:" + log.myScore_, ServerColumn(game, own, "v0"));
+                Assert.Equal("n:" + log.vsScore_, ServerColumn(game, rivalFid, "v0"));
                 Assert.False(Application.quitRequested);
             }
         }
