@@ -91,7 +91,7 @@ namespace GameServer
 			string file = DataFile();
 			if (file == null) return;
 			string tmp = file + ".tmp";
-			File.WriteAllText(tmp, JsonSerializer.Serialize(state_));
+			File.WriteAllText(tmp, JsonSerializer.Serialize(Data()));
 			File.Move(tmp, file, true);
 		}
 
