@@ -28,6 +28,11 @@ namespace main
 				RESSOUND_MAIN1, RESSOUND_MAIN2, RESSOUND_RACE1, RESSOUND_RACE2, RESSOUND_MAIN3, RESSOUND_RACE3,
 				RESSOUND_TITLE_MAE, RESSOUND_TITLE_USHIRO, RESSOUND_RACE4,
 			};
+			// The info bar's gradient and border: no INFO_BAR_COLOR_ is given a value (all 0), so
+			// one plain set, white to grey with a grey border (ARGB, as Graphics.GetColorOfRGB packs it).
+			DEF_GRADATION_START_COLORS = new int[][] { new int[] { 255, 255, 255 } };
+			DEF_GRADATION_END_COLORS = new int[][] { new int[] { 200, 200, 200 } };
+			DEF_INFO_BAR_BORDER_COLORS = new int[] { unchecked((int)0xFF808080) };
 
 			// DIRECT1 is the step to the cell above, right, below and left; (d + 2) % 4 is the
 			// opposite side. DIRECT3 walks the same four steps, DIRECT3_DIR naming each one's
