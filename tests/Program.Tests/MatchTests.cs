@@ -18,7 +18,6 @@ namespace Program.Tests
         public void Dispose()
         {
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
-            Environment.SetEnvironmentVariable("GAME_WEB_SERVER", null);
         }
 
         static form.SubForm TopSub() => DevelopTests.TopSub();
@@ -93,11 +92,7 @@ namespace Program.Tests
         [Fact]
         public void First_car_opens_match_races_whose_search_finds_a_server_team_whose_match_race_runs_to_its_result()
         {
-            // The title's web server (PHP_Server_Name) is the run's server stand-in, whose
-            // switches (GetArgs.php) have a match's result sent after the race.
-            var server = new ServerProcess();
-            Environment.SetEnvironmentVariable("GAME_WEB_SERVER", "http://127.0.0.1:" + server.HttpPort);
-            using (GameRun game = NewGame(server))
+            using (GameRun game = NewGame())
             {
                 form.FormManager fm = form.FormManager.GetInstance();
                 main.AppData apdat = main.AppData.GetInstance();
