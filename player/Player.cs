@@ -8,6 +8,7 @@
 //   add <Class> [name] add a MonoBehaviour by its class name on a new object
 //   wait <seconds>     run frames for that long        frames <n>   run n frames
 //   tap <x> <y>        touch down and up at x,y (pixels, y from the top of the screen)
+//   hold <x> <y> <s>   touch down at x,y, run frames for s seconds, then let go
 //   key <KeyCode>      press a key for one frame       type <text>  type text
 //   text               print the text drawn in the last frame
 //   objects            print the live objects and their components
@@ -46,6 +47,10 @@ public static class Player
                 case "tap":
                     var p = arg.Split(' ').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                     Input.MouseDown(p[0], Screen.height - p[1]); Run(1); Input.MouseUp(); Run(1);
+                    break;
+                case "hold":
+                    var h = arg.Split(' ').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    Input.MouseDown(h[0], Screen.height - h[1]); Run(Math.Max(1, (int)Math.Ceiling(h[2] / Dt))); Input.MouseUp(); Run(1);
                     break;
                 case "key": Input.Press(Enum.Parse<KeyCode>(arg)); Run(1); break;
                 case "type": Input.Type(arg); Run(1); break;

@@ -7,7 +7,7 @@ using UnityEngine;
 /// come from the config keys "ServerAddress" and "ServerPort", else from the environment
 /// variables GAME_SERVER_ADDRESS and GAME_SERVER_PORT, else 127.0.0.1 and 10007. PHP_Server_Name,
 /// the web server's base address, comes from the key "PHP_Server_Name", else the environment
-/// variable GAME_WEB_SERVER, else http://127.0.0.1.
+/// variable GAME_WEB_SERVER, else http://127.0.0.1:8080 (the default of Config.WEB_SERVER).
 /// </summary>
 public static class GameDefines
 {
@@ -21,7 +21,7 @@ public static class GameDefines
 	public static int Setting_ServerPort = 10007;
 
 	/// <summary>Base address of the web server the game's HTTP calls go to.</summary>
-	public static string PHP_Server_Name = "http://127.0.0.1";
+	public static string PHP_Server_Name = "http://127.0.0.1:8080";
 
 	public static string ConfigPath = "Configs";
 	public static string ConfigWebPath = string.Empty;

@@ -156,7 +156,12 @@ namespace Program.Tests
         {
             using (var game = TitleTests.LoggedIn())
             {
-                Assert.True(Forms.Push(new form.SpForm()));
+                // A 5-second hold on the title's web button opens it.
+                var pad = surface.SurfaceManager.gpad_;
+                var web = pad.GetComponent(5, 2097152); // GamePad.ID_WEB
+                float scale = pad.GetScaleRatio() / 100;
+                game.Run("hold " + (int)(pad.GetX() + (web.x + web.width / 2f) * scale) + " " + (int)(pad.GetY() + (web.y + web.height / 2f) * scale) + " 5.5");
+                Assert.IsType<form.SpForm>(Forms.GetTopForm());
                 // Return on "send all data", then Return on the dialog's "yes".
                 game.Run("frames 2", "key Return", "frames 3", "key Return", "frames 3");
                 RunUntil(() => !(Forms.GetTopForm() is form.SpForm), 10);
