@@ -7,7 +7,7 @@ namespace Program.Tests
 {
     /// <summary>
     /// The debug screen (DebugForm), opened from the grounds where the config turns it on
-    /// (Config.DEBUG) with the canvas key of bit 1.
+    /// (Config.DEBUG) with the canvas key of bit 1: its rows, one applied, and back.
     /// </summary>
     [Collection("engine")]
     public class DebugFormTests : IDisposable
@@ -22,7 +22,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Debug_screen_opens_from_the_grounds_where_the_config_turns_it_on()
+        public void Debug_screen_opens_from_the_grounds_where_the_config_turns_it_on_and_applies_its_rows()
         {
             using (GameRun game = NewGame())
             {
@@ -35,6 +35,16 @@ namespace Program.Tests
                 bririlin.common.cfg.Config.DEBUG = true;
                 game.Run("key Alpha0");
                 Wait(() => fm.GetTopForm() is form.DebugForm, 5000);
+                game.Run("frames 2");
+                Assert.Contains(Engine.FrameText, t => t.StartsWith(">経過時間(+1h)"));
+                Assert.Contains("資金30,000 G", Engine.FrameText);
+
+                // The money row (the third) applied with Return; back leaves to the grounds.
+                game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2");
+                Assert.Contains(">資金1,030,000 G", Engine.FrameText);
+                game.Run("key Escape", "frames 3");
+                Assert.IsType<form.GameForm>(fm.GetTopForm());
+                Assert.Contains("1,030,000Ｇ", Engine.FrameText);
                 Assert.False(Application.quitRequested);
             }
         }

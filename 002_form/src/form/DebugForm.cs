@@ -534,11 +534,177 @@ namespace form
 		
 		public override bool Update() {
 			base.Update();
+			// The grounds set their own labels after pushing this form; 戻る is kept on the right.
+			SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[3], null, null);
+			if (wait_ > 0) wait_--;
+			bool list = IsList();
+			string[][] rows = GetRows();
+			// Lists move the cursor (select_) and scroll, an empty one stays at 0; the other states
+			// pick from their list with left and right (select2_).
+			if (list && rows.Length > 0) {
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) select_ = (select_ - 1 + rows.Length) % rows.Length;
+				else if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) select_ = (select_ + 1) % rows.Length;
+				if (select_ >= scrollValue_ + GetScrollShowMax()) scrollValue_ = select_ - GetScrollShowMax() + 1;
+				if (select_ < scrollValue_) scrollValue_ = select_;
+			}
+			int add = canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT) ? 1 : canvas_.CheckKeyRepeat(Canvas.KEY_LEFT) ? -1 : 0;
+			bool decide = canvas_.CheckKeyPulse(Canvas.KEY_SELECT);
+			// 戻る: a sub-list returns to the main list, the main list leaves the form.
+			if (apdat_.IsPushSoftLabel(3)) {
+				if (state_ == STATE_MAIN) return Pop();
+				ChangeState(STATE_MAIN);
+				return true;
+			}
+			if (state_ != STATE_MAIN) {
+				string[] names = GetNames();
+				if (names.Length == 0) return true;
+				if (!list) select2_ = (select2_ + add + names.Length) % names.Length;
+				if (!decide) return true;
+				if (state_ == STATE_SRANK_CAR) game.Store.GetInstance().Add(new game.CarKit(new game.Car(0, 0, srankCarList_[select2_])));
+				if (state_ == STATE_CHARA_LVUP) lvupCharas_[select2_].LevelUp();
+				if (state_ == STATE_GIFT) {
+					game.DataPack pack = gifts_[select2_];
+					if (pack.type_ == game.DataPack.TYPE_ITEM_DATA) game.Store.GetInstance().Add(pack.Get<data.ItemData>(), 1);
+					else if (pack.type_ == game.DataPack.TYPE_PARTS) game.Store.GetInstance().Add(new game.Parts(pack.Get<game.Parts>().GetData(), null));
+					else if (pack.type_ == game.DataPack.TYPE_CARKIT) game.Store.GetInstance().Add(new game.CarKit(new game.Car(0, 0, pack.Get<game.CarKit>().GetData().id_)));
+				}
+				return true;
+			}
+			// Left and right step the rows that pick from a list; every row applies on Return.
+			bool pick = select_ == 10 || select_ == 18 || select_ == 19 || (select_ >= 62 && select_ <= 64) || select_ == 66 || select_ == 81;
+			if (!decide && (add == 0 || !pick)) return true;
+			switch (select_) {
+			case 0: apdat_.save_.lngs[3] += 60 * 60 * 1000L; break;
+			case 1: apdat_.save_.lngs[3] += 24 * 60 * 60 * 1000L; break;
+			case 2: apdat_.AddMoney(1000000); break;
+			case 3: apdat_.AddResearch(100); break;
+			case 4: apdat_.AddMedal(100); break;
+			case 5: apdat_.save_.ints[150] += 10; break;
+			case 6: apdat_.save_.ints[153] += 10; break;
+			case 7: apdat_.save_.ints[0]++; break;
+			case 8: apdat_.save_.ints[1] = (apdat_.save_.ints[1] + 1) % 12; break;
+			case 9: addRank_++; break;
+			case 10:
+				if (add != 0) rankBonusIndex_ = (rankBonusIndex_ + add + rankBonusList_.Length) % rankBonusList_.Length;
+				else rankBonusList_[rankBonusIndex_].ChangeState(1 - rankBonusList_[rankBonusIndex_].state_);
+				break;
+			case 11: apdat_.save_.ints[113] = (apdat_.save_.ints[113] + 1) % 4; break;
+			case 12: SetFrameRate(apdat_.save_.ints[116] != 20); break;
+			case 13: case 14: case 15: apdat_.save_.ints[117 + select_ - 13] ^= 1; break;
+			case 16: apdat_.chipModels_[5].flag_ ^= 32768; break;
+			case 17: game.Store.GetInstance().Add(apdat_.itemData_[200], 10); break;
+			case 18:
+				if (add != 0) getCarIndex_ = (getCarIndex_ + add + carList_.Length) % carList_.Length;
+				else game.Store.GetInstance().Add(new game.CarKit(new game.Car(0, 0, carList_[getCarIndex_])));
+				break;
+			case 19:
+				if (add != 0) mecSkillIndex_ = (mecSkillIndex_ + add + mecSKillList_.Length) % mecSKillList_.Length;
+				else foreach (data.Character c in apdat_.GetMechanics()) if (c.skillLevels_[mecSKillList_[mecSkillIndex_].id_] == -1) c.skillLevels_[mecSKillList_[mecSkillIndex_].id_] = 0;
+				break;
+			case 20: apdat_.On(-1); break;
+			case 21: foreach (data.CarData d in apdat_.carData_) if (d != null && d.state_ == 0) d.ChangeState(1); break;
+			case 22: foreach (data.PartsData d in apdat_.partsData_) if (d != null && d.state_ == 0) d.ChangeState(1); break;
+			case 23: foreach (data.EntryData d in apdat_.entryData_) if (d != null && d.state_ == 0) d.ChangeState(1); break;
+			case 24: foreach (data.SponsorData d in apdat_.sponsorData_) if (d != null && d.state_ == 0) d.ChangeState(1); break;
+			case 25: foreach (data.ChipModel d in apdat_.chipModels_) if (d != null && d.state_ == 0) d.ChangeState(1); break;
+			case 26: foreach (data.LicenseData d in apdat_.licenseData_) if (d != null && d.state_ == 0) d.ChangeState(1); break;
+			case 27: foreach (data.DriveData d in apdat_.driveData_) if (d != null) d.state_ = 1; break;
+			case 28: foreach (data.TechnologyData d in apdat_.technologyData_) if (d != null && d.state_ == 0) d.ChangeState(1); break;
+			case 30: ChangeState(STATE_CAR); break;
+			case 32: ChangeState(STATE_GIFT); break;
+			case 33: ChangeState(STATE_COURSE); break;
+			case 35:
+				apdat_.AddFuel(apdat_.GetFuelMax() - apdat_.GetFuel());
+				apdat_.AddNitro(apdat_.GetNitroMax() - apdat_.GetNitro());
+				apdat_.AddGrain(apdat_.GetGrainMax() - apdat_.GetGrain());
+				break;
+			case 36: ChangeState(STATE_PARTS); break;
+			case 39: apdat_.PushMovingDialog(); break;
+			case 41: ChangeState(STATE_SKILL); break;
+			case 47: offscreenMode_ = (offscreenMode_ + 1) % 3; break;
+			case 58: ChangeState(STATE_SRANK_CAR); break;
+			case 61: ChangeState(STATE_CHARA_LVUP); break;
+			case 62:
+				if (add != 0) talkIndex_ = (talkIndex_ + add + main.AppData.talks_.Length) % main.AppData.talks_.Length;
+				else ShowText(LT(main.AppData.talks_[talkIndex_]));
+				break;
+			case 63:
+				if (add != 0) newsIndex_ = (newsIndex_ + add + apdat_.newsTexts_.Length) % apdat_.newsTexts_.Length;
+				else ShowText(LT(apdat_.newsTexts_[newsIndex_]));
+				break;
+			case 64:
+				if (add != 0) evtIndex_ = (evtIndex_ + add + apdat_.eventMsgs_.Length) % apdat_.eventMsgs_.Length;
+				else ShowText(LT(apdat_.eventMsgs_[evtIndex_]));
+				break;
+			case 66:
+				if (charactersB_.Length == 0) break;
+				if (add != 0) charaIndex_ = (charaIndex_ + add + charactersB_.Length) % charactersB_.Length;
+				else ShowText(LT(apdat_.characters_[charactersB_[charaIndex_]].name_));
+				break;
+			case 81:
+				if (add != 0) popupIndex_ = (popupIndex_ + add + POPUPMESSAGES.Length) % POPUPMESSAGES.Length;
+				else apdat_.AddPopupMessage(0, LT(POPUPMESSAGES[popupIndex_]));
+				break;
+			}
 			return true;
 		}
 		
 		public override void Draw(Graphics g) {
 			base.Draw(g);
+			bool list = IsList();
+			string[][] rows = GetRows();
+			int w = view_.GetGameWidth();
+			int h = view_.GetGameHeight();
+			g.SetColor(0, 0, 0);
+			g.FillRect(0, 0, w, h);
+			int top = list ? scrollValue_ : 0;
+			for (int i = top; i < top + GetScrollShowMax() && i < rows.Length; i++) {
+				int y = 10 + (i - top) * STATE_CAR_CHECK;
+				g.SetColor(255, 255, 255);
+				if (list && i == select_) {
+					g.SetColor(255, 255, 0);
+					g.DrawString(">", 2, y);
+				}
+				g.DrawString(rows[i][0], 10, y);
+				g.DrawString(rows[i][1], w - 4, y, 4);
+			}
+			if (wait_ > 0) {
+				g.SetColor(255, 255, 255);
+				g.DrawString(text_, 10, h - 6 - STATE_CAR_CHECK);
+			}
+		}
+		
+		// The main list and the sub-lists whose place ChangeState keeps; the other states pick.
+		private bool IsList() {
+			return state_ == STATE_MAIN || state_ == STATE_PARTS || state_ == STATE_COURSE || state_ == STATE_SKILL;
+		}
+		
+		// The rows a state draws: the menu's, a sub-list's names, or the picked name of a picker.
+		private string[][] GetRows() {
+			if (state_ == STATE_MAIN) return GetText();
+			string[] names = GetNames();
+			if (!IsList()) {
+				return new string[][]{ new string[]{ GetText()[select_][0], names.Length == 0 ? string.Empty : (select2_ + 1) + "/" + names.Length + " " + names[select2_] } };
+			}
+			string[][] rows = new string[names.Length][];
+			for (int i = 0; i < names.Length; i++) rows[i] = new string[]{ names[i], string.Empty };
+			return rows;
+		}
+		
+		private string[] GetNames() {
+			List<string> names = new List<string>();
+			switch (state_) {
+			case STATE_CAR: foreach (int i in carList_) names.Add(apdat_.carData_[i].name_); break;
+			case STATE_SRANK_CAR: foreach (int i in srankCarList_) names.Add(apdat_.carData_[i].name_); break;
+			case STATE_GIFT: foreach (game.DataPack p in gifts_) names.Add(p.GetName()); break;
+			case STATE_CHARA_LVUP: foreach (data.Character c in lvupCharas_) names.Add(c.name_ + " Lv" + c.level_); break;
+			case STATE_SKILL: foreach (data.SkillData s in skillList_) names.Add(s.name_); break;
+			case STATE_COURSE: foreach (KeyValuePair<int, int> c in courses_) names.Add("course" + MyFormBase.Format(c.Key, 2, '0') + " " + c.Value); break;
+			case STATE_PARTS:
+				foreach (int[][] page in partsTable_) foreach (int[] p in page) if (p[0] != -1) names.Add(apdat_.partsData_[p[0]].name_ + " " + p[1]);
+				break;
+			}
+			return names.ToArray();
 		}
 		
 		public void DrawChara(Graphics g, int x, int y, int sebId, int frame, int body, int head) {
