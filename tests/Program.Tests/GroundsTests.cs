@@ -80,8 +80,10 @@ namespace Program.Tests
 
                 game.Run("frames 60");
 
-                // The clock (save slots 3, time in the week, and 2, the week) has moved on.
+                // The clock (save slots 3, time in the week, and 2, the week) has moved on; the
+                // play time counts from the new game.
                 Assert.True(ints[2] > week || ints[3] > time);
+                Assert.InRange(apdat.save_.lngs[main.AppData.SAVEL_PLAYTIME], 0, 60000);
                 Assert.IsType<form.GameForm>(form.FormManager.GetInstance().GetTopForm());
             }
         }

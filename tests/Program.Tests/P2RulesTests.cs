@@ -201,9 +201,9 @@ namespace Program.Tests
         {
             main.AppData a = NewGame();
             long now = main.AppData.GetTimeMillis();
-            a.save_.lngs[main.AppData.SAVEL_BEGIN_TIME] = now - 5000;
+            // The new game counts its play time from its start.
             a.UpdatePlayTime();
-            Assert.InRange(a.save_.lngs[main.AppData.SAVEL_PLAYTIME], 5000, 65000);
+            Assert.InRange(a.save_.lngs[main.AppData.SAVEL_PLAYTIME], 0, 60000);
 
             // The owner's skill gauge fills 300 in 120 hours: a day gives 60, a level every 100.
             a.owner_.skillTime_ = now - game.GM.MILLISEC_OF_DAY;

@@ -34,12 +34,15 @@ namespace Program.Tests
 
                 // The menu key opens the grounds' menu (Build, Race, Team, System); down to Race,
                 // select: no race is entered (slot 22 -1) and the garage holds no car, so the
-                // no-car event runs and every menu closes instead of the entry list opening.
+                // no-car event runs, its message telling why, and every menu closes instead of
+                // the entry list opening.
                 game.Run("key M", "frames 3");
                 var menu = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_MAIN_MENU, menu.type_);
-                game.Run("key DownArrow", "frames 2", "key Return", "frames 3");
+                game.Run("key DownArrow", "frames 2", "key Return", "frames 20");
                 Assert.True(apdat.CheckAlreadyEvent(221));
+                Assert.Contains("There is no car in the garage", game.Screen);
+                game.Run("key Return", "frames 3");
                 Assert.IsType<form.GameForm>(fm.GetTopForm());
                 Assert.Equal(-1, apdat.save_.ints[22]);
 
@@ -109,12 +112,14 @@ namespace Program.Tests
                 Assert.True(player.goal_);
                 Assert.Equal(3, player.thisLap_);
 
-                // The result's prize page: each team's prize, the cup's prize money times the
-                // rate of its rank (1st 100%, 2nd 50%, 3rd 40%); SELECT pays the player's team.
+                // The result's times page, then its prize page: each team's prize, the cup's prize
+                // money times the rate of its rank (1st 100%, 2nd 50%, 3rd 40%); SELECT pays the
+                // player's team. Both name the player's team as registered.
+                Run(() => race.mode_ == 6 && game.Screen.Contains("Rennteam"), false, 5000);
                 Run(() => race.mode_ == 7, true, 5000);
                 Assert.Contains("Green Park 決勝ﾚｰｽ結果", game.Screen);
                 int prize = cup.prizeMoney_ * new[] { 100, 50, 40 }[player.rank_] / 100;
-                Assert.Contains("My Team" + prize.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "Ｇ", game.Screen);
+                Assert.Contains("Rennteam" + prize.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "Ｇ", game.Screen);
                 long money = apdat.save_.lngs[0];
                 Run(() => race.mode_ != 7, true, 5000);
                 Assert.Equal(money + prize, apdat.save_.lngs[0]);

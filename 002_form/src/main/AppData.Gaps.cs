@@ -883,13 +883,17 @@ namespace main
 		/// Starts a new game for the owner already chosen (owner_): the save of the defaults for
 		/// the logged-in player, every table at its start (NewData), the staff anew from their
 		/// source records, one group, an empty garage, store and history, the first factory map
-		/// (LoadGame's state with nothing read), the team named name, the owner's car in colour
-		/// color, and the map chips' art loaded.
+		/// (LoadGame's state with nothing read), the team (save and team 0) named name, the owner's
+		/// car in colour color, the play time counted from now, and the map chips' art loaded.
 		/// </summary>
 		public void NewGame(string name, int color)
 		{
 			sysSave_.ints[21] = color * 100 + SubForm.TYPE_EVOLUTION_GROUP;
-			save_ = new bririlin.unity.util.Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_, defSaveB_);
+			// The play time is counted from now before the save is the game's: the make-team page,
+			// over which this runs on a worker thread, counts save_'s play time every frame.
+			bririlin.unity.util.Property save = new bririlin.unity.util.Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_, defSaveB_);
+			save.lngs[SAVEL_BEGIN_TIME] = GetTimeMillis();
+			save_ = save;
 			save_.lngs[21] = Singleton<Globals>.Instance.MGameDataManager.MActorData.PlayerID;
 			NewData();
 			strTable_ = new java.util.Vector();
@@ -948,6 +952,7 @@ namespace main
 				}
 			}
 			save_.strs[0] = name;
+			teamData_[0].name_ = name;
 			// The service's part of the game (billing, friends, install bonus, coins) starts new too.
 			system.BririlinService.GetInstance().NewGame(false);
 			history_.Start(owner_);
