@@ -89,8 +89,61 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Once the grounds are up (their loading screen gone), the menu's races (row 1;
+        /// the menu keeps its choice), their list, its match tab (2) beside the races (0), and
+        /// the search that runs on it.</summary>
+        static form.SubForm MatchTab(GameRun game)
+        {
+            Wait(() => !form.FormManager.GetInstance().IsFormChanging(), 10000);
+            game.Run("key M", "frames 3");
+            if (TopSub().select_ == 0) game.Run("key DownArrow", "frames 2");
+            game.Run("key Return", "frames 5");
+            var list = Assert.IsType<form.SubForm>(form.FormManager.GetInstance().GetTopForm());
+            Assert.Equal(form.SubForm.TYPE_ENTRY_LIST, list.type_);
+            Assert.Equal(new[] { 0, 2 }, list.tabs_);
+            game.Run("key RightArrow", "frames 5");
+            Wait(() => list.matchRaceTeams_ != null, 10000);
+            game.Run("frames 3");
+            return list;
+        }
+
+        /// <summary>The selected team's match entry page, then the line-up page; Depart (the
+        /// first time the notice of the car's grip on the road, event 444, comes first; then
+        /// again), the trip to the circuit.</summary>
+        static void Depart(GameRun game, string rival)
+        {
+            bool notice = !main.AppData.GetInstance().CheckAlreadyEvent(444);
+            game.Run("key Return", "frames 5");
+            Assert.Equal(form.SubForm.TYPE_RIVALRACE_ENTRY, TopSub().type_);
+            Assert.Contains(rival, game.Screen);
+            game.Run("key Return", "frames 5");
+            Assert.Contains("出発する", game.Screen);
+            game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
+            if (notice) game.Run("key Return");
+            Wait(() => form.FormManager.GetInstance().GetTopForm() is form.GameForm gf && gf.state_ == 3, 10000);
+            Assert.Contains("vs." + rival, game.Screen);
+        }
+
+        /// <summary>The trip's end hands the screen to the race form (the one of every race, its
+        /// state set back to the qualifying's); SELECT through the qualifying to the start, then
+        /// the laps run until the player's car is in, to the match's result (RaceForm mode 19)
+        /// and its page (128), which names the rival.</summary>
+        static void RaceToResult(GameRun game, string rival)
+        {
+            form.FormManager fm = form.FormManager.GetInstance();
+            game.Run("key Return");
+            Wait(() => fm.GetTopForm() is form.RaceForm r && r.state_ == 0, 5000);
+            var race = (form.RaceForm)fm.GetTopForm();
+            RaceTests.Run(() => race.state_ >= 1, true, 20000);
+            RaceTests.Run(() => race.state_ == 3, false, 30000);
+            Assert.True(Assert.Single(race.players_).goal_);
+            RaceTests.Run(() => race.mode_ == form.RaceForm.MODE_RESULT_MATCH, true, 10000);
+            RaceTests.Run(() => fm.GetForm(fm.GetFormsNum() - 1) is form.SubForm sf && sf.type_ == 128, false, 3000);
+            Assert.Contains(rival, game.Screen);
+        }
+
         [Fact]
-        public void First_car_opens_match_races_whose_search_finds_a_server_team_whose_match_race_runs_to_its_result()
+        public void First_car_opens_match_races_whose_search_finds_server_and_default_teams_whose_match_races_run_to_their_result()
         {
             using (GameRun game = NewGame())
             {
@@ -109,16 +162,10 @@ namespace Program.Tests
                 // team (the record a match departure writes: s_info, d0, v0 and the rest).
                 int rivalFid = Rival(game, apdat, car);
 
-                // The race menu's list now has the match tab (2) beside the races (0); on it the
-                // search runs against the server: its one other team first, the default teams
-                // making up three, a row for each and the closing "another team" row (-1).
-                game.Run("key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5");
-                var list = Assert.IsType<form.SubForm>(fm.GetTopForm());
-                Assert.Equal(form.SubForm.TYPE_ENTRY_LIST, list.type_);
-                Assert.Equal(new[] { 0, 2 }, list.tabs_);
-                game.Run("key RightArrow", "frames 5");
-                Wait(() => list.matchRaceTeams_ != null, 10000);
-                game.Run("frames 3");
+                // The race menu's list now has the match tab; on it the search runs against the
+                // server: its one other team first, the default teams making up three, a row for
+                // each and the closing "another team" row (-1).
+                var list = MatchTab(game);
                 Assert.Equal(new[] { -100, -101, -102, -1 }, list.list1_);
                 Assert.Equal("Blue Comets", list.matchRaceTeams_[0].name_);
                 Assert.Equal(rivalFid, list.matchRaceTeams_[0].friendId_);
@@ -134,21 +181,12 @@ namespace Program.Tests
                 game.Run("key UpArrow", "frames 2", "key UpArrow", "frames 2", "key UpArrow", "frames 2");
                 Assert.Equal(0, list.select_);
 
-                // The server team's match entry page, then the line-up page; Depart (the first
-                // time the notice of the car's grip on the road, event 444, comes first; then
-                // again): the team's record uploaded, the rival stamped as challenged, the offence
-                // log kept, the match's event for even league points (348), the trip to the circuit.
-                game.Run("key Return", "frames 5");
-                Assert.Equal(form.SubForm.TYPE_RIVALRACE_ENTRY, TopSub().type_);
-                Assert.Contains("Blue Comets", game.Screen);
-                game.Run("key Return", "frames 5");
-                Assert.Contains("出発する", game.Screen);
+                // The server team's match departs: the team's record uploaded, the rival stamped
+                // as challenged, the offence log kept, the match's event for even league points
+                // (348).
                 money = apdat.save_.lngs[0];
-                game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
+                Depart(game, "Blue Comets");
                 Assert.True(apdat.CheckAlreadyEvent(444));
-                game.Run("key Return");
-                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 10000);
-                Assert.Contains("vs.Blue Comets", game.Screen);
                 Assert.True(apdat.CheckAlreadyEvent(348));
                 Assert.Equal(rivalFid, Assert.Single(apdat.matchLog_[1]).vsFriendid_);
                 Assert.Equal(money, apdat.save_.lngs[0]);
@@ -157,21 +195,10 @@ namespace Program.Tests
                 Assert.StartsWith("s:", ServerColumn(game, own, "s_info"));
                 Assert.StartsWith("b:", ServerColumn(game, own, "d0"));
 
-                // The trip's end hands the screen to the race form; SELECT through the qualifying
-                // to the start, then the laps run until the player's car is in.
-                game.Run("key Return");
-                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
-                var race = (form.RaceForm)fm.GetTopForm();
-                RaceTests.Run(() => race.state_ >= 1, true, 20000);
-                RaceTests.Run(() => race.state_ == 3, false, 30000);
-                Assert.True(Assert.Single(race.players_).goal_);
-                // The match's result (RaceForm mode 19): won when the player's car came in ahead
-                // of the rival's (slot 81); the offence log takes it, a win its league scores
-                // anew, and the player's score is added to its fame (slot 82); the result page
-                // (128) names the rival; then the grounds.
-                RaceTests.Run(() => race.mode_ == form.RaceForm.MODE_RESULT_MATCH, true, 10000);
-                RaceTests.Run(() => fm.GetForm(fm.GetFormsNum() - 1) is form.SubForm sf && sf.type_ == 128, false, 3000);
-                Assert.Contains("Blue Comets", game.Screen);
+                // The race to the match's result: won when the player's car came in ahead of the
+                // rival's (slot 81); the offence log takes it, a win its league scores anew, and
+                // the player's score is added to its fame (slot 82); then the grounds.
+                RaceToResult(game, "Blue Comets");
                 global::game.multiplay.BattleLog log = apdat.matchLog_[1][0];
                 Assert.Equal(apdat.save_.ints[81], log.result_);
                 Assert.Equal(Math.Max(log.myScore_, 0), apdat.save_.ints[82]);
@@ -188,6 +215,17 @@ namespace Program.Tests
                 Assert.True(log.sendScore_);
                 Assert.Equal("n:" + log.myScore_, ServerColumn(game, own, "v0"));
                 Assert.Equal("n:" + log.vsScore_, ServerColumn(game, rivalFid, "v0"));
+
+                // The server's team, challenged, is found no more: default teams make up the
+                // three. One of them (a ghost: its car made from its data, with no record to fetch)
+                // races to its result too, and back on the grounds the match counts.
+                list = MatchTab(game);
+                Assert.True(list.matchRaceTeams_.TrueForAll(t => t.IsGhost()));
+                string ghost = list.matchRaceTeams_[0].name_;
+                Depart(game, ghost);
+                RaceToResult(game, ghost);
+                RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
+                RaceTests.Run(() => apdat.save_.ints[80] == 2, false, 10000);
                 Assert.False(Application.quitRequested);
             }
         }

@@ -62,6 +62,7 @@ namespace game.multiplay
 			owner_ = new Owner(data.ownerGender_, data.ownerHead_, data.ownerCareer_);
 			car_ = new Car(-1, 0, data.carId_, data.carDrive_);
 			car_.SetLevel(data.carLevel_);
+			car_.ResetSpeck(true);
 			car_.nitro_ = data.carNitro_;
 			driver_.level_ = data.driverSkill_;
 			for (int i = 0; i < carSpeck_.Length; i++)
