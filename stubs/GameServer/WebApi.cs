@@ -357,7 +357,7 @@ namespace GameServer
 		{
 			User o = ByFid(r.Q1("friendid"));
 			User u = Caller(r, false);
-			if (o == null || string.IsNullOrEmpty(o.Name) || (u != null && o.Fid == u.Fid)) { Ok(r); return; }
+			if (o == null || string.IsNullOrEmpty(o.Name) || (u != null && o.Fid == u.Fid)) { Ng(r, -10, "Friend not found"); return; }
 			Ok(r, FriendLine(o, 0));
 		}
 
@@ -375,8 +375,8 @@ namespace GameServer
 		{
 			User u = Caller(r, false);
 			User o = ByFid(r.Q1("friendid"));
-			if (u == null || o == null || o.Fid == u.Fid) { Ng(r, -10, "そのフレンドIDは見つかりませんでした。"); return; }
-			if (Between(u.Fid, o.Fid) != null) { Ng(r, -11, "既に申請済みです。"); return; }
+			if (u == null || o == null || o.Fid == u.Fid) { Ng(r, -10, "Friend not found"); return; }
+			if (Between(u.Fid, o.Fid) != null) { Ng(r, -11, "You have already sent a friend request"); return; }
 			int max = r.Int("max", int.MaxValue);
 			if (Count(u, true) >= max) { Ng(r, -12, "フレンドがいっぱいです。"); return; }
 			Data().Relations.Add(new Relation { From = u.Fid, To = o.Fid });

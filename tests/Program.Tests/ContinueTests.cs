@@ -25,7 +25,7 @@ namespace Program.Tests
 
         /// <summary>Runs the player (the README's player, from the tests' build) on script lines,
         /// pointed at the server and at its data folder as the device's; at most two minutes.</summary>
-        static string RunPlayer(ServerProcess server, params string[] lines)
+        internal static string RunPlayer(ServerProcess server, params string[] lines)
         {
             string script = Path.Combine(server.DataDir, "script.txt");
             File.WriteAllLines(script, lines);

@@ -268,7 +268,7 @@ namespace dalviren.panel
 						}
 
 						//サーバーへそのまま送れるように変換
-						while(!endMark_ && result_.EndsWith("\b"))
+						while(!endMark_ && result_.EndsWith('\b'))
 						{
 							//\bを除く
 							result_ = StringEx.SubstringJ(result_, 0, StringEx.Length(result_) - 1);
