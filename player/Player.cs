@@ -45,12 +45,9 @@ public static class Player
                 case "wait": Run((int)Math.Ceiling(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / Dt)); break;
                 case "frames": Run(int.Parse(arg)); break;
                 case "tap":
-                    var p = arg.Split(' ').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-                    Input.MouseDown(p[0], Screen.height - p[1]); Run(1); Input.MouseUp(); Run(1);
-                    break;
                 case "hold":
-                    var h = arg.Split(' ').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-                    Input.MouseDown(h[0], Screen.height - h[1]); Run(Math.Max(1, (int)Math.Ceiling(h[2] / Dt))); Input.MouseUp(); Run(1);
+                    var p = arg.Split(' ').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    Input.MouseDown(p[0], Screen.height - p[1]); Run(w[0] == "tap" ? 1 : Math.Max(1, (int)Math.Ceiling(p[2] / Dt))); Input.MouseUp(); Run(1);
                     break;
                 case "key": Input.Press(Enum.Parse<KeyCode>(arg)); Run(1); break;
                 case "type": Input.Type(arg); Run(1); break;

@@ -62,6 +62,14 @@ namespace Program.Tests
             return state.GetProperty("Saves").EnumerateArray().Where(s => s.GetProperty("Done").GetBoolean()).ToArray();
         }
 
+        /// <summary>The player's script of a first start: the login, a new team from the title's
+        /// menu (as GroundsTests), its grounds, which save the game once set up.</summary>
+        internal static readonly string[] NewTeam = { "start", "wait 1", "key Return", "wait 1", "key Return", "wait 10",
+            "key Return", "wait 4",
+            "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
+            "type Rennteam", "frames 2", "key Return", "frames 2",
+            "key UpArrow", "frames 2", "key Return", "wait 15" };
+
         [Fact]
         public void A_team_saved_by_the_game_continues_after_a_restart()
         {
@@ -69,11 +77,7 @@ namespace Program.Tests
             {
                 // The first start: the login, a new team from the title's menu (as GroundsTests),
                 // its grounds, which save the game (the system save and the team's) once set up.
-                string log = RunPlayer(server, "start", "wait 1", "key Return", "wait 1", "key Return", "wait 10",
-                    "key Return", "wait 4",
-                    "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
-                    "type Rennteam", "frames 2", "key Return", "frames 2",
-                    "key UpArrow", "frames 2", "key Return", "wait 15");
+                string log = RunPlayer(server, NewTeam);
                 JsonElement[] saves = Saves(server);
                 JsonElement team = saves.FirstOrDefault(s => s.GetProperty("Type").GetInt32() == 2);
                 Assert.True(saves.Any(s => s.GetProperty("Type").GetInt32() == 1) && team.ValueKind != JsonValueKind.Undefined,

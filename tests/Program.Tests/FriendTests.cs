@@ -37,11 +37,7 @@ namespace Program.Tests
         {
             using (ServerProcess server = new ServerProcess())
             {
-                ContinueTests.RunPlayer(server, "start", "wait 1", "key Return", "wait 1", "key Return", "wait 10",
-                    "key Return", "wait 4",
-                    "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 2",
-                    "type Rennteam", "frames 2", "key Return", "frames 2",
-                    "key UpArrow", "frames 2", "key Return", "wait 15");
+                ContinueTests.RunPlayer(server, ContinueTests.NewTeam);
                 // A second device: its login and its team's name for friends.
                 string cgi = "http://127.0.0.1:" + server.HttpPort + "/android/gm132/cgi/";
                 string rival = http.GetStringAsync(cgi + "login.php?uid=rival-device").Result.Substring(3);

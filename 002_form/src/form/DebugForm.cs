@@ -538,12 +538,13 @@ namespace form
 			SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[3], null, null);
 			if (wait_ > 0) wait_--;
 			bool list = IsList();
-			string[][] rows = GetRows();
+			string[] names = state_ == STATE_MAIN ? null : GetNames();
+			int count = names == null ? GetText().Length : names.Length;
 			// Lists move the cursor (select_) and scroll, an empty one stays at 0; the other states
 			// pick from their list with left and right (select2_).
-			if (list && rows.Length > 0) {
-				if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) select_ = (select_ - 1 + rows.Length) % rows.Length;
-				else if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) select_ = (select_ + 1) % rows.Length;
+			if (list && count > 0) {
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) select_ = Step(select_, -1, count);
+				else if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) select_ = Step(select_, 1, count);
 				if (select_ >= scrollValue_ + GetScrollShowMax()) scrollValue_ = select_ - GetScrollShowMax() + 1;
 				if (select_ < scrollValue_) scrollValue_ = select_;
 			}
@@ -556,9 +557,8 @@ namespace form
 				return true;
 			}
 			if (state_ != STATE_MAIN) {
-				string[] names = GetNames();
 				if (names.Length == 0) return true;
-				if (!list) select2_ = (select2_ + add + names.Length) % names.Length;
+				if (!list) select2_ = Step(select2_, add, names.Length);
 				if (!decide) return true;
 				if (state_ == STATE_SRANK_CAR) game.Store.GetInstance().Add(new game.CarKit(new game.Car(0, 0, srankCarList_[select2_])));
 				if (state_ == STATE_CHARA_LVUP) lvupCharas_[select2_].LevelUp();
@@ -585,7 +585,7 @@ namespace form
 			case 8: apdat_.save_.ints[1] = (apdat_.save_.ints[1] + 1) % 12; break;
 			case 9: addRank_++; break;
 			case 10:
-				if (add != 0) rankBonusIndex_ = (rankBonusIndex_ + add + rankBonusList_.Length) % rankBonusList_.Length;
+				if (add != 0) rankBonusIndex_ = Step(rankBonusIndex_, add, rankBonusList_.Length);
 				else rankBonusList_[rankBonusIndex_].ChangeState(1 - rankBonusList_[rankBonusIndex_].state_);
 				break;
 			case 11: apdat_.save_.ints[113] = (apdat_.save_.ints[113] + 1) % 4; break;
@@ -594,11 +594,11 @@ namespace form
 			case 16: apdat_.chipModels_[5].flag_ ^= 32768; break;
 			case 17: game.Store.GetInstance().Add(apdat_.itemData_[200], 10); break;
 			case 18:
-				if (add != 0) getCarIndex_ = (getCarIndex_ + add + carList_.Length) % carList_.Length;
+				if (add != 0) getCarIndex_ = Step(getCarIndex_, add, carList_.Length);
 				else game.Store.GetInstance().Add(new game.CarKit(new game.Car(0, 0, carList_[getCarIndex_])));
 				break;
 			case 19:
-				if (add != 0) mecSkillIndex_ = (mecSkillIndex_ + add + mecSKillList_.Length) % mecSKillList_.Length;
+				if (add != 0) mecSkillIndex_ = Step(mecSkillIndex_, add, mecSKillList_.Length);
 				else foreach (data.Character c in apdat_.GetMechanics()) if (c.skillLevels_[mecSKillList_[mecSkillIndex_].id_] == -1) c.skillLevels_[mecSKillList_[mecSkillIndex_].id_] = 0;
 				break;
 			case 20: apdat_.On(-1); break;
@@ -625,24 +625,24 @@ namespace form
 			case 58: ChangeState(STATE_SRANK_CAR); break;
 			case 61: ChangeState(STATE_CHARA_LVUP); break;
 			case 62:
-				if (add != 0) talkIndex_ = (talkIndex_ + add + main.AppData.talks_.Length) % main.AppData.talks_.Length;
+				if (add != 0) talkIndex_ = Step(talkIndex_, add, main.AppData.talks_.Length);
 				else ShowText(LT(main.AppData.talks_[talkIndex_]));
 				break;
 			case 63:
-				if (add != 0) newsIndex_ = (newsIndex_ + add + apdat_.newsTexts_.Length) % apdat_.newsTexts_.Length;
+				if (add != 0) newsIndex_ = Step(newsIndex_, add, apdat_.newsTexts_.Length);
 				else ShowText(LT(apdat_.newsTexts_[newsIndex_]));
 				break;
 			case 64:
-				if (add != 0) evtIndex_ = (evtIndex_ + add + apdat_.eventMsgs_.Length) % apdat_.eventMsgs_.Length;
+				if (add != 0) evtIndex_ = Step(evtIndex_, add, apdat_.eventMsgs_.Length);
 				else ShowText(LT(apdat_.eventMsgs_[evtIndex_]));
 				break;
 			case 66:
 				if (charactersB_.Length == 0) break;
-				if (add != 0) charaIndex_ = (charaIndex_ + add + charactersB_.Length) % charactersB_.Length;
+				if (add != 0) charaIndex_ = Step(charaIndex_, add, charactersB_.Length);
 				else ShowText(LT(apdat_.characters_[charactersB_[charaIndex_]].name_));
 				break;
 			case 81:
-				if (add != 0) popupIndex_ = (popupIndex_ + add + POPUPMESSAGES.Length) % POPUPMESSAGES.Length;
+				if (add != 0) popupIndex_ = Step(popupIndex_, add, POPUPMESSAGES.Length);
 				else apdat_.AddPopupMessage(0, LT(POPUPMESSAGES[popupIndex_]));
 				break;
 			}
@@ -672,6 +672,11 @@ namespace form
 				g.SetColor(255, 255, 255);
 				g.DrawString(text_, 10, h - 6 - STATE_CAR_CHECK);
 			}
+		}
+		
+		// One step of add along a list of count, round from its end to its start and back.
+		private static int Step(int index, int add, int count) {
+			return (index + add + count) % count;
 		}
 		
 		// The main list and the sub-lists whose place ChangeState keeps; the other states pick.
