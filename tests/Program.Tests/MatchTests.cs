@@ -138,8 +138,7 @@ namespace Program.Tests
             RaceTests.Run(() => race.state_ == 3, false, 30000);
             Assert.True(Assert.Single(race.players_).goal_);
             RaceTests.Run(() => race.mode_ == form.RaceForm.MODE_RESULT_MATCH, true, 10000);
-            RaceTests.Run(() => fm.GetForm(fm.GetFormsNum() - 1) is form.SubForm sf && sf.type_ == 128, false, 3000);
-            Assert.Contains(rival, game.Screen);
+            RaceTests.Run(() => fm.GetForm(fm.GetFormsNum() - 1) is form.SubForm sf && sf.type_ == 128 && game.Screen.Contains(rival), false, 3000);
         }
 
         [Fact]
@@ -226,7 +225,8 @@ namespace Program.Tests
                 RaceToResult(game, ghost);
                 RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
                 RaceTests.Run(() => apdat.save_.ints[80] == 2, false, 10000);
-                Assert.False(Application.quitRequested);
+                // The grounds start again (a car worn out by the races is drawn damaged).
+                Wait(() => fm.GetTopForm() is form.GameForm g && g.state_ == form.GameForm.STATE_MAIN, 10000);
             }
         }
     }

@@ -96,6 +96,8 @@ namespace Program.Tests
         {
             Assert.True(Login("e14142135x").HasEnterGS);
             OssManager oss = Globals.Instance.MOssManager;
+            // The login's key request brings the storage keys that the transfers use.
+            Assert.True(Run(() => oss.GetUploadAccessKeyIdby().Length > 0 && oss.GetDownloadAccessKeyId().Length > 0, 200));
             Type monkeyData = typeof(OssManager).Assembly.GetType("Assets.Scripts.data.MonkeyData");
             byte[] content = System.Text.Encoding.UTF8.GetBytes("team save " + new string('x', 200));
             // The game queues a save here; OssManager.FixedUpdate sends it through MonkeyData.

@@ -126,6 +126,14 @@ namespace Program.Tests
 
                 // The experience and fans pages, then the race form hands back to the grounds.
                 Run(() => fm.GetTopForm() is form.GameForm, true, 10000);
+
+                // Every circuit's map holds its stage (a match race may pick any circuit), set up
+                // as the race form sets up its race's.
+                foreach (data.CircuitData c in apdat.circuitData_)
+                {
+                    apdat.mapRace_ = apdat.LoadMap(c.GetFileName() + ".mab", true);
+                    apdat.mapRace_.Setup(c.stage_);
+                }
             }
         }
 
