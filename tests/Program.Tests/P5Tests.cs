@@ -36,8 +36,8 @@ namespace Program.Tests
             return false;
         }
 
-        /// <summary>Starts the game's global scripts pointed at the server and logs in with the
-        /// built-in login as the given device.</summary>
+        /// <summary>Starts the game pointed at the server and logs in with the built-in login as
+        /// the given device.</summary>
         GSNetManager Login(string device)
         {
             if (Globals.Instance.MGSNetManager) Globals.Instance.MGSNetManager.Disconnect();
@@ -48,8 +48,9 @@ namespace Program.Tests
             PlayerPrefs.Reload();
             PlayerPrefs.SetString("ServerAddress", "127.0.0.1");
             PlayerPrefs.SetInt("ServerPort", server.LoginPort);
-            Starter.CreateGlobalScript();
-            Engine.Step(0.05f);
+            // The app as a start makes it (its global scripts, the device bridge); the title
+            // waits for its login button.
+            Player.RunScript(new[] { "start", "frames 1" });
             GSNetManager net = Globals.Instance.MGSNetManager;
             net.SetUserMacDerivce(device);
             ThirdPartyPlatform.AtlanticLogin();
