@@ -59,13 +59,17 @@ namespace Program.Tests
         /// <summary>Taps the middle of the touch area id/value drawn in the last frame.</summary>
         internal static void Tap(GameRun game, int id, int value)
         {
-            surface.GameView view = surface.SurfaceManager.view_;
-            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
+            game.Run("tap " + Middle(surface.SurfaceManager.view_, id, value), "frames 3");
+        }
+
+        /// <summary>The middle of a surface's touch area id/value drawn in the last frame, as the
+        /// player's script lines take a point ("x y").</summary>
+        internal static string Middle(bririlin.unity.surface.SurfaceBase surface, int id, int value)
+        {
+            bririlin.unity.surface.TouchComponent c = surface.GetComponent(id, value);
             Assert.NotNull(c);
-            float scale = view.GetScaleRatio() / 100;
-            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
-            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale);
-            game.Run("tap " + x + " " + y, "frames 3");
+            float scale = surface.GetScaleRatio() / 100;
+            return (int)(surface.GetX() + (c.x + c.width / 2f) * scale) + " " + (int)(surface.GetY() + (c.y + c.height / 2f) * scale);
         }
 
         [Fact]

@@ -156,11 +156,8 @@ namespace Program.Tests
         {
             using (var game = TitleTests.LoggedIn())
             {
-                // A 5-second hold on the title's web button opens it.
-                var pad = surface.SurfaceManager.gpad_;
-                var web = pad.GetComponent(5, 2097152); // GamePad.ID_WEB
-                float scale = pad.GetScaleRatio() / 100;
-                game.Run("hold " + (int)(pad.GetX() + (web.x + web.width / 2f) * scale) + " " + (int)(pad.GetY() + (web.y + web.height / 2f) * scale) + " 5.5");
+                // A 5-second hold on the title's web button (GamePad.ID_WEB) opens it.
+                game.Run("hold " + GroundsTests.Middle(surface.SurfaceManager.gpad_, 5, 2097152) + " 5.5");
                 Assert.IsType<form.SpForm>(Forms.GetTopForm());
                 // Return on "send all data", then Return on the dialog's "yes".
                 game.Run("frames 2", "key Return", "frames 3", "key Return", "frames 3");
