@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.GroundsTests;
 
 namespace Program.Tests
 {
@@ -72,6 +73,17 @@ namespace Program.Tests
             return (int)(surface.GetX() + (c.x + c.width / 2f) * scale) + " " + (int)(surface.GetY() + (c.y + c.height / 2f) * scale);
         }
 
+        /// <summary>The menu's HQ (LabTests.Menu: its third row before the laboratory), then the
+        /// HQ's row'th entry (the member list, the facility list, the team info, the technology,
+        /// the orb bonus, the ranking, the redeem code, the mail).</summary>
+        internal static void Hq(GameRun game, int row)
+        {
+            LabTests.Menu(game, 2);
+            Assert.Equal(form.SubForm.TYPE_OFFICE_MENU, DevelopTests.TopSub().type_);
+            for (int i = 0; i < 10 && DevelopTests.TopSub().select_ != row; i++) game.Run("key DownArrow", "frames 2");
+            game.Run("key Return", "frames 5");
+        }
+
         [Fact]
         public void New_team_from_the_title_menu_opens_its_grounds_where_time_passes()
         {
@@ -89,6 +101,64 @@ namespace Program.Tests
                 Assert.True(ints[2] > week || ints[3] > time);
                 Assert.InRange(apdat.save_.lngs[main.AppData.SAVEL_PLAYTIME], 0, 60000);
                 Assert.IsType<form.GameForm>(form.FormManager.GetInstance().GetTopForm());
+            }
+        }
+    }
+
+    /// <summary>
+    /// The HQ's orb bonus, from the start (a class of its own: one start of the game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class OrbBonusTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The HQ's orb bonus: the first bonus's first hole touched with no orb of its
+        /// kind: the no-orb toast is drawn, nothing set; Escape, the grounds. The orbs got as the
+        /// game gives items (a redeem code the operator set: one of each kind, into the
+        /// belongings, which turn them into the team's orb points); the hole touched again: the
+        /// orb is set in it and the bonus's percentage goes up; Escape, the grounds.</summary>
+        [Fact]
+        public void An_orb_got_and_set_in_a_hole_raises_its_bonus_and_a_hole_without_one_tells_so()
+        {
+            string seed = "{\"RedeemCodes\":{\"ORBS\":[{\"ItemId\":105190,\"Num\":1},{\"ItemId\":105191,\"Num\":1},{\"ItemId\":105192,\"Num\":1}]}}";
+            using (GameRun game = NewGame(new ServerProcess(state: seed)))
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                main.AppData apdat = main.AppData.GetInstance();
+                data.AubBonusData bonus = apdat.aubBonusData_[0];
+                int kind = bonus.aubs_[0];
+                Func<string> percent = () => bonus.name_ + " + " + (int)bonus.GetValue() + "." + (int)(bonus.GetValue() * 10) % 10 + "%";
+
+                Hq(game, 4);
+                Assert.Equal(form.SubForm.TYPE_FRIENDAUB_EDIT, DevelopTests.TopSub().type_);
+                Assert.Contains(percent(), game.Screen);
+                Tap(game, 3, 0x1d0000);
+                Assert.Contains(apdat.aubItemData_[kind].name_ + "がありません", game.Screen);
+                Assert.False(bonus.setup_[0]);
+                game.Run("key Escape", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+
+                Hq(game, 6);
+                game.Run("type ORBS", "frames 2", "key Return", "frames 2");
+                Wait(() => apdat.save_.ints[main.AppData.SAVEI_AUB_SPHERE + kind] == 10, 5000);
+                for (int i = 0; i < 6 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Backspace", "frames 5");
+
+                Hq(game, 4);
+                Tap(game, 3, 0x1d0000);
+                Assert.True(bonus.setup_[0]);
+                Assert.True(bonus.GetValue() > 0);
+                Assert.Equal(0, apdat.save_.ints[main.AppData.SAVEI_AUB_SPHERE + kind]);
+                game.Run("frames 2");
+                Assert.Contains(percent(), game.Screen);
+                game.Run("key Escape", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
             }
         }
     }

@@ -56,4 +56,53 @@ namespace Program.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The starting staff on the HQ's screens, from the start (a class of its own: one start of
+    /// the game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class TeamInfoTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>A new team has its starting staff (charas.txt's FLAG_INIT_MEMBER: the mechanic
+        /// Mia) in its first group. The HQ's team info opens with her among the team's figures;
+        /// Escape, the grounds. The HQ's member list lists her; select: her page.</summary>
+        [Fact]
+        public void A_new_teams_info_shows_its_starting_staff_whose_page_the_member_list_opens()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                main.AppData apdat = main.AppData.GetInstance();
+                data.Character mia = apdat.characters_[1];
+                Assert.Same(apdat.teamData_[0], mia.team_);
+                Assert.Equal(1, apdat.groups_[0].GetMemberNum());
+
+                Hq(game, 2);
+                form.SubForm info = DevelopTests.TopSub();
+                Assert.Equal(form.SubForm.TYPE_TEAMINFO, info.type_);
+                Assert.Equal(mia.id_, ((int[])info.ary1_.FirstElement())[0]);
+                Assert.Contains("総勢1", game.Screen);
+                game.Run("key Escape", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+
+                Hq(game, 0);
+                Assert.Equal(form.SubForm.TYPE_MEMBERLIST, DevelopTests.TopSub().type_);
+                Assert.Contains("Mia Sato", game.Screen);
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_MEMBER, DevelopTests.TopSub().type_);
+                Assert.Contains("ﾒｶﾆｯｸMia Sato", game.Screen);
+                game.Run("key Escape", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+            }
+        }
+    }
 }

@@ -4,7 +4,7 @@ namespace Program.Tests
 {
     /// <summary>
     /// Taps on the game's view (screen pixels, 640x960; the view is 240 game units wide) from the
-    /// start, as the player's script gives them.
+    /// start, as the player's script gives them; and the toasts drawn over the forms.
     /// </summary>
     [Collection("engine")]
     public class TouchTests
@@ -48,6 +48,21 @@ namespace Program.Tests
                 Assert.Equal(0, dialog.select_);
                 Assert.Equal(0, dialog.result_);
                 Assert.IsType<form.TitleForm>(fm.GetTopForm());
+            }
+        }
+
+        /// <summary>A toast (Toast.Add, as a job tells its message) is drawn over the forms, in
+        /// the frame's text, while it lasts (two seconds).</summary>
+        [Fact]
+        public void A_toast_is_drawn_over_the_forms_while_it_lasts()
+        {
+            using (GameRun game = new GameRun().Login())
+            {
+                global::game.ui.Toast.Add("Toast test");
+                game.Run("frames 2");
+                Assert.Contains("Toast test", game.Screen);
+                game.Run("wait 2.5");
+                Assert.DoesNotContain("Toast test", game.Screen);
             }
         }
     }

@@ -882,9 +882,10 @@ namespace main
 		/// <summary>
 		/// Starts a new game for the owner already chosen (owner_): the save of the defaults for
 		/// the logged-in player, every table at its start (NewData), the staff anew from their
-		/// source records, one group, an empty garage, store and history, the first factory map
-		/// (LoadGame's state with nothing read), the team (save and team 0) named name, the owner's
-		/// car in colour color, the play time counted from now, and the map chips' art loaded.
+		/// source records, one group with the starting staff, an empty garage, store and history,
+		/// the first factory map (LoadGame's state with nothing read), the team (save and team 0)
+		/// named name, the owner's car in colour color, the play time counted from now, and the map
+		/// chips' art loaded.
 		/// </summary>
 		public void NewGame(string name, int color)
 		{
@@ -950,6 +951,11 @@ namespace main
 				{
 					if (racer[2] >= 0 && racer[2] < characters_.Length) characters_[racer[2]].team_ = GetTeam(racer[0]);
 				}
+			}
+			// The starting staff (FLAG_INIT_MEMBER) join the first group as hiring makes members.
+			foreach (Character chara in characters_)
+			{
+				if (chara != null && chara.Check(Character.FLAG_INIT_MEMBER)) groups_[0].Emproy(chara);
 			}
 			save_.strs[0] = name;
 			teamData_[0].name_ = name;

@@ -381,6 +381,8 @@ namespace surface
 			TouchEffectManager tem = TouchEffectManager.GetInstance();
 
 			base.Draw(g);
+			// The toasts (Toast.Add) over the forms, once a frame.
+			game.ui.Toast.Draw(g);
 			
 			// Effects are drawn after the surfaces so they appear on top, then advanced, so each
 			// effect is drawn before it can expire.
