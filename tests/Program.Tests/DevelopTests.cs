@@ -91,6 +91,57 @@ namespace Program.Tests
     }
 
     /// <summary>
+    /// Fitting a part from the garage tab's car page, from the start (a class of its own: one
+    /// start of the game a process, as the other classes that start it).
+    /// </summary>
+    [Collection("engine")]
+    public class DevelopPartsTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        static form.SubForm TopSub() => DevelopTests.TopSub();
+
+        /// <summary>A built car (as the design page starts it, its work done) and a muffler in
+        /// the belongings (as the laboratory's result keeps it); the garage tab, Return on the
+        /// car: its page. A tap on the car's first parts slot, the muffler's (at the top of its
+        /// area, as the body's above), opens the parts that fit it; select fits the muffler on
+        /// the car.</summary>
+        [Fact]
+        public void A_tap_on_a_parts_slot_of_the_car_page_opens_its_parts_and_one_is_fitted()
+        {
+            using (GameRun game = NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                global::game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
+                apdat.groups_[0].ResetWork();
+                car.ChangeState(0);
+                global::game.Parts muffler = new global::game.Parts(apdat.partsData_[0], null);
+                global::game.Store.GetInstance().Add(muffler);
+
+                game.Run("frames 3", "key M", "frames 5");
+                Tap(game, 47, 1);
+                game.Run("key Return", "frames 10");
+                Assert.Equal(form.SubForm.TYPE_GARAGE, TopSub().type_);
+                surface.GameView view = surface.SurfaceManager.view_;
+                bririlin.unity.surface.TouchComponent slot = view.GetComponent(3, (21 << 16) | 0);
+                float scale = view.GetScaleRatio() / 100;
+                game.Run("tap " + (int)(view.GetX() + (slot.x + slot.width / 2f) * scale) + " " + (int)(view.GetY() + (slot.y + 1) * scale), "frames 5");
+                Assert.Equal(form.SubForm.TYPE_EQUIP_PARTS, TopSub().type_);
+                Assert.Contains("Sport muffler", game.Screen);
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_GARAGE, TopSub().type_);
+                Assert.Same(muffler, car.parts_[0]);
+            }
+        }
+    }
+
+    /// <summary>
     /// Training from the grounds, from the start (a class of its own: one start of the game a
     /// process, as the other classes that start it).
     /// </summary>

@@ -43,12 +43,12 @@ namespace form
 		private const int PARTS_SYSTEM = 4;
 
 		/// <summary>
-		/// Keys that stand for a touch: Z opens the car's details, X a parts slot.
+		/// Keys that stand for a touch: Z renames the car, X opens a parts slot.
 		/// </summary>
 		private static class InputKeyCode
 		{
-			public const int Z = Canvas.KEY_USER1;
-			public const int X = Canvas.KEY_USER2;
+			public const int Z = Canvas.KEY_USER2;
+			public const int X = Canvas.KEY_USER1;
 		}
 	}
 }
