@@ -31,6 +31,12 @@ public class CYReceiver : MonoBehaviour
 		ThirdPartyPlatform.NoticeContralLoginServer = true;
 	}
 
+	/// <summary>The platform's ad could not be loaded: the grounds say so (JifenADShow 3).</summary>
+	public void JifenADShowFailed()
+	{
+		ThirdPartyPlatform.JifenADShow = 3;
+	}
+
 	public void FinishPayOrder(string orderId)
 	{
 		_openOrders.Remove(orderId);

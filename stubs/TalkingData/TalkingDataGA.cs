@@ -1,6 +1,7 @@
 // Stand-in for the TalkingData analytics SDK bridge (TalkingDataGA) and the platform SDK calls
 // the game routes through it (SDK login, ads, the native OSS client). It sends nothing and
-// shows nothing: each call is written to the console; the login entry answers the game's receiver.
+// shows nothing: each call is written to the console; the login entry and the video ad answer
+// the game's receiver.
 using System;
 
 public static class TalkingDataGA
@@ -24,7 +25,15 @@ public static class TalkingDataGA
     public static void Logout() => Log("Logout");
     public static void TalkingDataCreatRole(string roleId, string roleName, string level) => Log("TalkingDataCreatRole " + roleId);
     public static void DoCallAD(string channel) => Log("DoCallAD " + channel);
-    public static void AndroidMovieAdShow(string ad) => Log("AndroidMovieAdShow " + ad);
+    /// <summary>
+    /// The platform's video ad: there is no ad service behind it, so the SDK answers the game's
+    /// receiver that the ad failed to load.
+    /// </summary>
+    public static void AndroidMovieAdShow(string ad)
+    {
+        Log("AndroidMovieAdShow " + ad);
+        UnityEngine.GameObject.Find("GlobalScripts")?.SendMessage("JifenADShowFailed");
+    }
     public static void AndroidShowLog(string text) => Log("AndroidShowLog " + text);
     public static void DoGameOver() => Log("DoGameOver");
     public static void DoSDKCallQuit() => Log("DoSDKCallQuit");

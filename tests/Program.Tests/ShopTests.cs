@@ -49,4 +49,39 @@ namespace Program.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The shop panel's free ad, from the start (a class of its own: one start of the game a
+    /// process, as the other classes that start it).
+    /// </summary>
+    [Collection("engine")]
+    public class ShopAdTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The menu key opens the menu with the shop panel beside it; a tap on its free
+        /// ad tile (免费广告) asks the platform for its video ad, and with no ad to show the
+        /// platform answers the game's receiver that it failed to load: the menus close and the
+        /// grounds show the game's message for it.</summary>
+        [Fact]
+        public void The_free_ad_tile_ends_in_the_failed_ad_message()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                game.Run("key M", "frames 10");
+                Assert.Contains("免费广告", game.Screen);
+                Tap(game, 35, (int)global::game.ui.ShopPanel.Menu.FreeMedal);
+                game.Run("frames 5");
+                Assert.Same(main.AppData.GetInstance().frmGame_, fm.GetDownForm());
+                Assert.Contains("加载视频广告失败", game.Screen);
+            }
+        }
+    }
 }
