@@ -136,4 +136,65 @@ namespace Program.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The garage tab's Paint and Lock, from the start (a class of its own: one start of the game
+    /// a process, as the other classes that start it).
+    /// </summary>
+    [Collection("engine")]
+    public class DevelopPaintTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        static form.SubForm TopSub() => DevelopTests.TopSub();
+
+        /// <summary>A ready car of the body a new team develops (as the design page starts it,
+        /// its work done, as RaceTests makes one); the garage tab over the menu, its car chosen.
+        /// The tab's Paint tile opens the colour picker; a touch on a colour sets it, and the car
+        /// is drawn in it; the Lock tile locks the car.</summary>
+        [Fact]
+        public void Paint_on_the_garage_tab_sets_the_car_colour_from_the_picker_and_Lock_locks_the_car()
+        {
+            using (GameRun game = NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                global::game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
+                apdat.groups_[0].ResetWork();
+                car.ChangeState(0);
+                game.Run("frames 3", "key M", "frames 5");
+                Tap(game, 47, 1);
+                game.Run("frames 20");
+                form.SubForm garage = TopSub();
+                Assert.Equal(form.SubForm.TYPE_GARAGE_LIST, garage.type_);
+                Assert.Equal(0, garage.select_);
+
+                // The tiles: Paint, Lock.
+                Tap(game, 39, 0);
+                Assert.Equal(form.SubForm.TYPE_CAR_COLOR_SELECT, TopSub().type_);
+                Assert.Equal(car.color_, TopSub().select_);
+                int color = (car.color_ + 4) % main.AppData.TEAMCOLOR_END;
+                Tap(game, 3, 0x20000 | color);
+                Wait(() => TopSub() == garage, 2000);
+                Assert.Equal(color, car.color_);
+                Assert.Equal("vehicle/car00_" + main.AppData.TEAMCOLOR_FILE[color] + ".png", car.GetImage().GetName());
+
+                // Lock, touched in its upper half: the touch pad's right key (Back) reaches over
+                // the view's bottom edge, where the tile's lower half lies.
+                Assert.False(car.lock_);
+                surface.GameView view = surface.SurfaceManager.view_;
+                bririlin.unity.surface.TouchComponent tile = view.GetComponent(39, 1);
+                float scale = view.GetScaleRatio() / 100;
+                game.Run("tap " + (int)(view.GetX() + (tile.x + tile.width / 2f) * scale) + " " + (int)(view.GetY() + (tile.y + tile.height / 4f) * scale), "frames 3");
+                Assert.True(car.lock_);
+                game.Run("frames 10");
+                Assert.Same(garage, TopSub());
+            }
+        }
+    }
 }

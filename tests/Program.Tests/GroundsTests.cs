@@ -92,4 +92,56 @@ namespace Program.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The fuel and the nitro plants on the grounds, from the start (a class of its own: one
+    /// start of the game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class GroundsPlantsTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The fuel and the nitro plants (chips.txt 216, 217: the build list's facility
+        /// tab) built from the menu's Build; a minute on the game's clock fills their stock; each
+        /// plant's page, from the facility list of the menu's headquarters, collects its stock
+        /// into the team's fuel and nitro.</summary>
+        [Fact]
+        public void Fuel_and_nitro_plants_built_from_the_build_menu_make_stock_collected_into_the_team_fuel_and_nitro()
+        {
+            using (GameRun game = GroundsTests.NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                // The facility tab is left of the first tab, where the cursor lands on its
+                // second entry: the nitro plant; left of it, the fuel plant.
+                global::game.map.Building fuel = LabTests.Build(game, 216, "LeftArrow", "LeftArrow");
+                global::game.map.Building nitro = LabTests.Build(game, 217, "LeftArrow");
+                Assert.Equal(0, fuel.stock_ + nitro.stock_);
+                apdat.save_.lngs[main.AppData.SAVEL_OFFSETTIME] += 61 * 1000L;
+                GroundsTests.Wait(() => fuel.stock_ == fuel.GetValue() && nitro.stock_ == nitro.GetValue(), 3000);
+                Assert.True(fuel.stock_ > 0 && nitro.stock_ > 0);
+
+                // Each plant's page (the menu's headquarters, its facility list, the plants in
+                // the order built): collected into the tank, the plant's stock emptied.
+                int[] tanks = { apdat.GetFuel() + fuel.stock_, apdat.GetNitro() + nitro.stock_ };
+                for (int i = 0; i < 2; i++)
+                {
+                    LabTests.Menu(game, 2);
+                    game.Run("key DownArrow", "frames 2", "key Return", "frames 5");
+                    if (i == 1) game.Run("key DownArrow", "frames 2");
+                    game.Run("key Return", "frames 5");
+                    Assert.Same(i == 0 ? fuel : nitro, DevelopTests.TopSub().building_);
+                    game.Run("key Return", "frames 5", "key Backspace", "frames 5");
+                }
+                Assert.Equal(tanks, new[] { apdat.GetFuel(), apdat.GetNitro() });
+                Assert.Equal(0, fuel.stock_ + nitro.stock_);
+            }
+        }
+    }
 }

@@ -11,8 +11,8 @@ namespace game.ui
 		public const int Building = SubForm.TYPE_BUILD_INFO;
 		/// <summary>What the building can develop.</summary>
 		public const int EBuildingDebelopList = SubForm.TYPE_BUILD_LIST;
-		/// <summary>The garage, one car a page.</summary>
-		public const int EGarage = SubForm.TYPE_GARAGE;
+		/// <summary>The garage tab: its cars, kits and parts, whose selection Paint and Lock act on.</summary>
+		public const int EGarage = SubForm.TYPE_GARAGE_LIST;
 		/// <summary>The garage opened at the car of page_.</summary>
 		public const int EGarageCar = SubForm.TYPE_GARAGE;
 		public const int EMakeCar = SubForm.TYPE_CREATE_CAR;
