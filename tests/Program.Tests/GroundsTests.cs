@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.GroundsTests;
 
 namespace Program.Tests
 {
@@ -63,13 +64,24 @@ namespace Program.Tests
         }
 
         /// <summary>The middle of a surface's touch area id/value drawn in the last frame, as the
-        /// player's script lines take a point ("x y").</summary>
+        /// player's script lines take a point (At).</summary>
         internal static string Middle(bririlin.unity.surface.SurfaceBase surface, int id, int value)
         {
             bririlin.unity.surface.TouchComponent c = surface.GetComponent(id, value);
             Assert.NotNull(c);
+            return At(surface, c.x + c.width / 2f, c.y + c.height / 2f);
+        }
+
+        /// <summary>The point of the screen, as the player's script lines take it ("x y"), whose
+        /// touch lands on x, y of a surface (in its game units): a finger's touch is moved down by
+        /// the status bar (when the screen is not full) and by the surface's touch offset, which the
+        /// point makes up for.</summary>
+        internal static string At(bririlin.unity.surface.SurfaceBase surface, float x, float y)
+        {
             float scale = surface.GetScaleRatio() / 100;
-            return (int)(surface.GetX() + (c.x + c.width / 2f) * scale) + " " + (int)(surface.GetY() + (c.y + c.height / 2f) * scale);
+            bririlin.unity.ui.Canvas canvas = bririlin.unity.ui.Canvas.GetInstance();
+            int bar = !canvas.IsFullscreen() && canvas.GetStatusBarPosition() == 0 ? (int)(25 * bririlin.unity.ui.DisplayMetrics.Density) : 0;
+            return (int)(surface.GetX() + x * scale) + " " + ((int)(surface.GetY() + y * scale) - surface.GetTouchOffset() - bar);
         }
 
         [Fact]
@@ -89,6 +101,56 @@ namespace Program.Tests
                 Assert.True(ints[2] > week || ints[3] > time);
                 Assert.InRange(apdat.save_.lngs[main.AppData.SAVEL_PLAYTIME], 0, 60000);
                 Assert.IsType<form.GameForm>(form.FormManager.GetInstance().GetTopForm());
+            }
+        }
+    }
+
+    /// <summary>
+    /// The grounds' tabs and the menu's picture button by touch, from the start (a class of its
+    /// own: one start of the game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class GroundsTabsTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>With the menu open, the bar across the bottom of the view holds the three tabs
+        /// side by side (持ち物, ガレージ, ｸﾞﾙｰﾌﾟ); a tap in the middle of each one's third of the
+        /// bar opens its page: the stock, the garage list, the groups. The menu draws its picture
+        /// button under its rows (28 high each), as wide as the menu; a tap in the button's middle
+        /// opens the activity policy (活動方針).</summary>
+        [Fact]
+        public void Each_tab_and_the_menu_picture_button_open_their_pages_from_a_tap_in_the_middle_of_their_places()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                surface.GameView view = surface.SurfaceManager.view_;
+                int[] pages = { form.SubForm.TYPE_STORE, form.SubForm.TYPE_GARAGE_LIST, form.SubForm.TYPE_GROUPINFO };
+                for (int i = 0; i < pages.Length; i++)
+                {
+                    game.Run("key M", "frames 5");
+                    Assert.Equal(form.SubForm.TYPE_MAIN_MENU, Assert.IsType<form.SubForm>(fm.GetTopForm()).type_);
+                    float bar = ((form.GameForm)fm.GetForm(0)).GetFactoryInfoHeight(), third = view.GetGameWidth() / 3f;
+                    game.Run("tap " + At(view, third * i + third / 2, view.GetGameHeight() - bar / 2), "frames 5");
+                    Assert.Equal(pages[i], Assert.IsType<form.SubForm>(fm.GetTopForm()).type_);
+                    game.Run("key Backspace", "frames 5");
+                    Wait(() => fm.GetTopForm() is form.GameForm, 3000);
+                }
+
+                game.Run("key M", "frames 5");
+                bririlin.unity.surface.TouchComponent row = view.GetComponent(8, 0x20000);
+                int rows = 0;
+                while (view.GetComponent(8, 0x20000 | rows) != null) rows++;
+                int height = main.AppData.GetInstance().resGame_.img[187].GetHeight();
+                game.Run("tap " + At(view, row.x + row.width / 2f, row.y + rows * 28 + 3 + 5 + height / 2f), "frames 5");
+                Assert.Equal(form.SubForm.TYPE_ACTIVITY, Assert.IsType<form.SubForm>(fm.GetTopForm()).type_);
             }
         }
     }

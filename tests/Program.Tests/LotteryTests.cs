@@ -26,15 +26,7 @@ namespace Program.Tests
         {
             surface.GameView view = surface.SurfaceManager.view_;
             Wait(() => view.GetComponent(id, value) != null, 3000);
-            bririlin.unity.surface.TouchComponent c = view.GetComponent(id, value);
-            float scale = view.GetScaleRatio() / 100;
-            int x = (int)(view.GetX() + (c.x + c.width / 2f) * scale);
-            // A finger's touch is moved down by the status bar (when the screen is not full) and by
-            // the view's touch offset; the tap makes up for both.
-            bririlin.unity.ui.Canvas canvas = bririlin.unity.ui.Canvas.GetInstance();
-            int bar = !canvas.IsFullscreen() && canvas.GetStatusBarPosition() == 0 ? (int)(25 * bririlin.unity.ui.DisplayMetrics.Density) : 0;
-            int y = (int)(view.GetY() + (c.y + c.height / 2f) * scale) - view.GetTouchOffset() - bar;
-            game.Run("tap " + x + " " + y, "frames " + frames);
+            game.Run("tap " + Middle(view, id, value), "frames " + frames);
         }
 
         /// <summary>A new team's grounds: once the welcome (event 100) has run, the event after it

@@ -156,4 +156,86 @@ namespace Program.Tests
             Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
     }
+
+    /// <summary>
+    /// The race's buttons by touch, from the start (a class of its own: one start of the game a
+    /// process).
+    /// </summary>
+    [Collection("engine")]
+    public class RaceButtonsTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The race's control panel (RaceForm.DrawControlPanel), by touch once the race
+        /// runs: the dashboard at the bottom of the view, its buttons 45 below its top at x 30, 90,
+        /// 150 and 210 (nitro, brake, kers, aura), the car change at its top right, 50 wide with 22
+        /// of it past the view's edge. A tap in the middle of the nitro button with the tank empty
+        /// runs the empty-tank event (455), which fills a part of it; a tap again uses nitro. The
+        /// brake brakes while held. A tap on the car change opens the race menu.</summary>
+        [Fact]
+        public void Race_buttons_by_touch_use_nitro_brake_while_held_and_open_the_race_menu()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                main.AppData apdat = main.AppData.GetInstance();
+                DevelopTests.HireDriver(game);
+                game.Run("key Backspace", "frames 3");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+                game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
+                apdat.groups_[0].ResetWork();
+                car.ChangeState(0);
+
+                // Race from the menu, as RaceTests does: the second race, its line-up (the machine
+                // page and back, down to Depart), the road's notice, depart; the trip, the race form.
+                game.Run("frames 3", "key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5",
+                    "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5",
+                    "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5", "key Backspace", "frames 5",
+                    "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
+                game.Run("key Return");
+                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
+                var race = (form.RaceForm)fm.GetTopForm();
+                RaceTests.Run(() => race.state_ >= 1, true, 20000);
+                RaceTests.Run(() => race.state_ == 2, false, 20000);
+                game.Run("frames 5");
+                game.Human player = race.players_[0];
+
+                // The dashboard's top and its buttons' row, which lies on the view.
+                surface.GameView view = surface.SurfaceManager.view_;
+                int top = view.GetGameHeight() - apdat.resRace_.seb[23].GetBoundingRect(0)[3];
+                short[] nitro = apdat.resRace_.seb[28].GetBoundingRect(0), brake = apdat.resRace_.seb[28].GetBoundingRect(1);
+                Assert.InRange(top + 45 + nitro[3], 0, view.GetGameHeight());
+                Assert.Equal(0, player.car_.nitro_);
+                game.Run("tap " + At(view, 30 + nitro[2] / 2f, top + 45 + nitro[3] / 2f), "frames 3");
+                Assert.True(apdat.CheckAlreadyEvent(455));
+                Assert.True(player.car_.nitro_ > 0);
+                for (int i = 0; i < 10 && fm.GetTopForm() != race; i++) game.Run("key Return", "frames 5");
+                game.Run("tap " + At(view, 30 + nitro[2] / 2f, top + 45 + nitro[3] / 2f), "frames 3");
+                Assert.True(player.nitroSwitch_);
+
+                // The brake held, as the player's hold line holds it, then let go.
+                string[] at = At(view, 90 + brake[2] / 2f, top + 45 + brake[3] / 2f).Split(' ');
+                float speed = player.rapid_;
+                Input.MouseDown(float.Parse(at[0]), Screen.height - float.Parse(at[1]));
+                game.Run("frames 20");
+                Assert.True(player.userBrake_);
+                Assert.True(player.rapid_ < speed);
+                Input.MouseUp();
+                game.Run("frames 2");
+                Assert.False(player.userBrake_);
+
+                // The car change: the middle of its 28 on the view.
+                short[] change = apdat.resRace_.seb[26].GetBoundingRect(0);
+                game.Run("tap " + At(view, view.GetGameWidth() - 14, top - 2 + change[3] / 2f), "frames 3");
+                Assert.Equal(form.SubForm.TYPE_RACE_MENU, Assert.IsType<form.SubForm>(fm.GetTopForm()).type_);
+            }
+        }
+    }
 }
