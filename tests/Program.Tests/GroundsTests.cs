@@ -154,4 +154,62 @@ namespace Program.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The garage car page by touch, from the start (a class of its own: one start of the game a
+    /// process).
+    /// </summary>
+    [Collection("engine")]
+    public class GarageTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The garage car page (the garage tab, Return on the car) draws its commands
+        /// (nitro, parts, repair, kit, sell) side by side in the middle of its strip; a tap in the
+        /// middle of one chooses it. Repair of a worn car (its points in hand), yes: its durability
+        /// is full again. Sell, yes: the money is up by its sale price and the garage holds no
+        /// car.</summary>
+        [Fact]
+        public void Car_page_repairs_and_sells_the_car_by_a_tap_on_each_command()
+        {
+            using (GameRun game = NewGame())
+            {
+                main.AppData apdat = main.AppData.GetInstance();
+                form.FormManager fm = form.FormManager.GetInstance();
+                surface.GameView view = surface.SurfaceManager.view_;
+                global::game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
+                apdat.groups_[0].ResetWork();
+                car.ChangeState(0);
+                car.durability_ -= 30;
+                apdat.AddPoint(car.GetRepairPoint());
+                game.Run("frames 3", "key M", "frames 5");
+                Tap(game, 47, 1);
+                game.Run("key Return", "frames 5");
+                var page = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_GARAGE, page.type_);
+                // The strip's swipe box, its items centred in the box it is drawn in.
+                global::game.ui.SwipeBox strip = page.swipeBox_;
+                bririlin.unity.surface.TouchComponent box = view.GetComponent(20160204, strip.componentKey_);
+                int left = box.x + box.width / 2 - (strip.ItemSpace + strip.ItemNum * (strip.ItemWidth + strip.ItemSpace)) / 2;
+                Func<int, string> command = i => At(view, left + strip.ItemSpace + i * (strip.ItemWidth + strip.ItemSpace) + strip.ItemWidth / 2f, box.y + box.height / 2f);
+
+                game.Run("tap " + command(2), "frames 5");
+                Tap(game, 3, 0x20000);
+                Assert.Equal(car.GetSpeck(0, true, true), car.durability_);
+
+                long money = apdat.save_.lngs[0];
+                int price = car.GetSalePrice();
+                game.Run("tap " + command(4), "frames 5");
+                Tap(game, 3, 0x20000);
+                Assert.Equal(money + price, apdat.save_.lngs[0]);
+                Assert.Empty(apdat.garage_);
+            }
+        }
+    }
 }

@@ -443,15 +443,30 @@ namespace bririlin.unity.form {
 		}
 
 		private void DrawForms(Graphics g) {
-			FormBase[] forms = forms_.ToArray();
-			for (int i = 0; i < forms.Length; i++) {
-				FormBase prev = currentForm_;
-				currentForm_ = forms[i];
-				try {
-					forms[i].Draw(g);
-				} finally {
-					currentForm_ = prev;
+			// The forms draw on the game surface, in its units: its place on the screen and its
+			// scale (a SwipeBox registers its touch area by the ratio of the two scales).
+			SurfaceManagerBase smb = Canvas.GetInstance().GetSurfaceManager();
+			for (int i = 0; smb != null && i < smb.GetSurfaceList().Size(); i++) {
+				SurfaceBase s = smb.GetSurfaceList().ElementAt(i);
+				if (s.IsGameSurface()) {
+					g.SetRenderRect(s.GetX(), s.GetY(), s.GetWidth(), s.GetHeight());
+					g.Scale(s.GetScaleRatio());
 				}
+			}
+			FormBase[] forms = forms_.ToArray();
+			try {
+				for (int i = 0; i < forms.Length; i++) {
+					FormBase prev = currentForm_;
+					currentForm_ = forms[i];
+					try {
+						forms[i].Draw(g);
+					} finally {
+						currentForm_ = prev;
+					}
+				}
+			} finally {
+				g.ClearRenderRect();
+				g.Scale(100);
 			}
 		}
 
