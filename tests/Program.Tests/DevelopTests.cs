@@ -25,6 +25,17 @@ namespace Program.Tests
             return form.FormManager.GetInstance().GetTopForm() as form.SubForm;
         }
 
+        /// <summary>A car of the first body as the design page starts it (StartDevelopCar), its
+        /// work done: in the garage, ready.</summary>
+        internal static global::game.Car ReadyCar()
+        {
+            main.AppData apdat = main.AppData.GetInstance();
+            global::game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
+            apdat.groups_[0].ResetWork();
+            car.ChangeState(0);
+            return car;
+        }
+
         /// <summary>Hires the driver the grounds found into the first group's empty driver row,
         /// from the team tab over the menu (as StaffTests), and goes back to the grounds.</summary>
         internal static data.Character HireDriver(GameRun game)
@@ -118,9 +129,7 @@ namespace Program.Tests
             using (GameRun game = NewGame())
             {
                 main.AppData apdat = main.AppData.GetInstance();
-                global::game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
-                apdat.groups_[0].ResetWork();
-                car.ChangeState(0);
+                global::game.Car car = DevelopTests.ReadyCar();
                 global::game.Parts muffler = new global::game.Parts(apdat.partsData_[0], null);
                 global::game.Store.GetInstance().Add(muffler);
 
@@ -215,9 +224,7 @@ namespace Program.Tests
             using (GameRun game = NewGame())
             {
                 main.AppData apdat = main.AppData.GetInstance();
-                global::game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
-                apdat.groups_[0].ResetWork();
-                car.ChangeState(0);
+                global::game.Car car = DevelopTests.ReadyCar();
                 game.Run("frames 3", "key M", "frames 5");
                 Tap(game, 47, 1);
                 game.Run("frames 20");

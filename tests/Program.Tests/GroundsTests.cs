@@ -304,9 +304,7 @@ namespace Program.Tests
                 main.AppData apdat = main.AppData.GetInstance();
                 form.FormManager fm = form.FormManager.GetInstance();
                 surface.GameView view = surface.SurfaceManager.view_;
-                global::game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
-                apdat.groups_[0].ResetWork();
-                car.ChangeState(0);
+                global::game.Car car = DevelopTests.ReadyCar();
                 car.durability_ -= 30;
                 apdat.AddPoint(car.GetRepairPoint());
                 game.Run("frames 3", "key M", "frames 5");

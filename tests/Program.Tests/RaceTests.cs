@@ -57,12 +57,9 @@ namespace Program.Tests
                 game.Run("key Backspace", "frames 3");
                 Wait(() => fm.GetTopForm() is form.GameForm, 2000);
 
-                // A car as the design page starts it (StartDevelopCar), its work done: in the
-                // garage, ready. Race again (the menu keeps its choice): the list of the races
-                // found at the start.
-                game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
-                apdat.groups_[0].ResetWork();
-                car.ChangeState(0);
+                // A car ready in the garage (DevelopTests.ReadyCar). Race again (the menu keeps
+                // its choice): the list of the races found at the start.
+                game.Car car = DevelopTests.ReadyCar();
                 game.Run("frames 3", "key M", "frames 3", "key Return", "frames 5");
                 var list = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_ENTRY_LIST, list.type_);
@@ -188,9 +185,7 @@ namespace Program.Tests
                 DevelopTests.HireDriver(game);
                 game.Run("key Backspace", "frames 3");
                 Wait(() => fm.GetTopForm() is form.GameForm, 2000);
-                game.Car car = apdat.StartDevelopCar(0, 0, 0, null);
-                apdat.groups_[0].ResetWork();
-                car.ChangeState(0);
+                game.Car car = DevelopTests.ReadyCar();
 
                 // Race from the menu, as RaceTests does: the second race, its line-up (the machine
                 // page and back, down to Depart), the road's notice, depart; the trip, the race form.
