@@ -118,8 +118,12 @@ namespace UnityEngine
         public static void Release(KeyCode key) { if (held.Remove(key)) up.Add(key); }
         public static void Type(string text) => inputString += text;
         /// <summary>Puts the mouse (and one touch) down at x,y in screen pixels, y from the bottom as Unity's.</summary>
-        public static void MouseDown(float x, float y) { mousePosition = new Vector3(x, y); mouseHeld = mouseDown = true; touches.Clear(); touches.Add(new Touch { position = new Vector2(x, y), phase = TouchPhase.Began }); }
-        public static void MouseUp() { mouseHeld = false; mouseUp = true; touches.Clear(); touches.Add(new Touch { position = mousePosition, phase = TouchPhase.Ended }); }
+        public static void MouseDown(float x, float y) { mousePosition = new Vector3(x, y); mouseHeld = mouseDown = true; touches.Clear(); touches.Add(new Touch { position = TouchPosition(), phase = TouchPhase.Began }); }
+        public static void MouseUp() { mouseHeld = false; mouseUp = true; touches.Clear(); touches.Add(new Touch { position = TouchPosition(), phase = TouchPhase.Ended }); }
+        /// <summary>The touch's position as the engine (5.4 and later) gives it on a device whose status
+        /// bar shows (not full screen): 25 density-independent pixels up, the bar's, which the game
+        /// takes off again.</summary>
+        static Vector2 TouchPosition() => new Vector2(mousePosition.x, mousePosition.y + (Screen.fullScreen ? 0 : 25 * Screen.dpi / 160f));
 
         internal static void EndFrame()
         {
@@ -128,7 +132,7 @@ namespace UnityEngine
             down.Clear();
             mouseDown = false;
             if (mouseUp) { mouseUp = false; touches.Clear(); }
-            else if (mouseHeld) for (int i = 0; i < touches.Count; i++) { var t = touches[i]; t.phase = TouchPhase.Stationary; t.position = mousePosition; touches[i] = t; }
+            else if (mouseHeld) for (int i = 0; i < touches.Count; i++) { var t = touches[i]; t.phase = TouchPhase.Stationary; t.position = TouchPosition(); touches[i] = t; }
             inputString = "";
         }
     }

@@ -72,13 +72,12 @@ namespace Program.Tests
                 Assert.Equal(form.SubForm.TYPE_CREATE_CAR, TopSub().type_);
                 Assert.Contains("Runabout", game.Screen);
 
-                // A tap on the marked body (its picture stands at the top of the list's touch
-                // area) decides it; then the group, and the driver to design it: paid, the car
-                // in the garage under development, the group at work.
+                // A tap on the marked body (in the middle of the list) decides it; then the
+                // group, and the driver to design it: paid, the car in the garage under
+                // development, the group at work.
                 surface.GameView view = surface.SurfaceManager.view_;
                 bririlin.unity.surface.TouchComponent list = view.GetComponentId(20160204);
-                float scale = view.GetScaleRatio() / 100;
-                game.Run("tap " + (int)(view.GetX() + (list.x + list.width / 2f) * scale) + " " + (int)(view.GetY() + (list.y + 1) * scale), "frames 10");
+                game.Run("tap " + At(view, list.x + list.width / 2f, list.y + list.height / 2f), "frames 10");
                 Assert.Equal(form.SubForm.TYPE_DEVCAR_GROUP, TopSub().type_);
                 game.Run("key Return", "frames 10");
                 Assert.Equal(form.SubForm.TYPE_DESIGNER_SELECT, TopSub().type_);
@@ -120,8 +119,8 @@ namespace Program.Tests
 
         /// <summary>A built car (as the design page starts it, its work done) and a muffler in
         /// the belongings (as the laboratory's result keeps it); the garage tab, Return on the
-        /// car: its page. A tap on the car's first parts slot, the muffler's (at the top of its
-        /// area, as the body's above), opens the parts that fit it; select fits the muffler on
+        /// car: its page. A tap on the car's first parts slot, the muffler's, opens the parts
+        /// that fit it; select fits the muffler on
         /// the car.</summary>
         [Fact]
         public void A_tap_on_a_parts_slot_of_the_car_page_opens_its_parts_and_one_is_fitted()
@@ -137,10 +136,7 @@ namespace Program.Tests
                 Tap(game, 47, 1);
                 game.Run("key Return", "frames 10");
                 Assert.Equal(form.SubForm.TYPE_GARAGE, TopSub().type_);
-                surface.GameView view = surface.SurfaceManager.view_;
-                bririlin.unity.surface.TouchComponent slot = view.GetComponent(3, (21 << 16) | 0);
-                float scale = view.GetScaleRatio() / 100;
-                game.Run("tap " + (int)(view.GetX() + (slot.x + slot.width / 2f) * scale) + " " + (int)(view.GetY() + (slot.y + 1) * scale), "frames 5");
+                Tap(game, 3, (21 << 16) | 0);
                 Assert.Equal(form.SubForm.TYPE_EQUIP_PARTS, TopSub().type_);
                 Assert.Contains("Sport muffler", game.Screen);
                 game.Run("key Return", "frames 5");
@@ -242,13 +238,9 @@ namespace Program.Tests
                 Assert.Equal(color, car.color_);
                 Assert.Equal("vehicle/car00_" + main.AppData.TEAMCOLOR_FILE[color] + ".png", car.GetImage().GetName());
 
-                // Lock, touched in its upper half: the touch pad's right key (Back) reaches over
-                // the view's bottom edge, where the tile's lower half lies.
+                // Lock: locks the car.
                 Assert.False(car.lock_);
-                surface.GameView view = surface.SurfaceManager.view_;
-                bririlin.unity.surface.TouchComponent tile = view.GetComponent(39, 1);
-                float scale = view.GetScaleRatio() / 100;
-                game.Run("tap " + (int)(view.GetX() + (tile.x + tile.width / 2f) * scale) + " " + (int)(view.GetY() + (tile.y + tile.height / 4f) * scale), "frames 3");
+                Tap(game, 39, 1);
                 Assert.True(car.lock_);
                 game.Run("frames 10");
                 Assert.Same(garage, TopSub());

@@ -72,16 +72,12 @@ namespace Program.Tests
             return At(surface, c.x + c.width / 2f, c.y + c.height / 2f);
         }
 
-        /// <summary>The point of the screen, as the player's script lines take it ("x y"), whose
-        /// touch lands on x, y of a surface (in its game units): a finger's touch is moved down by
-        /// the status bar (when the screen is not full) and by the surface's touch offset, which the
-        /// point makes up for.</summary>
+        /// <summary>The point of the screen, as the player's script lines take it ("x y"), where
+        /// x, y of a surface (in its game units) is drawn.</summary>
         internal static string At(bririlin.unity.surface.SurfaceBase surface, float x, float y)
         {
             float scale = surface.GetScaleRatio() / 100;
-            bririlin.unity.ui.Canvas canvas = bririlin.unity.ui.Canvas.GetInstance();
-            int bar = !canvas.IsFullscreen() && canvas.GetStatusBarPosition() == 0 ? (int)(25 * bririlin.unity.ui.DisplayMetrics.Density) : 0;
-            return (int)(surface.GetX() + x * scale) + " " + ((int)(surface.GetY() + y * scale) - surface.GetTouchOffset() - bar);
+            return (int)(surface.GetX() + x * scale) + " " + (int)(surface.GetY() + y * scale);
         }
 
         /// <summary>The menu's HQ (LabTests.Menu: its third row before the laboratory), then the

@@ -35,8 +35,7 @@ namespace Program.Tests
             game.Run("key Return", "frames 10");
             surface.GameView view = surface.SurfaceManager.view_;
             bririlin.unity.surface.TouchComponent list = view.GetComponentId(20160204);
-            float scale = view.GetScaleRatio() / 100;
-            game.Run("tap " + (int)(view.GetX() + (list.x + list.width / 2f) * scale) + " " + (int)(view.GetY() + (list.y + 1) * scale), "frames 10");
+            game.Run("tap " + At(view, list.x + list.width / 2f, list.y + list.height / 2f), "frames 10");
             game.Run("key Return", "frames 10", "key Return", "frames 10");
             Assert.Equal(form.SubForm.TYPE_DESIGN, TopSub().type_);
             for (int i = 0; i < 30 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Return", "frames 10");
