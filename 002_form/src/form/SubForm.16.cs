@@ -630,7 +630,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		if( car.IsDevelop() ){
 			int index = apdat_.GetCarGroup( car );
 			int progress = apdat_.groups_[index].mecTime_ * 100 / apdat_.groups_[index].mecMaxTime_;
-			g.DrawString( LT( "開発進捗{0}%", progress ), TYPE_PARTS_INFO, y + 10, BOX_6 );
+			g.DrawString( LT( "開発進捗<0>%", progress ), TYPE_PARTS_INFO, y + 10, BOX_6 );
 		}else if( type_ == TYPE_PARKING_SELECT ){
 			g.SetColor( Graphics.GetColorOfRGB( 30, 30, 30 ) );
 			int[] area = DrawCommand( g, LT( "展示する" ), 
