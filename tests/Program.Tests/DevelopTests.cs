@@ -50,7 +50,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void New_car_developed_from_the_garage_tab_is_paid_built_in_time_and_kept_in_the_garage()
+        public void New_car_developed_from_the_garage_tab_is_paid_built_in_time_kept_in_the_garage_and_opens_tuning()
         {
             using (GameRun game = NewGame())
             {
@@ -96,6 +96,16 @@ namespace Program.Tests
                 Assert.Same(car, apdat.garage_[0]);
                 Assert.Equal(0, car.state_);
                 Assert.Equal(global::game.Group.MECWORK_NOTHING, apdat.groups_[0].mecWork_);
+
+                // The finished car's event (123) opens tuning: the garage tab's Tune tile, after
+                // Paint, opens the improvement of car types.
+                Assert.True(apdat.Check(main.AppData.FLAG_TUNE));
+                for (int i = 0; i < 30 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Return", "frames 10");
+                game.Run("key M", "frames 5");
+                Tap(game, 47, 1);
+                Tap(game, 39, 1);
+                Assert.Equal(form.SubForm.TYPE_TUNE_MACHINE_LIST, TopSub().type_);
+                Assert.Contains("車種の改良", game.Screen);
             }
         }
     }
