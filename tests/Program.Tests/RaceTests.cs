@@ -233,4 +233,76 @@ namespace Program.Tests
             }
         }
     }
+
+    /// <summary>
+    /// A licence found by racing and gained in its licence race, from the start (a class of its
+    /// own: one start of the game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class LicenseTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>Licence 0's term asks for a finish in the first three of the Beginner Cup
+        /// (entry 0); raced so, the grounds' timed update finds the licence (its event 335), and the
+        /// race list's first row, 新規ライセンスの取得, opens its page; Return there enters its licence
+        /// race (entry 2, paid its cost), which run within the pass time gains the licence.</summary>
+        [Fact]
+        public void Racing_as_a_licences_term_asks_shows_its_row_and_its_licence_race_gains_the_licence()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                main.AppData apdat = main.AppData.GetInstance();
+                data.LicenseData license = apdat.licenseData_[0];
+                DevelopTests.HireDriver(game);
+                game.Run("key Backspace", "frames 3");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+                DevelopTests.ReadyCar();
+
+                // The Beginner Cup entered as RaceButtonsTests does, raced to its end.
+                game.Run("frames 3", "key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5",
+                    "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5",
+                    "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
+                game.Run("key Return");
+                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
+                var race = (form.RaceForm)fm.GetTopForm();
+                RaceTests.Run(() => race.state_ >= 1, true, 20000);
+                RaceTests.Run(() => race.state_ == 3, false, 30000);
+                Assert.Equal(0, license.state_);
+                RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
+                Wait(() => license.state_ == 1, 3000);
+                Assert.True(apdat.CheckAlreadyEvent(main.AppData.EVENT_APPEAR_LICENSE));
+
+                // The race list: the licence row first; its page; the licence race's line-up.
+                game.Run("frames 3", "key M", "frames 3", "key Return", "frames 5");
+                Assert.Contains("新規ライセンスの取得", game.Screen);
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_LICENSE, ((form.SubForm)fm.GetTopForm()).type_);
+                Assert.Contains("合格ﾀｲﾑ1:30.00", game.Screen);
+                long money = apdat.save_.lngs[0];
+                game.Run("key Return", "frames 5", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
+                Assert.Equal(license.entry_, apdat.save_.ints[24]);
+                Assert.Equal(money - license.cost_, apdat.save_.lngs[0]);
+
+                // The licence race, in its pass time: the licence's page, then it is gained.
+                game.Run("key Return");
+                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
+                race = (form.RaceForm)fm.GetTopForm();
+                RaceTests.Run(() => race.state_ == 3, true, 60000);
+                Assert.InRange(race.players_[0].goalTime_, 1, license.passTime_);
+                RaceTests.Run(() => fm.GetTopForm() is form.SubForm s && s.type_ == form.SubForm.TYPE_LICENSE_ACQUIRE, true, 20000);
+                RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
+                Assert.Equal(data.LicenseData.STATE_ACQUIRE, license.state_);
+            }
+        }
+    }
 }

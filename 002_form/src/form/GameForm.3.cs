@@ -192,13 +192,14 @@ namespace form
                 if (update_)
                 {
                     // Every 20 main frames, the limited-time shop, item, lottery and entry lists
-                    // are refreshed.
+                    // are refreshed, and licences whose term is met are found.
                     if (++shopSaleFrame_ % 20 == 0)
                     {
                         this.apdat_.UpdateShopSale(true);
                         this.apdat_.UpdateLimitedItems();
                         this.apdat_.UpdateLimitedLottery();
                         apdat_.UpdateLimitedEntry();
+                        apdat_.UpdateLicense();
                     }
                     this.mainFrame_++;
                 }

@@ -586,6 +586,7 @@ public partial class GameForm : MyFormBase , Runnable
         apdat_.UpdateLimitedItems(); //設計変更180821 限定アイテム購入切り替え
         apdat_.UpdateLimitedLottery();
         apdat_.UpdateLimitedEntry();
+        apdat_.UpdateLicense();
         apdat_.save_.ints[152] = 0; //設計変更200313 広告見たアイテム案内フラグリセット。アイテム案内ですでに使われている。
         int presentCoin = 0;//こいんおくりもの2連続起動処理クローズ20200209
         if (apdat_.save_.ints[77] >= 2 || 0 < presentCoin)
