@@ -233,4 +233,85 @@ namespace Program.Tests
             }
         }
     }
+    /// <summary>
+    /// The Grand Prix, from the start (a class of its own: one start of the game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class GrandPrixTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>A licence gained (the page a passed licence race opens, SubForm 148) finds the
+        /// grand prix tied to it, whose tab the race list then shows; the grand prix is entered
+        /// (its three audience seats drawn); once its first round is due, its chart opens the
+        /// race ready page, and the round runs to its result.</summary>
+        [Fact]
+        public void Licence_gained_finds_its_grand_prix_which_is_entered_and_its_first_race_runs_to_its_result()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                main.AppData apdat = main.AppData.GetInstance();
+                DevelopTests.HireDriver(game);
+                game.Run("key Backspace", "frames 3");
+                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+                DevelopTests.ReadyCar();
+                data.LicenseData licence = apdat.licenseData_[0];
+                data.EntryData spring = apdat.entryData_[1];
+                Assert.False(apdat.Check(1));
+
+                var passed = new form.SubForm(148);
+                passed.license_ = licence;
+                fm.Push(passed);
+                game.Run("frames 15", "key Return", "frames 5");
+                Assert.Equal(data.LicenseData.STATE_ACQUIRE, licence.state_);
+                Wait(() => spring.state_ == data.EntryData.STATE_FINDED, 10000);
+                Assert.True(apdat.Check(1));
+                for (int i = 0; i < 10 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Return", "frames 5");
+
+                // Race from the menu: the list has the grand prix tab; on it, the first one's
+                // entry page, its entry (Yes).
+                game.Run("frames 3", "key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.Contains("ｸﾞﾗﾝﾌﾟﾘ(", game.Screen);
+                game.Run("key RightArrow", "frames 5", "key Return", "frames 5", "key Return", "frames 5");
+                Assert.Contains("ｴﾝﾄﾘｰします", game.Screen);
+                game.Run("key Return", "frames 10");
+                Assert.False(Application.quitRequested);
+                Assert.NotEqual(-1, apdat.save_.ints[23]);
+                data.EntryData gp = apdat.entryData_[apdat.save_.ints[23]];
+                Assert.Equal(3, gp.audiences_.Length);
+                for (int i = 0; i < 10 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Return", "frames 5");
+
+                // The clock on to the first round (as the debug screen's clock rows move it); the
+                // race list's grand prix tab, its chart, the race ready page, down to Depart; the
+                // road's notice (event 444), depart: the trip, the race form.
+                apdat.save_.lngs[3] += gp.circuits_[0][data.EntryData.CIRCUIT_OPEN_TIME];
+                game.Run("frames 5", "key M", "frames 3", "key Return", "frames 5", "key RightArrow", "frames 5", "key Return", "frames 5");
+                Assert.Equal(2, ((form.GameForm)fm.GetTopForm()).state_);
+                game.Run("key Return", "frames 5");
+                Assert.Equal(form.SubForm.TYPE_RACE_READY, DevelopTests.TopSub().type_);
+                game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
+                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
+                Assert.Equal(gp.id_, apdat.save_.ints[24]);
+                game.Run("key Return");
+                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
+                var race = (form.RaceForm)fm.GetTopForm();
+                RaceTests.Run(() => race.state_ >= 1, true, 20000);
+                RaceTests.Run(() => race.state_ == 3, false, 60000);
+                RaceTests.Run(() => game.Screen.Contains("R1 Green Park 決勝ﾚｰｽ結果"), true, 10000);
+                RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
+
+                // The grounds take the round's result: the grand prix, still entered, is at its
+                // second round.
+                Wait(() => gp.nextCircuit_ == 1, 10000);
+                Assert.Equal(gp.id_, apdat.save_.ints[23]);
+            }
+        }
+    }
 }

@@ -328,6 +328,14 @@ namespace form
 					DisposeChart ();
 					ChangeState (1);
 					errLine_ = 2019;
+				} else if (state_ == 2 && apdat_.save_.ints [23] != -1 && canvas_.CheckKeyPulse (1048576)) {
+					// The chart of the grand prix entered: its next round, once due, is readied
+					// (the race ready page reads the entry from slot 24) and departed for.
+					EntryData gp = apdat_.entryData_ [apdat_.save_.ints [23]];
+					if (gp.circuits_ [gp.nextCircuit_] [4] <= AppData.GetTimeMillis () - gp.lastRaceTime_) {
+						apdat_.save_.ints [24] = gp.id_;
+						return Push (new SubForm (SubForm.TYPE_RACE_READY));
+					}
 				} else if (apdat_.IsPushSoftLabel (25)) {
 					shopPanel_.Close (false);
 					popupPanel_.Close (false);

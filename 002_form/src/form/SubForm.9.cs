@@ -846,6 +846,11 @@ namespace form
 				apdat_.ExecRaceEstimationEvent(entry_, circuit_, (Car)grp_car[r2][0], (Group)grp_car[r2][1]);
 			}
 			result_ = 1;
+			// The race ready page of a grand prix's round (opened from the grounds' chart) departs.
+			if (type_ == 20)
+			{
+				apdat_.frmGame_.TransportMode();
+			}
 			return true;
 		}
 		private void DrawTrainingStatus(Graphics g, int[] wnd, TrainingData training)
