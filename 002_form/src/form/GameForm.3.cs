@@ -989,6 +989,16 @@ namespace form
                 {
                     this.InitMapView();
                 }
+                else if (this.apdat_.save_.ints[23] != -1 && this.canvas_.CheckKeyPulse(1048576)
+                    && east.circuits_[east.nextCircuit_][4] <= AppData.GetTimeMillis() - east.lastRaceTime_)
+                {
+                    // The grand prix's next round, once due: its race ready page (the entry in
+                    // slot 24), whose departure (dialog 100) starts the trip.
+                    this.apdat_.save_.ints[24] = east.id_;
+                    this.dialog_ = new SubForm(SubForm.TYPE_RACE_READY);
+                    this.dialog_.dialogId_ = 100;
+                    return this.Push(this.dialog_);
+                }
 
             }
             else if (this.state_ == 3)		//# 遠征中
