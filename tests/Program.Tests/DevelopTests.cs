@@ -62,8 +62,10 @@ namespace Program.Tests
                 long money = apdat.save_.lngs[0];
                 int week = apdat.save_.ints[2];
 
-                // The menu key, then the garage tab over it: its one row is "a new car"; the
-                // starting garage has room, so the body choice opens.
+                // A second body offered (as an event's find-car command does); the menu key, then
+                // the garage tab over it: its one row is "a new car"; the starting garage has
+                // room, so the body choice opens.
+                apdat.carData_[1].Find(true);
                 game.Run("key M", "frames 5");
                 Tap(game, 47, 1);
                 Assert.Equal(form.SubForm.TYPE_GARAGE_LIST, TopSub().type_);
@@ -72,13 +74,24 @@ namespace Program.Tests
                 Assert.Equal(form.SubForm.TYPE_CREATE_CAR, TopSub().type_);
                 Assert.Contains("Runabout", game.Screen);
 
-                // A tap on the marked body (in the middle of the list) decides it; then the
-                // group, and the driver to design it: paid, the car in the garage under
-                // development, the group at work.
+                // The two bodies are drawn side by side in the middle of the list's box. A tap in
+                // the middle of the marked one decides it (its group page; back); a tap on the
+                // other marks it, a second decides it; then the group, and the driver to design
+                // it: paid, that body in the garage under development, the group at work.
                 surface.GameView view = surface.SurfaceManager.view_;
-                bririlin.unity.surface.TouchComponent list = view.GetComponentId(20160204);
-                game.Run("tap " + At(view, list.x + list.width / 2f, list.y + list.height / 2f), "frames 10");
+                global::game.ui.SwipeBox box = TopSub().swipeBox_;
+                bririlin.unity.surface.TouchComponent list = view.GetComponent(20160204, box.componentKey_);
+                int left = list.x + list.width / 2 - (box.ItemSpace + box.ItemNum * (box.ItemWidth + box.ItemSpace)) / 2;
+                Func<int, string> body = i => At(view, left + box.ItemSpace + i * (box.ItemWidth + box.ItemSpace) + box.ItemWidth / 2f, list.y + list.height / 2f);
+                Assert.Equal(2, box.ItemNum);
+                game.Run("tap " + body(0), "frames 10");
                 Assert.Equal(form.SubForm.TYPE_DEVCAR_GROUP, TopSub().type_);
+                Assert.Same(apdat.carData_[0], TopSub().carData_);
+                game.Run("key Backspace", "frames 10");
+                Assert.Equal(form.SubForm.TYPE_CREATE_CAR, TopSub().type_);
+                game.Run("tap " + body(1), "frames 5", "tap " + body(1), "frames 10");
+                Assert.Equal(form.SubForm.TYPE_DEVCAR_GROUP, TopSub().type_);
+                Assert.Same(apdat.carData_[1], TopSub().carData_);
                 game.Run("key Return", "frames 10");
                 Assert.Equal(form.SubForm.TYPE_DESIGNER_SELECT, TopSub().type_);
                 game.Run("key Return", "frames 10");
@@ -87,6 +100,7 @@ namespace Program.Tests
                 Assert.Single(apdat.garage_);
                 global::game.Car car = apdat.garage_[0];
                 Assert.Equal(1, car.state_);
+                Assert.Same(apdat.carData_[1], car.GetData());
                 Assert.Equal(global::game.Group.MECWORK_DEVCAR, apdat.groups_[0].mecWork_);
 
                 // The design's talk read on; then the grounds' clock runs until the result.
