@@ -264,7 +264,7 @@ namespace Program.Tests
                 DevelopTests.HireDriver(game);
                 game.Run("key Backspace", "frames 3");
                 Wait(() => fm.GetTopForm() is form.GameForm, 2000);
-                DevelopTests.ReadyCar();
+                global::game.Car car = DevelopTests.ReadyCar();
 
                 // The Beginner Cup entered as RaceButtonsTests does, raced to its end.
                 game.Run("frames 3", "key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5",
@@ -287,6 +287,9 @@ namespace Program.Tests
                 game.Run("key Return", "frames 5");
                 Assert.Equal(form.SubForm.TYPE_LICENSE, ((form.SubForm)fm.GetTopForm()).type_);
                 Assert.Contains("合格ﾀｲﾑ1:30.00", game.Screen);
+                // The car repaired after the Beginner Cup, as a team does between races: a worn
+                // car may break down (durability 0) in the licence race and have no time.
+                car.Repair(car.GetSpeck(0), false);
                 long money = apdat.save_.lngs[0];
                 game.Run("key Return", "frames 5", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
                 Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
