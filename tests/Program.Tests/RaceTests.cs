@@ -97,9 +97,7 @@ namespace Program.Tests
 
                 // The trip ends after 150 frames (or a key): the chart is put away and the race
                 // form takes over the screen; it loads the circuit's map (course00_0.mab).
-                game.Run("key Return");
-                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
-                var race = (form.RaceForm)fm.GetTopForm();
+                var race = Depart(game);
 
                 // SELECT through the qualifying (its times, the car's setup page, the grid) to
                 // the start; then the three laps run with no input until every player car is in.
@@ -132,6 +130,15 @@ namespace Program.Tests
                     apdat.mapRace_.Setup(c.stage_);
                 }
             }
+        }
+
+        /// <summary>Return on the trip to a race (the grounds' state 3) ends it: the race form,
+        /// once it is on top.</summary>
+        internal static form.RaceForm Depart(GameRun game)
+        {
+            game.Run("key Return");
+            Wait(() => form.FormManager.GetInstance().GetTopForm() is form.RaceForm, 5000);
+            return (form.RaceForm)form.FormManager.GetInstance().GetTopForm();
         }
 
         /// <summary>Runs frames until done holds, for at most ms of real time, as Wait does (the
@@ -194,9 +201,7 @@ namespace Program.Tests
                     "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5", "key Backspace", "frames 5",
                     "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
                 Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
-                game.Run("key Return");
-                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
-                var race = (form.RaceForm)fm.GetTopForm();
+                var race = RaceTests.Depart(game);
                 RaceTests.Run(() => race.state_ >= 1, true, 20000);
                 RaceTests.Run(() => race.state_ == 2, false, 20000);
                 game.Run("frames 5");
@@ -271,9 +276,7 @@ namespace Program.Tests
                     "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5",
                     "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
                 Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
-                game.Run("key Return");
-                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
-                var race = (form.RaceForm)fm.GetTopForm();
+                var race = RaceTests.Depart(game);
                 RaceTests.Run(() => race.state_ >= 1, true, 20000);
                 RaceTests.Run(() => race.state_ == 3, false, 30000);
                 Assert.Equal(0, license.state_);
@@ -297,9 +300,7 @@ namespace Program.Tests
                 Assert.Equal(money - license.cost_, apdat.save_.lngs[0]);
 
                 // The licence race, in its pass time: the licence's page, then it is gained.
-                game.Run("key Return");
-                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
-                race = (form.RaceForm)fm.GetTopForm();
+                race = RaceTests.Depart(game);
                 RaceTests.Run(() => race.state_ == 3, true, 60000);
                 Assert.InRange(race.players_[0].goalTime_, 1, license.passTime_);
                 RaceTests.Run(() => fm.GetTopForm() is form.SubForm s && s.type_ == form.SubForm.TYPE_LICENSE_ACQUIRE, true, 20000);
@@ -381,9 +382,7 @@ namespace Program.Tests
                 game.Run("key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
                 Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
                 Assert.Equal(gp.id_, apdat.save_.ints[24]);
-                game.Run("key Return");
-                Wait(() => fm.GetTopForm() is form.RaceForm, 5000);
-                var race = (form.RaceForm)fm.GetTopForm();
+                var race = RaceTests.Depart(game);
                 RaceTests.Run(() => race.state_ >= 1, true, 20000);
                 RaceTests.Run(() => race.state_ == 3, false, 60000);
                 RaceTests.Run(() => game.Screen.Contains("R1 Green Park 決勝ﾚｰｽ結果"), true, 10000);
