@@ -57,9 +57,12 @@ namespace Program.Tests
             Assert.True(done(), "top form: " + form.FormManager.GetInstance().GetTopForm() + "\n" + string.Join("\n", Engine.FrameText));
         }
 
-        /// <summary>Taps the middle of the touch area id/value drawn in the last frame.</summary>
+        /// <summary>Runs frames (at most three seconds: the game's worker threads may fall behind
+        /// the frames on a busy machine) until the touch area id/value is drawn, then taps its
+        /// middle.</summary>
         internal static void Tap(GameRun game, int id, int value)
         {
+            Wait(() => surface.SurfaceManager.view_.GetComponent(id, value) != null, 3000);
             game.Run("tap " + Middle(surface.SurfaceManager.view_, id, value), "frames 3");
         }
 
