@@ -59,11 +59,11 @@ namespace Program.Tests
 
         /// <summary>Runs frames (at most three seconds: the game's worker threads may fall behind
         /// the frames on a busy machine) until the touch area id/value is drawn, then taps its
-        /// middle.</summary>
-        internal static void Tap(GameRun game, int id, int value)
+        /// middle, then runs frames.</summary>
+        internal static void Tap(GameRun game, int id, int value, int frames = 3)
         {
             Wait(() => surface.SurfaceManager.view_.GetComponent(id, value) != null, 3000);
-            game.Run("tap " + Middle(surface.SurfaceManager.view_, id, value), "frames 3");
+            game.Run("tap " + Middle(surface.SurfaceManager.view_, id, value), "frames " + frames);
         }
 
         /// <summary>The middle of a surface's touch area id/value drawn in the last frame, as the

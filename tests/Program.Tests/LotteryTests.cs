@@ -20,15 +20,6 @@ namespace Program.Tests
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
         }
 
-        /// <summary>Runs frames (at most three seconds) until the screen draws the touch area id/value,
-        /// taps its middle, then runs frames.</summary>
-        internal static void Tap(GameRun game, int id, int value, int frames = 3)
-        {
-            surface.GameView view = surface.SurfaceManager.view_;
-            Wait(() => view.GetComponent(id, value) != null, 3000);
-            game.Run("tap " + Middle(view, id, value), "frames " + frames);
-        }
-
         /// <summary>A new team's grounds: once the welcome (event 100) has run, the event after it
         /// opens the lottery (flag 1024) and gives the team a ticket of the item lot. The menu key opens the grounds' menu with the shop panel;
         /// its lottery entry opens the lottery; the item lot's signboard, then its lot; the ropes
@@ -113,10 +104,10 @@ namespace Program.Tests
                 Assert.Equal(1, ticket.GetStock());
 
                 game.Run("key M", "frames 10");
-                LotteryTests.Tap(game, 47, 0, 10);
+                GroundsTests.Tap(game, 47, 0, 10);
                 form.SubForm store = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_STORE, store.type_);
-                LotteryTests.Tap(game, 3, 0x20000 | 0, 5);
+                GroundsTests.Tap(game, 3, 0x20000 | 0, 5);
                 form.SubForm lottery = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_LOTTERY, lottery.type_);
                 Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_RUN, 5000);

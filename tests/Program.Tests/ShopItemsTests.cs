@@ -38,7 +38,7 @@ namespace Program.Tests
                 long money = apdat.save_.lngs[0];
 
                 game.Run("key M", "frames 10");
-                LotteryTests.Tap(game, 35, (int)global::game.ui.ShopPanel.Menu.Item, 10);
+                GroundsTests.Tap(game, 35, (int)global::game.ui.ShopPanel.Menu.Item, 10);
                 form.SubForm shop = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_ITEM_SHOP, shop.type_);
 
@@ -101,11 +101,11 @@ namespace Program.Tests
                 game.Run("key Backspace", "frames 5", "key Backspace", "frames 5");
 
                 game.Run("key M", "frames 10");
-                LotteryTests.Tap(game, 35, (int)global::game.ui.ShopPanel.Menu.Lottery, 5);
+                GroundsTests.Tap(game, 35, (int)global::game.ui.ShopPanel.Menu.Lottery, 5);
                 form.SubForm lottery = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_SELECT_CATEGORY, 3000);
-                LotteryTests.Tap(game, 49, 1, 5);
-                LotteryTests.Tap(game, 20160204, 0, 2);
+                GroundsTests.Tap(game, 49, 1, 5);
+                GroundsTests.Tap(game, 20160204, 0, 2);
                 Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_RUN, 3000);
                 game.Run("key Return", "frames 2");
                 Assert.Equal(global::game.ui.LotteryManager.MODE_DECIDE, lottery.mode_);
@@ -115,7 +115,7 @@ namespace Program.Tests
                 Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_FINISH, 10000);
                 game.Run("frames 60", "key Return");
                 Wait(() => lottery.mode_ == global::game.ui.LotteryManager.MODE_SELECT_COUNT, 3000);
-                LotteryTests.Tap(game, 20160204, 0, 5);
+                GroundsTests.Tap(game, 20160204, 0, 5);
                 game.Run("key Return", "frames 10");
                 form.SubForm treasure = Assert.IsType<form.SubForm>(fm.GetTopForm());
                 Assert.Equal(form.SubForm.TYPE_TREASURE_SHOP, treasure.type_);
