@@ -39,10 +39,15 @@ namespace Program.Tests
         }
 
         /// <summary>From the start to a login through the title: the login button, then the
-        /// platform's notice; then frames (at most ten seconds more) until the login is done.</summary>
+        /// platform's notice, each pressed again until the title has taken it (on a busy machine
+        /// the title may not be up a second after the start); then frames (at most ten seconds
+        /// more) until the login is done.</summary>
         public GameRun Login()
         {
-            Run("start", "wait 1", "key Return", "wait 1", "key Return", "wait 2");
+            Run("start", "wait 1");
+            for (int i = 0; i < 20 && main.AppData.IsShowLoginBTN; i++) Run("key Return", "wait 0.5");
+            for (int i = 0; i < 20 && ThirdPartyPlatform.NoticeContralLoginServer; i++) Run("key Return", "wait 0.5");
+            Run("wait 1.5");
             for (int i = 0; i < 20 && !(GameDefines.loginFinish && Globals.Instance.MGSNetManager.HasEnterGS); i++) Run("wait 0.5");
             return this;
         }
