@@ -12,9 +12,11 @@ namespace Program.Tests
         [Fact]
         public void Title_login_by_taps_enters_the_game_server()
         {
-            // The login button is drawn at 90,202 (60x17) of the view: 240,539 on the screen.
-            using (GameRun game = new GameRun().Run("start", "wait 1", "tap 320 560"))
+            // The login button is drawn at 90,202 (60x17) of the view: 240,539 on the screen;
+            // tapped again until the title has taken it (it may come up late on a busy machine).
+            using (GameRun game = new GameRun().Run("start", "wait 1"))
             {
+                for (int i = 0; i < 20 && main.AppData.IsShowLoginBTN; i++) game.Run("tap 320 560", "wait 0.5");
                 // The platform's notice is drawn, and so touched, some 50 frames after it comes;
                 // then a tap anywhere on it.
                 for (int i = 0; i < 20 && !(ThirdPartyPlatform.NoticeContralLoginServer && ThirdPartyPlatform.showNotifyWait > 50); i++) game.Run("wait 0.5");
