@@ -27,6 +27,7 @@ namespace Program.Tests
             // As a new process starts: the title's login button is up, no platform notice yet.
             main.AppData.IsShowLoginBTN = true;
             ThirdPartyPlatform.NoticeContralLoginServer = false;
+            ThirdPartyPlatform.showNotifyWait = 0;
             GameDefines.waitLoadingLogin = false;
             GameDefines.hasAsksdkLogin = false;
         }

@@ -18,9 +18,10 @@ namespace Program.Tests
             {
                 for (int i = 0; i < 20 && main.AppData.IsShowLoginBTN; i++) game.Run("tap 320 560", "wait 0.5");
                 // The platform's notice is drawn, and so touched, some 50 frames after it comes;
-                // then a tap anywhere on it.
+                // then a tap anywhere on it, again until the title has taken it.
                 for (int i = 0; i < 20 && !(ThirdPartyPlatform.NoticeContralLoginServer && ThirdPartyPlatform.showNotifyWait > 50); i++) game.Run("wait 0.5");
-                game.Run("tap 320 480", "wait 2");
+                for (int i = 0; i < 20 && ThirdPartyPlatform.NoticeContralLoginServer; i++) game.Run("tap 320 480", "wait 0.5");
+                game.Run("wait 1.5");
                 for (int i = 0; i < 20 && !(GameDefines.loginFinish && Globals.Instance.MGSNetManager.HasEnterGS); i++) game.Run("wait 0.5");
                 Assert.True(Globals.Instance.MGSNetManager.HasEnterGS);
                 Assert.True(GameDefines.loginFinish);
