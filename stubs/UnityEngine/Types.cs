@@ -140,8 +140,8 @@ namespace UnityEngine
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
     public static partial class Screen
     {
-        public static int width { get; set; } = 640;
-        public static int height { get; set; } = 960;
+        public static int width { get; set; } = DeviceScreen.Width;
+        public static int height { get; set; } = DeviceScreen.Height;
         public static float dpi => 160f;
         public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; }

@@ -31,6 +31,9 @@ namespace Program.Tests
                 game.Run("frames 60");
                 Assert.Empty(apdat.garage_);
                 Assert.False(apdat.CheckAlreadyEvent(221));
+                surface.GameView view = surface.SurfaceManager.view_;
+                Func<string> place = () => view.GetX() + " " + view.GetY() + " " + view.GetWidth() + "x" + view.GetHeight() + " " + view.GetScaleRatio();
+                string grounds = place();
 
                 // The menu key opens the grounds' menu (Build, Race, Team, System); down to Race,
                 // select: no race is entered (slot 22 -1) and the garage holds no car, so the
@@ -119,8 +122,14 @@ namespace Program.Tests
                 Run(() => race.mode_ != 7, true, 5000);
                 Assert.Equal(money + prize, apdat.save_.lngs[0]);
 
-                // The experience and fans pages, then the race form hands back to the grounds.
+                // The experience and fans pages, then the race form hands back to the grounds,
+                // whose view keeps its place and scale: a tap on the menu's group tab opens it.
                 Run(() => fm.GetTopForm() is form.GameForm, true, 10000);
+                game.Run("frames 40");
+                Assert.Equal(grounds, place());
+                game.Run("key M", "frames 3");
+                Tap(game, 47, 2);
+                Assert.Equal(form.SubForm.TYPE_GROUPINFO, DevelopTests.TopSub().type_);
 
                 // Every circuit's map holds its stage (a match race may pick any circuit), set up
                 // as the race form sets up its race's.
