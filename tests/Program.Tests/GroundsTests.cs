@@ -276,6 +276,46 @@ namespace Program.Tests
     }
 
     /// <summary>
+    /// The group page's member slots by touch, from the start (a class of its own: one start of
+    /// the game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class GroupSlotsTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>On the first group's page (the ｸﾞﾙｰﾌﾟ tab), a tap on a slot opens what Return
+        /// on its row opens: the starting mechanic's slot (the second) her member page, the empty
+        /// driver slot the offers for a driver; the grounds' area under the page takes none.</summary>
+        [Fact]
+        public void A_tap_on_a_member_slot_or_the_empty_driver_slot_opens_its_page()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                game.Run("key M", "frames 5");
+                Tap(game, 47, 2, 5);
+                Assert.Equal(form.SubForm.TYPE_GROUPINFO, Assert.IsType<form.SubForm>(fm.GetTopForm()).type_);
+                Tap(game, 3, 0x1b0000 | 1, 5);
+                var member = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_MEMBER, member.type_);
+                Assert.Equal(((java.lang.JInteger)main.AppData.GetInstance().groups_[0].mechanic_.ElementAt(0)).IntValue(), member.list1_[member.page_]);
+                game.Run("key Backspace", "frames 5");
+                Tap(game, 3, 0x1b0000, 5);
+                var offers = Assert.IsType<form.SubForm>(fm.GetTopForm());
+                Assert.Equal(form.SubForm.TYPE_OFFERLIST, offers.type_);
+                Assert.Equal(1, offers.arg1_);
+            }
+        }
+    }
+
+    /// <summary>
     /// The garage car page by touch, from the start (a class of its own: one start of the game a
     /// process).
     /// </summary>

@@ -88,8 +88,10 @@ namespace surface
 
 		/// <summary>
 		/// A touch area drawn at x, y of g (moved by g's origin). The option's margin (left, right,
-		/// top, bottom) widens it, and an exclusive area (a tap anywhere behind a menu or the
-		/// title's buttons) is tried after the areas drawn over it.
+		/// top, bottom) widens it. An exclusive area as wide as the view (a tap anywhere behind the
+		/// title's buttons or a popup panel's tiles) is tried after the areas drawn over it, as one
+		/// over the whole view is (behind a menu); a narrower one (a group page's member slot)
+		/// keeps its place among them.
 		/// </summary>
 		public static TouchComponent AddTouch(Graphics g, int id, int x, int y, int width, int height, int value, TouchOption option)
 		{
@@ -102,7 +104,7 @@ namespace surface
 				height += option.margin[2] + option.margin[3];
 			}
 			TouchComponent component = GetInstance().AddTouchComponent(id, x, y, width, height, value, option);
-			if (component != null && component.Check(TouchComponent.FLAG_EXCLUSIVE)) {
+			if (component != null && component.Check(TouchComponent.FLAG_EXCLUSIVE) && width >= GetInstance().GetGameWidth()) {
 				component.priority = -1;
 			}
 			return component;
