@@ -358,11 +358,17 @@ namespace Program.Tests
                 Assert.True(apdat.Check(1));
                 for (int i = 0; i < 10 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Return", "frames 5");
 
-                // Race from the menu: the list has the grand prix tab; on it, the first one's
-                // entry page, its entry (Yes).
-                game.Run("frames 3", "key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5");
-                Assert.Contains("ｸﾞﾗﾝﾌﾟﾘ(", game.Screen);
-                game.Run("key RightArrow", "frames 5", "key Return", "frames 5", "key Return", "frames 5");
+                // The grounds' timed update (every 20 frames) run; race from the menu: the list
+                // has the grand prix tab, which holds the licence's grand prix alone (the Grand
+                // Prix, entry 22, is licence 1's and stays unfound); on it, the first one's entry
+                // page, its entry (Yes).
+                game.Run("frames 30", "key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5");
+                Assert.Contains("ｸﾞﾗﾝﾌﾟﾘ(1)", game.Screen);
+                Assert.Equal(data.EntryData.STATE_UNFINDED, apdat.entryData_[22].state_);
+                game.Run("key RightArrow", "frames 5");
+                Assert.Contains("Spring GP", game.Screen);
+                Assert.DoesNotContain("Grand Prix", game.Screen);
+                game.Run("key Return", "frames 5", "key Return", "frames 5");
                 Assert.Contains("ｴﾝﾄﾘｰします", game.Screen);
                 game.Run("key Return", "frames 10");
                 Assert.False(Application.quitRequested);
