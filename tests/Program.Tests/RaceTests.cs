@@ -265,42 +265,10 @@ namespace Program.Tests
             {
                 form.FormManager fm = form.FormManager.GetInstance();
                 main.AppData apdat = main.AppData.GetInstance();
-                data.LicenseData license = apdat.licenseData_[0];
-                DevelopTests.HireDriver(game);
-                game.Run("key Backspace", "frames 3");
-                Wait(() => fm.GetTopForm() is form.GameForm, 2000);
-                global::game.Car car = DevelopTests.ReadyCar();
-
-                // The Beginner Cup entered as RaceButtonsTests does, raced to its end.
-                game.Run("frames 3", "key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5",
-                    "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5",
-                    "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
-                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
-                var race = RaceTests.Depart(game);
-                RaceTests.Run(() => race.state_ >= 1, true, 20000);
-                RaceTests.Run(() => race.state_ == 3, false, 30000);
-                Assert.Equal(0, license.state_);
-                RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
-                Wait(() => license.state_ == 1, 3000);
-                Assert.True(apdat.CheckAlreadyEvent(main.AppData.EVENT_APPEAR_LICENSE));
-
-                // The race list: the licence row first; its page; the licence race's line-up.
-                game.Run("frames 3", "key M", "frames 3", "key Return", "frames 5");
-                Assert.Contains("新規ライセンスの取得", game.Screen);
-                game.Run("key Return", "frames 5");
-                Assert.Equal(form.SubForm.TYPE_LICENSE, ((form.SubForm)fm.GetTopForm()).type_);
-                Assert.Contains("合格ﾀｲﾑ1:30.00", game.Screen);
-                // The car repaired after the Beginner Cup, as a team does between races: a worn
-                // car may break down (durability 0) in the licence race and have no time.
-                car.Repair(car.GetSpeck(0), false);
-                long money = apdat.save_.lngs[0];
-                game.Run("key Return", "frames 5", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
-                Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
-                Assert.Equal(license.entry_, apdat.save_.ints[24]);
-                Assert.Equal(money - license.cost_, apdat.save_.lngs[0]);
+                data.LicenseData license = EnterLicenceRace(game);
 
                 // The licence race, in its pass time: the licence's page, then it is gained.
-                race = RaceTests.Depart(game);
+                var race = RaceTests.Depart(game);
                 RaceTests.Run(() => race.state_ == 3, true, 60000);
                 Assert.InRange(race.players_[0].goalTime_, 1, license.passTime_);
                 RaceTests.Run(() => fm.GetTopForm() is form.SubForm s && s.type_ == form.SubForm.TYPE_LICENSE_ACQUIRE, true, 20000);
@@ -312,6 +280,102 @@ namespace Program.Tests
                 for (int i = 0; i < 10 && !(fm.GetTopForm() is form.GameForm); i++) game.Run("key Return", "frames 5");
                 game.Run("frames 3", "key M", "frames 3", "key Return", "frames 5");
                 Assert.Contains("ｸﾞﾗﾝﾌﾟﾘ(", game.Screen);
+            }
+        }
+
+        /// <summary>From a new team to the trip to licence 0's licence race (the grounds' state 3):
+        /// the driver hired, a car ready, the Beginner Cup raced (the licence's term), the licence
+        /// found, its page, its race entered and its cost paid; the licence.</summary>
+        internal static data.LicenseData EnterLicenceRace(GameRun game)
+        {
+            form.FormManager fm = form.FormManager.GetInstance();
+            main.AppData apdat = main.AppData.GetInstance();
+            data.LicenseData license = apdat.licenseData_[0];
+            DevelopTests.HireDriver(game);
+            game.Run("key Backspace", "frames 3");
+            Wait(() => fm.GetTopForm() is form.GameForm, 2000);
+            global::game.Car car = DevelopTests.ReadyCar();
+
+            // The Beginner Cup entered as RaceButtonsTests does, raced to its end.
+            game.Run("frames 3", "key M", "frames 3", "key DownArrow", "frames 2", "key Return", "frames 5",
+                "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5",
+                "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5", "key Return", "frames 5");
+            Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
+            var race = RaceTests.Depart(game);
+            RaceTests.Run(() => race.state_ >= 1, true, 20000);
+            RaceTests.Run(() => race.state_ == 3, false, 30000);
+            Assert.Equal(0, license.state_);
+            RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
+            Wait(() => license.state_ == 1, 3000);
+            Assert.True(apdat.CheckAlreadyEvent(main.AppData.EVENT_APPEAR_LICENSE));
+
+            // The race list: the licence row first; its page; the licence race's line-up.
+            game.Run("frames 3", "key M", "frames 3", "key Return", "frames 5");
+            Assert.Contains("新規ライセンスの取得", game.Screen);
+            game.Run("key Return", "frames 5");
+            Assert.Equal(form.SubForm.TYPE_LICENSE, ((form.SubForm)fm.GetTopForm()).type_);
+            Assert.Contains("合格ﾀｲﾑ1:30.00", game.Screen);
+            // The car repaired after the Beginner Cup, as a team does between races: a worn
+            // car may break down (durability 0) in the licence race and have no time.
+            car.Repair(car.GetSpeck(0), false);
+            long money = apdat.save_.lngs[0];
+            game.Run("key Return", "frames 5", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 5");
+            Wait(() => fm.GetTopForm() is form.GameForm gf && gf.state_ == 3, 5000);
+            Assert.Equal(license.entry_, apdat.save_.ints[24]);
+            Assert.Equal(money - license.cost_, apdat.save_.lngs[0]);
+            return license;
+        }
+    }
+
+    /// <summary>
+    /// A licence race run over its pass time, from the start (a class of its own: one start of
+    /// the game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class LicenseFailTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The licence race entered as LicenseTests does and run over its pass time (the
+        /// car held on the brake a while): its event (359) tells the team so, with the race's and
+        /// the licence's names; the cost is spent and the licence is still to be gained.</summary>
+        [Fact]
+        public void A_licence_race_over_its_pass_time_ends_in_its_message_and_the_licence_stays()
+        {
+            using (GameRun game = NewGame())
+            {
+                form.FormManager fm = form.FormManager.GetInstance();
+                main.AppData apdat = main.AppData.GetInstance();
+                data.LicenseData license = LicenseTests.EnterLicenceRace(game);
+
+                // The race under way; its brake button held (RaceButtonsTests finds it) until the
+                // race's clock is past the pass time, then let go: the car runs on to the end.
+                var race = RaceTests.Depart(game);
+                RaceTests.Run(() => race.state_ == 2, true, 20000);
+                game.Human player = race.players_[0];
+                surface.GameView view = surface.SurfaceManager.view_;
+                int top = view.GetGameHeight() - apdat.resRace_.seb[23].GetBoundingRect(0)[3];
+                short[] brake = apdat.resRace_.seb[28].GetBoundingRect(1);
+                string[] at = At(view, 90 + brake[2] / 2f, top + 45 + brake[3] / 2f).Split(' ');
+                Input.MouseDown(float.Parse(at[0]), Screen.height - float.Parse(at[1]));
+                RaceTests.Run(() => System.Linq.Enumerable.Sum(player.lapTime_) > license.passTime_, false, 60000);
+                Input.MouseUp();
+                RaceTests.Run(() => race.state_ == 3, false, 60000);
+                Assert.True(player.goalTime_ > license.passTime_);
+
+                // The result: the event's message with the race's and the licence's names; back on
+                // the grounds, the licence is still to be gained.
+                string message = apdat.entryData_[license.entry_].GetName(false, -1) + "の合格ﾀｲﾑに届かず、" + license.name_ + "は取得できませんでした";
+                RaceTests.Run(() => game.Screen.Replace("\n", "").Contains(message), true, 20000);
+                Assert.True(apdat.CheckAlreadyEvent(359));
+                RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
+                Assert.Equal(data.LicenseData.STATE_FINDED, license.state_);
             }
         }
     }
