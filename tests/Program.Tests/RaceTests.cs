@@ -371,8 +371,9 @@ namespace Program.Tests
 
                 // The result: the event's message with the race's and the licence's names; back on
                 // the grounds, the licence is still to be gained.
-                string message = apdat.entryData_[license.entry_].GetName(false, -1) + "の合格ﾀｲﾑに届かず、" + license.name_ + "は取得できませんでした";
-                RaceTests.Run(() => game.Screen.Replace("\n", "").Contains(message), true, 20000);
+                // (compared without the spaces and line ends its wrapping moves)
+                string message = (apdat.entryData_[license.entry_].GetName(false, -1) + " was not finished within its pass time, so " + license.name_ + " was not gained.").Replace(" ", "");
+                RaceTests.Run(() => game.Screen.Replace("\n", "").Replace(" ", "").Contains(message), true, 20000);
                 Assert.True(apdat.CheckAlreadyEvent(359));
                 RaceTests.Run(() => fm.GetTopForm() is form.GameForm, true, 20000);
                 Assert.Equal(data.LicenseData.STATE_FINDED, license.state_);
