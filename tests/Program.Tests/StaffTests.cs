@@ -105,4 +105,35 @@ namespace Program.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The HQ's team info paged by touch, from the start (a class of its own: one start of the
+    /// game a process).
+    /// </summary>
+    [Collection("engine")]
+    public class TeamInfoPagesTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The team info opens on its first of four pages; a tap in the middle of the
+        /// title's right arrow (the com pack's seb 17, frame 1): the second.</summary>
+        [Fact]
+        public void A_tap_on_the_team_infos_right_arrow_shows_its_second_page()
+        {
+            using (GameRun game = NewGame())
+            {
+                Hq(game, 2);
+                Assert.Equal(form.SubForm.TYPE_TEAMINFO, DevelopTests.TopSub().type_);
+                Assert.Contains("ﾁｰﾑ情報 1/4", game.Screen);
+                Tap(game, 1, 18);
+                Assert.Contains("ﾁｰﾑ情報 2/4", game.Screen);
+            }
+        }
+    }
 }
