@@ -107,8 +107,8 @@ namespace Program.Tests
     }
 
     /// <summary>
-    /// The HQ's team info paged by touch, from the start (a class of its own: one start of the
-    /// game a process).
+    /// The HQ's team info and the build list paged by touch, from the start (a class of its own:
+    /// one start of the game a process).
     /// </summary>
     [Collection("engine")]
     public class TeamInfoPagesTests : IDisposable
@@ -122,9 +122,11 @@ namespace Program.Tests
         }
 
         /// <summary>The team info opens on its first of four pages; a tap in the middle of the
-        /// title's right arrow (the com pack's seb 17, frame 1): the second.</summary>
+        /// title's right arrow (the com pack's seb 17, frame 1): the second. The build list's
+        /// arrows (seb 5) press the keys left and right: from the left column, right moves to the
+        /// right column, then to the next category; left from there goes back.</summary>
         [Fact]
-        public void A_tap_on_the_team_infos_right_arrow_shows_its_second_page()
+        public void A_tap_on_a_page_arrow_or_a_list_arrow_pages_its_window_or_list()
         {
             using (GameRun game = NewGame())
             {
@@ -133,6 +135,19 @@ namespace Program.Tests
                 Assert.Contains("ﾁｰﾑ情報 1/4", game.Screen);
                 Tap(game, 1, 18);
                 Assert.Contains("ﾁｰﾑ情報 2/4", game.Screen);
+
+                game.Run("key Escape", "frames 5");
+                Wait(() => form.FormManager.GetInstance().GetTopForm() is form.GameForm, 2000);
+                LabTests.Menu(game, 0);
+                form.SubForm build = DevelopTests.TopSub();
+                Assert.Equal(form.SubForm.TYPE_BUILD, build.type_);
+                Assert.Equal(0, build.GetTouchValue(0x50000, 0));
+                Tap(game, 18, 18);
+                Assert.Equal(1, build.select_);
+                Tap(game, 18, 18);
+                Assert.Equal(1, build.GetTouchValue(0x50000, 0));
+                Tap(game, 18, 16);
+                Assert.Equal(0, build.GetTouchValue(0x50000, 0));
             }
         }
     }

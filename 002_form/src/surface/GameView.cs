@@ -202,6 +202,21 @@ namespace surface
 			case 4:
 				canvas.KeyClick(c.value == 0 ? Canvas.KEY_SELECT : 1 << c.value);
 				break;
+			case 18:
+			case 24:
+			case 25:
+				// A list's arrows: the key they name (1 << value), or a row's value and left (24)
+				// or right (25) on it.
+				if (c.option != null && c.option.extendValues != 0) {
+					Set(c.option.extendValues, c);
+				}
+				if ((c.value & ~0xffff) != 0) {
+					Set(c.value, c);
+					canvas.KeyClick(c.id == 24 ? Canvas.KEY_LEFT : Canvas.KEY_RIGHT);
+				} else {
+					canvas.KeyClick(1 << c.value);
+				}
+				break;
 			case 2:
 			case 3:
 				if (c.option != null && c.option.extendValues != 0) {
