@@ -219,7 +219,7 @@ namespace Program.Tests
                 // The dashboard's top and its buttons' row, which lies on the view.
                 surface.GameView view = surface.SurfaceManager.view_;
                 int top = view.GetGameHeight() - apdat.resRace_.seb[23].GetBoundingRect(0)[3];
-                short[] nitro = apdat.resRace_.seb[28].GetBoundingRect(0), brake = apdat.resRace_.seb[28].GetBoundingRect(1);
+                short[] nitro = apdat.resRace_.seb[28].GetBoundingRect(0);
                 Assert.InRange(top + 45 + nitro[3], 0, view.GetGameHeight());
                 Assert.Equal(0, player.car_.nitro_);
                 game.Run("tap " + At(view, 30 + nitro[2] / 2f, top + 45 + nitro[3] / 2f), "frames 3");
@@ -230,9 +230,8 @@ namespace Program.Tests
                 Assert.True(player.nitroSwitch_);
 
                 // The brake held, as the player's hold line holds it, then let go.
-                string[] at = At(view, 90 + brake[2] / 2f, top + 45 + brake[3] / 2f).Split(' ');
                 float speed = player.rapid_;
-                Input.MouseDown(float.Parse(at[0]), Screen.height - float.Parse(at[1]));
+                PressBrake();
                 game.Run("frames 20");
                 Assert.True(player.userBrake_);
                 Assert.True(player.rapid_ < speed);
@@ -245,6 +244,18 @@ namespace Program.Tests
                 game.Run("tap " + At(view, view.GetGameWidth() - 14, top - 2 + change[3] / 2f), "frames 3");
                 Assert.Equal(form.SubForm.TYPE_RACE_MENU, Assert.IsType<form.SubForm>(fm.GetTopForm()).type_);
             }
+        }
+
+        /// <summary>A touch down in the middle of the race's brake button (the dashboard's row,
+        /// the second button), as the player's hold line starts; Input.MouseUp lets go.</summary>
+        internal static void PressBrake()
+        {
+            main.AppData apdat = main.AppData.GetInstance();
+            surface.GameView view = surface.SurfaceManager.view_;
+            int top = view.GetGameHeight() - apdat.resRace_.seb[23].GetBoundingRect(0)[3];
+            short[] brake = apdat.resRace_.seb[28].GetBoundingRect(1);
+            string[] at = At(view, 90 + brake[2] / 2f, top + 45 + brake[3] / 2f).Split(' ');
+            Input.MouseDown(float.Parse(at[0]), Screen.height - float.Parse(at[1]));
         }
     }
 
@@ -363,16 +374,12 @@ namespace Program.Tests
                 main.AppData apdat = main.AppData.GetInstance();
                 data.LicenseData license = LicenseTests.EnterLicenceRace(game);
 
-                // The race under way; its brake button held (RaceButtonsTests finds it) until the
+                // The race under way; its brake button held (as RaceButtonsTests holds it) until the
                 // race's clock is past the pass time, then let go: the car runs on to the end.
                 var race = RaceTests.Depart(game);
                 RaceTests.Run(() => race.state_ == 2, true, 20000);
                 game.Human player = race.players_[0];
-                surface.GameView view = surface.SurfaceManager.view_;
-                int top = view.GetGameHeight() - apdat.resRace_.seb[23].GetBoundingRect(0)[3];
-                short[] brake = apdat.resRace_.seb[28].GetBoundingRect(1);
-                string[] at = At(view, 90 + brake[2] / 2f, top + 45 + brake[3] / 2f).Split(' ');
-                Input.MouseDown(float.Parse(at[0]), Screen.height - float.Parse(at[1]));
+                RaceButtonsTests.PressBrake();
                 RaceTests.Run(() => System.Linq.Enumerable.Sum(player.lapTime_) > license.passTime_, false, 60000);
                 Input.MouseUp();
                 RaceTests.Run(() => race.state_ == 3, false, 60000);
