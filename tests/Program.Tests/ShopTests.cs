@@ -65,19 +65,23 @@ namespace Program.Tests
             bririlin.common.cfg.Config.WEB_SERVER = webServer_;
         }
 
-        /// <summary>The menu key opens the menu with the shop panel beside it; a tap on its free
-        /// ad tile (免费广告) asks the platform for its video ad, and with no ad to show the
-        /// platform answers the game's receiver that it failed to load: the menus close and the
-        /// grounds show the game's message for it.</summary>
+        /// <summary>The menu key opens the menu with the shop panel sliding in at the view's right
+        /// edge; once its free ad tile (免费广告) lies within the view, a tap in the tile's middle
+        /// asks the platform for its video ad, and with no ad to show the platform answers the
+        /// game's receiver that it failed to load: the menus close and the grounds show the game's
+        /// message for it.</summary>
         [Fact]
         public void The_free_ad_tile_ends_in_the_failed_ad_message()
         {
             using (GameRun game = NewGame())
             {
                 form.FormManager fm = form.FormManager.GetInstance();
+                surface.GameView view = surface.SurfaceManager.view_;
+                int freeAd = (int)global::game.ui.ShopPanel.Menu.FreeMedal;
                 game.Run("key M", "frames 10");
                 Assert.Contains("免费广告", game.Screen);
-                Tap(game, 35, (int)global::game.ui.ShopPanel.Menu.FreeMedal);
+                Wait(() => view.GetComponent(35, freeAd) is var tile && tile != null && tile.x + tile.width <= view.GetGameWidth(), 3000);
+                Tap(game, 35, freeAd);
                 game.Run("frames 5");
                 Assert.Same(main.AppData.GetInstance().frmGame_, fm.GetDownForm());
                 Assert.Contains("加载视频广告失败", game.Screen);
