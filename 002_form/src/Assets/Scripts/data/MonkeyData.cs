@@ -584,7 +584,7 @@ namespace Assets.Scripts.data
         public static void SaveDataLocalByName(byte[] bytes, string _name)
         {
             string writePath = PathKit.RESROOT + _name;
-            FileStream f = new FileStream(writePath, FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream f = new FileStream(writePath, FileMode.Create, FileAccess.Write);
             BinaryWriter b = new BinaryWriter(f);
             b.Flush();
             b.BaseStream.Seek(0, SeekOrigin.Begin);
@@ -630,7 +630,7 @@ namespace Assets.Scripts.data
             string writePath = PathKit.RESROOT + saveFileName;
 
             //用文件流创建一个 16进制文件  wirtePath 为文件名
-            FileStream f = new FileStream(writePath, FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream f = new FileStream(writePath, FileMode.Create, FileAccess.Write);
 
 
             //用文件流将文字写进去
@@ -802,7 +802,7 @@ namespace Assets.Scripts.data
             {
                 //C#的写法 直接存到 服务器文件中
                 wirtePath = @"\\devhost.example\update\" + name;
-                FileStream f = new FileStream(wirtePath, FileMode.OpenOrCreate, FileAccess.Write);
+                FileStream f = new FileStream(wirtePath, FileMode.Create, FileAccess.Write);
                 BinaryWriter b = new BinaryWriter(f);
                 b.Flush();
                 b.BaseStream.Seek(0, SeekOrigin.Begin);
