@@ -91,7 +91,7 @@ namespace Assets.Scripts.data
         {
             string path = IApplication.GetCurrentApp().GetDataPath() + "/" + "HighLevelPlayer";
             PathKit.CreateDirIfNotExists(path);
-            FileStream fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write);
             BinaryWriter writer = new BinaryWriter(fs);
 
             writer.Flush();
