@@ -450,6 +450,13 @@ public class GSNetManager : NetManager
 		{
 			ThirdPartyPlatform.needActivtionCode = message.isNeedActivation;
 			srpProtocol.ServerProof = new BigInteger(Cryptography.HashUtilities.AddZeroFirst(message.m2));
+			if (!srpProtocol.ServerProofValid)
+			{
+				IsUserVerify = false;
+				GameDefines.Setting_LoginPass = string.Empty;
+				Debug.Log("[LSNetManager]: server proof invalid In ReceiveLoginProof");
+				return;
+			}
 			IsUserVerify = true;
 			Singleton<Globals>.Instance.MGSNetManager.sessionKey = srpProtocol.SessionKeyRaw.getBytes();
 			Singleton<Globals>.Instance.MGameDataManager.MActorData.PlayerID = message.accountID;
