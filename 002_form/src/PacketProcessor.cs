@@ -5,7 +5,8 @@ using System.Reflection;
 
 public class PacketProcessorMgr
 {
-    protected Dictionary<PacketModule, PacketProcessor> packetProcessors = new Dictionary<PacketModule, PacketProcessor>();
+    private static readonly Dictionary<PacketModule, PacketProcessor> sharedProcessors = new Dictionary<PacketModule, PacketProcessor>();
+    protected Dictionary<PacketModule, PacketProcessor> packetProcessors = sharedProcessors;
     public PacketProcessorMgr()
     {
     }
