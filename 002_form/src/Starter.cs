@@ -120,7 +120,10 @@ public class Starter : MonoBehaviour
     {
 		long deltaTime = 0;
 
-		publisher.NotifyMonoPause(pause, deltaTime);
+		if (pause)
+		{
+			publisher.NotifyMonoPause(pause, deltaTime);
+		}
 	
         if (pause)
         {
@@ -152,6 +155,8 @@ public class Starter : MonoBehaviour
 			}
 			
 			NotificationSDK.NofificationGameOpenMessage();
+
+			publisher.NotifyMonoPause(pause, deltaTime);
 
 		}
 	}
