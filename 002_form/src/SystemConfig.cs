@@ -64,7 +64,11 @@ public class SystemConfig : SystemModule
         // false.
         _configs[type.Name] = Activator.CreateInstance<T>();
 
-        return _configs[type.Name].Load(LoadConfig(assetFile));
+        SecurityElement element = LoadConfig(assetFile);
+        if (element == null)
+            return false;
+
+        return _configs[type.Name].Load(element);
     }
 
     public static string UTF8ByteArrayToString(byte[] characters)
@@ -88,7 +92,7 @@ public class SystemConfig : SystemModule
             SecurityParser parser = new SecurityParser();
             TextAsset asset = null;
             // The web path is used when enabled and the asset is not excluded. A failed download
-            // returns null, which Load then receives.
+            // returns null.
             if (GameDefines.UseConfigWebPath && !GameDefines.InNoUsingWebPath(assetFile))
             {
                 int iErrCode = 0;
