@@ -17,13 +17,20 @@ public class WebBox : System.IDisposable
 {
     private WebBoxBehaviour behaviour_;
 
-    public WebBox(OnWebViewClosed callback = null)
+    public WebBox(OnWebViewClosed callback = null) : this(callback, true)
+    {
+    }
+
+    private WebBox(OnWebViewClosed callback, bool createPlugin)
     {
         GameObject obj = new GameObject("WebBox");
         behaviour_ = obj.AddComponent<WebBoxBehaviour>();
         behaviour_.Callback = callback;
         behaviour_.WebBox = this;
-        WebBoxPlugin.Create();
+        if(createPlugin)
+        {
+            WebBoxPlugin.Create();
+        }
     }
 
     /// <summary>
@@ -37,7 +44,7 @@ public class WebBox : System.IDisposable
         {
             return null;
         }
-        return new WebBox(callback);
+        return new WebBox(callback, false);
     }
 
     public void SetViewRect(SurfaceBase surface,int x,int y,int	width,int height)
