@@ -242,7 +242,8 @@ namespace bririlin.common.cfg
             }
 
             string dir = sourceUrl.SubstringJ(0, sourceUrl.LastIndexOf('/') + 1);
-            string root = dir.SubstringJ(0, dir.IndexOf("/", 7)) + "/";
+            int rootEnd = dir.Length > 7 ? dir.IndexOf("/", 7) : -1;
+            string root = rootEnd != -1 ? dir.SubstringJ(0, rootEnd) + "/" : dir;
 
             // Builds other than Android reach the CGI scripts two directories above the package.
             string directory = dir + (APPLI_TYPE != APPLITYPE_ANDROID ? "../../cgi/" : string.Empty);
