@@ -105,7 +105,7 @@ namespace bririlin.unity.graphics {
     }
 
     public bool SetPass(int pass) {
-      return GetMaterial().SetPass(0);
+      return GetMaterial().SetPass(pass);
     }
 
     public override bool Equals(object obj) {
@@ -319,10 +319,11 @@ namespace bririlin.unity.graphics {
         materlas_[a] = mats = new Dictionary<string, Material>();
       }
 
-      // On a key hit the given material is returned, not the cached entry.
-      if (mats.ContainsKey(material.key_)) {
-        material.NotAccessFrame = 0;
-        return material;
+      // On a key hit the cached entry is returned.
+      Material cached;
+      if (mats.TryGetValue(material.key_, out cached)) {
+        cached.NotAccessFrame = 0;
+        return cached;
       }
 
       Material mat = new Material(material.GetMaterial(), image);
