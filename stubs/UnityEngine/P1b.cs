@@ -271,6 +271,9 @@ namespace UnityEngine
         public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
         public void Clear(bool keepVertexLayout) => Clear();
         public void SetTriangles(int[] t, int submesh) { triangles = t; }
+        public void SetVertices(Vector3[] v, int start, int length) { vertices = v[start..(start + length)]; }
+        public void SetUVs(int channel, Vector2[] v, int start, int length) { if (channel == 0) uv = v[start..(start + length)]; }
+        public void SetColors(Color[] c, int start, int length) { colors = c[start..(start + length)]; }
         public void SetTriangles(List<int> t, int submesh) { triangles = t.ToArray(); }
         public void RecalculateBounds() { }
         public void MarkDynamic() { }

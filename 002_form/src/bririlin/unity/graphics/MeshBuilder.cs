@@ -407,12 +407,12 @@ namespace bririlin.unity.graphics {
             // Clear comes first, so the new vertex arrays replace the old ones without a mismatch
             // against the old triangles.
             group.mesh.Clear();
-            // Whole backing arrays are assigned, including slots past vertexCount. Only vertices
+            // Only the first vertexCount slots of the backing arrays are assigned. Only vertices
             // referenced by triangles get drawn.
-            group.mesh.vertices = group.verticies;
-            group.mesh.uv = group.texcoords;
+            group.mesh.SetVertices(group.verticies, 0, group.vertexCount);
+            group.mesh.SetUVs(0, group.texcoords, 0, group.vertexCount);
             if (vertexColor) {
-                group.mesh.colors = group.colors;
+                group.mesh.SetColors(group.colors, 0, group.vertexCount);
             }
             group.mesh.SetTriangles(group.triangles, 0);
 
