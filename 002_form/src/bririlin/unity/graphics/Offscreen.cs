@@ -524,6 +524,7 @@ namespace bririlin.unity.graphics
 			DynamicRender = null;
 			StaticRedner = null;
 			isEmpty_ = true;
+			offscreenList_.Remove( this );
 		}
 
 		// ---------------------------------------------------------------
