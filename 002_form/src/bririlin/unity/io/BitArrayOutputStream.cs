@@ -35,9 +35,8 @@ namespace bririlin.unity.io
         }
         public byte[] ToByteArray()
         {
-            // len_ is never negative, so a byte is always appended here, even when no bits are
-            // pending. Calling this twice adds an extra zero byte.
-            if (len_ >= 0)
+            // A byte is appended here only when bits are pending.
+            if (len_ > 0)
             {
                 blos_.Write(buf_);
                 buf_ = len_ = 0;
@@ -50,7 +49,7 @@ namespace bririlin.unity.io
         }
         public byte[] ToByteArray(int index, int length, byte[] dst)
         {
-            if (len_ >= 0)
+            if (len_ > 0)
             {
                 blos_.Write(buf_);
                 buf_ = len_ = 0;
@@ -61,6 +60,7 @@ namespace bririlin.unity.io
         {
             // Only the lowest bit of b is used.
             buf_ |= (b & 0x01) << len_;
+            count_++;
             if (++len_ >= 8)
             {
                 blos_.Write(buf_);
