@@ -207,9 +207,12 @@ namespace bririlin.unity.io
           throw new System.IO.IOException();
         }
       }
-      while (url.IndexOf("NULLGWDOCOMO") != -1)
+      if (url.IndexOf("NULLGWDOCOMO") != -1)
       {
         // インターネットに接続できませんでした。
+        errorCode_ = -98;
+        errorUrl_ = url;
+        throw new System.IO.IOException();
       }
 
 
