@@ -401,7 +401,10 @@ namespace bririlin.unity.io
         string[] files = this.storage_.GetFiles();
         foreach (string key in files)
         {
-          this.storage_.Delete(key);
+          if (this.IsOwnRecordKey(key))
+          {
+            this.storage_.Delete(key);
+          }
         }
       }
       else
@@ -409,6 +412,10 @@ namespace bririlin.unity.io
         string[] keys = BririlinPlugin.GetPreferenceKeys();
         foreach (string key in keys)
         {
+          if (!this.IsOwnRecordKey(key))
+          {
+            continue;
+          }
           BririlinPlugin.RemovePreference(key);
         }
       }
@@ -541,6 +548,12 @@ namespace bririlin.unity.io
     public static int GetRecordInfoSize()
     {
       return RecordStore.RINFO_SIZE + RecordStore.CRC_SIZE;
+    }
+
+    private bool IsOwnRecordKey(string key)
+    {
+      int rcId;
+      return key != null && key.Length >= 4 && int.TryParse(key, out rcId) && rcId / 1000 == this.rsId_;
     }
 
     private int GetDataWriteSize(int size)
