@@ -27,10 +27,10 @@ namespace bririlin.unity.io
         }
         public ByteListOutputStream(int size)
         {
-            // Rounds up to whole blocks, e.g. 600 bytes gives 3 blocks. A size of 0 gives no
-            // blocks, and the first write then grows the list.
+            // Rounds up to whole blocks, e.g. 600 bytes gives 3 blocks. A size of 0 still gives
+            // one block.
             int listNum = (size + BUFFER_SIZE -1) / BUFFER_SIZE;
-            _init(listNum);
+            _init(listNum > 0 ? listNum : 1);
         }
         protected void _init(int listNum)
         {
