@@ -37,7 +37,7 @@ namespace bririlin.unity.m3d4.util3d {
 		public static float Atan2(float a, float b) {
 			float temp = (float) JMath.ToDegrees(Math .Atan2((double) b, (double) a));
 			if (b < 0) {
-				temp += 180;
+				temp += 360;
 			}
 			return temp;
 		}
