@@ -37,6 +37,7 @@ namespace bririlin.unity.m3d4.util3d {
 			up.Normalize();
 			Vector3D s = new Vector3D();
 			s.Cross(f, up);
+			s.Normalize();
 			Vector3D u = new Vector3D();
 			u.Cross(s, f);
 
