@@ -1478,7 +1478,7 @@ namespace bririlin.unity.native
 			{
 				if (Config.APPLI_TYPE == 2 && !Config.UNITY_EDITOR)
 				{
-					return Utility.CallStatic<int>("getNotificationFilter", null);
+					return Utility.CallStatic<int>("getNotificationFilter");
 				}
 
 				return 0;
