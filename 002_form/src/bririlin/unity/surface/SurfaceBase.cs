@@ -622,10 +622,9 @@ namespace bririlin.unity.surface
 
                     for (var k = 0; k < components_.Size(); k++)
                     {
-                        // The check looks up the component's key in the whole list, not the key of
-                        // entry j, so entry j survives whenever any registered component's key is
-                        // present in the list.
-                        if (CheckTouchKey(list, components_.ElementAt(k).GetKey()))
+                        // Entry j survives only when its own key matches a registered component's
+                        // key.
+                        if (list.ElementAt(j).key == components_.ElementAt(k).GetKey())
                         {
                             remove = false;
                             break;
@@ -1185,10 +1184,9 @@ namespace bririlin.unity.surface
                                 0, 2);
                             JSystem.Arraycopy(pinchStartPoint_[1], 0, e.pinchPointBegin_[1],
                                 0, 2);
-                            // These copies write the current pointers into the begin array,
-                            // overwriting the start points copied just above.
-                            JSystem.Arraycopy(pinchPointer_[0], 0, e.pinchPointBegin_[0], 0, 2);
-                            JSystem.Arraycopy(pinchPointer_[1], 0, e.pinchPointBegin_[1], 0, 2);
+                            // These copies write the current pointers into the now array.
+                            JSystem.Arraycopy(pinchPointer_[0], 0, e.pinchPointNow_[0], 0, 2);
+                            JSystem.Arraycopy(pinchPointer_[1], 0, e.pinchPointNow_[1], 0, 2);
                             taskBuffer_.InsertElementAt(e, index++);
                         }
 
