@@ -61,7 +61,7 @@ namespace bririlin.unity.system.notification.ui
 		 * */
 		public void SendString(int id, long delay, string text, string customField = "") {
             // レベルがない場合は通知する。
-            if (!System.Text.RegularExpressions.Regex.IsMatch(customField, @"\b@level\s")) {
+            if (!System.Text.RegularExpressions.Regex.IsMatch(customField, @"(^|\s)@level\s")) {
                 customField = "@level 0 " + customField;
             }
             // id 設定
@@ -76,11 +76,11 @@ namespace bririlin.unity.system.notification.ui
 		}
 
 		/// <summary>
-		/// The id given here is added to the field, while the call below adds id 0 ahead of it.
+		/// The id given here is added to the field and passed on to the call below.
 		/// </summary>
 		public void SendText(int id, long delay, string text, string customField = "") {
 			customField = "@id " + id + " @multiline on " + customField;
-			SendString(delay, text, customField);
+			SendString(id, delay, text, customField);
 		}
 
         // プッシュ通知
@@ -93,7 +93,7 @@ namespace bririlin.unity.system.notification.ui
 		/// </summary>
 		public void SendPushString(int id, string friendId, string text, string customField = "") {
             // レベルがない場合は通知する。
-            if (!System.Text.RegularExpressions.Regex.IsMatch(customField, @"\b@level\s")) {
+            if (!System.Text.RegularExpressions.Regex.IsMatch(customField, @"(^|\s)@level\s")) {
                 customField = "@level 1 " + customField;
             }
 			BririlinBase bririlin = BririlinBase.GetInstance();
@@ -108,11 +108,11 @@ namespace bririlin.unity.system.notification.ui
 		}
 
 		/// <summary>
-		/// The id given here is added to the field; the call below also adds the default id 100.
+		/// The id given here is added to the field and passed on to the call below.
 		/// </summary>
 		public void SendPushText(int id, string friendId, string text, string customField = "") {
 			customField = "@id " + id + " @multiline on " + customField;
-			SendPushString(friendId, text, customField);
+			SendPushString(id, friendId, text, customField);
 		}
 		
 		internal void DoNotify() {
