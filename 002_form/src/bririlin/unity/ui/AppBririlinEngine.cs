@@ -837,8 +837,8 @@ public partial class Font {
 	 * 改行コンバート機能付き
 	 */
 	public float StringWidthF2(string text) {
-		// This overload calls StringWidthF, not TextLayout.
-		return this.StringWidthF(null, text);
+		// This overload calls StringWidthF2, which uses TextLayout.
+		return this.StringWidthF2(null, text);
 	}
 
 	/**
