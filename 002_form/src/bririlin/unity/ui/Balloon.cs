@@ -78,6 +78,7 @@ namespace bririlin.unity.ui {
       this.isClip_ = from.isClip_;
       this.Seb = from.Seb;
       this.FontSize = from.FontSize;
+      this.WidthMax = from.WidthMax;
       // Copies the clip values into this instance's own rectangle, so later SetClip calls do not
       // change the source balloon.
       this.clip_.Set(from.clip_);
