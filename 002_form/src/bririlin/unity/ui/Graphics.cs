@@ -1932,7 +1932,7 @@ namespace bririlin.unity.ui
 					break;
 
 				case FLIP_ROTATE_RIGHT:
-					PushMatrix(Matrix.RotateTemporary(-90f, swidth / 2f, sheight / 2f));
+					PushMatrix(Matrix.RotateTemporary(90f, swidth / 2f, sheight / 2f));
 					break;
 
 				default:
@@ -3776,13 +3776,15 @@ namespace bririlin.unity.ui
 		{
 			// When the first point moves into the matrix, the other two points are made relative
 			// to it.
+			float ox = x1;
+			float oy = y1;
 			bool reverse = BeginRenderMatrix(ref x1, ref y1);
 			if (reverse)
 			{
-				x2 -= x1;
-				y2 -= y1;
-				x3 -= x1;
-				y3 -= y1;
+				x2 -= ox;
+				y2 -= oy;
+				x3 -= ox;
+				y3 -= oy;
 			}
 			try
 			{
