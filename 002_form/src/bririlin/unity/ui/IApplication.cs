@@ -136,10 +136,10 @@ namespace bririlin.unity.ui {
 					}
 					
 					// Migration runs only when the other location holds at least one folder and
-					// the chosen dataPath_ has none, so existing saves at the chosen location are
+					// the chosen dataPath_ is missing or empty, so existing saves at the chosen location are
 					// never overwritten.
 					if (Directory.Exists(IOSDataPath) && Directory.GetDirectories(IOSDataPath).Length > 0) {
-						if (!Directory.Exists(dataPath_) || Directory.GetDirectories(dataPath_).Length <= 0) {
+						if (!Directory.Exists(dataPath_) || Directory.GetFileSystemEntries(dataPath_).Length <= 0) {
 							// The source is deleted only after every file has been copied; a
 							// partial copy never removes the original saves.
 							bool delete = false;
@@ -176,6 +176,9 @@ namespace bririlin.unity.ui {
 						GameObject obj = root.transform.GetChild(i).gameObject;
 						// Only the first MonoBehaviour on each child is checked for OnCreate.
 						MonoBehaviour rootMono = obj.GetComponent<MonoBehaviour>();
+						if (rootMono == null) {
+							continue;
+						}
 						MethodInfo mi = rootMono.GetType().GetMethod("OnCreate",
 							BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 						if (mi != null) {
@@ -511,7 +514,7 @@ namespace bririlin.unity.ui {
 				for (int n = i + 1; n < events.Length; n++) {
 					if (events[i].Target == events[n].Target &&
 						events[i].Method == events[n].Method) {
-						eventHandler -= (EventHandler)events[n];
+						Updated -= (EventHandler)events[n];
 						events[n] = null;
 					}
 				}
