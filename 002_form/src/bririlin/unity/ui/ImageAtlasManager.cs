@@ -298,6 +298,10 @@ public class ImageAtlasManager : IDisposable {
 	 * @param hint <ja>登録したデータを特定するための文字列（アトラス化したパレットの.txt内に書き込み）</ja>
 	 */
 	public void ImageToAtlas(int id, int max, int size, Image[] images, string hint = null) {
+		if(!enable_) {
+			return;
+		}
+
 		if(size <= 0) {
 			size = 512;
 		}
