@@ -708,11 +708,12 @@ public class ResourceManager {
 									}
 								}
 							}
-							// The yield check comes before j++ and the cursor update. An entry
-							// that triggers the yield is therefore revisited at the start of the
-							// next slice and loaded a second time. Only entries skipped by
-							// CheckFileEffective never reach this return.
+							// An entry that triggers the yield advances the cursor before
+							// returning, so the next slice starts at the following entry. Only
+							// entries skipped by CheckFileEffective never reach this return.
 							if (loadCount > 0 && JSystem.CurrentTimeMillis() - startTime >= ResourceManager.YieldTime) {
+								loadTask[i][1]++;
+								loadCnt_++;
 								return;
 							}
 						}
