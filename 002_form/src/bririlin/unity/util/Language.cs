@@ -1575,6 +1575,9 @@ namespace bririlin.unity.util {
                 }
 
                 LoadLanguagePack(null);
+                lock (lock_) {
+                    translateCacheTable_.Clear();
+                }
                 return true;
             }
 
@@ -2533,7 +2536,7 @@ namespace bririlin.unity.util {
                                 if (c == '"') sb2.Append('"');
                                 // Doubles quotes for CSV output. A quote that is already doubled
                                 // is written once as a pair, not as four quotes.
-                                if (j + 1 < lpr.To[i].Length && lpr.To[i][j + 1] == '"') j++;
+                                if (c == '"' && j + 1 < lpr.To[i].Length && lpr.To[i][j + 1] == '"') j++;
                             }
                             string to = sb2.ToString();
                             if (i == 0) {
@@ -2597,7 +2600,10 @@ namespace bririlin.unity.util {
             Storage.Write(Storage.MAIN, true, "text.txt", StringEx.GetBytes(sb.ToString()));
 
             orgData = sb.ToString();
-            File.WriteAllText("E:\\A.txt", orgData);
+            try {
+                File.WriteAllText("E:\\A.txt", orgData);
+            } catch {
+            }
 
             copyData = null;
 
