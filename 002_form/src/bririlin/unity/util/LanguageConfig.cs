@@ -153,7 +153,7 @@ namespace bririlin.unity.util {
 			// Earlier entries get a larger bonus: with 3 codes, the first gets +3, the last +1.
 			for(int i = 0 ; i < settings_.Count ; i++){
 				Settings s = settings_[i];
-				s.priority_ += settings_.Count - i;
+				if(s.priority_ != -1) s.priority_ += settings_.Count - i;
 			}
 		}
 		
