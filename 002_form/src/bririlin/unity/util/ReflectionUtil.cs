@@ -204,6 +204,10 @@ namespace bririlin.unity.util
                     method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public);
                 }
             }
+            else if (Array.IndexOf(argTypes, null) != -1)
+            {
+                method = FindMethod(type, methodName, args);
+            }
             else
             {
                 method = type.GetMethod(methodName, argTypes);
@@ -213,6 +217,35 @@ namespace bririlin.unity.util
                 throw new Exception("メソッド名が見つかりません:" + type.FullName + "." + methodName);
             }
             return method;
+        }
+
+        private static MethodInfo FindMethod(Type type, string methodName, object[] args)
+        {
+            foreach (MethodInfo m in type.GetMethods(BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (m.Name != methodName)
+                {
+                    continue;
+                }
+                ParameterInfo[] ps = m.GetParameters();
+                if (ps.Length != args.Length)
+                {
+                    continue;
+                }
+                bool match = true;
+                for (int i = 0; i < ps.Length && match; i++)
+                {
+                    Type p = ps[i].ParameterType;
+                    match = args[i] == null
+                        ? (!p.IsValueType || Nullable.GetUnderlyingType(p) != null)
+                        : p.IsInstanceOfType(args[i]);
+                }
+                if (match)
+                {
+                    return m;
+                }
+            }
+            return null;
         }
 
         private static Type GetType(string typeFullName)
