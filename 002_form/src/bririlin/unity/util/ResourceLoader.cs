@@ -21,7 +21,7 @@ namespace bririlin.unity.util
 
         public void Add<T>(Expression<Func<T>> e, int resRecord, object obj = null, ResourceManager res = null)
         {
-            Add(new LoadTask(GetField<T>(obj, e), resRecord, obj, null));
+            Add(new LoadTask(GetField<T>(obj, e), resRecord, obj, res));
         }
 
         public void Add<T>(Expression<Func<T>> e, string resName, object obj = null)
