@@ -43,14 +43,14 @@ namespace bririlin.unity.util
 			return bos.ToByteArray();
 		}
 		/// <summary>
-		/// Fills the caller's buffer from index 0 on every pass. The buffer must hold at least size
-		/// bytes.
+		/// Fills the caller's buffer from index 0 onward, continuing where the previous pass ended.
+		/// The buffer must hold at least size bytes.
 		/// </summary>
 		public static byte[] Read(InputStream stream, byte[] buf, int size) {
 			if(size == -1) return null;
 			int numRead = 0; int num = 0;
 			while(num < size) {
-				numRead = stream.Read(buf, 0, (size - num));
+				numRead = stream.Read(buf, num, (size - num));
 				if(numRead < 0) break;
 				num += numRead;
 			}
