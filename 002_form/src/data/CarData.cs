@@ -509,6 +509,7 @@ namespace data {
 				acquired_ = true;
 				// Slot 0 records acquisition of the base grade.
 				acquireDate_[0] = AppData.GetTimeMillis();
+				state_ = state;
 				UpdateShopSale(true);
 			}
 			state_ = state;
@@ -664,7 +665,7 @@ namespace data {
 				int work = GetSkillValue(SkillData.Script.DownForce);
 				value += (work/2) + (value * work / 100);
 			}
-			if (apdat_.skillData_[feature_].Check(16L)) {
+			if (feature_ != -1 && apdat_.skillData_[feature_].Check(16L)) {
 				if (speckId == SPECK_SPEED || speckId == SPECK_ACCEL || speckId == SPECK_CURVE) {
 				// 九州限定車ボーナス
 					int kyushuFrom = 1;
@@ -1140,6 +1141,9 @@ namespace data {
 
 		public int GetSkillValue(SkillData.Script script) {
 			if (script == SkillData.Script.None) {
+				return 0;
+			}
+			if (feature_ == -1) {
 				return 0;
 			}
 			SkillData skillData = apdat_.skillData_[feature_];
