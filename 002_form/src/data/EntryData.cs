@@ -1035,8 +1035,13 @@ namespace data
 			}
 
 			// Forced recalculation after loading overwrites rival specks and prizes derived from
-			// the lead racer. Stored values for those fields do not survive a load.
+			// the lead racer. Stored values for those fields do not survive a load, except the
+			// prize money of a match.
+			int loadedPrizeMoney = prizeMoney_;
 			SetAutoData(true);
+			if (type_ == TYPE_MATCH) {
+				prizeMoney_ = loadedPrizeMoney;
+			}
 
 			// At the first level, a prize that was never collected is restored from the table, so
 			// edits to the table prizes reach existing saves.
@@ -2189,8 +2194,11 @@ namespace data
 			if (levelupCount_ == 1) {
 				if (type_ != TYPE_GRANDPRIX) {
 					for (int i = 0; i < prizes_.Length; i++) {
-						DataPack item = GetPrizeItem(i);
-						if (item.type_ == 4 && item.Get<ItemData>().id_ == 2) {
+						if (prizes_[i][0] == -1) {
+							continue;
+						}
+						DataPack item = apdat_.UnpackElements(prizes_[i][0]);
+						if (item != null && item.type_ == 4 && item.Get<ItemData>().id_ == 2) {
 							prizes_[i][1] = 5;
 						} else if (1 < prizes_[i][1]) {
 							prizes_[i][1] /= 2;
