@@ -126,7 +126,7 @@ namespace data {
 			ChangeState(STATE_UNFINDED);
 			if (Check(FLAG_INIT_FIND)) {
 				ChangeState(STATE_FINDED);
-				if (!isShop_) {
+				if (isShop_) {
 					StartShopSale(false);
 				}
 			}
@@ -356,7 +356,7 @@ namespace data {
 		public static readonly long[] EVOLUTION_TIME = { 1000L*3600*1, 1000L*3600*2, 1000L*3600*3, 1000L*3600*5, 1000L*3600*8 };
 
 		public bool CheckType(int bits) {
-			return apdat_.partsTypeData_[type_].Check(PartsTypeData.FLAG_UNIQUE);
+			return apdat_.partsTypeData_[type_].Check(bits);
 		}
 
 		/** 種類アイコンを取得します */
