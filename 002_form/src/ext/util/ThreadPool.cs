@@ -26,8 +26,10 @@ namespace ext.util
             // the first failure after the queue drains.
             if (list_.Count == 0 && 0 < exception_.Count)
             {
-                // The exception is never cleared, so every later call keeps throwing it.
-                throw exception_[0];
+                // The stored failures are cleared before rethrowing, so later calls see only new ones.
+                Exception first = exception_[0];
+                exception_.Clear();
+                throw first;
             }
             return 0 < list_.Count;
         }
