@@ -683,6 +683,7 @@ namespace form
 									} else {
 										BuildBefore ();
 										apdat_.mapFactory_.update_ = false;
+										apdat_.SubMoney (num12, true);
 										Vector roadList = GetBuildRoadList ();
 										for (int k = 0; k < roadList.Size (); k++) {
 											int[] array3 = (int[])roadList.ElementAt (k);
