@@ -794,6 +794,7 @@ namespace form
 
                 for (int i = 0; i < apdat_.mapFactory_.buildings_.Size(); i++)
                 {
+                    int sizeBefore = apdat_.mapFactory_.buildings_.Size();
                     try
                     {
                         Building building = (Building)apdat_.mapFactory_.buildings_.ElementAt(i);
@@ -820,9 +821,12 @@ namespace form
                     }
                     catch (System.Exception e)
                     {
-                       // A building that throws is retried at the same index, because the list may
-                       // have shrunk under it.
-                       i--;
+                       // A building that throws is retried at the same index only when the list
+                       // has shrunk under it.
+                       if (apdat_.mapFactory_.buildings_.Size() < sizeBefore)
+                       {
+                           i--;
+                       }
                     }
                 }
 
@@ -908,9 +912,12 @@ namespace form
                                 }
                             }
                         }
-                        int index = Util.Random(add.Size());
-                        Character cha = apdat_.characters_[((JInteger)add.ElementAt(index)).IntValue()];
-                        cha.AddOfferList();
+                        if (0 < add.Size())
+                        {
+                            int index = Util.Random(add.Size());
+                            Character cha = apdat_.characters_[((JInteger)add.ElementAt(index)).IntValue()];
+                            cha.AddOfferList();
+                        }
                         newCharacter = false;
                     }
                 }
