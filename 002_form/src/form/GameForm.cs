@@ -531,8 +531,8 @@ namespace form
 				// Update is turned off while each building is refreshed and turned back on
 				// afterwards.
 				apdat_.mapFactory_.update_ = false;
-				// The same index is retried after an exception by decrementing it. A building
-				// whose Update always throws keeps the loop on that index.
+				// A building whose Update throws is skipped, and the loop moves on to the next
+				// index.
 				for(int i = 0; i < apdat_.mapFactory_.buildings_.Size(); i ++)
 				{
 					try{
@@ -540,7 +540,7 @@ namespace form
 						bld.Update(false);
 					}catch(Exception)
 					{
-						i --;
+						continue;
 					}
 				}
 				apdat_.mapFactory_.update_ = true;
