@@ -17,7 +17,7 @@ namespace form {
 		public void MakeCow(Human car = null) {
 			// The spawn point is ahead of the car, further for a higher max rapid. For example, at
 			// position 1000 with a max rapid of 5 it is 1000 + 120 + 50 = 1170.
-			float num = car.movingPosition_ + 120f + (float)(car.GetMaxRapid() * 10);
+			float num = (car != null) ? car.movingPosition_ + 120f + (float)(car.GetMaxRapid() * 10) : (float)(300 + Util.Random((int)this.apdat_.mapRace_.totalDistance_ - 1000));
 			if ((double)num < 0.0) {
 				num = 0f;
 			}
