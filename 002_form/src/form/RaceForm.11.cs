@@ -338,7 +338,7 @@ namespace form
 									// When the pick did not move, a longer list makes an extra
 									// step down more likely, up to 50%.
 									if (num11 == num8 && Util.Random(100) < AppData.ClampMax((list2.Count - 8) * MODE_RESULT_SPONSOR, 50)) {
-										num8++;
+										num8 = AppData.ClampMax(num8 + 1, list2.Count - 1);
 									}
 								}
 								num8 = AppData.ClampMin(num8, num9 + 1);
