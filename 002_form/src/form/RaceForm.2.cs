@@ -468,7 +468,7 @@ namespace form
 						// 60×30 chip footprint at maxX/maxY. A frame with no case here never
 						// blocks the shot.
 						if (collisionType == 1) {
-							hit = BririlinMath.CheckHitLineCircle(st, ed, new Vector3D(maxX + 30, 0, maxY + 15), 8, p);
+							hit = BririlinMath.CheckHitLineCircle(st, ed - st, new Vector3D(maxX + 30, 0, maxY + 15), 8, p);
 						} else if (collisionType == 2) {
 							hit = false;
 							float[] crossPoint = new float[2];
