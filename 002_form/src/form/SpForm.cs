@@ -417,6 +417,9 @@ using UnityEngine;
 							}
 						};
 					} catch (Exception e) {
+						this.succeed_ = false;
+						this.ShowDialog(MyFormBase.LT("エラーが発生しました\nリトライしますか？"), MyFormBase.LT("はい\tいいえ"));
+						return true;
 					}
 					bririlin.unity.ui.Dialog xdialog_d3 = new bririlin.unity.ui.Dialog(0, MyFormBase.LT("完了"));
 					xdialog_d3.SetText(MyFormBase.LT("受信完了しました。"));
