@@ -901,6 +901,7 @@ namespace form {
 					{
 						view_id = view_MailList;
 					}
+					break;
 				}
 			}
 		}
