@@ -94,6 +94,8 @@ namespace form {
 					// line up.
 					if(j % itemSquareCount >= itemSquareCount / 2) aubX += 2;
 
+					if(!bonus.setup_[j]) g.PushBlendMode(3, 0);
+
 					g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.5f, 0.5f));
 
 					if(bonus.setup_[j])
