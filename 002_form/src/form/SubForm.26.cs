@@ -545,8 +545,8 @@ namespace form
             string s = training_ == null ? "--------" : 
                 training_.name_;
             g.SetColor(30, 30, 30);
-            // The training name is drawn only when training_ is null, so the name is never shown.
-            if (training_ == null)
+            // The training name is drawn, or a dashed placeholder when training_ is null.
+            if (s != null)
             {
                 g.DrawString(training_ == null ? "--------" : 
                     training_.name_, rw[7] - 10, cy, 4);
