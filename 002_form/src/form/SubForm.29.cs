@@ -472,6 +472,7 @@ namespace form
 				apdat_.DrawRirekiBox(g, x1, y1, x0);
 				g.SetColor(0, 0, 0);
 				g.DrawString(LT("<pic=medal>メダルの購入履歴"), x1 + x0 / 2, y2, 2);
+				g.PopFont();
 				// History button covers the left half of the header, inset 3 pixels.
 				surface.GameView.AddTouch(g, 2, x1+3, y1+3, x0-6, h-6, 1310720, TouchOption.Create(256).Keys(0x4000000));
 
