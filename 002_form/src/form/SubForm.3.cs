@@ -525,6 +525,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 }
                 // A throwaway character is built from the owner's gender and head plus the
                 // borrowed body. The owner object itself is not changed.
+                if(Samplecarp != null) {
                 Character armd = new Character();
                 armd.gender_ = apdat_.owner_.gender_;
                 armd.head_ = apdat_.owner_.head_;
@@ -543,6 +544,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
                 apdat_.DrawCar(g, armhx, armhy, new PaintCar(apdat_.garage_[0], 2, 0, 0, 0), new PaintChara(armd, 5, -1, 0, -1), 1, -1);
                 g.EndLocalCoordination();
                 g.PopMatrix();
+                }
             }
             // Frames 6 to 9 reopen the iris over the finished share image. The radius eases from 0
             // back to 20.
@@ -907,9 +909,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             Font.PopLocalizeSetting();
             posY = GetBoxFooterY(winArea[8]);
             g.SetColor(30, 30, 30);
-            // The confirm button is shown only when value1_ differs from the owner's career.
-            // Otherwise a "current career" note is shown.
-            if(value1_ == apdat_.owner_.career_) {
+            // The confirm button is shown only when the previewed career differs from the owner's
+            // career. Otherwise a "current career" note is shown.
+            if(dmydata.id_ == apdat_.owner_.career_) {
                 g.SetColor(255, 100, 200);
                 g.DrawString(LT("現在の経歴です"), 120, posY, Graphics.ANCHOR_CENTER);
             } else {

@@ -582,12 +582,13 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             }
         }
         // Career change. Confirming in the dialog replaces this screen with the announcement
-        // screen. The chosen index goes with it in value1_; the career itself is not changed here.
+        // screen. The chosen career id goes with it in value1_; the career itself is not changed
+        // here.
         if (type_ == TYPE_CAREER_CHANGE) {
             if (dialog_ != null) {
                 if (dialog_.result_ == 0) {
                     SubForm sub = new SubForm(TYPE_CAREER_EXEC);
-                    sub.value1_ = value1_;
+                    sub.value1_ = list1_[value1_];
                     Push(sub);
                     return Pop();
                 } else {
@@ -605,13 +606,13 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
             } else if (select_ == 1) {
                 if (canvas_.CheckKeyPulse(1048576) == true) {
                     // Picking the current career just closes the screen without asking.
-                    if (value1_ == apdat_.owner_.career_) {
+                    if (list1_[value1_] == apdat_.owner_.career_) {
                         return Pop();
                     } else {
                         return Push(MyFormBase.LT("経歴を<0>から\n<1>へ変更します",
                                 apdat_.careerData_[apdat_.owner_.career_].name_
                                         + "\t"
-                                        + apdat_.careerData_[value1_].name_),
+                                        + apdat_.careerData_[list1_[value1_]].name_),
                                 MyFormBase.LT(BUTTONSTR_HAI_IIE));
                     }
                 }
