@@ -810,9 +810,8 @@ namespace form
             }
             g.PopFont();
             cy = GetBoxFooterY(rw[8]);
-            // list1_[select_] is read with no bounds check, so select_ must be inside list1_ and
-            // the list must not be empty.
-            if (list1_[select_] != -1)
+            // The explanation is shown only when select_ is inside list1_ on a real row.
+            if (select_ < list1_.Length && list1_[select_] != -1)
             {
                 g.SetColor(30, 30, 30);
                 g.DrawString(apdat_.technologyData_[list1_[select_]].

@@ -736,7 +736,7 @@ namespace form
             {
                 // The preview of status gains is worked out only for a real row, not an empty -1
                 // entry.
-                if (list1_[select_] != -1)
+                if (select_ < list1_.Length && list1_[select_] != -1)
                 {
                     TrainingData current = apdat_.trainingData_[list1_[select_]];
                     cheerUp = apdat_.GetTrainingUpStatusTest(current, chara_);

@@ -477,7 +477,7 @@ namespace form
 					
 					if(canvas_.CheckKeyPulse(1 << 20))//CHECK_DECIDE
 					{
-						if(list1_[select_] != -1)
+						if(select_ < list1_.Length && list1_[select_] != -1)
 						{
 							data.TrainingData trainingData = apdat_.trainingData_[list1_[select_]];
 							
