@@ -140,11 +140,14 @@ namespace form
                 }
                 int result_ = this.dialog_.result_;
                 this.dialog_ = null;
-                // Both answers close the form; only "yes" (result 0) logs the movie-ad show first.
+                // "Yes" (result 0) logs the movie-ad show, starts the movie offer and moves on to
+                // poll it; "no" closes the form.
                 if (result_ == 0)
                 {
                     TalkingDataGA.AndroidMovieAdShow(ThirdPartyPlatform.MovieStr);
-                    return this.Pop();
+                    MyTapjoy.GetInstance().ShowMovie();
+                    this.processStep_ = 2;
+                    return true;
                 }
                 return this.Pop();
             }
