@@ -522,7 +522,7 @@ namespace form
 					
 						bool sliver = false;
 						int fontColor = (select_ == i) ? AppData.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB (30, 30, 30);
-						if (type_ == TYPE_COMPOSE_PARTS_SELECT && !r.HasLevel ()) {
+						if (type_ == TYPE_COMPOSE_PARTS_SELECT && r != null && !r.HasLevel ()) {
 							sliver = true;
 							fontColor = Graphics.GetColorOfRGB (TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT);
 						}
@@ -781,7 +781,7 @@ namespace form
 			if (data.performance_.Length >= 3) {
 				// グリップはそのまま表示.
 				if (perKind == 12 || perKind == 13 || perKind == 15 || perKind == 14) {
-					DrawPartsGrip (g, x + width + 2, y - 1, parts, 0, 4, 0.85714287f);
+					DrawPartsGrip (g, x + width + 2, y - 1, parts, data, 0, 4, 0.85714287f);
 					return false;
 				}
 			}
@@ -812,7 +812,11 @@ namespace form
 		/// </summary>
 		public void DrawPartsGrip (Graphics g, int x, int y, Parts parts, int margin = 0, int anchor = 0, float scale = 0.85714287f)
 		{
-			PartsData data = parts.GetData ();
+			DrawPartsGrip (g, x, y, parts, parts.GetData (), margin, anchor, scale);
+		}
+
+		private void DrawPartsGrip (Graphics g, int x, int y, Parts parts, PartsData data, int margin, int anchor, float scale)
+		{
 			int num = 0;
 			int fn = -1;
 			for (int cnt = 0; cnt < data.performance_.Length; cnt++) {
