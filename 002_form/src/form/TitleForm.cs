@@ -1171,8 +1171,8 @@ namespace form
 		/// <summary>
 		/// Loads the saved game and, when change is true, moves to the start state. When change is
 		/// false, as in the background preload, no state or dialog changes happen. Failures inside
-		/// LoadGame are swallowed, so the outer catch runs only for errors from the label update or
-		/// the state change.
+		/// LoadGame reach the outer catch, which clears the save and offers the restore when change
+		/// is true.
 		/// </summary>
 		void ContinueGame(bool change = true)
 		{
@@ -1196,6 +1196,7 @@ namespace form
 					}
 					catch (Exception)
 					{
+						throw;
 					}
 					
 					if (change)
