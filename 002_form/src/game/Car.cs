@@ -123,6 +123,9 @@ namespace game
 			color_ = car.color_;
 			// A kit-built car has drive -1, so GetDrive returns null.
 			drive_ = -1;
+			speck_ = new int[28];
+			driveBonus_ = new int[28];
+			parts_ = new Parts[PARTS_DATA_MAX];
 			team_ = 0;
 			durability_ = 100;
 			grade_ = car.grade_;
@@ -1030,8 +1033,8 @@ namespace game
 						bool flag = false;
 						for ( int j = 0; j < parts_.Length; j++ )
 						{
-							if ( j != slot && parts_[slot] != null &&
-							   parts_[slot].GetPartsType().id_ == ppttt )
+							if ( j != slot && parts_[j] != null &&
+							   parts_[j].GetPartsType().id_ == ppttt )
 							{
 								flag = true;
 							}
