@@ -117,7 +117,7 @@ public class GameObject {
 		insertScriptIndex_ = -1;
 	}
 
-	public GameObject( int type, DataPack data, int x, int y, int h, int seb, int frame, int flag, int[] var) {
+	public GameObject( int type, DataPack data, int x, int y, int h, int seb, int frame, int flag, int[] var) : this() {
 		Init(type, data, x, y, h, seb, frame, flag, var);
 	}
 
@@ -167,7 +167,7 @@ public class GameObject {
 	/// <summary>
 	/// Sets up the object and computes the bound rect once. The first constructor does not call
 	/// this and leaves apdat_ uninitialised only on the very first object; the second constructor
-	/// never sets apdat_.
+	/// sets apdat_ through the first constructor.
 	/// </summary>
 	public void Init( int type, DataPack data, int x, int y, int h, int seb, int frame, int flag, int[] var ) {
 		type_ = type;
