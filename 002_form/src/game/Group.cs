@@ -548,6 +548,9 @@ namespace game {
                 num++;
             }
             
+            for (int i = num; i < s.Length; i++) {
+                s[i] = 0;
+            }
             int start = 0;
             // For status 5 the driver is kept first and excluded from the sort. For other stats
             // the driver is sorted with the mechanics.
