@@ -400,9 +400,9 @@ namespace game {
 						}
 						else {
 							float ad = Math.Abs(dl);
-							// A rival ahead is taken only when its lateral gap is exactly 100 and
+							// A rival ahead is taken only when its lateral gap is at most 100 and
 							// it is no more than 50 units ahead. The closest such rival wins.
-							if(dh < 100 || dh > 100 || ad > 50) continue;
+							if(dh > 100 || ad > 50) continue;
 							if(float.IsNaN(tdif) || tdif > ad) {
 								tg = racer;
 								tdif = ad;
@@ -787,7 +787,7 @@ namespace game {
 
 			this.smokeFrame_ = (this.smokeFrame_+1)%int.MaxValue;
 			//smoke
-			if((this.team_ == 0 && this.car_ != null && !this.car_.IsDevelop() && this.car_.state_ != 5) || this.GetGeology(false) == 7) {
+			if(this.car_ != null && ((this.team_ == 0 && !this.car_.IsDevelop() && this.car_.state_ != 5) || this.GetGeology(false) == 7)) {
 				//bsmoke
 				int per = 0;
 				if(this.car_.GetSpeck(0, true, true) > 0) {
