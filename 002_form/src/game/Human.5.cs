@@ -506,13 +506,14 @@ namespace game
             {
                 // Steps forward from the old section to the new one, wrapping at the course
                 // length. If the pending drift section is passed on the way, the drift is cleared.
-                while (previousSection != this.GetThisSection())
+                int walkSection = previousSection;
+                while (walkSection != this.GetThisSection())
                 {
-                    if (previousSection == this.driftSection_)
+                    if (walkSection == this.driftSection_)
                     {
                         this.driftSection_ = -1;
                     }
-                    previousSection = (previousSection + 1) % Human.apdat_.mapRace_.course_.Length;
+                    walkSection = (walkSection + 1) % Human.apdat_.mapRace_.course_.Length;
                 }
             }
             int randomRange = 1;
