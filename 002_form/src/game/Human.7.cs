@@ -605,7 +605,7 @@ namespace game
 				{
 					this.changeLine_ = -1;
 				}
-				else if((this.changeLine_ >= backupMovingLine) && (this.movingLine_ - 4f >= this.changeLine_))
+				else if((this.changeLine_ <= backupMovingLine) && (this.movingLine_ - 4f <= this.changeLine_))
 				{
 					this.changeLine_ = -1;
 				}
