@@ -477,7 +477,8 @@ namespace game {
 		}
 
 		/// <summary>
-		/// Indexes GEARTABLE[GetGear() - 1]; at top speed this can be one past the table's end.
+		/// Indexes GEARTABLE[GetGear() - 1]; GetGear stops at the table's last row, whose change
+		/// threshold is NaN.
 		/// </summary>
 		public float GetGearRevise() {
 			return GEARTABLE[GetGear() - 1][0];
@@ -751,7 +752,7 @@ namespace game {
 						foreach ( int[] shot in car_.GetSeb().GetSprites(GetDirect()) ) {
 							if ( shot[1] == -11 ) {
 								if ( index % pow == nextIndex ) {
-									if ( index % (pow / 2) == 1 ) h = 7;
+									if ( pow / 2 > 0 && index % (pow / 2) == 1 ) h = 7;
 									x = shot[6];
 									y = shot[7] + h;
 									apdat_.frmRace_.ShotBullet(team_, x_ + x + vx * offset, y_ + y + vy * offset, h, GetDirect(), vp + 10);
