@@ -796,6 +796,7 @@ namespace game
 										ss[1] += (int)vx;
 										ss[2] += (int)vy;
 									}
+									ss = s;
 								}
 							}
 							script_.RemoveElementAt(0);
