@@ -1156,6 +1156,7 @@ namespace game
                                 }
 
                                 showRankWait_ = STARTDASH_LENGTH;
+                                lapTotalMovePosition_ = movingTotalPosition_;
 
                                 // The race total is summed once, on the frame the final lap
                                 // completes. goalTime_ == -1 stops a second sum.
