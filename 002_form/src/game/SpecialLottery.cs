@@ -8,7 +8,7 @@ namespace game
 	{
 		AppData apdat_;
 		/// <summary>
-		/// Holds at most 10 matching cars; more than 10 would overflow this buffer.
+		/// Starts with room for 10 matching cars and grows when more match.
 		/// </summary>
 		data.CarData[] buffer_ = new data.CarData[10];
 		public data.CarData[] cars_;
@@ -58,6 +58,9 @@ namespace game
 			{
 				if (car != null && car.CheckSpecialLotteryTerm ())
 				{
+					if (num == buffer_.Length) {
+						System.Array.Resize(ref buffer_, buffer_.Length * 2);
+					}
 					buffer_[num] = car;
 					num++;
 				}
