@@ -160,7 +160,7 @@ namespace game.friend {
                 var record = new GameDataRecord(
                     friendId,
                     0,
-                    "t_user.name,v0,rank,playpoint,owner_gender,owner_head,owner_career,owner_car");
+                    "t_user.name,v0,rank,playpoint,owner_gender,owner_head,owner_career,owner_car,wappen");
                 records.Add(record);
             }
 
@@ -181,7 +181,7 @@ namespace game.friend {
                 f.rank_ = friend.GetInteger("rank");
                 f.leaguePoint_ = friend.GetInteger("v0");
                 f.playPoint_ = friend.GetValue("playpoint");
-                // "wappen" is not among the requested columns listed above.
+                // "wappen" is among the requested columns listed above.
                 f.wappen_ = friend.GetInteger("wappen"); // 0/1/2
                 // owner_car packs the digits: the last two are the car id, then one digit of
                 // color, then one of grade. For example, 2113 gives car 13, color 1, grade 2.
@@ -210,6 +210,10 @@ namespace game.friend {
                 var bf = true;
                 for (var j = 0; j < mf.friendList_.Size(); ++j) {
                     var friend = (Friend)mf.friendList_.ElementAt(j);
+                    if (string.IsNullOrEmpty(friend.friendId_.Get())) {
+                        continue;
+                    }
+
                     if (int.Parse(friend.friendId_.Get()) == i) {
                         bf = false;
                     }
@@ -234,6 +238,10 @@ namespace game.friend {
 
             for (var i = 0; i < mf.friendList_.Size(); ++i) {
                 var friend = (Friend)mf.friendList_.ElementAt(i);
+                if (string.IsNullOrEmpty(friend.friendId_.Get())) {
+                    continue;
+                }
+
                 var friendId = int.Parse(friend.friendId_.Get());
                 var f = this.Get(friendId);
                 // A new friend's baseline starts at their current rank, so no coins are given for
@@ -246,6 +254,10 @@ namespace game.friend {
             var coin = 0;
             for (var i = 0; i < mf.friendList_.Size(); ++i) {
                 var friend = (Friend)mf.friendList_.ElementAt(i);
+                if (string.IsNullOrEmpty(friend.friendId_.Get())) {
+                    continue;
+                }
+
                 var friendId = int.Parse(friend.friendId_.Get());
                 var f = this.Get(friendId);
                 if (f == null) {
