@@ -282,7 +282,7 @@ namespace game.map {
 				// with the map's isometric axes, and +22 rounds to the nearest octant. For
 				// example, an angle of 100° becomes (55+22)/45 = 1.
 				straight.rotate_ = (int)(360f + (BririlinMath.VecToAngle(dir.GetX(), -dir.GetZ()) - 45f)) % 360;
-				straight.rotate_ = (straight.rotate_ + 22) / 45;
+				straight.rotate_ = ((straight.rotate_ + 22) / 45) % 8;
 				
 				// 法線
 				straight.normal_.Set(inside2[1] - inside1[1], 0, -(inside2[0] - inside1[0]));
@@ -688,8 +688,8 @@ namespace game.map {
 							MapChipF mc = (MapChipF)mapchips_[j][i][0];
 							if (mc == null) continue;
 							ChipModel m = mc.GetModel(false);
-							// This model is not null-checked like in the loop below, so a chip
-							// with no model stops the first pass.
+							// Chips with no model are skipped, as in the loop below.
+							if (m == null) continue;
 							if (m.sizeWidth_ == 1 && m.sizeHeight_ == 1) {
 								this.Build(m.id_, i, j, null, true, mc.GetFrame());
 							}
@@ -3797,8 +3797,8 @@ namespace game.map {
 		}
 
 		/// <summary>
-		/// Reads the two bytes per cell in the order cost then direction, while ConvertToCache
-		/// writes direction then cost. Cells with no parent get fromX_/fromY_ = -1. flag_ is always
+		/// Reads the two bytes per cell in the order direction then cost, as ConvertToCache
+		/// writes them. Cells with no parent get fromX_/fromY_ = -1. flag_ is always
 		/// set to 2.
 		/// </summary>
 		public void ConvertFromCache(sbyte[] cache) {
@@ -3806,7 +3806,7 @@ namespace game.map {
 			for (int j=0; j<routeMap_.Route.Length; ++j) {
 				for (int i=0; i<routeMap_.Route[j].Length; ++i) {
 					RouteNode route = routeMap_.Route[j][i];
-					sbyte c = cache[offset++];
+					sbyte c = cache[offset + 1];
 					route.cost_ = int.MaxValue;
 					if (c != -128) {
 						route.cost_ = c * ONE_STEP_COST;
@@ -3814,7 +3814,8 @@ namespace game.map {
 					route.fromX_ = (sbyte)i;
 					route.fromY_ = (sbyte)j;
 					route.flag_ = 2;
-					sbyte dir = cache[offset++];
+					sbyte dir = cache[offset];
+					offset += 2;
 					if (dir == 0) {
 						route.fromY_--;
 					} else if (dir == 1) {
@@ -4799,8 +4800,8 @@ namespace game.map {
 					++count;
 				}
 			}
-			// Average level rounded up (+0.99). count can be 0 if no levelled models exist.
-			int averageLevel = (int)((float)levelNum / (float)count + 0.99f);
+			// Average level rounded up (+0.99). count can be 0 if no levelled models exist; level 1 is used then.
+			int averageLevel = count > 0 ? (int)((float)levelNum / (float)count + 0.99f) : 1;
 			
 			// 足りない在庫を追加
 			for (int i=0; i<nums.Length; ++i) {
