@@ -75,6 +75,7 @@ public class PopupPanel {
 		AppData app = AppData.GetInstance();
 		GameView view = GameView.GetInstance();
 
+		boxWidth_ = BOX_W;
 		if (popups_.Count > 0) {
 			if (popups_[0].Type == PopupType.SpeedUp) {
 				boxWidth_ = 110;
