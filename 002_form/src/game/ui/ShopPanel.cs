@@ -438,6 +438,7 @@ namespace game.ui
 			{
 				list.Add(ShopPanel.Menu.FreeMedal);
 			}
+			list.Add(ShopPanel.Menu.Back);
 			// Page two is fixed; its Back entry flips between pages and does not close the panel.
 			this.menus_ = new ShopPanel.Menu[2][];
 			this.menus_[0] = list.ToArray();
