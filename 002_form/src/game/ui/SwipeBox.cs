@@ -249,7 +249,7 @@ public class SwipeBox
 			// 初期化
 			if( drawFrame_ == 0 )
 			{
-				scrollValue_ = x + offsetX+ ItemSpace
+				scrollValue_ = offsetX+ ItemSpace
 					+ firstSelect_ * (ItemWidth  + ItemSpace) + ItemWidth/2
 						- width / 2;
 				if( scrollValue_ < 0 )
@@ -423,7 +423,7 @@ public class SwipeBox
 			// 初期選択位置
 			if( drawFrame_ == 0 )
 			{
-				scrollValue_ =  y + offsetX + ItemSpace
+				scrollValue_ =  offsetX + ItemSpace
 					+firstSelect_*(ItemHeight+ItemSpace)+ItemHeight/2 - height/2;
 				if( scrollValue_ < 0 )
 					scrollValue_ = 0;
@@ -697,10 +697,10 @@ public class SwipeBox
 						{
 							if( item.Enable )
 							{
-								// Hit test is item rect plus SetItemSpace margins. OffsetX/OffsetY
-								// are added again although x_/y_ already include them.
-								if( item.x_-itemSpaceLeft_+item.OffsetX <= x && x <= item.x_ + itemSpaceRight_+item.OffsetX + item.Width &&
-								   item.y_-itemSpaceTop_ +item.OffsetY <= y && y <= item.y_ + itemSpaceBottom_+item.OffsetY + item.height_ )
+								// Hit test is item rect plus SetItemSpace margins. x_/y_ already
+								// include OffsetX/OffsetY.
+								if( item.x_-itemSpaceLeft_ <= x && x <= item.x_ + itemSpaceRight_ + item.Width &&
+								   item.y_-itemSpaceTop_ <= y && y <= item.y_ + itemSpaceBottom_ + item.height_ )
 								{
 									 focusItem_ = item;
 								     focusFrame_ = 0;
