@@ -49,7 +49,28 @@ namespace java.lang
 				// and "ff" gives -1.
 				return sbyte.Parse(s, System.Globalization.NumberStyles.HexNumber);
 			}
+			if (radix != 10) {
+				return ParseInRadix(s, radix);
+			}
 			return sbyte.Parse(s);
+		}
+
+		private static sbyte ParseInRadix(string s, int radix)
+		{
+			bool negative = s.Length > 0 && s[0] == '-';
+			int start = (negative || (s.Length > 0 && s[0] == '+')) ? 1 : 0;
+			if (start == s.Length) throw new System.FormatException();
+			int result = 0;
+			for (int i = start; i < s.Length; i++) {
+				char c = char.ToLowerInvariant(s[i]);
+				int d = (c >= '0' && c <= '9') ? c - '0' : (c >= 'a' && c <= 'z') ? c - 'a' + 10 : -1;
+				if (d < 0 || d >= radix) throw new System.FormatException();
+				result = result * radix + d;
+				if (result > 128) throw new System.OverflowException();
+			}
+			if (negative) result = -result;
+			if (result > 127) throw new System.OverflowException();
+			return (sbyte)result;
 		}
 
 		public override bool Equals(object obj)
