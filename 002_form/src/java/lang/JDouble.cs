@@ -6,9 +6,9 @@ namespace java.lang
 	{
 		public const double MAX_VALUE = 1.7976931348623157e+308;
 		/// <summary>
-		/// The most negative finite double, the negation of MAX_VALUE.
+		/// The smallest positive nonzero double.
 		/// </summary>
-		public const double MIN_VALUE = -1.7976931348623157e+308;
+		public const double MIN_VALUE = Double.Epsilon;
 		public const double NaN = Double.NaN;
 		public const double NEGATIVE_INFINITY = Double.NegativeInfinity;
 		public const double POSITIVE_INFINITY = Double.PositiveInfinity;
