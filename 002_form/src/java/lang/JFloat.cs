@@ -6,9 +6,9 @@ namespace java.lang
 	{
 		public const float MAX_VALUE = 3.4028235e+38F;
 		/// <summary>
-		/// The most negative finite float, the negation of MAX_VALUE.
+		/// The smallest positive nonzero float.
 		/// </summary>
-		public const float MIN_VALUE = -3.4028235e+38F;
+		public const float MIN_VALUE = System.Single.Epsilon;
 		public const float NaN = System.Single.NaN;
 		public const float NEGATIVE_INFINITY = System.Single.NegativeInfinity;
 		public const float POSITIVE_INFINITY = System.Single.PositiveInfinity;
