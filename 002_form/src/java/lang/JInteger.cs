@@ -52,15 +52,15 @@ namespace java.lang
 		}
 
 		/// <summary>
-		/// The output is hex whatever radix holds. -255 gives "-ff", and Math.Abs throws
-		/// OverflowException for MIN_VALUE.
+		/// Radix 2, 8, 10 or 16 is supported. In radix 16, -255 gives "-ff"; the value is
+		/// widened to long before Math.Abs so MIN_VALUE does not overflow.
 		/// </summary>
 		public static string ToString(int i, int radix)
 		{
 			if (i >= 0) {
-				return i.ToString("x");
+				return System.Convert.ToString(i, radix);
 			} else {
-				return "-" + System.Math.Abs(i).ToString("x");
+				return "-" + System.Convert.ToString(System.Math.Abs((long)i), radix);
 			}
 		}
 
@@ -93,6 +93,9 @@ namespace java.lang
 			if (radix == 16) {
 				// Hex text is read as raw bits, so "ffffffff" gives -1.
 				return Int32.Parse(s, System.Globalization.NumberStyles.HexNumber);
+			}
+			if (radix == 2 || radix == 8) {
+				return s.StartsWith("-") ? -System.Convert.ToInt32(s.Substring(1), radix) : System.Convert.ToInt32(s, radix);
 			}
 			return Int32.Parse(s);
 		}
