@@ -42,15 +42,15 @@ namespace java.lang
 		}
 
 		/// <summary>
-		/// The output is hex whatever radix holds. -16 gives "-10", and Math.Abs throws
-		/// OverflowException for MIN_VALUE.
+		/// Radix 2, 8, 10 or 16 is supported. In radix 16, -16 gives "-10"; MIN_VALUE negates to
+		/// itself, whose two's complement digits are its magnitude.
 		/// </summary>
 		public static string ToString(long i, int radix)
 		{
-			if (i >= 0) {
-				return i.ToString("x");
+			if (i >= 0 || radix == 10) {
+				return System.Convert.ToString(i, radix);
 			} else {
-				return "-" + System.Math.Abs(i).ToString("x");
+				return "-" + System.Convert.ToString(unchecked(-i), radix);
 			}
 		}
 
@@ -64,6 +64,12 @@ namespace java.lang
 			if (radix == 16) {
 				// Hex text is read as raw bits, so "ffffffffffffffff" gives -1.
 				return Int64.Parse(s, System.Globalization.NumberStyles.HexNumber);
+			}
+			if (radix == 2 || radix == 8) {
+				if (s.StartsWith("-")) {
+					return -Convert.ToInt64(s.Substring(1), radix);
+				}
+				return Convert.ToInt64(s, radix);
 			}
 			return Int64.Parse(s);
 
