@@ -47,6 +47,8 @@ namespace java.lang
 			if (radix == 16) {
 				// Hex text is read as raw bits, so "8000" gives -32768 and "7fff" gives 32767.
 				return short.Parse(s, System.Globalization.NumberStyles.HexNumber);
+			} else if (radix == 2 || radix == 8) {
+				return s.StartsWith("-") ? (short)-System.Convert.ToInt16(s.Substring(1), radix) : System.Convert.ToInt16(s, radix);
 			} else {
 				return short.Parse(s);
 			}
