@@ -820,7 +820,7 @@ namespace main
                         }
                     }
                 }
-                else if (o is game.CarKit)
+                else if (o is game.Car)
                 {
                     game.Car car = (game.Car)o;
                     dictionary[car.GetImage()] = true;
