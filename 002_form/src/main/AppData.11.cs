@@ -446,7 +446,7 @@ namespace main
 			// Humans that belong to a carpenter office are kept and re-sent to its construction
 			// site, or otherwise to the office cell, because their scripts point into the old map.
 			// All other humans in this list are removed.
-			for (int i = 0; i < humans_[2].Size(); i++) {
+			for (int i = humans_[2].Size() - 1; i >= 0; i--) {
 				Human human2 = (Human)humans_[2].ElementAt(i);
 				if (human2.carpenterOffice_ == null) {
 					RemoveHuman(human2);
