@@ -168,7 +168,7 @@ public partial class AppData : SaveRecorder
 		
 		foreach (ItemData itemData in itemData_)
 		{
-			if (itemData == null || !itemData.Check(16L)) continue;
+			if (itemData == null || !itemData.Check(64L)) continue;
 			return itemData;
 		}
 		return null;
@@ -756,8 +756,6 @@ public partial class AppData : SaveRecorder
 			// A bonus needs a gain of at least 2 that was not halved.
 			if (value5 == value4 && value4 >= 2 && bonusChance) bonus = true;
 			
-			forResult[status] = value4;
-			
 			// A big bonus is flagged when aura or cheer lifted the gain above the base value.
 			if (aura == 0 && value4 > 0 && value4 > value[0]) bigBonus = true;
 			if (cheer != null && value4 > 0 && value4 > value[0]) bigBonus = true;
@@ -765,6 +763,8 @@ public partial class AppData : SaveRecorder
 			value4 = value4 + value4 * chara.GetSkillValue(SkillData.Script.Training, true) / 100;
 			
 			value4 = ClampMin(value4, -chara.trainingStatus_[status]);
+			
+			forResult[status] = value4;
 		}
 		
 		if (!test)
