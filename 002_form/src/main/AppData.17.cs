@@ -720,7 +720,7 @@ namespace main
 				// before drawing it.
 				float tw = fw + gw + uw + hw + vw + jpw + jw;
 				float[] pa = Graphics.GetAnchorPositionF (x, y, tw, 0, anchor);
-				DrawNumImage (g, sebId, chara.fans_, pa [0], pa [1], 0, 0);
+				DrawNumImage (g, sebId, fan, pa [0], pa [1], 0, 0);
 				pa [0] += fw + gw;
 				resCom_.DrawSeb (g, pa [0], pa [1], sebId, 12);
 				pa [0] += uw + hw;
@@ -827,7 +827,7 @@ namespace main
 			// free office the building stays unassigned.
 			for (int i = 0; i < m.modelBuildings_[CHIP_CARPENTER_OFFICE].Count; i++) {
 				Building mOffice = m.modelBuildings_ [CHIP_CARPENTER_OFFICE] [i];
-				if (mOffice.constructionSite_ != null) {
+				if (mOffice.constructionSite_ != null || mOffice.IsConstructing ()) {
 					continue;
 				}
 				int thisDist = System.Math.Abs (mOffice.mapchip_.GetXi () - b.mapchip_.GetXi ()) + System.Math.Abs (mOffice.mapchip_.GetYi () - b.mapchip_.GetYi ());
