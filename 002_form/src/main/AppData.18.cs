@@ -582,6 +582,8 @@ namespace main
                         // The start year moves forward to the latest year whose start still falls
                         // before the end date, so a window that crosses New Year starts in the
                         // earlier year.
+                        if ((lotto.lastDay_ % 10000) / 100 < m)
+                            y--;
                         while (GetCalendarTime(y + 1, m, d, 0, 0, 0, 0, false) < lastDate)
                         {
                             y++;
@@ -1061,10 +1063,10 @@ namespace main
                 catch
                 {
                 }
+                // The timestamp is updated even after a failure, so a failed request
+                // waits a full interval before it is tried again.
+                lastSynchronizedCheatTime_ = JSystem.CurrentTimeMillis();
             }
-            // The timestamp is updated even after a failure or a skipped sync, so a failed request
-            // waits a full interval before it is tried again.
-            lastSynchronizedCheatTime_ = JSystem.CurrentTimeMillis();
         }
 
         public void UpdateCollabo()
