@@ -716,14 +716,14 @@ namespace main{
 							{
 								imageIndex = (int)character.body_[bodyPart];
 							}
-							// Body index below 100 maps to resBody_ image 10+n; exactly 200 uses
-							// the colored, gender-specific body set at index 0.
+							// Body index below 100 maps to resBody_ image 10+n; 100 and above use
+							// the colored, gender-specific body set at index n%100.
 							if (imageIndex < 100)
 							{
 								imageIndex = 10 + imageIndex;
 								image = this.resBody_.img[imageIndex];
 							}
-							else if (imageIndex == 200)
+							else if (imageIndex >= 100)
 							{
 								imageIndex %= 100;
 								image = this.imgBody_[imageIndex][color][(int)character.gender_];
