@@ -881,7 +881,7 @@ namespace main
 
 		public void AddPopupMessage(int id, string msg, Character chara, int key = -1, int[] arg = null, int length = 44)
 		{
-			AddPopupMessage(id, msg, -1, -1, length, 0, true, (chara == null ? -1 : chara.id_), arg);
+			AddPopupMessage(id, msg, key, -1, length, 0, true, (chara == null ? -1 : chara.id_), arg);
 		}
 
 		public void AddPopupMessage(int id, string msg, int key, int start, int length, int wait, bool isAnimation, int character, int[] arg)
