@@ -209,6 +209,7 @@ namespace main {
 			}
 			// Later cases read only the resolved copy, so the caller's script array is never
 			// rewritten by reference resolution and can run again with other argi.
+			int[] scrOrig = scr;
 			scr = argsCopy;			
 			switch(scriptId) {
 			case 0: {
@@ -523,11 +524,10 @@ namespace main {
 			case 39:{
 				List<int[]> list = new List<int[]>();
 				// Collects every command 38 row above this one; rows after this command are
-				// ignored. The comparison is by reference, so scr must be the row taken from
-				// script itself. After resolution scr is a copy, so the match never hits and every
-				// command 38 row in the whole script is collected.
+				// ignored. The comparison is by reference, so it uses the original row taken from
+				// script itself rather than the resolved copy.
 				for(int i = 0; i < script.Length; i++) {
-					if(script[i] == scr) break;
+					if(script[i] == scrOrig) break;
 					if(script[i][0] == 38) list.Add(script[i]);
 				}
 				
@@ -1004,8 +1004,9 @@ namespace main {
 				case 29:
 					num = chipModels_[terms[index]].stocks_.Count;
 					// This reads the same index from the building models and the chip models, and
-					// the index is not advanced past that operand.
+					// then advances the index past that operand.
 					if(mapFactory_ != null) num += mapFactory_.modelBuildings_[terms[index]].Count;
+					index++;
 					break;
 				case 30:
 					flag = BririlinService.GetInstance().GetArgument(terms[index++]) == "on";
