@@ -119,7 +119,7 @@ namespace main {
             // reversing GetDelayId. For example, 31007 gives type 31 and id 7, which is
             // itemData_[7].execsScript_. A negative ID or an unknown range falls through to the
             // default and returns null. A slot past the end of its array throws.
-            int type = delayId / 1000;
+            int type = (delayId < 0) ? -1 : delayId / 1000;
             int id = delayId % 1000;
 
             switch (type) {
