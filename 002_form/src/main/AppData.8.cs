@@ -874,7 +874,8 @@ namespace main
 			obj[7] = flag;
 			obj[8] = layer;
 			obj[9] = alpha;
-			// Slots 10 and 11 are always reset to -1 on insert.
+			// Slots 10 and 11 are reset to -1 on insert; slot 10 then takes the color row index
+			// when vertex colors are given.
 			obj[10] = -1;
 			obj[11] = -1;
 
@@ -888,6 +889,7 @@ namespace main
 				
 				var colorList = this.gameObjectColors_[zlist][this.gameObjectColorSize_[zlist]];
 				Array.Copy(vertexColos, colorList, colorList.Length);
+				obj[10] = this.gameObjectColorSize_[zlist];
 				this.gameObjectColorSize_[zlist]++;
 			}
 			
