@@ -39,6 +39,13 @@ namespace main
             {
                 arcAngle = 360;
             }
+            if (arcAngle >= 360)
+            {
+                // A full circle is tested as two half circles, since coinciding edges cannot
+                // describe it.
+                return CheckHitLineArc(x1, y1, x2, y2, cx, cy, cr, startAngle, 180f, cross)
+                    || CheckHitLineArc(x1, y1, x2, y2, cx, cy, cr, startAngle + 180f, 180f, cross);
+            }
             // Angles are measured from the negative y axis: 0 degrees gives (cx, cy - cr), and the
             // angle grows toward +x.
             float arc1x = cx + FastMath.Sin(startAngle) * cr;
