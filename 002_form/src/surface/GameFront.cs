@@ -149,8 +149,8 @@ namespace surface {
 					{
 						app_.resCom_.DrawSeb(g, GetWidth() - 43 * pad.GetScaleRatio() / 100f, ay + 15 + this.frame_ / 10 % 2 * scale, 113, 2);
 					}
-					// This PopMatrix only runs outside pad mode 4, so in mode 4 the pushed scale
-					// stays on the stack.
+					// This PopMatrix only runs outside pad mode 4; in mode 4 the else branch below
+					// pops the pushed scale.
 					g.PopMatrix();
 					String softLabelL = canvas_.GetSoftLabelL();
 					if (softLabelL == (AppData.softLabels_[34]))
@@ -167,6 +167,10 @@ namespace surface {
 							app_.DrawNew(g, GetWidth() - 75 * pad.GetScaleRatio() / 100f, ay + 3 + this.frame_ / 10 % 2 * scale, 0, scale);
 						}
 					}
+				}
+				else
+				{
+					g.PopMatrix();
 				}
 
 				if (this.fadeMode_ != Fade.None)
