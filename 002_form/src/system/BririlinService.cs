@@ -282,12 +282,13 @@ namespace system
 			friend_.Load(bririlin.unity.util.StreamUtil.Read(stream, true));
 			lineup_.Load(bririlin.unity.util.StreamUtil.Read(stream, true));
 
-			// The block order must match OnWrite; the install block is read only when this flag is
-			// set, although OnWrite always writes it.
+			// The block order must match OnWrite; the install block is always read, and applied
+			// only when this flag is set.
+			byte[] installData = bririlin.unity.util.StreamUtil.Read(stream, true);
 			if (Check(FLAG_INSTALL_BONUS_SYSTEM_SAVE_DATA))
 			{
 				// インストールボーナスのシステムデータ有効の場合
-				install_.Load(bririlin.unity.util.StreamUtil.Read(stream, true));
+				install_.Load(installData);
 			}
 			// The coin block is optional so data saved without it still loads.
 			if (stream.Available() > 0)
@@ -319,12 +320,13 @@ namespace system
 			billing_.LoadGame(bririlin.unity.util.StreamUtil.Read(stream, true));
 			friend_.LoadGame(bririlin.unity.util.StreamUtil.Read(stream, true));
 
-			// Same rule as OnLoad: order must match OnWriteGame, install block gated by the game
-			// save flag, coin block optional.
+			// Same rule as OnLoad: order must match OnWriteGame, install block always read and
+			// applied only when the game save flag is set, coin block optional.
+			byte[] installData = bririlin.unity.util.StreamUtil.Read(stream, true);
 			if (Check(FLAG_INSTALL_BONUS_GAME_SAVE_DATA))
 			{
 				// インストールボーナスのセーブデータ有効の場合
-				install_.LoadGame(bririlin.unity.util.StreamUtil.Read(stream, true));
+				install_.LoadGame(installData);
 			}
 			if (stream.Available() > 0)
 			{
