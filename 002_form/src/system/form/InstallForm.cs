@@ -382,11 +382,11 @@ namespace system.form
 				{
 					byte[] sendData = MyInstall.GetInstance().WriteSendData( LoginForm.GetUsrObjId() );
 					byte[] ret = BririlinBase.Connect( Config.BRIRILIN_ACOUNT_SERVER + "recv_app_data/oneTimePassword.php?tmtyp=1", sendData );
-					// An empty reply ends the install without a link. State stays RUN, so the form
-					// keeps showing loading.
+					// An empty reply ends the install without a link, and the form then closes.
 					if ( ret.Length == 0 )
 					{
 						//リンクを表示せずインストール完了
+						this.threadState_ = THSTATE_FAILURE;
 						return;
 					}
 					// The reply is used as the one-time code. Later requests and the boot wait
