@@ -259,6 +259,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void A_free_race_without_a_prize_item_levels_up_once()
+        {
+            main.AppData a = NewGame();
+            // A free race whose table gives no prize item (its one prize slot -1), levelled up as
+            // the rivalry prize's dialog levels it (SubForm.45); the tables stay for the next
+            // test, so the last such race is taken, not the first free race the others use.
+            data.EntryData race = a.entryData_.Last(e => e != null && e.type_ == data.EntryData.TYPE_FREE && e.prizes_[0][0] == -1);
+            int count = race.levelupCount_;
+            int speed = race.racers_[0][data.EntryData.RACER_SPEED];
+            race.LevelUp(true);
+            Assert.Equal(count + 1, race.levelupCount_);
+            Assert.True(race.racers_[0][data.EntryData.RACER_SPEED] > speed);
+        }
+
+        [Fact]
         public void Rank_points_of_a_result_are_full_only_for_a_win_of_the_last_round()
         {
             main.AppData a = NewGame();
