@@ -88,4 +88,35 @@ namespace Program.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The shop panel's pages, from the start (a class of its own, as the free ad's).
+    /// </summary>
+    [Collection("engine")]
+    public class ShopPageTests : IDisposable
+    {
+        readonly string webServer_ = bririlin.common.cfg.Config.WEB_SERVER;
+
+        /// <summary>The next test has the setting's web address again.</summary>
+        public void Dispose()
+        {
+            bririlin.common.cfg.Config.WEB_SERVER = webServer_;
+        }
+
+        /// <summary>The shop panel's first page ends in Back: a tap on it turns the panel to its
+        /// second page, the install bonus (KaroLand) and the offer wall.</summary>
+        [Fact]
+        public void Back_on_the_shop_panel_turns_to_its_second_page()
+        {
+            using (GameRun game = NewGame())
+            {
+                surface.GameView view = surface.SurfaceManager.view_;
+                int back = (int)global::game.ui.ShopPanel.Menu.Back;
+                game.Run("key M", "frames 10");
+                Wait(() => view.GetComponent(35, back) is var tile && tile != null && tile.x + tile.width <= view.GetGameWidth(), 3000);
+                Tap(game, 35, back);
+                Wait(() => view.GetComponent(35, (int)global::game.ui.ShopPanel.Menu.KaroLand) != null, 3000);
+            }
+        }
+    }
 }
