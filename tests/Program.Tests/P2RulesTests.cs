@@ -114,6 +114,25 @@ namespace Program.Tests
             Assert.Equal(7, a.sysSave_.ints[main.AppData.SYSSAVEI_OWNER_CAR]);
         }
 
+        /// <summary>The first game save after a system save, then a start from the two: the
+        /// service's part of the game save (install block, then coins) loads back its coins.</summary>
+        [Fact]
+        public void Coins_come_back_on_a_start_from_a_game_saved_after_the_system_save()
+        {
+            main.AppData a = NewGame();
+            a.SaveSystem();
+            byte[] service = a.sysSave_.bins[main.AppData.SYSSAVEB_BRIRILIN_SERVICE];
+            system.coin.MyCoin.GetInstance().AddCoin(30, -1);
+            int coins = system.coin.MyCoin.GetInstance().GetCoin();
+            a.SaveGame(false);
+            byte[] save = LastQueuedSave();
+
+            // The start: the title hands the service its part of the system save, then the game loads.
+            system.BririlinService.GetInstance().Init(100, GameDefines.PHP_Server_Name, GameDefines.PHP_Server_Name, service, 2, false);
+            a.LoadGame(save);
+            Assert.Equal(coins, system.coin.MyCoin.GetInstance().GetCoin());
+        }
+
         [Fact]
         public void Money_and_research_points_move_and_guard_their_bounds()
         {
