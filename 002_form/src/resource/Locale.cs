@@ -1,7 +1,7 @@
 namespace resource
 {
 	/// <summary>
-	/// Named by main/AppData.8.cs through a using alias; nothing calls a member of it.
+	/// Named by main/AppData.SearchCommandFukidashi.cs through a using alias; nothing calls a member of it.
 	/// </summary>
 	public class Locale
 	{
