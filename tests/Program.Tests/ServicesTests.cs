@@ -15,7 +15,7 @@ namespace Program.Tests
     /// says paid, friends and the account-linked ranking.
     /// </summary>
     [Collection("engine")]
-    public class P4Tests
+    public class ServicesTests
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 

@@ -9,7 +9,7 @@ using Graphics = bririlin.unity.ui.Graphics;
 namespace Program.Tests
 {
     [Collection("engine")]
-    public class P1bTests
+    public class UiFrameworkTests
     {
         [Fact]
         public void Test_script_copies_the_array_and_logs_the_untouched_original()

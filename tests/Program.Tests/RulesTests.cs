@@ -13,7 +13,7 @@ namespace Program.Tests
     /// data load, and AppData.NewGame as the make-team dialog calls it.
     /// </summary>
     [Collection("engine")]
-    public class P2RulesTests
+    public class RulesTests
     {
         const float Dt = 0.05f;
 

@@ -11,7 +11,7 @@ namespace Program.Tests
     /// <summary>
     /// The game's data as the build ships it under Resources/Data, where the asset reader looks.
     /// </summary>
-    public class P2Tests
+    public class GameDataTests
     {
         static readonly string DataDir = Path.Combine(AppContext.BaseDirectory, "Resources", "Data");
 

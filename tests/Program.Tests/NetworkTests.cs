@@ -10,11 +10,11 @@ namespace Program.Tests
     /// <summary>The client's network code (NetSender, NetReceiver, GSNetManager) against the
     /// server stand-in, started in its own process on free ports.</summary>
     [Collection("engine")]
-    public class P5Tests : IDisposable
+    public class NetworkTests : IDisposable
     {
         readonly ServerProcess server = new ServerProcess();
 
-        public P5Tests()
+        public NetworkTests()
         {
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(server.DataDir, "client"));
         }

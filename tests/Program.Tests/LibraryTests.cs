@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    public class P1aTests
+    public class LibraryTests
     {
         private static int[][] Grid(params string[] rows)
         {
@@ -133,7 +133,7 @@ namespace Program.Tests
     }
 
     [Collection("engine")]
-    public class P1aStorageTests
+    public class StorageTests
     {
         private class TestApp : bririlin.unity.ui.IApplication
         {
@@ -153,7 +153,7 @@ namespace Program.Tests
 
         private static string NewFolder()
         {
-            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p1a-" + Guid.NewGuid().ToString("N"));
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "storage-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(dir);
             return dir;
         }

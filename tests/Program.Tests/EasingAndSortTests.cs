@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    public class W2Tests
+    public class EasingAndSortTests
     {
         [Fact]
         public void Easing_without_edging_runs_straight_between_the_ends()
