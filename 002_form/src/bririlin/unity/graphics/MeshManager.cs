@@ -404,28 +404,28 @@ namespace bririlin.unity.graphics
 
 		public void UpdateLayerMeshes()
 		{
-			int num = 2147483647;
-			int num2 = -2147483648;
+			int minLayer = int.MaxValue;
+			int maxLayer = int.MinValue;
 			this.layerMeshesNum_ = 0;
-			foreach (KeyValuePair<Material, bririlin.unity.graphics.MeshBuilder> current in this.sortedMeshList_)
+			foreach (KeyValuePair<Material, bririlin.unity.graphics.MeshBuilder> entry in this.sortedMeshList_)
 			{
-				bririlin.unity.graphics.MeshBuilder value = current.Value;
-				foreach (bririlin.unity.graphics.MeshBuilder.Layer current2 in value.layers.Values)
+				bririlin.unity.graphics.MeshBuilder builder = entry.Value;
+				foreach (bririlin.unity.graphics.MeshBuilder.Layer layer in builder.layers.Values)
 				{
-					int num3 = 0;
-					foreach (bririlin.unity.graphics.MeshBuilder.Group current3 in current2.groups)
+					int indexCount = 0;
+					foreach (bririlin.unity.graphics.MeshBuilder.Group group in layer.groups)
 					{
-						num3 += current3.indexCount;
+						indexCount += group.indexCount;
 					}
-					if (num3 > 0)
+					if (indexCount > 0)
 					{
-						if (current2.layer < num)
+						if (layer.layer < minLayer)
 						{
-							num = current2.layer;
+							minLayer = layer.layer;
 						}
-						if (current2.layer > num2)
+						if (layer.layer > maxLayer)
 						{
-							num2 = current2.layer;
+							maxLayer = layer.layer;
 						}
 						// LayerMesh objects are reused between frames; the list only grows, and
 						// layerMeshesNum_ marks how many entries are in use.
@@ -437,27 +437,27 @@ namespace bririlin.unity.graphics
 						// reads the raw group arrays.
 						if (this.offscreen_ != null)
 						{
-							foreach (bririlin.unity.graphics.MeshBuilder.Group current3 in current2.groups)
+							foreach (bririlin.unity.graphics.MeshBuilder.Group group in layer.groups)
 							{
-								if (current3.indexCount > 0)
+								if (group.indexCount > 0)
 								{
-									current3.mesh = value.ConvertMesh(current3);
+									group.mesh = builder.ConvertMesh(group);
 									if (!UnityUtil.CheckUnityVersion("5.6.4"))
 									{
-										ReflectionUtil.Invoke(current3.mesh, "Optimize", null);
+										ReflectionUtil.Invoke(group.mesh, "Optimize", null);
 									}
-									current3.mesh.RecalculateBounds();
+									group.mesh.RecalculateBounds();
 								}
 							}
 						}
-						this.layerMeshes_[this.layerMeshesNum_].Init(current.Key, current2);
+						this.layerMeshes_[this.layerMeshesNum_].Init(entry.Key, layer);
 						this.layerMeshesNum_++;
 					}
 				}
 			}
 			// If every non-empty layer has the same layer number, the sorted queue order is kept
 			// and no sort is needed.
-			if (this.layerMeshesNum_ > 0 && num != num2)
+			if (this.layerMeshesNum_ > 0 && minLayer != maxLayer)
 			{
 				this.QuickSort(this.layerMeshes_, 0, this.layerMeshesNum_ - 1);
 			}
@@ -465,35 +465,35 @@ namespace bririlin.unity.graphics
 
 		internal void EndAlterRender()
 		{
-			int num = 2147483647;
-			int num2 = -2147483648;
+			int minLayer = int.MaxValue;
+			int maxLayer = int.MinValue;
 			this.AlterStaticMesh = false;
 			this.layerMeshesNum_ = 0;
-			foreach (KeyValuePair<Material, bririlin.unity.graphics.MeshBuilder> current in this.sortedMeshList_)
+			foreach (KeyValuePair<Material, bririlin.unity.graphics.MeshBuilder> entry in this.sortedMeshList_)
 			{
-				bririlin.unity.graphics.MeshBuilder value = current.Value;
-				foreach (bririlin.unity.graphics.MeshBuilder.Layer current2 in value.layers.Values)
+				bririlin.unity.graphics.MeshBuilder builder = entry.Value;
+				foreach (bririlin.unity.graphics.MeshBuilder.Layer layer in builder.layers.Values)
 				{
-					int num3 = 0;
-					foreach (bririlin.unity.graphics.MeshBuilder.Group current3 in current2.groups)
+					int indexCount = 0;
+					foreach (bririlin.unity.graphics.MeshBuilder.Group group in layer.groups)
 					{
 						// Only changed groups are rebuilt; the others keep their existing Mesh,
 						// which is what keeps static meshes cheap to update.
-						if (current3.change)
+						if (group.change)
 						{
-							current3.UpdateRemoveMesh(this.meshRecordList_);
+							group.UpdateRemoveMesh(this.meshRecordList_);
 						}
-						num3 += current3.indexCount;
+						indexCount += group.indexCount;
 					}
-					if (num3 > 0)
+					if (indexCount > 0)
 					{
-						if (current2.layer < num)
+						if (layer.layer < minLayer)
 						{
-							num = current2.layer;
+							minLayer = layer.layer;
 						}
-						if (current2.layer > num2)
+						if (layer.layer > maxLayer)
 						{
-							num2 = current2.layer;
+							maxLayer = layer.layer;
 						}
 						if (this.layerMeshesNum_ >= this.layerMeshes_.Count)
 						{
@@ -501,25 +501,25 @@ namespace bririlin.unity.graphics
 						}
 						if (this.offscreen_ != null)
 						{
-							foreach (bririlin.unity.graphics.MeshBuilder.Group current3 in current2.groups)
+							foreach (bririlin.unity.graphics.MeshBuilder.Group group in layer.groups)
 							{
-								if (current3.indexCount > 0 && current3.change)
+								if (group.indexCount > 0 && group.change)
 								{
-									current3.mesh = value.ConvertMesh(current3);
+									group.mesh = builder.ConvertMesh(group);
 									if (!UnityUtil.CheckUnityVersion("5.6.4"))
 									{
-										ReflectionUtil.Invoke(current3.mesh, "Optimize", null);
+										ReflectionUtil.Invoke(group.mesh, "Optimize", null);
 									}
-									current3.mesh.RecalculateBounds();
+									group.mesh.RecalculateBounds();
 								}
 							}
 						}
-						this.layerMeshes_[this.layerMeshesNum_].Init(current.Key, current2);
+						this.layerMeshes_[this.layerMeshesNum_].Init(entry.Key, layer);
 						this.layerMeshesNum_++;
 					}
 				}
 			}
-			if (this.layerMeshesNum_ > 0 && num != num2)
+			if (this.layerMeshesNum_ > 0 && minLayer != maxLayer)
 			{
 				this.QuickSort(this.layerMeshes_, 0, this.layerMeshesNum_ - 1);
 			}
@@ -533,12 +533,12 @@ namespace bririlin.unity.graphics
 			{
 				return;
 			}
-			int num = this.Pivot(a, i, j);
-			if (num != -1)
+			int pivot = this.Pivot(a, i, j);
+			if (pivot != -1)
 			{
-				int num2 = this.Partition(a, i, j, a[num].Queue);
-				this.QuickSort(a, i, num2 - 1);
-				this.QuickSort(a, num2, j);
+				int split = this.Partition(a, i, j, a[pivot].Queue);
+				this.QuickSort(a, i, split - 1);
+				this.QuickSort(a, split, j);
 			}
 		}
 
