@@ -64,7 +64,7 @@ namespace form {
 				g.PopBlendMode();
 			}
 			if (text_.Length == 0) {
-				g.SetColor(TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("ﾁｰﾑ名"), 120, boxWidth_, 34);
 			}
 			else {
@@ -87,7 +87,7 @@ namespace form {
 			i_ = matrix_[9] + 35;
 			boxWidth_ = matrix_[8] - 22;
 			g.PushFont(8);
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawStringBold(LT("チームカラー"), i_, boxWidth_ - 20, Graphics.GetColorOfRGB(255, 255, 255), 34);
 			g.PopFont();
 			g.PushMatrix(Matrix.ScaleTemporary(scale_, scale_, 0, 0));
@@ -130,7 +130,7 @@ namespace form {
 				float scale_ = noTouch_ ? 0.55f : 0.5f;
 				g.PushFont(10);
 				String STR = i1 == 0 ? LT("性別") : LT("顔");
-				g.SetColor(TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawStringBold(STR, x1_, y1_ - 20, Graphics.GetColorOfRGB(255, 255, 255), 34);
 				g.PopFont();
 				g.PushMatrix(Matrix.ScaleTemporary(scale_, scale_, 0, 0));
@@ -169,7 +169,7 @@ namespace form {
 				}
 				if (i1 == 0) {
 					int charaBaseX_ = TYPE_TUNEUPD_MACHINE;
-					g.SetColor(TYPE_OFFER, 100, 200);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("経歴"), txtLay_[0], y_);
 					g.SetColor(30, 30, 30);
 					g.DrawText(careerData_.name_, txtLay_[1] - charaBaseX_ + 10, y_, charaBaseX_ - 20, 2);
@@ -181,7 +181,7 @@ namespace form {
 				}
 				else {
 					int skillCur_ = TYPE_TRAINING;
-					g.SetColor(TYPE_OFFER, 100, 200);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("特技"), txtLay_[0], y_);
 					g.SetColor(30, 30, 30);
 					g.DrawString(careerData_.GetSKill().name_, txtLay_[1] - skillCur_ / 2, y_, 2);
@@ -244,7 +244,7 @@ namespace form {
 		// The middle column takes whatever width is left. For example, a span of 200 with outer
 		// columns of 34 and w gives 166 - w.
 		qlist1_[0][1] = (x2_ - x1_) - (qlist1_[0][0] + qlist1_[0][2]);
-		qlist1_[1][0] = Graphics.GetColorOfRGB(TYPE_PARTS_INFO, TYPE_COMPOSE_EXECUTE, TYPE_TRAINING);
+		qlist1_[1][0] = Graphics.GetColorOfRGB(120, 80, 40);
 		qlist1_[1][1] = -1;
 		qlist1_[1][2] = -1;
 		int lineNum_ = qlistL1_.Length;
@@ -276,7 +276,7 @@ namespace form {
 		y_ = y_ + 10;
 		int labelWidth = TYPE_OFFER;
 		AppData.DrawInfoBar(g, x1_ - 4, y_ - 4, x2_ - x1_ + 5, 26, AppData.INFO_BAR_COLOR_BLUE);
-		DrawTable(g, x1_, y_, 1, 2, new int[]{labelWidth, (x2_ - x1_) - labelWidth}, new int[]{Graphics.GetColorOfRGB(TYPE_TRAINING, TYPE_COMPOSE_EXECUTE, TYPE_PARTS_INFO), -1}, Graphics.GetColorOfRGB(TYPE_EVOLUTION_WINDOW, 220, 250));
+		DrawTable(g, x1_, y_, 1, 2, new int[]{labelWidth, (x2_ - x1_) - labelWidth}, new int[]{Graphics.GetColorOfRGB(40, 80, 120), -1}, Graphics.GetColorOfRGB(140, 220, 250));
 		y_ = y_ + 3;
 		g.SetColor(255, 255, 255);
 		g.DrawString(LT("ﾌﾟﾚｲﾎﾟｲﾝﾄ"), x1_ + labelWidth / 2, y_, 2);
@@ -517,7 +517,7 @@ namespace form {
 			explain_ = LT("新しいレース\n<co=3c64c8><0></co>へ\n参加可能になりました!!", entry_.GetName());
 		}
 		TextLayout.Draw(g, explain_, 28, y_ + TYPE_GIFT, 182, 44
-			, Graphics.GetColorOfRGB(TYPE_TUNE_MACHINE, 35, TYPE_SCRAP), 4, 34);
+			, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
 		g.ClearClip();
 		// The continue marker appears only after 17 frames, when the text reveal is 51 px tall.
 		if (frame_ >= 17) {
@@ -546,7 +546,7 @@ namespace form {
 		
 		Font.PushLocalizeSetting(false);
 		TextLayout.Draw(g, eventTexts_[page_], 28, y_ + TYPE_GIFT, 182, 44
-			, Graphics.GetColorOfRGB(TYPE_TUNE_MACHINE, 35, TYPE_SCRAP), 4, 34);
+			, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
 		Font.PopLocalizeSetting();
 
 		g.SetClip(30, y_ + 2 + 1, 178, 78);

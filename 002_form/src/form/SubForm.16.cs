@@ -46,7 +46,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		int fheight = TYPE_WAIRO_GIFT;
 		g.SetColor( 0xCC, 0xCC, 0xCC );
 		g.FillRect( fw - 2, fh - 2, fwidth + 4, fheight + 4 );
-		g.SetColor( TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT );
+		g.SetColor( 153, 153, 153 );
 		g.FillRect( fw - 1, fh - 1, fwidth + 2, fheight + 2 );
 		g.PushClip( fw, fh, fwidth, fheight );
 		int[] bg = apdat_.resChart_.seb[6].GetSprite( entry.IsWorld() ? 1 : 0, 0 );
@@ -55,12 +55,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		g.DrawScaledImage( apdat_.resChart_.img[bg[1]], 
 				fw + fwidth / 2 - width / 2, fh + fheight / 2 - height / 2, 
 				width, height, bg[2], bg[3], bg[4], bg[5] );
-		g.SetColor( 0, 0, 0, TYPE_FRIEND_INVITE );
+		g.SetColor( 0, 0, 0, 96 );
 		g.FillRect( fw, fh, fwidth, fheight );
 		swipeBox_.Draw( g, fw, fh + 24, fwidth, fheight - 24, GrandprixRender );
 		g.PopClip();
 		// タイトル
-		g.SetColor( 255, 255, TYPE_MARKET_NOTES );
+		g.SetColor( 255, 255, 160 );
 		Util.DrawStringShadow( g, LT("『<0>』",entry.GetName(false, -1)), 
 			120, window[6] + 5, Graphics.GetColorOfRGB( 30, 30, 30 ), 2 );
 		// レベル星

@@ -31,7 +31,7 @@ namespace form
 			y = wr[6] + 6;
 			
 			g.PushFont(10);
-			g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 			g.DrawString(LT("ｽﾎﾟﾝｻｰ"), wr[9] + (x4 - wr[9]) / 2, y + 1, 2);
 			
 			if(this.page_ == 0) {
@@ -42,7 +42,7 @@ namespace form
 				g.DrawString(LT("支給品"), x3, y + 1, 2);
 			}
 			y += 14;
-			g.SetColor(Graphics.GetColorOfRGB(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT));
+			g.SetColor(Graphics.GetColorOfRGB(153, 153, 153));
 			
 			g.DrawLine(wr[9] + 2, y, wr[7] - 3, y, 1);
 			y += 5;
@@ -108,7 +108,7 @@ namespace form
 				y += 18;
 			}
 			int yy = wr[8] - 3 - 18;
-			g.SetColor(Graphics.GetColorOfRGB(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT));
+			g.SetColor(Graphics.GetColorOfRGB(153, 153, 153));
 			g.DrawLine(x4, wr[6] + 2, x4, wr[8] - 3, 1);
 			if(page_ == 0) {
 				g.DrawLine(x3, wr[6] + 2, x3, yy, 1);
@@ -118,7 +118,7 @@ namespace form
 			
 			y = wr[8] - 17;
 			
-			g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 			g.DrawString(LT("合計"), wr[9] + (x4 - wr[9]) / 2, y + 1, 2);
 			
 			// qlistL1_ and qlist2_ must hold one row more than the sponsor count, because the
@@ -214,7 +214,7 @@ namespace form
 					ss = (data.SkillData)o[0];
 				}
 				
-				g.SetColor(0, 0, 0, TYPE_MATCHRACE_RESULT);
+				g.SetColor(0, 0, 0, 128);
 				g.FillRect(xxx - 1, yyy - 1, xxx2 - xxx + 2, ggg + 2);
 				g.SetColor(255, 255, 255);
 				
@@ -242,7 +242,7 @@ namespace form
 					g.DrawString("+" + num + "%", xxx2, yyy, 4);
 				}
 				else if(num < 0){
-					g.SetColor(255, TYPE_GIFT, TYPE_GIFT);
+					g.SetColor(255, 90, 90);
 					g.DrawString(num + "%", xxx2, yyy, 4);
 				}
 				yyy += ggg + 2.5f;
@@ -289,7 +289,7 @@ namespace form
 				}
 			
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-				g.DrawStringBold(LT("ﾄｯﾌﾟﾀｲﾑ"), wr[7] - 5 - TYPE_MEMBERLIST, wr[6] + 5, Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200), 4);
+				g.DrawStringBold(LT("ﾄｯﾌﾟﾀｲﾑ"), wr[7] - 5 - TYPE_MEMBERLIST, wr[6] + 5, Graphics.GetColorOfRGB(60, 100, 200), 4);
 				
 				string tt = "--:--:--";
 				// An arg3_ of -1 means there is no top time yet, so placeholder dashes are shown.

@@ -143,7 +143,7 @@ namespace form
 				}
 				this.DrawPopupIcon(g, a[9] + 3, d + 5, popupType, true, type_ == TYPE_MEMBER, 0.5f);
 			}
-			g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 			if (c.Check(8L))
 			{
 				g.DrawString(MyFormBase.LT("ﾒｶﾆｯｸ"), a[9] + 16, d);
@@ -229,14 +229,14 @@ namespace form
 				// shown in blue under a different label instead of as a cost.
 				if (c.GetContractCost() < 0)
 				{
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawText(MyFormBase.LT("持込"), study, num4, 24f, 0);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
 					g.DrawText(MyFormBase.YEN((long)(-(long)c.GetContractCost())), num - 10 - TYPE_TRAINING, num4, 40f, 4);
 				}
 				else
 				{
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawText(MyFormBase.LT("契約"), study, num4, 24f, 0);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					// The cost turns red when the player cannot pay it; hiring is not blocked
@@ -262,7 +262,7 @@ namespace form
 				}
 				if (c.Check(4L))
 				{
-					g.SetColor(TYPE_OFFER, 100, 200);
+					g.SetColor(60, 100, 200);
 					g.DrawString(MyFormBase.LT("残り"), a[9] + 10, num4 - 16);
 					g.SetColor(30, 30, 30);
 					g.DrawString(MyFormBase.LT("<0>日", (long)c.contract_), a[9] + 10 + 10, num4, 2);
@@ -304,16 +304,16 @@ namespace form
 					g.PushMatrix(Matrix.ScaleTemporary(num8, num8, 0f, 0f));
 					this.apdat_.DrawIcon(g, (float)(num + 2), num4, skillData);
 					g.PopMatrix();
-					g.SetColor(TYPE_OFFER, 100, 200);
+					g.SetColor(60, 100, 200);
 					g.DrawText(skillData.name_, (float)(num + 2) + 14f * num8 + 3f, num4, 60f, 0);
 					if (c.skillLevels_[skillData.id_] == 0)
 					{
-						g.SetColor(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT);
+						g.SetColor(128, 128, 128);
 						g.DrawString(MyFormBase.LT("未習得"), a[7] - 10 - 2, num4, 4);
 					}
 					else
 					{
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString("Lv." + c.skillLevels_[skillData.id_], a[7] - 10 - 2, num4, 4);
 					}
 				}
@@ -375,10 +375,10 @@ namespace form
 			}
 			y = a[8] - 32 - 4 - contentH;
 			num4 = y - 17;
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawLine(a[9] + 10 - 1, ((float)num4 + 11f), a[7] - 10 + 1, ((float)num4 + 11f), 1f);
 			int[] array2 = this.apdat_.GetEvenlyDivisionArea(a[9] + 10, a[7] - 20, 15, 0, 3, true);
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawString(MyFormBase.LT("調子"), array2[0], num4);
 			int color = Graphics.GetColorOfRGB(100, 100, 100);
 			// tension_ 2 is neutral; lower values are drawn orange-red and higher ones blue. It
@@ -389,7 +389,7 @@ namespace form
 			}
 			if (c.tension_ > 2)
 			{
-				color = Graphics.GetColorOfRGB(0, TYPE_MATCHRACE_RESULT, 255);
+				color = Graphics.GetColorOfRGB(0, 128, 255);
 			}
 			string st = data.Character.TENSIONNAMES[c.tension_];
 			int num12 = array2[1] - 16;
@@ -397,7 +397,7 @@ namespace form
 			g.SetColor(255, 255, 255);
 			g.DrawStringBold(st, num12 + 16, num4, color);
 			array2 = this.apdat_.GetEvenlyDivisionArea(a[9] + 10, a[7] - 20, 15, 2, 3, true);
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawString(MyFormBase.LT("成長性"), array2[0] - 6, num4);
 			this.apdat_.resCom_.DrawSebAnchor(g, array2[1] - 9, num4 - 1, 34, c.potential_, 2);
 			// While a car development phase is running, stats listed in PHASE_STATUS for that
@@ -420,11 +420,11 @@ namespace form
 					}
 					if (flag)
 					{
-						g.SetColor(TYPE_OFFER, 200, 100);
+						g.SetColor(60, 200, 100);
 						g.DrawRect2(array3[0] - 3, num4 - 2, array3[1] - array3[0] + 6, 17f);
 					}
 				}
-				g.SetColor(TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawText(data.Character.STATUSNAME[i4], array3[0], num4, 24f, 0);
 				int status = c.GetStatus(i4);
 				int num13 = TYPE_OFFER;
@@ -451,7 +451,7 @@ namespace form
 				// Comments come from character data and are drawn with localisation turned off, so
 				// the text is shown as stored.
 				bririlin.unity.ui.Font.PushLocalizeSetting(false);
-				g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 				g.DrawText(c.layoffComment_, 25f, num4, 190f, 2);
 				bririlin.unity.ui.Font.PopLocalizeSetting();
 			}
@@ -460,7 +460,7 @@ namespace form
 				if (type_ == TYPE_OFFER)
 				{
 					bririlin.unity.ui.Font.PushLocalizeSetting(false);
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawText(c.employComment_, 25f, num4, 190f, 2);
 					bririlin.unity.ui.Font.PopLocalizeSetting();
 				}
@@ -469,7 +469,7 @@ namespace form
 					if (type_ == TYPE_RECONTRACT)
 					{
 						bririlin.unity.ui.Font.PushLocalizeSetting(false);
-						g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 						g.DrawString(MyFormBase.LT("更新料"), 100f, num4, 4);
 						int reContractCost = c.GetReContractCost();
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
@@ -550,7 +550,7 @@ namespace form
 							// but its touch area is still added.
 							if (!this.apdat_.CheckMoney((long)reContractCost2))
 							{
-								g.SetColor(Graphics.GetColorOfRGB(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT));
+								g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 							}
 							int[] commandRect4 = this.DrawCommand(g, MyFormBase.LT("再契約する"), TYPE_TUNEUPD_MACHINE, num4, 2, this.select_ == 0, 5, this.select_ == 0);
 							surface.GameView.AddTouch(g, 2, commandRect4[0], commandRect4[1], commandRect4[2], commandRect4[3], 131072);
@@ -666,7 +666,7 @@ namespace form
 													// button stays active.
 													if (stock <= 0)
 													{
-														g.SetColor(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT);
+														g.SetColor(128, 128, 128);
 													}
 													this.apdat_.DrawIcon(g, (float)(a[9] + 5), (float)(num4 - 2), this.itemData_, true, false);
 													g.DrawString(text2, a[9] + 5 + 20, num4);
@@ -728,7 +728,7 @@ namespace form
 				this.apdat_.resGame_.DrawSeb(g, (float)boxLeft, (float)num7, TYPE_LVUP_SKILL, 0);
 				this.apdat_.resGame_.DrawSeb(g, (float)(num - 10), (float)num7, TYPE_LVUP_SKILL, 2);
 				this.apdat_.DrawSebRepeat(g, this.apdat_.resGame_, (float)(boxLeft + 10), (float)num7, TYPE_LVUP_SKILL, 1, (float)(num - boxLeft - 20));
-				g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 				g.DrawText(group2.GetMecWorkText(), (float)(a2 + 6), (float)(num7 + 6), (float)(num - a2 - 12), 2);
 				num4 = num32 - 20;
 				int skipMedal = group2.GetMecWorkSkipMedal();
@@ -766,7 +766,7 @@ namespace form
 							num34 -= btnG.StringWidth(b) / 2;
 						}
 						btnG.SetColor(255, 255, 255);
-						btnG.DrawTextBold(b, num34, num35, btnX + btnW - 2 - num34, Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200), 0);
+						btnG.DrawTextBold(b, num34, num35, btnX + btnW - 2 - num34, Graphics.GetColorOfRGB(60, 100, 200), 0);
 						btnG.PopFont();
 					}, array7[2], num4 - 4, this.apdat_.resGame_.seb[TYPE_ENTRY_RACE], (num33 != 0) ? 3 : 1, TYPE_OFFER, this.view_.CheckTouch(3, 1769472 | num33), 2);
 					surface.GameView.AddTouch(g, 3, array8[0], array8[1], array8[2], array8[3], 1769472 | num33, bririlin.unity.surface.TouchOption.Create(1024).Keys(67108864));

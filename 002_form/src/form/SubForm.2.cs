@@ -172,7 +172,7 @@ namespace form
             c.text_ = text;
             c.textLay_ = new bririlin.unity.ui.TextLayout(false, false);
             c.textLay_.SetSize(146f, 106f);
-            c.textLay_.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_TUNE_MACHINE, 35, TYPE_SCRAP));
+            c.textLay_.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54));
             c.textLay_.SetLineSpace(6);
             c.textLay_.SetText(text);
             // Flush lays out the text now, so GetHeight below reflects the full news text.

@@ -680,7 +680,7 @@ namespace form
 				}
 				if (select_ == i)
 				{
-					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, TYPE_FRIENDAUB_EDIT, 0));
+					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 153, 0));
 					g.FillRect(ssx - 1, ssy - 2, coma[7] - 10 - ssx + 1, 16);
 				}
 				surface.GameView.AddTouch(g, 11, ssx - 1, ssy - 2, coma[7] - 10 - ssx + 1, 16, 131072 | i);

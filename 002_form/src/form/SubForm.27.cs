@@ -19,7 +19,7 @@ namespace form{
 			int y;
 			
 			y=GetBoxHeaderY(box[6]);
-			g.SetColor(TYPE_OFFER,100,200);
+			g.SetColor(60,100,200);
 			g.DrawString(car_.name_,120,y,2);
 			
 			int by=box[9]+box[10]/2;
@@ -89,7 +89,7 @@ namespace form{
 				// Boost shown as a share of tank capacity, capped at 100. Example: 30 in a tank of
 				// 40 gives 75%; anything at or above capacity gives 100% with the "!!" mark.
 				int num2=AppData.ClampMax(value1_*100/car_.GetNitroTankCapacity(),100);
-				g.SetColor(TYPE_OFFER,100,200);
+				g.SetColor(60,100,200);
 				g.DrawString(LT("加速力"),120,y,4);
 				g.SetColor(30,30,30);
 				if(num2<100) g.DrawString(num2+"%",125,y);
@@ -99,7 +99,7 @@ namespace form{
 			g.SetColor(30,30,30);
 			// Greyed when the slider is at the current load, because nothing would move; no touch
 			// is added in that case.
-			if(value1_==car_.nitro_) g.SetColor(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+			if(value1_==car_.nitro_) g.SetColor(128,128,128);
 			string nitroCommand;
 			// The label follows the direction: below the current load, nitro goes back to stock;
 			// otherwise it is added.
@@ -115,7 +115,7 @@ namespace form{
 			int y;
 			
 			y=GetBoxHeaderY(box[6]);
-			g.SetColor(TYPE_OFFER,100,200);			
+			g.SetColor(60,100,200);			
 			// type_ 100, 102 and 104 are the three design stages, each with its own backdrop and
 			// animation.
 			if(type_==100) g.DrawString(LT("車体設計中"),120,y,2);
@@ -170,7 +170,7 @@ namespace form{
 				// The car sits at a height offset by list1_[11]; ty stays at the fixed ground line
 				// so the marks above the car do not bounce with it.
 				x2=bx2+bx/2+5; y2=by2+h-2-10+list1_[11]; ty=by2+h-2-10-5;
-				g.SetColor(TYPE_GARAGE_LIST,237,253);
+				g.SetColor(98,237,253);
 				g.FillRect(bx2,by2,bx,h);
 				PaintCar paintCar1=new PaintCar(car_,5,0,0,0);
 				bool flag1=list1_[12]>0;
@@ -221,7 +221,7 @@ namespace form{
 				apdat_.DrawNumImage(g,TYPE_MEMBER,qlist1_[spi][0],rect[2],gy,0,2);
 				apdat_.resDevCar_.DrawSebAnchor(g,rect[2],gy-23+t,6,i,2);
 				g.PushFont(8);
-				g.SetColor(TYPE_OFFER,100,200);
+				g.SetColor(60,100,200);
 				g.DrawString(CarData.SPECKNAMES[spi],rect[2],gy+14,2);
 				g.PopFont();
 			}
@@ -261,7 +261,7 @@ namespace form{
 			// completion label.
 			if(list1_[0]>=2) s1=LT("<0>回目",list1_[0]);
 			if(switch1_) s1=LT("完了");
-			g.SetColor(TYPE_OFFER,100,200);
+			g.SetColor(60,100,200);
 			g.DrawString(s1,acx+(box[7]-10-acx)/2,gy-TYPE_EMPROY_GROUP+4,2);
 			y=GetBoxFooterY(box[8]);
 			if(text_!=null){
@@ -302,7 +302,7 @@ namespace form{
 			DrawSwipeScroll(g,bx,swipeBox_);
 			DrawScroll(g,bx,itCnt,gh,0,0x00020000);
 			
-			g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER,100,200));
+			g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 			px=bx[9]+15;
 			py=bx[6]+9;
 			g.PushFont(10);
@@ -420,7 +420,7 @@ namespace form{
 						g.PushFont(8);
 						g.SetColor(30,30,30);
 						g.DrawString(LT("<0>/<1>台",qc+"\t"+qs),bx[7]-8,py+50-2,TYPE_DEVELOPED_PARTS);
-						g.SetColor(TYPE_OFFER,100,200);
+						g.SetColor(60,100,200);
 						g.DrawString(LT("獲得車種"),bx[7]-8-34,py+50-2,TYPE_DEVELOPED_PARTS);
 						g.PopFont();
 						if(apdat_.IsTouchGuideVisible(6)){
@@ -527,7 +527,7 @@ namespace form{
 						apdat_.DrawLock(g,bx[7]-TYPE_TUNEUPD_MACHINE,py+1,2);
 					}
 					else{
-						g.SetColor(TYPE_OFFER,100,200);
+						g.SetColor(60,100,200);
 						g.DrawText(parts.GetPartsType().name_,bx[7]-TYPE_TUNEUPD_MACHINE-21,py+1,42,2);
 					}
 					if(parts.HasLevel()){

@@ -495,7 +495,7 @@ namespace form {
 			} else if (type_ == TYPE_RANKUP) {
 				if (mode_ == 0) {
 					message = MyFormBase.LT("ﾁｰﾑのﾗﾝｸが上がりました!!");
-					bririlin.unity.ui.TextLayout.Draw(g, message, 28f, (float)(baseY + TYPE_GIFT), 182f, 44f, bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_TUNE_MACHINE, 35, TYPE_SCRAP), 4, 2);
+					bririlin.unity.ui.TextLayout.Draw(g, message, 28f, (float)(baseY + TYPE_GIFT), 182f, 44f, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, 2);
 					drawY = baseY + TYPE_GIFT + 24;
 					apdat_.resCom_.DrawSeb(g, 60f, (float)drawY, TYPE_RECEIVED_MARKET);
 					apdat_.DrawNumImage(g, TYPE_GIFT, (long)value1_, 110f, (float)(drawY - 1), 0, 4);
@@ -532,7 +532,7 @@ namespace form {
 				layoutFlags |= 32;
 			}
 			if (message != null) {
-				bririlin.unity.ui.TextLayout.Draw(g, message, 28f, (float)textY, 182f, (float)textHeight, bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_TUNE_MACHINE, 35, TYPE_SCRAP), 4, layoutFlags);
+				bririlin.unity.ui.TextLayout.Draw(g, message, 28f, (float)textY, 182f, (float)textHeight, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, layoutFlags);
 			}
 			bririlin.unity.ui.Font.PopLocalizeSetting();
 			g.ClearClip();

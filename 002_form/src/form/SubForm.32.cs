@@ -149,12 +149,12 @@ namespace form
 					apdat_.resCom_.DrawSeb(g,70,drawY,50);
 					apdat_.DrawNumImage(g,TYPE_COMPOSE_EXECUTE,level,88,drawY,0,0);
 					if(chipModel_.Check(1048576L) && chipModel_.environment_ > 0) {
-						g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER,100,200));
+						g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 						g.DrawText(LT("環境"),115,drawY+1,20,0);
 						apdat_.DrawNumImage(g,TYPE_RANKUP,":",chipModel_.GetFacilEnvironment(level),string.Empty,139f,drawY,0f,0);
 					}
 				} else if(chipModel_.Check(1048576L) && chipModel_.environment_ > 0) {
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER,100,200));
+					g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 					g.DrawString(LT("環境"),115,drawY+1,4);
 					apdat_.DrawNumImage(g,TYPE_RANKUP,":",chipModel_.GetFacilEnvironment(level),string.Empty,125f,drawY,0f,0);
 				}
@@ -201,7 +201,7 @@ namespace form
 						if(flag) {
 							g.SetColor(30,30,30);
 						} else {
-							g.SetColor(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+							g.SetColor(128,128,128);
 						}
 						int[] rect = DrawCommand(g,comText,commandRect[2],boxHeaderY,2,select_ == i,5,false);
 						if(flag) {
@@ -234,7 +234,7 @@ namespace form
 				//明細下枠
 				g.SetColor(30,30,30);
 				g.FillRect(stageX-1,stageY-1,stageW+2,stageH+2);
-				Util.FillVerticalRect(g,stageX,stageY,stageW,stageH,Graphics.GetColorOfRGB(2,TYPE_GARAGE,255),Graphics.GetColorOfRGB(TYPE_LOGIN_BONUS,TYPE_MATCH_GIFT,255));
+				Util.FillVerticalRect(g,stageX,stageY,stageW,stageH,Graphics.GetColorOfRGB(2,53,255),Graphics.GetColorOfRGB(125,151,255));
 				g.PushClip(stageX,stageY,stageW,stageH);
 				if(building_ == null) {
 					apdat_.DrawChipModel(g,chipModel_,stageX+stageW/2,stageY+stageH-29-6,false,chipModel_.frame_,true,true);
@@ -359,12 +359,12 @@ namespace form
 				
 				if(chipModel_.environment_ != -1 && textLine <= 0) {
 					int tabW = TYPE_GROUPINFO;
-					g.SetColor(206,187,TYPE_FRIENDAUB_EDIT);
+					g.SetColor(206,187,153);
 					g.DrawRect2(rowX,rowY,rowW,rowH);
 					g.DrawRect2(rowX,rowY+rowH-1,rowW,rowH);
 					g.FillRect(rowX+tabW-1,rowY,1,rowH*2-1);
 					
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawText(chipModel_.effName_,rowX+2,drawY,tabW-4,2);
 					g.DrawText(LT("ﾎﾞｰﾅｽ"),rowX+2,drawY+16,tabW-4,2);
 					int textX = rowX+tabW+2;
@@ -414,13 +414,13 @@ namespace form
 
 				} else if(chipModel_.id_ == 215) {
 
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawString(chipModel_.effName_,drawX,drawY);
 					g.SetColor(30,30,30);
 					g.DrawString(Comma(itemValue2),window[7]-10,drawY,4);
 					
 					drawY += 16;
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawString(LT("全体"),drawX,drawY);
 					g.SetColor(30,30,30);
 					g.DrawString(LT("<0>/<1>台",apdat_.GetCarTotal()+"\t"+apdat_.GetCarMax()),window[7]-10,drawY,4);
@@ -439,13 +439,13 @@ namespace form
 					} else {
 						bananaText = LT(bananaText);
 					}
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawString(bananaText,drawX+20,drawY);
 					g.SetColor(30,30,30);
 					g.DrawString(banana.GetNumText(banana.GetStock()),window[7]-10,drawY,4);
 					
 					drawY += 16;
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawString(LT("進化可能"),drawX,drawY);
 					int count = 0;
 					for(int i = 0; i < apdat_.technologyData_.Length; i++) {
@@ -460,7 +460,7 @@ namespace form
 					g.SetColor(30,30,30);
 					g.DrawString(LT("<0>件",count),window[7]-10,drawY,4);
 				} else if(chipModel_.id_ == 208 && textLine > 0) {//ジム
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawString(LT("訓練中のﾒｶﾆｯｸ"),drawX,drawY);
 					drawY += 16;
 					
@@ -493,7 +493,7 @@ namespace form
 					int iconX = drawX;
 					int iconY = drawY;
 					apdat_.resGame_.DrawSebAnchor(g,iconX+barW/2,iconY,TYPE_WAIRO_GIFT,0,2);
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawString(lavelUpText,iconX+barW/2,iconY+7,2);
 					
 					string timeText = AppData.GetTimeTextUnit(restTime,true,4,true,' ');
@@ -515,7 +515,7 @@ namespace form
 					drawY = stageY+stageH-31+4;
 					int textRight = window[7]-TYPE_SALE_CAR;
 					int textY = drawY;
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawText(LT("施設在庫"),drawX,textY,50,0);
 					g.SetColor(30,30,30);
 					if(chipModel_.Check(64L)) {
@@ -524,7 +524,7 @@ namespace form
 						g.DrawString("-",textRight,textY,4);
 					}
 					
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawText(LT("建築時間"),drawX,drawY+16,34,0);
 					g.SetColor(30,30,30);
 					if(chipModel_.GetBuildTime() > 0) {
@@ -535,7 +535,7 @@ namespace form
 					
 					textRight += 5;
 					int textX = textRight+(window[7]-5-textRight)/2;
-					g.SetColor(TYPE_OFFER,100,200);
+					g.SetColor(60,100,200);
 					g.DrawString(LT("費用"),textX,textY,2);
 					g.SetColor(30,30,30);
 					if(!apdat_.CheckMoney(chipModel_.buildCost_)) {
@@ -550,7 +550,7 @@ namespace form
 					SponsorData data = building_.GetSponsor();
 					
 					int textX = window[9]+10+TYPE_TRAINING+10;
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER,100,200));
+					g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 					g.DrawText(LT("ｽﾎﾟﾝｻｰ料"),window[9]+10,boxHeaderY,45,0);
 					g.SetColor(Graphics.GetColorOfRGB(30,30,30));
 					g.DrawString(YEN(data.GetBasePay()),textX,boxHeaderY);
@@ -566,7 +566,7 @@ namespace form
 						data.satisfaction_,data.GetSatisfactionMax(),4,3);
 					
 					boxHeaderY += 14;
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER,100,200));
+					g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 					g.DrawString(LT("契約特典"),boxTopY,boxHeaderY);
 					string benefit = data.GetBenefitExplain();
 					g.SetColor(30,30,30);
@@ -609,7 +609,7 @@ namespace form
 						} else if(building_.model_.id_ == 215) {
 							g.SetColor(0,0,0);
 							if(apdat_.GetCarTotal() <= 0) {
-								g.SetColor(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+								g.SetColor(128,128,128);
 							}
 							int[] rect = DrawCommand(g,LT("車の一覧"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
 							GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
@@ -617,7 +617,7 @@ namespace form
 						} else if(building_.model_.id_ == 214) {
 							g.SetColor(0,0,0);
 							if(store_.GetTotal() <= 0) {
-								g.SetColor(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+								g.SetColor(128,128,128);
 							}
 							int[] rect = DrawCommand(g,LT("持ち物の一覧"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
 							GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
@@ -650,7 +650,7 @@ namespace form
 							}
 							g.SetColor(0,0,0);
 							if(chMec <= 0) {
-								g.SetColor(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+								g.SetColor(128,128,128);
 							}
 							int[] rect = DrawCommand(g,text,TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
 							GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
@@ -682,7 +682,7 @@ namespace form
 								for(int i = 0; i < (loopCounter_/4)%4; i++) {
 									toggleText += ".";
 								}
-								g.SetColor(TYPE_OFFER,100,200);
+								g.SetColor(60,100,200);
 								g.DrawString(toggleText,window[9]+10,boxHeaderY);
 								
 								long restTime2 = building_.GetPowerUpLaboTime() - building_.toggleProgTime_;
@@ -714,7 +714,7 @@ namespace form
 							}
 							g.SetColor(0,0,0);
 							if(building_.stock_ <= 0) {
-								g.SetColor(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+								g.SetColor(128,128,128);
 							}
 							int[] rect = DrawCommand(g,LT("回収する"),TYPE_RIVALRACE_RESULT,boxHeaderY,2,true,10,false);
 							GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
@@ -734,7 +734,7 @@ namespace form
 						}
 						
 						if(upgradeFlag) {
-							g.SetColor(TYPE_OFFER,100,200);
+							g.SetColor(60,100,200);
 							g.DrawString(LT("アップグレード中です"),120,boxHeaderY,2);
 						}
 					}
@@ -743,16 +743,16 @@ namespace form
 			boxHeaderY = GetBoxHeaderY(window[6]);
 			if(!chipModel_.Check(1048576L) && chipModel_.environment_ != -1 && building_ != null) {
 				int stringW1 = g.StringWidth(tileName);
-				g.SetColor(245,245,245,TYPE_MATCHRACE_RESULT);
+				g.SetColor(245,245,245,128);
 				g.FillRect(TYPE_COMPOSE_EXECUTE-stringW1/2-1,boxHeaderY-1,stringW1+2,14);
 				g.SetColor(30,30,30);
 				g.DrawString(tileName,80,boxHeaderY,2);
-				g.SetColor(TYPE_OFFER,100,200);
+				g.SetColor(60,100,200);
 				g.DrawString(LT("環境"),window[7]-TYPE_TRAINING,boxHeaderY,4);
 				apdat_.DrawNumImage(g,TYPE_RANKUP,building_.environment_,window[7]-5,boxHeaderY,0,4);
 			} else {
 				int stringW1 = g.StringWidth(tileName);
-				g.SetColor(245,245,245,TYPE_MATCHRACE_RESULT);
+				g.SetColor(245,245,245,128);
 				g.FillRect(TYPE_PARTS_INFO-stringW1/2-1,boxHeaderY-1,stringW1+2,14);
 				g.SetColor(30,30,30);
 				g.DrawString(tileName,120,boxHeaderY,2);
@@ -813,7 +813,7 @@ namespace form
 					text = text+(int)(building_.progressUpgradeTime_*100/building_.GetUpgradeTime(-1))+"%";
 					
 					g.SetColor(255,255,255);
-					g.DrawStringBold(text,cursolX,drawY2,Graphics.GetColorOfRGB(TYPE_OFFER,100,200),2);
+					g.DrawStringBold(text,cursolX,drawY2,Graphics.GetColorOfRGB(60,100,200),2);
 					
 					long restTime2 = building_.GetUpgradeTime(-1)-building_.progressUpgradeTime_;
 					string restTimeText = AppData.GetTimeTextUnit(restTime2,true,2,false,' ');
@@ -881,8 +881,8 @@ namespace form
 					bool carpenter = apdat_.GetIdleCarpenters() > 0;
 					
 					g.SetColor(255,255,255);
-					int upgradeTextColor = upgradePossible ? Graphics.GetColorOfRGB(TYPE_OFFER,100,200) :
-										Graphics.GetColorOfRGB(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+					int upgradeTextColor = upgradePossible ? Graphics.GetColorOfRGB(60,100,200) :
+										Graphics.GetColorOfRGB(128,128,128);
 					g.DrawStringBold(LT("アップグレード！"),cursolX+(carpenter ? 0: 5),drawY2,upgradeTextColor,2);
 					g.PushFont(8);
 					if(!upgrade) {
@@ -945,10 +945,10 @@ namespace form
 				boxHeaderY = GetBoxFooterY(window[8]);
 				g.SetColor(0,0,0);
 				if(chipModel_.Check(64L) && chipModel_.GetStockNum() <= 0) {
-					g.SetColor(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+					g.SetColor(128,128,128);
 				}
 				if(apdat_.GetIdleCarpenters() <= 0 && chipModel_.GetBuildTime() > 0) {
-					g.SetColor(TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+					g.SetColor(128,128,128);
 				}
 				int[] rect = DrawCommand(g,LT("建築する"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
 				GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);

@@ -248,8 +248,8 @@ namespace form
 						g.DrawString(text6, x3 + 2, y4 + 2);
 						g.DrawString(text7, x3 + 2, y4 + fontSize + 2);
 						g.SetColor(230, 0, 18);
-						g.DrawStringBold(text6, x3, y4, bririlin.unity.ui.Graphics.GetColorOfRGB(250, 245, TYPE_OWNER_INFO));
-						g.DrawStringBold(text7, x3, y4 + fontSize, bririlin.unity.ui.Graphics.GetColorOfRGB(250, 245, TYPE_OWNER_INFO));
+						g.DrawStringBold(text6, x3, y4, bririlin.unity.ui.Graphics.GetColorOfRGB(250, 245, 143));
+						g.DrawStringBold(text7, x3, y4 + fontSize, bririlin.unity.ui.Graphics.GetColorOfRGB(250, 245, 143));
 						g.PopFont();
 
 						g.PushFont(8);
@@ -273,10 +273,10 @@ namespace form
 							var sx = x + TYPE_GROUPINFO;
 							var sy = y2 - 2;
 							var text8 = LT("限定１個！");
-							g.SetColor(TYPE_MATCH_GIFT, TYPE_MATCH_GIFT, TYPE_MATCH_GIFT);
+							g.SetColor(151, 151, 151);
 							g.DrawText(text8, sx - 50, sy + 2, 100, 2);
-							g.SetColor(255, 255, TYPE_RIVALRACE_RESULT);
-							g.DrawTextBold(text8, sx - 50, sy, 100, bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_BUILD_INFO, 8, 8), 2);
+							g.SetColor(255, 255, 150);
+							g.DrawTextBold(text8, sx - 50, sy, 100, bririlin.unity.ui.Graphics.GetColorOfRGB(84, 8, 8), 2);
 							g.PopFont();
 						}
 
@@ -309,7 +309,7 @@ namespace form
 							x3 = x + range - TYPE_ENTRY_MENU;
 							y4 = y2 + TYPE_TRAINING;
 							g.PushFont(14);
-							g.SetColor(TYPE_LICENSE_ACQUIRE, TYPE_RIVALRACE_ENTRY, TYPE_OWNER_INFO);
+							g.SetColor(148, 149, 143);
 							g.DrawString(value2, x3 + 2, y4 + 2, 2);
 							g.SetColor(0, 0, 0);
 							g.DrawStringBold(value2, x3, y4, bririlin.unity.ui.Graphics.GetColorOfRGB(245, 245, 245), 2);
@@ -320,7 +320,7 @@ namespace form
 							g.SetColor(0, 0, 0);
 							g.DrawString(saleText, x3 + 2, y4 + 2, 2);
 							g.SetColor(230, 0, 18);
-							g.DrawStringBold(saleText, x3, y4, bririlin.unity.ui.Graphics.GetColorOfRGB(250, 245, TYPE_OWNER_INFO), 2);
+							g.DrawStringBold(saleText, x3, y4, bririlin.unity.ui.Graphics.GetColorOfRGB(250, 245, 143), 2);
 							g.PopFont();
 						}
 						else
@@ -332,7 +332,7 @@ namespace form
 							var width = view_.GetGameWidth() - 15 - x4;
 							apdat_.DrawMedal(g, x3, y4 - 1, 0.5f);
 							g.PushFont(14);
-							g.SetColor(TYPE_LICENSE_ACQUIRE, TYPE_RIVALRACE_ENTRY, TYPE_OWNER_INFO);
+							g.SetColor(148, 149, 143);
 							g.DrawText(value3, x4 + 2, y4 + 2, width, 0);
 							g.SetColor(0, 0, 0);
 							g.DrawTextBold(value3, x4, y4, width, bririlin.unity.ui.Graphics.GetColorOfRGB(245, 245, 245), 0);
@@ -351,7 +351,7 @@ namespace form
 										text = (text + string.Empty) + itemData.GetNumText(pack.num_);
 									}
 									g.PushFont(14);
-									g.SetColor(TYPE_LICENSE_ACQUIRE, TYPE_RIVALRACE_ENTRY, TYPE_OWNER_INFO);
+									g.SetColor(148, 149, 143);
 									g.DrawText(text, x4 + 2, y4 + 2, width);
 									g.SetColor(0, 0, 0);
 									g.DrawTextBold(text, x4, y4, width, bririlin.unity.ui.Graphics.GetColorOfRGB(245, 245, 245));
@@ -428,7 +428,7 @@ namespace form
 
 		private void DrawTable(bririlin.unity.ui.Graphics g, int x, int y, int row, int column, int[] widths, int[] columnColors)
 		{
-			DrawTable(g, x, y, row, column, widths, columnColors, bririlin.unity.ui.Graphics.GetColorOfRGB(250, 220, TYPE_EVOLUTION_WINDOW));
+			DrawTable(g, x, y, row, column, widths, columnColors, bririlin.unity.ui.Graphics.GetColorOfRGB(250, 220, 140));
 		}
 
 		private int[][] GetGroupAssignInfo()

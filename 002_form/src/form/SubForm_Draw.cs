@@ -73,7 +73,7 @@ namespace form
 			DrawScroll(g,right,list.Length,LINE,0,131072);
 			baseY = GetBoxHeaderY(right[6]);
 			if(type_ == TYPE_LVUP_RACE_LIST){
-				g.SetColor(TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("昇格するレースを選んでください"),120,baseY,2);
 			}else{
 				// Tabs are a third of the inner width and step by one pixel less, so neighbouring
@@ -98,7 +98,7 @@ namespace form
 						t_tabText = source.name_;
 					}
 
-					g.SetColor(TYPE_EVOLUTION, TYPE_MODELCAR_INFO, TYPE_COMPOSE_CAR_SELECT);
+					g.SetColor(141, 142, 77);
 					g.FillRect(t_tabStartX,t_tabStartY,t_tabWidth,t_tabHeight);
 					if( pageCnt == page_ ){
 						main.AppData.FillGradientRect(g, t_tabStartX+1, t_tabStartY+1, 
@@ -106,11 +106,11 @@ namespace form
 						                              251, 213, 104, 
 						                              248, 246, 223,0);
 					}else{
-						g.SetColor(33, TYPE_ENTRY_RACE, TYPE_TUNE_MACHINE);
+						g.SetColor(33, 38, 37);
 						g.FillRect(t_tabStartX+1, t_tabStartY+1, t_tabWidth-2, t_tabHeight-2);
-						g.SetColor(TYPE_RECONTRACT, TYPE_TUNEUPD_PARTS, TYPE_LAYOFF);
+						g.SetColor(73, 69, 61);
 						g.FillRect(t_tabStartX+2, t_tabStartY+2, t_tabWidth-3, t_tabHeight-3);
-						g.SetColor(TYPE_EMPROY_GROUP, TYPE_SCRAP, TYPE_SCRAP);
+						g.SetColor(48, 54, 54);
 						g.FillRect(t_tabStartX+3, t_tabStartY+3, t_tabWidth-5, t_tabHeight-4);
 					}
 
@@ -118,7 +118,7 @@ namespace form
 					if( pageCnt == page_ ){
 						g.SetColor(0,0,0);
 					}else{
-						g.SetColor(TYPE_RIVALRACE_RESULT, TYPE_RIVALRACE_RESULT, TYPE_RIVALRACE_RESULT);
+						g.SetColor(150, 150, 150);
 					}
 					g.DrawText(t_tabText,t_tabStartX+2,t_tabStartY+4,t_tabWidth-4,2);
 					
@@ -304,7 +304,7 @@ namespace form
 
 
 
-					g.SetColor(TYPE_OFFER, 100, 200);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("賞金"),right[7]-TYPE_DEVELOPED_MACHINE,baseY+1,4);
 					// Flag 128 swaps the prize item for a count of acquired cars that have a
 					// hall-of-fame record against all acquired cars.
@@ -316,7 +316,7 @@ namespace form
 								hallNum2 ++;
 							}
 						}
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("殿堂"),right[7]-TYPE_DEVELOPED_MACHINE,starY+3,4);
 						g.SetColor( 30, 30, 30 );
 						g.DrawString(LT("<0>/<1>台",hallNum+"\t"+hallNum2),right[7]-10,starY+3,4);
@@ -327,7 +327,7 @@ namespace form
 							int lineN = apdat_.DrawItemNum(g,right[7]-10, starY+2, item, pack.opt_[0],4);
 							apdat_.DrawIcon(g, right[7]-10-lineN-16,starY-1, item, false,false);
 						}
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("賞品"),right[7]-TYPE_DEVELOPED_MACHINE,starY+3,4);
 					}
 
@@ -360,7 +360,7 @@ namespace form
 					}
 
 					if(jj == -1){
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("ﾁｰﾑ名"), right[9]+TYPE_TRAINING, baseY+2);
 						g.DrawString(LT("今期ﾎﾟｲﾝﾄ"), right[7]-10, baseY+2, 4);
 					}
@@ -489,7 +489,7 @@ namespace form
 						graphX = listStart+TYPE_TRAINING;
 						
 						vHight += 14;
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("賞品"),graphX,vHight+1);
 						
 						graphX += 25;
@@ -527,7 +527,7 @@ namespace form
 						// 賞金部分
 						graphX = limit+2;
 						
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("賞金"),graphX,vHight+1);
 						graphX += 25;
 						g.SetColor(textCol);
@@ -564,7 +564,7 @@ namespace form
 						int graphX = listStart+TYPE_TRAINING;
 						
 						vHight += 14;
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("賞品"),graphX,vHight+1);
 						
 						graphX += 25;
@@ -597,7 +597,7 @@ namespace form
 						// 賞金部分
 						graphX = limit+2;
 						
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("賞金"),graphX,vHight+1);
 						graphX += 25;
 						g.SetColor(textCol);
@@ -735,7 +735,7 @@ namespace form
 			baseY = GetBoxFooterY(right[8]);
 			
 
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			// The footer describes list[select_], so select_ must be a valid index whenever the
 			// list is not empty.
 			if( list.Length == 0 ) {
@@ -746,7 +746,7 @@ namespace form
 				if( source.entryStart_ != -1){
 					int[] entE = apdat_.GetCalendar(source.entryLastDate_,false);
 					
-					g.SetColor( TYPE_OFFER, 100, 200 );
+					g.SetColor( 60, 100, 200 );
 					g.DrawString(LT("<0>月<1>日まで",entE[1]+"\t"+entE[2]), right[9], baseY);
 					tmR += 30;
 				}
@@ -811,7 +811,7 @@ namespace form
 				g.DrawString(data.CarData.SPECKNAMES[22+roadType],baseX+15,baseY);
 				
 				g.DrawString(circuit.GetCourseKm(distNo,1),right[7]-100,baseY,4);
-				g.SetColor(TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("勝率"),right[7]-10-28,baseY,4);
 				g.SetColor( 30, 30, 30 );
 				// Win rates of 30% or less are drawn red; rates of TYPE_TUNEUPD_MACHINE and above
@@ -828,7 +828,7 @@ namespace form
 				if( entry.type_ == 1 || entry.type_ == 7  ){
 					baseY += 4;
 					
-					g.SetColor( TYPE_OFFER, 100, 200 );
+					g.SetColor( 60, 100, 200 );
 					g.DrawText(LT("成績"),right[9]+5, baseY, 38, 0);
 					
 					string tmp = LT("<0>戦<1>勝");
