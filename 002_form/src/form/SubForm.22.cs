@@ -31,7 +31,7 @@ namespace form {
 				n += 25;
 			}
 			
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawText(LT("穴をタッチ!!"), n, textY, t[7] - n, 2);
 			
 			DrawScroll(g, t, list1_.Length, 2, 0, 131072);
@@ -57,19 +57,19 @@ namespace form {
 				int w = t[7] - 10 + 4 - x;
 				int h = textY + boxHeight + 4 - y;
 				data.AubBonusData bonus = apdat_.aubBonusData_[list1_[i]];
-				g.SetColor(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT);
+				g.SetColor(128, 128, 128);
 				g.DrawRect2(x, y, w, h);
 
 				g.SetColor(64, 64, 64);
 				g.DrawRect2(x + 1, y + 1, w - 1, h - 1);
 				
-				g.SetColor(0, TYPE_RECONTRACT, TYPE_STATUS_HINT);
+				g.SetColor(0, 73, 134);
 				g.FillRect(x + 1, y + 1, w - 2, h - 2);
 				
 				g.SetColor(202, 243, 103);
 				g.FillRect(x + 1, y + 1, w - 2, 17);
 				
-				g.SetColor(202, 243, 103, TYPE_MATCHRACE_RESULT);
+				g.SetColor(202, 243, 103, 128);
 				g.FillRect(x + 1, y + 1 + 17, w - 2, 1);
 				
 				int ny = textY;
@@ -215,7 +215,7 @@ namespace form {
 			g.SetClip(t[9], ny - 10, t[10], main.AppData.ClampMax((int)frm * 3, th + 20));
 			string str;
 			if((str = LT("オーブを<co=60,100,200><0>個</co>\n獲得しました!!", "" + value1_)) != null){
-				bririlin.unity.ui.TextLayout.Draw(g, str, t[9] + 5, ny, t[10] - 10, th, bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_TUNE_MACHINE, 35, TYPE_SCRAP), 4, 2);
+				bririlin.unity.ui.TextLayout.Draw(g, str, t[9] + 5, ny, t[10] - 10, th, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, 2);
 			}
 			g.ClearClip();
 			if(switch1_){
@@ -232,7 +232,7 @@ namespace form {
 			int width = apdat_.resSociety_.seb[0].GetBoundingRect()[3];
 			int x = 120 - length / 2;
 			int y = t[6] + 7;
-			g.SetColor(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT);
+			g.SetColor(153, 153, 153);
 			g.FillRect(x - 1, y - 1, length + 2, width + 2);
 			
 			// Flag 2 picks between two scene layouts; they differ mainly in sprite offsets and in
@@ -315,7 +315,7 @@ namespace form {
 
 			int textX = t[9] + 10;
 			int textY = GetBoxHeaderY(t[6]);
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawString(LT("<0>のﾃｸﾉﾛｼﾞｰ", technology_.name_), 120, textY, 2);
 			
 			int xx = t[6] + 14;
@@ -376,7 +376,7 @@ namespace form {
 				btnG.PushFont(9);
 				string str3 = LT("スタート");
 				btnG.SetColor(255, 255, 255);
-				btnG.DrawStringBold(str3, btnX + btnW / 2, btnY + 8, bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200), 2);
+				btnG.DrawStringBold(str3, btnX + btnW / 2, btnY + 8, bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200), 2);
 				btnG.PopFont();
 			}, TYPE_PARTS_INFO, textY, apdat_.resGame_.seb[TYPE_ENTRY_RACE], n, TYPE_TUNEUPD_MACHINE, view_.CheckTouch(3, 131072), 2);
 			surface.GameView.AddTouch(g, 2, buttonRect[0], buttonRect[1], buttonRect[2], buttonRect[3], 1310720);
@@ -408,10 +408,10 @@ namespace form {
 			int num13 = num12 + 5 + 5;
 			int num14 = num13 + 8 + 5;
 			g.PushFont(10);
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawString(building_.GetName(), num10, num11 + 1);
 			num11 += 16;
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawString(LT("ﾚﾍﾞﾙ"), num10, num11 + 1);
 			apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, building_.level_, num12, num11 + 1, 0, 4);
 			apdat_.resCom_.DrawSeb(g, num13 + loopCounter_ / 5 % 2, num11 + 5, 5, 5);
@@ -422,7 +422,7 @@ namespace form {
 			// takes priority over the model's own unit. Models without effOmit_ text fall back to
 			// an environment row when flag 1048576 is set, and otherwise show no effect row.
 			if(model.effOmit_ != null && model.effOmit_.Length > 0) {
-				g.SetColor(TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawText(model.effOmit_, num10, num11 + 1, 20, 0);
 				string text = model.effUnit_;
 				if(model.GetCropItem() != null) text = model.GetCropItem().unit_;
@@ -432,7 +432,7 @@ namespace form {
 				g.DrawText("" + main.AppData.ChangeMeasurementSystem(building_.GetValue(false, building_.level_ + 1), text), num14, num11 + 1, 28, 0);
 			}
 			else if(model.Check(1048576L)) {
-				g.SetColor(TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("環境"), num10, num11 + 1);
 				g.SetColor(30, 30, 30);
 				g.DrawString(model.GetFacilEnvironment(building_.level_), num12, num11 + 1, 4);
@@ -441,7 +441,7 @@ namespace form {
 			}
 			num10 = num9;
 			num11 += 16;
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawString(LT("費用"), num10, num11 + 1);
 			g.SetColor(30, 30, 30);
 			// The cost turns red when money does not cover it; the button below is drawn the same
@@ -474,7 +474,7 @@ namespace form {
 				btnG.PushFont(9);
 				string text = LT("スタート");
 				btnG.SetColor(255, 255, 255);
-				btnG.DrawStringBold(text, btnX + btnW / 2, btnY + 8, bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200), 2);
+				btnG.DrawStringBold(text, btnX + btnW / 2, btnY + 8, bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200), 2);
 				btnG.PopFont();
 			}, TYPE_PARTS_INFO, num3, apdat_.resGame_.seb[TYPE_ENTRY_RACE], 1, TYPE_TUNEUPD_MACHINE, view_.CheckTouch(3, 131072), 2);
 			surface.GameView.AddTouch(g, 2, buttonRect[0], buttonRect[1], buttonRect[2], buttonRect[3], 1310720);

@@ -26,7 +26,7 @@ namespace form
             int cx = rw[9] + 10;
             int cy = GetBoxHeaderY(rw[6]);
             int py = cy;
-            g.SetColor(TYPE_OFFER, 100, 200);
+            g.SetColor(60, 100, 200);
             g.DrawText(parts.GetData().GetPartsType().name_, rw[9], 
                 py, 42, 0);
             g.SetColor(30, 30, 30);
@@ -50,7 +50,7 @@ namespace form
                 apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, parts.level_, 
                     px + pw, ay - 1, 0, 4);
             }
-            g.SetColor(TYPE_OFFER, 100, 200);
+            g.SetColor(60, 100, 200);
             g.DrawString(LT("ｸﾞﾚｰﾄﾞ"), ax, ay);
             apdat_.DrawGrade(g, gx, ay - 1, parts.GetData(), 
                 parts.grade_, 0);
@@ -66,7 +66,7 @@ namespace form
                 if (i < partsData.performance_.Length && i < 2)
                 {
                     int performanceId = partsData.performance_[i][0];
-                    g.SetColor(TYPE_OFFER, 100, 200);
+                    g.SetColor(60, 100, 200);
                     // Performance ids 12 through 15 all display as a single grip row drawn by
                     // DrawPartsGrip instead of a numeric value, so no up/down comparison is done
                     // for them.
@@ -128,7 +128,7 @@ namespace form
                 {
                     if (i == 2)
                     {
-                        g.SetColor(TYPE_OFFER, 100, 200);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(LT("重量"), ax, ay);
                         int upDown = 0;
                         // For weight the sign is reversed from the performance rows: a heavier
@@ -180,7 +180,7 @@ namespace form
             ay = rw[8] - 16;
             g.SetColor(AppData.COLOR_RULED_LINE);
             g.DrawLine(rw[9] + 2, ay - 4, rw[7] - 3, ay - 4, 1.0f);
-            g.SetColor(TYPE_OFFER, 100, 200);
+            g.SetColor(60, 100, 200);
             g.DrawString(LT("装着"), rw[9] + 10, ay);
             Car car = parts.GetEquipCar();
             ax = rw[9] + TYPE_TRAINING;
@@ -188,8 +188,8 @@ namespace form
             // name.
             if (car == null)
             {
-                g.SetColor(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, 
-                    TYPE_MATCHRACE_RESULT);
+                g.SetColor(128, 128, 
+                    128);
                 g.DrawString("--------", ax + 20, ay);
             }
             else
@@ -256,7 +256,7 @@ namespace form
             }
             TextLayout.Draw(g, LT(mes, skill_.name_), rw[9], cy, 
                 rw[10], 28f, Graphics.GetColorOfRGB(
-                TYPE_SALE_CAR, TYPE_SALE_CAR, TYPE_SALE_CAR), 4, 
+                55, 55, 55), 4, 
                 34);
             g.PopClip();
             // From frame 20 onward the result is marked done and the confirm command is shown;
@@ -400,7 +400,7 @@ namespace form
             {
                 SkillData skillData = apdat_.skillData_[list1_[
                     select_]];
-                g.SetColor(TYPE_OFFER, 100, 200);
+                g.SetColor(60, 100, 200);
                 g.DrawString(skillData.explain_, 120, cy, 2);
             }
         }
@@ -540,7 +540,7 @@ namespace form
                 apdat_.characters_[0], LT("この内容で実施しますか？"));
             int height = 20;
             cy = rw[6] + 10;
-            g.SetColor(TYPE_OFFER, 100, 200);
+            g.SetColor(60, 100, 200);
             g.DrawString(LT("実施内容"), cx, cy);
             string s = training_ == null ? "--------" : 
                 training_.name_;
@@ -552,7 +552,7 @@ namespace form
                     training_.name_, rw[7] - 10, cy, 4);
             }
             cy = cy + height;
-            g.SetColor(TYPE_OFFER, 100, 200);
+            g.SetColor(60, 100, 200);
             g.DrawString(LT("訓練生"), cx, cy);
             // The trainee icons are right-aligned with an 18-pixel step; the last icon ends 16
             // pixels inside the right margin.
@@ -564,13 +564,13 @@ namespace form
                     0);
             }
             cy = cy + height;
-            g.SetColor(TYPE_OFFER, 100, 200);
+            g.SetColor(60, 100, 200);
             g.DrawString(LT("時間"), cx, cy);
             g.SetColor(30, 30, 30);
             g.DrawString(apdat_.GetTimeString(0), rw[7] - 10, cy, 
                 4);
             cy = cy + height;
-            g.SetColor(TYPE_OFFER, 100, 200);
+            g.SetColor(60, 100, 200);
             g.DrawString(LT("費用"), cx, cy);
             g.SetColor(30, 30, 30);
             // The time and cost are fixed values here: time string 0 and a cost of 1000.
@@ -662,7 +662,7 @@ namespace form
             int top = x + 2 + 1;
             int w0 = TYPE_LT_003;
             int h = TYPE_COMPOSE_CAR_SELECT;
-            g.SetColor(TYPE_DEVELOPED_PARTS, 19, 21);
+            g.SetColor(68, 19, 21);
             g.FillRect(left - 1, top - 1, w0 + 2, h + 2);
             g.SetColor(0, 0, 0);
             g.FillRect(left, top, w0, h);
@@ -727,7 +727,7 @@ namespace form
             if (mes != null)
             {
                 TextLayout.Draw(g, mes, 28, y, 182, fh, Graphics.GetColorOfRGB(
-                    TYPE_TUNE_MACHINE, 35, TYPE_SCRAP), 4, 2);
+                    37, 35, 54), 4, 2);
             }
             int cy1 = x + 36;
             apdat_.resCom_.DrawSeb(g, 60, cy1 - 3 + 1, 50, 0);
@@ -771,9 +771,9 @@ namespace form
                 rw[9] + TYPE_TRAINING - 2, cy + 1, 1, 2);
             g.SetColor(255, 255, 255);
             Util.DrawStringShadow(g, LT("所持"), rw[9] + TYPE_COMPOSE_EXECUTE - 5, 
-                cy + 1, Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200), 4);
+                cy + 1, Graphics.GetColorOfRGB(60, 100, 200), 4);
             g.PopFont();
-            g.SetColor(TYPE_OFFER, 100, 200);
+            g.SetColor(60, 100, 200);
             g.DrawString(LT("消費量"), rw[7] - 10, cy, 4);
             int height = 21;
             g.PushFont(10);

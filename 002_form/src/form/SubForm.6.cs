@@ -555,9 +555,9 @@ namespace form
             // frame_ runs from 0 to 3, so the box grows from nothing to full size over three
             // frames. For example, at frame 1 a width of 90 draws as 30.
             g.DrawRect((float) x, (float) y, (float) (((width * this.frame_) / 3) + 0), (float) (((height * this.frame_) / 3) + 0));
-            g.SetColor(Graphics.GetColorOfRGB(TYPE_ASSIGN_CHANGE, TYPE_LT_001, TYPE_LT_003));
+            g.SetColor(Graphics.GetColorOfRGB(174, 175, 177));
             g.DrawRect((float) x, (float) y, (float) (((width - 1) * this.frame_) / 3), (float) (((height - 1) * this.frame_) / 3));
-            g.SetColor(Graphics.GetColorOfRGB(TYPE_COMPOSE_CAR_SELECT, TYPE_BUILD_INFO, TYPE_UPGRADE_FINISH));
+            g.SetColor(Graphics.GetColorOfRGB(77, 84, 85));
             g.DrawRect((float) x, (float) y, (float) (((width - 1) * this.frame_) / 3), (float) (0 + 0));
             for (int i = 0; i < this.menus_.Length; i++)
             {
@@ -648,7 +648,7 @@ namespace form
                 // A state of 0 draws the item greyed out, and it still registers a touch area.
                 if (menu[1] == 0)
                 {
-                    g.SetColor(Graphics.GetColorOfRGB(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT));
+                    g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
                 }
                 else if (i != this.select_)
                 {
@@ -1060,7 +1060,7 @@ namespace form
                     }
                     if (actibe && ((index == 0) && (i == count)))
                     {
-                        g.SetColor(Graphics.GetColorOfRGB(0xff, TYPE_MATCHRACE_RESULT, 0));
+                        g.SetColor(Graphics.GetColorOfRGB(0xff, 128, 0));
                         g.FillRect((float) (evenlyDivisionArea[0] - 1), (float) (y - 1), (float) width, 12f);
                     }
                     int[] sprite = seb.GetSprite(index, 0);
@@ -1089,7 +1089,7 @@ namespace form
                     }
                     if (actibe && ((index == 0) && (i == count)))
                     {
-                        g.SetColor(Graphics.GetColorOfRGB(0xff, TYPE_MATCHRACE_RESULT, 0));
+                        g.SetColor(Graphics.GetColorOfRGB(0xff, 128, 0));
                         g.DrawRect((float) ((evenlyDivisionArea[0] - 1) + 0), (float) ((y - 1) + 0), (float) ((width - 1) + 0), 11f);
                     }
                 }
