@@ -78,7 +78,7 @@ namespace form
 			}
 			y = GetBoxHeaderY(rect[6]);
 			apdat_.resCom_.DrawSebAnchor(g, (float)(left + 35), (float)(y + 1), 50, 0, 4);
-			g.SetColor(Graphics.GetColorOfRGB(SubForm.TYPE_OFFER, 100, 200));
+			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 			if (tab == 0)
 			{
 				g.DrawString(SubForm.LT("名前"), (float)(left + SubForm.TYPE_TRAINING), (float)y);
@@ -136,7 +136,7 @@ namespace form
 									if (tab == 7)
 									{
 										int hintX = left + SubForm.TYPE_TRAINING;
-										g.SetColor(SubForm.TYPE_OFFER, 100, 200);
+										g.SetColor(60, 100, 200);
 										g.DrawText(SubForm.LT("配属先をタッチ!!"), (float)hintX, (float)y, (float)(rect[7] - 10 - hintX), 2);
 									}
 								}
@@ -215,7 +215,7 @@ namespace form
 							int headerRight = rect[7] - 2 - 5;
 							g.SetColor(Graphics.GetColorOfRGB(255, 255, 200));
 							g.FillRect((float)headerLeft, (float)(y - 2), (float)headerRight - (float)headerLeft, 16f);
-							g.SetColor(Graphics.GetColorOfRGB(SubForm.TYPE_OFFER, 100, 200));
+							g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 							if (-10 >= entry && entry > -15)
 							{
 								g.DrawString(SubForm.LT("ﾄﾞﾗｲﾊﾞｰ"), (float)(rect[9] + 30), (float)y);
@@ -234,7 +234,7 @@ namespace form
 									}
 								}
 							}
-							g.SetColor(Graphics.GetColorOfRGB(SubForm.TYPE_FRIENDAUB_EDIT, SubForm.TYPE_FRIENDAUB_EDIT, SubForm.TYPE_FRIENDAUB_EDIT));
+							g.SetColor(Graphics.GetColorOfRGB(153, 153, 153));
 							g.DrawLine((float)headerLeft, (float)(y + 14), (float)(headerRight - 1), (float)(y + 14), 1);
 							int groupIcon = -entry % 5 - 1;
 							if (entry == -100)
@@ -269,7 +269,7 @@ namespace form
 						g.DrawText(character.name_, (float)nameX, (float)textY, (float)nameWidth, 0);
 						if (character.Check(4L))
 						{
-							g.SetColor(Graphics.GetColorOfRGB(SubForm.TYPE_OFFER, 100, 200));
+							g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 							g.DrawString(SubForm.LT("残り"), (float)(rect[7] - SubForm.TYPE_MEMBER_MENU), (float)textY, 4);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 							g.DrawString(SubForm.LT("<0>日", (long)character.contract_), (float)(rect[7] - 10), (float)textY, 4);
@@ -464,7 +464,7 @@ namespace form
 						g.PopClip();
 					}
 				}
-				g.SetColor(SubForm.TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawString(SubForm.LT("費用"), (float)(rect[7] - SubForm.TYPE_TUNEUPD_MACHINE + 2), (float)y, 4);
 				g.SetColor(30, 30, 30);
 				if (!apdat_.CheckMoney(totalCost))
@@ -478,7 +478,7 @@ namespace form
 			{
 				if (!(type_ == SubForm.TYPE_OFFERLIST && list1_.Length == 0))
 				{
-					g.SetColor(Graphics.GetColorOfRGB(SubForm.TYPE_OFFER, 100, 200));
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawString(SubForm.LT("タッチで詳細を見ます"), (float)120, (float)y, 2);
 				}
 			}
@@ -791,7 +791,7 @@ namespace form
 			string text = SubForm.LT("<co=3c64c8><0></co>の\nｱｯﾌﾟｸﾞﾚｰﾄﾞが完了しました!!", building_.GetName() + "\t" + building_.level_);
 			if (text != null)
 			{
-				TextLayout.Draw(g, text, (float)28, (float)textY, (float)182, (float)textBoxHeight, Graphics.GetColorOfRGB(SubForm.TYPE_TUNE_MACHINE, 35, SubForm.TYPE_SCRAP), 4, 34);
+				TextLayout.Draw(g, text, (float)28, (float)textY, (float)182, (float)textBoxHeight, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
 			}
 			g.ClearClip();
 			if (this.frame_ >= 17)
