@@ -30,7 +30,7 @@ namespace form{
 			// 20 raises the stock instead.
 			int num=apdat_.GetNitro()-(value1_-car_.nitro_);
 			int w=apdat_.resGame_.seb[TYPE_ITEM_SHOP].GetBoundingRect()[2];
-			apdat_.resGame_.DrawSebAnchor(g,by,by2,TYPE_ITEM_SHOP,0,TYPE_DUMMY1);
+			apdat_.resGame_.DrawSebAnchor(g,by,by2,93,0,66);
 			apdat_.DrawTankGauge(g,by-w/2-3,by2-28,num,apdat_.GetNitroMax(),207);
 			by4=by+35;
 			apdat_.DrawCar(g,by4,by2-15,new PaintCar(car_,3,0,0,0),0,-1);
@@ -242,7 +242,7 @@ namespace form{
 					px=x2;
 					py=ty-ax+n1[1];
 					g.PushMatrix(Matrix.ScaleTemporary(0.75f,0.75f,0,0));
-					apdat_.resDevCar_.DrawSebAnchor(g,px,py,6,n7,TYPE_DUMMY1);
+					apdat_.resDevCar_.DrawSebAnchor(g,px,py,6,n7,66);
 					g.PopMatrix();
 				}
 				else{
@@ -343,7 +343,7 @@ namespace form{
 						}
 						if(num3>1) s1+=LT("～");
 						g.PushFont(8);
-						g.DrawString(s1,cw,py+50-2,TYPE_DUMMY1);
+						g.DrawString(s1,cw,py+50-2,66);
 						g.PopFont();
 						int n2=py;
 						g.PushMatrix(Matrix.ScaleTemporary(0.83f,0.83f,0,0));

@@ -166,7 +166,7 @@ namespace form {
 							}
 						}
 						if (showNum) {
-							apdat_.DrawNumImage(g, 24, numPrefix, (long)dataPack.opt_[0], string.Empty, (float)(iconBaseX - 8 + 8), (float)(drawY - 15 - 3), 0f, TYPE_DUMMY1);
+							apdat_.DrawNumImage(g, 24, numPrefix, (long)dataPack.opt_[0], string.Empty, (float)(iconBaseX - 8 + 8), (float)(drawY - 15 - 3), 0f, 66);
 						}
 					}
 				}
@@ -216,7 +216,7 @@ namespace form {
 						showRewardNum = false;
 					}
 					if (showRewardNum) {
-						apdat_.DrawNumImage(g, 24, "<", (long)data_.opt_[0], string.Empty, (float)(rewardX - 8 - 9 + 7), (float)(drawY - 15 - 3), 0f, TYPE_DUMMY1);
+						apdat_.DrawNumImage(g, 24, "<", (long)data_.opt_[0], string.Empty, (float)(rewardX - 8 - 9 + 7), (float)(drawY - 15 - 3), 0f, 66);
 					}
 				}
 			} else if (type_ == TYPE_RANKUP) {

@@ -349,7 +349,7 @@ namespace form
 			}
 			else if (mode_ == 1)
 			{
-				apdat_.resGame_.DrawSebAnchor(g, cx, cy + 8, 18, drive.id_, TYPE_DUMMY1);
+				apdat_.resGame_.DrawSebAnchor(g, cx, cy + 8, 18, drive.id_, 66);
 			}
 
 			g.PushFont(8);
@@ -443,7 +443,7 @@ namespace form
 				int step = Graph.Easing(1, 3, 100, feeling, 0);
 				for (int i = 0; i < step; i++) apdat_.resGame_.DrawSeb(g, x + px + (i - step + 1) * 3, y + py, TYPE_UPGRADE_FINISH, com);
 				g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f).PostTranslate(x + 24, y + height - 8));
-				apdat_.DrawNumImage(g, TYPE_MATCHRACE_ENTRY, string.Empty, feeling, ";", 0, 0, 0, TYPE_DUMMY1);
+				apdat_.DrawNumImage(g, 127, string.Empty, feeling, ";", 0, 0, 0, 66);
 				g.PopMatrix();
 			}
 			else if (com == 8 && enabled)
@@ -466,19 +466,19 @@ namespace form
 				if (car.state_ == 5)
 				{
 					g.PushMatrix(Matrix.ScaleTemporary(0.25f, 0.25f).PostTranslate(x + 10, y + height - 15));
-					apdat_.resCom_.DrawSebAnchor(g, 0, 0, TYPE_WAIRO_GIFT, 1, TYPE_DUMMY1);
+					apdat_.resCom_.DrawSebAnchor(g, 0, 0, 91, 1, 66);
 					g.PopMatrix();
 					g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f).PostTranslate(x + 10, y + height - 8));
-					apdat_.DrawNumImage(g, TYPE_CAR_SHOP, feeling, 0, 0, 0, TYPE_DUMMY1);
+					apdat_.DrawNumImage(g, 92, feeling, 0, 0, 0, 66);
 					g.PopMatrix();
 				}
 				else
 				{
 					g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f).PostTranslate(x + 10, y + height - 15));
-					apdat_.resCom_.DrawSebAnchor(g, 0, 0, TYPE_RESEARCH_GROUP, 1, TYPE_DUMMY1);
+					apdat_.resCom_.DrawSebAnchor(g, 0, 0, 45, 1, 66);
 					g.PopMatrix();
 					g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f).PostTranslate(x + 10, y + height - 8));
-					apdat_.DrawNumImage(g, TYPE_EVOLUTION_SELECT, feeling, 0, 0, 0, TYPE_DUMMY1);
+					apdat_.DrawNumImage(g, 139, feeling, 0, 0, 0, 66);
 					g.PopMatrix();
 				}
 			}

@@ -892,9 +892,9 @@ namespace form
 						// The white copy one half pixel lower gives the name an outline against
 						// the fan graphic drawn behind it.
 						g.SetColor( 255, 255, 255 );
-						g.DrawText(fano.name_, fanX, fanY+0.5f, fanW, TYPE_DUMMY1  );
+						g.DrawText(fano.name_, fanX, fanY+0.5f, fanW, 66  );
 						g.SetColor( 30, 30, 30 );
-						g.DrawText(fano.name_, fanX, fanY, fanW, TYPE_DUMMY1  );
+						g.DrawText(fano.name_, fanX, fanY, fanW, 66  );
 						g.PopFont();
 						
 						
