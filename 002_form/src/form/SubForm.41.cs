@@ -663,7 +663,7 @@ namespace form
             dtbl = new game.map.DataTable(1, null);
             foreach (data.DriveData driveData in apdat_.driveData_)
             {
-                if (driveData.state_ == 1)
+                if (driveData.state_ == data.DriveData.STATE_FINDED)
                 {
                     dtbl.List.Add(new DataPack(driveData));
                 }

@@ -373,7 +373,7 @@ namespace form
 				int r = 0;
 				for (int i = 0; i < apdat_.driveData_.Length; i++)
 				{
-					if (apdat_.driveData_[i] != null && apdat_.driveData_[i].state_ == 1)
+					if (apdat_.driveData_[i] != null && apdat_.driveData_[i].state_ == data.DriveData.STATE_FINDED)
 					{
 						r++;
 					}
