@@ -88,12 +88,12 @@ namespace form{
 			if(value1_>0){
 				// Boost shown as a share of tank capacity, capped at 100. Example: 30 in a tank of
 				// 40 gives 75%; anything at or above capacity gives 100% with the "!!" mark.
-				int num2=AppData.ClampMax(value1_*100/car_.GetNitroTankCapacity(),100);
+				int boostPercent=AppData.ClampMax(value1_*100/car_.GetNitroTankCapacity(),100);
 				g.SetColor(60,100,200);
 				g.DrawString(LT("加速力"),120,y,4);
 				g.SetColor(30,30,30);
-				if(num2<100) g.DrawString(num2+"%",125,y);
-				else g.DrawString(num2+"%!!",125,y);
+				if(boostPercent<100) g.DrawString(boostPercent+"%",125,y);
+				else g.DrawString(boostPercent+"%!!",125,y);
 			}
 			y=GetBoxFooterY(box[8]);
 			g.SetColor(30,30,30);
@@ -185,19 +185,19 @@ namespace form{
 				for(int i=tx1;i<bx2+bx;i+=sp[2]){
 					apdat_.resDevCar_.DrawSeb(g,i,by2,2,0);
 				}
-				bool flag2=false;
+				bool carDrawn=false;
 				// Runs one step past the end of ary2_ so that the car is drawn even when no
 				// obstacle lies below it.
 				for(int j=0;j<ary2_.Size()+1;j++){
 					int[] n1=null;
 					if(j<ary2_.Size()) n1=(int[])ary2_.ElementAt(j);
-					if(!flag2){
+					if(!carDrawn){
 						// The car is drawn once, before the first item at or below its height, so
 						// nearer items overlap it.
 						if(n1==null||list1_[11]<=n1[1]){
 							apdat_.DrawCar(g,x2,y2,paintCar1,new PaintChara(chara_,-1,-1,0,-1),0,-1);
 							if(list1_[12]>=10) apdat_.resDevCar_.DrawSeb(g,x2-15,y2-22,3,loopCounter_/2%4);
-							flag2=true;
+							carDrawn=true;
 						}
 					}
 					if(n1==null) break;
@@ -331,17 +331,17 @@ namespace form{
 						g.PopMatrix();
 						apdat_.DrawKit(g,cw,cy,kit,0.5f,false,false);
 						if(list[i].opt_[0]>1) apdat_.DrawNumImage(g,0x1a,":",list[i].opt_[0],"",cw+16,cy-5,1,0x40);
-						long num2=apdat_.GetDevelopCarCost(list[i],-1);
+						long cost=apdat_.GetDevelopCarCost(list[i],-1);
 						g.SetColor(30,30,30);
-						if(!apdat_.CheckMoney(num2)) g.SetColor(255,0,0);
-						string s1=YEN(num2);
-						int num3=0;
+						if(!apdat_.CheckMoney(cost)) g.SetColor(255,0,0);
+						string s1=YEN(cost);
+						int foundDrives=0;
 						// Counts drive slots in state 1; with more than one, "～" marks the cost as
 						// a starting price.
 						for(int j=0;j<apdat_.driveData_.Length;j++){
-							if(apdat_.driveData_[j]!=null&&apdat_.driveData_[j].state_==1) num3++;
+							if(apdat_.driveData_[j]!=null&&apdat_.driveData_[j].state_==data.DriveData.STATE_FINDED) foundDrives++;
 						}
-						if(num3>1) s1+=LT("～");
+						if(foundDrives>1) s1+=LT("～");
 						g.PushFont(8);
 						g.DrawString(s1,cw,py+50-2,66);
 						g.PopFont();
