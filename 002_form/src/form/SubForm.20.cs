@@ -77,11 +77,11 @@ namespace form
 				this.DrawScroll(g, rect, scrollCount, maxViewNum, 0, 131072);
 			}
 			y = GetBoxHeaderY(rect[6]);
-			apdat_.resCom_.DrawSebAnchor(g, (float)(left + 35), (float)(y + 1), 50, 0, 4);
+			apdat_.resCom_.DrawSebAnchor(g, left + 35, y + 1, 50, 0, 4);
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 			if (tab == 0)
 			{
-				g.DrawString(SubForm.LT("名前"), (float)(left + SubForm.TYPE_TRAINING), (float)y);
+				g.DrawString(SubForm.LT("名前"), left + SubForm.TYPE_TRAINING, y);
 			}
 			else
 			{
@@ -96,7 +96,7 @@ namespace form
 						{
 							statusX -= 4;
 						}
-						g.DrawString(data.Character.STATUSNAME[statusId], (float)(statusX - 5), (float)(y + 1), 2);
+						g.DrawString(data.Character.STATUSNAME[statusId], statusX - 5, y + 1, 2);
 					}
 					g.PopFont();
 				}
@@ -104,32 +104,32 @@ namespace form
 				{
 					if (tab == 2)
 					{
-						g.DrawString(SubForm.LT("名前"), (float)(left + SubForm.TYPE_TRAINING), (float)y);
-						g.DrawString(SubForm.LT("現在"), (float)(rect[7] - SubForm.TYPE_TRAINING), (float)y, 4);
-						apdat_.resCom_.DrawSeb(g, (float)(rect[7] - 24), (float)(y - 2), SubForm.TYPE_RESEARCH_GROUP);
+						g.DrawString(SubForm.LT("名前"), left + SubForm.TYPE_TRAINING, y);
+						g.DrawString(SubForm.LT("現在"), rect[7] - SubForm.TYPE_TRAINING, y, 4);
+						apdat_.resCom_.DrawSeb(g, rect[7] - 24, y - 2, SubForm.TYPE_RESEARCH_GROUP);
 					}
 					else
 					{
 						if (tab == 3)
 						{
-							g.DrawString(SubForm.LT("名前"), (float)(left + SubForm.TYPE_TRAINING), (float)y);
+							g.DrawString(SubForm.LT("名前"), left + SubForm.TYPE_TRAINING, y);
 							if (arg1_ == 0 || arg1_ == 1)
 							{
-								g.DrawString(SubForm.LT("契約金"), (float)(rect[7] - 10), (float)y, 4);
+								g.DrawString(SubForm.LT("契約金"), rect[7] - 10, y, 4);
 							}
 						}
 						else
 						{
 							if (tab == 4)
 							{
-								g.DrawString(SubForm.LT("名前"), (float)(left + SubForm.TYPE_TRAINING), (float)y);
-								g.DrawString(SubForm.LT("費用"), (float)(rect[7] - 10), (float)y, 4);
+								g.DrawString(SubForm.LT("名前"), left + SubForm.TYPE_TRAINING, y);
+								g.DrawString(SubForm.LT("費用"), rect[7] - 10, y, 4);
 							}
 							else
 							{
 								if (tab == 5 || tab == 6)
 								{
-									g.DrawString(SubForm.LT("スキル"), (float)(left + SubForm.TYPE_TRAINING), (float)y);
+									g.DrawString(SubForm.LT("スキル"), left + SubForm.TYPE_TRAINING, y);
 								}
 								else
 								{
@@ -137,7 +137,7 @@ namespace form
 									{
 										int hintX = left + SubForm.TYPE_TRAINING;
 										g.SetColor(60, 100, 200);
-										g.DrawText(SubForm.LT("配属先をタッチ!!"), (float)hintX, (float)y, (float)(rect[7] - 10 - hintX), 2);
+										g.DrawText(SubForm.LT("配属先をタッチ!!"), hintX, y, rect[7] - 10 - hintX, 2);
 									}
 								}
 							}
@@ -155,7 +155,7 @@ namespace form
 				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 				if (type_ == SubForm.TYPE_OFFERLIST)
 				{
-					g.DrawString(SubForm.LT("応募が一件もありません"), (float)120, (float)(y + 4), 2);
+					g.DrawString(SubForm.LT("応募が一件もありません"), 120, y + 4, 2);
 				}
 			}
 			int firstIndex = scrollValue_;
@@ -184,7 +184,7 @@ namespace form
 				if (selectedIndex == j && list1_[selectedIndex] > -10 && select2_ == 0)
 				{
 					g.SetColor(AppData.COLOR_SELECT_BG);
-					g.FillRect((float)left - 1f, (float)y - 1f, (float)rowRight - (float)left + 2f, (float)14);
+					g.FillRect(left - 1f, y - 1f, rowRight - (float)left + 2f, 14);
 				}
 				TouchOption touchOption = TouchOption.Create().ExtendValues(1376256);
 				if (list1_[j] > -10)
@@ -201,41 +201,41 @@ namespace form
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
 					if (entry == -1)
 					{
-						g.DrawString(SubForm.LT("ﾄﾞﾗｲﾊﾞｰと契約する"), (float)(rect[9] + 30), (float)y);
+						g.DrawString(SubForm.LT("ﾄﾞﾗｲﾊﾞｰと契約する"), rect[9] + 30, y);
 					}
 					else
 					{
 						if (entry == -2)
 						{
-							g.DrawString(SubForm.LT("ﾒｶﾆｯｸを雇用する"), (float)(rect[9] + 30), (float)y);
+							g.DrawString(SubForm.LT("ﾒｶﾆｯｸを雇用する"), rect[9] + 30, y);
 						}
 						else
 						{
 							int headerLeft = rect[9] + 2 + 5;
 							int headerRight = rect[7] - 2 - 5;
 							g.SetColor(Graphics.GetColorOfRGB(255, 255, 200));
-							g.FillRect((float)headerLeft, (float)(y - 2), (float)headerRight - (float)headerLeft, 16f);
+							g.FillRect(headerLeft, y - 2, headerRight - (float)headerLeft, 16f);
 							g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 							if (-10 >= entry && entry > -15)
 							{
-								g.DrawString(SubForm.LT("ﾄﾞﾗｲﾊﾞｰ"), (float)(rect[9] + 30), (float)y);
+								g.DrawString(SubForm.LT("ﾄﾞﾗｲﾊﾞｰ"), rect[9] + 30, y);
 							}
 							else
 							{
 								if (-15 >= entry && entry > -20)
 								{
-									g.DrawString(SubForm.LT("ﾒｶﾆｯｸ"), (float)(rect[9] + 30), (float)y);
+									g.DrawString(SubForm.LT("ﾒｶﾆｯｸ"), rect[9] + 30, y);
 								}
 								else
 								{
 									if (entry == -100 || entry == -101 || entry == -102)
 									{
-										g.DrawString(SubForm.LT("ｸﾞﾙｰﾌﾟ"), (float)(rect[9] + 30), (float)y);
+										g.DrawString(SubForm.LT("ｸﾞﾙｰﾌﾟ"), rect[9] + 30, y);
 									}
 								}
 							}
 							g.SetColor(Graphics.GetColorOfRGB(153, 153, 153));
-							g.DrawLine((float)headerLeft, (float)(y + 14), (float)(headerRight - 1), (float)(y + 14), 1);
+							g.DrawLine(headerLeft, y + 14, headerRight - 1, y + 14, 1);
 							int groupIcon = -entry % 5 - 1;
 							if (entry == -100)
 							{
@@ -251,7 +251,7 @@ namespace form
 							}
 							if (groupIcon >= 0 && apdat_.groups_.Length > 1)
 							{
-								apdat_.resGame_.DrawSeb(g, (float)(headerRight - 14), (float)(y - 2), 30, apdat_.teamData_[0].color_ * 3 + groupIcon);
+								apdat_.resGame_.DrawSeb(g, headerRight - 14, y - 2, 30, apdat_.teamData_[0].color_ * 3 + groupIcon);
 							}
 						}
 					}
@@ -260,19 +260,19 @@ namespace form
 				{
 					data.Character character = apdat_.characters_[entry];
 					apdat_.DrawChara(g, left + 7, y + 12, 0, 2, character, 0, -1);
-					apdat_.DrawNumImage(g, SubForm.TYPE_ENTRY_LIST, character.level_, (float)(left + 35), (float)(y + 1), 2, 4);
+					apdat_.DrawNumImage(g, SubForm.TYPE_ENTRY_LIST, character.level_, left + 35, y + 1, 2, 4);
 					g.PushFont(10);
 					int textY = y + 1;
 					if (tab == 0)
 					{
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-						g.DrawText(character.name_, (float)nameX, (float)textY, (float)nameWidth, 0);
+						g.DrawText(character.name_, nameX, textY, nameWidth, 0);
 						if (character.Check(4L))
 						{
 							g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-							g.DrawString(SubForm.LT("残り"), (float)(rect[7] - SubForm.TYPE_MEMBER_MENU), (float)textY, 4);
+							g.DrawString(SubForm.LT("残り"), rect[7] - SubForm.TYPE_MEMBER_MENU, textY, 4);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-							g.DrawString(SubForm.LT("<0>日", (long)character.contract_), (float)(rect[7] - 10), (float)textY, 4);
+							g.DrawString(SubForm.LT("<0>日", character.contract_), rect[7] - 10, textY, 4);
 						}
 					}
 					else
@@ -288,11 +288,11 @@ namespace form
 								int status = character.GetStatus(statusId);
 								if (character.Check(8L) && status == 0)
 								{
-									g.DrawString(SubForm.LT("－"), (float)statusX, (float)textY, 4);
+									g.DrawString(SubForm.LT("－"), statusX, textY, 4);
 								}
 								else
 								{
-									g.DrawString(JString.ValueOf(status), (float)statusX, (float)textY, 4);
+									g.DrawString(JString.ValueOf(status), statusX, textY, 4);
 								}
 							}
 						}
@@ -301,12 +301,12 @@ namespace form
 							if (tab == 3)
 							{
 								g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-								g.DrawText(character.name_, (float)nameX, (float)textY, (float)nameWidth, 0);
+								g.DrawText(character.name_, nameX, textY, nameWidth, 0);
 								if (character.GetContractCost() < 0)
 								{
 									g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
-									g.DrawString(SubForm.LT("持込"), (float)(rect[7] - SubForm.TYPE_MEMBER_MENU), (float)textY, 4);
-									g.DrawString(SubForm.YEN((long)(-(long)character.GetContractCost())), (float)(rect[7] - 10), (float)textY, 4);
+									g.DrawString(SubForm.LT("持込"), rect[7] - SubForm.TYPE_MEMBER_MENU, textY, 4);
+									g.DrawString(SubForm.YEN(-(long)character.GetContractCost()), rect[7] - 10, textY, 4);
 								}
 								else
 								{
@@ -315,7 +315,7 @@ namespace form
 									{
 										g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 									}
-									g.DrawString(SubForm.YEN((long)character.GetContractCost()), (float)(rect[7] - 10), (float)textY, 4);
+									g.DrawString(SubForm.YEN(character.GetContractCost()), rect[7] - 10, textY, 4);
 								}
 							}
 							else
@@ -323,7 +323,7 @@ namespace form
 								if (tab == 4)
 								{
 									g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-									g.DrawText(character.name_, (float)nameX, (float)textY, (float)nameWidth, 0);
+									g.DrawText(character.name_, nameX, textY, nameWidth, 0);
 									int memberCount = 0;
 									foreach (int member in list2_)
 									{
@@ -342,7 +342,7 @@ namespace form
 									{
 										g.SetColor(255, 0, 0);
 									}
-									g.DrawString(SubForm.YEN((long)building_.GetTrainingCost()), (float)(rect[7] - 10), (float)textY, 4);
+									g.DrawString(SubForm.YEN(building_.GetTrainingCost()), rect[7] - 10, textY, 4);
 								}
 								else
 								{
@@ -359,20 +359,20 @@ namespace form
 										for (int slot = 0; slot < skillSlots.Length; slot++)
 										{
 											SkillData skillData = apdat_.skillData_[skillSlots[slot]];
-											apdat_.DrawIcon(g, (float)skillX, (float)(textY - 2), skillData);
+											apdat_.DrawIcon(g, skillX, textY - 2, skillData);
 											bool showName = tab == 5 ? (slot == 0) : (slot == 1);
 											g.SetColor(30, 30, 30);
 											if (showName)
 											{
-												g.DrawText(skillData.name_, (float)(skillX + 18), (float)textY, (float)60, 0);
+												g.DrawText(skillData.name_, skillX + 18, textY, 60, 0);
 											}
 											if (character.skillLevels_[skillData.id_] == 0)
 											{
-												g.DrawString(SubForm.LT("未"), (float)levelX, (float)textY, 4);
+												g.DrawString(SubForm.LT("未"), levelX, textY, 4);
 											}
 											else
 											{
-												g.DrawString("Lv." + character.skillLevels_[skillData.id_], (float)levelX, (float)textY, 4);
+												g.DrawString("Lv." + character.skillLevels_[skillData.id_], levelX, textY, 4);
 											}
 											skillX = levelX + 6;
 											levelX = rect[7] - 10;
@@ -385,7 +385,7 @@ namespace form
 											int iconWidth = apdat_.resGame_.seb[30].GetBoundingRect()[2];
 											int iconHeight = apdat_.resGame_.seb[30].GetBoundingRect()[3];
 											g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-											g.DrawText(character.name_, (float)nameX, (float)textY, (float)nameWidth, 0);
+											g.DrawText(character.name_, nameX, textY, nameWidth, 0);
 											for (int group = 0; group < apdat_.groups_.Length; group++)
 											{
 												bool dimmed = group != list2_[j];
@@ -395,7 +395,7 @@ namespace form
 													g.PushRenderMode(1, 64, 191);
 												}
 												int iconX = nameX + nameWidth + 5 + group * 25;
-												apdat_.resGame_.DrawSeb(g, (float)iconX, (float)(textY - 3), 30, apdat_.teamData_[0].color_ * 3 + group);
+												apdat_.resGame_.DrawSeb(g, iconX, textY - 3, 30, apdat_.teamData_[0].color_ * 3 + group);
 												surface.GameView.AddTouch(g, SubForm.TYPE_OFFER, iconX, textY - 3, iconWidth, iconHeight, 131072 | j, TouchOption.Create().Arg(new int[]
 																			{
 																				group
@@ -415,13 +415,13 @@ namespace form
 					g.PopFont();
 					if (character.new_ && type_ == SubForm.TYPE_OFFERLIST)
 					{
-						apdat_.resCom_.DrawSeb(g, (float)(left - 17), (float)(textY + 4), 16);
+						apdat_.resCom_.DrawSeb(g, left - 17, textY + 4, 16);
 						list3_[character.id_]++;
 					}
 				}
 				if (selectedIndex == j && list1_.Length > 0 && list1_[selectedIndex] > -10 && this.select2_ == 0)
 				{
-					apdat_.resCom_.seb[1].Draw(g, (float)(left - 10), (float)(y + 6), apdat_.resCom_.img, -1);
+					apdat_.resCom_.seb[1].Draw(g, left - 10, y + 6, apdat_.resCom_.img, -1);
 				}
 				y += 18;
 			}
@@ -430,7 +430,7 @@ namespace form
 			{
 				y = rect[8] - 22;
 				g.SetColor(AppData.COLOR_RULED_LINE);
-				g.DrawLine((float)(rect[9] + 2), (float)y, (float)(rect[7] - 3), (float)y, 1);
+				g.DrawLine(rect[9] + 2, y, rect[7] - 3, y, 1);
 				y += 4;
 				slotY = y;
 				int totalCost = 0;
@@ -456,22 +456,22 @@ namespace form
 							}
 						}
 					}
-					apdat_.resCom_.DrawSeb(g, (float)slotX, (float)(y - 2), SubForm.TYPE_LOTTERY, (settled && list2_[slot] != -1) ? 1 : 0);
+					apdat_.resCom_.DrawSeb(g, slotX, y - 2, SubForm.TYPE_LOTTERY, (settled && list2_[slot] != -1) ? 1 : 0);
 					if (list2_[slot] != -1 && settled)
 					{
-						g.PushClip((float)slotX, (float)(y - 2), 16f, 16f);
+						g.PushClip(slotX, y - 2, 16f, 16f);
 						apdat_.DrawChara(g, slotX + 8, y - 2 + 15, 0, 2, apdat_.characters_[list2_[slot]], 0, -1);
 						g.PopClip();
 					}
 				}
 				g.SetColor(60, 100, 200);
-				g.DrawString(SubForm.LT("費用"), (float)(rect[7] - SubForm.TYPE_TUNEUPD_MACHINE + 2), (float)y, 4);
+				g.DrawString(SubForm.LT("費用"), rect[7] - SubForm.TYPE_TUNEUPD_MACHINE + 2, y, 4);
 				g.SetColor(30, 30, 30);
 				if (!apdat_.CheckMoney(totalCost))
 				{
 					g.SetColor(255, 0, 0);
 				}
-				g.DrawString(SubForm.YEN((long)totalCost), (float)(rect[7] - 5), (float)y, 4);
+				g.DrawString(SubForm.YEN(totalCost), rect[7] - 5, y, 4);
 			}
 			y = GetBoxFooterY(rect[8]);
 			if (type_ == SubForm.TYPE_MEMBERLIST || type_ == SubForm.TYPE_OFFERLIST)
@@ -479,7 +479,7 @@ namespace form
 				if (!(type_ == SubForm.TYPE_OFFERLIST && list1_.Length == 0))
 				{
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString(SubForm.LT("タッチで詳細を見ます"), (float)120, (float)y, 2);
+					g.DrawString(SubForm.LT("タッチで詳細を見ます"), 120, y, 2);
 				}
 			}
 			if (type_ == SubForm.TYPE_MEC_TRAINING_MEMBER)
@@ -495,7 +495,7 @@ namespace form
 						int toY = slotY;
 						int dx = toX - fromX;
 						int dy = toY - fromY;
-						int duration = 4 + (int)(FastMath.Sqrt((float)(dx * dx + dy * dy)) / 100f);
+						int duration = 4 + (int)(FastMath.Sqrt(dx * dx + dy * dy) / 100f);
 						if (anim[0] == 100)
 						{
 							ary3_.Add(new int[]
@@ -536,11 +536,11 @@ namespace form
 					{
 						if (anim[0] == 1 || anim[0] == -1)
 						{
-							float[] normalVector2D = BririlinMath.GetNormalVector2D((float)anim[5], (float)anim[6], (float)anim[7], (float)anim[8]);
+							float[] normalVector2D = BririlinMath.GetNormalVector2D(anim[5], anim[6], anim[7], anim[8]);
 							bririlin.unity.m3d4.util3d.Vector3D normal = new bririlin.unity.m3d4.util3d.Vector3D(normalVector2D[0], normalVector2D[1], 0f);
 							normal.Normalize();
-							int px = anim[5] + (anim[7] - anim[5]) / 2 + (int)(-normal.GetX() * 10f * (float)anim[4]);
-							int py = anim[6] + (anim[8] - anim[6]) / 2 + (int)(-normal.GetY() * 10f * (float)anim[4]);
+							int px = anim[5] + (anim[7] - anim[5]) / 2 + (int)(-normal.GetX() * 10f * anim[4]);
+							int py = anim[6] + (anim[8] - anim[6]) / 2 + (int)(-normal.GetY() * 10f * anim[4]);
 							int[] point = null;
 							if (anim[0] == -1)
 							{
@@ -551,11 +551,11 @@ namespace form
 								point = Graph.Bezier(anim[5], anim[6], px, py, anim[7], anim[8], Graph.Easing(0, 4096, anim[4], anim[3], -80), null);
 							}
 							int alpha = Graph.Easing(255, 0, anim[4], anim[3], -80);
-							float scale = Graph.Easing(0.5f, 1.1f, (float)anim[4], (float)anim[3], 80f);
+							float scale = Graph.Easing(0.5f, 1.1f, anim[4], anim[3], 80f);
 							if (anim[0] == -1)
 							{
 								alpha = Graph.Easing(0, 255, anim[4], anim[3], SubForm.TYPE_COMPOSE_EXECUTE);
-								scale = Graph.Easing(1.1f, 0.5f, (float)anim[4], (float)anim[3], -80f);
+								scale = Graph.Easing(1.1f, 0.5f, anim[4], anim[3], -80f);
 							}
 							g.PushBlendMode(1, 255, 255, 255, alpha);
 							g.PushMatrix(Matrix.Scale(scale, scale, 0f, 0f));
@@ -581,14 +581,14 @@ namespace form
 				int clockX = rect[9];
 				int clockY = y + 2;
 				g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
-				apdat_.resCom_.DrawSeb(g, (float)clockX, (float)(clockY + 1), SubForm.TYPE_TREASURE_SHOP);
+				apdat_.resCom_.DrawSeb(g, clockX, clockY + 1, SubForm.TYPE_TREASURE_SHOP);
 				g.PopMatrix();
 				string timeTextUnit = AppData.GetTimeTextUnit(totalTime, true, 2, false, ' ');
 				g.PushFont(8);
 				g.SetColor(255, 255, 255);
-				g.DrawString(timeTextUnit, (float)(clockX + 7 + 1) + 0.5f, (float)clockY + 0.5f);
+				g.DrawString(timeTextUnit, clockX + 7 + 1 + 0.5f, clockY + 0.5f);
 				g.SetColor(0, 0, 0);
-				g.DrawString(timeTextUnit, (float)(clockX + 7 + 1), (float)clockY);
+				g.DrawString(timeTextUnit, clockX + 7 + 1, clockY);
 				g.PopFont();
 				g.SetColor(0, 0, 0);
 				int[] startButton = base.DrawCommand(g, SubForm.LT("スタート"), SubForm.TYPE_PARTS_INFO, y, 2, this.select2_ == 1, 10, this.select2_ == 1);
@@ -615,7 +615,7 @@ namespace form
 				if (mes != null)
 				{
 					g.SetColor(255, 0, 0);
-					g.DrawText(mes, (float)rect[3], (float)y, (float)rect[4], 2);
+					g.DrawText(mes, rect[3], y, rect[4], 2);
 				}
 				else
 				{
@@ -635,31 +635,31 @@ namespace form
 			int[] rect = DrawWindow(g, 203, 186, SubForm.LT("マシンの解析"), 8, 24, 8, 4);
 			int y = GetBoxHeaderY(rect[6]);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(car.name_, (float)120, (float)y, 2);
+			g.DrawString(car.name_, 120, y, 2);
 			int eventId = eventIds_[page_];
-			resEvents_[eventId].seb[0].DrawFrame(g, (float)(rect[9] + 4), (float)(rect[6] + 4), resEvents_[eventId].img, 0, -1);
+			resEvents_[eventId].seb[0].DrawFrame(g, rect[9] + 4, rect[6] + 4, resEvents_[eventId].img, 0, -1);
 			int baseY = rect[6] + 4 + SubForm.TYPE_COMPOSE_MATERIAL;
 			int frame = 0;
-			resEvents_[eventId].DrawSeb(g, (float)120, (float)(baseY - SubForm.TYPE_ENTRY_GRANDPRIX), 1);
+			resEvents_[eventId].DrawSeb(g, 120, baseY - SubForm.TYPE_ENTRY_GRANDPRIX, 1);
 			int kitFrame = frame_ - SubForm.TYPE_SCRAP;
 			if (kitFrame >= 0)
 			{
 				short[] boundingRect = resEvents_[eventId].seb[1].GetBoundingRect(0);
-				g.PushClip((float)(SubForm.TYPE_PARTS_INFO + boundingRect[0] + 3), (float)(baseY - SubForm.TYPE_ENTRY_GRANDPRIX + boundingRect[1] + 3), (float)(boundingRect[2] - 6), (float)(boundingRect[3] - 6));
+				g.PushClip(SubForm.TYPE_PARTS_INFO + boundingRect[0] + 3, baseY - SubForm.TYPE_ENTRY_GRANDPRIX + boundingRect[1] + 3, boundingRect[2] - 6, boundingRect[3] - 6);
 				int kitY = baseY - SubForm.TYPE_ENTRY_GRANDPRIX + 24;
 				apdat_.DrawKit(g, SubForm.TYPE_PARTS_INFO, kitY, kit_, 0.75f, true, true);
 				g.PopClip();
 			}
 			if (frame_ < 50)
 			{
-				apdat_.DrawCar(g, (float)120, (float)(baseY - SubForm.TYPE_ENTRY_GRANDPRIX + 24), new game.paint.PaintCar(car, 4, 0, 0, 0), 0, -1);
+				apdat_.DrawCar(g, 120, baseY - SubForm.TYPE_ENTRY_GRANDPRIX + 24, new game.paint.PaintCar(car, 4, 0, 0, 0), 0, -1);
 			}
 			else
 			{
 				frame = (frame_ - 50) / 2;
 				if (frame < apdat_.resCom_.seb[SubForm.TYPE_SCRAP].GetMaxFrame())
 				{
-					apdat_.resCom_.DrawSeb(g, (float)120, (float)(baseY - SubForm.TYPE_ENTRY_GRANDPRIX + 24 - 12), SubForm.TYPE_SCRAP, frame);
+					apdat_.resCom_.DrawSeb(g, 120, baseY - SubForm.TYPE_ENTRY_GRANDPRIX + 24 - 12, SubForm.TYPE_SCRAP, frame);
 				}
 			}
 			if (frame_ >= SubForm.TYPE_MEMBER_MENU)
@@ -675,8 +675,8 @@ namespace form
 					numberY += Graph.Easing(-25, 0, 10, frame - 7, -80);
 				}
 				int shownValue = Graph.Easing(0, value1_, 17, frame, 0);
-				apdat_.resCom_.DrawSeb(g, (float)103, (float)numberY, SubForm.TYPE_RESEARCH_GROUP);
-				apdat_.DrawNumImage(g, SubForm.TYPE_EVOLUTION_SELECT, (long)shownValue, (float)123, (float)(numberY + 2), 2, 0);
+				apdat_.resCom_.DrawSeb(g, 103, numberY, SubForm.TYPE_RESEARCH_GROUP);
+				apdat_.DrawNumImage(g, SubForm.TYPE_EVOLUTION_SELECT, shownValue, 123, numberY + 2, 2, 0);
 			}
 			if (list1_.Length > 0)
 			{
@@ -722,7 +722,7 @@ namespace form
 			int clipHeight = AppData.ClampMax((frame_ - SubForm.TYPE_DUMMY5) * 3, SubForm.TYPE_EMPROY_GROUP);
 			if (clipHeight > 0)
 			{
-				g.SetClip(0f, (float)y, (float)240, (float)clipHeight);
+				g.SetClip(0f, y, 240, clipHeight);
 				int partsCount = 0;
 				for (int i = 0; i < car.parts_.Length; i++)
 				{
@@ -731,24 +731,24 @@ namespace form
 						partsCount++;
 					}
 				}
-				string text = SubForm.LT("", (long)value1_);
+				string text = SubForm.LT("", value1_);
 				if (partsCount > 0)
 				{
 					text += SubForm.LT("\n※パーツは倉庫に戻りました");
 				}
-				TextLayout.Draw(g, text, (float)(rect[9] + 5), (float)y, (float)(rect[7] - rect[9] - 10), (float)44, Graphics.GetColorOfRGB(30, 30, 30), 4, 34);
+				TextLayout.Draw(g, text, rect[9] + 5, y, rect[7] - rect[9] - 10, 44, Graphics.GetColorOfRGB(30, 30, 30), 4, 34);
 				g.ClearClip();
 			}
 			if (frame_ < SubForm.TYPE_RESEARCH_GROUP)
 			{
 				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-				g.DrawString(SubForm.LT("解析中…"), (float)120, (float)(y + 22), 34);
+				g.DrawString(SubForm.LT("解析中…"), 120, y + 22, 34);
 			}
 			g.PopFont();
 			y = GetBoxFooterY(rect[8]);
 			if (mode_ == 1)
 			{
-				apdat_.resCom_.seb[4].Draw(g, (float)(rect[7] - 5), (float)(rect[2] - 5), apdat_.resCom_.img, -1);
+				apdat_.resCom_.seb[4].Draw(g, rect[7] - 5, rect[2] - 5, apdat_.resCom_.img, -1);
 			}
 			surface.GameView.AddTouch(4);
 		}
@@ -763,7 +763,7 @@ namespace form
 			apdat_.DrawBox(g, 25, SubForm.TYPE_ENTRY_MENU, 212, 191);
 			int eventId = eventIds_[page_];
 			int top = 64;
-			resEvents_[eventId].seb[0].DrawFrame(g, (float)29, (float)(top + 2), resEvents_[eventId].img, 0, -1);
+			resEvents_[eventId].seb[0].DrawFrame(g, 29, top + 2, resEvents_[eventId].img, 0, -1);
 			int clipX = 30;
 			int clipY = top + 2 + 1;
 			int width = SubForm.TYPE_LT_003;
@@ -776,14 +776,14 @@ namespace form
 				revealHeight = SubForm.TYPE_EVOLUTION_GROUP;
 			}
 			g.SetClip(clipX - 1, clipY - 2, width + 2, height + 5);
-			resEvents_[eventId].DrawSeb(g, (float)120, (float)(clipY + height - SubForm.TYPE_TRAINING), 1, 0);
+			resEvents_[eventId].DrawSeb(g, 120, clipY + height - SubForm.TYPE_TRAINING, 1, 0);
 			short[] boundingRect = resEvents_[eventId].seb[1].GetBoundingRect();
-			g.PushClip((float)(SubForm.TYPE_PARTS_INFO + boundingRect[0] + 3), (float)(clipY + height - SubForm.TYPE_TRAINING + boundingRect[1] + 3), (float)(boundingRect[2] - 6), (float)(boundingRect[3] - 6));
+			g.PushClip(SubForm.TYPE_PARTS_INFO + boundingRect[0] + 3, clipY + height - SubForm.TYPE_TRAINING + boundingRect[1] + 3, boundingRect[2] - 6, boundingRect[3] - 6);
 			apdat_.DrawChipModel(g, building_, SubForm.TYPE_PARTS_INFO, clipY + height - 35, true);
 			g.PopClip();
 			g.ClearClip();
-			resEvents_[eventId].DrawSeb(g, (float)60, (float)(top + SubForm.TYPE_REPAIR_CAR), 2, this.loopCounter_ % resEvents_[eventId].seb[2].GetMaxFrame());
-			resEvents_[eventId].DrawSeb(g, (float)180, (float)(top + SubForm.TYPE_REPAIR_CAR), 2, this.loopCounter_ % resEvents_[eventId].seb[2].GetMaxFrame());
+			resEvents_[eventId].DrawSeb(g, 60, top + SubForm.TYPE_REPAIR_CAR, 2, this.loopCounter_ % resEvents_[eventId].seb[2].GetMaxFrame());
+			resEvents_[eventId].DrawSeb(g, 180, top + SubForm.TYPE_REPAIR_CAR, 2, this.loopCounter_ % resEvents_[eventId].seb[2].GetMaxFrame());
 			g.ClearClip();
 			g.SetClip(28f, top + SubForm.TYPE_EQUIP_PARTS, 182f, revealHeight);
 			int textY = top + SubForm.TYPE_EQUIP_PARTS;
@@ -791,12 +791,12 @@ namespace form
 			string text = SubForm.LT("<co=3c64c8><0></co>の\nｱｯﾌﾟｸﾞﾚｰﾄﾞが完了しました!!", building_.GetName() + "\t" + building_.level_);
 			if (text != null)
 			{
-				TextLayout.Draw(g, text, (float)28, (float)textY, (float)182, (float)textBoxHeight, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
+				TextLayout.Draw(g, text, 28, textY, 182, textBoxHeight, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
 			}
 			g.ClearClip();
 			if (this.frame_ >= 17)
 			{
-				apdat_.resCom_.seb[4].Draw(g, 203f, (float)(top + SubForm.TYPE_BUILD_UPGRADE - 16), apdat_.resCom_.img, -1);
+				apdat_.resCom_.seb[4].Draw(g, 203f, top + SubForm.TYPE_BUILD_UPGRADE - 16, apdat_.resCom_.img, -1);
 			}
 			surface.GameView.AddTouch(2);
 		}
