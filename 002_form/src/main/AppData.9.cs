@@ -27,7 +27,7 @@ public partial class AppData : SaveRecorder
 		for (int m=0; m<mlen; m++)
 		{
 			int[] param=gameObjectZList[m];
-			int type=(int)param[0];
+			int type=param[0];
 			// C# masks an int shift count to its low five bits, so types 32 to 45 test the same
 			// bits as types 0 to 13 (for example, 1<<37 equals 1<<5). The typeBits mask for those
 			// types has to be built the same way.
@@ -35,7 +35,7 @@ public partial class AppData : SaveRecorder
 			{
 				continue;
 			}
-			bool isCloth=BitUtil.Check((int)param[7],1);
+			bool isCloth=BitUtil.Check(param[7],1);
 			//高モードで、影オブジェクトの場合は描画しない。
 			if (isCloth && s)
 			{
@@ -69,7 +69,7 @@ public partial class AppData : SaveRecorder
 			}
 			// The depth is set before any drawing, so every mesh this object emits lands at
 			// param[2].
-			meshManager.SetDepth((int)param[2],false);
+			meshManager.SetDepth(param[2],false);
 			//光色送り
 			bool lightRecored=false;
 			MapChip mapChip=null;
@@ -129,19 +129,19 @@ catch
 				case 11:
 				{
 					human = (Human)allHumans_.ElementAt(param[1]);
-					int exy=(int)param[6] - 25 + Graph.Easing(3,0,4,param[4],0);
+					int exy=param[6] - 25 + Graph.Easing(3,0,4,param[4],0);
 					// Before frame 20 only a small marker is drawn. Frames 20 to 24 draw nothing,
 					// and from frame 25 the balloon rises further as it opens.
 					if (param[4] < 20)
 					{
-						resCom_.DrawSeb((Graphics)g,(float)param[5],(float)(exy - 2),53);
+						resCom_.DrawSeb(g,param[5],exy - 2,53);
 					}
 					else if (param[4] >= 25)
 					{
 						exy += Graph.Easing(3,0,4,param[4] - 25,0);
-						DrawFukidashiWindow(g,(float)param[5],(float)exy,30);
-						resCom_.DrawSeb((Graphics)g,(float)(param[5] - 17),(float)(exy - 16),45);
-						int exx=(int)(param[5]) + 5;
+						DrawFukidashiWindow(g,param[5],exy,30);
+						resCom_.DrawSeb(g,param[5] - 17,exy - 16,45);
+						int exx=param[5] + 5;
 						// Two-digit counts move 4 pixels left so the number stays inside the
 						// window.
 						if (human.fukidashiArg_ >= 10)
@@ -149,18 +149,18 @@ catch
 							exx -= 4;
 						}
 						//数字
-						DrawNumImage(g,44,(long)human.fukidashiArg_,(float)exx,(float)(exy - 15 + 1),2,0);
-						resCom_.DrawSeb(g,(float)(param[5] + 5),(float)(exy - 22),52);
+						DrawNumImage(g,44,human.fukidashiArg_,exx,exy - 15 + 1,2,0);
+						resCom_.DrawSeb(g,param[5] + 5,exy - 22,52);
 					}
 					break;
 				}
 				case 13:
 				{
 					human = (Human)allHumans_.ElementAt(param[1]);
-					int iy=(int)(param[6]) - 25 + Graph.Easing(3,0,4,param[4],0);
+					int iy=param[6] - 25 + Graph.Easing(3,0,4,param[4],0);
 					if (param[4] < 20)
 					{
-						resCom_.DrawSeb(g,(float)param[5],(float)(iy - 2),53);
+						resCom_.DrawSeb(g,param[5],iy - 2,53);
 					}
 					else if (param[4] >= 25)
 					{
@@ -182,14 +182,14 @@ catch
 						// The number slot is one digit width per figure plus one digit and a
 						// pixel. With a 6-pixel digit and 3 figures, that gives 6*4+1, which is
 						// 25.
-						int iyItemTextWidth=resCom_.seb[24].GetBoundingRect()[2] * (Util.GetNumFigures((int)human.fukidashiArg_) + 1) + 1;
+						int iyItemTextWidth=resCom_.seb[24].GetBoundingRect()[2] * (Util.GetNumFigures(human.fukidashiArg_) + 1) + 1;
 						Balloon itemWindow=new Balloon(itemText,-15972869);
 						int iyItemCount=human.fukidashiArg_;
 						// The count is copied into a local first so the delegate draws this
 						// human's value when the balloon draws.
 						itemWindow.SetSpace(0,iyItemTextWidth,0,0,delegate(Graphics g2,float y,RectangleF left,RectangleF right)
 						{
-							DrawNumImage(g2,24,";",(long)iyItemCount,string.Empty,right.left + 1,y - 0.5f,0f,0);
+							DrawNumImage(g2,24,";",iyItemCount,string.Empty,right.left + 1,y - 0.5f,0f,0);
 						});
 						//吹出し
 						itemWindow.Draw(g,param[5],iy);
@@ -199,10 +199,10 @@ catch
 				case 21:
 				{
 					human = (Human)allHumans_.ElementAt(param[1]);
-					int rexy=(int)(param[6]) - 25 + Graph.Easing(3,0,4,param[4],0);
+					int rexy=param[6] - 25 + Graph.Easing(3,0,4,param[4],0);
 					if (param[4] < 20)
 					{
-						resCom_.DrawSeb(g,(float)param[5],(float)(rexy - 2),53);
+						resCom_.DrawSeb(g,param[5],rexy - 2,53);
 					}
 					else if (param[4] >= 25)
 					{
@@ -213,7 +213,7 @@ catch
 						Balloon rexyOfItemWindow=new Balloon(Language.LT("経験",string.Empty),-15972869);
 						rexyOfItemWindow.SetSpace(0,rexyOfItemTextWidth,0,0,delegate(Graphics g2,float y,RectangleF left,RectangleF right)
 						{
-							DrawNumImage(g2,24,";",(long)rexyOfItemCount,string.Empty,right.left + 1,y - 0.5f,0f,0);
+							DrawNumImage(g2,24,";",rexyOfItemCount,string.Empty,right.left + 1,y - 0.5f,0f,0);
 						});
 						//吹出し
 						rexyOfItemWindow.Draw(g,param[5],rexy);
@@ -232,13 +232,13 @@ catch
 					{
 						data.Character humanCharacterData=characters_[human.characterIndex_];
 						int drawFlag=human.flag_;
-						DrawChara(g,(int)param[5],(int)param[6],(int)param[3],(int)param[4],humanCharacterData,drawFlag,human.headDir_);
+						DrawChara(g,param[5],param[6],param[3],param[4],humanCharacterData,drawFlag,human.headDir_);
 					}
 					break;
 				}
 				case 31:
 				{
-					resBody_.DrawSeb(g,(float)param[5],(float)param[6],(int)param[3],(int)param[4]);
+					resBody_.DrawSeb(g,param[5],param[6],param[3],param[4]);
 					break;
 				}
 				case 2:
@@ -259,7 +259,7 @@ catch
 						csd = param[3]  % 1000;
 					}
 					ResourceManager resource=resChip_[csm][csd];
-					Seb mapChipSeb=resource.seb[(int)param[3] % 1000];
+					Seb mapChipSeb=resource.seb[param[3] % 1000];
 					bool lvup=false;
 					// The level-up flag is bit 256 on race maps and bit 16 on factory maps. When
 					// it is set, everything drawn for this chip is recorded and merged into
@@ -351,7 +351,7 @@ catch
 						cmsd = param[3]  % 1000;
 					}
 					ResourceManager cmresource=resChip_[cmsm][cmsd];
-					Seb cmMapChipSeb=cmresource.seb[(int)param[3] % 1000];
+					Seb cmMapChipSeb=cmresource.seb[param[3] % 1000];
 					if (param[8] == -1)
 					{
 						DrawMapChip(g,param[5],param[6],mapChip,cmMapChipSeb,cmresource.img,param[4],-1);
@@ -372,7 +372,7 @@ catch
 					{
 						if (param[8] == -1)
 						{
-							resRace_.seb[(int)param[3]].DrawFrame(g,(float)param[5],(float)param[6],resRace_.img,param[4],
+							resRace_.seb[param[3]].DrawFrame(g,param[5],param[6],resRace_.img,param[4],
 									param[8]);
 						}
 						else
@@ -382,8 +382,8 @@ catch
 							// count.
 							for (int i=0; i<index[1]; i++)
 							{
-								resRace_.seb[(int)param[3]].DrawFrame(g,(float)param[5],(float)param[6],resRace_.img,
-										param[4],(int)index[0] + i);
+								resRace_.seb[param[3]].DrawFrame(g,param[5],param[6],resRace_.img,
+										param[4],index[0] + i);
 							}
 						}
 					}
@@ -393,7 +393,7 @@ catch
 				{
 					if (param[8] == -1)
 					{
-						resGame_.seb[(int)param[3]].DrawFrame(g,(float)param[5],(float)param[6],resGame_.img,param[4],
+						resGame_.seb[param[3]].DrawFrame(g,param[5],param[6],resGame_.img,param[4],
 								param[8]);
 					}
 					else
@@ -401,8 +401,8 @@ catch
 						short[] index=BitUtil.Split(param[8]);
 						for (int i=0; i<index[1]; i++)
 						{
-							resGame_.seb[(int)param[3]].DrawFrame(g,(float)param[5],(float)param[6],resGame_.img,param[4],
-									(int)index[0] + i);
+							resGame_.seb[param[3]].DrawFrame(g,param[5],param[6],resGame_.img,param[4],
+									index[0] + i);
 						}
 					}
 					break;
@@ -411,7 +411,7 @@ catch
 				{
 					if (param[8] == -1)
 					{
-						resCom_.seb[(int)param[3]].DrawFrame(g,(float)param[5],(float)param[6],resCom_.img,param[4],
+						resCom_.seb[param[3]].DrawFrame(g,param[5],param[6],resCom_.img,param[4],
 								param[8]);
 					}
 					else
@@ -419,8 +419,8 @@ catch
 						short[] index=BitUtil.Split(param[8]);
 						for (int i=0; i<index[1]; i++)
 						{
-							resCom_.seb[(int)param[3]].DrawFrame(g,(float)param[5],(float)param[6],resCom_.img,param[4],
-									(int)index[0] + i);
+							resCom_.seb[param[3]].DrawFrame(g,param[5],param[6],resCom_.img,param[4],
+									index[0] + i);
 						}
 					}
 					break;
@@ -435,8 +435,8 @@ catch
 				}
 				case 10:
 				{
-					resGame_.DrawSeb(g,(float)param[5],(float)param[6],120, 0);
-					DrawSeb(g,param[5],param[6],resGame_.seb[(int)param[3]],resGame_.img,param[4],(int)param[1],1000);
+					resGame_.DrawSeb(g,param[5],param[6],120, 0);
+					DrawSeb(g,param[5],param[6],resGame_.seb[param[3]],resGame_.img,param[4],param[1],1000);
 					break;
 				}
 				case 14:
@@ -450,16 +450,16 @@ catch
 					short[] index=BitUtil.Split(param[1]);
 					// param[1] splits into (back, layer). Only the first chip at that cell is
 					// used, and it is cast to MapChipF, so this type is for factory maps only.
-					DrawTankGauge(g, param[5], param[6], ((MapChipF)mapFactory_.mapchips_[(int)index[1]][(int)index[0]][0]).GetBuilding());
+					DrawTankGauge(g, param[5], param[6], ((MapChipF)mapFactory_.mapchips_[index[1]][index[0]][0]).GetBuilding());
 					break;
 				}
 				case 16:
 				{
-					resGame_.DrawSeb(g,(float)param[5],(float)param[6],68, param[4]);
+					resGame_.DrawSeb(g,param[5],param[6],68, param[4]);
 					//時間表示
 					if (store_.GetTotal() > store_.GetMax())
 					{
-						int stoTop=((int)param[6]) - 20;
+						int stoTop=param[6] - 20;
 						GameObject selected=frmGame_.GetSelectObject();
 						if (selected != null && selected.type_ == 4)
 						{
@@ -477,13 +477,13 @@ catch
 							g.PushFont(6);
 							string opentext=Language.LT("中を見る",string.Empty);
 							int stoWindow=g.StringWidth(opentext);
-							DrawFukidashiWindow(g,(int)param[5],stoTop,stoWindow - 5);
+							DrawFukidashiWindow(g,param[5],stoTop,stoWindow - 5);
 							g.SetColor(172,172,172);
 							// The first string is drawn 1 pixel lower in the shadow color, then
 							// the same text is drawn on top.
-							g.DrawString(opentext,(float)param[5],(float)(stoTop - 12 + 1),2);
+							g.DrawString(opentext,param[5],stoTop - 12 + 1,2);
 							g.SetColor(12,69,144);
-							g.DrawString(opentext,(float)param[5],(float)(stoTop - 12),2);
+							g.DrawString(opentext,param[5],stoTop - 12,2);
 							g.PopFont();
 						}
 						else
@@ -491,16 +491,16 @@ catch
 							string stoCollect=GetTimeTextUnit(store_.GetCollectTime(),true,2,true,' ');
 							g.PushFont(6);
 							int stoWindow=g.StringWidth(stoCollect);
-							DrawFukidashiWindow(g,(int)param[5],stoTop,stoWindow - 5);
+							DrawFukidashiWindow(g,param[5],stoTop,stoWindow - 5);
 							g.SetColor(0,0,0);
-							g.DrawString(stoCollect,(float)param[5],stoTop - 10 + 0.5f,2);
+							g.DrawString(stoCollect,param[5],stoTop - 10 + 0.5f,2);
 							g.SetColor(255,60,60);
-							g.DrawString(stoCollect,(float)param[5],(float)(stoTop - 10),2);
+							g.DrawString(stoCollect,param[5],stoTop - 10,2);
 							g.PopFont();
 							string lcollectTitle=Language.LT("破棄まで",string.Empty);
 							g.PushFont(4);
 							g.SetColor(0,0,0);
-							g.DrawString(lcollectTitle,(float)param[5],(float)(stoTop - 10 - 5.5f),2);
+							g.DrawString(lcollectTitle,param[5],(float)(stoTop - 10 - 5.5f),2);
 							g.PopFont();
 						}
 					}
@@ -509,7 +509,7 @@ catch
 				case 17:
 				{
 					short[] index=BitUtil.Split(param[1]);
-					Building rmb=((MapChipF)mapFactory_.mapchips_[(int)index[1]][(int)index[0]][0]).GetBuilding();
+					Building rmb=((MapChipF)mapFactory_.mapchips_[index[1]][index[0]][0]).GetBuilding();
 					long rmPassed=0;long rmTotal=0;
 					if (rmb != null)
 					{
@@ -545,9 +545,9 @@ catch
 					//施設情報表示
 
 					Building dBuildingLab=((MapChipF)mapChip).GetBuilding();
-					int dlsx=(int)param[5] + 30 + 5;
+					int dlsx=param[5] + 30 + 5;
 					//施設情報表示
-					int dlsy=(int)param[6] - 30;
+					int dlsy=param[6] - 30;
 					DrawBuildTime(g,dlsx,dlsy,dBuildingLab.laboTask_.passageTime_,dBuildingLab.laboTask_.totalTime_,0,38);
 					int dli=dlsx - 35;
 					int dlj=dlsy - 7;
@@ -567,12 +567,12 @@ catch
 						TechnologyData dlcharacterData=dBuildingLab.laboTask_.target_.Get<data.TechnologyData>();
 						int[] dltechIcon=resCom_.seb[8].GetSprite(dlcharacterData.icon_,0);
 						int dliy=dltechIcon[3] + 1;
-						int dlih=(int)dltechIcon[5] - 2;
+						int dlih=dltechIcon[5] - 2;
 						int dliw=dlih;
 						// The icon is cropped to a square whose side is the sprite height minus 2,
 						// centred horizontally. For example, a width of 20 and a height of 16 give
 						// a 14x14 crop offset 3 pixels from the left.
-						int dlix=(int)dltechIcon[2] + ((int)dltechIcon[4] - dliw) / 2;
+						int dlix=dltechIcon[2] + (dltechIcon[4] - dliw) / 2;
 						g.DrawScaledImage(resCom_.img[dltechIcon[1]],dli,dlj,dlw,dlh,dlix,dliy,dliw,dlih);
 					}
 					g.PopImageClip();
@@ -580,7 +580,7 @@ catch
 				}
 				case 20:
 				{
-					resGame_.DrawSeb(g,(float)param[5],(float)param[6],92, param[4]);
+					resGame_.DrawSeb(g,param[5],param[6],92, param[4]);
 					//持ち主が表示処理をうけもつ
 					GameObject selected=frmGame_.GetSelectObject();
 					if (selected != null && selected.type_ == 8)
@@ -627,7 +627,7 @@ catch
 				case 24:
 				{
 					g.PushMatrix(Matrix.RotateTemporary(param[3] + 180, 0, 0));
-					resRace_.DrawSeb(g,(float)param[5],(float)param[6],39, param[4]);
+					resRace_.DrawSeb(g,param[5],param[6],39, param[4]);
 					g.PopMatrix();
 					break;
 				}
@@ -642,7 +642,7 @@ catch
 					if (cSafe > 0)
 					{
 						g.SetColor(0,0,0,Graph.Easing(128,0,80,param[3],0));
-						g.FillRect((int)param[5] - 6,(int)param[6] - 1,13,1);
+						g.FillRect(param[5] - 6,param[6] - 1,13,1);
 					}
 					int cIconModeSrc=0;
 					int cIconModeBright=255;
@@ -684,7 +684,7 @@ catch
 						{
 							cIconWin = RESCOM_G_MEDAL_GET;
 						}
-						resCom_.DrawSebAnchor(g,(float)param[5],(float)(param[6] - param[3] - cSafe),cIconWin,
+						resCom_.DrawSebAnchor(g,param[5],param[6] - param[3] - cSafe,cIconWin,
 								(aub.frame_) % resCom_.seb[cIconWin].GetMaxFrame(),66);
 					}
 					else
@@ -700,7 +700,7 @@ catch
 						}
 						// Idle icons advance one frame per two ticks, while the won icon in state
 						// 2 advances every tick. Both wrap at the sprite's frame count.
-						resCom_.DrawSebAnchor(g,(float)param[5],(float)(param[6] - param[3] - cSafe),cIconDraw,
+						resCom_.DrawSebAnchor(g,param[5],param[6] - param[3] - cSafe,cIconDraw,
 								(aub.frame_ / 2) % resCom_.seb[cIconDraw].GetMaxFrame(),66);
 					}
 					g.PopMatrix();
@@ -716,8 +716,8 @@ catch
 				}
 				case 26:
 				{
-					resRace_.DrawSeb(g,(float)param[5],(float)param[6],7, param[3]);
-					resRace_.DrawSeb(g,(float)param[5],(float)param[6],8, param[4]);
+					resRace_.DrawSeb(g,param[5],param[6],7, param[3]);
+					resRace_.DrawSeb(g,param[5],param[6],8, param[4]);
 					break;
 				}
 				case 27:
@@ -726,9 +726,9 @@ catch
 					string packTime=GetTimeTextUnit(param[3] * 1000L,true,3,true,' ');
 					g.PushFont(6);
 					g.SetColor(0,0,0);
-					g.DrawText(packTime,param[5] + 0.5f - 22,(int)param[6] + 0.5f,44,2);
+					g.DrawText(packTime,param[5] + 0.5f - 22,param[6] + 0.5f,44,2);
 					g.SetColor(255,255,255);
-					g.DrawText(packTime,param[5] - 22,(int)param[6],44,2);
+					g.DrawText(packTime,param[5] - 22,param[6],44,2);
 					g.PopFont();
 					break;
 				}
@@ -772,7 +772,7 @@ catch
 				}
 				case 30:
 				{
-					resGame_.DrawSeb(g,(float)param[5],(float)param[6],29, param[4]);
+					resGame_.DrawSeb(g,param[5],param[6],29, param[4]);
 					//時間あれば時間表示
 					long rest=-1;
 					if (save_.ints[23] != -1)
@@ -825,7 +825,7 @@ catch
 					human = (Human)allHumans_.ElementAt(param[1]);
 					// The same rise easing is added twice, so this balloon climbs twice as far as
 					// the others.
-					int afy=(int)(param[6]) - 25 + Graph.Easing(3,0,4,param[4],0);//フキダシ上昇
+					int afy=param[6] - 25 + Graph.Easing(3,0,4,param[4],0);//フキダシ上昇
 					afy += Graph.Easing(3,0,4,param[4],0);	//フキダシ上昇
 					string afm=skillData_[human.fukidashiArg_].name_;
 					Balloon afBalloon=new Balloon(afm,-15972869);
@@ -835,7 +835,7 @@ catch
 				case 33:
 				{
 					human = (Human)allHumans_.ElementAt(param[1]);
-					int aify=(int)(param[6]) - 25 + Graph.Easing(3,0,4,param[4],0);//フキダシ上昇
+					int aify=param[6] - 25 + Graph.Easing(3,0,4,param[4],0);//フキダシ上昇
 					aify += Graph.Easing(3,0,4,param[4],0);	//フキダシ上昇
 					string aifm=itemData_[human.fukidashiArg_].name_;
 					int itemId=(human.fukidashiArg_);
@@ -844,7 +844,7 @@ catch
 					aifBalloon.SetSpace(15,20,0,0,delegate(Graphics g2,float y,RectangleF left,RectangleF right)
 					{
 						//数量描画
-						DrawNumImage(g2,24,";",(long)itemId,string.Empty,right.left + 1,y - 0.5f,0f,0);
+						DrawNumImage(g2,24,";",itemId,string.Empty,right.left + 1,y - 0.5f,0f,0);
 					});
 					aifBalloon.Draw(g,param[5],aify);
 					break;
@@ -859,7 +859,7 @@ catch
 				case 35:
 				{
 					human = (Human)allHumans_.ElementAt(param[1]);
-					int rex=(int)param[6] + Graph.Easing(3,0,4,param[4],0);
+					int rex=param[6] + Graph.Easing(3,0,4,param[4],0);
 					rex += Graph.Easing(3,0,4,param[4] - 25,0);
 					int rup=(human.acquireExp_);
 					// The left space is the width of the exp mark plus one digit width per figure
@@ -919,15 +919,15 @@ catch
 						{
 							int alpha=Graph.Easing(255,0,50,(int)(right.left / gray),0);
 							g2.PushBlendMode(1,255,0,0,alpha);
-							DrawNumImage(g2,24,(long)attention,right.left + gray / 2,y + 30,- 2,4);
+							DrawNumImage(g2,24,attention,right.left + gray / 2,y + 30,- 2,4);
 							g2.PopBlendMode();
 						}
 						else
 						{
-							DrawNumImage(g2,24,(long)attention,right.left + gray / 2,y + 30,- 2,4);
+							DrawNumImage(g2,24,attention,right.left + gray / 2,y + 30,- 2,4);
 						}
 					});
-					attBalloon.Draw(g,param[5],(int)param[6]);
+					attBalloon.Draw(g,param[5],param[6]);
 					break;
 				}
 				case 38:
@@ -956,7 +956,7 @@ catch
 					{
 						resGame_.DrawSeb(g,param[5],param[6],143,0);
 						DrawIcon(g,yncoCostX,yncoCostY,itemData_[510],false,false);
-						DrawNumImage(g,24,(long)param[3],yncoCostX + 15,yncoCostY + 5,0,0);
+						DrawNumImage(g,24,param[3],yncoCostX + 15,yncoCostY + 5,0,0);
 						if (param[3] >= 5)
 						{
 							resCom_.DrawSebAnchor(g,param[5],param[6] - 12,148, 2);
@@ -967,8 +967,8 @@ catch
 				case 39:
 				{
 					short[] building=BitUtil.Split(param[3]);
-					int buildingX=(int)param[5];
-					int buildingY=(int)param[6];
+					int buildingX=param[5];
+					int buildingY=param[6];
 					Building b=((MapChipF)mapFactory_.mapchips_[building[1]][building[0]][0]).GetBuilding();
 					if (b != null)
 					{
@@ -989,7 +989,7 @@ catch
 							// only the absolute value is printed.
 							int id=fymsub >= 0?24:25;
 							resCom_.DrawSebAnchor(bg,bright.right,bright.top - 1,id,13,4);
-							DrawNumImage(bg,id,";",(long)System.Math.Abs((int)(fymsub)),string.Empty,bright.right - 10,bright.top - 1,0,4);
+							DrawNumImage(bg,id,";",System.Math.Abs(fymsub),string.Empty,bright.right - 10,bright.top - 1,0,4);
 						});
 						//右吹き出し
 						balloon.Draw(g,buildingX,bDialogPos);
@@ -1030,7 +1030,7 @@ catch
 					// shifted by 180 and the rotation adds 90.
 					int gardrobeAngle=(int)BririlinMath.VecToAngle(ROTATE8VECTOR[param[3]][0],-ROTATE8VECTOR[param[3]][1]) - 180;
 					g.PushMatrix(Matrix.RotateTemporary(90 + gardrobeAngle, 0, 0));
-					resRace_.DrawSeb(g,(float)gardrobeX,(float)gardrobeY,81, param[4] % 2);
+					resRace_.DrawSeb(g,gardrobeX,gardrobeY,81, param[4] % 2);
 					g.PopMatrix();
 					break;
 				}
@@ -1040,7 +1040,7 @@ catch
 					int gardrobeY=param[6];
 					int gardrobeAngle=(int)BririlinMath.VecToAngle(ROTATE8VECTOR[param[3]][0],-ROTATE8VECTOR[param[3]][1]) - 180;
 					g.PushMatrix(Matrix.RotateTemporary(90 + gardrobeAngle, 0, 0));
-					resRace_.DrawSeb(g,(float)gardrobeX,(float)gardrobeY,81, 2);
+					resRace_.DrawSeb(g,gardrobeX,gardrobeY,81, 2);
 					g.PopMatrix();
 					break;
 				}
@@ -1048,7 +1048,7 @@ catch
 				{
 					if (param[8] == -1)
 					{
-						resGame_.seb[(int)param[3]].DrawFrame(g,(float)param[5],(float)param[6],resGame_.img,param[4],
+						resGame_.seb[param[3]].DrawFrame(g,param[5],param[6],resGame_.img,param[4],
 								param[8]);
 					}
 					else
@@ -1056,8 +1056,8 @@ catch
 						short[] index=BitUtil.Split(param[8]);
 						for (int i=0; i<index[1]; i++)
 						{
-							resGame_.seb[(int)param[3]].DrawFrame(g,(float)param[5],(float)param[6],resGame_.img,param[4],
-									(int)index[0] + i);
+							resGame_.seb[param[3]].DrawFrame(g,param[5],param[6],resGame_.img,param[4],
+									index[0] + i);
 						}
 					}
 					break;
