@@ -69,7 +69,7 @@ namespace form
 			{
 				int[] evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(columnX + 5, window[7] + 3, 0, i, headers.Length, true);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawString(headers[i], (float)(evenlyDivisionArea[0] + (evenlyDivisionArea[1] - evenlyDivisionArea[0]) / 2), (float)boxHeaderY, 2);
+				g.DrawString(headers[i], evenlyDivisionArea[0] + (evenlyDivisionArea[1] - evenlyDivisionArea[0]) / 2, boxHeaderY, 2);
 			}
 			int firstSelection = this.list1_[0];
 			int cursor = this.list1_[1];
@@ -107,7 +107,7 @@ namespace form
 					int nitroRight = this.DrawNitroButton(g, nitroX - 10, boxHeaderY + 1 - 1, car);
 					if (this.apdat_.save_.ints[138] == 1 && !balloonShown && this.apdat_.GetNitro() > 0 && car.nitro_ < car.GetNitroMax())
 					{
-						new Balloon(MyFormBase.LT("ﾀｯﾁで補充"), -15972869).Draw(g, (float)(nitroX - 10 + (nitroRight - (nitroX - 10)) / 2 - 2), (float)(boxHeaderY - this.loopCounter_ / 4 % 2));
+						new Balloon(MyFormBase.LT("ﾀｯﾁで補充"), -15972869).Draw(g, nitroX - 10 + (nitroRight - (nitroX - 10)) / 2 - 2, boxHeaderY - this.loopCounter_ / 4 % 2);
 						balloonShown = true;
 					}
 					if (this.apdat_.Check(1048576))
@@ -132,7 +132,7 @@ namespace form
 				if (car == null && driverId == -1)
 				{
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString(MyFormBase.LT("<0>台目の出場枠", (long)(j + 1)), (float)(columnX + (window[7] - columnX) / 2), (float)boxHeaderY, 2);
+					g.DrawString(MyFormBase.LT("<0>台目の出場枠", j + 1), columnX + (window[7] - columnX) / 2, boxHeaderY, 2);
 				}
 				else
 				{
@@ -150,12 +150,12 @@ namespace form
 							int[] area = this.apdat_.GetEvenlyDivisionArea(columnX + 5, window[7] + 3, 0, k, speckIds.Length, true);
 							if (k <= 2)
 							{
-								this.apdat_.DrawNumImage(g, 23, (long)car.GetSpeck(speckIds[k], true, true), (float)(area[0] + (area[1] - area[0]) / 2), (float)boxHeaderY, 0, 2);
+								this.apdat_.DrawNumImage(g, 23, car.GetSpeck(speckIds[k], true, true), area[0] + (area[1] - area[0]) / 2, boxHeaderY, 0, 2);
 							}
 							else
 							{
 								int compatiRank = this.apdat_.GetCompatiRank(car.GetSpeck(speckIds[k], true, true));
-								this.apdat_.resCom_.DrawSeb(g, (float)(area[0] + (area[1] - area[0]) / 2 - 7), (float)(boxHeaderY - 3), 43, compatiRank);
+								this.apdat_.resCom_.DrawSeb(g, area[0] + (area[1] - area[0]) / 2 - 7, boxHeaderY - 3, 43, compatiRank);
 							}
 						}
 					}
@@ -205,13 +205,13 @@ namespace form
 					}
 					else if (l == 1 && car != null)
 					{
-						this.apdat_.DrawIcon(g, (float)textX, (float)slotY, car, true);
+						this.apdat_.DrawIcon(g, textX, slotY, car, true);
 					}
 					textX += 20;
 					g.SetColor(30, 30, 30);
 					if (hasLabel)
 					{
-						g.DrawText(label, (float)textX, (float)(slotY + 3), (float)(slotX + slotWidth - 2 - textX), 0);
+						g.DrawText(label, textX, slotY + 3, slotX + slotWidth - 2 - textX, 0);
 					}
 					surface.GameView.AddTouch(g, 2, slotX, slotY, slotWidth, slotHeight, touchId);
 					if (this.qlist1_[j][l] == -1)
@@ -236,11 +236,11 @@ namespace form
 			window[6] = bottomBoxTop;
 			window[8] = bottomBoxBottom;
 			boxHeaderY = window[6] + 6;
-			this.apdat_.resGame_.DrawSeb(g, (float)(window[9] + 10), (float)(boxHeaderY - 2), 47);
+			this.apdat_.resGame_.DrawSeb(g, window[9] + 10, boxHeaderY - 2, 47);
 			string costLabel = MyFormBase.LT("消費");
 			int nextCircuit = entryData.nextCircuit_;
 			g.SetColor(60, 100, 200);
-			g.DrawString(costLabel, (float)(window[9] + 25), (float)boxHeaderY);
+			g.DrawString(costLabel, window[9] + 25, boxHeaderY);
 			int entryFuelCost = this.GetEntryFuelCost();
 			if (bririlin.unity.util.Language.IsUSA())
 			{
@@ -250,13 +250,13 @@ namespace form
 				{
 					g.SetColor(255, 0, 0);
 				}
-				g.DrawString(fuelSuffix, (float)(window[7] - 10), (float)boxHeaderY, 4);
+				g.DrawString(fuelSuffix, window[7] - 10, boxHeaderY, 4);
 				g.SetColor(0, 0, 255);
 				if (this.apdat_.GetFuel() < entryFuelCost)
 				{
 					g.SetColor(255, 0, 0);
 				}
-				g.DrawString(MyFormBase.Comma(main.AppData.ChangeMeasurementSystem((long)this.apdat_.GetFuel(), apdat_.itemData_[3].unit_)), (float)(window[7] - 10 - g.StringWidth(fuelSuffix)), (float)boxHeaderY, 4);
+				g.DrawString(MyFormBase.Comma(main.AppData.ChangeMeasurementSystem(this.apdat_.GetFuel(), apdat_.itemData_[3].unit_)), window[7] - 10 - g.StringWidth(fuelSuffix), boxHeaderY, 4);
 			}
 			else
 			{
@@ -266,13 +266,13 @@ namespace form
 				{
 					g.SetColor(255, 0, 0);
 				}
-				g.DrawString(fuelSuffix, (float)(window[7] - 10), (float)boxHeaderY, 4);
+				g.DrawString(fuelSuffix, window[7] - 10, boxHeaderY, 4);
 				g.SetColor(30, 30, 30);
 				if (this.apdat_.GetFuel() < entryFuelCost)
 				{
 					g.SetColor(255, 0, 0);
 				}
-				g.DrawString(MyFormBase.Comma(main.AppData.ChangeMeasurementSystem((long)entryFuelCost, apdat_.itemData_[3].unit_)), (float)(window[7] - 10 - g.StringWidth(fuelSuffix)), (float)boxHeaderY, 4);
+				g.DrawString(MyFormBase.Comma(main.AppData.ChangeMeasurementSystem(entryFuelCost, apdat_.itemData_[3].unit_)), window[7] - 10 - g.StringWidth(fuelSuffix), boxHeaderY, 4);
 			}
 			if (this.apdat_.GetFuel() < this.GetEntryFuelCost())
 			{
@@ -284,7 +284,7 @@ namespace form
 				{
 					g.PushBlendMode(1, 255, 255, 255, 128);
 				}
-				this.apdat_.DrawResident(g, (float)residentX, (float)residentY, 1, 1, apdat_.characters_[0]);
+				this.apdat_.DrawResident(g, residentX, residentY, 1, 1, apdat_.characters_[0]);
 				if (residentPressed)
 				{
 					g.PopBlendMode();
@@ -298,13 +298,13 @@ namespace form
 					g.BeginLocalCoordination(ref localX, ref localY);
 					string hint = MyFormBase.LT("私をタッチ");
 					int hintWidth = g.StringWidth(hint);
-					this.apdat_.DrawFukidashiWindow(g, (float)localX, (float)localY, hintWidth - 2, true);
+					this.apdat_.DrawFukidashiWindow(g, localX, localY, hintWidth - 2, true);
 					localX -= hintWidth / 2;
 					localY -= 15;
 					g.SetColor(208, 214, 192);
-					g.DrawString(hint, (float)localX, (float)(localY + 1));
+					g.DrawString(hint, localX, localY + 1);
 					g.SetColor(255, 75, 55);
-					g.DrawString(hint, (float)localX, (float)localY);
+					g.DrawString(hint, localX, localY);
 					g.EndLocalCoordination();
 					g.PopMatrix();
 				}
@@ -323,12 +323,12 @@ namespace form
 				int localY = buttonY;
 				g.PushMatrix(Matrix.ScaleTemporary(0.36f, 0.36f, 0f, 0f));
 				g.BeginLocalCoordination(ref localX, ref localY);
-				this.apdat_.resCom_.DrawSebAnchor(g, (float)localX, (float)localY, 184, buttonFrame, 0);
-				this.apdat_.DrawSebRepeat(g, this.apdat_.resCom_, (float)(localX + 20), (float)localY, 184, buttonFrame + 1, (float)(buttonWidth * 2 - 40));
-				this.apdat_.resCom_.DrawSebAnchor(g, (float)(localX + buttonWidth * 2), (float)localY, 184, buttonFrame + 2, 4);
+				this.apdat_.resCom_.DrawSebAnchor(g, localX, localY, 184, buttonFrame, 0);
+				this.apdat_.DrawSebRepeat(g, this.apdat_.resCom_, localX + 20, localY, 184, buttonFrame + 1, buttonWidth * 2 - 40);
+				this.apdat_.resCom_.DrawSebAnchor(g, localX + buttonWidth * 2, localY, 184, buttonFrame + 2, 4);
 				g.EndLocalCoordination();
 				g.PopMatrix();
-				localX = buttonX + (int)((float)buttonWidth * 0.36f) / 2 + 1;
+				localX = buttonX + (int)(buttonWidth * 0.36f) / 2 + 1;
 				localY = buttonY + buttonHeight - 17;
 				List<data.ChipModel> models = new List<data.ChipModel>();
 				if (this.apdat_.mapFactory_.modelBuildings_[216].Count > 0)
@@ -442,10 +442,10 @@ namespace form
 			x = 120 - nameWidth / 2;
 			x = window[9];
 			g.SetColor(30, 30, 30);
-			g.DrawText(circuitData.place_ + "/" + circuitData.country_, (float)(window[7] - 95), (float)y, 95f, 4);
+			g.DrawText(circuitData.place_ + "/" + circuitData.country_, window[7] - 95, y, 95f, 4);
 			this.apdat_.DrawCircuitIcon(g, x, y + 2, entryData, circuitData, false);
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawText(circuitData.name_, (float)(x + 20), (float)y, 80f, 0);
+			g.DrawText(circuitData.name_, x + 20, y, 80f, 0);
 			y = window[6] + 12;
 			int chartWidth = 90;
 			int chartHeight = 57;
@@ -458,13 +458,13 @@ namespace form
 			int[] mapInfo = this.apdat_.mapInfo_[circuitData.course_][stage];
 			if (mapInfo != null && chart != null)
 			{
-				float scale = AppData.ClampMin((float)mapInfo[3] / (float)chartWidth, (float)mapInfo[4] / (float)chartHeight);
+				float scale = AppData.ClampMin(mapInfo[3] / (float)chartWidth, mapInfo[4] / (float)chartHeight);
 				if (scale > 0.5f)
 				{
 					scale = 0.5f;
 				}
-				int scaledWidth = (int)((float)mapInfo[3] * scale + 0.1f);
-				int scaledHeight = (int)((float)mapInfo[4] * scale + 0.1f);
+				int scaledWidth = (int)(mapInfo[3] * scale + 0.1f);
+				int scaledHeight = (int)(mapInfo[4] * scale + 0.1f);
 				g.DrawScaledImage(chart, chartX + chartWidth / 2 - scaledWidth / 2, chartY + chartHeight / 2 - scaledHeight / 2, scaledWidth, scaledHeight, mapInfo[1], mapInfo[2], mapInfo[3], mapInfo[4]);
 			}
 			int valueX = chartX - 10;
@@ -472,34 +472,34 @@ namespace form
 			g.PushFont(10);
 			int prize = entryData.GetPrize(0);
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("賞金"), (float)(window[9] + 10), (float)y);
+			g.DrawString(MyFormBase.LT("賞金"), window[9] + 10, y);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(MyFormBase.YEN((long)prize), (float)valueX, (float)y, 4);
+			g.DrawString(MyFormBase.YEN(prize), valueX, y, 4);
 			y += 16;
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString("BEST", (float)(window[9] + 10), (float)y);
+			g.DrawString("BEST", window[9] + 10, y);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(this.apdat_.GetTimeString(circuitData.bestTime_), (float)valueX, (float)y, 4);
+			g.DrawString(this.apdat_.GetTimeString(circuitData.bestTime_), valueX, y, 4);
 			y += 16;
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("時間"), (float)(window[9] + 10), (float)y);
+			g.DrawString(MyFormBase.LT("時間"), window[9] + 10, y);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(data.EntryData.TIMEZONENAMES[entryData.GetTimeZone(-1)], (float)valueX, (float)y, 4);
+			g.DrawString(data.EntryData.TIMEZONENAMES[entryData.GetTimeZone(-1)], valueX, y, 4);
 			y += 16;
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("天候"), (float)(window[9] + 10), (float)y);
+			g.DrawString(MyFormBase.LT("天候"), window[9] + 10, y);
 			int weatherIcon = data.EntryData.WEATHERICONS[entryData.GetWeather(-1)];
 			if (weatherIcon != -1)
 			{
 				g.PushMatrix(Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f));
-				this.apdat_.resCom_.DrawSeb(g, (float)(window[9] + 45), (float)(y - 1), 134, weatherIcon);
+				this.apdat_.resCom_.DrawSeb(g, window[9] + 45, y - 1, 134, weatherIcon);
 				g.PopMatrix();
 			}
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(data.EntryData.WEATHER_NAMES[entryData.GetWeather(-1)], (float)valueX, (float)y, 4);
+			g.DrawString(data.EntryData.WEATHER_NAMES[entryData.GetWeather(-1)], valueX, y, 4);
 			y += 16;
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("気温"), (float)(window[9] + 10), (float)y);
+			g.DrawString(MyFormBase.LT("気温"), window[9] + 10, y);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			int temperaturesLevel = data.EntryData.GetTemperaturesLevel(entryData.GetTemperature(-1));
 			if (temperaturesLevel == -1)
@@ -510,12 +510,12 @@ namespace form
 			{
 				g.SetColor(255, 64, 0);
 			}
-			g.DrawString(this.apdat_.GetTemperature("<0>℃", entryData.GetTemperature(-1)), (float)valueX, (float)y, 4);
+			g.DrawString(this.apdat_.GetTemperature("<0>℃", entryData.GetTemperature(-1)), valueX, y, 4);
 			y += 16;
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("路面"), (float)(window[9] + 10), (float)y);
+			g.DrawString(MyFormBase.LT("路面"), window[9] + 10, y);
 			g.PushMatrix(Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f));
-			this.apdat_.resCom_.DrawSeb(g, (float)(window[9] + 45), (float)(y - 1), 131, entryData.GetRoad(-1));
+			this.apdat_.resCom_.DrawSeb(g, window[9] + 45, y - 1, 131, entryData.GetRoad(-1));
 			g.PopMatrix();
 			if (entryData.GetWeather(-1) == 0)
 			{
@@ -523,23 +523,23 @@ namespace form
 				if (roadLevel <= 80)
 				{
 					g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
-					this.apdat_.DrawNumImage(g, 127, string.Empty, (long)roadLevel, ";", (float)(window[9] + 45 + 5), (float)(y - 1 + 9), 0f, 2);
+					this.apdat_.DrawNumImage(g, 127, string.Empty, roadLevel, ";", window[9] + 45 + 5, y - 1 + 9, 0f, 2);
 					g.PopMatrix();
 				}
 			}
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(AppData.ROADNAMES[entryData.GetRoad(-1)], (float)valueX, (float)y, 4);
+			g.DrawString(AppData.ROADNAMES[entryData.GetRoad(-1)], valueX, y, 4);
 			int rightLabelX = valueX + 10;
 			y -= 16;
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("距離"), (float)rightLabelX, (float)y);
+			g.DrawString(MyFormBase.LT("距離"), rightLabelX, y);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(circuitData.GetCourseKm(1, 1), (float)(window[7] - 10), (float)y, 4);
+			g.DrawString(circuitData.GetCourseKm(1, 1), window[7] - 10, y, 4);
 			y += 16;
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("周回数"), (float)rightLabelX, (float)y);
+			g.DrawString(MyFormBase.LT("周回数"), rightLabelX, y);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString(MyFormBase.LT("<0>週", (long)circuitParam[5]), (float)(window[7] - 10), (float)y, 4);
+			g.DrawString(MyFormBase.LT("<0>週", circuitParam[5]), window[7] - 10, y, 4);
 			g.PopFont();
 			y = GetBoxFooterY(window[8]);
 			this.DrawCommand(g, MyFormBase.LT("閉じる"), 120, y, 2, true, 10, false);
