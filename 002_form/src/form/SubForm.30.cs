@@ -37,20 +37,20 @@ namespace form {
 			apdat_.DrawBox(g, 25, TYPE_SCRAP, 212, 199);
 			int eventIndex = eventIds_[page_];
 			int baseY = TYPE_MEMBERLIST;
-			resEvents_[eventIndex].seb[0].DrawFrame(g, 29f, (float)(baseY + 2), resEvents_[eventIndex].img, 0, -1);
+			resEvents_[eventIndex].seb[0].DrawFrame(g, 29f, baseY + 2, resEvents_[eventIndex].img, 0, -1);
 			int clipX = 30;
 			int clipY = baseY + 2 + 1;
 			int clipW = TYPE_LT_003;
 			int clipH = TYPE_COMPOSE_PARTS_SELECT;
 			if (type_ == TYPE_MATCHRACE_RESULT || type_ == TYPE_RIVALRACE_RESULT) {
 				g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
-				resEvents_[eventIndex].DrawSebAnchor(g, (float)(clipX - 4), (float)(clipY - 4), 1, 0, 1);
-				resEvents_[eventIndex].DrawSebAnchor(g, (float)(clipX + clipW + 4), (float)(clipY - 4), 1, 0, 4);
+				resEvents_[eventIndex].DrawSebAnchor(g, clipX - 4, clipY - 4, 1, 0, 1);
+				resEvents_[eventIndex].DrawSebAnchor(g, clipX + clipW + 4, clipY - 4, 1, 0, 4);
 				g.PopMatrix();
 				int nameWidth = TYPE_REPAIR_CAR;
 				g.PushFont(10);
 				g.SetColor(100, 255, 255);
-				main.Util.DrawTextShadow(g, apdat_.GetTeamName(), (float)(clipX - 4), (float)(clipY + 1), (float)nameWidth, bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 0), 2);
+				main.Util.DrawTextShadow(g, apdat_.GetTeamName(), clipX - 4, clipY + 1, nameWidth, bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 0), 2);
 				string rivalName = string.Empty;
 				if (onlineTeam_ != null) {
 					rivalName = onlineTeam_.name_;
@@ -58,7 +58,7 @@ namespace form {
 					rivalName = chara_.name_;
 				}
 				g.SetColor(255, 100, 200);
-				main.Util.DrawTextShadow(g, rivalName, (float)(clipX + clipW + 4 - nameWidth), (float)(clipY + 1), (float)nameWidth, bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 0), 2);
+				main.Util.DrawTextShadow(g, rivalName, clipX + clipW + 4 - nameWidth, clipY + 1, nameWidth, bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 0), 2);
 				g.PopFont();
 			}
 			g.SetClip(clipX, clipY, clipW, clipH);
@@ -74,7 +74,7 @@ namespace form {
 				drawY = baseY + TYPE_GROUPINFO;
 				int x = TYPE_PARTS_INFO;
 				int y = drawY;
-				resEvents_[eventIndex].DrawSeb(g, (float)x, (float)y, 1);
+				resEvents_[eventIndex].DrawSeb(g, x, y, 1);
 				drawY += 24;
 				int charaX = TYPE_MATCHRACE_LOG;
 				int charaY = drawY + 1;
@@ -86,7 +86,7 @@ namespace form {
 					data.ItemData itemData = data_.Get<data.ItemData>();
 					data.ChipModel model = apdat_.chipModels_[itemData.execsScript_[0][1]];
 					short[] boundingRect = resEvents_[eventIndex].seb[1].GetBoundingRect();
-					g.PushClip((float)(x + boundingRect[0] + 3), (float)(y + boundingRect[1] + 3), (float)(boundingRect[2] - 6), (float)(boundingRect[3] - 6));
+					g.PushClip(x + boundingRect[0] + 3, y + boundingRect[1] + 3, boundingRect[2] - 6, boundingRect[3] - 6);
 					int widthNum = model.GetWidthNum() - 1;
 					int heightNum = model.GetHeightNum() - 1;
 					int modelX = x - (-widthNum + heightNum) * 30 / 2 - 30;
@@ -101,11 +101,11 @@ namespace form {
 				}
 				if (this.chara_ != null) {
 					if (this.chara_.Check(2048L)) {
-						apdat_.DrawResident(g, (float)(charaX + 10), (float)charaY, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), apdat_.characters_[30]);
+						apdat_.DrawResident(g, charaX + 10, charaY, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), apdat_.characters_[30]);
 						apdat_.DrawFukidashi(g, charaX + 10, charaY - 31, TYPE_OFFERLIST, 0, 1f);
 					} else {
 						if (this.chara_.talk_ != -1) {
-							apdat_.DrawResident(g, (float)charaX, (float)charaY, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), this.chara_);
+							apdat_.DrawResident(g, charaX, charaY, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), this.chara_);
 						} else {
 							apdat_.DrawChara(g, charaX, charaY, 1, apdat_.GetBodyFrame(1, loopCounter_), this.chara_, 0, -1);
 						}
@@ -138,17 +138,17 @@ namespace form {
 						int itemY = drawY - 15;
 						if (giftItem.category_ != 12) {
 							if (giftItem.id_ == 3 || giftItem.id_ == 4 || giftItem.id_ == 5) {
-								apdat_.DrawIcon(g, (float)itemX - 4.5f, (float)(itemY - 2), giftItem, false, false);
-								apdat_.DrawIcon(g, (float)itemX + 4.5f, (float)(itemY - 2), giftItem, false, false);
-								apdat_.DrawIcon(g, (float)itemX, (float)(itemY + 2), giftItem, false, false);
+								apdat_.DrawIcon(g, itemX - 4.5f, itemY - 2, giftItem, false, false);
+								apdat_.DrawIcon(g, itemX + 4.5f, itemY - 2, giftItem, false, false);
+								apdat_.DrawIcon(g, itemX, itemY + 2, giftItem, false, false);
 							} else {
-								apdat_.DrawIcon(g, (float)itemX, (float)itemY, giftItem, false, false);
+								apdat_.DrawIcon(g, itemX, itemY, giftItem, false, false);
 							}
 						}
 					} else if (dataPack.type_ == 1) {
-						apdat_.DrawIcon(g, (float)(iconBaseX - 8), (float)(drawY - 16), dataPack.Get<game.Parts>(), true, true, 50);
+						apdat_.DrawIcon(g, iconBaseX - 8, drawY - 16, dataPack.Get<game.Parts>(), true, true, 50);
 					} else if (dataPack.type_ == 9) {
-						apdat_.DrawIcon(g, (float)(iconBaseX - 8), (float)(drawY - 16), dataPack.Get<game.CarKit>(), true);
+						apdat_.DrawIcon(g, iconBaseX - 8, drawY - 16, dataPack.Get<game.CarKit>(), true);
 					}
 					if (dataPack.opt_ != null && 0 < dataPack.opt_.Length && dataPack.opt_[0] > 1) {
 						bool showNum = true;
@@ -166,7 +166,7 @@ namespace form {
 							}
 						}
 						if (showNum) {
-							apdat_.DrawNumImage(g, 24, numPrefix, (long)dataPack.opt_[0], string.Empty, (float)(iconBaseX - 8 + 8), (float)(drawY - 15 - 3), 0f, 66);
+							apdat_.DrawNumImage(g, 24, numPrefix, dataPack.opt_[0], string.Empty, iconBaseX - 8 + 8, drawY - 15 - 3, 0f, 66);
 						}
 					}
 				}
@@ -198,17 +198,17 @@ namespace form {
 				int rewardX = TYPE_MATCHRACE_REVANGE;
 				if (this.chara_ != null) {
 					int residentX = rewardX + 15;
-					apdat_.DrawResident(g, (float)residentX, (float)(drawY + 1), 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), this.chara_);
+					apdat_.DrawResident(g, residentX, drawY + 1, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), this.chara_);
 					apdat_.DrawFukidashi(g, residentX, drawY - 30, 28, 0, 1f);
 				}
 				apdat_.DrawOwner(g, rewardX - 35, drawY + 1, 28, apdat_.GetBodyFrame(28, loopCounter_), apdat_.owner_);
-				apdat_.resGame_.DrawSeb(g, (float)(rewardX - TYPE_OFFER), (float)(drawY + 1), TYPE_LOGIN_NEWS, loopCounter_ / 4 % 2);
+				apdat_.resGame_.DrawSeb(g, rewardX - TYPE_OFFER, drawY + 1, TYPE_LOGIN_NEWS, loopCounter_ / 4 % 2);
 				if (data_.type_ == 4) {
-					apdat_.DrawIcon(g, (float)(rewardX - 8 - 9), (float)(drawY - 15), data_.Get<data.ItemData>(), false, false);
+					apdat_.DrawIcon(g, rewardX - 8 - 9, drawY - 15, data_.Get<data.ItemData>(), false, false);
 				} else if (data_.type_ == 1) {
-					apdat_.DrawIcon(g, (float)(rewardX - 8 - 10), (float)(drawY - 16), data_.Get<game.Parts>(), true, true, 50);
+					apdat_.DrawIcon(g, rewardX - 8 - 10, drawY - 16, data_.Get<game.Parts>(), true, true, 50);
 				} else if (data_.type_ == 9) {
-					apdat_.DrawIcon(g, (float)(rewardX - 8 - 10), (float)(drawY - 16), data_.Get<game.CarKit>(), true);
+					apdat_.DrawIcon(g, rewardX - 8 - 10, drawY - 16, data_.Get<game.CarKit>(), true);
 				}
 				if (data_.opt_ != null && 0 < data_.opt_.Length && data_.opt_[0] > 1) {
 					bool showRewardNum = true;
@@ -216,13 +216,13 @@ namespace form {
 						showRewardNum = false;
 					}
 					if (showRewardNum) {
-						apdat_.DrawNumImage(g, 24, "<", (long)data_.opt_[0], string.Empty, (float)(rewardX - 8 - 9 + 7), (float)(drawY - 15 - 3), 0f, 66);
+						apdat_.DrawNumImage(g, 24, "<", data_.opt_[0], string.Empty, rewardX - 8 - 9 + 7, drawY - 15 - 3, 0f, 66);
 					}
 				}
 			} else if (type_ == TYPE_RANKUP) {
 				drawY += 30;
 				int centerX = TYPE_PARTS_INFO;
-				apdat_.resGame_.DrawSeb(g, 40f, (float)(drawY + 2 - 12), TYPE_LOGIN_NEWS, loopCounter_ / 4 % 2);
+				apdat_.resGame_.DrawSeb(g, 40f, drawY + 2 - 12, TYPE_LOGIN_NEWS, loopCounter_ / 4 % 2);
 				if (mode_ == 0) {
 					for (int k = 0; k < list1_.Length; k++) {
 						int memberX = centerX;
@@ -240,12 +240,12 @@ namespace form {
 				} else {
 					int ownerY = drawY + 2;
 					apdat_.DrawOwner(g, centerX - 30, ownerY, 28, apdat_.GetBodyFrame(28, loopCounter_), apdat_.owner_);
-					apdat_.DrawResident(g, (float)(centerX + 30), (float)ownerY, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), apdat_.characters_[apdat_.charaNationalPresident_]);
+					apdat_.DrawResident(g, centerX + 30, ownerY, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), apdat_.characters_[apdat_.charaNationalPresident_]);
 					apdat_.DrawFukidashi(g, centerX + 30, ownerY - 31, 28, 0, 1f);
 					data.ItemData rankupItem = apdat_.itemData_[3];
-					apdat_.DrawIcon(g, (float)centerX - 8 - 4.5f, (float)(drawY - 10 - 2), rankupItem, false, false);
-					apdat_.DrawIcon(g, (float)centerX - 8 + 4.5f, (float)(drawY - 10 - 2), rankupItem, false, false);
-					apdat_.DrawIcon(g, (float)(centerX - 8), (float)(drawY - 10 + 2), rankupItem, false, false);
+					apdat_.DrawIcon(g, (float)centerX - 8 - 4.5f, drawY - 10 - 2, rankupItem, false, false);
+					apdat_.DrawIcon(g, (float)centerX - 8 + 4.5f, drawY - 10 - 2, rankupItem, false, false);
+					apdat_.DrawIcon(g, centerX - 8, drawY - 10 + 2, rankupItem, false, false);
 				}
 			} else if (type_ == TYPE_MATCHRACE_RESULT || type_ == TYPE_RIVALRACE_RESULT) {
 				int resultY = baseY + TYPE_COMPOSE_EXECUTE;
@@ -285,7 +285,7 @@ namespace form {
 					apdat_.DrawFukidashi(g, speakerX, resultY - 35, 0, loopCounter_, 1f);
 				}
 				g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
-				resEvents_[eventIndex].DrawSeb(g, (float)(clipX + clipW / 2), (float)(clipY + TYPE_RESEARCH_GROUP), 2, this.value1_);
+				resEvents_[eventIndex].DrawSeb(g, clipX + clipW / 2, clipY + TYPE_RESEARCH_GROUP, 2, this.value1_);
 				g.PopMatrix();
 			} else if (type_ == TYPE_OWNER_SKILL) {
 				drawY = baseY + TYPE_COMPOSE_EXECUTE;
@@ -333,7 +333,7 @@ namespace form {
 					}
 					apdat_.DrawChara(g, staffX, staffY, pose, bodyFrame, staff, 0, -1);
 					if (this.qlist1_[qi][5] == 1 && this.qlist1_[qi][6] < apdat_.resGame_.seb[108].GetMaxFrame()) {
-						apdat_.resGame_.DrawSeb(g, (float)staffX, (float)staffY, 108, this.qlist1_[qi][6]);
+						apdat_.resGame_.DrawSeb(g, staffX, staffY, 108, this.qlist1_[qi][6]);
 					}
 					if (this.qlist1_[qi][5] == 1) {
 						if (this.skill_.id_ == 3 && this.qlist1_[qi][7] == 1) {
@@ -360,13 +360,13 @@ namespace form {
 					ownerPose = 28;
 					ownerFrame = apdat_.GetBodyFrame(ownerPose, 4 + this.frame2_);
 				}
-				apdat_.DrawOwner(g, 120f, (float)drawY, ownerPose, ownerFrame, apdat_.owner_);
+				apdat_.DrawOwner(g, 120f, drawY, ownerPose, ownerFrame, apdat_.owner_);
 				ownerFrame = this.frame_ - 15;
 				if (0 <= ownerFrame && this.frame_ < 27) {
 					apdat_.owner_.skillGauge_ %= 100f;
 					int popupY = bririlin.unity.graph.Graph.Easing(drawY - 30, drawY - 50, 10, ownerFrame, TYPE_COMPOSE_EXECUTE);
 					g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.75f, 0.75f, 0f, 0f));
-					apdat_.resGame_.DrawSebAnchor(g, 120f, (float)popupY, TYPE_ENTRY_LIST, this.value1_ - 1, 34);
+					apdat_.resGame_.DrawSebAnchor(g, 120f, popupY, TYPE_ENTRY_LIST, this.value1_ - 1, 34);
 					g.PopMatrix();
 				}
 				if (this.mode_ >= 1) {
@@ -379,7 +379,7 @@ namespace form {
 							rewardItem = reward.Get<data.ItemData>();
 							int iconX = TYPE_PARTS_INFO - (this.ary1_.Size() - 1) * 20 / 2 + n * 20;
 							iconX = bririlin.unity.graph.Graph.Easing(TYPE_PARTS_INFO, iconX, 5, this.frame3_, TYPE_COMPOSE_EXECUTE);
-							apdat_.DrawIcon(g, (float)iconX - 8f, (float)(rewardY - 8), rewardItem, false, false);
+							apdat_.DrawIcon(g, iconX - 8f, rewardY - 8, rewardItem, false, false);
 						}
 						this.frame3_++;
 					} else if (reward.type_ == 6) {
@@ -404,29 +404,29 @@ namespace form {
 						}
 						int drawX = TYPE_PARTS_INFO - totalWidth / 2;
 						if (this.skill_.id_ == 6) {
-							apdat_.resCom_.DrawSeb(g, (float)drawX, (float)(rewardY - 2 - 7), 8, iconFrame);
+							apdat_.resCom_.DrawSeb(g, drawX, rewardY - 2 - 7, 8, iconFrame);
 							drawX += 20;
 						} else {
-							apdat_.resCom_.DrawSeb(g, (float)drawX, (float)(rewardY - 7), 8, iconFrame);
+							apdat_.resCom_.DrawSeb(g, drawX, rewardY - 7, 8, iconFrame);
 							drawX += 15;
 						}
-						apdat_.DrawNumImage(g, 24, (long)reward.opt_[0], (float)drawX, (float)rewardY, 0, 32);
+						apdat_.DrawNumImage(g, 24, reward.opt_[0], drawX, rewardY, 0, 32);
 					} else if (rewardItem.id_ == 0) {
 						apdat_.DrawMoney(g, TYPE_PARTS_INFO, rewardY, reward.opt_[0], 34, TYPE_LOGIN_BONUS, false);
 					} else if (rewardItem.id_ == 1) {
 						int moneyWidth = 16 + apdat_.resCom_.seb[TYPE_EVOLUTION_SELECT].GetBoundingRect()[2] * main.Util.GetNumFigures(reward.opt_[0]);
 						int moneyX = TYPE_PARTS_INFO - moneyWidth / 2;
-						apdat_.DrawIcon(g, (float)moneyX, (float)(rewardY - 8), rewardItem, false, false);
-						apdat_.DrawNumImage(g, TYPE_EVOLUTION_SELECT, (long)reward.opt_[0], (float)(moneyX + 16), (float)rewardY, 0, 32);
+						apdat_.DrawIcon(g, moneyX, rewardY - 8, rewardItem, false, false);
+						apdat_.DrawNumImage(g, TYPE_EVOLUTION_SELECT, reward.opt_[0], moneyX + 16, rewardY, 0, 32);
 					}
 				}
 				ownerFrame = this.frame_ - 24;
 				if (0 <= ownerFrame && ownerFrame < apdat_.resCom_.seb[TYPE_HEAD_SELECT].GetMaxFrame()) {
-					apdat_.resCom_.DrawSeb(g, 120f, (float)(drawY - 50), TYPE_HEAD_SELECT, ownerFrame);
+					apdat_.resCom_.DrawSeb(g, 120f, drawY - 50, TYPE_HEAD_SELECT, ownerFrame);
 				}
 			}
 			g.ClearClip();
-			g.SetClip(28f, (float)(baseY + TYPE_GIFT), 182f, (float)textClipH);
+			g.SetClip(28f, baseY + TYPE_GIFT, 182f, textClipH);
 			bririlin.unity.ui.Font.PushLocalizeSetting(false);
 			int textY = baseY + TYPE_GIFT;
 			int textHeight = TYPE_TALENT_MENU;
@@ -495,14 +495,14 @@ namespace form {
 			} else if (type_ == TYPE_RANKUP) {
 				if (mode_ == 0) {
 					message = MyFormBase.LT("ﾁｰﾑのﾗﾝｸが上がりました!!");
-					bririlin.unity.ui.TextLayout.Draw(g, message, 28f, (float)(baseY + TYPE_GIFT), 182f, 44f, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, 2);
+					bririlin.unity.ui.TextLayout.Draw(g, message, 28f, baseY + TYPE_GIFT, 182f, 44f, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, 2);
 					drawY = baseY + TYPE_GIFT + 24;
-					apdat_.resCom_.DrawSeb(g, 60f, (float)drawY, TYPE_RECEIVED_MARKET);
-					apdat_.DrawNumImage(g, TYPE_GIFT, (long)value1_, 110f, (float)(drawY - 1), 0, 4);
+					apdat_.resCom_.DrawSeb(g, 60f, drawY, TYPE_RECEIVED_MARKET);
+					apdat_.DrawNumImage(g, TYPE_GIFT, value1_, 110f, drawY - 1, 0, 4);
 					for (int arrowIndex = 0; arrowIndex < 3; arrowIndex++) {
-						apdat_.resCom_.DrawSeb(g, (float)(TYPE_PARTS_INFO + arrowIndex * 8), (float)(drawY + 4), 17, 1);
+						apdat_.resCom_.DrawSeb(g, TYPE_PARTS_INFO + arrowIndex * 8, drawY + 4, 17, 1);
 					}
-					apdat_.DrawNumImage(g, TYPE_GIFT, (long)value2_, 152f, (float)(drawY - 1), 0, 0);
+					apdat_.DrawNumImage(g, TYPE_GIFT, value2_, 152f, drawY - 1, 0, 0);
 				} else {
 					data.ItemData staffItem = apdat_.itemData_[3];
 					message = MyFormBase.LT("<0>から\n<co=3c64c8><1></co> <co=3c64c8><2></co>が\n贈られて来ました!!", apdat_.characters_[apdat_.charaNationalStaff_].GetOrganization() + "\t" + staffItem.name_ + "\t" + staffItem.GetNumText(this.value3_));
@@ -514,11 +514,11 @@ namespace form {
 				} else {
 					message = MyFormBase.LT("<co=3c64c8><0></co>に\n勝利しました!!", this.onlineTeam_.name_);
 				}
-				apdat_.resCom_.DrawSebAnchor(g, 117f, (float)(textY + 35 - 1), TYPE_BUILD_LIST, 4);
+				apdat_.resCom_.DrawSebAnchor(g, 117f, textY + 35 - 1, TYPE_BUILD_LIST, 4);
 				if (value2_ >= 0) {
-					apdat_.DrawNumImage(g, 24, ";", (long)value2_, string.Empty, 120f, (float)(textY + 35), 0f, 0);
+					apdat_.DrawNumImage(g, 24, ";", value2_, string.Empty, 120f, textY + 35, 0f, 0);
 				} else {
-					apdat_.DrawNumImage(g, 25, ";", (long)Math.Abs(value2_), string.Empty, 120f, (float)(textY + 35), 0f, 0);
+					apdat_.DrawNumImage(g, 25, ";", Math.Abs(value2_), string.Empty, 120f, textY + 35, 0f, 0);
 				}
 			} else if (type_ == TYPE_RIVALRACE_RESULT) {
 				if (this.value1_ == 0) {
@@ -532,16 +532,16 @@ namespace form {
 				layoutFlags |= 32;
 			}
 			if (message != null) {
-				bririlin.unity.ui.TextLayout.Draw(g, message, 28f, (float)textY, 182f, (float)textHeight, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, layoutFlags);
+				bririlin.unity.ui.TextLayout.Draw(g, message, 28f, textY, 182f, textHeight, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, layoutFlags);
 			}
 			bririlin.unity.ui.Font.PopLocalizeSetting();
 			g.ClearClip();
 			if (type_ == TYPE_OWNER_SKILL) {
 				if (this.switch1_) {
-					apdat_.resCom_.seb[4].Draw(g, 203f, (float)(baseY + TYPE_BUILD_UPGRADE), apdat_.resCom_.img, -1);
+					apdat_.resCom_.seb[4].Draw(g, 203f, baseY + TYPE_BUILD_UPGRADE, apdat_.resCom_.img, -1);
 				}
 			} else if (this.frame_ >= 17) {
-				apdat_.resCom_.seb[4].Draw(g, 203f, (float)(baseY + TYPE_BUILD_UPGRADE), apdat_.resCom_.img, -1);
+				apdat_.resCom_.seb[4].Draw(g, 203f, baseY + TYPE_BUILD_UPGRADE, apdat_.resCom_.img, -1);
 			}
 			surface.GameView.AddTouch(2);
 		}
