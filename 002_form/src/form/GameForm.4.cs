@@ -153,7 +153,7 @@ namespace form
 				// that has caught up stays fixed.
 				if (value != this.displayValue_[i])
 				{
-					this.displayValue_[i] = (int)Graph.Easing((long)this.displayBegin_[i], (long)value, 500L, AppData.GetTimeMillis() - this.displayTime_[i], 80);
+					this.displayValue_[i] = (int)Graph.Easing(this.displayBegin_[i], value, 500L, AppData.GetTimeMillis() - this.displayTime_[i], 80);
 				}
 			}
 			if (this.state_ == 0 || this.state_ == 1 || this.state_ == 4 || this.state_ == 5 || this.state_ == 6 || this.state_ == 7 || this.state_ == 8 || this.state_ == 9 || this.state_ == 10 || this.state_ == 11)
@@ -208,7 +208,7 @@ namespace form
 					}
 					g.SetRenderMode(1, alpha, 255 - alpha);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-					g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
+					g.FillRect(0f, 0f, this.view_.GetGameWidth(), this.view_.GetGameHeight());
 					g.SetRenderMode(0, 255, 0);
 				}
 			}
@@ -219,7 +219,7 @@ namespace form
 				// Darkens the play view to half brightness behind the chart overlay.
 				g.SetRenderMode(1, shade, 255 - shade);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
+				g.FillRect(0f, 0f, this.view_.GetGameWidth(), this.view_.GetGameHeight());
 				g.SetRenderMode(0, 255, 0);
 				this.SetCenterOrigin(g, false);
 				g.SetClip(0f, 0f, 240f, 240f);
@@ -246,7 +246,7 @@ namespace form
 				int chartPos = circuitData.GetChartPos(entryData);
 				int chartX = 0;
 				int chartY = 23;
-				this.apdat_.resChart_.DrawSeb(g, (float)chartX, (float)chartY, 0, chartPos, 0);
+				this.apdat_.resChart_.DrawSeb(g, chartX, chartY, 0, chartPos, 0);
 				this.apdat_.resChart_.DrawSeb(g, 0f, 0f, 1);
 				string raceName = entryData.GetName(false, -1);
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
@@ -278,13 +278,13 @@ namespace form
 					{
 						g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 						int rectSize = Graph.Easing(50, 6, 4, this.transportFrame_ - 5, 0);
-						g.DrawRect((float)(chartX + sprite[6] - rectSize / 2 + 2), (float)(chartY + sprite[7] - rectSize / 2 + 2), (float)(rectSize - 1), (float)(rectSize - 1));
+						g.DrawRect(chartX + sprite[6] - rectSize / 2 + 2, chartY + sprite[7] - rectSize / 2 + 2, rectSize - 1, rectSize - 1);
 					}
 					if (10 <= this.transportFrame_ && this.transportFrame_ < 35 || 35 <= this.transportFrame_)
 					{
 						if (this.transportFrame_ / 5 % 2 == 0 || 35 <= this.transportFrame_)
 						{
-							this.apdat_.resChart_.seb[0].DrawFrame(g, (float)chartX, (float)chartY, this.apdat_.resChart_.img, chartPos, 1);
+							this.apdat_.resChart_.seb[0].DrawFrame(g, chartX, chartY, this.apdat_.resChart_.img, chartPos, 1);
 						}
 					}
 					if (35 <= this.transportFrame_)
@@ -292,7 +292,7 @@ namespace form
 						int iconX = chartX + sprite[6] - 33;
 						int iconY = chartY + sprite[7] - 16;
 						this.apdat_.DrawCircuitIcon(g, iconX, iconY, entryData, circuitData, true);
-						this.apdat_.resChart_.DrawSeb(g, (float)(iconX + 2), (float)(iconY + 11), 4);
+						this.apdat_.resChart_.DrawSeb(g, iconX + 2, iconY + 11, 4);
 					}
 					if (40 <= this.transportFrame_)
 					{
@@ -307,16 +307,16 @@ namespace form
 						{
 							direction = 1;
 						}
-						this.apdat_.resChart_.DrawSeb(g, (float)carX, (float)carY, 3, circuitData.GetTransportTraffic(entryData) * 2 + direction);
+						this.apdat_.resChart_.DrawSeb(g, carX, carY, 3, circuitData.GetTransportTraffic(entryData) * 2 + direction);
 					}
 				}
 				else
 				{
-					this.apdat_.resChart_.seb[0].DrawFrame(g, (float)chartX, (float)chartY, this.apdat_.resChart_.img, chartPos, 1);
+					this.apdat_.resChart_.seb[0].DrawFrame(g, chartX, chartY, this.apdat_.resChart_.img, chartPos, 1);
 					int iconX = chartX + sprite[6] - 33;
 					int iconY = chartY + sprite[7] - 16;
 					this.apdat_.DrawCircuitIcon(g, iconX, iconY, entryData, circuitData, true);
-					this.apdat_.resChart_.DrawSeb(g, (float)(iconX + 2), (float)(iconY + 11), 4);
+					this.apdat_.resChart_.DrawSeb(g, iconX + 2, iconY + 11, 4);
 				}
 				g.SetClip(0f, 0f, 240f, 240f);
 				for (int i = 0; i < entryData.circuits_.Length; i++)
@@ -324,18 +324,18 @@ namespace form
 					data.CircuitData circuitData2 = this.apdat_.circuitData_[entryData.circuits_[i][0]];
 					if (this.selectCircuit_ == i)
 					{
-						this.apdat_.resChart_.DrawSeb(g, 181f, (float)(26 + 19 * i), 2);
+						this.apdat_.resChart_.DrawSeb(g, 181f, 26 + 19 * i, 2);
 					}
 					this.apdat_.DrawCircuitIcon(g, 200, 26 + 19 * i + 3, entryData, circuitData2, false);
 					g.SetColor(Graphics.GetColorOfRGB(23, 59, 199));
-					g.DrawString("R" + (i + 1), 223f, (float)(26 + 19 * i + 3));
+					g.DrawString("R" + (i + 1), 223f, 26 + 19 * i + 3);
 					if (entryData.nextCircuit_ == i)
 					{
-						this.apdat_.resChart_.DrawSeb(g, 183f, (float)(26 + 19 * i), 5, this.loopCounter_ / 4 % this.apdat_.resChart_.seb[5].GetMaxFrame());
+						this.apdat_.resChart_.DrawSeb(g, 183f, 26 + 19 * i, 5, this.loopCounter_ / 4 % this.apdat_.resChart_.seb[5].GetMaxFrame());
 					}
 					if (this.state_ == 2 && this.selectCircuit_ == i)
 					{
-						this.apdat_.resCom_.DrawSeb(g, 174f, (float)(26 + 19 * i + 9), 1, this.loopCounter_ % this.apdat_.resCom_.seb[0].GetMaxFrame());
+						this.apdat_.resCom_.DrawSeb(g, 174f, 26 + 19 * i + 9, 1, this.loopCounter_ % this.apdat_.resCom_.seb[0].GetMaxFrame());
 					}
 					sprite = this.apdat_.resChart_.seb[2].GetSprite(0, 0);
 					// Each row's touch id carries the row index in its low bits, so a tap can be
@@ -353,13 +353,13 @@ namespace form
 					// The map is scaled to fit a 64×46 area inside the 68×61 box and is never
 					// drawn above half size. For a 200×100 map, the scale is min(0.32, 0.46) =
 					// 0.32.
-					float mapScale = AppData.ClampMax((float)(mapW - 4) / (float)mapInfo[3], (float)(mapH - 15) / (float)mapInfo[4]);
+					float mapScale = AppData.ClampMax((mapW - 4) / (float)mapInfo[3], (mapH - 15) / (float)mapInfo[4]);
 					mapScale = AppData.ClampMax(mapScale, 0.5f);
-					float drawX = (float)(mapX + mapW / 2) - (float)mapInfo[3] * mapScale / 2f + (float)this.mapViewX_;
-					float drawY = (float)(mapY + mapH / 2) - (float)mapInfo[4] * mapScale / 2f + (float)this.mapViewY_;
+					float drawX = mapX + mapW / 2 - mapInfo[3] * mapScale / 2f + mapViewX_;
+					float drawY = mapY + mapH / 2 - mapInfo[4] * mapScale / 2f + mapViewY_;
 					if (mapImage != null)
 					{
-						g.DrawScaledImage(mapImage, drawX, drawY - 5f, (float)mapInfo[3] * mapScale, (float)mapInfo[4] * mapScale, mapInfo[1], mapInfo[2], mapInfo[3], mapInfo[4]);
+						g.DrawScaledImage(mapImage, drawX, drawY - 5f, mapInfo[3] * mapScale, mapInfo[4] * mapScale, mapInfo[1], mapInfo[2], mapInfo[3], mapInfo[4]);
 					}
 				}
 				int circuitIndex = entryData.nextCircuit_;
@@ -381,12 +381,12 @@ namespace form
 				{
 					g.SetColor(255, 64, 0);
 				}
-				g.DrawString(this.apdat_.GetTemperature("<0>℃", temperature), (float)(mapX + mapW - 2), (float)(mapY + mapH - 1), 68);
+				g.DrawString(this.apdat_.GetTemperature("<0>℃", temperature), mapX + mapW - 2, mapY + mapH - 1, 68);
 				int weatherIcon = data.EntryData.WEATHERICONS[weather];
 				if (weatherIcon != -1)
 				{
 					g.PushMatrix(Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f));
-					this.apdat_.resCom_.DrawSebAnchor(g, (float)(mapX + 2), (float)(mapY + mapH - 1 - 1), 134, weatherIcon, 64);
+					this.apdat_.resCom_.DrawSebAnchor(g, mapX + 2, mapY + mapH - 1 - 1, 134, weatherIcon, 64);
 					g.PopMatrix();
 				}
 				chartX = 132;
@@ -398,31 +398,31 @@ namespace form
 					// number.
 					if (this.selectCircuit_ == entryData.circuits_.Length - 1)
 					{
-						g.DrawString(MyFormBase.LT("最終戦"), (float)(chartX - 6), (float)(chartY - 10), 4);
+						g.DrawString(MyFormBase.LT("最終戦"), chartX - 6, chartY - 10, 4);
 					}
 					else
 					{
-						g.DrawString(MyFormBase.LT("第  <0>戦", (long)(this.selectCircuit_ + 1)), (float)(chartX - 6), (float)(chartY - 10), 4);
+						g.DrawString(MyFormBase.LT("第  <0>戦", this.selectCircuit_ + 1), chartX - 6, chartY - 10, 4);
 					}
-					g.DrawString(circuitData.name_, (float)(chartX + 6), (float)(chartY - 10));
+					g.DrawString(circuitData.name_, chartX + 6, chartY - 10);
 				}
 				else
 				{
-					g.DrawString(MyFormBase.LT("開催地"), (float)(chartX - 6), (float)(chartY - 10), 4);
-					g.DrawString(circuitData.name_, (float)(chartX + 6), (float)(chartY - 10));
+					g.DrawString(MyFormBase.LT("開催地"), chartX - 6, chartY - 10, 4);
+					g.DrawString(circuitData.name_, chartX + 6, chartY - 10);
 				}
 				if (this.state_ == 3)
 				{
 					int prize = entryData.GetPrize(entryData.nextCircuit_, 0, null);
 					if (entryData.type_ == 4)
 					{
-						g.DrawString(MyFormBase.LT("合格ﾀｲﾑ"), (float)(chartX - 6), (float)(chartY + 10), 4);
-						g.DrawString(this.apdat_.GetTimeString(entryData.GetLicense().passTime_), (float)(chartX + 6), (float)(chartY + 10));
+						g.DrawString(MyFormBase.LT("合格ﾀｲﾑ"), chartX - 6, chartY + 10, 4);
+						g.DrawString(this.apdat_.GetTimeString(entryData.GetLicense().passTime_), chartX + 6, chartY + 10);
 					}
 					else if (40 <= this.transportFrame_)
 					{
-						g.DrawString(MyFormBase.LT("優勝賞金"), (float)(chartX - 6), (float)(chartY + 10), 4);
-						g.DrawString(MyFormBase.YEN((long)prize), (float)(chartX + 6), (float)(chartY + 10));
+						g.DrawString(MyFormBase.LT("優勝賞金"), chartX - 6, chartY + 10, 4);
+						g.DrawString(MyFormBase.YEN(prize), chartX + 6, chartY + 10);
 					}
 				}
 				else
@@ -432,15 +432,15 @@ namespace form
 					// rank of -1 is shown as retired.
 					if (this.selectCircuit_ < entryData.nextCircuit_)
 					{
-						g.DrawString(MyFormBase.LT("順位"), (float)(chartX - 6), (float)(chartY + 10), 4);
+						g.DrawString(MyFormBase.LT("順位"), chartX - 6, chartY + 10, 4);
 						int raceRank = entryData.GetRaceRank(this.selectCircuit_, 0);
 						if (raceRank == -1)
 						{
-							g.DrawString(MyFormBase.LT("ﾘﾀｲｱ"), (float)(chartX + 6), (float)(chartY + 10));
+							g.DrawString(MyFormBase.LT("ﾘﾀｲｱ"), chartX + 6, chartY + 10);
 						}
 						else
 						{
-							g.DrawString(MyFormBase.LT("<0>位", StringUtil.FormatString(JString.ValueOf(raceRank + 1), 2)), (float)(chartX + 6), (float)(chartY + 10));
+							g.DrawString(MyFormBase.LT("<0>位", StringUtil.FormatString(JString.ValueOf(raceRank + 1), 2)), chartX + 6, chartY + 10);
 						}
 					}
 					else
@@ -449,12 +449,12 @@ namespace form
 						chartY += 10;
 						int road = entryData.GetRoad(this.selectCircuit_);
 						int laps = entryData.GetCircuitParam(this.selectCircuit_)[5];
-						g.DrawString(MyFormBase.LT("コース"), (float)(chartX - 6), (float)chartY, 4);
+						g.DrawString(MyFormBase.LT("コース"), chartX - 6, chartY, 4);
 						g.PushMatrix(Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f));
-						this.apdat_.resCom_.DrawSeb(g, (float)(chartX + 6), (float)(chartY + 1), 131, road);
+						this.apdat_.resCom_.DrawSeb(g, chartX + 6, chartY + 1, 131, road);
 						g.PopMatrix();
 						g.SetColor(data.ChipModel.ROADTYPECOLORS[road]);
-						g.DrawString(MyFormBase.LT("<0> <1>周", AppData.ROADNAMES[road] + "\t" + laps), (float)(chartX + 6 + 15), (float)chartY);
+						g.DrawString(MyFormBase.LT("<0> <1>周", AppData.ROADNAMES[road] + "\t" + laps), chartX + 6 + 15, chartY);
 					}
 				}
 				g.ClearClip();
