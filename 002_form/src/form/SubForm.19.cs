@@ -155,7 +155,7 @@ namespace form
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			g.DrawString(c.name_, 125f, d, 2);
 			this.apdat_.resCom_.DrawSebAnchor(g, a[7] - 5 - 18, d + 1, 50, 0, 4);
-			this.apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, (long)c.level_, a[7] - 5, d + 1, 0, 4);
+			this.apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, c.level_, a[7] - 5, d + 1, 0, 4);
 			// list3_[1] counts frames of a one-shot effect; 0 means idle. Once started it advances
 			// every draw, and drawing stops when the value passes the sprite's frame count.
 			if (meets)
@@ -232,7 +232,7 @@ namespace form
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawText(MyFormBase.LT("持込"), study, num4, 24f, 0);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
-					g.DrawText(MyFormBase.YEN((long)(-(long)c.GetContractCost())), num - 10 - TYPE_TRAINING, num4, 40f, 4);
+					g.DrawText(MyFormBase.YEN(-(long)c.GetContractCost()), num - 10 - TYPE_TRAINING, num4, 40f, 4);
 				}
 				else
 				{
@@ -241,11 +241,11 @@ namespace form
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					// The cost turns red when the player cannot pay it; hiring is not blocked
 					// here.
-					if (!this.apdat_.CheckMoney((long)c.GetContractCost()))
+					if (!this.apdat_.CheckMoney(c.GetContractCost()))
 					{
 						g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 					}
-					g.DrawText(MyFormBase.YEN((long)c.GetContractCost()), num - 10 - TYPE_TRAINING, num4, 40f, 4);
+					g.DrawText(MyFormBase.YEN(c.GetContractCost()), num - 10 - TYPE_TRAINING, num4, 40f, 4);
 				}
 			}
 			else
@@ -257,7 +257,7 @@ namespace form
 				this.apdat_.DrawEnergyGauge(g, x, y2 - 25 - ((!broughtIn) ? 5 : 0), c.energy_, c.GetEnergyMax(), 0.5f);
 				if (broughtIn)
 				{
-					bririlin.unity.ui.Balloon balloon = new bririlin.unity.ui.Balloon(MyFormBase.LT("持込 <co=30,30,30><0></co>", MyFormBase.YEN((long)(-(long)c.GetContractCost()))), -15972869);
+					bririlin.unity.ui.Balloon balloon = new bririlin.unity.ui.Balloon(MyFormBase.LT("持込 <co=30,30,30><0></co>", MyFormBase.YEN(-(long)c.GetContractCost())), -15972869);
 					balloon.Draw(g, centerX, charaY - 31);
 				}
 				if (c.Check(4L))
@@ -265,7 +265,7 @@ namespace form
 					g.SetColor(60, 100, 200);
 					g.DrawString(MyFormBase.LT("残り"), a[9] + 10, num4 - 16);
 					g.SetColor(30, 30, 30);
-					g.DrawString(MyFormBase.LT("<0>日", (long)c.contract_), a[9] + 10 + 10, num4, 2);
+					g.DrawString(MyFormBase.LT("<0>日", c.contract_), a[9] + 10 + 10, num4, 2);
 				}
 			}
 			num4 = d - 5;
@@ -300,12 +300,12 @@ namespace form
 				{
 					// Skill icons are drawn at 14 pixels, so they are scaled by 10/14 to fit the
 					// 10 pixel font.
-					float num8 = (float)num5 / 14f;
+					float num8 = num5 / 14f;
 					g.PushMatrix(Matrix.ScaleTemporary(num8, num8, 0f, 0f));
-					this.apdat_.DrawIcon(g, (float)(num + 2), num4, skillData);
+					this.apdat_.DrawIcon(g, num + 2, num4, skillData);
 					g.PopMatrix();
 					g.SetColor(60, 100, 200);
-					g.DrawText(skillData.name_, (float)(num + 2) + 14f * num8 + 3f, num4, 60f, 0);
+					g.DrawText(skillData.name_, num + 2 + 14f * num8 + 3f, num4, 60f, 0);
 					if (c.skillLevels_[skillData.id_] == 0)
 					{
 						g.SetColor(128, 128, 128);
@@ -331,11 +331,11 @@ namespace form
 			{
 				data.SkillData skillData2 = array[l];
 				int num10 = c.skillLevels_[skillData2.id_];
-				float num11 = (float)num + (float)l * 16f;
+				float num11 = num + l * 16f;
 				if (l != 0)
 				{
 					g.SetColor(main.AppData.COLOR_LINE2);
-					g.DrawLine(num11 - 2f, (float)num4 - 2f, num11 - 2f, (float)num4 + (float)num9 + 2f - 1f, 1f);
+					g.DrawLine(num11 - 2f, num4 - 2f, num11 - 2f, num4 + (float)num9 + 2f - 1f, 1f);
 				}
 				float scale = 1f;
 				g.PushMatrix(Matrix.ScaleTemporary(scale, scale, 0f, 0f));
@@ -345,7 +345,7 @@ namespace form
 				{
 					g.PushBlendMode(3, 0);
 				}
-				this.apdat_.DrawIcon(g, num11 + 0.5f - 1f, (float)num4 + 0.5f - 1f, skillData2);
+				this.apdat_.DrawIcon(g, num11 + 0.5f - 1f, num4 + 0.5f - 1f, skillData2);
 				if (num10 <= 0)
 				{
 					g.PopBlendMode();
@@ -354,7 +354,7 @@ namespace form
 				if (num10 > 0)
 				{
 					g.PushMatrix(Matrix.ScaleTemporary(0.67f, 0.67f, 0f, 0f));
-					this.apdat_.DrawNumImage(g, TYPE_ENTRY_LIST, (long)c.skillLevels_[skillData2.id_], num11 + 1f + 14f, (float)(num4 + 14), 0, TYPE_DEVELOPED_PARTS);
+					this.apdat_.DrawNumImage(g, TYPE_ENTRY_LIST, c.skillLevels_[skillData2.id_], num11 + 1f + 14f, num4 + 14, 0, TYPE_DEVELOPED_PARTS);
 					g.PopMatrix();
 				}
 			}
@@ -376,7 +376,7 @@ namespace form
 			y = a[8] - 32 - 4 - contentH;
 			num4 = y - 17;
 			g.SetColor(60, 100, 200);
-			g.DrawLine(a[9] + 10 - 1, ((float)num4 + 11f), a[7] - 10 + 1, ((float)num4 + 11f), 1f);
+			g.DrawLine(a[9] + 10 - 1, (num4 + 11f), a[7] - 10 + 1, (num4 + 11f), 1f);
 			int[] array2 = this.apdat_.GetEvenlyDivisionArea(a[9] + 10, a[7] - 20, 15, 0, 3, true);
 			g.SetColor(60, 100, 200);
 			g.DrawString(MyFormBase.LT("調子"), array2[0], num4);
@@ -393,7 +393,7 @@ namespace form
 			}
 			string st = data.Character.TENSIONNAMES[c.tension_];
 			int num12 = array2[1] - 16;
-			this.apdat_.resCom_.DrawSeb(g, num12, (float)num4 - 2.5f, TYPE_MARKET_NOTES, c.tension_);
+			this.apdat_.resCom_.DrawSeb(g, num12, num4 - 2.5f, TYPE_MARKET_NOTES, c.tension_);
 			g.SetColor(255, 255, 255);
 			g.DrawStringBold(st, num12 + 16, num4, color);
 			array2 = this.apdat_.GetEvenlyDivisionArea(a[9] + 10, a[7] - 20, 15, 2, 3, true);
@@ -435,7 +435,7 @@ namespace form
 				{
 					num13 = TYPE_MEMBER;
 				}
-				this.apdat_.DrawNumImage(g, num13, (long)status, array3[1], num4 + 1, 0, 4);
+				this.apdat_.DrawNumImage(g, num13, status, array3[1], num4 + 1, 0, 4);
 				if (go && this.list2_[i4] != status)
 				{
 					int num14 = status - this.list2_[i4];
@@ -473,11 +473,11 @@ namespace form
 						g.DrawString(MyFormBase.LT("更新料"), 100f, num4, 4);
 						int reContractCost = c.GetReContractCost();
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-						if (!this.apdat_.CheckMoney((long)reContractCost))
+						if (!this.apdat_.CheckMoney(reContractCost))
 						{
 							g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 						}
-						g.DrawString(MyFormBase.YEN((long)reContractCost), 130f, num4);
+						g.DrawString(MyFormBase.YEN(reContractCost), 130f, num4);
 						bririlin.unity.ui.Font.PopLocalizeSetting();
 					}
 				}
@@ -548,7 +548,7 @@ namespace form
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 							// When the renewal fee cannot be paid the renewal button is greyed,
 							// but its touch area is still added.
-							if (!this.apdat_.CheckMoney((long)reContractCost2))
+							if (!this.apdat_.CheckMoney(reContractCost2))
 							{
 								g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 							}
@@ -668,7 +668,7 @@ namespace form
 													{
 														g.SetColor(128, 128, 128);
 													}
-													this.apdat_.DrawIcon(g, (float)(a[9] + 5), (float)(num4 - 2), this.itemData_, true, false);
+													this.apdat_.DrawIcon(g, a[9] + 5, num4 - 2, this.itemData_, true, false);
 													g.DrawString(text2, a[9] + 5 + 20, num4);
 													int num22 = TYPE_BUILD_LIST;
 													int[] commandRect8 = this.DrawCommand(g, MyFormBase.LT("使用する"), num22 + (a[7] - num22) / 2, num4, 2, true, 5, true);
@@ -692,7 +692,7 @@ namespace form
 												if (this.frame3_ < num29)
 												{
 													int[] array6 = bririlin.unity.graph.Graph.Bezier(num23, num24, num27, num28, num25, num26, bririlin.unity.graph.Graph.Easing(0, 4096, num29 - 1, this.frame3_, -20), null);
-													this.apdat_.DrawIcon(g, (float)(array6[0] - 7), (float)(array6[1] - 7), this.itemData_, false, false);
+													this.apdat_.DrawIcon(g, array6[0] - 7, array6[1] - 7, this.itemData_, false, false);
 												}
 												if (this.frame3_ >= num29)
 												{
@@ -700,7 +700,7 @@ namespace form
 													int num31 = (this.qlist1_.Length == 0) ? TYPE_BUILD_INFO : TYPE_HEAD_SELECT;
 													if (num30 < this.apdat_.resCom_.seb[num31].GetMaxFrame())
 													{
-														this.apdat_.resCom_.DrawSeb(g, (float)num25, (float)num26, num31, num30);
+														this.apdat_.resCom_.DrawSeb(g, num25, num26, num31, num30);
 													}
 												}
 											}
@@ -725,11 +725,11 @@ namespace form
 				int num32 = num4 + num9;
 				int boxLeft = a[3];
 				int a2 = boxLeft + TYPE_TRAINING;
-				this.apdat_.resGame_.DrawSeb(g, (float)boxLeft, (float)num7, TYPE_LVUP_SKILL, 0);
-				this.apdat_.resGame_.DrawSeb(g, (float)(num - 10), (float)num7, TYPE_LVUP_SKILL, 2);
-				this.apdat_.DrawSebRepeat(g, this.apdat_.resGame_, (float)(boxLeft + 10), (float)num7, TYPE_LVUP_SKILL, 1, (float)(num - boxLeft - 20));
+				this.apdat_.resGame_.DrawSeb(g, boxLeft, num7, TYPE_LVUP_SKILL, 0);
+				this.apdat_.resGame_.DrawSeb(g, num - 10, num7, TYPE_LVUP_SKILL, 2);
+				this.apdat_.DrawSebRepeat(g, this.apdat_.resGame_, boxLeft + 10, num7, TYPE_LVUP_SKILL, 1, num - boxLeft - 20);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawText(group2.GetMecWorkText(), (float)(a2 + 6), (float)(num7 + 6), (float)(num - a2 - 12), 2);
+				g.DrawText(group2.GetMecWorkText(), a2 + 6, num7 + 6, num - a2 - 12, 2);
 				num4 = num32 - 20;
 				int skipMedal = group2.GetMecWorkSkipMedal();
 				for (int num33 = 0; num33 < 2; num33++)
@@ -749,7 +749,7 @@ namespace form
 							// Width of the medal count: number of digits times the digit width
 							// times 0.9. The label is capped at 28 pixels so that the group can be
 							// centred in the button.
-							int num39 = (int)((float)main.Util.GetNumFigures((long)skipMedal) * (float)this.apdat_.resCom_.seb[TYPE_CAR_SHOP].GetBoundingRect()[2] * num37);
+							int num39 = (int)(main.Util.GetNumFigures(skipMedal) * (float)this.apdat_.resCom_.seb[TYPE_CAR_SHOP].GetBoundingRect()[2] * num37);
 							int num40 = num38 + num39 + main.AppData.ClampMax(btnG.StringWidth(b), num36);
 							num34 -= num40 / 2;
 							g.PushMatrix(Matrix.ScaleTemporary(0.88f * num37, 0.88f * num37, 0f, 0f));
@@ -757,7 +757,7 @@ namespace form
 							g.PopMatrix();
 							num34 += num38;
 							g.PushMatrix(Matrix.ScaleTemporary(num37, num37, 0f, 0f));
-							this.apdat_.DrawNumImage(g, TYPE_CAR_SHOP, (long)skipMedal, num34, num35 - 2, 0, 0);
+							this.apdat_.DrawNumImage(g, TYPE_CAR_SHOP, skipMedal, num34, num35 - 2, 0, 0);
 							g.PopMatrix();
 							num34 += num39;
 						}
@@ -807,7 +807,7 @@ namespace form
 							if (mecData.type_ == 1)
 							{
 								data.PartsTypeData partsType = mecData.Get<game.Parts>().GetPartsType();
-								this.apdat_.resCom_.DrawSeb(g, (float)num43, (float)(num44 + partsType.offset_ + 2), 8, mecData.Get<game.Parts>().GetData().GetTypeIcon());
+								this.apdat_.resCom_.DrawSeb(g, num43, num44 + partsType.offset_ + 2, 8, mecData.Get<game.Parts>().GetData().GetTypeIcon());
 							}
 							if (mecData.type_ == 9)
 							{
@@ -820,7 +820,7 @@ namespace form
 						game.Human human3 = this.apdat_.SearchCar(group2.car_);
 						if (human3 != null)
 						{
-							this.apdat_.DrawCar(g, (float)(x - 16), (float)(y2 - 8), human3, human3.dir_, 0);
+							this.apdat_.DrawCar(g, x - 16, y2 - 8, human3, human3.dir_, 0);
 						}
 					}
 					int num45 = 14;
