@@ -136,12 +136,12 @@ namespace game {
                 // Packs the map cell as x in bits 20 and up and y in bits 10 to 19. Example: cell
                 // (3, 5) gives 3<<20 | 5<<10 = 3150848. Cells need coordinates below 1024 to fit
                 // the 10 bits.
-                g[SCR_HEAL] = ((int)(((h.GetXi() << 20) 
-                                | (h.GetYi() << 10))));
+                g[SCR_HEAL] = ((h.GetXi() << 20) 
+                                | (h.GetYi() << 10));
             } else {
                 MapChip i = apdat_.mapFactory_.GetMapChip(c, e, false);
-                g[SCR_HEAL] = ((int)(((i.GetXi() << 20) 
-                                | (i.GetYi() << 10))));
+                g[SCR_HEAL] = ((i.GetXi() << 20) 
+                                | (i.GetYi() << 10));
             }
             
             // paintInfo_の記述の形式は以下の通りとする
@@ -193,7 +193,7 @@ namespace game {
                         this.paintInfo_[b][0] = 6;
                         this.paintInfo_[b][3] = 55;
                         this.paintInfo_[b][4] = 0;
-                        this.paintInfo_[b][SCR_HEAL] = ((int)(g[SCR_HEAL]));
+                        this.paintInfo_[b][SCR_HEAL] = g[SCR_HEAL];
                         b++;
                     }
                     
@@ -204,7 +204,7 @@ namespace game {
                         // The copy is only needed when slot 0 was already used by debris.
                         // Otherwise the blast writes straight into slot 0.
                         if ((b > 0)) {
-                            JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                            JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                         }
                         
                         this.paintInfo_[b][0] = 6;
@@ -212,7 +212,7 @@ namespace game {
                         this.paintInfo_[b][4] = (this.destroyFrame_ / 2);
                         this.paintInfo_[b][2] = (this.paintInfo_[b][2] + 100);
                         this.paintInfo_[b][6] = (this.paintInfo_[b][6] - SCR_STUDY);
-                        this.paintInfo_[b][SCR_HEAL] = ((int)(g[SCR_HEAL]));
+                        this.paintInfo_[b][SCR_HEAL] = g[SCR_HEAL];
                         b++;
                     }
                 } else {
@@ -231,7 +231,7 @@ namespace game {
                             // During the first 20 nitro frames the effect runs its intro at half
                             // speed instead, capped at the last frame.
                             if (this.nitroFrame_ < 20) {
-                                swriteNumber = (int)(AppData.ClampMax((this.nitroFrame_ / 2), apdat_.resRace_.seb[77].GetMaxFrame() - 1));
+                                swriteNumber = AppData.ClampMax((this.nitroFrame_ / 2), apdat_.resRace_.seb[77].GetMaxFrame() - 1);
                             }
                             
                             // While cattleMutilation_ runs, the loop plays backward from the last
@@ -247,7 +247,7 @@ namespace game {
                                 if (this.cattleMutilation_ >= 35) {
                                     swriteNumber = this.cattleMutilation_ - 35;
                                     if (swriteNumber < apdat_.resCom_.seb[83].GetMaxFrame()) {
-                                        JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                                        JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                                         this.paintInfo_[b][0] = 6;
                                         this.paintInfo_[b][2] = (g[2] + 500);
                                         this.paintInfo_[b][3] = 83;
@@ -259,7 +259,7 @@ namespace game {
                             }
 
                             if (isNitroLoop) {
-                                JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                                JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                                 this.paintInfo_[b][0] = 4;
                                 this.paintInfo_[b][2] = (g[2] - 500);
                                 this.paintInfo_[b][3] = 77;
@@ -274,7 +274,7 @@ namespace game {
                     if (((this.turboFrame_ > 0) 
                                 || (this.CheckAura() == true)) 
                                 || (this.CheckAdrenerigicBoost() == true) || (this.nitroPower_ > 0) || (this.rocketFrame_ > 0)) {
-                        JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                        JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                         this.paintInfo_[b][0] = 4;
                         // For facings 2 to 4 the flame goes 2 depth units behind the car; for
                         // other facings, 3 in front.
@@ -380,7 +380,7 @@ namespace game {
                         int l = ((this.aubFrame_ - 2) / 2);
                         if (((0 <= l) 
                                     && (l < apdat_.resRace_.seb[42].GetMaxFrame()))) {
-                            JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                            JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                             this.paintInfo_[b][0] = 4;
                             this.paintInfo_[b][2] = (g[2] + 500);
                             this.paintInfo_[b][3] = 42;
@@ -393,7 +393,7 @@ namespace game {
                         // alpha fades out over the final frames of aubFrameLength_.
                         if ((3 <= l)) {
                             l = (l - 3);
-                            JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                            JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                             this.paintInfo_[b][0] = 4;
                             this.paintInfo_[b][2] = (g[2] + 500 - SCR_HEAP_UP);
                             this.paintInfo_[b][3] = 43;
@@ -411,7 +411,7 @@ namespace game {
                         // Depth comes from the seb's depth table for this facing. Each facing owns
                         // 2 frames, toggled each app frame.
                         DepthInfo[] depthInfo = apdat_.resRace_.seb[44].GetDepthInfo(((this.GetDirect() * 2)), 500, 0);
-                        JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                        JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                         this.paintInfo_[b][0] = 4;
                         this.paintInfo_[b][2] = (g[2] + (depthInfo[0].depth + 250));
                         this.paintInfo_[b][3] = 44;
@@ -428,7 +428,7 @@ namespace game {
                         float[] n = AppData.ROTATE8VECTOR[m];
                         DepthInfo[] o = apdat_.resRace_.seb[58].GetDepthInfo(m, 500, 0);
                         for (int p = 0; (p < o.Length); p++) {
-                            JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                            JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                             this.paintInfo_[b][0] = 4;
                             this.paintInfo_[b][2] = (g[2] + o[p].depth);
                             this.paintInfo_[b][3] = 58;
@@ -453,7 +453,7 @@ namespace game {
                                 phase = ((q * 7) + (FormManager.GetInstance().loopCounter_ % 8));
                             }
 
-                            JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                            JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                             this.paintInfo_[b][0] = 4;
                             this.paintInfo_[b][2] = (g[2] + 1000);
                             // When several checks match, the last one wins, so id 54 always uses
@@ -518,7 +518,7 @@ namespace game {
                                 if ((phase >= 5)) {
                                     continue;
                                 }
-                                JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                                JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                                 this.paintInfo_[b][0] = 4;
                                 this.paintInfo_[b][2] = (g[2] + 1000);
                                 this.paintInfo_[b][3] = 63;
@@ -538,7 +538,7 @@ namespace game {
                         int t = (this.acquireCasketFrame_ - 1);
                         
                         if ((t < apdat_.resCom_.seb[83].GetMaxFrame())) {
-                            JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                            JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                             this.paintInfo_[b][0] = 6;
                             this.paintInfo_[b][2] = g[2] + 1500;
                             this.paintInfo_[b][3] = 83;
@@ -611,7 +611,7 @@ namespace game {
                     if (((cx.mecWork_ == 4) 
                                 || ((cx.mecWork_ == 7) 
                                 && (cx.mecData_.type_ != 3)))) {
-                        JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                        JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                         this.paintInfo_[b][0] = 28;
                         if ((cx.mecWork_ == 4)) {
                             this.paintInfo_[b][3] = (10000 + (cx.mecCar_ 
@@ -711,7 +711,7 @@ namespace game {
                         g[3] = STARTDASH_LENGTH;
                         g[4] = v;
                     } else {
-                        JSystem.Arraycopy(((int[])(this.paintInfo_[0])), 0, ((int[])(this.paintInfo_[b])), 0, ((int)(this.paintInfo_[0].Length)));
+                        JSystem.Arraycopy(this.paintInfo_[0], 0, this.paintInfo_[b], 0, paintInfo_[0].Length);
                         this.paintInfo_[b][0] = 31;
                         this.paintInfo_[b][3] = STARTDASH_LENGTH;
                         this.paintInfo_[b][4] = (6 + (((cs[1] - u) / 4) % 4));
