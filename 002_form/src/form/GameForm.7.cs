@@ -21,7 +21,7 @@ namespace form
 			int[][] b = apdat_.mapFactory_.trafficLanes_[a];
 			// The new car copies the look and colour of a random template in passerCars_, so that
 			// list must not be empty.
-			Human c = (Human)passerCars_[Util.Random(passerCars_.Count)];
+			Human c = passerCars_[Util.Random(passerCars_.Count)];
 			Human d = CreateHuman(1, c.characterIndex_);
 			// belong_ = -1 marks the car as owned by no facility.
 			d.belong_ = -1;
@@ -48,11 +48,11 @@ namespace form
 			int a = apdat_.passers_[Util.Random(apdat_.passers_.Length)];
 			// Start and goal are both random chips from modelTable_[51]. This table must hold at
 			// least two chips far enough apart, or the loop below never ends.
-			MapChip b = (MapChip)apdat_.mapFactory_.modelTable_[51][Util.Random(apdat_.mapFactory_.modelTable_[51].Count)];
+			MapChip b = apdat_.mapFactory_.modelTable_[51][Util.Random(apdat_.mapFactory_.modelTable_[51].Count)];
 			MapChip c = null;
 			while (true)
 			{
-				c = (MapChip)apdat_.mapFactory_.modelTable_[51][Util.Random(apdat_.mapFactory_.modelTable_[51].Count)];
+				c = apdat_.mapFactory_.modelTable_[51][Util.Random(apdat_.mapFactory_.modelTable_[51].Count)];
 				int d = b.GetXi() - c.GetXi();
 				int e = b.GetYi() - c.GetYi();
 				// A squared distance above 3 rejects goals within one step, diagonals included.
@@ -105,7 +105,7 @@ namespace form
 					a.Add(b);
 				}
 			}
-			int c = (int)a[Util.Random(a.Count)];
+			int c = a[Util.Random(a.Count)];
 			List<Building> d = apdat_.mapFactory_.GetLinkedBuildings(null);
 			// At least two linked buildings are needed so the start and the destination can
 			// differ.
@@ -126,10 +126,10 @@ namespace form
 			Building h = null;
 			if (e.Count > 0)
 			{
-				h = (Building)e[Util.Random(e.Count)];
+				h = e[Util.Random(e.Count)];
 				d.Remove(h);
 			}
-			MapChip i = ((Building)d[Util.Random(d.Count)]).mapchip_;
+			MapChip i = d[Util.Random(d.Count)].mapchip_;
 			MapChip j = null;
 			if (h != null)
 			{
@@ -141,11 +141,11 @@ namespace form
 			int k = Util.Random(8);
 			if (k == 0 || h == null)
 			{
-				j = (MapChip)apdat_.mapFactory_.modelTable_[51][Util.Random(apdat_.mapFactory_.modelTable_[51].Count)];
+				j = apdat_.mapFactory_.modelTable_[51][Util.Random(apdat_.mapFactory_.modelTable_[51].Count)];
 			}
 			else if (k == 1)
 			{
-				i = (MapChip)apdat_.mapFactory_.modelTable_[51][Util.Random(apdat_.mapFactory_.modelTable_[51].Count)];
+				i = apdat_.mapFactory_.modelTable_[51][Util.Random(apdat_.mapFactory_.modelTable_[51].Count)];
 			}
 			// The route map is built from the start chip. The destination is then snapped to its
 			// lowest reachable chip and a neighbouring node.
@@ -174,7 +174,7 @@ namespace form
 			// the chip. Without one, it walks straight to the destination.
 			if (n != null)
 			{
-				MapChipF r = (MapChipF)apdat_.mapFactory_.mapchips_[(int)n.y_][(int)n.x_][0];
+				MapChipF r = (MapChipF)apdat_.mapFactory_.mapchips_[n.y_][n.x_][0];
 				o.AddCommandMoveRoute(r.GetCenter()[0], r.GetCenter()[1]);
 				o.AddCommandVisitReady(m.GetXi(), m.GetYi());
 				o.AddCommandMoveRoute(m.GetCenter()[0], m.GetCenter()[1], 0, p);
@@ -264,7 +264,7 @@ namespace form
 			}
 			GameObject l = null;
 			int m = int.MaxValue;
-			foreach (GameObject n in (List<GameObject>)gameObjects_)
+			foreach (GameObject n in gameObjects_)
 			{
 				if (!n.IsTouchEnable())
 				{
@@ -319,7 +319,7 @@ namespace form
 			for (int a = gameObjects_.Count - 1; a >= 0; a--)
 			{
 				GameObject b = gameObjects_[a];
-				if (b.type_ == 7 && (object)b.data_.Get<Human>() == (object)human)
+				if (b.type_ == 7 && b.data_.Get<Human>() == human)
 				{
 					gameObjects_.RemoveAt(a);
 				}
@@ -356,7 +356,7 @@ namespace form
 
 		public GameObject GetRoomObject(int type)
 		{
-			foreach (GameObject a in (List<GameObject>)gameObjects_)
+			foreach (GameObject a in gameObjects_)
 			{
 				if (a.type_ == type)
 				{
@@ -369,7 +369,7 @@ namespace form
 		public GameObject[] GetRoomObjects(int type)
 		{
 			List<GameObject> a = new List<GameObject>();
-			foreach (GameObject b in (List<GameObject>)gameObjects_)
+			foreach (GameObject b in gameObjects_)
 			{
 				if (b.type_ == type)
 				{
@@ -397,7 +397,7 @@ namespace form
 
 		public GameObject GetRoomObject(int type, object data)
 		{
-			foreach (GameObject a in (List<GameObject>)gameObjects_)
+			foreach (GameObject a in gameObjects_)
 			{
 				// A type of -1 matches any type. A pack of type 6 is compared as an int, so the
 				// cast throws if data is not a boxed int.
@@ -452,18 +452,18 @@ namespace form
 
 		public bool BuildMode(int no, bool focusCamera = true)
 		{
-			return BuildMode(no, false, (MapChip)null, focusCamera);
+			return BuildMode(no, false, null, focusCamera);
 		}
 
 		public bool BuildMode(int no, bool init, bool focusCamera)
 		{
-			return BuildMode(no, init, (MapChip)null, focusCamera);
+			return BuildMode(no, init, null, focusCamera);
 		}
 
 		public bool BuildMode(int no, bool init, MapChip replace, bool focusCamera = true)
 		{
 			// The replace argument is dropped here and null is passed on.
-			return BuildMode(no, init, (MapChip)null, apdat_.chipModels_[no].frame_, focusCamera);
+			return BuildMode(no, init, null, apdat_.chipModels_[no].frame_, focusCamera);
 		}
 
 		/// <param name="no">data内0开始的数据序号</param>
@@ -539,10 +539,10 @@ namespace form
 				from = from.GetParent();
 				replaceFromX_ = from.GetXi();
 				replaceFromY_ = from.GetYi();
-				buildNo_ = (int)from.GetModelId();
+				buildNo_ = from.GetModelId();
 				// BuildMode sets state 6 or 7 first. ChangeState(9) below then overrides it to the
 				// relocate state.
-				BuildMode(buildNo_, false, (MapChip)from, from.GetBuilding().GetBaseFrame(), true);
+				BuildMode(buildNo_, false, from, from.GetBuilding().GetBaseFrame(), true);
 			}
 			ChangeState(9);
 			buildRoadStartX_ = -1;
@@ -562,7 +562,7 @@ namespace form
 
 		public bool IsBuildPossible(int id, int xi, int yi)
 		{
-			return IsBuildPossible(id, xi, yi, (MapChip)null);
+			return IsBuildPossible(id, xi, yi, null);
 		}
 
 		public bool IsBuildPossible(int id, int xi, int yi, MapChip replace)
@@ -572,13 +572,13 @@ namespace form
 
 		public int GetBuildPossible(int id, int xi, int yi)
 		{
-			return GetBuildPossible(id, xi, yi, (MapChip)null);
+			return GetBuildPossible(id, xi, yi, null);
 		}
 
 		/// <summary>Once=Only use the initial one</summary>
 		public int GetBuildPossible(int id, int xi, int yi, bool once)
 		{
-			return GetBuildPossible(id, xi, yi, (MapChip)null, once);
+			return GetBuildPossible(id, xi, yi, null, once);
 		}
 
 		public int GetBuildPossible(int id, int xi, int yi, MapChip replace)
@@ -628,7 +628,7 @@ namespace form
 					}
 					if (replace != null)
 					{
-						ChipModel k = (ChipModel)replace.GetModel();
+						ChipModel k = replace.GetModel();
 						int l = k.GetWidthNum();
 						int m = k.GetHeightNum();
 						// Cells under the building being relocated count as free, so it can
@@ -643,7 +643,7 @@ namespace form
 					{
 						return 1;
 					}
-					ChipModel o = (ChipModel)n.GetModel();
+					ChipModel o = n.GetModel();
 					int p = o.id_;
 					if (c.id_ == 0 && !n.IsEmptyChip())
 					{
@@ -753,7 +753,7 @@ namespace form
 				}
 				else
 				{
-					BuildMode(buildNo_, false, (MapChip)null, buildFrame_, false);
+					BuildMode(buildNo_, false, null, buildFrame_, false);
 				}
 				buildEffectX_ = a.GetXi();
 				buildEffectY_ = a.GetYi();
@@ -920,7 +920,7 @@ namespace form
 				a = GetRoomObject(8);
 				if (a == null)
 				{
-					gameObjects_.Add(a = new GameObject(8, (DataPack)null, 0, 0, 0, -1, 0, 0, (int[])null));
+					gameObjects_.Add(a = new GameObject(8, null, 0, 0, 0, -1, 0, 0, null));
 				}
 				a.X = b.GetDrawX() + AppData.FACTORY_TRANSPORTER[c][0];
 				a.Y = b.GetDrawY() + AppData.FACTORY_TRANSPORTER[c][1];
@@ -934,7 +934,7 @@ namespace form
 				a = GetRoomObject(10);
 				if (a == null)
 				{
-					gameObjects_.Add(a = new GameObject(10, (DataPack)null, 0, 0, 0, -1, 0, 0, (int[])null));
+					gameObjects_.Add(a = new GameObject(10, null, 0, 0, 0, -1, 0, 0, null));
 				}
 				a.X = b.GetDrawX() + AppData.FACTORY_RQ[c][0];
 				a.Y = b.GetDrawY() + AppData.FACTORY_RQ[c][1];
@@ -958,7 +958,7 @@ namespace form
 			{
 				// The collabo object is replaced when the collabo character changes. Flag 4 is set
 				// until that collabo's intro event has run.
-				if (e == null || (object)e != (object)a.data_.Get<Character>())
+				if (e == null || e != a.data_.Get<Character>())
 				{
 					gameObjects_.Remove(a);
 					a = null;
@@ -1043,7 +1043,7 @@ namespace form
 						if (0 <= i && i < apdat_.mapFactory_.GetWidthNum() && 0 <= h && h < apdat_.mapFactory_.GetHeightNum())
 						{
 							MapChip j = apdat_.mapFactory_.mapchips_[h][i][0];
-							ChipModel k = (ChipModel)j.GetModel();
+							ChipModel k = j.GetModel();
 							if (k != null)
 							{
 								b.AddElement(new int[] { j.GetXi(), j.GetYi(), g });
@@ -1084,9 +1084,9 @@ namespace form
 				int[] d = (int[])a.ElementAt(c);
 				MapChip e = apdat_.mapFactory_.mapchips_[d[1]][d[0]][0];
 				// Only cells already holding this model add their removalCost_.
-				if ((int)e.GetModelId() == modelNo)
+				if (e.GetModelId() == modelNo)
 				{
-					b += ((ChipModel)e.GetModel()).removalCost_;
+					b += e.GetModel().removalCost_;
 				}
 			}
 			return b;
@@ -1094,14 +1094,14 @@ namespace form
 
 		private void RotateBuildModel()
 		{
-			ChipModel a = (ChipModel)apdat_.chipModels_[buildNo_];
+			ChipModel a = apdat_.chipModels_[buildNo_];
 			// buildFrame_ moves to the next frame in rotate_ and wraps around. If the current
 			// frame is not listed, it stays as it is.
 			for (int b = 0; b < a.rotate_.Length; b++)
 			{
 				if (a.rotate_[b][1] == buildFrame_)
 				{
-					buildFrame_ = (int)a.rotate_[(b + 1) % a.rotate_.Length][1];
+					buildFrame_ = a.rotate_[(b + 1) % a.rotate_.Length][1];
 					break;
 				}
 			}
@@ -1123,7 +1123,7 @@ namespace form
 
 		public void UpdateBuildPermissions()
 		{
-			UpdateBuildPermissions((MapChip)null);
+			UpdateBuildPermissions(null);
 		}
 
 		public void UpdateBuildPermissions(MapChip replace)
