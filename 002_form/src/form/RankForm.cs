@@ -447,7 +447,7 @@ namespace form
 				// screen gives an x origin of 40.
 				num += (instance.GetGameWidth() - 240) / 2;
 				num2 += (instance.GetGameHeight() - 240) / 2;
-				g.SetOrigin((float)num, (float)num2);
+				g.SetOrigin(num, num2);
 				try
 				{
 					this._draw(g);
@@ -474,10 +474,10 @@ namespace form
 				this.apdat_.IsTopForm(this);
 				string text = form.MyFormBase.LT("現在のﾌﾟﾚｲﾎﾟｲﾝﾄ");
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawString(text, (float)(120 - activeFont.StringWidth(text) / 2), 68f);
+				g.DrawString(text, 120 - activeFont.StringWidth(text) / 2, 68f);
 				string text2 = this.apdat_.sysSave_.strs[this.page_];
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 60));
-				g.DrawString(text2, (float)(120 - activeFont.StringWidth(text2) / 2), 94f);
+				g.DrawString(text2, 120 - activeFont.StringWidth(text2) / 2, 94f);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 				g.DrawString(form.MyFormBase.LT("ｽｺｱ"), 58f, 118f);
 				string text3 = form.MyFormBase.Comma(this.apdat_.sysSave_.lngs[0]) + "P";
@@ -497,14 +497,14 @@ namespace form
 				// inside this block.
 				g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
 				g.BeginLocalCoordination(ref num7, ref num8);
-				this.apdat_.resCom_.DrawSebAnchor(g, (float)num7, (float)num8, 184, frame, 0);
-				this.apdat_.DrawSebRepeat(g, this.apdat_.resCom_, (float)(num7 + 20), (float)num8, 184, frame + 1, (float)(num3 * 2 - 40));
-				this.apdat_.resCom_.DrawSebAnchor(g, (float)(num7 + num3 * 2), (float)num8, 184, frame + 2, 4);
+				this.apdat_.resCom_.DrawSebAnchor(g, num7, num8, 184, frame, 0);
+				this.apdat_.DrawSebRepeat(g, this.apdat_.resCom_, num7 + 20, num8, 184, frame + 1, num3 * 2 - 40);
+				this.apdat_.resCom_.DrawSebAnchor(g, num7 + num3 * 2, num8, 184, frame + 2, 4);
 				g.EndLocalCoordination();
 				g.PopMatrix();
 				int num9 = flag ? 1 : 0;
 				g.SetColor(Graphics.GetColorOfRGB(200, 100, 60));
-				g.DrawString(text3, (float)num, (float)(num2 + num9), 4);
+				g.DrawString(text3, num, num2 + num9, 4);
 				GameView.AddTouch(g, 56, num5 - 2, num6 - 2, num3 + 4 - 1, num4 + 4, this.page_);
 				if (this.th_ == null && !this.connected_)
 				{
@@ -512,12 +512,12 @@ namespace form
 					int num10 = 62;
 					int num11 = 117;
 					g.SetColor(Graphics.GetColorOfRGB(205, 235, 111));
-					g.FillRect((float)num10, (float)(157 + 16 * this.topMenuSelect_ - 2), (float)num11, 14f);
+					g.FillRect(num10, 157 + 16 * this.topMenuSelect_ - 2, num11, 14f);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 60));
 					for (int i = 0; i < RankForm.TOP_MENU.Length; i++)
 					{
 						int num12 = 136 + 16 * (2 + i) - 12;
-						g.DrawString(RankForm.TOP_MENU[i], (float)(120 - activeFont.StringWidth(RankForm.TOP_MENU[i]) / 2), (float)num12);
+						g.DrawString(RankForm.TOP_MENU[i], 120 - activeFont.StringWidth(RankForm.TOP_MENU[i]) / 2, num12);
 						// The touch id packs 131072 with the row index. GetTouchValue masks off
 						// the low 16 bits to find the menu.
 						GameView.AddTouch(g, 3, num10, num12 - 1, num11, 14, 131072 | i);
@@ -545,12 +545,12 @@ namespace form
 						int num13 = 72;
 						int num14 = 97;
 						g.SetColor(Graphics.GetColorOfRGB(205, 235, 111));
-						g.FillRect((float)num13, (float)(126 + 16 * this.rankMenuSelect_), (float)num14, 14f);
+						g.FillRect(num13, 126 + 16 * this.rankMenuSelect_, num14, 14f);
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 60));
 						for (int j = 0; j < RankForm.RANK_MENU.Length; j++)
 						{
 							int num15 = 122 + 16 * (1 + j) - 12;
-							g.DrawString(RankForm.RANK_MENU[j], (float)(120 - activeFont.StringWidth(RankForm.RANK_MENU[j]) / 2), (float)num15);
+							g.DrawString(RankForm.RANK_MENU[j], 120 - activeFont.StringWidth(RankForm.RANK_MENU[j]) / 2, num15);
 							GameView.AddTouch(g, 3, num13, num15 - 1, num14, 14, 1376256 | j);
 						}
 					}
@@ -574,13 +574,13 @@ namespace form
 						for (int k = 0; k < RankForm.RANK_MENU.Length; k++)
 						{
 							g.SetColor(Graphics.GetColorOfRGB(0, 90, 255));
-							g.DrawString(RankForm.RANK_MENU[k], 106f, (float)(98 + 26 * k + 6 - 8), 4);
+							g.DrawString(RankForm.RANK_MENU[k], 106f, 98 + 26 * k + 6 - 8, 4);
 							int x = 107;
 							int num16 = 189;
 							g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 							// myRank_ is indexed by period, so it needs four entries before state
 							// 3 is drawn.
-							g.DrawText(this.myRank_[k], (float)x, (float)(98 + 26 * k + 6 - 8), (float)(num16 - x), 4);
+							g.DrawText(this.myRank_[k], x, 98 + 26 * k + 6 - 8, num16 - x, 4);
 						}
 					}
 					else
@@ -629,15 +629,15 @@ namespace form
 									{
 										int num18 = 150;
 										g.SetColor(205, 235, 111);
-										g.FillRect((float)(120 - num18 / 2), (float)(num17 - 1), (float)num18, 12f);
+										g.FillRect(120 - num18 / 2, num17 - 1, num18, 12f);
 									}
 									g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 									string text6 = form.MyFormBase.LT("<0>位\u3000", this.rankData_[l][0]);
-									g.DrawString(text6, 50f, (float)num17);
+									g.DrawString(text6, 50f, num17);
 									g.SetColor(Graphics.GetColorOfRGB(0, 90, 255));
-									g.DrawString(this.rankData_[l][2], (float)(50 + activeFont.StringWidth(text6)), (float)num17);
+									g.DrawString(this.rankData_[l][2], 50 + activeFont.StringWidth(text6), num17);
 									g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-									g.DrawString(this.rankData_[l][1] + "P", 190f, (float)num17, 4);
+									g.DrawString(this.rankData_[l][1] + "P", 190f, num17, 4);
 									num17 += 14;
 								}
 								g.PopFont();
@@ -763,7 +763,7 @@ namespace form
 		{
 			// Only the upper 16 bits select the control group. The low bits hold the row index and
 			// are ignored here.
-			type = (int)((long)type & (long)-65536);
+			type = (int)(type & (long)-65536);
 			int result;
 			if (type != 131072)
 			{
@@ -791,7 +791,7 @@ namespace form
 		}
 		public override void SetTouchValue(int type, int value)
 		{
-			type = (int)((long)type & (long)-65536);
+			type = (int)(type & (long)-65536);
 			if (type != 131072)
 			{
 				if (type != 1376256)
