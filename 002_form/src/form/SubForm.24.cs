@@ -228,7 +228,7 @@ namespace form
 					g.DrawString(MyFormBase.LT("効果がありませんでした…"), TYPE_PARTS_INFO, ssy, 2);
 				} else
 				{
-					g.DrawString(MyFormBase.LT("<0>人の配属先を選びましょう!!", (long)list1_.Length), TYPE_PARTS_INFO, ssy, 2);
+					g.DrawString(MyFormBase.LT("<0>人の配属先を選びましょう!!", list1_.Length), TYPE_PARTS_INFO, ssy, 2);
 				}
 				apdat_.resCom_.seb[4].Frame();
 				apdat_.resCom_.seb[4].Draw(g, coma[7] - 5, coma[2] - 5, apdat_.resCom_.img, -1);
@@ -281,11 +281,11 @@ namespace form
 				g.PopMatrix();
 				g.PopClip();
                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-                g.DrawString(build.GetName(), (float)(ssx + 20), (float)ssy);
+                g.DrawString(build.GetName(), ssx + 20, ssy);
                 if (mod.HasLevel())
 				{
-                    apdat_.resCom_.DrawSeb(g, (float)(coma[7] - TYPE_RESEARCH_GROUP), (float)(ssy + 1), 50);
-					apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, build.level_, (float)(coma[7] - 10), (float)(ssy + 1), 0, 4);
+                    apdat_.resCom_.DrawSeb(g, coma[7] - TYPE_RESEARCH_GROUP, ssy + 1, 50);
+					apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, build.level_, coma[7] - 10, ssy + 1, 0, 4);
 				}
 				if (select_ == i)
 				{
@@ -295,7 +295,7 @@ namespace form
 			}
 			ssy = GetBoxFooterY(coma[8]);
 			g.SetColor(60, 100, 200);
-			g.DrawString(MyFormBase.LT("タッチして詳細確認"), 120, (float)ssy, 2);
+			g.DrawString(MyFormBase.LT("タッチして詳細確認"), 120, ssy, 2);
 		}
 
 		/// <summary>
@@ -402,7 +402,7 @@ namespace form
 				int apx = px;
 				int apy = py + 8;
 				g.BeginLocalCoordination(ref apx, ref apy);
-				apdat_.DrawCar(g, (float)apx, (float)apy, new game.paint.PaintCar(car_.GetData(), 4, cSelect, car_.grade_, car_.state_ == 5, car_.GetTire(), 0, 0, 0), 0, -1);
+				apdat_.DrawCar(g, apx, apy, new game.paint.PaintCar(car_.GetData(), 4, cSelect, car_.grade_, car_.state_ == 5, car_.GetTire(), 0, 0, 0), 0, -1);
 				g.EndLocalCoordination();
 				if (cIsSelect)
 				{
@@ -493,7 +493,7 @@ namespace form
 						if (sub > TYPE_ENTRY_GRANDPRIX)
 						{
 							g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-							g.DrawString(java.lang.JString.ValueOf(updates[i][2]), (float)vec[1], (float)by3, 4);
+							g.DrawString(java.lang.JString.ValueOf(updates[i][2]), vec[1], by3, 4);
 						}
 					} else
 					{
@@ -502,11 +502,11 @@ namespace form
 							if (cValue < 0)
 							{
 								g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
-								g.DrawString(java.lang.JString.ValueOf(cValue), (float)vec[1], (float)by3, 4);
+								g.DrawString(java.lang.JString.ValueOf(cValue), vec[1], by3, 4);
 							} else if (cValue > 0)
 							{
 								g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 255));
-								g.DrawString("+" + cValue, (float)vec[1], (float)by3, 4);
+								g.DrawString("+" + cValue, vec[1], by3, 4);
 							}
 						}
 						if (TYPE_TRAINING < sub)
@@ -520,7 +520,7 @@ namespace form
 							{
 								g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 255));
 							}
-							g.DrawString(java.lang.JString.ValueOf(updates[i][2]), (float)vec[1], (float)(by3 + bririlin.unity.graph.Graph.Easing(12, 0, 12, sub - TYPE_TRAINING, 0)), 4);
+							g.DrawString(java.lang.JString.ValueOf(updates[i][2]), vec[1], by3 + bririlin.unity.graph.Graph.Easing(12, 0, 12, sub - TYPE_TRAINING, 0), 4);
 							g.PopClip();
 						}
 					}
@@ -555,8 +555,8 @@ namespace form
 			apdat_.resCom_.DrawSeb(g, coma[9], ssy - 2, 8, 20);
 			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
 			apdat_.resCom_.DrawSeb(g, coma[9] + 10 + 10, ssy, 34, machine.GetRank());
-			g.DrawString(machine.GetName(0), (float)(coma[9] + TYPE_ENTRY_RACE), (float)ssy);
-			apdat_.resCom_.DrawSeb(g, (float)(coma[7] - TYPE_COMPOSE_EXECUTE), (float)(ssy - 1), TYPE_RESEARCH_GROUP);
+			g.DrawString(machine.GetName(0), coma[9] + TYPE_ENTRY_RACE, ssy);
+			apdat_.resCom_.DrawSeb(g, coma[7] - TYPE_COMPOSE_EXECUTE, ssy - 1, TYPE_RESEARCH_GROUP);
 			g.DrawString(MyFormBase.LT("研究ﾃﾞｰﾀ"), coma[7] - 10, ssy, 4);
 			ssy = coma[6] + 13;
 			int sx = coma[9] + 10;
@@ -581,7 +581,7 @@ namespace form
 				}
 				surface.GameView.AddTouch(g, 3, coma[9] + 10, by - 3, coma[7] - 20, 16, 131072 | i);
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawString(CarData.SPECKNAMES2[mod], (float)(sx + (mx - sx) / 2 + 1), (float)by, 2);
+				g.DrawString(CarData.SPECKNAMES2[mod], sx + (mx - sx) / 2 + 1, by, 2);
 				DrawTuneGauge(g, mx + 4, ex - 2, by, machine.tuneCount_[i], machine.GetTuneMax(), i == select_);
 				int research = machine.GetTuneResearch(i);
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
@@ -618,7 +618,7 @@ namespace form
 				int by = ssy + i / 2 * 17;
 				int mod = CarData.TUNESTATUS[i];
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawString(CarData.SPECKNAMES2[mod], (float)vec[0], (float)by);
+				g.DrawString(CarData.SPECKNAMES2[mod], vec[0], by);
 				int cSubX = 0;
 				// English text needs 8 more pixels before the values.
 				if (MyFormBase.En())
@@ -632,7 +632,7 @@ namespace form
 					apdat_.resCom_.DrawSeb(g, vec[1] - 12 + 2 + cSubX, by + 1, 24, 11);
 				}
 			}
-			apdat_.DrawCar(g, coma[9] + 28, (float)(coma[8] - 18), new game.paint.PaintCar(machine, 4, apdat_.teamData_[0].color_, -1, false, 0, 0, 0, 0), 0, -1);
+			apdat_.DrawCar(g, coma[9] + 28, coma[8] - 18, new game.paint.PaintCar(machine, 4, apdat_.teamData_[0].color_, -1, false, 0, 0, 0, 0), 0, -1);
 			ssy = GetBoxFooterY(coma[8]);
 			// The footer checks in priority order: the car being tuned by another group, then the
 			// selected stat below its maximum, then GetTuneMax of 0, then the maximum reached.
@@ -668,9 +668,9 @@ namespace form
 			DrawScroll(g, coma, carIds.Length, 6, 0, 131072);
 			ssy = GetBoxHeaderY(coma[6]);
 			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("車種の一覧"), coma[9] + 5, (float)ssy);
-			g.DrawString(MyFormBase.LT("ﾗﾝｸ"), coma[7] - TYPE_MEMBER_MENU, (float)ssy, 4);
-			g.DrawString(MyFormBase.LT("改良率"), coma[7] - 10, (float)(ssy + (MyFormBase.En() ? 1 : 0)), 4);
+			g.DrawString(MyFormBase.LT("車種の一覧"), coma[9] + 5, ssy);
+			g.DrawString(MyFormBase.LT("ﾗﾝｸ"), coma[7] - TYPE_MEMBER_MENU, ssy, 4);
+			g.DrawString(MyFormBase.LT("改良率"), coma[7] - 10, ssy + (MyFormBase.En() ? 1 : 0), 4);
 			ssy = coma[6] + 9;
 			for (int i = scrollValue_; i < scrollValue_ + 6; i++)
 			{
@@ -713,7 +713,7 @@ namespace form
 			}
 			ssy = GetBoxFooterY(coma[8]);
 			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
-			g.DrawString(MyFormBase.LT("どの車種を改良しましょう"), 120, (float)ssy, 2);
+			g.DrawString(MyFormBase.LT("どの車種を改良しましょう"), 120, ssy, 2);
 		}
 	}
 }
