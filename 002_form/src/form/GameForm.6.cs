@@ -45,7 +45,7 @@ namespace form
 			}
 			// The background frame is 1 + cursorBar, so frame 0 is the untouched background and
 			// frames 1 to 3 match tabs 0 to 2.
-			apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 73, 1 + cursorBar);
+			apdat_.resGame_.DrawSeb(g, x, y, 73, 1 + cursorBar);
 			for(int i=0; i < 3; i++)
 			{
 				int imgi=i;
@@ -55,7 +55,7 @@ namespace form
 					// The pressed image of each tab sits 3 frames after its normal image.
 					imgi += 3;
 				}
-				apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 72, imgi);
+				apdat_.resGame_.DrawSeb(g, x, y, 72, imgi);
 				// The tab width sets where the numbers are right-aligned and, at the end of the
 				// loop, where the next tab starts.
 				int width=apdat_.resGame_.seb[72].GetBoundingRect(imgi)[2];
@@ -77,7 +77,7 @@ namespace form
 					// the badge.
 					for(int j=0; j < store.stock_.Count && !isNew; j++)
 					{
-						DataPack d=(DataPack)store.stock_[j];
+						DataPack d=store.stock_[j];
 						if(d.type_ == 4 && d.Get<data.ItemData>().storeNew_)
 						{
 							isNew=true;
@@ -99,13 +99,13 @@ namespace form
 					// valueX starts at x+72 and moves left by 2*7*0.64+2 = 10.96 before the
 					// separator is drawn.
 					g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.64f, 0.64f, 0f, 0f));
-					apdat_.DrawNumImage(g, 95, (long)store_.GetMax(), valueX, valueY + 3f, 0, 4);
+					apdat_.DrawNumImage(g, 95, store_.GetMax(), valueX, valueY + 3f, 0, 4);
 					valueX-=Util.GetNumFigures(store_.GetMax()) * figureW * 0.64f + valueOffsetX;
 					apdat_.resCom_.DrawSebAnchor(g, (float)valueX, valueY + 3f, 95, 10, 4);
 					g.PopMatrix();
 					valueX-=figureW * 0.64f + valueOffsetX;
 					// The total uses image set 96 instead of 95 only when it is above the maximum.
-					apdat_.DrawNumImage(g, store_.GetTotal() <= store_.GetMax() ? 95 : 96, (long)store_.GetTotal(), valueX, valueY - 0.5f, 0, 4);
+					apdat_.DrawNumImage(g, store_.GetTotal() <= store_.GetMax() ? 95 : 96, store_.GetTotal(), valueX, valueY - 0.5f, 0, 4);
 				}
 				else if(i == 1)
 				{
@@ -119,12 +119,12 @@ namespace form
 					apdat_.resGame_.DrawSebAnchor(g, x + 22, valueY + 12f, 106, 1, 66);
 					g.PopMatrix();
 					g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.64f, 0.64f, 0f, 0f));
-					apdat_.DrawNumImage(g, 95, (long)apdat_.GetCarMax(), valueX, valueY + 3f, 0, 4);
+					apdat_.DrawNumImage(g, 95, apdat_.GetCarMax(), valueX, valueY + 3f, 0, 4);
 					valueX-=Util.GetNumFigures(apdat_.GetCarMax()) * figureW * 0.64f + valueOffsetX;
 					apdat_.resCom_.DrawSebAnchor(g, (float)valueX, valueY + 3f, 95, 10, 4);
 					g.PopMatrix();
 					valueX-=figureW * 0.64f + valueOffsetX;
-					apdat_.DrawNumImage(g, apdat_.GetCarTotal() <= apdat_.GetCarMax() ? 95 : 96, (long)apdat_.GetCarTotal(), valueX, valueY - 0.5f, 0, 4);
+					apdat_.DrawNumImage(g, apdat_.GetCarTotal() <= apdat_.GetCarMax() ? 95 : 96, apdat_.GetCarTotal(), valueX, valueY - 0.5f, 0, 4);
 					// Car tuning badges are checked only when flag 8192 is set.
 					if(apdat_.Check(8192))
 					{
@@ -190,7 +190,7 @@ namespace form
 					{
 						effX=189;
 					}
-					apdat_.resGame_.DrawSeb(g, (float)effX, (float)effY, 112, draw_ / 5 % apdat_.resGame_.seb[112].GetMaxFrame());
+					apdat_.resGame_.DrawSeb(g, effX, effY, 112, draw_ / 5 % apdat_.resGame_.seb[112].GetMaxFrame());
 				}
 				if(active && isNew)
 				{
@@ -206,10 +206,10 @@ namespace form
 					int guideFrame=Util.Easing2(0, 64, 30, loopCounter_ % 30, 0);
 					g.PushBlendMode(1, 255, 255, 255, 255);
 					g.PushRenderMode(1, guideFrame, 255 - guideFrame);
-					apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 72, imgi);
+					apdat_.resGame_.DrawSeb(g, x, y, 72, imgi);
 					g.PopRenderMode();
 					g.PopBlendMode();
-					apdat_.resCom_.DrawSeb(g, (float)(x + (width / 2)), (float)(y + 5 + (frame_ / 10 % 2)), 113, 2);
+					apdat_.resCom_.DrawSeb(g, x + (width / 2), y + 5 + (frame_ / 10 % 2), 113, 2);
 				}
 				x += width;
 			}
@@ -620,7 +620,7 @@ namespace form
 					}
 					int[] iso=apdat_.GetIsometric(nowCursor[0], nowCursor[1]);
 					g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(scaleRate, scaleRate, 30, 15));
-					apdat_.resGame_.DrawSeb(g, (float)mapChip.GetDrawX(), (float)mapChip.GetDrawY(), sebi, spriteFi);
+					apdat_.resGame_.DrawSeb(g, mapChip.GetDrawX(), mapChip.GetDrawY(), sebi, spriteFi);
 					g.PopMatrix();
 					g.SetRenderMode();
 				}
@@ -712,14 +712,14 @@ namespace form
 						int[] brect=apdat_.GetBRectSeb(apdat_.resGame_.seb[53], roadX, roadY, 4);
 						if(_Math.CheckHitRect(VIEW_X, VIEW_Y, VIEW_W, VIEW_H, changePlusX + brect[0], changePlusY + brect[1], brect[2], brect[3]))
 						{
-							apdat_.resGame_.seb[53].DrawFrame(g, (float)roadX, (float)roadY, apdat_.resGame_.img, 4, -1);
+							apdat_.resGame_.seb[53].DrawFrame(g, roadX, roadY, apdat_.resGame_.img, 4, -1);
 						}
 					}
 				}
 				errLine_=31;
 				if(apdat_.IsTopForm(this) && !trackingFocus_ && showCursor && focus_ != null)
 				{
-					apdat_.resCom_.DrawSeb(g, (float)(int)focus_.x_, (float)(int)(focus_.y_ - 32 - focus_.GetH()), 14);
+					apdat_.resCom_.DrawSeb(g, (int)focus_.x_, (int)(focus_.y_ - 32 - focus_.GetH()), 14);
 				}
 				if(apdat_.IsTopForm(this) && cursorHideWait_ > 0 && !trackingFocus_ && showCursor)
 				{
@@ -739,14 +739,14 @@ namespace form
 					}
 					if(state_ == 6 || state_ == 7 || state_ == 8 || state_ == 9)
 					{
-						apdat_.resCom_.DrawSeb(g, (float)apdat_.save_.ints[4], (float)apdat_.save_.ints[5], 13, cursorI);
+						apdat_.resCom_.DrawSeb(g, apdat_.save_.ints[4], apdat_.save_.ints[5], 13, cursorI);
 					}
 				}
 			}
 			finally 
 			{
-				VIEW_W=(int)(oldViewW);
-				VIEW_H=(int)(oldViewH);
+				VIEW_W=oldViewW;
+				VIEW_H=oldViewH;
 			}
 			return true;
 		}
@@ -927,7 +927,7 @@ namespace form
 					apdat_.save_.ints[5]=AppData.Clamp(apdat_.save_.ints[5] + cy, mapMinY, mapMaxY - 6);
 					camX_=AppData.Clamp(camX_ + cx, mapMinX, mapMaxX - GetGameWidth());
 					camY_=AppData.ClampMin(camY_ + cy, mapMinY);
-					camY_=AppData.ClampMax((int)(camY_), mapMaxY - GetGameHeight());
+					camY_=AppData.ClampMax(camY_, mapMaxY - GetGameHeight());
 				}
 				else
 				{
