@@ -367,7 +367,7 @@ namespace form {
                 g.SetColor(255,255,255);
                 g.DrawString(str,x + (w2 / 2),sy,2);
                 int w3 = (flag2 ? 57 : 60);
-                apdat_.DrawNumImage(g,w3,(long)power,(x + (w2 / 2)),(((sy + h) + 3) + (p / 2) + 0.5f),0,0x22);
+                apdat_.DrawNumImage(g,w3,power,(x + (w2 / 2)),(((sy + h) + 3) + (p / 2) + 0.5f),0,0x22);
                 drawX = area[1];
             }
             g.PopFont();
@@ -456,14 +456,14 @@ namespace form {
                     int speck = specks2[j];
                     if (speck == -1) {
                         g.SetColor(60,100,200);
-                        g.DrawString(LT("特性"),(float)area[0],(float)lineTop);
+                        g.DrawString(LT("特性"),area[0],lineTop);
                         g.SetColor(30,30,30);
-                        g.DrawString(apdat_.skillData_[cardata.feature_].name_,(float)area[1],(float)lineTop,4);
+                        g.DrawString(apdat_.skillData_[cardata.feature_].name_,area[1],lineTop,4);
                         halfOfX3 = area[1] - 10;
                         featureY = lineTop;
                     } else {
                         g.SetColor(60,100,200);
-                        g.DrawString(CarData.SPECKNAMES2[speck],(float)area[0],(float)lineTop);
+                        g.DrawString(CarData.SPECKNAMES2[speck],area[0],lineTop);
                         int selectValue = selectCar.GetSpeck2(speck,true,true);
                         int currentValue = currentCar.GetSpeck2(speck,true,true);
                         if (mode_ == 1) {
@@ -482,7 +482,7 @@ namespace form {
                             if (column == 0) {
                                 int unitX = area[0] + 20;
                                 string unit = CarData.GetSpeckUnit(speck);
-                                currentValue = (int)main.AppData.ChangeMeasurementSystem((long)currentValue,ref unit);
+                                currentValue = (int)main.AppData.ChangeMeasurementSystem(currentValue,ref unit);
                                 string valueText = "" + currentValue;
                                 if (speck == 26) {
                                     valueText = main.Util.GetDecimalInt(currentValue,2,0);
@@ -492,7 +492,7 @@ namespace form {
                                     valueText = Comma(currentValue);
                                 }
                                 g.DrawString(valueText,(area[1] - 10 - 4),lineTop,4);
-                                g.DrawString(unit,(float)(area[1] - 10),(float)lineTop);
+                                g.DrawString(unit,area[1] - 10,lineTop);
                             } else {
                                 g.DrawString(CarData.GetSpeckText(speck,currentValue,true,true),area[1],lineTop,4);
                             }
@@ -512,7 +512,7 @@ namespace form {
                 g.PopMatrix();
                 g.SetColor(60,100,200);
                 g.DrawString(LT("製造難度"),ls[7] - 10 - 15,lineY2,4);
-                apdat_.resCom_.DrawSebAnchor(g,(float)(ls[7] - 10),(float)(lineY2 - 1),0x22,(int)cardata.GetRank(),4);
+                apdat_.resCom_.DrawSebAnchor(g,ls[7] - 10,lineY2 - 1,0x22,cardata.GetRank(),4);
                 if (value1_ == 1) {
                     data.SkillData skill = apdat_.skillData_[cardata.feature_];
                     int balloonX = halfOfX3;
@@ -536,7 +536,7 @@ namespace form {
                     g.SetColor(60,100,200);
                     g.DrawString(LT("",nameText),ls[9] + 8,lineY2 + 1);
                     g.DrawString(LT("ﾎﾞﾃﾞｨｽﾀｲﾙ : <0>",cardata.GetBodyStyle().name_),ls[9] + 8,(lineY2 + 1) + 11);
-                    TextLayout.Draw(g,cardata.GetExplain(),(float)textX,(float)textY,(float)lineW2,(float)textH,bririlin.unity.ui.Graphics.GetColorOfRGB(60,100,200),3,0x11);
+                    TextLayout.Draw(g,cardata.GetExplain(),textX,textY,lineW2,textH,bririlin.unity.ui.Graphics.GetColorOfRGB(60,100,200),3,0x11);
                     game.paint.PaintCar paint;
                     if (kit != null) {
                         paint = new game.paint.PaintCar(cardata,4,kit.color_,kit.grade_,false,0,0,0,0);
@@ -555,12 +555,12 @@ namespace form {
                     if (kit != null) {
                         carX += 0x20;
                     }
-                    apdat_.DrawCar(g,(float)carX,(float)(lineY2 + 18),paint.SetLoop(loopCounter_),paintcharacter,0,-1);
+                    apdat_.DrawCar(g,carX,lineY2 + 18,paint.SetLoop(loopCounter_),paintcharacter,0,-1);
                 } else {
                     g.SetColor(60,100,200);
                     g.DrawString(LT("ｴﾝｼﾞﾝ  : <0>",drive.engine_),ls[9] + 8,lineY2 + 1);
                     g.DrawString(LT("ﾄﾞﾗｲﾌﾞ : <0>",drive.drive_),ls[9] + 8,(lineY2 + 1) + 11);
-                    TextLayout.Draw(g,drive.explain_,(float)textX,(float)textY,(float)lineW2,(float)textH,bririlin.unity.ui.Graphics.GetColorOfRGB(60,100,200),3,0x11);
+                    TextLayout.Draw(g,drive.explain_,textX,textY,lineW2,textH,bririlin.unity.ui.Graphics.GetColorOfRGB(60,100,200),3,0x11);
                 }
                 g.PopFont();
                 Font.PopLocalizeSetting();
