@@ -437,17 +437,17 @@ namespace form
 			{
 				return;
 			}
-			int num = 0;
-			int num2 = 0;
+			int originX = 0;
+			int originY = 0;
 			this.view_.BeginWindow(g);
 			try
 			{
 				GameView instance = GameView.GetInstance();
 				// Centers the fixed 240x240 layout in the game area. For example, a 320-wide
 				// screen gives an x origin of 40.
-				num += (instance.GetGameWidth() - 240) / 2;
-				num2 += (instance.GetGameHeight() - 240) / 2;
-				g.SetOrigin(num, num2);
+				originX += (instance.GetGameWidth() - 240) / 2;
+				originY += (instance.GetGameHeight() - 240) / 2;
+				g.SetOrigin(originX, originY);
 				try
 				{
 					this._draw(g);
@@ -480,32 +480,32 @@ namespace form
 				g.DrawString(text2, 120 - activeFont.StringWidth(text2) / 2, 94f);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 				g.DrawString(form.MyFormBase.LT("ｽｺｱ"), 58f, 118f);
-				string text3 = form.MyFormBase.Comma(this.apdat_.sysSave_.lngs[0]) + "P";
-				int num = 186;
-				int num2 = 118;
+				string scoreText = form.MyFormBase.Comma(this.apdat_.sysSave_.lngs[0]) + "P";
+				int scoreRight = 186;
+				int scoreY = 118;
 				// The score button is at least 110 wide, or the text width plus 12 when that is
 				// larger, and it ends at x 186.
-				int num3 = AppData.ClampMin(activeFont.StringWidth(text3) + 12, 110);
-				int num4 = 25;
-				int num5 = num - num3 + 6;
-				int num6 = num2 - 6;
-				bool flag = this.view_.CheckTouch(56, this.page_);
-				int frame = flag ? 3 : 0;
-				int num7 = num5;
-				int num8 = num6;
+				int buttonWidth = AppData.ClampMin(activeFont.StringWidth(scoreText) + 12, 110);
+				int buttonHeight = 25;
+				int buttonX = scoreRight - buttonWidth + 6;
+				int buttonY = scoreY - 6;
+				bool pressed = this.view_.CheckTouch(56, this.page_);
+				int frame = pressed ? 3 : 0;
+				int localX = buttonX;
+				int localY = buttonY;
 				// The button art is drawn at half scale, so its x offsets and width are doubled
 				// inside this block.
 				g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
-				g.BeginLocalCoordination(ref num7, ref num8);
-				this.apdat_.resCom_.DrawSebAnchor(g, num7, num8, 184, frame, 0);
-				this.apdat_.DrawSebRepeat(g, this.apdat_.resCom_, num7 + 20, num8, 184, frame + 1, num3 * 2 - 40);
-				this.apdat_.resCom_.DrawSebAnchor(g, num7 + num3 * 2, num8, 184, frame + 2, 4);
+				g.BeginLocalCoordination(ref localX, ref localY);
+				this.apdat_.resCom_.DrawSebAnchor(g, localX, localY, 184, frame, 0);
+				this.apdat_.DrawSebRepeat(g, this.apdat_.resCom_, localX + 20, localY, 184, frame + 1, buttonWidth * 2 - 40);
+				this.apdat_.resCom_.DrawSebAnchor(g, localX + buttonWidth * 2, localY, 184, frame + 2, 4);
 				g.EndLocalCoordination();
 				g.PopMatrix();
-				int num9 = flag ? 1 : 0;
+				int pressOffset = pressed ? 1 : 0;
 				g.SetColor(Graphics.GetColorOfRGB(200, 100, 60));
-				g.DrawString(text3, num, num2 + num9, 4);
-				GameView.AddTouch(g, 56, num5 - 2, num6 - 2, num3 + 4 - 1, num4 + 4, this.page_);
+				g.DrawString(scoreText, scoreRight, scoreY + pressOffset, 4);
+				GameView.AddTouch(g, 56, buttonX - 2, buttonY - 2, buttonWidth + 4 - 1, buttonHeight + 4, this.page_);
 				if (this.th_ == null && !this.connected_)
 				{
 					this.apdat_.DrawBox(g, 60, 150, 181, 190);
