@@ -81,7 +81,7 @@ namespace form
 			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 			if (tab == 0)
 			{
-				g.DrawString(SubForm.LT("名前"), left + SubForm.TYPE_TRAINING, y);
+				g.DrawString(SubForm.LT("名前"), left + 40, y);
 			}
 			else
 			{
@@ -104,15 +104,15 @@ namespace form
 				{
 					if (tab == 2)
 					{
-						g.DrawString(SubForm.LT("名前"), left + SubForm.TYPE_TRAINING, y);
-						g.DrawString(SubForm.LT("現在"), rect[7] - SubForm.TYPE_TRAINING, y, 4);
-						apdat_.resCom_.DrawSeb(g, rect[7] - 24, y - 2, SubForm.TYPE_RESEARCH_GROUP);
+						g.DrawString(SubForm.LT("名前"), left + 40, y);
+						g.DrawString(SubForm.LT("現在"), rect[7] - 40, y, 4);
+						apdat_.resCom_.DrawSeb(g, rect[7] - 24, y - 2, 45);
 					}
 					else
 					{
 						if (tab == 3)
 						{
-							g.DrawString(SubForm.LT("名前"), left + SubForm.TYPE_TRAINING, y);
+							g.DrawString(SubForm.LT("名前"), left + 40, y);
 							if (arg1_ == 0 || arg1_ == 1)
 							{
 								g.DrawString(SubForm.LT("契約金"), rect[7] - 10, y, 4);
@@ -122,20 +122,20 @@ namespace form
 						{
 							if (tab == 4)
 							{
-								g.DrawString(SubForm.LT("名前"), left + SubForm.TYPE_TRAINING, y);
+								g.DrawString(SubForm.LT("名前"), left + 40, y);
 								g.DrawString(SubForm.LT("費用"), rect[7] - 10, y, 4);
 							}
 							else
 							{
 								if (tab == 5 || tab == 6)
 								{
-									g.DrawString(SubForm.LT("スキル"), left + SubForm.TYPE_TRAINING, y);
+									g.DrawString(SubForm.LT("スキル"), left + 40, y);
 								}
 								else
 								{
 									if (tab == 7)
 									{
-										int hintX = left + SubForm.TYPE_TRAINING;
+										int hintX = left + 40;
 										g.SetColor(60, 100, 200);
 										g.DrawText(SubForm.LT("配属先をタッチ!!"), hintX, y, rect[7] - 10 - hintX, 2);
 									}
@@ -174,8 +174,8 @@ namespace form
 				{
 					break;
 				}
-				int nameX = left + SubForm.TYPE_TRAINING;
-				int nameWidth = SubForm.TYPE_SPONSOR_PAY;
+				int nameX = left + 40;
+				int nameWidth = 65;
 				int rowRight = rect[7] - 10;
 				if (tab == 7)
 				{
@@ -260,7 +260,7 @@ namespace form
 				{
 					data.Character character = apdat_.characters_[entry];
 					apdat_.DrawChara(g, left + 7, y + 12, 0, 2, character, 0, -1);
-					apdat_.DrawNumImage(g, SubForm.TYPE_ENTRY_LIST, character.level_, left + 35, y + 1, 2, 4);
+					apdat_.DrawNumImage(g, 122, character.level_, left + 35, y + 1, 2, 4);
 					g.PushFont(10);
 					int textY = y + 1;
 					if (tab == 0)
@@ -270,7 +270,7 @@ namespace form
 						if (character.Check(4L))
 						{
 							g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-							g.DrawString(SubForm.LT("残り"), rect[7] - SubForm.TYPE_MEMBER_MENU, textY, 4);
+							g.DrawString(SubForm.LT("残り"), rect[7] - 58, textY, 4);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 							g.DrawString(SubForm.LT("<0>日", character.contract_), rect[7] - 10, textY, 4);
 						}
@@ -305,7 +305,7 @@ namespace form
 								if (character.GetContractCost() < 0)
 								{
 									g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
-									g.DrawString(SubForm.LT("持込"), rect[7] - SubForm.TYPE_MEMBER_MENU, textY, 4);
+									g.DrawString(SubForm.LT("持込"), rect[7] - 58, textY, 4);
 									g.DrawString(SubForm.YEN(-(long)character.GetContractCost()), rect[7] - 10, textY, 4);
 								}
 								else
@@ -350,7 +350,7 @@ namespace form
 									{
 										int[] skillSlots = character.GetSkillSlots();
 										int firstLevelX = rect[7] - 10 - 36 - 6;
-										int skillX = left + SubForm.TYPE_TRAINING;
+										int skillX = left + 40;
 										int levelX = firstLevelX;
 										if (tab == 6)
 										{
@@ -456,7 +456,7 @@ namespace form
 							}
 						}
 					}
-					apdat_.resCom_.DrawSeb(g, slotX, y - 2, SubForm.TYPE_LOTTERY, (settled && list2_[slot] != -1) ? 1 : 0);
+					apdat_.resCom_.DrawSeb(g, slotX, y - 2, 97, (settled && list2_[slot] != -1) ? 1 : 0);
 					if (list2_[slot] != -1 && settled)
 					{
 						g.PushClip(slotX, y - 2, 16f, 16f);
@@ -465,7 +465,7 @@ namespace form
 					}
 				}
 				g.SetColor(60, 100, 200);
-				g.DrawString(SubForm.LT("費用"), rect[7] - SubForm.TYPE_TUNEUPD_MACHINE + 2, y, 4);
+				g.DrawString(SubForm.LT("費用"), rect[7] - 70 + 2, y, 4);
 				g.SetColor(30, 30, 30);
 				if (!apdat_.CheckMoney(totalCost))
 				{
@@ -544,7 +544,7 @@ namespace form
 							int[] point = null;
 							if (anim[0] == -1)
 							{
-								point = Graph.Bezier(anim[5], anim[6], px, py, anim[7], anim[8], Graph.Easing(0, 4096, anim[4], anim[3], SubForm.TYPE_COMPOSE_EXECUTE), null);
+								point = Graph.Bezier(anim[5], anim[6], px, py, anim[7], anim[8], Graph.Easing(0, 4096, anim[4], anim[3], 80), null);
 							}
 							else
 							{
@@ -554,7 +554,7 @@ namespace form
 							float scale = Graph.Easing(0.5f, 1.1f, anim[4], anim[3], 80f);
 							if (anim[0] == -1)
 							{
-								alpha = Graph.Easing(0, 255, anim[4], anim[3], SubForm.TYPE_COMPOSE_EXECUTE);
+								alpha = Graph.Easing(0, 255, anim[4], anim[3], 80);
 								scale = Graph.Easing(1.1f, 0.5f, anim[4], anim[3], -80f);
 							}
 							g.PushBlendMode(1, 255, 255, 255, alpha);
@@ -581,7 +581,7 @@ namespace form
 				int clockX = rect[9];
 				int clockY = y + 2;
 				g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
-				apdat_.resCom_.DrawSeb(g, clockX, clockY + 1, SubForm.TYPE_TREASURE_SHOP);
+				apdat_.resCom_.DrawSeb(g, clockX, clockY + 1, 94);
 				g.PopMatrix();
 				string timeTextUnit = AppData.GetTimeTextUnit(totalTime, true, 2, false, ' ');
 				g.PushFont(8);
@@ -591,7 +591,7 @@ namespace form
 				g.DrawString(timeTextUnit, clockX + 7 + 1, clockY);
 				g.PopFont();
 				g.SetColor(0, 0, 0);
-				int[] startButton = base.DrawCommand(g, SubForm.LT("スタート"), SubForm.TYPE_PARTS_INFO, y, 2, this.select2_ == 1, 10, this.select2_ == 1);
+				int[] startButton = base.DrawCommand(g, SubForm.LT("スタート"), 120, y, 2, this.select2_ == 1, 10, this.select2_ == 1);
 				surface.GameView.AddTouch(g, 2, startButton[0], startButton[1], startButton[2], startButton[3], 1376257, TouchOption.Create(256));
 			}
 			if (type_ == SubForm.TYPE_ASSIGN_CHANGE)
@@ -620,7 +620,7 @@ namespace form
 				else
 				{
 					g.SetColor(0, 0, 0);
-					int[] doneButton = base.DrawCommand(g, SubForm.LT("完了する"), SubForm.TYPE_PARTS_INFO, y, 2, true, 10, false);
+					int[] doneButton = base.DrawCommand(g, SubForm.LT("完了する"), 120, y, 2, true, 10, false);
 					surface.GameView.AddTouch(g, 2, doneButton[0], doneButton[1], doneButton[2], doneButton[3], 1310720, TouchOption.Create().Keys(33554432));
 				}
 			}
@@ -638,52 +638,52 @@ namespace form
 			g.DrawString(car.name_, 120, y, 2);
 			int eventId = eventIds_[page_];
 			resEvents_[eventId].seb[0].DrawFrame(g, rect[9] + 4, rect[6] + 4, resEvents_[eventId].img, 0, -1);
-			int baseY = rect[6] + 4 + SubForm.TYPE_COMPOSE_MATERIAL;
+			int baseY = rect[6] + 4 + 79;
 			int frame = 0;
-			resEvents_[eventId].DrawSeb(g, 120, baseY - SubForm.TYPE_ENTRY_GRANDPRIX, 1);
-			int kitFrame = frame_ - SubForm.TYPE_SCRAP;
+			resEvents_[eventId].DrawSeb(g, 120, baseY - 39, 1);
+			int kitFrame = frame_ - 54;
 			if (kitFrame >= 0)
 			{
 				short[] boundingRect = resEvents_[eventId].seb[1].GetBoundingRect(0);
-				g.PushClip(SubForm.TYPE_PARTS_INFO + boundingRect[0] + 3, baseY - SubForm.TYPE_ENTRY_GRANDPRIX + boundingRect[1] + 3, boundingRect[2] - 6, boundingRect[3] - 6);
-				int kitY = baseY - SubForm.TYPE_ENTRY_GRANDPRIX + 24;
-				apdat_.DrawKit(g, SubForm.TYPE_PARTS_INFO, kitY, kit_, 0.75f, true, true);
+				g.PushClip(120 + boundingRect[0] + 3, baseY - 39 + boundingRect[1] + 3, boundingRect[2] - 6, boundingRect[3] - 6);
+				int kitY = baseY - 39 + 24;
+				apdat_.DrawKit(g, 120, kitY, kit_, 0.75f, true, true);
 				g.PopClip();
 			}
 			if (frame_ < 50)
 			{
-				apdat_.DrawCar(g, 120, baseY - SubForm.TYPE_ENTRY_GRANDPRIX + 24, new game.paint.PaintCar(car, 4, 0, 0, 0), 0, -1);
+				apdat_.DrawCar(g, 120, baseY - 39 + 24, new game.paint.PaintCar(car, 4, 0, 0, 0), 0, -1);
 			}
 			else
 			{
 				frame = (frame_ - 50) / 2;
-				if (frame < apdat_.resCom_.seb[SubForm.TYPE_SCRAP].GetMaxFrame())
+				if (frame < apdat_.resCom_.seb[54].GetMaxFrame())
 				{
-					apdat_.resCom_.DrawSeb(g, 120, baseY - SubForm.TYPE_ENTRY_GRANDPRIX + 24 - 12, SubForm.TYPE_SCRAP, frame);
+					apdat_.resCom_.DrawSeb(g, 120, baseY - 39 + 24 - 12, 54, frame);
 				}
 			}
-			if (frame_ >= SubForm.TYPE_MEMBER_MENU)
+			if (frame_ >= 58)
 			{
-				frame = frame_ - SubForm.TYPE_MEMBER_MENU;
+				frame = frame_ - 58;
 				int numberY = baseY - 30 + 10;
 				if (frame < 7)
 				{
-					numberY += Graph.Easing(0, -25, 10, 3 + frame, SubForm.TYPE_COMPOSE_EXECUTE);
+					numberY += Graph.Easing(0, -25, 10, 3 + frame, 80);
 				}
 				else
 				{
 					numberY += Graph.Easing(-25, 0, 10, frame - 7, -80);
 				}
 				int shownValue = Graph.Easing(0, value1_, 17, frame, 0);
-				apdat_.resCom_.DrawSeb(g, 103, numberY, SubForm.TYPE_RESEARCH_GROUP);
-				apdat_.DrawNumImage(g, SubForm.TYPE_EVOLUTION_SELECT, shownValue, 123, numberY + 2, 2, 0);
+				apdat_.resCom_.DrawSeb(g, 103, numberY, 45);
+				apdat_.DrawNumImage(g, 139, shownValue, 123, numberY + 2, 2, 0);
 			}
 			if (list1_.Length > 0)
 			{
 				int charaIndex = list1_[0];
-				int charaX = SubForm.TYPE_CAR_COLOR_SELECT;
+				int charaX = 133;
 				int charaY = baseY - 10;
-				int walkFrames = SubForm.TYPE_TRAINING;
+				int walkFrames = 40;
 				int angle = 14;
 				if (frame_ < walkFrames)
 				{
@@ -704,14 +704,14 @@ namespace form
 					{
 						angle = 10;
 						frame = apdat_.GetBodyFrame(10, frame_ - 64);
-						charaX -= SubForm.TYPE_ENTRY_RACE;
+						charaX -= 38;
 						charaY += 6;
 					}
 					else
 					{
 						angle = 10;
 						frame = 0;
-						charaX -= SubForm.TYPE_ENTRY_RACE;
+						charaX -= 38;
 						charaY += 6;
 					}
 				}
@@ -719,7 +719,7 @@ namespace form
 			}
 			y = baseY + 6;
 			g.PushFont(10);
-			int clipHeight = AppData.ClampMax((frame_ - SubForm.TYPE_DUMMY5) * 3, SubForm.TYPE_EMPROY_GROUP);
+			int clipHeight = AppData.ClampMax((frame_ - 75) * 3, 48);
 			if (clipHeight > 0)
 			{
 				g.SetClip(0f, y, 240, clipHeight);
@@ -739,7 +739,7 @@ namespace form
 				TextLayout.Draw(g, text, rect[9] + 5, y, rect[7] - rect[9] - 10, 44, Graphics.GetColorOfRGB(30, 30, 30), 4, 34);
 				g.ClearClip();
 			}
-			if (frame_ < SubForm.TYPE_RESEARCH_GROUP)
+			if (frame_ < 45)
 			{
 				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 				g.DrawString(SubForm.LT("解析中…"), 120, y + 22, 34);
@@ -759,35 +759,35 @@ namespace form
 				return;
 			}
 			string title = SubForm.LT("建築完了");
-			apdat_.DrawWindow(g, 200, SubForm.TYPE_FRIEND_GIFT, 0, title, 0, 0);
-			apdat_.DrawBox(g, 25, SubForm.TYPE_ENTRY_MENU, 212, 191);
+			apdat_.DrawWindow(g, 200, 154, 0, title, 0, 0);
+			apdat_.DrawBox(g, 25, 62, 212, 191);
 			int eventId = eventIds_[page_];
 			int top = 64;
 			resEvents_[eventId].seb[0].DrawFrame(g, 29, top + 2, resEvents_[eventId].img, 0, -1);
 			int clipX = 30;
 			int clipY = top + 2 + 1;
-			int width = SubForm.TYPE_LT_003;
-			int height = SubForm.TYPE_COMPOSE_PARTS_SELECT;
+			int width = 177;
+			int height = 78;
 			g.SetClip(clipX, clipY, width, height);
 			this.frame_++;
 			int revealHeight = this.frame_ * 3;
-			if (revealHeight >= SubForm.TYPE_EVOLUTION_GROUP)
+			if (revealHeight >= 49)
 			{
-				revealHeight = SubForm.TYPE_EVOLUTION_GROUP;
+				revealHeight = 49;
 			}
 			g.SetClip(clipX - 1, clipY - 2, width + 2, height + 5);
-			resEvents_[eventId].DrawSeb(g, 120, clipY + height - SubForm.TYPE_TRAINING, 1, 0);
+			resEvents_[eventId].DrawSeb(g, 120, clipY + height - 40, 1, 0);
 			short[] boundingRect = resEvents_[eventId].seb[1].GetBoundingRect();
-			g.PushClip(SubForm.TYPE_PARTS_INFO + boundingRect[0] + 3, clipY + height - SubForm.TYPE_TRAINING + boundingRect[1] + 3, boundingRect[2] - 6, boundingRect[3] - 6);
-			apdat_.DrawChipModel(g, building_, SubForm.TYPE_PARTS_INFO, clipY + height - 35, true);
+			g.PushClip(120 + boundingRect[0] + 3, clipY + height - 40 + boundingRect[1] + 3, boundingRect[2] - 6, boundingRect[3] - 6);
+			apdat_.DrawChipModel(g, building_, 120, clipY + height - 35, true);
 			g.PopClip();
 			g.ClearClip();
-			resEvents_[eventId].DrawSeb(g, 60, top + SubForm.TYPE_REPAIR_CAR, 2, this.loopCounter_ % resEvents_[eventId].seb[2].GetMaxFrame());
-			resEvents_[eventId].DrawSeb(g, 180, top + SubForm.TYPE_REPAIR_CAR, 2, this.loopCounter_ % resEvents_[eventId].seb[2].GetMaxFrame());
+			resEvents_[eventId].DrawSeb(g, 60, top + 76, 2, this.loopCounter_ % resEvents_[eventId].seb[2].GetMaxFrame());
+			resEvents_[eventId].DrawSeb(g, 180, top + 76, 2, this.loopCounter_ % resEvents_[eventId].seb[2].GetMaxFrame());
 			g.ClearClip();
-			g.SetClip(28f, top + SubForm.TYPE_EQUIP_PARTS, 182f, revealHeight);
-			int textY = top + SubForm.TYPE_EQUIP_PARTS;
-			int textBoxHeight = SubForm.TYPE_TALENT_MENU;
+			g.SetClip(28f, top + 82, 182f, revealHeight);
+			int textY = top + 82;
+			int textBoxHeight = 44;
 			string text = SubForm.LT("<co=3c64c8><0></co>の\nｱｯﾌﾟｸﾞﾚｰﾄﾞが完了しました!!", building_.GetName() + "\t" + building_.level_);
 			if (text != null)
 			{
@@ -796,7 +796,7 @@ namespace form
 			g.ClearClip();
 			if (this.frame_ >= 17)
 			{
-				apdat_.resCom_.seb[4].Draw(g, 203f, top + SubForm.TYPE_BUILD_UPGRADE - 16, apdat_.resCom_.img, -1);
+				apdat_.resCom_.seb[4].Draw(g, 203f, top + 145 - 16, apdat_.resCom_.img, -1);
 			}
 			surface.GameView.AddTouch(2);
 		}
