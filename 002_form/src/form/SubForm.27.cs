@@ -23,13 +23,13 @@ namespace form{
 			g.DrawString(car_.name_,120,y,2);
 			
 			int by=box[9]+box[10]/2;
-			int by2=box[8]-TYPE_RESEARCH_GROUP-10;
+			int by2=box[8]-45-10;
 			int by3=by2-30,by4=by-35;
 			// Team stock shown while dragging: stock minus the amount the car would gain. Example:
 			// stock 500, car holds 20, slider at 80, so 500-(80-20)=440; moving the slider below
 			// 20 raises the stock instead.
 			int num=apdat_.GetNitro()-(value1_-car_.nitro_);
-			int w=apdat_.resGame_.seb[TYPE_ITEM_SHOP].GetBoundingRect()[2];
+			int w=apdat_.resGame_.seb[93].GetBoundingRect()[2];
 			apdat_.resGame_.DrawSebAnchor(g,by,by2,93,0,66);
 			apdat_.DrawTankGauge(g,by-w/2-3,by2-28,num,apdat_.GetNitroMax(),207);
 			by4=by+35;
@@ -54,9 +54,9 @@ namespace form{
 				else{
 					x2+=35; value=value1_; value2=car_.GetNitroMax();
 				}
-				by3=by2-TYPE_TUNE_MACHINE;
-				apdat_.resGame_.DrawSeb(g,x2,by3,TYPE_PAWN_SHOP,0);
-				int[] sp=apdat_.resGame_.seb[TYPE_PAWN_SHOP].GetSprite(1+i,0);
+				by3=by2-37;
+				apdat_.resGame_.DrawSeb(g,x2,by3,95,0);
+				int[] sp=apdat_.resGame_.seb[95].GetSprite(1+i,0);
 				int renderTop=0;
 				// Fill height eased from 0 to the sprite height sp[5] by value against its
 				// maximum; left at 0 when empty so an empty tank draws no fill.
@@ -67,13 +67,13 @@ namespace form{
 				g.DrawImage(apdat_.resGame_.img[sp[1]],x2+sp[6],by3+sp[7]+sp[5]-renderTop,sp[2],
 					sp[3]+sp[5]-renderTop,sp[4],renderTop);
 				g.PushMatrix(Matrix.ScaleTemporary(scale,scale,0,0));
-				apdat_.DrawNumImage(g,TYPE_PARTS_INFO,AppData.ChangeMeasurementSystem(value,apdat_.itemData_[4].unit_),
+				apdat_.DrawNumImage(g,120,AppData.ChangeMeasurementSystem(value,apdat_.itemData_[4].unit_),
 					x2-0.5f,by3-36+8.5f,0,0x22);
 				g.PopMatrix();
 			}
 			
-			by3=by-TYPE_TUNEUPD_MACHINE;
-			by4=by+TYPE_TUNEUPD_MACHINE;
+			by3=by-70;
+			by4=by+70;
 			by2=box[8]-30-10;
 			GameView.AddTouch(g,0x15,by3-8,by2-6,30,24,0x00020000,TouchOption.Create().ExtendValues(0x00010010));
 			GameView.AddTouch(g,0x14,by4-20,by2-6,30,24,0x00020000,TouchOption.Create().ExtendValues(0x00010012));
@@ -105,13 +105,13 @@ namespace form{
 			// otherwise it is added.
 			if(value1_<car_.nitro_) nitroCommand=LT("回収する");
 			else nitroCommand=LT("補充する");
-			int[] recv=DrawCommand(g,nitroCommand,TYPE_PARTS_INFO,y,2,!(value1_==car_.nitro_),10,false);
+			int[] recv=DrawCommand(g,nitroCommand,120,y,2,!(value1_==car_.nitro_),10,false);
 			if(value1_!=car_.nitro_) GameView.AddTouch(g,2,recv[0],recv[1],recv[2],recv[3],
 				0x00020001,TouchOption.Create().Margin(31,31,5,18));
 		}
 		
 		void TYPE_DESIGN_Draw(Graphics g){
-			int[] box=DrawWindow(g,218,TYPE_FRIENDAUB_GET,LT("<0>さん",chara_.name_),8,24,21,4);
+			int[] box=DrawWindow(g,218,152,LT("<0>さん",chara_.name_),8,24,21,4);
 			int y;
 			
 			y=GetBoxHeaderY(box[6]);
@@ -122,11 +122,11 @@ namespace form{
 			else if(type_==102) g.DrawString(LT("風洞実験中"),120,y,2);
 			else if(type_==104) g.DrawString(LT("テスト走行中"),120,y,2);
 			
-			int bx=TYPE_EQUIP_PARTS,h=64;
+			int bx=82,h=64;
 			int bx2=box[9]+10,by2=box[8]-23+10-h;
 			int x2=0,y2=0,ty=0;
 			if(type_==100){
-				x2=bx2+TYPE_MACINE_MENU+5; y2=by2+TYPE_ENTRY_GRANDPRIX; ty=y2;
+				x2=bx2+43+5; y2=by2+39; ty=y2;
 				// Designer pose comes from list2_; kind 1 keeps the stage default.
 				int pose=1;
 				int kind=list2_[0],opt=list2_[1];
@@ -140,13 +140,13 @@ namespace form{
 					int cmpOpt=AppData.Clamp((int)list1_[6]/2-1,0,1);
 					if(opt<=cmpOpt) pose=3;
 				}
-				else if(kind==TYPE_DESIGNER_SELECT) pose=0;
+				else if(kind==99) pose=0;
 				apdat_.resDevCar_.DrawSeb(g,bx2,by2,0,0);
 				apdat_.resDevCar_.DrawSeb(g,bx2,by2,4);
-				apdat_.DrawChara(g,x2,y2,TYPE_ENTRY_GRANDPRIX,pose,chara_,0,-1);
+				apdat_.DrawChara(g,x2,y2,39,pose,chara_,0,-1);
 			}
 			else if(type_==102){
-				x2=bx2+18+5; y2=by2+TYPE_LAYOFF; ty=y2;
+				x2=bx2+18+5; y2=by2+61; ty=y2;
 				int pose=2;
 				int kind=list2_[0],opt=list2_[1];
 				if(kind==0){
@@ -157,14 +157,14 @@ namespace form{
 					int cmpOpt=AppData.Clamp((int)list1_[6]/2-1,0,1);
 					if(opt<=cmpOpt) pose=1;
 				}
-				else if(kind==TYPE_DESIGNER_SELECT) pose=0;
+				else if(kind==99) pose=0;
 				int n=0;
 				// Backdrop frames 1..3 cycle every 2 ticks for every kind but 0 and
-				// TYPE_DESIGNER_SELECT, which keep the still frame 0.
-				if(kind!=0&&kind!=TYPE_DESIGNER_SELECT) n=1+loopCounter_/2%3;
+				// 99, which keep the still frame 0.
+				if(kind!=0&&kind!=99) n=1+loopCounter_/2%3;
 				apdat_.resDevCar_.DrawSeb(g,bx2,by2,1,n);
 				apdat_.resDevCar_.DrawSeb(g,bx2,by2,4);
-				apdat_.DrawChara(g,x2,y2,TYPE_ENTRY_RACE,pose,chara_,0,-1);
+				apdat_.DrawChara(g,x2,y2,38,pose,chara_,0,-1);
 			}
 			else if(type_==104){
 				// The car sits at a height offset by list1_[11]; ty stays at the fixed ground line
@@ -218,7 +218,7 @@ namespace form{
 				if(qlist1_[spi][1]!=0) t=DESIGN_PARAM_ANIM[qlist1_[spi][1]-1];
 				
 				int[] rect=apdat_.GetEvenlyDivisionArea(acx,box[7]-10,0,i,CarData.DESIGNSPECKS.Length,true);
-				apdat_.DrawNumImage(g,TYPE_MEMBER,qlist1_[spi][0],rect[2],gy,0,2);
+				apdat_.DrawNumImage(g,57,qlist1_[spi][0],rect[2],gy,0,2);
 				apdat_.resDevCar_.DrawSebAnchor(g,rect[2],gy-23+t,6,i,2);
 				g.PushFont(8);
 				g.SetColor(60,100,200);
@@ -262,7 +262,7 @@ namespace form{
 			if(list1_[0]>=2) s1=LT("<0>回目",list1_[0]);
 			if(switch1_) s1=LT("完了");
 			g.SetColor(60,100,200);
-			g.DrawString(s1,acx+(box[7]-10-acx)/2,gy-TYPE_EMPROY_GROUP+4,2);
+			g.DrawString(s1,acx+(box[7]-10-acx)/2,gy-48+4,2);
 			y=GetBoxFooterY(box[8]);
 			if(text_!=null){
 				g.SetColor(30,30,30);
@@ -284,7 +284,7 @@ namespace form{
 			int height1=216;
 			// The window opens from a tenth of its height over the first 5 frames; contents are
 			// skipped until it has fully opened.
-			height1=Graph.Easing(height1/10,height1,5,frame_,TYPE_COMPOSE_EXECUTE);
+			height1=Graph.Easing(height1/10,height1,5,frame_,80);
 			int[] bx=DrawWindow(g,width1,height1,LT("ガレージ"),8,24,8,4);
 			if(frame_<5) return;
 			int px,py;
@@ -320,9 +320,9 @@ namespace form{
 						color1=AppData.COLOR_SELECT_TEXT;
 						g.SetColor(color1);
 					}
-					GameView.AddTouch(g,0xb,px-1,py-2,bx[7]-5-px+1,TYPE_GETITEM,0x00020000|i,TouchOption.Create(0x10));
-					int cw=bx[9]+TYPE_RESEARCH_GROUP,cy=py+50-12;
-					int lineH=12,gx=bx[9]+TYPE_GIFT;
+					GameView.AddTouch(g,0xb,px-1,py-2,bx[7]-5-px+1,52,0x00020000|i,TouchOption.Create(0x10));
+					int cw=bx[9]+45,cy=py+50-12;
+					int lineH=12,gx=bx[9]+90;
 					if(page_==1){
 						CarKit kit=list[i].Get<CarKit>();
 						apdat_.DrawDuraCircle(g,cw-30,cy-3,kit.duraRatio_,100,0.34f);
@@ -351,10 +351,10 @@ namespace form{
 						apdat_.DrawLevel(g,px+32,n2+2,kit,kit.level_,4);
 						g.PopMatrix();
 						g.PushMatrix(Matrix.ScaleTemporary(0.8f,0.8f,0,0));
-						apdat_.resCom_.DrawSeb(g,px+TYPE_TUNE_MACHINE,n2+2,0x22,kit.GetRank());
+						apdat_.resCom_.DrawSeb(g,px+37,n2+2,0x22,kit.GetRank());
 						g.PopMatrix();
 						g.SetColor(color1);
-						g.DrawString(kit.name_,px+TYPE_TUNE_MACHINE+16,n2+2);
+						g.DrawString(kit.name_,px+37+16,n2+2);
 						if(kit.lock_) apdat_.DrawLock(g,px+4,n2+15,0);
 						for(int j=0;j<CarData.ROADSPECKS.Length;j++){
 							int specki=CarData.ROADSPECKS[j];
@@ -365,13 +365,13 @@ namespace form{
 							// pop must stay paired.
 							if(speck==100) g.PushRenderMode(1,0x40,191);
 							g.PushMatrix(Matrix.ScaleTemporary(sheight/14f,sheight/14f,0,0));
-							apdat_.resCom_.DrawSeb(g,sx,n2+2,TYPE_ANALYSIS_GROUP,j);
+							apdat_.resCom_.DrawSeb(g,sx,n2+2,131,j);
 							g.PopMatrix();
 							if(speck==100) g.PopRenderMode();
 							if(speck!=100){
 								int s2x=apdat_.GetCompatiRank(speck);
 								g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-								apdat_.resCom_.DrawSebAnchor(g,sx+sheight,n2+2,TYPE_MACINE_MENU,s2x,4);
+								apdat_.resCom_.DrawSebAnchor(g,sx+sheight,n2+2,43,s2x,4);
 								g.PopMatrix();
 							}
 						}
@@ -419,12 +419,12 @@ namespace form{
 						}
 						g.PushFont(8);
 						g.SetColor(30,30,30);
-						g.DrawString(LT("<0>/<1>台",qc+"\t"+qs),bx[7]-8,py+50-2,TYPE_DEVELOPED_PARTS);
+						g.DrawString(LT("<0>/<1>台",qc+"\t"+qs),bx[7]-8,py+50-2,68);
 						g.SetColor(60,100,200);
-						g.DrawString(LT("獲得車種"),bx[7]-8-34,py+50-2,TYPE_DEVELOPED_PARTS);
+						g.DrawString(LT("獲得車種"),bx[7]-8-34,py+50-2,68);
 						g.PopFont();
 						if(apdat_.IsTouchGuideVisible(6)){
-							apdat_.DrawTouchGuide(g,bx[9]+TYPE_SPONSOR_PAY,py+25,3);
+							apdat_.DrawTouchGuide(g,bx[9]+65,py+25,3);
 						}
 					}
 					else{
@@ -439,7 +439,7 @@ namespace form{
 							if(apdat_.Check(0x100000)) apdat_.DrawCarKers(g,(int)x+2,(int)y,car1,car1.kers_,0f,0,0.5f,0);
 							g.PopMatrix();
 							g.PushMatrix(Matrix.ScaleTemporary(0.83f,0.83f,0,0));
-							apdat_.DrawNumFuel(g,car1.GetFuelCost(true),px+TYPE_DUMMY5,py+50-2,apdat_.itemData_[3],TYPE_DEVELOPED_PARTS);
+							apdat_.DrawNumFuel(g,car1.GetFuelCost(true),px+75,py+50-2,apdat_.itemData_[3],68);
 							g.PopMatrix();
 						}
 						int n2=py;
@@ -448,10 +448,10 @@ namespace form{
 						apdat_.DrawLevel(g,px+32,n2+2,car1,car1.level_,4);
 						g.PopMatrix();
 						g.PushMatrix(Matrix.ScaleTemporary(0.8f,0.8f,0,0));
-						apdat_.resCom_.DrawSeb(g,px+TYPE_TUNE_MACHINE,n2+2,0x22,car1.GetRank());
+						apdat_.resCom_.DrawSeb(g,px+37,n2+2,0x22,car1.GetRank());
 						g.PopMatrix();
 						g.SetColor(color1);
-						g.DrawString(car1.name_,px+TYPE_TUNE_MACHINE+16,n2+2);
+						g.DrawString(car1.name_,px+37+16,n2+2);
 						if(car1.lock_) apdat_.DrawLock(g,px,n2+2+13,0);
 						if(car1.IsFameEntry()){
 							g.PushMatrix(Matrix.ScaleTemporary(0.67f,0.67f,0,0));
@@ -465,13 +465,13 @@ namespace form{
 							int speck=car1.GetSpeck(specki,true,true);
 							if(speck==100) g.PushRenderMode(1,0x40,191);
 							g.PushMatrix(Matrix.ScaleTemporary(sheight/14f,sheight/14f,0,0));
-							apdat_.resCom_.DrawSeb(g,sx,n2+2,TYPE_ANALYSIS_GROUP,j);
+							apdat_.resCom_.DrawSeb(g,sx,n2+2,131,j);
 							g.PopMatrix();
 							if(speck==100) g.PopRenderMode();
 							if(speck!=100){
 								int s2x= apdat_.GetCompatiRank(speck);
 								g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-								apdat_.resCom_.DrawSebAnchor(g,sx+sheight,n2+2,TYPE_MACINE_MENU,s2x,4);
+								apdat_.resCom_.DrawSebAnchor(g,sx+sheight,n2+2,43,s2x,4);
 								g.PopMatrix();
 							}
 						}
@@ -487,15 +487,15 @@ namespace form{
 							g.PopMatrix();
 							apdat_.DrawCarGauge(g,r,ax,l,j,n3,0);
 						}
-						if(car1.state_==4) apdat_.resGame_.DrawSebAnchor(g,px,py+50-1, 0x23,4,TYPE_SPONSOR_PAY);
-						if(car1.state_==6) apdat_.resGame_.DrawSebAnchor(g,px,py+50-1, 0x23,5,TYPE_SPONSOR_PAY);
-						if(apdat_.IsTouchGuideVisible(18)&&apdat_.save_.ints[TYPE_GIFT]==car1.id_){
-							apdat_.DrawTouchGuide(g,bx[9]+TYPE_SPONSOR_PAY,py+25,3);
+						if(car1.state_==4) apdat_.resGame_.DrawSebAnchor(g,px,py+50-1, 0x23,4,65);
+						if(car1.state_==6) apdat_.resGame_.DrawSebAnchor(g,px,py+50-1, 0x23,5,65);
+						if(apdat_.IsTouchGuideVisible(18)&&apdat_.save_.ints[90]==car1.id_){
+							apdat_.DrawTouchGuide(g,bx[9]+65,py+25,3);
 						}
 					}
 					// The divider goes between rows only, not after the last visible one.
 					if(cnt2<gh-1){
-						py+=TYPE_RACE_MACHINE;
+						py+=51;
 						g.SetColor(AppData.COLOR_RULED_LINE);
 						g.DrawLine(bx[9]+2,py,bx[7]-3,py,1);
 						py+=4;
@@ -524,11 +524,11 @@ namespace form{
 					
 					g.DrawString(rows,dx,py+1,0);
 					if(parts.lock_){
-						apdat_.DrawLock(g,bx[7]-TYPE_TUNEUPD_MACHINE,py+1,2);
+						apdat_.DrawLock(g,bx[7]-70,py+1,2);
 					}
 					else{
 						g.SetColor(60,100,200);
-						g.DrawText(parts.GetPartsType().name_,bx[7]-TYPE_TUNEUPD_MACHINE-21,py+1,42,2);
+						g.DrawText(parts.GetPartsType().name_,bx[7]-70-21,py+1,42,2);
 					}
 					if(parts.HasLevel()){
 						apdat_.DrawSebLevel(g,bx[7]-32,py+0,parts.GetRare(),4);
