@@ -33,21 +33,21 @@ namespace form {
 			if (type_ == TYPE_MATCH_GIFT) {
 				title = MyFormBase.LT("戦利品");
 			}
-			apdat_.DrawWindow(g, 200, TYPE_FAME_EXPLAIN, 0, title, 0, 0);
-			apdat_.DrawBox(g, 25, TYPE_SCRAP, 212, 199);
+			apdat_.DrawWindow(g, 200, 170, 0, title, 0, 0);
+			apdat_.DrawBox(g, 25, 54, 212, 199);
 			int eventIndex = eventIds_[page_];
-			int baseY = TYPE_MEMBERLIST;
+			int baseY = 56;
 			resEvents_[eventIndex].seb[0].DrawFrame(g, 29f, baseY + 2, resEvents_[eventIndex].img, 0, -1);
 			int clipX = 30;
 			int clipY = baseY + 2 + 1;
-			int clipW = TYPE_LT_003;
-			int clipH = TYPE_COMPOSE_PARTS_SELECT;
+			int clipW = 177;
+			int clipH = 78;
 			if (type_ == TYPE_MATCHRACE_RESULT || type_ == TYPE_RIVALRACE_RESULT) {
 				g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
 				resEvents_[eventIndex].DrawSebAnchor(g, clipX - 4, clipY - 4, 1, 0, 1);
 				resEvents_[eventIndex].DrawSebAnchor(g, clipX + clipW + 4, clipY - 4, 1, 0, 4);
 				g.PopMatrix();
-				int nameWidth = TYPE_REPAIR_CAR;
+				int nameWidth = 76;
 				g.PushFont(10);
 				g.SetColor(100, 255, 255);
 				main.Util.DrawTextShadow(g, apdat_.GetTeamName(), clipX - 4, clipY + 1, nameWidth, bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 0), 2);
@@ -66,17 +66,17 @@ namespace form {
 				this.frame_++;
 			}
 			int textClipH = this.frame_ * 3;
-			if (textClipH >= TYPE_EVOLUTION_GROUP) {
-				textClipH = TYPE_EVOLUTION_GROUP;
+			if (textClipH >= 49) {
+				textClipH = 49;
 			}
-			int drawY = baseY + TYPE_GROUPINFO;
+			int drawY = baseY + 42;
 			if (type_ == TYPE_GIFT || type_ == TYPE_WAIRO_GIFT || type_ == TYPE_MATCH_GIFT || type_ == TYPE_FRIEND_GIFT) {
-				drawY = baseY + TYPE_GROUPINFO;
-				int x = TYPE_PARTS_INFO;
+				drawY = baseY + 42;
+				int x = 120;
 				int y = drawY;
 				resEvents_[eventIndex].DrawSeb(g, x, y, 1);
 				drawY += 24;
-				int charaX = TYPE_MATCHRACE_LOG;
+				int charaX = 129;
 				int charaY = drawY + 1;
 				int giftCount = 1;
 				if (type_ == TYPE_MATCH_GIFT) {
@@ -93,16 +93,16 @@ namespace form {
 					int modelY = y - (-widthNum - heightNum) * 15 / 4 + 5;
 					apdat_.DrawChipModel(g, model, modelX, modelY, false, false);
 					g.PopClip();
-					charaX += TYPE_ENTRY_RACE;
+					charaX += 38;
 					charaY += 12;
 				}
 				if (type_ == TYPE_MATCH_GIFT && this.ary1_.Size() >= 2) {
-					charaX = TYPE_OWNER_SKILL;
+					charaX = 144;
 				}
 				if (this.chara_ != null) {
 					if (this.chara_.Check(2048L)) {
 						apdat_.DrawResident(g, charaX + 10, charaY, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), apdat_.characters_[30]);
-						apdat_.DrawFukidashi(g, charaX + 10, charaY - 31, TYPE_OFFERLIST, 0, 1f);
+						apdat_.DrawFukidashi(g, charaX + 10, charaY - 31, 59, 0, 1f);
 					} else {
 						if (this.chara_.talk_ != -1) {
 							apdat_.DrawResident(g, charaX, charaY, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), this.chara_);
@@ -112,7 +112,7 @@ namespace form {
 						if (type_ == TYPE_WAIRO_GIFT) {
 							apdat_.DrawFukidashi(g, charaX, charaY - 31, 29, 0, 1f);
 						} else if (type_ == TYPE_MATCH_GIFT) {
-							apdat_.DrawFukidashi(g, charaX, charaY - 31, TYPE_SALE_CAR, 0, 1f);
+							apdat_.DrawFukidashi(g, charaX, charaY - 31, 55, 0, 1f);
 						} else {
 							apdat_.DrawFukidashi(g, charaX, charaY - 31, 28, 0, 1f);
 						}
@@ -125,7 +125,7 @@ namespace form {
 						dataPack = (game.DataPack)this.ary1_.ElementAt(i);
 						if (this.ary1_.Size() >= 2) {
 							if (i == 0) {
-								iconBaseX = TYPE_ENTRY_LIST;
+								iconBaseX = 122;
 							}
 							if (i == 1) {
 								iconBaseX = 100;
@@ -176,33 +176,33 @@ namespace form {
 					for (int j = 0; j < myFriend.friendList_.Size(); j++) {
 						system.friend.ui.Friend friend = (system.friend.ui.Friend)myFriend.friendList_.ElementAt(j);
 						game.friend.GameFriend gameFriend = friendManager.Get(int.Parse(friend.friendId_.Get()));
-						int ownerX = TYPE_PARTS_INFO;
+						int ownerX = 120;
 						drawY = clipY + clipH - 8;
 						if (j >= 6) {
 							if (j % 2 == 0) {
-								ownerX -= TYPE_MEMBER_MENU + 17 * ((j - 6) / 2);
+								ownerX -= 58 + 17 * ((j - 6) / 2);
 							} else {
-								ownerX += TYPE_MEMBER_MENU + 17 * ((j - 6) / 2);
+								ownerX += 58 + 17 * ((j - 6) / 2);
 							}
 							drawY += 7;
 						} else if (j % 2 == 0) {
-							ownerX -= TYPE_EMPROY_GROUP + 17 * (j / 2);
+							ownerX -= 48 + 17 * (j / 2);
 						} else {
-							ownerX += TYPE_EMPROY_GROUP + 17 * (j / 2);
+							ownerX += 48 + 17 * (j / 2);
 						}
 						apdat_.DrawOwner(g, ownerX, drawY, 28, apdat_.GetBodyFrame(28, loopCounter_), gameFriend.owner_);
 					}
 				}
 			} else if (type_ == TYPE_SPONSOR_REWARDS) {
-				drawY = baseY + TYPE_DUMMY5;
-				int rewardX = TYPE_MATCHRACE_REVANGE;
+				drawY = baseY + 75;
+				int rewardX = 130;
 				if (this.chara_ != null) {
 					int residentX = rewardX + 15;
 					apdat_.DrawResident(g, residentX, drawY + 1, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), this.chara_);
 					apdat_.DrawFukidashi(g, residentX, drawY - 30, 28, 0, 1f);
 				}
 				apdat_.DrawOwner(g, rewardX - 35, drawY + 1, 28, apdat_.GetBodyFrame(28, loopCounter_), apdat_.owner_);
-				apdat_.resGame_.DrawSeb(g, rewardX - TYPE_OFFER, drawY + 1, TYPE_LOGIN_NEWS, loopCounter_ / 4 % 2);
+				apdat_.resGame_.DrawSeb(g, rewardX - 60, drawY + 1, 126, loopCounter_ / 4 % 2);
 				if (data_.type_ == 4) {
 					apdat_.DrawIcon(g, rewardX - 8 - 9, drawY - 15, data_.Get<data.ItemData>(), false, false);
 				} else if (data_.type_ == 1) {
@@ -221,8 +221,8 @@ namespace form {
 				}
 			} else if (type_ == TYPE_RANKUP) {
 				drawY += 30;
-				int centerX = TYPE_PARTS_INFO;
-				apdat_.resGame_.DrawSeb(g, 40f, drawY + 2 - 12, TYPE_LOGIN_NEWS, loopCounter_ / 4 % 2);
+				int centerX = 120;
+				apdat_.resGame_.DrawSeb(g, 40f, drawY + 2 - 12, 126, loopCounter_ / 4 % 2);
 				if (mode_ == 0) {
 					for (int k = 0; k < list1_.Length; k++) {
 						int memberX = centerX;
@@ -248,10 +248,10 @@ namespace form {
 					apdat_.DrawIcon(g, centerX - 8, drawY - 10 + 2, rankupItem, false, false);
 				}
 			} else if (type_ == TYPE_MATCHRACE_RESULT || type_ == TYPE_RIVALRACE_RESULT) {
-				int resultY = baseY + TYPE_COMPOSE_EXECUTE;
+				int resultY = baseY + 80;
 				int speakerX = 0;
 				for (int side = 0; side < 2; side++) {
-					int sideX = TYPE_PARTS_INFO + TYPE_OFFER * ((side != 0) ? 1 : -1);
+					int sideX = 120 + 60 * ((side != 0) ? 1 : -1);
 					int pose;
 					if (this.onlineTeam_ == null && side == 1) {
 						if (this.value1_ == 0) {
@@ -280,37 +280,37 @@ namespace form {
 					}
 				}
 				if (this.value1_ == 0) {
-					apdat_.DrawFukidashi(g, speakerX, resultY - 30, TYPE_LEVELUP, loopCounter_, 1f);
+					apdat_.DrawFukidashi(g, speakerX, resultY - 30, 41, loopCounter_, 1f);
 				} else {
 					apdat_.DrawFukidashi(g, speakerX, resultY - 35, 0, loopCounter_, 1f);
 				}
 				g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
-				resEvents_[eventIndex].DrawSeb(g, clipX + clipW / 2, clipY + TYPE_RESEARCH_GROUP, 2, this.value1_);
+				resEvents_[eventIndex].DrawSeb(g, clipX + clipW / 2, clipY + 45, 2, this.value1_);
 				g.PopMatrix();
 			} else if (type_ == TYPE_OWNER_SKILL) {
-				drawY = baseY + TYPE_COMPOSE_EXECUTE;
+				drawY = baseY + 80;
 				for (int qi = this.qlist1_.Length - 1; qi >= 0; qi--) {
 					int column = this.qlist1_[qi][1];
 					int row = this.qlist1_[qi][2];
-					int staffX = TYPE_PARTS_INFO + column * 22;
+					int staffX = 120 + column * 22;
 					int staffY = drawY - 8 - row * 5;
 					if (row == 1) {
-						if (staffX < TYPE_PARTS_INFO) {
+						if (staffX < 120) {
 							staffX += 11;
 						} else {
 							staffX -= 11;
 						}
 					}
-					staffY += bririlin.unity.graph.Graph.Easing(0, 8, TYPE_OFFER, Math.Abs(TYPE_PARTS_INFO - staffX) - 20, -80);
+					staffY += bririlin.unity.graph.Graph.Easing(0, 8, 60, Math.Abs(120 - staffX) - 20, -80);
 					data.Character staff = apdat_.characters_[this.qlist1_[qi][0]];
 					int pose = 0;
 					if (staff.Check(4L)) {
-						if (staffX < TYPE_PARTS_INFO) {
-							pose = TYPE_GETITEM;
+						if (staffX < 120) {
+							pose = 52;
 						} else {
 							pose = 1;
 						}
-					} else if (staffX < TYPE_PARTS_INFO) {
+					} else if (staffX < 120) {
 						pose = 7;
 					} else {
 						pose = 9;
@@ -325,7 +325,7 @@ namespace form {
 					int bodyFrame = apdat_.GetBodyFrame(pose, this.qlist1_[qi][3]);
 					if (this.mode_ == 1 && this.skill_.id_ == 6) {
 						pose = 14;
-						if (staffX < TYPE_PARTS_INFO) {
+						if (staffX < 120) {
 							bodyFrame = 2 + this.qlist1_[qi][3] / 8 % 2;
 						} else {
 							bodyFrame = 4 + this.qlist1_[qi][3] / 8 % 2;
@@ -337,16 +337,16 @@ namespace form {
 					}
 					if (this.qlist1_[qi][5] == 1) {
 						if (this.skill_.id_ == 3 && this.qlist1_[qi][7] == 1) {
-							apdat_.DrawFukidashi(g, staffX, staffY - 30, TYPE_EMPROY_GROUP, this.qlist1_[qi][6], 1f);
+							apdat_.DrawFukidashi(g, staffX, staffY - 30, 48, this.qlist1_[qi][6], 1f);
 						}
 						if (this.skill_.id_ == 4 && this.qlist1_[qi][7] == 1) {
-							apdat_.DrawFukidashi(g, staffX, staffY - 30, TYPE_EVOLUTION_GROUP, this.qlist1_[qi][6], 1f);
+							apdat_.DrawFukidashi(g, staffX, staffY - 30, 49, this.qlist1_[qi][6], 1f);
 						}
 					}
 					this.qlist1_[qi][3]++;
 				}
 				int ownerFrame = 0;
-				int ownerPose = TYPE_GARAGE;
+				int ownerPose = 53;
 				if (this.frame_ < 10) {
 					ownerFrame = 0;
 				} else if (this.frame_ < 15) {
@@ -364,9 +364,9 @@ namespace form {
 				ownerFrame = this.frame_ - 15;
 				if (0 <= ownerFrame && this.frame_ < 27) {
 					apdat_.owner_.skillGauge_ %= 100f;
-					int popupY = bririlin.unity.graph.Graph.Easing(drawY - 30, drawY - 50, 10, ownerFrame, TYPE_COMPOSE_EXECUTE);
+					int popupY = bririlin.unity.graph.Graph.Easing(drawY - 30, drawY - 50, 10, ownerFrame, 80);
 					g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.75f, 0.75f, 0f, 0f));
-					apdat_.resGame_.DrawSebAnchor(g, 120f, popupY, TYPE_ENTRY_LIST, this.value1_ - 1, 34);
+					apdat_.resGame_.DrawSebAnchor(g, 120f, popupY, 122, this.value1_ - 1, 34);
 					g.PopMatrix();
 				}
 				if (this.mode_ >= 1) {
@@ -377,21 +377,21 @@ namespace form {
 						for (int n = 0; n < this.ary1_.Size(); n++) {
 							reward = (game.DataPack)this.ary1_.ElementAt(n);
 							rewardItem = reward.Get<data.ItemData>();
-							int iconX = TYPE_PARTS_INFO - (this.ary1_.Size() - 1) * 20 / 2 + n * 20;
-							iconX = bririlin.unity.graph.Graph.Easing(TYPE_PARTS_INFO, iconX, 5, this.frame3_, TYPE_COMPOSE_EXECUTE);
+							int iconX = 120 - (this.ary1_.Size() - 1) * 20 / 2 + n * 20;
+							iconX = bririlin.unity.graph.Graph.Easing(120, iconX, 5, this.frame3_, 80);
 							apdat_.DrawIcon(g, iconX - 8f, rewardY - 8, rewardItem, false, false);
 						}
 						this.frame3_++;
 					} else if (reward.type_ == 6) {
 						int iconFrame = -1;
 						if (this.skill_.id_ == 0) {
-							iconFrame = TYPE_ENTRY_MENU;
+							iconFrame = 62;
 						}
 						if (this.skill_.id_ == 3) {
-							iconFrame = TYPE_FAME_EXPLAIN;
+							iconFrame = 170;
 						}
 						if (this.skill_.id_ == 4) {
-							iconFrame = TYPE_FAME_CAR_SELECT;
+							iconFrame = 171;
 						}
 						if (this.skill_.id_ == 6) {
 							iconFrame = 20;
@@ -402,7 +402,7 @@ namespace form {
 						} else {
 							totalWidth += 15;
 						}
-						int drawX = TYPE_PARTS_INFO - totalWidth / 2;
+						int drawX = 120 - totalWidth / 2;
 						if (this.skill_.id_ == 6) {
 							apdat_.resCom_.DrawSeb(g, drawX, rewardY - 2 - 7, 8, iconFrame);
 							drawX += 20;
@@ -412,24 +412,24 @@ namespace form {
 						}
 						apdat_.DrawNumImage(g, 24, reward.opt_[0], drawX, rewardY, 0, 32);
 					} else if (rewardItem.id_ == 0) {
-						apdat_.DrawMoney(g, TYPE_PARTS_INFO, rewardY, reward.opt_[0], 34, TYPE_LOGIN_BONUS, false);
+						apdat_.DrawMoney(g, 120, rewardY, reward.opt_[0], 34, 125, false);
 					} else if (rewardItem.id_ == 1) {
-						int moneyWidth = 16 + apdat_.resCom_.seb[TYPE_EVOLUTION_SELECT].GetBoundingRect()[2] * main.Util.GetNumFigures(reward.opt_[0]);
-						int moneyX = TYPE_PARTS_INFO - moneyWidth / 2;
+						int moneyWidth = 16 + apdat_.resCom_.seb[139].GetBoundingRect()[2] * main.Util.GetNumFigures(reward.opt_[0]);
+						int moneyX = 120 - moneyWidth / 2;
 						apdat_.DrawIcon(g, moneyX, rewardY - 8, rewardItem, false, false);
-						apdat_.DrawNumImage(g, TYPE_EVOLUTION_SELECT, reward.opt_[0], moneyX + 16, rewardY, 0, 32);
+						apdat_.DrawNumImage(g, 139, reward.opt_[0], moneyX + 16, rewardY, 0, 32);
 					}
 				}
 				ownerFrame = this.frame_ - 24;
-				if (0 <= ownerFrame && ownerFrame < apdat_.resCom_.seb[TYPE_HEAD_SELECT].GetMaxFrame()) {
-					apdat_.resCom_.DrawSeb(g, 120f, drawY - 50, TYPE_HEAD_SELECT, ownerFrame);
+				if (0 <= ownerFrame && ownerFrame < apdat_.resCom_.seb[83].GetMaxFrame()) {
+					apdat_.resCom_.DrawSeb(g, 120f, drawY - 50, 83, ownerFrame);
 				}
 			}
 			g.ClearClip();
-			g.SetClip(28f, baseY + TYPE_GIFT, 182f, textClipH);
+			g.SetClip(28f, baseY + 90, 182f, textClipH);
 			bririlin.unity.ui.Font.PushLocalizeSetting(false);
-			int textY = baseY + TYPE_GIFT;
-			int textHeight = TYPE_TALENT_MENU;
+			int textY = baseY + 90;
+			int textHeight = 44;
 			string message = null;
 			int layoutFlags = 2;
 			if (type_ == TYPE_GIFT || type_ == TYPE_WAIRO_GIFT || type_ == TYPE_SPONSOR_REWARDS) {
@@ -495,14 +495,14 @@ namespace form {
 			} else if (type_ == TYPE_RANKUP) {
 				if (mode_ == 0) {
 					message = MyFormBase.LT("ﾁｰﾑのﾗﾝｸが上がりました!!");
-					bririlin.unity.ui.TextLayout.Draw(g, message, 28f, baseY + TYPE_GIFT, 182f, 44f, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, 2);
-					drawY = baseY + TYPE_GIFT + 24;
-					apdat_.resCom_.DrawSeb(g, 60f, drawY, TYPE_RECEIVED_MARKET);
-					apdat_.DrawNumImage(g, TYPE_GIFT, value1_, 110f, drawY - 1, 0, 4);
+					bririlin.unity.ui.TextLayout.Draw(g, message, 28f, baseY + 90, 182f, 44f, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54), 4, 2);
+					drawY = baseY + 90 + 24;
+					apdat_.resCom_.DrawSeb(g, 60f, drawY, 163);
+					apdat_.DrawNumImage(g, 90, value1_, 110f, drawY - 1, 0, 4);
 					for (int arrowIndex = 0; arrowIndex < 3; arrowIndex++) {
-						apdat_.resCom_.DrawSeb(g, TYPE_PARTS_INFO + arrowIndex * 8, drawY + 4, 17, 1);
+						apdat_.resCom_.DrawSeb(g, 120 + arrowIndex * 8, drawY + 4, 17, 1);
 					}
-					apdat_.DrawNumImage(g, TYPE_GIFT, value2_, 152f, drawY - 1, 0, 0);
+					apdat_.DrawNumImage(g, 90, value2_, 152f, drawY - 1, 0, 0);
 				} else {
 					data.ItemData staffItem = apdat_.itemData_[3];
 					message = MyFormBase.LT("<0>から\n<co=3c64c8><1></co> <co=3c64c8><2></co>が\n贈られて来ました!!", apdat_.characters_[apdat_.charaNationalStaff_].GetOrganization() + "\t" + staffItem.name_ + "\t" + staffItem.GetNumText(this.value3_));
@@ -514,7 +514,7 @@ namespace form {
 				} else {
 					message = MyFormBase.LT("<co=3c64c8><0></co>に\n勝利しました!!", this.onlineTeam_.name_);
 				}
-				apdat_.resCom_.DrawSebAnchor(g, 117f, textY + 35 - 1, TYPE_BUILD_LIST, 4);
+				apdat_.resCom_.DrawSebAnchor(g, 117f, textY + 35 - 1, 135, 4);
 				if (value2_ >= 0) {
 					apdat_.DrawNumImage(g, 24, ";", value2_, string.Empty, 120f, textY + 35, 0f, 0);
 				} else {
@@ -538,10 +538,10 @@ namespace form {
 			g.ClearClip();
 			if (type_ == TYPE_OWNER_SKILL) {
 				if (this.switch1_) {
-					apdat_.resCom_.seb[4].Draw(g, 203f, baseY + TYPE_BUILD_UPGRADE, apdat_.resCom_.img, -1);
+					apdat_.resCom_.seb[4].Draw(g, 203f, baseY + 145, apdat_.resCom_.img, -1);
 				}
 			} else if (this.frame_ >= 17) {
-				apdat_.resCom_.seb[4].Draw(g, 203f, baseY + TYPE_BUILD_UPGRADE, apdat_.resCom_.img, -1);
+				apdat_.resCom_.seb[4].Draw(g, 203f, baseY + 145, apdat_.resCom_.img, -1);
 			}
 			surface.GameView.AddTouch(2);
 		}
