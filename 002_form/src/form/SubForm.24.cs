@@ -19,22 +19,22 @@ namespace form
 		/// </summary>
 		private void TYPE_USE_TOOL_Draw(bririlin.unity.ui.Graphics g)
 		{
-			int[] coma = DrawWindow(g, TYPE_PARTS_INFO + 88, 154, MyFormBase.LT("アイテムの使用"), 8, 24, 21, 4);
+			int[] coma = DrawWindow(g, 120 + 88, 154, MyFormBase.LT("アイテムの使用"), 8, 24, 21, 4);
 			int ssx = coma[9] + 10;
 			int ssy = GetBoxHeaderY(coma[6]);
 			ssy = GetBoxHeaderY(coma[6]);
 			g.SetColor(60, 100, 200);
-			g.DrawString(itemData_.name_, TYPE_PARTS_INFO, ssy, 2);
-			int b = coma[6] + TYPE_DEVCAR_GROUP;
+			g.DrawString(itemData_.name_, 120, ssy, 2);
+			int b = coma[6] + 46;
 			bririlin.unity.ui.ResourceManager to = resEvents_[2];
 			// The header sprite is drawn once at the header anchor and again centred in the box
 			// (coma[9]+coma[10]/2, coma[6]+coma[11]/2), so both positions come from the same coma
 			// rectangle.
-			to.DrawSebAnchor(g, TYPE_PARTS_INFO, b, 0, 0, 34);
+			to.DrawSebAnchor(g, 120, b, 0, 0, 34);
 			b += 24;
-			int sx = TYPE_SPONSOR_PAY;
+			int sx = 65;
 			int sy = b + 10;
-			int ex = TYPE_PARTS_INFO;
+			int ex = 120;
 			int ey = b + 2;
 			to.DrawSebAnchor(g, coma[9] + coma[10] / 2, coma[6] + coma[11] / 2 - 1, 1, 0, 34);
 			if (mode_ == 0)
@@ -83,26 +83,26 @@ namespace form
 				// The effect advances one frame every 2 ticks and stops drawing once its last
 				// frame is passed, instead of looping.
 				int seq = frame_ / 2;
-				if (seq < apdat_.resCom_.seb[TYPE_MEC_TRAINING_MEMBER].GetMaxFrame())
+				if (seq < apdat_.resCom_.seb[116].GetMaxFrame())
 				{
-					apdat_.resCom_.DrawSeb(g, ex, ey - 16, TYPE_MEC_TRAINING_MEMBER, seq);
+					apdat_.resCom_.DrawSeb(g, ex, ey - 16, 116, seq);
 				}
 			} else if (mode_ == 2)
 			{
-				apdat_.resGame_.DrawSeb(g, sx, sy, TYPE_EVOLUTION_WINDOW, 2 + frame_ / 10 % 2);
+				apdat_.resGame_.DrawSeb(g, sx, sy, 140, 2 + frame_ / 10 % 2);
 			} else if (mode_ == 3)
 			{
 				// With no characters in list1_, the neutral sprite stays on screen for good;
 				// otherwise it only covers the first 5 frames.
 				if (list1_.Length == 0 || frame_ < 5)
 				{
-					apdat_.resGame_.DrawSeb(g, sx, sy, TYPE_EVOLUTION_WINDOW, 0);
+					apdat_.resGame_.DrawSeb(g, sx, sy, 140, 0);
 				} else
 				{
 					apdat_.resGame_.DrawSeb(g, sx, sy, 111, (frame_ - 5) / 10 % 2);
 				}
-				int sW = TYPE_DEVELOPED_PARTS;
-				int sH = TYPE_TUNEUPD_PARTS;
+				int sW = 68;
+				int sH = 69;
 				int tx = coma[9] + coma[10] / 2 - sW / 2;
 				int ty = coma[6] + coma[11] / 2 - sH / 2;
 				g.PushClip(tx, ty, sW, sH);
@@ -113,9 +113,9 @@ namespace form
 				for (int i = 0; i < list1_.Length; i++)
 				{
 					data.Character chara = apdat_.characters_[list1_[i]];
-					// The characters are centred on TYPE_PARTS_INFO, 20 pixels apart; with 3 of
+					// The characters are centred on x 120, 20 pixels apart; with 3 of
 					// them the x offsets are -20, 0 and +20.
-					int px = TYPE_PARTS_INFO - (list1_.Length - 1) * 20 / 2 + i * 20;
+					int px = 120 - (list1_.Length - 1) * 20 / 2 + i * 20;
 					// A character passing Check(4) is drawn with body 3 and all others with body
 					// 10, at the same animation frame.
 					if (chara.Check(4))
@@ -131,7 +131,7 @@ namespace form
 			} else if (mode_ == 4)
 			{
 				apdat_.resGame_.DrawSeb(g, sx, sy, 111, 0);
-				bool r = (frame_ < TYPE_TRAINING);
+				bool r = (frame_ < 40);
 				g.PushFont(9);
 				string str = MyFormBase.LT("呼出中");
 				if (!MyFormBase.Jp())
@@ -140,7 +140,7 @@ namespace form
 					// measured before the dots are added, so the text grows to the right.
 					str = string.Empty;
 				}
-				int ssx2 = TYPE_PARTS_INFO - g.StringWidth(str) / 2;
+				int ssx2 = 120 - g.StringWidth(str) / 2;
 				// One dot is added for every 10 frames elapsed.
 				for (int i = 0; i < frame_ / 10; i++)
 				{
@@ -153,7 +153,7 @@ namespace form
 					{
 						str = "!!";
 					}
-					ssx2 = TYPE_PARTS_INFO - g.StringWidth(str) / 2;
+					ssx2 = 120 - g.StringWidth(str) / 2;
 				}
 				g.SetColor(0, 0, 0);
 				g.DrawString(str, ssx2, ey - 10);
@@ -161,15 +161,15 @@ namespace form
 				data.Character chara = null;
 				// Only these three item ids pick a resident; any other id leaves chara null for
 				// DrawResident.
-				if (itemData_.id_ == TYPE_HEAD_SELECT)
+				if (itemData_.id_ == 83)
 				{
 					chara = apdat_.characters_[15];
 				}
-				if (itemData_.id_ == TYPE_BUILD_INFO)
+				if (itemData_.id_ == 84)
 				{
 					chara = apdat_.characters_[16];
 				}
-				if (itemData_.id_ == TYPE_UPGRADE_FINISH)
+				if (itemData_.id_ == 85)
 				{
 					chara = apdat_.characters_[17];
 				}
@@ -179,7 +179,7 @@ namespace form
 				{
 					g.PushRenderMode(0, 0, 0);
 				}
-				apdat_.DrawResident(g, TYPE_PARTS_INFO, ey - 10 - 2, 1, 0, chara);
+				apdat_.DrawResident(g, 120, ey - 10 - 2, 1, 0, chara);
 				if (r)
 				{
 					g.PopRenderMode();
@@ -196,7 +196,7 @@ namespace form
 				{
 					name = MyFormBase.LT("時間を延長する");
 				}
-				int[] button = DrawCommand(g, name, TYPE_PARTS_INFO, ssy, 2, true, 10, true);
+				int[] button = DrawCommand(g, name, 120, ssy, 2, true, 10, true);
 				surface.GameView.AddTouch(g, 2, button[0], button[1], button[2], button[3], 0, bririlin.unity.surface.TouchOption.Create().Margin(31, 31, 9, 18));
 			}
 			// The use text slides up 2 pixels per frame from 14 below the footer, starting after
@@ -208,7 +208,7 @@ namespace form
 				string str = itemData_.useText_;
 				g.PushClip(0, ssy - 1, 240, 14);
 				g.SetColor(30, 30, 30);
-				g.DrawString(str, TYPE_PARTS_INFO, ssy + AppData.ClampMin(14 - y3 * 2, 0), 2);
+				g.DrawString(str, 120, ssy + AppData.ClampMin(14 - y3 * 2, 0), 2);
 				g.PopClip();
 				if (y3 >= 7)
 				{
@@ -225,10 +225,10 @@ namespace form
 				g.SetColor(30, 30, 30);
 				if (list1_.Length == 0)
 				{
-					g.DrawString(MyFormBase.LT("効果がありませんでした…"), TYPE_PARTS_INFO, ssy, 2);
+					g.DrawString(MyFormBase.LT("効果がありませんでした…"), 120, ssy, 2);
 				} else
 				{
-					g.DrawString(MyFormBase.LT("<0>人の配属先を選びましょう!!", list1_.Length), TYPE_PARTS_INFO, ssy, 2);
+					g.DrawString(MyFormBase.LT("<0>人の配属先を選びましょう!!", list1_.Length), 120, ssy, 2);
 				}
 				apdat_.resCom_.seb[4].Frame();
 				apdat_.resCom_.seb[4].Draw(g, coma[7] - 5, coma[2] - 5, apdat_.resCom_.img, -1);
@@ -242,7 +242,7 @@ namespace form
 		/// </summary>
 		private void TYPE_BUILD_LIST_Draw(bririlin.unity.ui.Graphics g)
 		{
-			int[] coma = DrawWindow(g, TYPE_PARTS_INFO + 98, TYPE_MEC_TRAINING_MEMBER + 70, MyFormBase.LT("施設の一覧"), 8, 8, 21, 4);
+			int[] coma = DrawWindow(g, 120 + 98, 116 + 70, MyFormBase.LT("施設の一覧"), 8, 8, 21, 4);
 			int ssx = coma[9] + 10;
 			int ssy = GetBoxHeaderY(coma[6]);
 			DrawScroll(g, coma, ary1_.Size(), 7, 0, 131072);
@@ -284,8 +284,8 @@ namespace form
                 g.DrawString(build.GetName(), ssx + 20, ssy);
                 if (mod.HasLevel())
 				{
-                    apdat_.resCom_.DrawSeb(g, coma[7] - TYPE_RESEARCH_GROUP, ssy + 1, 50);
-					apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, build.level_, coma[7] - 10, ssy + 1, 0, 4);
+                    apdat_.resCom_.DrawSeb(g, coma[7] - 45, ssy + 1, 50);
+					apdat_.DrawNumImage(g, 80, build.level_, coma[7] - 10, ssy + 1, 0, 4);
 				}
 				if (select_ == i)
 				{
@@ -308,7 +308,7 @@ namespace form
 			{
 				return;
 			}
-			int[] coma = DrawWindow(g, TYPE_PARTS_INFO + 98, TYPE_LT_002, MyFormBase.LT("能力について"), 8, 8, 21, 4);
+			int[] coma = DrawWindow(g, 120 + 98, 176, MyFormBase.LT("能力について"), 8, 8, 21, 4);
 			int ssx = coma[9] + 10;
 			int ssy = GetBoxHeaderY(coma[6]);
 			ssy = coma[6] + 10;
@@ -348,7 +348,7 @@ namespace form
 			}
 			ssy = GetBoxFooterY(coma[8]);
 			g.SetColor(60, 100, 200);
-			g.DrawString(MyFormBase.LT("知りたい項目をタッチしてください"), TYPE_PARTS_INFO, ssy, 2);
+			g.DrawString(MyFormBase.LT("知りたい項目をタッチしてください"), 120, ssy, 2);
 		}
 
 		/// <summary>
@@ -394,10 +394,10 @@ namespace form
 				// one step right and one step down from the top-left cell.
 				int cx = cSelect % 3;
 				int cy = cSelect / 3;
-				int px = view_.GetGameWidth() / 2 - TYPE_LAYOFF + cx * TYPE_LAYOFF;
-				int py = view_.GetGameHeight() / 2 - TYPE_GETITEM + cy * TYPE_GETITEM;
+				int px = view_.GetGameWidth() / 2 - 61 + cx * 61;
+				int py = view_.GetGameHeight() / 2 - 52 + cy * 52;
 				g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.6f, 0.6f, 0, 0));
-				apdat_.resCom_.DrawSebAnchor(g, px, py, TYPE_OWNER_INFO, 0, 34);
+				apdat_.resCom_.DrawSebAnchor(g, px, py, 143, 0, 34);
 				g.PopMatrix();
 				int apx = px;
 				int apy = py + 8;
@@ -408,7 +408,7 @@ namespace form
 				{
 					g.PopMatrix();
 				}
-				surface.GameView.AddTouch(g, 3, px - 30, py - 26, TYPE_LAYOFF, TYPE_GETITEM, 131072 | cSelect, bririlin.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
+				surface.GameView.AddTouch(g, 3, px - 30, py - 26, 61, 52, 131072 | cSelect, bririlin.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
 			}
 			g.PopOrigin();
 		}
@@ -428,17 +428,17 @@ namespace form
 			string title = MyFormBase.LT("車種の改良結果");
 			int[][] updates = qlist1_;
 			int color = apdat_.teamData_[0].color_;
-			int[] coma = DrawWindow(g, TYPE_PARTS_INFO + 83, TYPE_MEC_TRAINING_MEMBER + 70, title, 8, 24, 21, 4);
+			int[] coma = DrawWindow(g, 120 + 83, 116 + 70, title, 8, 24, 21, 4);
 			int ssy = GetBoxHeaderY(coma[6]);
 			g.SetColor(30, 30, 30);
-			g.DrawString(carData.GetName(0), TYPE_PARTS_INFO, ssy, 2);
+			g.DrawString(carData.GetName(0), 120, ssy, 2);
 			int eventId = eventIds_[page_];
 			resEvents_[eventId].seb[0].DrawFrame(g, coma[9] + 4, coma[6] + 4, resEvents_[eventId].img, 0, -1);
-			int by2 = coma[6] + 4 + TYPE_COMPOSE_MATERIAL;
+			int by2 = coma[6] + 4 + 79;
 			int sub = 0;
-			resEvents_[eventId].DrawSeb(g, TYPE_PARTS_INFO, by2 - TYPE_ENTRY_GRANDPRIX, 1);
-			apdat_.DrawCar(g, TYPE_PARTS_INFO, by2 - TYPE_ENTRY_GRANDPRIX + 24, new game.paint.PaintCar(carData, 4, color, -1, false, 0, 0, 0, 0).SetLoop(sub), 0, -1);
-			int x = TYPE_CAR_COLOR_SELECT;
+			resEvents_[eventId].DrawSeb(g, 120, by2 - 39, 1);
+			apdat_.DrawCar(g, 120, by2 - 39 + 24, new game.paint.PaintCar(carData, 4, color, -1, false, 0, 0, 0, 0).SetLoop(sub), 0, -1);
+			int x = 133;
 			int by1 = by2 - 10;
 			// Before frame 64 the character uses pose 14, alternating between sub-frames 6 and 7;
 			// exactly at 64 it holds frame 0; after that pose 10 is animated from frame_-64.
@@ -463,7 +463,7 @@ namespace form
 				sub = (frame_ - 24) / 2;
 				if (sub < apdat_.resGame_.seb[32].GetMaxFrame())
 				{
-					apdat_.resGame_.DrawSeb(g, TYPE_PARTS_INFO, by2 - 22, 32, sub);
+					apdat_.resGame_.DrawSeb(g, 120, by2 - 22, 32, sub);
 				}
 			}
 			ssy = by2 + 7;
@@ -490,14 +490,14 @@ namespace form
 					int cValue = updates[i][2] - updates[i][1];
 					if (cValue == 0)
 					{
-						if (sub > TYPE_ENTRY_GRANDPRIX)
+						if (sub > 39)
 						{
 							g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
 							g.DrawString(java.lang.JString.ValueOf(updates[i][2]), vec[1], by3, 4);
 						}
 					} else
 					{
-						if (sub < 10 || 20 < sub && sub < TYPE_TRAINING)
+						if (sub < 10 || 20 < sub && sub < 40)
 						{
 							if (cValue < 0)
 							{
@@ -509,7 +509,7 @@ namespace form
 								g.DrawString("+" + cValue, vec[1], by3, 4);
 							}
 						}
-						if (TYPE_TRAINING < sub)
+						if (40 < sub)
 						{
 							g.ClipRect(0, by3, 240, 12, true);
 							g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
@@ -520,7 +520,7 @@ namespace form
 							{
 								g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 255));
 							}
-							g.DrawString(java.lang.JString.ValueOf(updates[i][2]), vec[1], by3 + bririlin.unity.graph.Graph.Easing(12, 0, 12, sub - TYPE_TRAINING, 0), 4);
+							g.DrawString(java.lang.JString.ValueOf(updates[i][2]), vec[1], by3 + bririlin.unity.graph.Graph.Easing(12, 0, 12, sub - 40, 0), 4);
 							g.PopClip();
 						}
 					}
@@ -531,10 +531,10 @@ namespace form
 					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
 					if (carData.tuneBonus_ > 0)
 					{
-						g.DrawString(MyFormBase.LT("<0>が大きく向上しました!!", MyFormBase.LT(CarData.SPECKNAMES2[CarData.TUNESTATUS[arg3_]])), TYPE_PARTS_INFO, ssy, 2);
+						g.DrawString(MyFormBase.LT("<0>が大きく向上しました!!", MyFormBase.LT(CarData.SPECKNAMES2[CarData.TUNESTATUS[arg3_]])), 120, ssy, 2);
 					} else
 					{
-						g.DrawString(MyFormBase.LT("<0>が向上しました!!", MyFormBase.LT(CarData.SPECKNAMES2[CarData.TUNESTATUS[arg3_]])), TYPE_PARTS_INFO, ssy, 2);
+						g.DrawString(MyFormBase.LT("<0>が向上しました!!", MyFormBase.LT(CarData.SPECKNAMES2[CarData.TUNESTATUS[arg3_]])), 120, ssy, 2);
 					}
 					apdat_.resCom_.seb[4].Draw(g, coma[7] - 5, coma[2] - 5, apdat_.resCom_.img, -1);
 				}
@@ -547,7 +547,7 @@ namespace form
 		/// </summary>
 		private void TYPE_TUNE_MACHINE_Draw(bririlin.unity.ui.Graphics g)
 		{
-			int[] coma = DrawWindow(g, TYPE_PARTS_INFO + 98, TYPE_MEC_TRAINING_MEMBER + 70, MyFormBase.LT("車種の改良"), 8, 24, 21, 4, page_, list1_.Length, 0, 0);
+			int[] coma = DrawWindow(g, 120 + 98, 116 + 70, MyFormBase.LT("車種の改良"), 8, 24, 21, 4, page_, list1_.Length, 0, 0);
 			int ssx = coma[9] + 10;
 			int ssy = GetBoxHeaderY(coma[6]);
 			ssy = GetBoxHeaderY(coma[6]);
@@ -555,13 +555,13 @@ namespace form
 			apdat_.resCom_.DrawSeb(g, coma[9], ssy - 2, 8, 20);
 			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
 			apdat_.resCom_.DrawSeb(g, coma[9] + 10 + 10, ssy, 34, machine.GetRank());
-			g.DrawString(machine.GetName(0), coma[9] + TYPE_ENTRY_RACE, ssy);
-			apdat_.resCom_.DrawSeb(g, coma[7] - TYPE_COMPOSE_EXECUTE, ssy - 1, TYPE_RESEARCH_GROUP);
+			g.DrawString(machine.GetName(0), coma[9] + 38, ssy);
+			apdat_.resCom_.DrawSeb(g, coma[7] - 80, ssy - 1, 45);
 			g.DrawString(MyFormBase.LT("研究ﾃﾞｰﾀ"), coma[7] - 10, ssy, 4);
 			ssy = coma[6] + 13;
 			int sx = coma[9] + 10;
-			int mx = coma[9] + TYPE_OFFER;
-			int ex = coma[7] - TYPE_TRAINING;
+			int mx = coma[9] + 60;
+			int ex = coma[7] - 40;
 			int ex2 = coma[7] - 10;
 			machine.read_ = true;
 			if (machine.tuneNew_)
@@ -587,15 +587,15 @@ namespace form
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
 				if (research == -1)
 				{
-					apdat_.resCom_.DrawSeb(g, ex2 - 5 - 23, by + 2, TYPE_MEMBER_MENU);
+					apdat_.resCom_.DrawSeb(g, ex2 - 5 - 23, by + 2, 58);
 				} else
 				{
-					int type = TYPE_EVOLUTION_SELECT;
+					int type = 139;
 					// The research cost is drawn in another number style when save_.ints[21] is
 					// below it; -1 shows a sprite instead of a number.
 					if (research > 0 && (apdat_.save_.ints[21] < research))
 					{
-						type = TYPE_DUMMY6;
+						type = 63;
 					}
 					apdat_.DrawNumImage(g, type, research, ex2 - 5, by, 0, 4);
 				}
@@ -639,19 +639,19 @@ namespace form
 			if (apdat_.GetTuneCarGroup(machine.id_) != -1)
 			{
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(200, 0, 0));
-				g.DrawString(MyFormBase.LT("他のｸﾞﾙｰﾌﾟが改良を実行中です"), TYPE_PARTS_INFO, ssy, 2);
+				g.DrawString(MyFormBase.LT("他のｸﾞﾙｰﾌﾟが改良を実行中です"), 120, ssy, 2);
 			} else if (machine.tuneCount_[select_] < machine.GetTuneMax())
 			{
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-				g.DrawString(MyFormBase.LT("タッチで改良を始めます"), TYPE_PARTS_INFO, ssy, 2);
+				g.DrawString(MyFormBase.LT("タッチで改良を始めます"), 120, ssy, 2);
 			} else if (machine.GetTuneMax() == 0)
 			{
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-				g.DrawString(MyFormBase.LT("この車種は改良出来ません"), TYPE_PARTS_INFO, ssy, 2);
+				g.DrawString(MyFormBase.LT("この車種は改良出来ません"), 120, ssy, 2);
 			} else
 			{
 				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawString(MyFormBase.LT("<0>は最大まで改良済み", MyFormBase.LT(CarData.SPECKNAMES2[CarData.TUNESTATUS[select_]])), TYPE_PARTS_INFO, ssy, 2);
+				g.DrawString(MyFormBase.LT("<0>は最大まで改良済み", MyFormBase.LT(CarData.SPECKNAMES2[CarData.TUNESTATUS[select_]])), 120, ssy, 2);
 			}
 		}
 
@@ -661,7 +661,7 @@ namespace form
 		/// </summary>
 		private void TYPE_TUNE_MACHINE_LIST_Draw(bririlin.unity.ui.Graphics g)
 		{
-			int[] coma = DrawWindow(g, TYPE_PARTS_INFO + 98, TYPE_MEC_TRAINING_MEMBER + 70, MyFormBase.LT("車種の改良"), 8, 24, 21, 4);
+			int[] coma = DrawWindow(g, 120 + 98, 116 + 70, MyFormBase.LT("車種の改良"), 8, 24, 21, 4);
 			int ssx = coma[9] + 10;
 			int ssy = GetBoxHeaderY(coma[6]);
 			int[] carIds = list1_;
@@ -669,7 +669,7 @@ namespace form
 			ssy = GetBoxHeaderY(coma[6]);
 			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
 			g.DrawString(MyFormBase.LT("車種の一覧"), coma[9] + 5, ssy);
-			g.DrawString(MyFormBase.LT("ﾗﾝｸ"), coma[7] - TYPE_MEMBER_MENU, ssy, 4);
+			g.DrawString(MyFormBase.LT("ﾗﾝｸ"), coma[7] - 58, ssy, 4);
 			g.DrawString(MyFormBase.LT("改良率"), coma[7] - 10, ssy + (MyFormBase.En() ? 1 : 0), 4);
 			ssy = coma[6] + 9;
 			for (int i = scrollValue_; i < scrollValue_ + 6; i++)
@@ -692,7 +692,7 @@ namespace form
 					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
 				}
 				g.DrawString(carData.GetName(0), ssx + 25, ssy);
-				apdat_.resCom_.DrawSeb(g, coma[7] - TYPE_TUNEUPD_MACHINE, ssy, 34, carData.GetRank());
+				apdat_.resCom_.DrawSeb(g, coma[7] - 70, ssy, 34, carData.GetRank());
 				if (apdat_.GetTuneCarGroup(carData.id_) == -1)
 				{
 					g.DrawString(carData.GetTuneRatio() + "%", coma[7] - 10, ssy, 4);
