@@ -24,7 +24,7 @@ namespace form {
 	/// </summary>
 	private void TYPE_MAKE_TEAM_Draw(Graphics g) {
 		int WIDTH = 202;
-		int height_ = TYPE_MARKET_RIREKI;
+		int height_ = 165;
 		if (mode_ == 1) {
 			height_ = 220;
 		}
@@ -52,12 +52,12 @@ namespace form {
 			
 			Human human = (Human)ary1_.ElementAt(value1_);
 			data.CarData carData = human.GetCarData();
-			apdat_.DrawCar(g, matrix_[7] - TYPE_TUNEUPD_MACHINE, matrix_[8] - TYPE_GROUPINFO, human, 4, 0);
+			apdat_.DrawCar(g, matrix_[7] - 70, matrix_[8] - 42, human, 4, 0);
 			Boolean noTouch_ = view_.CheckTouch(3, 131072 | VIEW_NAME_);
 			float scale_ = 0.5f;
 			boxWidth_ = matrix_[6] + 25;
 			if (noTouch_) {
-				g.PushBlendMode(1, 255, 255, 255, TYPE_MATCHRACE_RESULT);
+				g.PushBlendMode(1, 255, 255, 255, 128);
 			}
 			apdat_.resTitle_.DrawSebAnchor(g, 120, boxWidth_, 11, 0, 34);
 			if (noTouch_) {
@@ -78,7 +78,7 @@ namespace form {
 				apdat_.resTitle_.DrawSebAnchor(g, 120, boxWidth_ - 0.5f, 11, 1 + loopCounter_ / 10 % 2, 34);
 			}
 			g.PopMatrix();
-			surface.GameView.AddTouch(g, 3, TYPE_TUNEUPD_MACHINE, boxWidth_ - 10, 100, 20, 131072 | VIEW_NAME_, TouchOption.Create(1024));
+			surface.GameView.AddTouch(g, 3, 70, boxWidth_ - 10, 100, 20, 131072 | VIEW_NAME_, TouchOption.Create(1024));
 			
 			noTouch_ = view_.CheckTouch(3, 131072 | VIEW_COLOR_);
 			// The box is drawn at 0.55 instead of 0.5 while CheckTouch is true, which enlarges it
@@ -103,7 +103,7 @@ namespace form {
 			
 			y_ = GetBoxFooterY(matrix_[8]);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			int[] rect_ = DrawCommand(g, LT("次へ >>"), TYPE_PARTS_INFO, y_, 2, select_ == VIEW_NEXT_, 1, select_ == VIEW_NEXT_);
+			int[] rect_ = DrawCommand(g, LT("次へ >>"), 120, y_, 2, select_ == VIEW_NEXT_, 1, select_ == VIEW_NEXT_);
 			surface.GameView.AddTouch(g, 2, rect_[0], rect_[1], rect_[2], rect_[3], 131072 | VIEW_NEXT_, TouchOption.Create(258));
 		}
 		else if (mode_ == 1) {
@@ -119,13 +119,13 @@ namespace form {
 			// face index in list2_, so a change of sex or face shows at once. list2_ keeps one
 			// index per gender.
 			owner_.head_ = OWNER_HEADS[owner_.gender_][list2_[owner_.gender_]];
-			apdat_.DrawOwner(g, matrix_[9] + TYPE_GROUPINFO, matrix_[6] + TYPE_MEMBER_MENU, 27, apdat_.GetBodyFrame(27, loopCounter_), owner_);
+			apdat_.DrawOwner(g, matrix_[9] + 42, matrix_[6] + 58, 27, apdat_.GetBodyFrame(27, loopCounter_), owner_);
 			
 			int[] rect_;
 			for (int i1 = 0; i1 < 2; i1++) {
 				int viewIndex_ = i1 == 0 ? VIEW_SEX_ : VIEW_FACE_;
-				int x1_ = matrix_[9] + TYPE_PAWN_SHOP + i1 * 50;
-				int y1_ = matrix_[6] + TYPE_TRAINING;
+				int x1_ = matrix_[9] + 95 + i1 * 50;
+				int y1_ = matrix_[6] + 40;
 				Boolean noTouch_ = view_.CheckTouch(3, 131072 | viewIndex_);
 				float scale_ = noTouch_ ? 0.55f : 0.5f;
 				g.PushFont(10);
@@ -144,15 +144,15 @@ namespace form {
 				apdat_.resTitle_.DrawSebAnchor(g, x1_, y1_, 12, 1 + (noTouch_ ? 0 : loopCounter_ / 10 % 2), 34);
 				g.PopFont();
 				g.PopMatrix();
-				surface.GameView.AddTouch(g, 3, x1_ - 18, y1_ - 12, TYPE_TUNE_MACHINE, 24, 131072 | viewIndex_, TouchOption.Create(1024));
+				surface.GameView.AddTouch(g, 3, x1_ - 18, y1_ - 12, 37, 24, 131072 | viewIndex_, TouchOption.Create(1024));
 			}
 			
 			data.CareerData careerData_ =  (apdat_.careerData_[owner_.career_]);
 			int n1_ = 8;
 			x_ = matrix_[9] + 10;
-			int centerline_div_ = TYPE_OFFER;
+			int centerline_div_ = 60;
 			int x_width = matrix_[7] - 20 - centerline_div_;
-			int spot_width_ = x_width - TYPE_TRAINING;
+			int spot_width_ = x_width - 40;
 			// Places the career block above the window bottom. With n1_ = 8 this is matrix_[8] - 4
 			// - 77 - 21, which is matrix_[8] - 102.
 			y_ = matrix_[8] - 4 - (n1_ + 3) * 7 - 21;
@@ -168,7 +168,7 @@ namespace form {
 					txtLay_[0] = txtLay_[0] + 15;
 				}
 				if (i1 == 0) {
-					int charaBaseX_ = TYPE_TUNEUPD_MACHINE;
+					int charaBaseX_ = 70;
 					g.SetColor(60, 100, 200);
 					g.DrawString(LT("経歴"), txtLay_[0], y_);
 					g.SetColor(30, 30, 30);
@@ -180,7 +180,7 @@ namespace form {
 					surface.GameView.AddTouch(g, 25, txtLay_[1] - 8 + loopCounter_ % 20 / 5, y_ + 4, apdat_.resCom_.seb[5], 1, 131072 | VIEW_CAREER_);
 				}
 				else {
-					int skillCur_ = TYPE_TRAINING;
+					int skillCur_ = 40;
 					g.SetColor(60, 100, 200);
 					g.DrawString(LT("特技"), txtLay_[0], y_);
 					g.SetColor(30, 30, 30);
@@ -218,7 +218,7 @@ namespace form {
 			
 			y_ = GetBoxFooterY(matrix_[8]);
 			g.SetColor(30, 30, 30);
-			rect_ = DrawCommand(g, LT("ｹﾞｰﾑをｽﾀｰﾄする"), TYPE_PARTS_INFO, y_, 2, select_ == VIEW_GAMESTART_, 1, select_ == VIEW_GAMESTART_);
+			rect_ = DrawCommand(g, LT("ｹﾞｰﾑをｽﾀｰﾄする"), 120, y_, 2, select_ == VIEW_GAMESTART_, 1, select_ == VIEW_GAMESTART_);
 			surface.GameView.AddTouch(g, 2, rect_[0], rect_[1], rect_[2], rect_[3], 131072 | VIEW_GAMESTART_, TouchOption.Create(256));
 		}
 	}
@@ -240,7 +240,7 @@ namespace form {
 		// below also steps 17 px per row.
 		AppData.DrawInfoBar(g, x1_ - 4, y_ - 4, x2_ - x1_ + 5, 17 * qlistL1_.Length + 9, AppData.INFO_BAR_COLOR_ORANGE4);
 		qlist1_[0][0] = 34;
-		qlist1_[0][2] = TYPE_REPAIR_CAR;
+		qlist1_[0][2] = 76;
 		// The middle column takes whatever width is left. For example, a span of 200 with outer
 		// columns of 34 and w gives 166 - w.
 		qlist1_[0][1] = (x2_ - x1_) - (qlist1_[0][0] + qlist1_[0][2]);
@@ -274,7 +274,7 @@ namespace form {
 		}
 		
 		y_ = y_ + 10;
-		int labelWidth = TYPE_OFFER;
+		int labelWidth = 60;
 		AppData.DrawInfoBar(g, x1_ - 4, y_ - 4, x2_ - x1_ + 5, 26, AppData.INFO_BAR_COLOR_BLUE);
 		DrawTable(g, x1_, y_, 1, 2, new int[]{labelWidth, (x2_ - x1_) - labelWidth}, new int[]{Graphics.GetColorOfRGB(40, 80, 120), -1}, Graphics.GetColorOfRGB(140, 220, 250));
 		y_ = y_ + 3;
@@ -292,7 +292,7 @@ namespace form {
 		for (int i1 = 0; i1 < 2; i1++) {
 			String STR = i1 == 0 ? LT("自分の順位") : LT("ランキング");
 			int[] menuTextLayout = apdat_.GetEvenlyDivisionArea(matrix_[9] + 10, matrix_[7] - 10, 0, i1, n1_);
-			int x3_ = TYPE_DUMMY2;
+			int x3_ = 74;
 			g.SetColor(0, 0, 0);
 			int[] rect_ = DrawCommand(g, STR, menuTextLayout[2] - x3_ / 2, y_, x3_, 2, i1 == select_, i1 == select_);
 			surface.GameView.AddTouch(g, 2, rect_[0], rect_[1], rect_[2], rect_[3], 131072 | i1);
@@ -302,22 +302,22 @@ namespace form {
 	private void TYPE_NEWS_Draw(Graphics g) {
 		Font fnt_ = g.GetFont();
 		int fntsize_ = fnt_.GetSize();
-		int[] matrix_ = DrawWindow(g, TYPE_CAREER_CHANGE, TYPE_CAREER_CHANGE, "ﾃﾞｲﾘｰｸﾞﾗﾝﾌﾟﾘ", 8, TYPE_TUNE_MACHINE, 8, 4, page_, pagesNum_, 0, 0);
+		int[] matrix_ = DrawWindow(g, 180, 180, "ﾃﾞｲﾘｰｸﾞﾗﾝﾌﾟﾘ", 8, 37, 8, 4, page_, pagesNum_, 0, 0);
 		int y_ = GetBoxHeaderY(matrix_[6]);
 		g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 		String str = "";
 		if (MyFormBase.Jp()) {
 			// In Japanese, issue count 0 is shown as the first issue and any other count n as
 			// issue n. Other languages always show count + 1, so the two numberings differ by one.
-			if (apdat_.save_.ints[TYPE_LOGIN_NEWS] == 0) {
+			if (apdat_.save_.ints[126] == 0) {
 				str = LT("創刊号");
 			}
 			else {
-				str = LT("第 <0>号", apdat_.save_.ints[TYPE_LOGIN_NEWS]);
+				str = LT("第 <0>号", apdat_.save_.ints[126]);
 			}
 		}
 		else {
-			str = LT("第 <0>号", apdat_.save_.ints[TYPE_LOGIN_NEWS] + 1);
+			str = LT("第 <0>号", apdat_.save_.ints[126] + 1);
 		}
 		g.DrawString(str, 178, y_, 4);
 		apdat_.resCom_.seb[9].DrawFrame(g, 40, y_ + 14, apdat_.resCom_.img, 0);
@@ -365,19 +365,19 @@ namespace form {
 		else if (type_ == TYPE_FAME_EVENT) {
 			str = LT("イベント");
 		}
-		apdat_.DrawWindow(g, 200, TYPE_FAME_EXPLAIN, 0, str, 0, 0);
-		apdat_.DrawBox(g, 26, TYPE_SCRAP, 212, 199);
+		apdat_.DrawWindow(g, 200, 170, 0, str, 0, 0);
+		apdat_.DrawBox(g, 26, 54, 212, 199);
 		int eventIndex_ = eventIds_[page_];
-		int y_ = TYPE_MEMBERLIST;
+		int y_ = 56;
 		resEvents_[eventIndex_].seb[0].DrawFrame(g, 29, y_ + 2, resEvents_[eventIndex_].img, 0);
 		frame_++;
-		// The clipped explanation opens 3 px per frame and stops at TYPE_EVOLUTION_GROUP.
+		// The clipped explanation opens 3 px per frame and stops at 49.
 		int h_ = frame_ * 3;
-		if (h_ >= TYPE_EVOLUTION_GROUP) {
-			h_ = TYPE_EVOLUTION_GROUP;
+		if (h_ >= 49) {
+			h_ = 49;
 		}
-		int y2_ = y_ + TYPE_GROUPINFO;
-		int x1_ = TYPE_PARTS_INFO, y1_ = TYPE_MEMBERLIST + TYPE_GROUPINFO;
+		int y2_ = y_ + 42;
+		int x1_ = 120, y1_ = 56 + 42;
 		
 		resEvents_[eventIndex_].DrawSeb(g, x1_, y1_, 1);
 		
@@ -387,7 +387,7 @@ namespace form {
 				apdat_.DrawCar(g, 120, y2_, new PaintCar(apdat_.carData_[list1_[1]], 4, -1).SetLoop(loopCounter_));
 			}
 			else if (list1_[0] == 1) {
-				apdat_.resGame_.DrawSeb(g, 108, y2_ - TYPE_TRAINING, 18, list1_[1]);
+				apdat_.resGame_.DrawSeb(g, 108, y2_ - 40, 18, list1_[1]);
 			}
 			else if (list1_[0] == 2) {
 				apdat_.DrawParts(g, 120, y2_ - 5, parts_, 100, apdat_.GetDrawParts(false, true, true, true, false), true);
@@ -434,7 +434,7 @@ namespace form {
 							}
 						}
 						
-						apdat_.DrawChara(g, TYPE_PARTS_INFO + offset_[0], y2_ + offset_[1] - offset_[2],
+						apdat_.DrawChara(g, 120 + offset_[0], y2_ + offset_[1] - offset_[2],
 							bodyFrame_, bodyFrameCur, chara_
 							, 0
                             );
@@ -451,15 +451,15 @@ namespace form {
 				int hn_ = chipModel_.GetHeightNum() - 1;
 				// Centres the isometric model by its tile counts. A 1×1 model has wn_ = hn_ = 0
 				// and is shifted only by -30 and -15.
-				int cmodx_ = TYPE_PARTS_INFO - (-wn_ + hn_) * 30 / 2 - 30;
+				int cmodx_ = 120 - (-wn_ + hn_) * 30 / 2 - 30;
 				int cmody_ = y2_ - (-wn_ - hn_) * 15 / 4 - 15;
 				apdat_.DrawChipModel(g, chipModel_, cmodx_, cmody_, false, false);
 				g.PopClip();
 			}
 		}
 		else {
-			int w1_ = TYPE_DUMMY1;
-			int h1_ = TYPE_DEVELOPED_MACHINE;
+			int w1_ = 66;
+			int h1_ = 67;
 			int x2_ = x1_ - w1_/2;
 			int y3_ = y1_ - h1_/2;
 			y3_ = y3_ + 5;
@@ -484,9 +484,9 @@ namespace form {
 				apdat_.DrawCar(g, x2_ + w1_/2, y1_+31, new PaintCar(car_, 1, 0, 0, 0).SetLoop(loopCounter_), new PaintChara(chara_, -1, -1, 0, -1));
 			}
 		}
-		resEvents_[eventIndex_].DrawSeb(g, 60, y_ + TYPE_COMPOSE_EXECUTE, 2, loopCounter_ % resEvents_[eventIndex_].seb[2].GetMaxFrame());
-		resEvents_[eventIndex_].DrawSeb(g, 180, y_ + TYPE_COMPOSE_EXECUTE, 2, loopCounter_ % resEvents_[eventIndex_].seb[2].GetMaxFrame());
-		g.SetClip(28, y_ + TYPE_GIFT, 182, h_);
+		resEvents_[eventIndex_].DrawSeb(g, 60, y_ + 80, 2, loopCounter_ % resEvents_[eventIndex_].seb[2].GetMaxFrame());
+		resEvents_[eventIndex_].DrawSeb(g, 180, y_ + 80, 2, loopCounter_ % resEvents_[eventIndex_].seb[2].GetMaxFrame());
+		g.SetClip(28, y_ + 90, 182, h_);
 		String explain_ = null;
 		if (type_ == TYPE_GETITEM) {
 			if (list1_[0] == 0) {
@@ -516,12 +516,12 @@ namespace form {
 		else {
 			explain_ = LT("新しいレース\n<co=3c64c8><0></co>へ\n参加可能になりました!!", entry_.GetName());
 		}
-		TextLayout.Draw(g, explain_, 28, y_ + TYPE_GIFT, 182, 44
+		TextLayout.Draw(g, explain_, 28, y_ + 90, 182, 44
 			, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
 		g.ClearClip();
 		// The continue marker appears only after 17 frames, when the text reveal is 51 px tall.
 		if (frame_ >= 17) {
-			apdat_.resCom_.seb[4].Draw(g, 203, y_ + TYPE_BUILD_UPGRADE, apdat_.resCom_.img);
+			apdat_.resCom_.seb[4].Draw(g, 203, y_ + 145, apdat_.resCom_.img);
 		}
 		
 		// Touch is registered on every frame, including before the marker is shown.
@@ -532,20 +532,20 @@ namespace form {
 		if (!apdat_.IsTopForm(this)) {
 			return;
 		}
-		apdat_.DrawWindow(g, 200, TYPE_FAME_EXPLAIN, 0, LT("イベント"), 0, 0);
-		apdat_.DrawBox(g, 26, TYPE_SCRAP, 212, 199);
+		apdat_.DrawWindow(g, 200, 170, 0, LT("イベント"), 0, 0);
+		apdat_.DrawBox(g, 26, 54, 212, 199);
 		int eventIndex_ = eventIds_[page_];
-		int y_ = TYPE_MEMBERLIST;
+		int y_ = 56;
 		resEvents_[eventIndex_].seb[0].DrawFrame(g, 29, y_ + 2, resEvents_[eventIndex_].img, 0);
 		frame_++;
 		int h_ = frame_ * 3;
-		if (h_ >= TYPE_EVOLUTION_GROUP) {
-			h_ = TYPE_EVOLUTION_GROUP;
+		if (h_ >= 49) {
+			h_ = 49;
 		}
-		g.SetClip(28, y_ + TYPE_GIFT, 182, h_);
+		g.SetClip(28, y_ + 90, 182, h_);
 		
 		Font.PushLocalizeSetting(false);
-		TextLayout.Draw(g, eventTexts_[page_], 28, y_ + TYPE_GIFT, 182, 44
+		TextLayout.Draw(g, eventTexts_[page_], 28, y_ + 90, 182, 44
 			, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
 		Font.PopLocalizeSetting();
 
@@ -625,15 +625,15 @@ namespace form {
 						oscllatePeriod1_ = OSCLLATE_PERIODS[OSCLLATE_PERIODS.Length - 1];
 					}
 				}
-				resEvents_[eventIndex_].seb[1].DrawFrame(g, TYPE_DUMMY2 + i1 * TYPE_DEVCAR_GROUP, y_ + TYPE_EQUIP_PARTS + oscllatePeriod1_, resEvents_[eventIndex_].img, i1);
+				resEvents_[eventIndex_].seb[1].DrawFrame(g, 74 + i1 * 46, y_ + 82 + oscllatePeriod1_, resEvents_[eventIndex_].img, i1);
 				eventAnim_[i1]++;
 			}
-			resEvents_[eventIndex_].DrawSeb(g, 45, y_ + TYPE_COMPOSE_EXECUTE, 2, loopCounter_ % resEvents_[eventIndex_].seb[2].GetMaxFrame());
-			resEvents_[eventIndex_].DrawSeb(g, 195, y_ + TYPE_COMPOSE_EXECUTE, 2, loopCounter_ % resEvents_[eventIndex_].seb[2].GetMaxFrame());
+			resEvents_[eventIndex_].DrawSeb(g, 45, y_ + 80, 2, loopCounter_ % resEvents_[eventIndex_].seb[2].GetMaxFrame());
+			resEvents_[eventIndex_].DrawSeb(g, 195, y_ + 80, 2, loopCounter_ % resEvents_[eventIndex_].seb[2].GetMaxFrame());
 		}
 		g.ClearClip();
 		if (frame_ >= 17) {
-			apdat_.resCom_.seb[4].Draw(g, 203, y_ + TYPE_BUILD_UPGRADE, apdat_.resCom_.img);
+			apdat_.resCom_.seb[4].Draw(g, 203, y_ + 145, apdat_.resCom_.img);
 		}
 		
 		surface.GameView.AddTouch(4);
@@ -644,8 +644,8 @@ namespace form {
 		// save_.ints[100] selects the layout: 0 draws a conversation and 1 draws a letter. Any
 		// other value draws only the touch area.
 		if (apdat_.save_.ints[100] == 0) {
-			apdat_.DrawWindow(g, 204, TYPE_RACE_READY_RETRY, 0, LT("会話ウィンドウ"), 0, 0);
-			apdat_.DrawBox(g, 26, TYPE_DUMMY3, 213, TYPE_BOX_OPEN);
+			apdat_.DrawWindow(g, 204, 132, 0, LT("会話ウィンドウ"), 0, 0);
+			apdat_.DrawBox(g, 26, 81, 213, 158);
 			apdat_.resCom_.seb[3].Draw(g, 166, 156, apdat_.resCom_.img);
 			textLay_.Draw(g, 36, 90);
 			if (textLay_.IsEnd()) {
@@ -654,12 +654,12 @@ namespace form {
 			g.SetColor(Graphics.GetColorOfRGB(7, 7, 7));
 			g.DrawString(talkChara_.name_, 104, 166, 2);
 			int bodyFrame_ = 1, loopCounter = loopCounter_;
-			// The flag 2048 is checked after 8, so when both are set TYPE_MEMBER_MENU wins.
+			// The flag 2048 is checked after 8, so when both are set frame 58 wins.
 			if (talkChara_.Check(8)) {
 				bodyFrame_ = 8;
 			}
 			if (talkChara_.Check(2048)) {
-				bodyFrame_ = TYPE_MEMBER_MENU;
+				bodyFrame_ = 58;
 			}
 			if (talkChara_.talk_ == -1) {
 				apdat_.DrawChara(g, 186, 179, bodyFrame_, apdat_.GetBodyFrame(bodyFrame_, loopCounter), talkChara_, 0);
@@ -669,15 +669,15 @@ namespace form {
 			}
 		}
 		else if (apdat_.save_.ints[100] == 1) {
-			apdat_.DrawWindow(g, 204, TYPE_RACE_READY_RETRY, 0, LT("手紙ウィンドウ"), 0, 0);
-			apdat_.DrawBox(g, 26, TYPE_DUMMY3, 213, TYPE_BOX_OPEN);
+			apdat_.DrawWindow(g, 204, 132, 0, LT("手紙ウィンドウ"), 0, 0);
+			apdat_.DrawBox(g, 26, 81, 213, 158);
 			apdat_.resCom_.seb[3].Draw(g, 166, 156, apdat_.resCom_.img);
-			int y_ = TYPE_GIFT;
+			int y_ = 90;
 			for (int i1 = 0; i1 < 10; i1++) {
 				int y2_ = y_ + textLay_.GetLineHeight() + 1 + textLay_.GetLineStep() * i1;
-				// Rules stop before reaching TYPE_DEVELOPED_PARTS below the text top, and there
+				// Rules stop before reaching 68 below the text top, and there
 				// are never more than 10.
-				if (y2_ >= y_ + TYPE_DEVELOPED_PARTS) {
+				if (y2_ >= y_ + 68) {
 					break;
 				}
 				g.SetColor(200, 200, 200);
@@ -698,11 +698,11 @@ namespace form {
 				strw_ = strw_ + 20;
 			}
 			int x_ = 100 - strw_ / 2;
-			y_ = TYPE_KIYAKU;
+			y_ = 166;
 			g.DrawString(str1_, x_, y_);
 			x_ = x_ + g.StringWidth(str1_);
 			if (!orgExist_) {
-				if (talkChara_.id_ == TYPE_RESEARCH_GROUP) {
+				if (talkChara_.id_ == 45) {
 					apdat_.DrawResident(g, x_ + 10, y_ + 12, 2, 0, talkChara_.talk_);
 				}
 				else if (talkChara_.talk_ == -1)
@@ -716,7 +716,7 @@ namespace form {
 				x_ = x_ + 20;
 			}
 			g.DrawString(str2_, x_, y_);
-			apdat_.DrawResident(g, 186, 179, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), TYPE_SHARE);
+			apdat_.DrawResident(g, 186, 179, 0, loopCounter_ % apdat_.resResident_.seb[0].GetMaxFrame(), 169);
 		}
 		
 		surface.GameView.AddTouch(2);
