@@ -143,7 +143,7 @@ namespace form
 									}
 								}
 							}
-							if(item == -1 && apdat_.save_.ints[TYPE_MATCHRACE_LOG] == 1){
+							if(item == -1 && apdat_.save_.ints[129] == 1){
 								isNew = true;
 							}
 							if(isNew) break;
@@ -289,9 +289,9 @@ namespace form
 						// Odd levels show a trailing ":5" after the halved level, so level 7 reads
 						// as "3:5".
 						if(entry.level_ % 2 >  0) {
-							apdat_.DrawNumImage(g,TYPE_ASSIGN_CHANGE,string.Empty+entry.level_/2+":5", listStart+18, starY+4, 0f, 0);
+							apdat_.DrawNumImage(g,174,string.Empty+entry.level_/2+":5", listStart+18, starY+4, 0f, 0);
 						}else{
-							apdat_.DrawNumImage(g,TYPE_ASSIGN_CHANGE,(long)(entry.level_/2), listStart+18, starY+4, 0, 0);
+							apdat_.DrawNumImage(g,174,(long)(entry.level_/2), listStart+18, starY+4, 0, 0);
 						}
 						g.PopMatrix();
 					}
@@ -305,7 +305,7 @@ namespace form
 
 
 					g.SetColor(60, 100, 200);
-					g.DrawString(LT("賞金"),right[7]-TYPE_DEVELOPED_MACHINE,baseY+1,4);
+					g.DrawString(LT("賞金"),right[7]-67,baseY+1,4);
 					// Flag 128 swaps the prize item for a count of acquired cars that have a
 					// hall-of-fame record against all acquired cars.
 					if( entry.Check( 128L ) ){
@@ -317,7 +317,7 @@ namespace form
 							}
 						}
 						g.SetColor(60, 100, 200);
-						g.DrawString(LT("殿堂"),right[7]-TYPE_DEVELOPED_MACHINE,starY+3,4);
+						g.DrawString(LT("殿堂"),right[7]-67,starY+3,4);
 						g.SetColor( 30, 30, 30 );
 						g.DrawString(LT("<0>/<1>台",hallNum+"\t"+hallNum2),right[7]-10,starY+3,4);
 					}else{
@@ -328,7 +328,7 @@ namespace form
 							apdat_.DrawIcon(g, right[7]-10-lineN-16,starY-1, item, false,false);
 						}
 						g.SetColor(60, 100, 200);
-						g.DrawString(LT("賞品"),right[7]-TYPE_DEVELOPED_MACHINE,starY+3,4);
+						g.DrawString(LT("賞品"),right[7]-67,starY+3,4);
 					}
 
 					if(entry.new_){
@@ -342,9 +342,9 @@ namespace form
 					if( apdat_.IsTopForm(this) && select_ == j){
 						apdat_.resCom_.seb[1].Draw(g,listStart-12,baseY+6,apdat_.resCom_.img, -1);
 					}
-					// Grand prix rows advance by TYPE_ENTRY_RACE, which is why LINE is halved for
+					// Grand prix rows advance by 38, which is why LINE is halved for
 					// this lane.
-					baseY += TYPE_ENTRY_RACE;
+					baseY += 38;
 				}else if(lane == 3 ){
 					//順位の表示
 					record.EntryRecord record = source.record_;
@@ -361,7 +361,7 @@ namespace form
 
 					if(jj == -1){
 						g.SetColor(60, 100, 200);
-						g.DrawString(LT("ﾁｰﾑ名"), right[9]+TYPE_TRAINING, baseY+2);
+						g.DrawString(LT("ﾁｰﾑ名"), right[9]+40, baseY+2);
 						g.DrawString(LT("今期ﾎﾟｲﾝﾄ"), right[7]-10, baseY+2, 4);
 					}
 					if(jj >= 0){
@@ -426,12 +426,12 @@ namespace form
 					   list[j] <= -100) && thState_ != 0 ){
 						string str = LT("検索中");
 						int str_width = g.StringWidth(str);
-						int strPos = TYPE_PARTS_INFO-str_width / 2;
+						int strPos = 120-str_width / 2;
 						for(int stop = 0 ;stop < loopCounter_/4%4 ;stop++ ){
 							str += ".";
 						}
 						g.DrawString(str, strPos  ,vHight + 9);
-						apdat_.resGame_.DrawSebAnchor(g, strPos-10, vHight + 9+5, TYPE_SKILL_INFO, 0, 34);
+						apdat_.resGame_.DrawSebAnchor(g, strPos-10, vHight + 9+5, 119, 0, 34);
 					}else if( list[j] == -1){
 						g.PushMatrix( bririlin.unity.ui.Matrix.ScaleTemporary(0.8f, 0.8f, 0f, 0f) );
 						// Shows the drivers of teams 2 to 7 as a preview of the opponents a search
@@ -448,7 +448,7 @@ namespace form
 							g.DrawString(LT("他のチームを検索する"),105,vHight+1,2);
 							if(matchRaceTeams_ != null ){
 								g.PushMatrix( bririlin.unity.ui.Matrix.ScaleTemporary(0.67f, 0.67f, 0f, 0f) );
-								apdat_.resCom_.DrawSeb(g, right[7]-TYPE_EMPROY_GROUP, vHight+1, TYPE_ITEM_SHOP);
+								apdat_.resCom_.DrawSeb(g, right[7]-48, vHight+1, 93);
 								g.PopMatrix();
 								
 								g.SetColor(textCol);
@@ -472,7 +472,7 @@ namespace form
 						apdat_.DrawCar(g, listStart+15, baseY+25, new game.paint.PaintCar(car,4,0,0,0).SetLoop(loopCounter_),
 						               new game.paint.PaintChara(driver,-1,-1,0,-1),0,-1);
 						g.SetColor( textCol );
-						g.DrawText(driver.name_, listStart +TYPE_TRAINING, vHight+1, 75, 0);
+						g.DrawText(driver.name_, listStart +40, vHight+1, 75, 0);
 
 
 						
@@ -480,20 +480,20 @@ namespace form
 						
 						
 						g.PushMatrix( bririlin.unity.ui.Matrix.ScaleTemporary(0.67f, 0.67f, 0f, 0f) );
-						apdat_.resCom_.DrawSeb(g, graphX,vHight,TYPE_RECEIVED_MARKET,0);
+						apdat_.resCom_.DrawSeb(g, graphX,vHight,163,0);
 						g.PopMatrix();
 						
-						apdat_.DrawRankGauge(g, graphX, vHight+7, 29,apdat_.save_.ints[ TYPE_LAYOFF ],
+						apdat_.DrawRankGauge(g, graphX, vHight+7, 29,apdat_.save_.ints[ 61 ],
 						                     apdat_.GetNextRankPoint(-1),entry.GetRankPoint(0)	                     ) ;
 						
-						graphX = listStart+TYPE_TRAINING;
+						graphX = listStart+40;
 						
 						vHight += 14;
 						g.SetColor(60, 100, 200);
 						g.DrawString(LT("賞品"),graphX,vHight+1);
 						
 						graphX += 25;
-						int limit = graphX+TYPE_EMPROY_GROUP;
+						int limit = graphX+48;
 						game.DataPack item = entry.GetPrizeItem(0);
 						if( item != null){
 							g.SetColor(textCol);
@@ -551,24 +551,24 @@ namespace form
 						apdat_.DrawCar(g, listStart+15, baseY+25, new game.paint.PaintCar(player,4,0,0,0).SetLoop(loopCounter_),
 						               new game.paint.PaintChara(master,-1,-1,0,-1),0,-1);
 						g.SetColor( textCol );
-						g.DrawText(master.name_, listStart +TYPE_TRAINING, vHight+1, 75, 0);
+						g.DrawText(master.name_, listStart +40, vHight+1, 75, 0);
 						
 						g.PushMatrix( bririlin.unity.ui.Matrix.ScaleTemporary(0.77f, 0.77f, 0f, 0f) );
-						apdat_.resCom_.DrawSebAnchor(g, right[7]-10-26, vHight+1, TYPE_BUILD_LIST, 0, 4);
+						apdat_.resCom_.DrawSebAnchor(g, right[7]-10-26, vHight+1, 135, 0, 4);
 						g.PopMatrix();
 						
 						// チーム対抗戦ポイント
-						apdat_.DrawNumImage(g, TYPE_USE_TOOL_CHARA, (long)rival.leaguePoint_, right[7]-10, vHight+1, 0 ,4	);
+						apdat_.DrawNumImage(g, 136, (long)rival.leaguePoint_, right[7]-10, vHight+1, 0 ,4	);
 						
 						
-						int graphX = listStart+TYPE_TRAINING;
+						int graphX = listStart+40;
 						
 						vHight += 14;
 						g.SetColor(60, 100, 200);
 						g.DrawString(LT("賞品"),graphX,vHight+1);
 						
 						graphX += 25;
-						int limit = graphX+TYPE_EMPROY_GROUP;
+						int limit = graphX+48;
 						game.DataPack item = prizes[0];
 						if( item != null ){
 							g.SetColor(textCol);
@@ -613,8 +613,8 @@ namespace form
 						apdat_.resCom_.seb[1].Draw(g,listStart-12,baseY+6,apdat_.resCom_.img, -1);
 					}
 
-					// Head-to-head rows advance by TYPE_TRAINING, again matching the halved LINE.
-					baseY += TYPE_TRAINING;
+					// Head-to-head rows advance by 40, again matching the halved LINE.
+					baseY += 40;
 				}else{
 					// レースエントリーの表示
 					if( select_ == j){
@@ -641,14 +641,14 @@ namespace form
 					// -1 is the "play other teams" row and -2 the new-license row; any other value
 					// indexes entryData_.
 					if( list[j] == -1 ){
-						apdat_.resCom_.DrawSeb(g, listStart, baseY, TYPE_BUILD_LIST, 0);
+						apdat_.resCom_.DrawSeb(g, listStart, baseY, 135, 0);
 						g.DrawString(LT("他のチームと対戦する"),listStart+18,baseY+2);
 
 						for(int lanc = 2 ; lanc < 5 ; lanc++ ){
 							data.Character dri = apdat_.characters_[apdat_.teamData_[lanc].driver_];
 							apdat_.DrawChara(g, right[7]-10-8-(lanc-2)*15, baseY+15, 0, 2, dri, 0, -1);
 						}
-						if(apdat_.save_.ints[TYPE_MATCHRACE_LOG] == 1) doIcon = true;
+						if(apdat_.save_.ints[129] == 1) doIcon = true;
 					}else if(list[j] == -2 ){
 						data.LicenseData license = null;
 						for( int k = 0 ;k < apdat_.licenseData_.Length ; k++ ){
@@ -665,7 +665,7 @@ namespace form
 							}
 						}
 
-						apdat_.resCom_.DrawSeb(g, listStart, baseY, TYPE_BUILD_UPGRADE, license.icon_);
+						apdat_.resCom_.DrawSeb(g, listStart, baseY, 145, license.icon_);
 						g.DrawString(LT("新規ライセンスの取得"),listStart+18,baseY+2);
 					}else{
 						
@@ -690,10 +690,10 @@ namespace form
 						int graphY = baseY;
 						
 						g.PushMatrix( bririlin.unity.ui.Matrix.ScaleTemporary(0.67f, 0.67f, 0f, 0f) );
-						apdat_.resCom_.DrawSeb(g, graphX,graphY,TYPE_RECEIVED_MARKET,0);
+						apdat_.resCom_.DrawSeb(g, graphX,graphY,163,0);
 						g.PopMatrix();
 						
-						apdat_.DrawRankGauge(g, graphX, graphY+7, 29,apdat_.save_.ints[ TYPE_LAYOFF ],
+						apdat_.DrawRankGauge(g, graphX, graphY+7, 29,apdat_.save_.ints[ 61 ],
 						                     apdat_.GetNextRankPoint(-1),akuts.GetRankPoint(0)	                     ) ;
 						
 						graphX -= 3;
@@ -703,7 +703,7 @@ namespace form
 							long byr = akuts.GetRemainingTime();
 							apdat_.DrawTimeDigital(g, graphX, baseY+2.5f, byr, 4);
 						}else{
-							g.DrawText(YEN((long)akuts.GetPrize(0)),graphX-TYPE_TRAINING
+							g.DrawText(YEN((long)akuts.GetPrize(0)),graphX-40
 							           ,baseY+2,40,4);
 						}
 						
@@ -715,7 +715,7 @@ namespace form
 						tmpIcon = akuts.GetTrophyImage(akuts.highRank_);
 						
 						if( tmpIcon != -1 ){
-							apdat_.resCom_.DrawSeb(g, graphX-TYPE_TUNEUP_GROUP,baseY+11,TYPE_TRAINING,tmpIcon,0);
+							apdat_.resCom_.DrawSeb(g, graphX-47,baseY+11,40,tmpIcon,0);
 						}
 					}
 					
@@ -742,7 +742,7 @@ namespace form
 			}else if(lane == 3){
 				
 				baseY+=4;
-				int tmR = TYPE_PARTS_INFO;
+				int tmR = 120;
 				if( source.entryStart_ != -1){
 					int[] entE = apdat_.GetCalendar(source.entryLastDate_,false);
 					
@@ -791,16 +791,16 @@ namespace form
 				
 				int baseX = right[9]+10;
 				g.PushMatrix( bririlin.unity.ui.Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f) );
-				apdat_.resCom_.DrawSeb(g, baseX,baseY,TYPE_ANALYSIS_GROUP,roadType);
+				apdat_.resCom_.DrawSeb(g, baseX,baseY,131,roadType);
 				g.PopMatrix();
 
 				// The stage-road number is only drawn in weather 0, and only when it does not
-				// exceed TYPE_COMPOSE_EXECUTE.
+				// exceed 80.
 				if( weather == 0 ){
 					int pt = circuit.stageRoads_[roadType];
-					if(pt <= TYPE_COMPOSE_EXECUTE){
+					if(pt <= 80){
 						g.PushMatrix( bririlin.unity.ui.Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f) );
-						apdat_.DrawNumImage(g,TYPE_MATCHRACE_ENTRY,string.Empty,(long)pt,";",baseX+5,baseY+9,0f,2);
+						apdat_.DrawNumImage(g,127,string.Empty,(long)pt,";",baseX+5,baseY+9,0f,2);
 						g.PopMatrix();
 					}
 				}
@@ -814,11 +814,11 @@ namespace form
 				g.SetColor(60, 100, 200);
 				g.DrawString(LT("勝率"),right[7]-10-28,baseY,4);
 				g.SetColor( 30, 30, 30 );
-				// Win rates of 30% or less are drawn red; rates of TYPE_TUNEUPD_MACHINE and above
+				// Win rates of 30% or less are drawn red; rates of 70 and above
 				// are drawn blue.
 				if(matchRate <= 30){
 					g.SetColor( 255, 0, 0 );
-				}else if(matchRate >= TYPE_TUNEUPD_MACHINE ){
+				}else if(matchRate >= 70 ){
 					g.SetColor( 0, 0, 255 );
 				}
 				g.DrawString(matchRate+"%", right[7]-10, baseY, 4);
@@ -903,7 +903,7 @@ namespace form
 							apdat_.DrawIcon(g,fanX+fanW/2-12,baseY+14,apdat_.itemData_[200],false,false);
 							
 							g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
-							apdat_.resGame_.DrawSeb(g,fanX+fanW/2,baseY+14+1.2f,TYPE_DUMMY3 );
+							apdat_.resGame_.DrawSeb(g,fanX+fanW/2,baseY+14+1.2f,81 );
 							g.PopMatrix();
 							g.PopMatrix();
 						}
