@@ -66,9 +66,9 @@ namespace form
 			
 			//stage
 			int stageX = window[9]+10;
-			int stageW = TYPE_OFFER;
+			int stageW = 60;
 			int stageY = window[6]+12;
-			int stageH = TYPE_DEVELOPED_MACHINE;
+			int stageH = 67;
 			drawX = stageX+stageW+10;
 			
 			int level = 1;
@@ -96,7 +96,7 @@ namespace form
 				int areaX = window[9];
 				int areaY = window[6]+2;
 				int areaW = window[10];
-				int areaH = TYPE_OFFER;
+				int areaH = 60;
 				if(chipModel_.id_ == 246) {
 					areaH = areaH + 16;
 				}
@@ -133,7 +133,7 @@ namespace form
 						pc = new game.paint.PaintCar(cr.GetData(),carRotate,cr.color_,cr.grade_,false,0,0,0,0);
 						
 						if(chipModel_.GetRotateDirect(chipFrame) == 1) {
-							apdat_.DrawCar(g,stageX+TYPE_OFFER-6,stageY-21,pc,
+							apdat_.DrawCar(g,stageX+60-6,stageY-21,pc,
 									new game.paint.PaintChara(apdat_.characters_[10],5,-1,0,-1),1);
 						} else {
 							apdat_.DrawCar(g,stageX+6,stageY-21,pc,
@@ -144,19 +144,19 @@ namespace form
 				g.ClearClip();
 				
 				//レベル
-				drawY = window[8]-TYPE_SCRAP;
+				drawY = window[8]-54;
 				if(chipModel_.HasLevel()) {
 					apdat_.resCom_.DrawSeb(g,70,drawY,50);
-					apdat_.DrawNumImage(g,TYPE_COMPOSE_EXECUTE,level,88,drawY,0,0);
+					apdat_.DrawNumImage(g,80,level,88,drawY,0,0);
 					if(chipModel_.Check(1048576L) && chipModel_.environment_ > 0) {
 						g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 						g.DrawText(LT("環境"),115,drawY+1,20,0);
-						apdat_.DrawNumImage(g,TYPE_RANKUP,":",chipModel_.GetFacilEnvironment(level),string.Empty,139f,drawY,0f,0);
+						apdat_.DrawNumImage(g,121,":",chipModel_.GetFacilEnvironment(level),string.Empty,139f,drawY,0f,0);
 					}
 				} else if(chipModel_.Check(1048576L) && chipModel_.environment_ > 0) {
 					g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 					g.DrawString(LT("環境"),115,drawY+1,4);
-					apdat_.DrawNumImage(g,TYPE_RANKUP,":",chipModel_.GetFacilEnvironment(level),string.Empty,125f,drawY,0f,0);
+					apdat_.DrawNumImage(g,121,":",chipModel_.GetFacilEnvironment(level),string.Empty,125f,drawY,0f,0);
 				}
 				
 				//説明文
@@ -215,7 +215,7 @@ namespace form
 						boxHeaderY = GetBoxFooterY(window[8]);
 						
 						g.SetColor(0,0,0);
-						int[] commandRect = DrawCommand(g,LT("遊びに行く"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+						int[] commandRect = DrawCommand(g,LT("遊びに行く"),120,boxHeaderY,2,true,10,false);
 						GameView.AddTouch(g,2,commandRect[0],commandRect[1],commandRect[2],commandRect[3]);
 					}
 				}
@@ -226,7 +226,7 @@ namespace form
 					
 					string comText = LT("車を選ぶ(1回だけ可能)");
 					g.SetColor(30,30,30);
-					int[] commandRect = DrawCommand(g,comText,TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+					int[] commandRect = DrawCommand(g,comText,120,boxHeaderY,2,true,10,false);
 					GameView.AddTouch(g,2,commandRect[0],commandRect[1],commandRect[2],commandRect[3],131072);
 					entryTabIgnore = true;
 				}
@@ -271,7 +271,7 @@ namespace form
 							g.PopMatrix();
 						} else {
 							g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-							apdat_.resGame_.DrawSebAnchor(g,itemX+5,itemY+3,TYPE_ANALYSIS_GROUP,
+							apdat_.resGame_.DrawSebAnchor(g,itemX+5,itemY+3,131,
 											chipModel_.productType_,2);
 							g.PopMatrix();
 						}
@@ -305,15 +305,15 @@ namespace form
 				
 				if(value1_ > 0) {
 					int effFrame = value1_ - 1;
-					if(effFrame < apdat_.resCom_.seb[TYPE_HEAD_SELECT].GetMaxFrame()) {
-						apdat_.resCom_.DrawSeb(g,stageX+stageW/2,stageY+stageH-29-6,TYPE_HEAD_SELECT,effFrame);
+					if(effFrame < apdat_.resCom_.seb[83].GetMaxFrame()) {
+						apdat_.resCom_.DrawSeb(g,stageX+stageW/2,stageY+stageH-29-6,83,effFrame);
 					}
 					value1_++;
 				}
 				
 				//レベル
 				apdat_.resCom_.DrawSeb(g,stageX+2,stageY+stageH-13+1,50);
-				apdat_.DrawNumImage(g,TYPE_COMPOSE_EXECUTE,level,stageX+2+18,(stageY+stageH+1)-13,0,0);
+				apdat_.DrawNumImage(g,80,level,stageX+2+18,(stageY+stageH+1)-13,0,0);
 				
 				//詳細説明
 				boxHeaderY = window[6]+13;
@@ -358,7 +358,7 @@ namespace form
 				int rowH = 17;
 				
 				if(chipModel_.environment_ != -1 && textLine <= 0) {
-					int tabW = TYPE_GROUPINFO;
+					int tabW = 42;
 					g.SetColor(206,187,153);
 					g.DrawRect2(rowX,rowY,rowW,rowH);
 					g.DrawRect2(rowX,rowY+rowH-1,rowW,rowH);
@@ -426,7 +426,7 @@ namespace form
 					g.DrawString(LT("<0>/<1>台",apdat_.GetCarTotal()+"\t"+apdat_.GetCarMax()),window[7]-10,drawY,4);
 					
 					int gaugeX = drawX+25;
-					int gaugeW = window[7]-TYPE_OFFER-gaugeX;
+					int gaugeW = window[7]-60-gaugeX;
 					apdat_.DrawGauge(g,gaugeX,drawY-1,gaugeW,apdat_.GetCarTotal(),apdat_.GetCarMax(),0);
 					
 				} else if(chipModel_.id_ == 214) {
@@ -475,7 +475,7 @@ namespace form
 						}
 						
 						int panelX = drawX+i*19+1;
-						apdat_.resCom_.DrawSeb(g,panelX,drawY-2,TYPE_LOTTERY, ((work != null && work[8] != -1) ? 1 : 0));
+						apdat_.resCom_.DrawSeb(g,panelX,drawY-2,97, ((work != null && work[8] != -1) ? 1 : 0));
 						if(work != null && work[8] != -1) {
 							g.PushClip(panelX,drawY-2,16,16);
 							apdat_.DrawChara(g,panelX+8,drawY-2+15,0,2,apdat_.characters_[work[8]],0,-1);
@@ -488,11 +488,11 @@ namespace form
 					drawY = stageY+stageH-31;
 					
 					g.PushFont(8);
-					int barW = apdat_.resGame_.seb[TYPE_WAIRO_GIFT].GetBoundingRect()[2];
+					int barW = apdat_.resGame_.seb[91].GetBoundingRect()[2];
 					
 					int iconX = drawX;
 					int iconY = drawY;
-					apdat_.resGame_.DrawSebAnchor(g,iconX+barW/2,iconY,TYPE_WAIRO_GIFT,0,2);
+					apdat_.resGame_.DrawSebAnchor(g,iconX+barW/2,iconY,91,0,2);
 					g.SetColor(60,100,200);
 					g.DrawString(lavelUpText,iconX+barW/2,iconY+7,2);
 					
@@ -501,7 +501,7 @@ namespace form
 					int unitX = iconX+barW/2-unitTextWidth/2;
 					
 					g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-					apdat_.resCom_.DrawSeb(g,unitX,iconY+7+14.5f,TYPE_TREASURE_SHOP);
+					apdat_.resCom_.DrawSeb(g,unitX,iconY+7+14.5f,94);
 					g.PopMatrix();
 					unitX += 10;
 					g.SetColor(30,30,30);
@@ -513,7 +513,7 @@ namespace form
 				if(building_ == null) {
 					//明細下枠
 					drawY = stageY+stageH-31+4;
-					int textRight = window[7]-TYPE_SALE_CAR;
+					int textRight = window[7]-55;
 					int textY = drawY;
 					g.SetColor(60,100,200);
 					g.DrawText(LT("施設在庫"),drawX,textY,50,0);
@@ -549,20 +549,20 @@ namespace form
 				if(chipModel_.id_ == 221 && building_ != null && building_.GetSponsor() != null) {
 					SponsorData data = building_.GetSponsor();
 					
-					int textX = window[9]+10+TYPE_TRAINING+10;
+					int textX = window[9]+10+40+10;
 					g.SetColor(Graphics.GetColorOfRGB(60,100,200));
 					g.DrawText(LT("ｽﾎﾟﾝｻｰ料"),window[9]+10,boxHeaderY,45,0);
 					g.SetColor(Graphics.GetColorOfRGB(30,30,30));
 					g.DrawString(YEN(data.GetBasePay()),textX,boxHeaderY);
 					
-					drawX = textX+TYPE_TUNEUPD_MACHINE;
+					drawX = textX+70;
 					if(data.rewardsGet_ < data.rewards_.Length) {
 						ItemData item = apdat_.itemData_[data.rewards_[data.rewardsGet_][0]];
 						apdat_.DrawIcon(g,drawX,boxHeaderY-4,item,false,false);
 					}
 					
 					drawX = drawX+18;
-					apdat_.DrawSebGauge(g,drawX,boxHeaderY,window[7]-10-drawX,TYPE_DUMMY1,
+					apdat_.DrawSebGauge(g,drawX,boxHeaderY,window[7]-10-drawX,66,
 						data.satisfaction_,data.GetSatisfactionMax(),4,3);
 					
 					boxHeaderY += 14;
@@ -584,10 +584,10 @@ namespace form
 					if(lavelUpText != null) {
 						string comText = LT("いますぐ完了");
 						int itemIconW = 15;
-						int itemNumW = Util.GetNumFigures(timeMedal)*(apdat_.resCom_.seb[TYPE_CAR_SHOP].GetBoundingRect()[2])+2;
+						int itemNumW = Util.GetNumFigures(timeMedal)*(apdat_.resCom_.seb[92].GetBoundingRect()[2])+2;
 						int totalW = itemIconW+itemNumW+g.StringWidth(comText);
 						
-						int commandX = TYPE_PARTS_INFO-totalW/2;
+						int commandX = 120-totalW/2;
 						int[] rect = DrawCommand(g,"",commandX-5,boxHeaderY,totalW+10,2,true,false);
 						GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 						
@@ -595,7 +595,7 @@ namespace form
 						apdat_.DrawMedal(g,commandX,boxHeaderY-1,0.5f);
 						g.PopMatrix();
 						commandX += itemIconW;
-						apdat_.DrawNumImage(g,TYPE_CAR_SHOP,timeMedal,(float)commandX,(float)boxHeaderY,0,0);
+						apdat_.DrawNumImage(g,92,timeMedal,(float)commandX,(float)boxHeaderY,0,0);
 						commandX += itemNumW;
 	
 						g.SetColor(0,0,0);
@@ -611,7 +611,7 @@ namespace form
 							if(apdat_.GetCarTotal() <= 0) {
 								g.SetColor(128,128,128);
 							}
-							int[] rect = DrawCommand(g,LT("車の一覧"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+							int[] rect = DrawCommand(g,LT("車の一覧"),120,boxHeaderY,2,true,10,false);
 							GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 							upgradeFlag = false;
 						} else if(building_.model_.id_ == 214) {
@@ -619,19 +619,19 @@ namespace form
 							if(store_.GetTotal() <= 0) {
 								g.SetColor(128,128,128);
 							}
-							int[] rect = DrawCommand(g,LT("持ち物の一覧"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+							int[] rect = DrawCommand(g,LT("持ち物の一覧"),120,boxHeaderY,2,true,10,false);
 							GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 							upgradeFlag = false;
 						} else if(building_.model_.id_ == 221 && !building_.isUpgrade_) {
 							SponsorData data = building_.GetSponsor();
 							if(data == null) {
 								g.SetColor(0,0,0);
-								int[] rect = DrawCommand(g,LT("スポンサーを探す"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+								int[] rect = DrawCommand(g,LT("スポンサーを探す"),120,boxHeaderY,2,true,10,false);
 								GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 							} else {
 								string text = "<co=60,100,200>"+LT(SponsorData.BUSINESS_CATEGORY[data.business_])+"</co> "+data.name_;
 								int itemWidth = g.StringWidth(text)+15;
-								int itemX = TYPE_PARTS_INFO-itemWidth/2;
+								int itemX = 120-itemWidth/2;
 								int itemY = boxHeaderY;
 								g.SetColor(AppData.COLOR_SELECT_BG);
 								g.FillRect(itemX-1,itemY-1,itemWidth+2,14);
@@ -652,25 +652,25 @@ namespace form
 							if(chMec <= 0) {
 								g.SetColor(128,128,128);
 							}
-							int[] rect = DrawCommand(g,text,TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+							int[] rect = DrawCommand(g,text,120,boxHeaderY,2,true,10,false);
 							GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 						} else if(building_.model_.id_ == 204 && !building_.isUpgrade_) {
 							if(building_.laboTask_.type_ == -1) {
 								g.SetColor(0,0,0);
-								int[] rect = DrawCommand(g,LT("ﾃｸﾉﾛｼﾞｰを進化"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+								int[] rect = DrawCommand(g,LT("ﾃｸﾉﾛｼﾞｰを進化"),120,boxHeaderY,2,true,10,false);
 								GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 							} else {
 								string text = LT("で完了");
 								int totalMedal = game.factory.TimeManager.GetSkipTimeMedal(building_.laboTask_.GetRemainingTime());
 								int itemIconW = 18;
-								int itemNumW = Util.GetNumFigures(totalMedal)*(apdat_.resCom_.seb[TYPE_CAR_SHOP].GetBoundingRect()[2])+1;
+								int itemNumW = Util.GetNumFigures(totalMedal)*(apdat_.resCom_.seb[92].GetBoundingRect()[2])+1;
 								int totalW = itemIconW+itemNumW+g.StringWidth(text);
 								
-								int commandX = TYPE_PARTS_INFO-totalW/2;
+								int commandX = 120-totalW/2;
 								int[] commandRect = DrawCommand(g,"",commandX-10,boxHeaderY,totalW+10*2,2,true,true);
 								apdat_.DrawMedal(g,commandX,boxHeaderY-2,0.5f);
 								commandX += itemIconW;
-								apdat_.DrawNumImage(g,TYPE_CAR_SHOP,totalMedal,(float)commandX,(float)boxHeaderY,0,0);
+								apdat_.DrawNumImage(g,92,totalMedal,(float)commandX,(float)boxHeaderY,0,0);
 								commandX += itemNumW+2;
 								g.SetColor(AppData.COLOR_COMMAND_TEXT);
 								g.DrawString(text,commandX,boxHeaderY);
@@ -716,7 +716,7 @@ namespace form
 							if(building_.stock_ <= 0) {
 								g.SetColor(128,128,128);
 							}
-							int[] rect = DrawCommand(g,LT("回収する"),TYPE_RIVALRACE_RESULT,boxHeaderY,2,true,10,false);
+							int[] rect = DrawCommand(g,LT("回収する"),150,boxHeaderY,2,true,10,false);
 							GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 						} else if(!building_.isUpgrade_) {
 							g.SetColor(0,0,0);
@@ -728,7 +728,7 @@ namespace form
 									GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3],131072 | i);
 								}
 							} else {
-								int[] rect = DrawCommand(g,LT("閉じる"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+								int[] rect = DrawCommand(g,LT("閉じる"),120,boxHeaderY,2,true,10,false);
 								GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 							}
 						}
@@ -744,16 +744,16 @@ namespace form
 			if(!chipModel_.Check(1048576L) && chipModel_.environment_ != -1 && building_ != null) {
 				int stringW1 = g.StringWidth(tileName);
 				g.SetColor(245,245,245,128);
-				g.FillRect(TYPE_COMPOSE_EXECUTE-stringW1/2-1,boxHeaderY-1,stringW1+2,14);
+				g.FillRect(80-stringW1/2-1,boxHeaderY-1,stringW1+2,14);
 				g.SetColor(30,30,30);
 				g.DrawString(tileName,80,boxHeaderY,2);
 				g.SetColor(60,100,200);
-				g.DrawString(LT("環境"),window[7]-TYPE_TRAINING,boxHeaderY,4);
-				apdat_.DrawNumImage(g,TYPE_RANKUP,building_.environment_,window[7]-5,boxHeaderY,0,4);
+				g.DrawString(LT("環境"),window[7]-40,boxHeaderY,4);
+				apdat_.DrawNumImage(g,121,building_.environment_,window[7]-5,boxHeaderY,0,4);
 			} else {
 				int stringW1 = g.StringWidth(tileName);
 				g.SetColor(245,245,245,128);
-				g.FillRect(TYPE_PARTS_INFO-stringW1/2-1,boxHeaderY-1,stringW1+2,14);
+				g.FillRect(120-stringW1/2-1,boxHeaderY-1,stringW1+2,14);
 				g.SetColor(30,30,30);
 				g.DrawString(tileName,120,boxHeaderY,2);
 			}
@@ -779,7 +779,7 @@ namespace form
 				} else if(apdat_.GetIdleCarpenters() <= 0) {
 					baseFrame = 3;
 				}
-				short[] rect = apdat_.resGame_.seb[TYPE_ENTRY_RACE].GetBoundingRect();
+				short[] rect = apdat_.resGame_.seb[38].GetBoundingRect();
 				drawX = stageX+stageW+10;
 				drawY = stageY+stageH-31;
 				
@@ -787,14 +787,14 @@ namespace form
 				
 				int cursolX = drawX+(window[7]-10-drawX)/2;
 				if(building_.Check(1048576)) {
-					cursolX = TYPE_PARTS_INFO;
+					cursolX = 120;
 					upgY = GetBoxFooterY(window[8]);
 				}
 				
 				int barLeftX = (cursolX)+(rect[0]-rect[2]/2)+10;
 				int barRightX = (cursolX)+(rect[0]+rect[2]/2)-10;
 				
-				apdat_.resGame_.DrawSebAnchor(g,cursolX,upgY+rect[3]/2,TYPE_ENTRY_RACE,baseFrame,34);
+				apdat_.resGame_.DrawSebAnchor(g,cursolX,upgY+rect[3]/2,38,baseFrame,34);
 
 				g.PushFont(9);
 				
@@ -822,14 +822,14 @@ namespace form
 					drawX = barLeftX;
 					
 					g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-					apdat_.resCom_.DrawSeb(g,drawX,drawY3+1,TYPE_TREASURE_SHOP);
+					apdat_.resCom_.DrawSeb(g,drawX,drawY3+1,94);
 					g.PopMatrix();
 					drawX += 7+iconSpace;
 					g.SetColor(30,30,30);
 					g.DrawString(restTimeText,drawX,drawY3);
 					
 					drawX = barRightX+13;
-					int[] rect2 = apdat_.resGame_.seb[TYPE_ENTRY_RACE].GetSprite(1,0);
+					int[] rect2 = apdat_.resGame_.seb[38].GetSprite(1,0);
 					int[] rect2Location = Graphics.GetAnchorPosition(drawX,drawY3,rect2[4]/2,rect2[5]/2,4);
 					
 					if(upgradePossible) {
@@ -839,7 +839,7 @@ namespace form
 					
 					g.BeginLocalCoordination(ref rect2Location[0],ref rect2Location[1]);
 					g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-					apdat_.resGame_.DrawSeb(g,rect2Location[0],rect2Location[1],TYPE_ENTRY_RACE,1);
+					apdat_.resGame_.DrawSeb(g,rect2Location[0],rect2Location[1],38,1);
 					g.PopMatrix();
 					
 					g.PushFont(6);
@@ -847,17 +847,17 @@ namespace form
 					int totalMedal = game.factory.TimeManager.GetSkipTimeMedal(restTime2);
 					float scaleMedal = AppData.ClampMax(19.2f/(Util.GetNumFigures(totalMedal)*8),0.8f);
 					int itemIconW = 11;
-					int itemNumW = (int)(Util.GetNumFigures(totalMedal)*(apdat_.resCom_.seb[TYPE_CAR_SHOP].GetBoundingRect()[2])*scaleMedal);
+					int itemNumW = (int)(Util.GetNumFigures(totalMedal)*(apdat_.resCom_.seb[92].GetBoundingRect()[2])*scaleMedal);
 					int totalW = itemIconW+itemNumW+g.StringWidth(text);
 					int totalX = rect2Location[0]+rect2[4]/4-totalW/2;
 					
 					g.PushMatrix(Matrix.ScaleTemporary(0.3f,0.3f,0,0));
-					apdat_.resCom_.DrawSeb(g,totalX,rect2Location[1]+3,TYPE_WAIRO_GIFT,1);
+					apdat_.resCom_.DrawSeb(g,totalX,rect2Location[1]+3,91,1);
 					g.PopMatrix();
 					
 					totalX += itemIconW;
 					g.PushMatrix(Matrix.ScaleTemporary(scaleMedal,scaleMedal,0,0));
-					apdat_.DrawNumImage(g,TYPE_CAR_SHOP,totalMedal,totalX,rect2Location[1]+3+(9.6f-12*scaleMedal)/2,0,0);
+					apdat_.DrawNumImage(g,92,totalMedal,totalX,rect2Location[1]+3+(9.6f-12*scaleMedal)/2,0,0);
 					g.PopMatrix();
 
 					totalX += itemNumW;
@@ -866,10 +866,10 @@ namespace form
 
 					g.PopFont();
 					if(touch) {
-						g.PushRenderMode(1,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+						g.PushRenderMode(1,128,128);
 						g.PushBlendMode(1,0xff,0xff,0xff,0xff);
 						g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-						apdat_.resGame_.DrawSeb(g,rect2Location[0],rect2Location[1],TYPE_ENTRY_RACE,1);
+						apdat_.resGame_.DrawSeb(g,rect2Location[0],rect2Location[1],38,1);
 						g.PopMatrix();
 						g.PopBlendMode();
 						g.PopRenderMode();
@@ -891,7 +891,7 @@ namespace form
 						g.SetColor(30,30,30);
 						g.DrawText(LT("全ての<0>が作業中",apdat_.chipModels_[246].name_),barLeftX,drawY3,(barRightX-barLeftX),2);
 						
-						apdat_.resCom_.DrawSebAnchor(g,barLeftX-1,drawY3+5,TYPE_RIVALRACE_ENTRY,0,TYPE_DEVELOPED_PARTS);
+						apdat_.resCom_.DrawSebAnchor(g,barLeftX-1,drawY3+5,149,0,68);
 					} else if(!condition) {
 						g.SetColor(30,30,30);
 						g.DrawText(LT("<0>制覇が必要",data.GetName(false,-1)),barLeftX,drawY3,(barRightX-barLeftX),2);
@@ -905,7 +905,7 @@ namespace form
 						
 						//建築時間
 						g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-						apdat_.resCom_.DrawSeb(g,drawX,drawY3+1,TYPE_TREASURE_SHOP);
+						apdat_.resCom_.DrawSeb(g,drawX,drawY3+1,94);
 						g.PopMatrix();
 						drawX += 7+iconSpace;
 						g.SetColor(30,30,30);
@@ -913,7 +913,7 @@ namespace form
 						//費用
 						drawX += g.StringWidth(timeText)+spaceW;
 						g.PushMatrix(Matrix.ScaleTemporary(0.5f,0.5f,0,0));
-						apdat_.resCom_.DrawSeb(g,drawX,drawY3+1,TYPE_ITEM_SHOP);
+						apdat_.resCom_.DrawSeb(g,drawX,drawY3+1,93);
 						g.PopMatrix();
 						drawX += 7+iconSpace;
 						g.SetColor(30,30,30);
@@ -929,9 +929,9 @@ namespace form
 						}
 						
 						if(touch) {
-							g.PushRenderMode(1,TYPE_MATCHRACE_RESULT,TYPE_MATCHRACE_RESULT);
+							g.PushRenderMode(1,128,128);
 							g.PushBlendMode(1,0xff,0xff,0xff,0xff);
-							apdat_.resGame_.DrawSebAnchor(g,cursolX,upgY,TYPE_ENTRY_RACE,baseFrame,2);
+							apdat_.resGame_.DrawSebAnchor(g,cursolX,upgY,38,baseFrame,2);
 							g.PopBlendMode();
 							g.PopRenderMode();
 						}
@@ -950,7 +950,7 @@ namespace form
 				if(apdat_.GetIdleCarpenters() <= 0 && chipModel_.GetBuildTime() > 0) {
 					g.SetColor(128,128,128);
 				}
-				int[] rect = DrawCommand(g,LT("建築する"),TYPE_PARTS_INFO,boxHeaderY,2,true,10,false);
+				int[] rect = DrawCommand(g,LT("建築する"),120,boxHeaderY,2,true,10,false);
 				GameView.AddTouch(g,2,rect[0],rect[1],rect[2],rect[3]);
 			}
 			
@@ -961,12 +961,12 @@ namespace form
 			
 			if(chipModel_.id_ == 272) {
 				if(MyFormBase.Jp()) {
-					int[] imageData = apdat_.resGame_.seb[TYPE_FRIENDAUB_EDIT].GetSprite(0,0);
+					int[] imageData = apdat_.resGame_.seb[153].GetSprite(0,0);
 					int ax = window[3]+1;
 					int ay = window[8]+1;
 					g.DrawScaledImage(apdat_.resGame_.img[imageData[1]],ax,ay,38,38,imageData[2],imageData[3],imageData[4],imageData[5]);
 					
-					GameView.AddTouch(g,TYPE_OFFERLIST,ax,ay,TYPE_ENTRY_RACE,TYPE_ENTRY_RACE,1000,TouchOption.Create(3072));
+					GameView.AddTouch(g,TYPE_OFFERLIST,ax,ay,38,38,1000,TouchOption.Create(3072));
 				}
 			}
 		}
