@@ -14,7 +14,7 @@ namespace form
 			string title = LT("ｽﾎﾟﾝｻｰ料の支払い");
 			SponsorData[] sp = apdat_.GetContractSponsors();
 			
-			int base_height = TYPE_BUY_BILLING_ITEM;
+			int base_height = 162;
 			// The window grows 18 px per sponsor beyond four, matching the 18 px row step in the
 			// loop; for example, six sponsors add 36 px.
 			if(sp.Length > 4) {
@@ -24,8 +24,8 @@ namespace form
 			int[] wr = this.DrawWindow(g, 232, base_height, title, 8, 8, 21, 4);
 			
 			int x = wr[9] + 5;
-			int x3 = wr[7] - 5 - TYPE_GETITEM + 3;
-			int x4 = x3 - TYPE_GETITEM;
+			int x3 = wr[7] - 5 - 52 + 3;
+			int x4 = x3 - 52;
 			int y = wr[6];
 			
 			y = wr[6] + 6;
@@ -66,7 +66,7 @@ namespace form
 
 					//固定費
 					if(this.qlistL1_[i][1] >= 0) {
-						int xx5 = wr[7] - 5 - TYPE_GETITEM + plusWidth;
+						int xx5 = wr[7] - 5 - 52 + plusWidth;
 						// Amounts of 10000 or more are nudged 2 px right so wider numbers still
 						// line up at the right anchor.
 						if(qlistL1_[i][1] >= 10000) {
@@ -147,14 +147,14 @@ namespace form
 					y = GetBoxFooterY(wr[8]);
 					// If any sponsor supplies items, page 0 offers "next" so the item page is
 					// shown before accepting.
-					int[] ui = this.DrawCommand(g, cnt > 0 ? LT("次へ") : LT("受け取る"), TYPE_PARTS_INFO, y, 2, true, 10, true);
+					int[] ui = this.DrawCommand(g, cnt > 0 ? LT("次へ") : LT("受け取る"), 120, y, 2, true, 10, true);
 					GameView.AddTouch(g, 2, ui[0], ui[1], ui[2], ui[3]);
 				}
 			}
 			else {
 				if(this.select_ >= this.qlistL1_.Length) {
 					y = GetBoxFooterY(wr[8]);
-					int[] ui = this.DrawCommand(g, LT("受け取る"), TYPE_PARTS_INFO, y, 2, true, 10, true);
+					int[] ui = this.DrawCommand(g, LT("受け取る"), 120, y, 2, true, 10, true);
 					GameView.AddTouch(g, 2, ui[0], ui[1], ui[2], ui[3]);
 				}
 			}
@@ -180,7 +180,7 @@ namespace form
 			int rh = wr[8] - wr[6] - 4;
 
 			g.SetClip(rx, ry, rw, rh);
-			int render_h = wr[8] - TYPE_EVOLUTION_WINDOW;
+			int render_h = wr[8] - 140;
 			int y1 = render_h + 12;
 			
 			apdat_.mapRace_.DrawViewFactorBegin(g, wr[9], wr[6], wr[7], wr[8], this.carSetup_[10], 5);
@@ -230,7 +230,7 @@ namespace form
 				if(o[0] is int) {
 					float s = ggg / 14f;
 					g.PushMatrix(Matrix.ScaleTemporary(s, s, 0, 0));
-					this.apdat_.resCom_.DrawSeb(g, xxx, yyy, TYPE_MARKET_NOTES, (int)o[0]);
+					this.apdat_.resCom_.DrawSeb(g, xxx, yyy, 160, (int)o[0]);
 					g.PopMatrix();
 				}
 				
@@ -275,7 +275,7 @@ namespace form
 
 			
 			//オーラ
-			if(c.useAuraType_ == 2 && page_ == 0 && 12 < frame_ && frame_ < TYPE_GROUPINFO ) {
+			if(c.useAuraType_ == 2 && page_ == 0 && 12 < frame_ && frame_ < 42 ) {
 				apdat_.DrawFukidashi(g, unity_xx, unity_yy - 30 - human_.car_.GetData().fukiHeight_ - (int)human_.GetH(), 21, 1);
 			}
 				
@@ -289,7 +289,7 @@ namespace form
 				}
 			
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-				g.DrawStringBold(LT("ﾄｯﾌﾟﾀｲﾑ"), wr[7] - 5 - TYPE_MEMBERLIST, wr[6] + 5, Graphics.GetColorOfRGB(60, 100, 200), 4);
+				g.DrawStringBold(LT("ﾄｯﾌﾟﾀｲﾑ"), wr[7] - 5 - 56, wr[6] + 5, Graphics.GetColorOfRGB(60, 100, 200), 4);
 				
 				string tt = "--:--:--";
 				// An arg3_ of -1 means there is no top time yet, so placeholder dashes are shown.
@@ -309,7 +309,7 @@ namespace form
 			// value1_ advances 13 per frame. value2_ records how far it has passed the centre
 			// point, and it stops updating once page 4 has run 10 frames.
 			this.value1_ += 13;
-			int xx = wr[9] + (wr[7] - wr[9]) / 2 - TYPE_TRAINING;
+			int xx = wr[9] + (wr[7] - wr[9]) / 2 - 40;
 			if(xx < this.value1_) {
 				if(this.page_ < 4 || this.frame_ < 10) {
 					this.value2_ = this.value1_ - xx;
@@ -320,14 +320,14 @@ namespace form
 			int wid = apdat_.resRace_.seb[34].GetBoundingRect()[2] / 2;
 			int hei = apdat_.resRace_.seb[34].GetBoundingRect()[3] / 2;
 			
-				int panelX = TYPE_PARTS_INFO - wid / 2;
+				int panelX = 120 - wid / 2;
 				int panelY = wr[8] - hei - 5;
 				apdat_.resRace_.DrawSeb(g, panelX, panelY, 34);
 				
 				int xxx3 = panelX + 16;
 				int yyy2 = panelY + 22;
-				int www2 = TYPE_GETITEM;
-				int hhh2 = TYPE_TALENT_MENU;
+				int www2 = 52;
+				int hhh2 = 44;
 				int[] bb = {1, 2, 3};
 				
 				for(int i = 0; i < bb.Length; i++) {
@@ -349,7 +349,7 @@ namespace form
 						if(lll >= 3) {
 							g.PushMatrix(Matrix.ScaleTemporary(0.8f, 1, 0, 0));
 						}
-						apdat_.DrawNumImage(g, TYPE_SKILL_INFO, this.qlist2_[i][j], xxx4 + www2 / 2 / 2, yyy4 + dd / 2, 0, 34);
+						apdat_.DrawNumImage(g, 119, this.qlist2_[i][j], xxx4 + www2 / 2 / 2, yyy4 + dd / 2, 0, 34);
 						if(lll >= 3) {
 							g.PopMatrix();
 						}
@@ -363,7 +363,7 @@ namespace form
 				for(int i = 0; i < bb.Length; i++) {
 					int xxx4 = xxx3 + 31 * i;
 					
-					if(qlist3_[i][1] >= 3 && apdat_.save_.ints[TYPE_LEVELUP + i] > 0 && apdat_.save_.ints[TYPE_LEVELUP + i] < list1_[i])
+					if(qlist3_[i][1] >= 3 && apdat_.save_.ints[41 + i] > 0 && apdat_.save_.ints[41 + i] < list1_[i])
 					{
 						apdat_.resCom_.DrawSebAnchor(g, xxx4 + www2 / 2 / 2, panelY + hei - 10, 64, 0, 2);
 					}
@@ -389,7 +389,7 @@ namespace form
 					string text = LT("オーラを使って性能アップ!!");
 					
 					int w2 = g.StringWidth(text) + 10;
-					xxx = TYPE_PARTS_INFO - w2 / 2;
+					xxx = 120 - w2 / 2;
 					yyy = wr[2] + 3;
 					bool tt = view_.CheckTouch(3, 1310720);
 					int[] spr = apdat_.resRace_.seb[64].GetSprite(1, 0);
@@ -401,7 +401,7 @@ namespace form
 							break;
 						}
 						if(i == 1) {
-							g.PushRenderMode(1, TYPE_MATCHRACE_RESULT, 255);
+							g.PushRenderMode(1, 128, 255);
 						}
 						apdat_.resRace_.DrawSebAnchor(g, xxx, yyy, 64, 0, 4);
 						
