@@ -43,7 +43,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		int fw = window[9] + 2;
 		int fh = window[6] + 2;
 		int fwidth = window[10] - 5;
-		int fheight = TYPE_WAIRO_GIFT;
+		int fheight = 91;
 		g.SetColor( 0xCC, 0xCC, 0xCC );
 		g.FillRect( fw - 2, fh - 2, fwidth + 4, fheight + 4 );
 		g.SetColor( 153, 153, 153 );
@@ -68,7 +68,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		int starW = 8;
 		g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f));
 		for( int i=0; i<starCount; ++i ){
-			int sx = TYPE_PARTS_INFO - starCount * starW / 2 + i * starW;
+			int sx = 120 - starCount * starW / 2 + i * starW;
 			int sy = window[6] + 17;
 			int type = 0;
 			if( i * 2 == entry.level_ - 1 ){
@@ -134,7 +134,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		}else{
 			g.SetColor( 0, 0, 0 );
 			int[] area = DrawCommand( g, LT( "ｸﾞﾗﾝﾌﾟﾘに参加する" ), 
-					TYPE_PARTS_INFO, y, BOX_6, true, NATIVEFONT, true );
+					120, y, BOX_6, true, NATIVEFONT, true );
 			surface.GameView.AddTouch( g, BOX_6, area[0], area[1], area[2], area[3] );
 		}
 	}
@@ -157,7 +157,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		}
 		bool modelcal = type_ == TYPE_MODELCAR_INFO;
 		int window_height = 214;
-		int window_y = TYPE_MACINE_MENU;
+		int window_y = 43;
 		if( modelcal ){
 			window_height -= 35;
 			window_y -= 35;
@@ -191,12 +191,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		g.DrawString( car.GetBodyStyle().name_, window[9]+5, y );
 		g.SetColor( Graphics.GetColorOfRGB( 30, 30, 30 ) );
 		if( car != null ){
-			int swidth = TYPE_DUMMY2;
-			int sx = TYPE_PARTS_INFO - swidth / 2;
+			int swidth = 74;
+			int sx = 120 - swidth / 2;
 			if( modelcal ){
 				CarData carData = car.GetData();
 				g.DrawText( carData.name_, sx, y, swidth, BOX_6 );
-				apdat_.resGame_.DrawSebAnchor( g, window[7] - 18, y+2, TYPE_DUMMY2, RIGHT | TOP );
+				apdat_.resGame_.DrawSebAnchor( g, window[7] - 18, y+2, 74, RIGHT | TOP );
 				apdat_.resCom_.DrawSebAnchor( g, window[7] - 5, y, 34, carData.GetRank(), RIGHT|TOP );
 			}else{
 				int[] charens = DrawSelect( g, car.name_, sx, y,
@@ -217,10 +217,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 			//
 			int font_height = window[6] + 9;
 			int diff = 3;
-			int line = font_height + diff + TYPE_RESEARCH_GROUP + 1;
+			int line = font_height + diff + 45 + 1;
 			int col = window[9] + 77;
 			int y2 = font_height;
-			int col4 = col + TYPE_SALE_CAR;
+			int col4 = col + 55;
 			//
 			int col3 = col4 + 5;
 			if( scrollValue_ == 0 ){
@@ -261,7 +261,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 						g.PushRenderMode( RENDER_SOFT, 64, 191 );
 					}
 					g.PushMatrix(Matrix.ScaleTemporary(w / 14f, w / 14f));
-					apdat_.resCom_.DrawSeb( g, x1, y2 - 1, TYPE_ANALYSIS_GROUP, i );
+					apdat_.resCom_.DrawSeb( g, x1, y2 - 1, 131, i );
 					g.PopMatrix();
 					if( value == 100 ){
 						g.PopRenderMode();
@@ -269,7 +269,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 					if( car != null && value != 100 ){
 						int rank = apdat_.GetCompatiRank( value );
 						g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f));
-						apdat_.resCom_.DrawSebAnchor( g, x1 + w, y2 - 1, TYPE_MACINE_MENU, rank, RIGHT | TOP );
+						apdat_.resCom_.DrawSebAnchor( g, x1 + w, y2 - 1, 43, rank, RIGHT | TOP );
 						g.PopMatrix();
 					}
 				}
@@ -360,7 +360,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 				}
 			}
 			//
-			y2 = font_height + TYPE_OFFER;
+			y2 = font_height + 60;
 			if( scrollValue_ == 0 ){
 				g.SetColor( Graphics.GetColorOfRGB(60, 100, 200) );
 				g.DrawText( LT("耐久"), window[9]+7, y2, 24, 0 );
@@ -447,7 +447,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 					}
 				}
 				int car_x = window[9] + (col - window[9]) / 2 - 3;
-				int car_y = y + TYPE_ENTRY_RACE + 6 - 20 + 14;
+				int car_y = y + 38 + 6 - 20 + 14;
 				int stype = 4;
 				if( !modelcal && !car.IsDevelop() ){
 					apdat_.DrawDuraCircle( g, car_x, car_y, 
@@ -486,7 +486,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 			}
 			//
 			int maxEquip = 8;
-			int offset = TYPE_DUMMY5;
+			int offset = 75;
 			int size = 32 * offset / 100;
 			int space = size + 1;
 			int width = size + space * ( maxEquip - 1 );
@@ -518,7 +518,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 						}
 					}else{
 						g.PushMatrix(Matrix.ScaleTemporary(offset / 100f, offset / 100f));
-						apdat_.resCom_.DrawSeb( g, x, y, TYPE_TUNEUPD_PARTS, 2 );
+						apdat_.resCom_.DrawSeb( g, x, y, 69, 2 );
 						g.PopMatrix();
 					}
 					if( !isEquip ){
@@ -535,7 +535,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 						}else if( categories[i] == PARTS_SYSTEM ){
 							otype = 4;
 						}
-						apdat_.resGame_.DrawSeb( g, x, y, TYPE_GARBAGE, otype );
+						apdat_.resGame_.DrawSeb( g, x, y, 87, otype );
 					}
 					if( modelcal ){
 						continue;
@@ -545,7 +545,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 						// チュートリアル用矢印
 						if( possible ){
 							apdat_.resGame_.DrawSeb( g, x + 1, 
-								y + 21 + loopCounter_ / 20 % 2, TYPE_BUILD );
+								y + 21 + loopCounter_ / 20 % 2, 88 );
 							if( volumeUpped == 0 && apdat_.IsTouchGuideVisible(16) ){
 								apdat_.DrawTouchGuide( g, x + size / 2, y + 5, 2 );
 							}
@@ -604,7 +604,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 					break;
 				}
 			}
-			int xxx = window[9]+TYPE_EVOLUTION_WINDOW;
+			int xxx = window[9]+140;
 			apdat_.DrawCar( g, xxx, 
 					y2 + 20, paintCar.SetLoop(loopCounter_), paintChara, 0, -1 );
 			SkillData skillData = apdat_.skillData_[car.GetData().feature_];
@@ -630,11 +630,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		if( car.IsDevelop() ){
 			int index = apdat_.GetCarGroup( car );
 			int progress = apdat_.groups_[index].mecTime_ * 100 / apdat_.groups_[index].mecMaxTime_;
-			g.DrawString( LT( "開発進捗<0>%", progress ), TYPE_PARTS_INFO, y + 10, BOX_6 );
+			g.DrawString( LT( "開発進捗<0>%", progress ), 120, y + 10, BOX_6 );
 		}else if( type_ == TYPE_PARKING_SELECT ){
 			g.SetColor( Graphics.GetColorOfRGB( 30, 30, 30 ) );
 			int[] area = DrawCommand( g, LT( "展示する" ), 
-					TYPE_PARTS_INFO, y + 10, BOX_6, true, NATIVEFONT, true );
+					120, y + 10, BOX_6, true, NATIVEFONT, true );
 			surface.GameView.AddTouch( g, BOX_6, area[0], area[1], area[2], area[3] );
 		}else if( car.state_ == 4 || car.state_ == 6 ){
 			Group group = apdat_.groups_[apdat_.GetWorkCarGroup( car )];
@@ -679,7 +679,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		}else if( type_ == TYPE_REPAIR_CAR ){
 			g.SetColor( Graphics.GetColorOfRGB( 30, 30, 30 ) );
 			int[] area = DrawCommand( g, LT( "修理する" ), 
-				TYPE_PARTS_INFO, y, BOX_6, true, NATIVEFONT, true );
+				120, y, BOX_6, true, NATIVEFONT, true );
 			surface.GameView.AddTouch( g, BOX_6, area[0], area[1], area[2], area[3] );
 		}
 	}
