@@ -120,11 +120,11 @@ namespace form
 			// The recontract window is drawn without paging arguments, so it shows no page arrows.
 			if (type_ == TYPE_RECONTRACT)
 			{
-				a = this.DrawWindow(g, 218, TYPE_END + contentH, title, 8, 24, 21, 4);
+				a = this.DrawWindow(g, 218, 182 + contentH, title, 8, 24, 21, 4);
 			}
 			else
 			{
-				a = this.DrawWindow(g, 218, TYPE_END + contentH, title, 8, 24, 21, i, page_, list1_.Length, 0, -extraY / 2);
+				a = this.DrawWindow(g, 218, 182 + contentH, title, 8, 24, 21, i, page_, list1_.Length, 0, -extraY / 2);
 			}
 			int d = GetBoxHeaderY(a[6]);
 			int textX = a[9] + 10;
@@ -155,15 +155,15 @@ namespace form
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			g.DrawString(c.name_, 125f, d, 2);
 			this.apdat_.resCom_.DrawSebAnchor(g, a[7] - 5 - 18, d + 1, 50, 0, 4);
-			this.apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, c.level_, a[7] - 5, d + 1, 0, 4);
+			this.apdat_.DrawNumImage(g, 80, c.level_, a[7] - 5, d + 1, 0, 4);
 			// list3_[1] counts frames of a one-shot effect; 0 means idle. Once started it advances
 			// every draw, and drawing stops when the value passes the sprite's frame count.
 			if (meets)
 			{
 				int i2 = this.list3_[1] - 1;
-				if (i2 < this.apdat_.resCom_.seb[TYPE_HEAD_SELECT].GetMaxFrame())
+				if (i2 < this.apdat_.resCom_.seb[83].GetMaxFrame())
 				{
-					this.apdat_.resCom_.DrawSeb(g, a[7] - 5 - 4, d + 1 + 5, TYPE_HEAD_SELECT, i2);
+					this.apdat_.resCom_.DrawSeb(g, a[7] - 5 - 4, d + 1 + 5, 83, i2);
 				}
 				if (this.list3_[1] != 0)
 				{
@@ -196,7 +196,7 @@ namespace form
 			// Centre the portrait between the text start and 10 pixels left of the skill column at
 			// x = 102.
 			int centerX = textX + (num - 10 - textX) / 2;
-			int charaY = d + TYPE_TUNEUP_GROUP;
+			int charaY = d + 47;
 			if (type_ == TYPE_OFFER)
 			{
 				charaY -= 13;
@@ -232,7 +232,7 @@ namespace form
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawText(MyFormBase.LT("持込"), study, num4, 24f, 0);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
-					g.DrawText(MyFormBase.YEN(-(long)c.GetContractCost()), num - 10 - TYPE_TRAINING, num4, 40f, 4);
+					g.DrawText(MyFormBase.YEN(-(long)c.GetContractCost()), num - 10 - 40, num4, 40f, 4);
 				}
 				else
 				{
@@ -245,7 +245,7 @@ namespace form
 					{
 						g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 					}
-					g.DrawText(MyFormBase.YEN(c.GetContractCost()), num - 10 - TYPE_TRAINING, num4, 40f, 4);
+					g.DrawText(MyFormBase.YEN(c.GetContractCost()), num - 10 - 40, num4, 40f, 4);
 				}
 			}
 			else
@@ -277,7 +277,7 @@ namespace form
 			num4 += (2 - skillSlots.Length) * num6;
 			if (skillSlots.Length == 1)
 			{
-				this.apdat_.resCom_.DrawSeb(g, num, num4 - 2, TYPE_LICENSE);
+				this.apdat_.resCom_.DrawSeb(g, num, num4 - 2, 124);
 			}
 			num4 += 7;
 			g.PushFont(num5);
@@ -354,7 +354,7 @@ namespace form
 				if (num10 > 0)
 				{
 					g.PushMatrix(Matrix.ScaleTemporary(0.67f, 0.67f, 0f, 0f));
-					this.apdat_.DrawNumImage(g, TYPE_ENTRY_LIST, c.skillLevels_[skillData2.id_], num11 + 1f + 14f, num4 + 14, 0, TYPE_DEVELOPED_PARTS);
+					this.apdat_.DrawNumImage(g, 122, c.skillLevels_[skillData2.id_], num11 + 1f + 14f, num4 + 14, 0, 68);
 					g.PopMatrix();
 				}
 			}
@@ -367,7 +367,7 @@ namespace form
 			surface.GameView.AddTouch(g, 3, num - 2 - 2, num7 - 2 - 2, a[7] - 10 + 2 - (num - 2) + 4, num4 - (num7 - 2) + 4, 1310721, bririlin.unity.surface.TouchOption.Create(2048).Keys(33554432));
 			// The "touch for details" hint only shows on the hiring screen while that save flag is
 			// still 0, and it bobs by one pixel every 10 frames.
-			if (type_ == TYPE_OFFER && this.apdat_.save_.ints[TYPE_GARBAGE] == 0)
+			if (type_ == TYPE_OFFER && this.apdat_.save_.ints[87] == 0)
 			{
 				bririlin.unity.ui.Balloon balloon2 = new bririlin.unity.ui.Balloon(MyFormBase.LT("タッチで詳細"), -15972869);
 				balloon2.Scale = 0.67f;
@@ -393,7 +393,7 @@ namespace form
 			}
 			string st = data.Character.TENSIONNAMES[c.tension_];
 			int num12 = array2[1] - 16;
-			this.apdat_.resCom_.DrawSeb(g, num12, num4 - 2.5f, TYPE_MARKET_NOTES, c.tension_);
+			this.apdat_.resCom_.DrawSeb(g, num12, num4 - 2.5f, 160, c.tension_);
 			g.SetColor(255, 255, 255);
 			g.DrawStringBold(st, num12 + 16, num4, color);
 			array2 = this.apdat_.GetEvenlyDivisionArea(a[9] + 10, a[7] - 20, 15, 2, 3, true);
@@ -427,13 +427,13 @@ namespace form
 				g.SetColor(60, 100, 200);
 				g.DrawText(data.Character.STATUSNAME[i4], array3[0], num4, 24f, 0);
 				int status = c.GetStatus(i4);
-				int num13 = TYPE_OFFER;
+				int num13 = 60;
 				// While the result is showing, list2_ holds the stat values from before the item
 				// use, indexed by stat id; raised stats change number style and any difference is
 				// printed.
 				if (go && this.list2_[i4] < status)
 				{
-					num13 = TYPE_MEMBER;
+					num13 = 57;
 				}
 				this.apdat_.DrawNumImage(g, num13, status, array3[1], num4 + 1, 0, 4);
 				if (go && this.list2_[i4] != status)
@@ -487,7 +487,7 @@ namespace form
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			if (type_ == TYPE_OFFER)
 			{
-				int[] commandRect = this.DrawCommand(g, MyFormBase.LT("雇用する"), TYPE_PARTS_INFO, num4, 2, true, 10, true);
+				int[] commandRect = this.DrawCommand(g, MyFormBase.LT("雇用する"), 120, num4, 2, true, 10, true);
 				surface.GameView.AddTouch(g, 2, commandRect[0], commandRect[1], commandRect[2], commandRect[3]);
 			}
 			else
@@ -537,7 +537,7 @@ namespace form
 				{
 					if (type_ == TYPE_LAYOFF)
 					{
-						int[] commandRect3 = this.DrawCommand(g, MyFormBase.LT("解雇する"), TYPE_PARTS_INFO, num4, 2, true, 10, true, Graphics.GetColorOfRGB(255, 0, 0));
+						int[] commandRect3 = this.DrawCommand(g, MyFormBase.LT("解雇する"), 120, num4, 2, true, 10, true, Graphics.GetColorOfRGB(255, 0, 0));
 						surface.GameView.AddTouch(g, 2, commandRect3[0], commandRect3[1], commandRect3[2], commandRect3[3]);
 					}
 					else
@@ -552,10 +552,10 @@ namespace form
 							{
 								g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 							}
-							int[] commandRect4 = this.DrawCommand(g, MyFormBase.LT("再契約する"), TYPE_TUNEUPD_MACHINE, num4, 2, this.select_ == 0, 5, this.select_ == 0);
+							int[] commandRect4 = this.DrawCommand(g, MyFormBase.LT("再契約する"), 70, num4, 2, this.select_ == 0, 5, this.select_ == 0);
 							surface.GameView.AddTouch(g, 2, commandRect4[0], commandRect4[1], commandRect4[2], commandRect4[3], 131072);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-							commandRect4 = this.DrawCommand(g, MyFormBase.LT("契約を解除"), TYPE_FAME_EXPLAIN, num4, 2, this.select_ == 1, 5, this.select_ == 1);
+							commandRect4 = this.DrawCommand(g, MyFormBase.LT("契約を解除"), 170, num4, 2, this.select_ == 1, 5, this.select_ == 1);
 							surface.GameView.AddTouch(g, 2, commandRect4[0], commandRect4[1], commandRect4[2], commandRect4[3], 131073);
 						}
 						else
@@ -563,7 +563,7 @@ namespace form
 							if (type_ == TYPE_DESIGNER_SELECT)
 							{
 								g.SetColor(0, 0, 0);
-								int[] commandRect5 = this.DrawCommand(g, MyFormBase.LT("設計開始"), TYPE_PARTS_INFO, num4, 2, true, 10, true);
+								int[] commandRect5 = this.DrawCommand(g, MyFormBase.LT("設計開始"), 120, num4, 2, true, 10, true);
 								surface.GameView.AddTouch(g, 2, commandRect5[0], commandRect5[1], commandRect5[2], commandRect5[3]);
 							}
 							else
@@ -571,7 +571,7 @@ namespace form
 								if (type_ == 101)
 								{
 									g.SetColor(0, 0, 0);
-									int[] commandRect6 = this.DrawCommand(g, MyFormBase.LT("実験開始"), TYPE_PARTS_INFO, num4, 2, true, 10, true);
+									int[] commandRect6 = this.DrawCommand(g, MyFormBase.LT("実験開始"), 120, num4, 2, true, 10, true);
 									surface.GameView.AddTouch(g, 2, commandRect6[0], commandRect6[1], commandRect6[2], commandRect6[3]);
 								}
 								else
@@ -579,7 +579,7 @@ namespace form
 									if (type_ == 103)
 									{
 										g.SetColor(0, 0, 0);
-										int[] commandRect7 = this.DrawCommand(g, MyFormBase.LT("テスト走行開始"), TYPE_PARTS_INFO, num4, 2, true, 10, true);
+										int[] commandRect7 = this.DrawCommand(g, MyFormBase.LT("テスト走行開始"), 120, num4, 2, true, 10, true);
 										surface.GameView.AddTouch(g, 2, commandRect7[0], commandRect7[1], commandRect7[2], commandRect7[3]);
 									}
 									else
@@ -590,7 +590,7 @@ namespace form
 											{
 												int num17 = a[9];
 												int num18 = a[7] - 28 - num17;
-												this.apdat_.DrawSebGauge(g, num17, num4 + 3, num18, TYPE_SPONSOR_PAY, c.exp_, c.GetNextExp(), 0, 3);
+												this.apdat_.DrawSebGauge(g, num17, num4 + 3, num18, 65, c.exp_, c.GetNextExp(), 0, 3);
 												// qlist1_[0][1] holds the experience the item gave,
 												// shown next to the gauge when positive.
 												int num19 = this.qlist1_[0][1];
@@ -670,7 +670,7 @@ namespace form
 													}
 													this.apdat_.DrawIcon(g, a[9] + 5, num4 - 2, this.itemData_, true, false);
 													g.DrawString(text2, a[9] + 5 + 20, num4);
-													int num22 = TYPE_BUILD_LIST;
+													int num22 = 135;
 													int[] commandRect8 = this.DrawCommand(g, MyFormBase.LT("使用する"), num22 + (a[7] - num22) / 2, num4, 2, true, 5, true);
 													surface.GameView.AddTouch(g, 2, commandRect8[0], commandRect8[1], commandRect8[2], commandRect8[3]);
 												}
@@ -681,7 +681,7 @@ namespace form
 												int num24 = GetBoxFooterY(a[8]) - 1 + 7;
 												int num25 = x;
 												int num26 = y2 - 18;
-												int num27 = num23 - TYPE_TUNEUPD_MACHINE;
+												int num27 = num23 - 70;
 												int num28 = num24 + (num26 - num24) / 3;
 												int num29 = 10;
 												// For the first 10 frames the item icon flies along
@@ -697,7 +697,7 @@ namespace form
 												if (this.frame3_ >= num29)
 												{
 													int num30 = this.frame3_ - num29;
-													int num31 = (this.qlist1_.Length == 0) ? TYPE_BUILD_INFO : TYPE_HEAD_SELECT;
+													int num31 = (this.qlist1_.Length == 0) ? 84 : 83;
 													if (num30 < this.apdat_.resCom_.seb[num31].GetMaxFrame())
 													{
 														this.apdat_.resCom_.DrawSeb(g, num25, num26, num31, num30);
@@ -724,10 +724,10 @@ namespace form
 				num = a[1];
 				int num32 = num4 + num9;
 				int boxLeft = a[3];
-				int a2 = boxLeft + TYPE_TRAINING;
-				this.apdat_.resGame_.DrawSeb(g, boxLeft, num7, TYPE_LVUP_SKILL, 0);
-				this.apdat_.resGame_.DrawSeb(g, num - 10, num7, TYPE_LVUP_SKILL, 2);
-				this.apdat_.DrawSebRepeat(g, this.apdat_.resGame_, boxLeft + 10, num7, TYPE_LVUP_SKILL, 1, num - boxLeft - 20);
+				int a2 = boxLeft + 40;
+				this.apdat_.resGame_.DrawSeb(g, boxLeft, num7, 118, 0);
+				this.apdat_.resGame_.DrawSeb(g, num - 10, num7, 118, 2);
+				this.apdat_.DrawSebRepeat(g, this.apdat_.resGame_, boxLeft + 10, num7, 118, 1, num - boxLeft - 20);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 				g.DrawText(group2.GetMecWorkText(), a2 + 6, num7 + 6, num - a2 - 12, 2);
 				num4 = num32 - 20;
@@ -749,7 +749,7 @@ namespace form
 							// Width of the medal count: number of digits times the digit width
 							// times 0.9. The label is capped at 28 pixels so that the group can be
 							// centred in the button.
-							int num39 = (int)(main.Util.GetNumFigures(skipMedal) * (float)this.apdat_.resCom_.seb[TYPE_CAR_SHOP].GetBoundingRect()[2] * num37);
+							int num39 = (int)(main.Util.GetNumFigures(skipMedal) * (float)this.apdat_.resCom_.seb[92].GetBoundingRect()[2] * num37);
 							int num40 = num38 + num39 + main.AppData.ClampMax(btnG.StringWidth(b), num36);
 							num34 -= num40 / 2;
 							g.PushMatrix(Matrix.ScaleTemporary(0.88f * num37, 0.88f * num37, 0f, 0f));
@@ -757,7 +757,7 @@ namespace form
 							g.PopMatrix();
 							num34 += num38;
 							g.PushMatrix(Matrix.ScaleTemporary(num37, num37, 0f, 0f));
-							this.apdat_.DrawNumImage(g, TYPE_CAR_SHOP, skipMedal, num34, num35 - 2, 0, 0);
+							this.apdat_.DrawNumImage(g, 92, skipMedal, num34, num35 - 2, 0, 0);
 							g.PopMatrix();
 							num34 += num39;
 						}
@@ -768,7 +768,7 @@ namespace form
 						btnG.SetColor(255, 255, 255);
 						btnG.DrawTextBold(b, num34, num35, btnX + btnW - 2 - num34, Graphics.GetColorOfRGB(60, 100, 200), 0);
 						btnG.PopFont();
-					}, array7[2], num4 - 4, this.apdat_.resGame_.seb[TYPE_ENTRY_RACE], (num33 != 0) ? 3 : 1, TYPE_OFFER, this.view_.CheckTouch(3, 1769472 | num33), 2);
+					}, array7[2], num4 - 4, this.apdat_.resGame_.seb[38], (num33 != 0) ? 3 : 1, 60, this.view_.CheckTouch(3, 1769472 | num33), 2);
 					surface.GameView.AddTouch(g, 3, array8[0], array8[1], array8[2], array8[3], 1769472 | num33, bririlin.unity.surface.TouchOption.Create(1024).Keys(67108864));
 				}
 				// Clip to the panel so the character and job props stay inside the box.
