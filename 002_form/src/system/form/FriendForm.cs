@@ -427,15 +427,15 @@ namespace system.form
 			if (this.type_ == TYPE_INPUT_NAME)
 			{
 				int nElement = 2;
-				if (this.canvas_.CheckKeyRepeat(131072))
+				if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP))
 				{
 					this.select_ = (this.select_ - 1 + nElement) % nElement;
 				}
-				if (this.canvas_.CheckKeyRepeat(524288))
+				if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN))
 				{
 					this.select_ = (this.select_ + 1) % nElement;
 				}
-				if (this.canvas_.CheckKeyPulse(1048576))
+				if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 				{
 					if (this.select_ == 0)
 					{
@@ -523,15 +523,15 @@ namespace system.form
 				if (this.type_ == TYPE_RENAME)
 				{
 					int nElement = 2;
-					if (this.canvas_.CheckKeyRepeat(131072))
+					if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP))
 					{
 						this.select_ = (this.select_ - 1 + nElement) % nElement;
 					}
-					if (this.canvas_.CheckKeyRepeat(524288))
+					if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN))
 					{
 						this.select_ = (this.select_ + 1) % nElement;
 					}
-					if (this.canvas_.CheckKeyPulse(1048576))
+					if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 					{
 						if (this.select_ == 0)
 						{
@@ -610,7 +610,7 @@ namespace system.form
 					if (this.type_ == TYPE_FRIEND_LIST)
 					{
 						int nElement = FRIEND_LIST_MAX + 1;
-						if (this.canvas_.CheckKeyPulse(131072))
+						if (this.canvas_.CheckKeyPulse(Canvas.KEY_UP))
 						{
 							this.select_ = (this.select_ - 1 + nElement) % nElement;
 							if (this.select_ < FRIEND_LIST_MAX && this.page_ * FRIEND_LIST_MAX + this.select_ >= friendData_.FRIEND_MAX)
@@ -618,7 +618,7 @@ namespace system.form
 								this.select_ = (friendData_.FRIEND_MAX - 1) % FRIEND_LIST_MAX;
 							}
 						}
-						if (this.canvas_.CheckKeyPulse(524288))
+						if (this.canvas_.CheckKeyPulse(Canvas.KEY_DOWN))
 						{
 							this.select_ = (this.select_ + 1 + nElement) % nElement;
 							if (this.select_ < FRIEND_LIST_MAX && this.page_ * FRIEND_LIST_MAX + this.select_ >= friendData_.FRIEND_MAX)
@@ -629,11 +629,11 @@ namespace system.form
 						if (this.select_ < FRIEND_LIST_MAX)
 						{
 							int nPage = (friendData_.FRIEND_MAX + FRIEND_LIST_MAX - 1) / FRIEND_LIST_MAX;
-							if (this.canvas_.CheckKeyPulse(65536))
+							if (this.canvas_.CheckKeyPulse(Canvas.KEY_LEFT))
 							{
 								this.page_ = (this.page_ - 1 + nPage) % nPage;
 							}
-							if (this.canvas_.CheckKeyPulse(262144))
+							if (this.canvas_.CheckKeyPulse(Canvas.KEY_RIGHT))
 							{
 								this.page_ = (this.page_ + 1) % nPage;
 							}
@@ -645,16 +645,16 @@ namespace system.form
 						else
 						{
 							int nElement2 = 2;
-							if (this.canvas_.CheckKeyPulse(65536))
+							if (this.canvas_.CheckKeyPulse(Canvas.KEY_LEFT))
 							{
 								this.select2_ = (this.select2_ - 1 + nElement2) % nElement2;
 							}
-							if (this.canvas_.CheckKeyPulse(262144))
+							if (this.canvas_.CheckKeyPulse(Canvas.KEY_RIGHT))
 							{
 								this.select2_ = (this.select2_ + 1) % nElement2;
 							}
 						}
-						if (this.canvas_.CheckKeyPulse(1048576))
+						if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 						{
 							if (this.select_ < FRIEND_LIST_MAX)
 							{
@@ -761,15 +761,15 @@ namespace system.form
 						if (this.type_ == TYPE_SEARCH)
 						{
 							int nElement = 2;
-							if (this.canvas_.CheckKeyPulse(131072))
+							if (this.canvas_.CheckKeyPulse(Canvas.KEY_UP))
 							{
 								this.select_ = (this.select_ - 1 + nElement) % nElement;
 							}
-							if (this.canvas_.CheckKeyPulse(524288))
+							if (this.canvas_.CheckKeyPulse(Canvas.KEY_DOWN))
 							{
 								this.select_ = (this.select_ + 1) % nElement;
 							}
-							if (this.canvas_.CheckKeyPulse(1048576))
+							if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 							{
 								if (this.select2_ != 0)
 								{
@@ -872,15 +872,15 @@ namespace system.form
 							if (this.type_ == TYPE_APPLY)
 							{
 								int nElement = 2;
-								if (this.canvas_.CheckKeyPulse(65536))
+								if (this.canvas_.CheckKeyPulse(Canvas.KEY_LEFT))
 								{
 									this.select_ = (this.select_ - 1 + nElement) % nElement;
 								}
-								if (this.canvas_.CheckKeyPulse(262144))
+								if (this.canvas_.CheckKeyPulse(Canvas.KEY_RIGHT))
 								{
 									this.select_ = (this.select_ + 1) % nElement;
 								}
-								if (this.canvas_.CheckKeyPulse(1048576))
+								if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 								{
 									if (select_ == 0)
 									{
@@ -936,15 +936,15 @@ namespace system.form
 								if (this.type_ == TYPE_APPLY_CONFIRM)
 								{
 									int nElement = 2;
-									if (this.canvas_.CheckKeyPulse(65536))
+									if (this.canvas_.CheckKeyPulse(Canvas.KEY_LEFT))
 									{
 										this.select_ = (this.select_ - 1 + nElement) % nElement;
 									}
-									if (this.canvas_.CheckKeyPulse(262144))
+									if (this.canvas_.CheckKeyPulse(Canvas.KEY_RIGHT))
 									{
 										this.select_ = (this.select_ + 1) % nElement;
 									}
-									if (this.canvas_.CheckKeyPulse(1048576))
+									if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 									{
 										if (this.select_ == 0)
 										{
@@ -1025,15 +1025,15 @@ namespace system.form
 											return true;
 										}
 										int nElement = 2;
-										if (this.canvas_.CheckKeyPulse(65536))
+										if (this.canvas_.CheckKeyPulse(Canvas.KEY_LEFT))
 										{
 											this.select_ = (this.select_ - 1 + nElement) % nElement;
 										}
-										if (this.canvas_.CheckKeyPulse(262144))
+										if (this.canvas_.CheckKeyPulse(Canvas.KEY_RIGHT))
 										{
 											this.select_ = (this.select_ + 1) % nElement;
 										}
-										if (this.canvas_.CheckKeyPulse(1048576))
+										if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 										{
 											if (this.select_ == 0)
 											{
@@ -1097,7 +1097,7 @@ namespace system.form
 											if (frame_ >= 24)
 											{
 												bool pop = false;
-												if (this.canvas_.CheckKeyPulse(1048576))
+												if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 												{
 													pop = true;
 												}
@@ -1116,15 +1116,15 @@ namespace system.form
 											if (this.type_ == TYPE_REFUSE)
 											{
 												int nElement = 2;
-												if (this.canvas_.CheckKeyPulse(65536))
+												if (this.canvas_.CheckKeyPulse(Canvas.KEY_LEFT))
 												{
 													this.select_ = (this.select_ - 1 + nElement) % nElement;
 												}
-												if (this.canvas_.CheckKeyPulse(262144))
+												if (this.canvas_.CheckKeyPulse(Canvas.KEY_RIGHT))
 												{
 													this.select_ = (this.select_ + 1) % nElement;
 												}
-												if (this.canvas_.CheckKeyPulse(1048576))
+												if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 												{
 													if (this.select_ == 0)
 													{
@@ -1185,15 +1185,15 @@ namespace system.form
 												if (this.type_ == TYPE_REFUSE2)
 												{
 													int nElement = 2;
-													if (this.canvas_.CheckKeyPulse(65536))
+													if (this.canvas_.CheckKeyPulse(Canvas.KEY_LEFT))
 													{
 														this.select_ = (this.select_ - 1 + nElement) % nElement;
 													}
-													if (this.canvas_.CheckKeyPulse(262144))
+													if (this.canvas_.CheckKeyPulse(Canvas.KEY_RIGHT))
 													{
 														this.select_ = (this.select_ + 1) % nElement;
 													}
-													if (this.canvas_.CheckKeyPulse(1048576))
+													if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 													{
 														if (this.select_ == 0)
 														{
@@ -1247,7 +1247,7 @@ namespace system.form
 												{
 													if (this.type_ == TYPE_ERROR_MSG)
 													{
-														if (this.canvas_.CheckKeyPulse(1048576))
+														if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 														{
 															return this.Pop();
 														}
@@ -1275,19 +1275,19 @@ namespace system.form
 																{
 																	bool pop = false;
 																	bool plus = false;
-																	if (this.canvas_.CheckKeyRepeat(65536))
+																	if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 																	{
 																		this.select_ = (this.select_ - 1 + 2) % 2;
 																	}
 																	else
 																	{
-																		if (this.canvas_.CheckKeyRepeat(262144))
+																		if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 																		{
 																			this.select_ = (this.select_ + 1 + 2) % 2;
 																		}
 																		else
 																		{
-																			if (this.canvas_.CheckKeyPulse(1048576))
+																			if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 																			{
 																				if (this.select_ == 0)
 																				{
@@ -1335,7 +1335,7 @@ namespace system.form
 																	if (frame_ >= PLAY_BONUS2_END_FRAME)
 																	{
 																		bool pop = false;
-																		if (this.canvas_.CheckKeyPulse(1048576))
+																		if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 																		{
 																			pop = true;
 																		}
@@ -1356,7 +1356,7 @@ namespace system.form
 																	}
 																	else
 																	{
-																		if (this.canvas_.CheckKeyPulse(1048576))
+																		if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 																		{
 																			this.frame_ = PLAY_BONUS2_END_FRAME;
 																		}
@@ -1372,19 +1372,19 @@ namespace system.form
 																		{
 																			bool pop = false;
 																			bool plus = false;
-																			if (this.canvas_.CheckKeyRepeat(65536))
+																			if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 																			{
 																				this.select_ = (this.select_ - 1 + 2) % 2;
 																			}
 																			else
 																			{
-																				if (this.canvas_.CheckKeyRepeat(262144))
+																				if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 																				{
 																					this.select_ = (this.select_ + 1 + 2) % 2;
 																				}
 																				else
 																				{
-																					if (this.canvas_.CheckKeyPulse(1048576))
+																					if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 																					{
 																						if (this.select_ == 0)
 																						{
@@ -1428,7 +1428,7 @@ namespace system.form
 																			if (frame_ >= PLAY_BONUS2_END_FRAME)
 																			{
 																				bool pop = false;
-																				if (this.canvas_.CheckKeyPulse(1048576))
+																				if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 																				{
 																					pop = true;
 																				}
@@ -1462,7 +1462,7 @@ namespace system.form
 																			}
 																			else
 																			{
-																				if (this.canvas_.CheckKeyPulse(1048576))
+																				if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 																				{
 																					this.frame_ = PLAY_BONUS2_END_FRAME;
 																				}
