@@ -45,17 +45,17 @@ namespace form
 			// Read before the page can change, so a confirm press acts on the group shown on
 			// screen this frame.
 			game.Group value = this.apdat_.groups_[this.page_];
-			if (this.canvas_.CheckKeyRepeat(65536))
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
 			{
 				// Wraps around. Adding Length keeps the left side non-negative, e.g. page 0 of 4
 				// gives (0-1+4)%4 = 3. groups_ must be non-empty, because % 0 throws.
 				this.page_ = (this.page_ - 1 + this.apdat_.groups_.Length) % this.apdat_.groups_.Length;
 			}
-			else if (this.canvas_.CheckKeyRepeat(262144))
+			else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
 			{
 				this.page_ = (this.page_ + 1 + this.apdat_.groups_.Length) % this.apdat_.groups_.Length;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 			{
 				if (value.GetMemberNum() == 0)
 				{
@@ -132,7 +132,7 @@ namespace form
 				return true;
 			}
 			this.ScrollControl(this.list1_.Length, 6);
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 			{
 				if (this.list1_.Length > 0)
 				{
@@ -184,11 +184,11 @@ namespace form
 			this.list3_[this.page_] = this.ScrollControl(this.qlist1_[this.page_].Length, 6, this.list3_[this.page_]);
 			// Previous tab, saved so its scroll offset can be stored before switching.
 			int page_ = this.page_;
-			if (this.canvas_.CheckKeyRepeat(65536))
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
 			{
 				this.page_ = (this.page_ - 1 + this.qlist1_.Length) % this.qlist1_.Length;
 			}
-			else if (this.canvas_.CheckKeyRepeat(262144))
+			else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
 			{
 				this.page_ = (this.page_ + 1 + this.qlist1_.Length) % this.qlist1_.Length;
 			}
@@ -199,7 +199,7 @@ namespace form
 				this.list4_[page_] = this.scrollValue_;
 				this.scrollValue_ = this.list4_[this.page_];
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 			{
 				if (this.qlist1_[this.page_].Length > 0)
 				{
@@ -268,7 +268,7 @@ namespace form
 				this.dialog_ = null;
 			}
 			this.ScrollControl(this.list1_.Length, 4);
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 			{
 				// A -1 row opens form 36 in place of this list. It is pushed before this form
 				// pops.
@@ -310,11 +310,11 @@ namespace form
 		{
 			if (this.ltCheck_)
 			{
-				if (this.canvas_.CheckKeyRepeat(65536))
+				if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
 				{
 					this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144))
+				else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
 				{
 					this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 				}
@@ -327,7 +327,7 @@ namespace form
 					this.oldPage_ = this.page_;
 				}
 			}
-			if (this.canvas_.CheckKeyPulse(1048576) || this.apdat_.IsPushSoftLabel(3))
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT) || this.apdat_.IsPushSoftLabel(3))
 			{
 				return this.Pop();
 			}
@@ -352,15 +352,15 @@ namespace form
 				}
 				this.dialog_ = null;
 			}
-			if (this.canvas_.CheckKeyRepeat(65536))
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
 			{
 				this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
 			}
-			if (this.canvas_.CheckKeyRepeat(262144))
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
 			{
 				this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 			{
 				data.SponsorData sponsorData2 = this.apdat_.sponsorData_[this.list1_[this.page_]];
 				// A null building or a building without a sponsor also allows the cancel prompt.
@@ -414,15 +414,15 @@ namespace form
 				}
 				this.dialog_ = null;
 			}
-			if (this.canvas_.CheckKeyRepeat(65536))
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
 			{
 				this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
 			}
-			if (this.canvas_.CheckKeyRepeat(262144))
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
 			{
 				this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 			{
 				data.SponsorData sponsorData2 = this.apdat_.sponsorData_[this.list1_[this.page_]];
 				if (this.building_.GetSponsor() != sponsorData2)
@@ -455,20 +455,20 @@ namespace form
 			int num = 7;
 			if (this.dialog_ == null)
 			{
-				if (this.canvas_.CheckKeyRepeat(65536))
+				if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
 				{
 					this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144))
+				else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
 				{
 					this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
 				}
 				int num2 = 0;
-				if (this.canvas_.CheckKeyRepeat(131072))
+				if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
 				{
 					num2 = -1;
 				}
-				else if (this.canvas_.CheckKeyRepeat(524288))
+				else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
 				{
 					num2 = 1;
 				}
@@ -511,7 +511,7 @@ namespace form
 						}
 					}
 				}
-				if (this.canvas_.CheckKeyPulse(1048576))
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 				{
 					if (this.select2_ == 0)
 					{
@@ -624,7 +624,7 @@ namespace form
 					this.ScrollUpdate(this.list1_.Length, num);
 					this.dialog_ = null;
 				}
-				if (this.canvas_.CheckKeyPulse(1048576))
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 				{
 					// The offer dialog gets only the real character ids, so the selected row has
 					// to be remapped to its index in that shorter list.
@@ -730,7 +730,7 @@ namespace form
 					}
 					this.dialog_ = null;
 				}
-				if (this.canvas_.CheckKeyPulse(1048576))
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 				{
 					int num16 = this.list1_[this.select_];
 					// -1 and -2 are the offer rows. They open the offer list with arg1_ 1 or 2 in
@@ -793,7 +793,7 @@ namespace form
 				}
 				if (this.type_ == SubForm.TYPE_ASSIGN_CHANGE)
 				{
-					if (this.canvas_.CheckKeyPulse(33554432))
+					if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_USER1))
 					{
 						int[][] groupAssignInfo = this.GetGroupAssignInfo();
 						bool flag = false;
@@ -966,7 +966,7 @@ namespace form
 						}
 					}
 				}
-				if (this.switch1_ && this.canvas_.CheckKeyPulse(1048576))
+				if (this.switch1_ && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 				{
 					this.apdat_.AutoSave();
 					if (this.type_ == SubForm.TYPE_USE_TOOL_CHARA)
@@ -978,11 +978,11 @@ namespace form
 			}
 			else
 			{
-				if (this.canvas_.CheckKeyRepeat(65536))
+				if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
 				{
 					this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144))
+				else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
 				{
 					this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 				}
@@ -995,7 +995,7 @@ namespace form
 					this.itemData_ = this.apdat_.itemData_[this.list1_[this.page_]];
 				}
 				this.chara_.UpdateEnergy();
-				if (this.canvas_.CheckKeyPulse(1048576))
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 				{
 					// Nothing happens with no stock. Stock is taken before the animation starts,
 					// and a useAfter_ item is granted at once.
@@ -1088,7 +1088,7 @@ namespace form
 					}
 					return true;
 				}
-				if (this.canvas_.CheckKeyPulse(33554432))
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_USER1))
 				{
 					SubForm subForm3 = new SubForm(SubForm.TYPE_LVUP_SKILL_SELECT);
 					subForm3.chara_ = this.chara_;
@@ -1123,11 +1123,11 @@ namespace form
 				}
 				this.dialog_ = null;
 			}
-			if (this.canvas_.CheckKeyRepeat(65536))
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
 			{
 				this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
 			}
-			else if (this.canvas_.CheckKeyRepeat(262144))
+			else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
 			{
 				this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 			}
@@ -1138,7 +1138,7 @@ namespace form
 				this.apdat_.ExecEvent(403, character.name_, null);
 			}
 			character.UpdateEnergy();
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT))
 			{
 				if (this.select_ != 0)
 				{
@@ -1153,13 +1153,13 @@ namespace form
 			}
 			else
 			{
-				if (this.canvas_.CheckKeyPulse(33554432))
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_USER1))
 				{
 					SubForm subForm3 = new SubForm(SubForm.TYPE_LVUP_SKILL_SELECT);
 					subForm3.chara_ = this.apdat_.characters_[this.list1_[this.page_]];
 					return this.Push(subForm3);
 				}
-				if (this.canvas_.CheckKeyPulse(67108864))
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_USER2))
 				{
 					game.Group group = this.apdat_.groups_[this.apdat_.characters_[this.list1_[this.page_]].GetGroup()];
 					if (this.select3_ == 0)
