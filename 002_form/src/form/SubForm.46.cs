@@ -66,9 +66,9 @@ namespace form {
 			}
 			int prevRow = this.list1_[1];
 			int rowNum = this.qlist1_.Length * 2 + 1;
-			if (this.canvas_.CheckKeyRepeat(131072)) {
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP)) {
 				this.list1_[1] = (this.list1_[1] - 1 + rowNum) % rowNum;
-			} else if (this.canvas_.CheckKeyRepeat(524288)) {
+			} else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN)) {
 				this.list1_[1] = (this.list1_[1] + 1 + rowNum) % rowNum;
 			}
 			if (prevRow != this.list1_[1]) {
@@ -83,13 +83,13 @@ namespace form {
 			if (this.list1_[1] < this.qlist1_.Length * 2) {
 				columnNum = 2;
 			}
-			if (this.canvas_.CheckKeyRepeat(65536)) {
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT)) {
 				this.list1_[0] = (this.list1_[0] - 1 + columnNum) % columnNum;
-			} else if (this.canvas_.CheckKeyRepeat(262144)) {
+			} else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT)) {
 				this.list1_[0] = (this.list1_[0] + 1 + columnNum) % columnNum;
 			}
 			int machineSlot = -1;
-			if (this.canvas_.CheckKeyPulse(1048576)) {
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT)) {
 				int row = this.list1_[1];
 				if (row < this.qlist1_.Length * 2) {
 					int slot = row / 2;
@@ -177,7 +177,7 @@ namespace form {
 						}
 					}
 				}
-			} else if (this.canvas_.CheckKeyPulse(33554432)) {
+			} else if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_USER1)) {
 				if (this.type_ == 20 || this.type_ == 132) {
 					if (this.apdat_.GetFuel() <= 0) {
 						this.apdat_.ExecEvent(318, null, null);
@@ -194,7 +194,7 @@ namespace form {
 					this.dialog_.dialogId_ = 8006;
 					return this.Push(this.dialog_);
 				}
-			} else if (this.canvas_.CheckKeyPulse(67108864)) {
+			} else if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_USER2)) {
 				machineSlot = this.select2_;
 			} else {
 				if (this.apdat_.IsPushSoftLabel(17)) {
@@ -283,21 +283,21 @@ namespace form {
 				int colorItem = 1;
 				int decideItem = 2;
 				int itemNum = 3;
-				if (this.canvas_.CheckKeyRepeat(131072)) {
+				if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP)) {
 					this.select_ = (this.select_ - 1 + itemNum) % itemNum;
 				}
-				if (this.canvas_.CheckKeyRepeat(524288)) {
+				if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN)) {
 					this.select_ = (this.select_ + 1 + itemNum) % itemNum;
 				}
 				if (this.select_ == colorItem) {
-					if (this.canvas_.CheckKeyRepeat(65536)) {
+					if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT)) {
 						this.value1_ = (this.value1_ - 1 + this.ary1_.Size()) % this.ary1_.Size();
 					}
-					if (this.canvas_.CheckKeyRepeat(262144)) {
+					if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT)) {
 						this.value1_ = (this.value1_ + 1 + this.ary1_.Size()) % this.ary1_.Size();
 					}
 				}
-				if (this.canvas_.CheckKeyPulse(1048576)) {
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT)) {
 					if (this.select_ == nameItem) {
 						new panel.MainPanel(MyFormBase.LT("チームの名前"), this.text_).Show(this.canvas_, delegate (string name) {
 							if (name != null) {
@@ -341,21 +341,21 @@ namespace form {
 				int careerItem = 2;
 				int decideItem = 3;
 				int itemNum = 4;
-				if (this.canvas_.CheckKeyRepeat(131072)) {
+				if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP)) {
 					this.select_ = (this.select_ - 1 + itemNum) % itemNum;
 				}
-				if (this.canvas_.CheckKeyRepeat(524288)) {
+				if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN)) {
 					this.select_ = (this.select_ + 1 + itemNum) % itemNum;
 				}
 				if (this.select_ == careerItem) {
-					if (this.canvas_.CheckKeyRepeat(65536)) {
+					if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT)) {
 						this.owner_.career_ = (this.owner_.career_ - 1 + this.apdat_.careerData_.Length) % this.apdat_.careerData_.Length;
 					}
-					if (this.canvas_.CheckKeyRepeat(262144)) {
+					if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT)) {
 						this.owner_.career_ = (this.owner_.career_ + 1 + this.apdat_.careerData_.Length) % this.apdat_.careerData_.Length;
 					}
 				}
-				if (this.canvas_.CheckKeyPulse(1048576)) {
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT)) {
 					if (this.select_ == headItem) {
 						this.dialog_ = new SubForm(83);
 						this.dialog_.list1_ = SubForm.OWNER_HEADS[this.owner_.gender_];
@@ -519,9 +519,9 @@ namespace form {
 				}
 			}
 			int prevPage = this.page_;
-			if (this.canvas_.CheckKeyRepeat(65536)) {
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT)) {
 				this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
-			} else if (this.canvas_.CheckKeyRepeat(262144)) {
+			} else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT)) {
 				this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 			}
 			if (prevPage != this.page_) {
@@ -633,7 +633,7 @@ namespace form {
 					this.swipeBox_.CancelDecide();
 				}
 			}
-			if (this.canvas_.CheckKeyPulse(67108864) && car != null) {
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_USER2) && car != null) {
 				new panel.MainPanel(MyFormBase.LT("マシンの名前"), car.name_).Show(this.canvas_, delegate (string name) {
 					if (name != null) {
 						data.StreamingData streamingData = data.StreamingData.GetInstance();
@@ -646,7 +646,7 @@ namespace form {
 				});
 				return true;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576)) {
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT)) {
 				int workCarGroup = this.apdat_.GetWorkCarGroup(car);
 				if (workCarGroup != -1) {
 					game.Group workGroup = this.apdat_.groups_[workCarGroup];
@@ -658,7 +658,7 @@ namespace form {
 					}
 				}
 			} else {
-				if (this.canvas_.CheckKeyPulse(33554432)) {
+				if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_USER1)) {
 					game.Parts parts = car.parts_[this.select2_];
 					if (parts == null && !car.IsPartsChangePossible(this.select2_)) {
 						game.ui.Toast.Add(MyFormBase.LT("その箇所に装備出来るパーツを持っていません"));
@@ -680,12 +680,12 @@ namespace form {
 		private bool TYPE_CLEARPOINT_Update() {
 			this.frame_++;
 			int itemNum = 2;
-			if (this.canvas_.CheckKeyRepeat(65536)) {
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT)) {
 				this.select_ = (this.select_ - 1 + itemNum) % itemNum;
-			} else if (this.canvas_.CheckKeyRepeat(262144)) {
+			} else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT)) {
 				this.select_ = (this.select_ + 1 + itemNum) % itemNum;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576)) {
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT)) {
 				if (this.select_ == 0) {
 					if (this.apdat_.sysSave_.lngs[0] <= 0L) {
 						return this.Push(MyFormBase.LT("0Pは登録できません。"));
@@ -716,13 +716,13 @@ namespace form {
 		private bool TYPE_NEWS_Update() {
 			this.frame_ = (this.frame_ + 1) % 20;
 			bool close = false;
-			if (this.canvas_.CheckKeyRepeat(65536)) {
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT)) {
 				this.page_ = (this.page_ - 1 + this.pagesNum_) % this.pagesNum_;
 			}
-			if (this.canvas_.CheckKeyRepeat(262144)) {
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT)) {
 				this.page_ = (this.page_ + 1 + this.pagesNum_) % this.pagesNum_;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
 				this.page_++;
 				if (this.page_ >= this.pagesNum_) {
 					close = true;
@@ -739,13 +739,13 @@ namespace form {
 		}
 
 		private bool TYPE_RACE_GROUP_Update() {
-			if (this.canvas_.CheckKeyRepeat(65536)) {
+			if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT)) {
 				this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
-			} else if (this.canvas_.CheckKeyRepeat(262144)) {
+			} else if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT)) {
 				this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 			}
 			game.Group group = this.apdat_.groups_[this.list1_[this.page_]];
-			if (this.canvas_.CheckKeyPulse(1048576)) {
+			if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_SELECT)) {
 				if (group.GetMemberNum() == 0) {
 					return this.Push(MakeDialog(MyFormBase.LT("メンバーがいません")));
 				}
