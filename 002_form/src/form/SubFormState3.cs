@@ -157,7 +157,7 @@ namespace form
 			}
 
 			ScrollControl(dataTable_[page_].List.Count, 6);
-			if (canvas_.CheckKeyPulse(1048576) && p2 != null){
+			if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT) && p2 != null){
 				if (type_ == TYPE_EVOLUTION_SELECT){
 					dialog_ = new SubForm(TYPE_EVOLUTION_WINDOW);
 					dialog_.data_ = p2;
@@ -191,7 +191,7 @@ namespace form
 			else if (apdat_.IsPushSoftLabel(3)){
 				return Pop();
 			}
-			else if (canvas_.CheckKeyPulse(33554432) && p2 != null && p2.type_ == 4){
+			else if (canvas_.CheckKeyPulse(Canvas.KEY_USER1) && p2 != null && p2.type_ == 4){
 				ItemData item = p2.Get<ItemData>();
 				if (item.GetStock() > 0 && item.IsUsable()){
 					long t = item.useTime_;
@@ -393,19 +393,19 @@ namespace form
 			if (building_ == null){
 				if (!Active()) return true;
 
-				if (canvas_.CheckKeyRepeat(65536)){
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)){
 					// Wraps in both directions. Adding Length before the modulo keeps the result
 					// from going negative at page 0.
 					page_ = (page_ - 1 + list1_.Length) % list1_.Length;
 				}
-				else if (canvas_.CheckKeyRepeat(262144)){
+				else if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)){
 					page_ = (page_ + 1 + list1_.Length) % list1_.Length;
 				}
 
 				// chipModel still holds the model from before this frame's page change, so a
 				// decide pressed on the same frame acts on the previous model.
 				chipModel_ = apdat_.chipModels_[list1_[page_]];
-				if (canvas_.CheckKeyPulse(1048576)){
+				if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)){
 					if (arg1_ == 0){
 						// Only models that take build time need a free carpenter. Instant builds
 						// can still go ahead.
@@ -428,7 +428,7 @@ namespace form
 
 				// Buildings with flag 8388608 react to decide only when linkedGate_ is set.
 				bool pushable = (building_ == null || !building_.Check(8388608) || building_.linkedGate_);
-				if (canvas_.CheckKeyPulse(1048576)){
+				if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)){
 					if (building_.IsConstructing() || (building_.laboTask_ != null && building_.laboTask_.type_ != -1)){
 						// The construction quote is replaced by the lab's remaining time when a
 						// lab task is running, in the same order the skip handler checks them.
@@ -578,7 +578,7 @@ namespace form
 					}
 				}
 				else {
-					if (canvas_.CheckKeyPulse(33554432)){
+					if (canvas_.CheckKeyPulse(Canvas.KEY_USER1)){
 						if (building_.isUpgrade_){
 							int medal = TimeManager.GetSkipTimeMedal(building_.GetUpgradeTime(-1) - building_.progressUpgradeTime_);
 							if (!apdat_.CheckMedal(medal)){
@@ -647,7 +647,7 @@ namespace form
 			// index.
 			if (ary1_.Size() > 0){
 				ScrollControl(ary1_.Size(), 5);
-				if (canvas_.CheckKeyPulse(1048576)){
+				if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)){
 					DataPack data = (DataPack)ary1_.ElementAt(select_);
 					Parts c = null;
 					if (data != null) {
@@ -676,7 +676,7 @@ namespace form
 						return Pop();
 					}
 				}
-				else if (canvas_.CheckKeyPulse(33554432)){
+				else if (canvas_.CheckKeyPulse(Canvas.KEY_USER1)){
 					DataPack data = (DataPack)ary1_.ElementAt(select_);
 					dialog_ = new SubForm(TYPE_COMPOSE_MATERIAL);
 					dialog_.parts_ = data.Get<Parts>();
@@ -949,7 +949,7 @@ namespace form
 				}
 			}
 			else if (mode_ == 5){
-				if (switch1_ && canvas_.CheckKeyPulse(1048576)) return Pop();
+				if (switch1_ && canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) return Pop();
 			}
 			for (int i = 0; i < qlist1_.Length; i++){
 				if (qlist1_[i][1] != 0){
