@@ -120,11 +120,11 @@ namespace form
 			// The recontract window is drawn without paging arguments, so it shows no page arrows.
 			if (type_ == TYPE_RECONTRACT)
 			{
-				a = this.DrawWindow(g, 218, TYPE_END + contentH, title, 8, 24, 21, 4);
+				a = this.DrawWindow(g, 218, 182 + contentH, title, 8, 24, 21, 4);
 			}
 			else
 			{
-				a = this.DrawWindow(g, 218, TYPE_END + contentH, title, 8, 24, 21, i, page_, list1_.Length, 0, -extraY / 2);
+				a = this.DrawWindow(g, 218, 182 + contentH, title, 8, 24, 21, i, page_, list1_.Length, 0, -extraY / 2);
 			}
 			int d = GetBoxHeaderY(a[6]);
 			int textX = a[9] + 10;
@@ -143,7 +143,7 @@ namespace form
 				}
 				this.DrawPopupIcon(g, a[9] + 3, d + 5, popupType, true, type_ == TYPE_MEMBER, 0.5f);
 			}
-			g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 			if (c.Check(8L))
 			{
 				g.DrawString(MyFormBase.LT("ﾒｶﾆｯｸ"), a[9] + 16, d);
@@ -155,15 +155,15 @@ namespace form
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			g.DrawString(c.name_, 125f, d, 2);
 			this.apdat_.resCom_.DrawSebAnchor(g, a[7] - 5 - 18, d + 1, 50, 0, 4);
-			this.apdat_.DrawNumImage(g, TYPE_COMPOSE_EXECUTE, (long)c.level_, a[7] - 5, d + 1, 0, 4);
+			this.apdat_.DrawNumImage(g, 80, c.level_, a[7] - 5, d + 1, 0, 4);
 			// list3_[1] counts frames of a one-shot effect; 0 means idle. Once started it advances
 			// every draw, and drawing stops when the value passes the sprite's frame count.
 			if (meets)
 			{
 				int i2 = this.list3_[1] - 1;
-				if (i2 < this.apdat_.resCom_.seb[TYPE_HEAD_SELECT].GetMaxFrame())
+				if (i2 < this.apdat_.resCom_.seb[83].GetMaxFrame())
 				{
-					this.apdat_.resCom_.DrawSeb(g, a[7] - 5 - 4, d + 1 + 5, TYPE_HEAD_SELECT, i2);
+					this.apdat_.resCom_.DrawSeb(g, a[7] - 5 - 4, d + 1 + 5, 83, i2);
 				}
 				if (this.list3_[1] != 0)
 				{
@@ -196,7 +196,7 @@ namespace form
 			// Centre the portrait between the text start and 10 pixels left of the skill column at
 			// x = 102.
 			int centerX = textX + (num - 10 - textX) / 2;
-			int charaY = d + TYPE_TUNEUP_GROUP;
+			int charaY = d + 47;
 			if (type_ == TYPE_OFFER)
 			{
 				charaY -= 13;
@@ -229,23 +229,23 @@ namespace form
 				// shown in blue under a different label instead of as a cost.
 				if (c.GetContractCost() < 0)
 				{
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawText(MyFormBase.LT("持込"), study, num4, 24f, 0);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
-					g.DrawText(MyFormBase.YEN((long)(-(long)c.GetContractCost())), num - 10 - TYPE_TRAINING, num4, 40f, 4);
+					g.DrawText(MyFormBase.YEN(-(long)c.GetContractCost()), num - 10 - 40, num4, 40f, 4);
 				}
 				else
 				{
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawText(MyFormBase.LT("契約"), study, num4, 24f, 0);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					// The cost turns red when the player cannot pay it; hiring is not blocked
 					// here.
-					if (!this.apdat_.CheckMoney((long)c.GetContractCost()))
+					if (!this.apdat_.CheckMoney(c.GetContractCost()))
 					{
 						g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 					}
-					g.DrawText(MyFormBase.YEN((long)c.GetContractCost()), num - 10 - TYPE_TRAINING, num4, 40f, 4);
+					g.DrawText(MyFormBase.YEN(c.GetContractCost()), num - 10 - 40, num4, 40f, 4);
 				}
 			}
 			else
@@ -257,15 +257,15 @@ namespace form
 				this.apdat_.DrawEnergyGauge(g, x, y2 - 25 - ((!broughtIn) ? 5 : 0), c.energy_, c.GetEnergyMax(), 0.5f);
 				if (broughtIn)
 				{
-					bririlin.unity.ui.Balloon balloon = new bririlin.unity.ui.Balloon(MyFormBase.LT("持込 <co=30,30,30><0></co>", MyFormBase.YEN((long)(-(long)c.GetContractCost()))), -15972869);
+					bririlin.unity.ui.Balloon balloon = new bririlin.unity.ui.Balloon(MyFormBase.LT("持込 <co=30,30,30><0></co>", MyFormBase.YEN(-(long)c.GetContractCost())), -15972869);
 					balloon.Draw(g, centerX, charaY - 31);
 				}
 				if (c.Check(4L))
 				{
-					g.SetColor(TYPE_OFFER, 100, 200);
+					g.SetColor(60, 100, 200);
 					g.DrawString(MyFormBase.LT("残り"), a[9] + 10, num4 - 16);
 					g.SetColor(30, 30, 30);
-					g.DrawString(MyFormBase.LT("<0>日", (long)c.contract_), a[9] + 10 + 10, num4, 2);
+					g.DrawString(MyFormBase.LT("<0>日", c.contract_), a[9] + 10 + 10, num4, 2);
 				}
 			}
 			num4 = d - 5;
@@ -277,7 +277,7 @@ namespace form
 			num4 += (2 - skillSlots.Length) * num6;
 			if (skillSlots.Length == 1)
 			{
-				this.apdat_.resCom_.DrawSeb(g, num, num4 - 2, TYPE_LICENSE);
+				this.apdat_.resCom_.DrawSeb(g, num, num4 - 2, 124);
 			}
 			num4 += 7;
 			g.PushFont(num5);
@@ -300,20 +300,20 @@ namespace form
 				{
 					// Skill icons are drawn at 14 pixels, so they are scaled by 10/14 to fit the
 					// 10 pixel font.
-					float num8 = (float)num5 / 14f;
+					float num8 = num5 / 14f;
 					g.PushMatrix(Matrix.ScaleTemporary(num8, num8, 0f, 0f));
-					this.apdat_.DrawIcon(g, (float)(num + 2), num4, skillData);
+					this.apdat_.DrawIcon(g, num + 2, num4, skillData);
 					g.PopMatrix();
-					g.SetColor(TYPE_OFFER, 100, 200);
-					g.DrawText(skillData.name_, (float)(num + 2) + 14f * num8 + 3f, num4, 60f, 0);
+					g.SetColor(60, 100, 200);
+					g.DrawText(skillData.name_, num + 2 + 14f * num8 + 3f, num4, 60f, 0);
 					if (c.skillLevels_[skillData.id_] == 0)
 					{
-						g.SetColor(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT);
+						g.SetColor(128, 128, 128);
 						g.DrawString(MyFormBase.LT("未習得"), a[7] - 10 - 2, num4, 4);
 					}
 					else
 					{
-						g.SetColor(TYPE_OFFER, 100, 200);
+						g.SetColor(60, 100, 200);
 						g.DrawString("Lv." + c.skillLevels_[skillData.id_], a[7] - 10 - 2, num4, 4);
 					}
 				}
@@ -331,11 +331,11 @@ namespace form
 			{
 				data.SkillData skillData2 = array[l];
 				int num10 = c.skillLevels_[skillData2.id_];
-				float num11 = (float)num + (float)l * 16f;
+				float num11 = num + l * 16f;
 				if (l != 0)
 				{
 					g.SetColor(main.AppData.COLOR_LINE2);
-					g.DrawLine(num11 - 2f, (float)num4 - 2f, num11 - 2f, (float)num4 + (float)num9 + 2f - 1f, 1f);
+					g.DrawLine(num11 - 2f, num4 - 2f, num11 - 2f, num4 + (float)num9 + 2f - 1f, 1f);
 				}
 				float scale = 1f;
 				g.PushMatrix(Matrix.ScaleTemporary(scale, scale, 0f, 0f));
@@ -345,7 +345,7 @@ namespace form
 				{
 					g.PushBlendMode(3, 0);
 				}
-				this.apdat_.DrawIcon(g, num11 + 0.5f - 1f, (float)num4 + 0.5f - 1f, skillData2);
+				this.apdat_.DrawIcon(g, num11 + 0.5f - 1f, num4 + 0.5f - 1f, skillData2);
 				if (num10 <= 0)
 				{
 					g.PopBlendMode();
@@ -354,7 +354,7 @@ namespace form
 				if (num10 > 0)
 				{
 					g.PushMatrix(Matrix.ScaleTemporary(0.67f, 0.67f, 0f, 0f));
-					this.apdat_.DrawNumImage(g, TYPE_ENTRY_LIST, (long)c.skillLevels_[skillData2.id_], num11 + 1f + 14f, (float)(num4 + 14), 0, TYPE_DEVELOPED_PARTS);
+					this.apdat_.DrawNumImage(g, 122, c.skillLevels_[skillData2.id_], num11 + 1f + 14f, num4 + 14, 0, 68);
 					g.PopMatrix();
 				}
 			}
@@ -367,7 +367,7 @@ namespace form
 			surface.GameView.AddTouch(g, 3, num - 2 - 2, num7 - 2 - 2, a[7] - 10 + 2 - (num - 2) + 4, num4 - (num7 - 2) + 4, 1310721, bririlin.unity.surface.TouchOption.Create(2048).Keys(33554432));
 			// The "touch for details" hint only shows on the hiring screen while that save flag is
 			// still 0, and it bobs by one pixel every 10 frames.
-			if (type_ == TYPE_OFFER && this.apdat_.save_.ints[TYPE_GARBAGE] == 0)
+			if (type_ == TYPE_OFFER && this.apdat_.save_.ints[87] == 0)
 			{
 				bririlin.unity.ui.Balloon balloon2 = new bririlin.unity.ui.Balloon(MyFormBase.LT("タッチで詳細"), -15972869);
 				balloon2.Scale = 0.67f;
@@ -375,10 +375,10 @@ namespace form
 			}
 			y = a[8] - 32 - 4 - contentH;
 			num4 = y - 17;
-			g.SetColor(TYPE_OFFER, 100, 200);
-			g.DrawLine(a[9] + 10 - 1, ((float)num4 + 11f), a[7] - 10 + 1, ((float)num4 + 11f), 1f);
+			g.SetColor(60, 100, 200);
+			g.DrawLine(a[9] + 10 - 1, (num4 + 11f), a[7] - 10 + 1, (num4 + 11f), 1f);
 			int[] array2 = this.apdat_.GetEvenlyDivisionArea(a[9] + 10, a[7] - 20, 15, 0, 3, true);
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawString(MyFormBase.LT("調子"), array2[0], num4);
 			int color = Graphics.GetColorOfRGB(100, 100, 100);
 			// tension_ 2 is neutral; lower values are drawn orange-red and higher ones blue. It
@@ -389,15 +389,15 @@ namespace form
 			}
 			if (c.tension_ > 2)
 			{
-				color = Graphics.GetColorOfRGB(0, TYPE_MATCHRACE_RESULT, 255);
+				color = Graphics.GetColorOfRGB(0, 128, 255);
 			}
 			string st = data.Character.TENSIONNAMES[c.tension_];
 			int num12 = array2[1] - 16;
-			this.apdat_.resCom_.DrawSeb(g, num12, (float)num4 - 2.5f, TYPE_MARKET_NOTES, c.tension_);
+			this.apdat_.resCom_.DrawSeb(g, num12, num4 - 2.5f, 160, c.tension_);
 			g.SetColor(255, 255, 255);
 			g.DrawStringBold(st, num12 + 16, num4, color);
 			array2 = this.apdat_.GetEvenlyDivisionArea(a[9] + 10, a[7] - 20, 15, 2, 3, true);
-			g.SetColor(TYPE_OFFER, 100, 200);
+			g.SetColor(60, 100, 200);
 			g.DrawString(MyFormBase.LT("成長性"), array2[0] - 6, num4);
 			this.apdat_.resCom_.DrawSebAnchor(g, array2[1] - 9, num4 - 1, 34, c.potential_, 2);
 			// While a car development phase is running, stats listed in PHASE_STATUS for that
@@ -420,22 +420,22 @@ namespace form
 					}
 					if (flag)
 					{
-						g.SetColor(TYPE_OFFER, 200, 100);
+						g.SetColor(60, 200, 100);
 						g.DrawRect2(array3[0] - 3, num4 - 2, array3[1] - array3[0] + 6, 17f);
 					}
 				}
-				g.SetColor(TYPE_OFFER, 100, 200);
+				g.SetColor(60, 100, 200);
 				g.DrawText(data.Character.STATUSNAME[i4], array3[0], num4, 24f, 0);
 				int status = c.GetStatus(i4);
-				int num13 = TYPE_OFFER;
+				int num13 = 60;
 				// While the result is showing, list2_ holds the stat values from before the item
 				// use, indexed by stat id; raised stats change number style and any difference is
 				// printed.
 				if (go && this.list2_[i4] < status)
 				{
-					num13 = TYPE_MEMBER;
+					num13 = 57;
 				}
-				this.apdat_.DrawNumImage(g, num13, (long)status, array3[1], num4 + 1, 0, 4);
+				this.apdat_.DrawNumImage(g, num13, status, array3[1], num4 + 1, 0, 4);
 				if (go && this.list2_[i4] != status)
 				{
 					int num14 = status - this.list2_[i4];
@@ -451,7 +451,7 @@ namespace form
 				// Comments come from character data and are drawn with localisation turned off, so
 				// the text is shown as stored.
 				bririlin.unity.ui.Font.PushLocalizeSetting(false);
-				g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 				g.DrawText(c.layoffComment_, 25f, num4, 190f, 2);
 				bririlin.unity.ui.Font.PopLocalizeSetting();
 			}
@@ -460,7 +460,7 @@ namespace form
 				if (type_ == TYPE_OFFER)
 				{
 					bririlin.unity.ui.Font.PushLocalizeSetting(false);
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawText(c.employComment_, 25f, num4, 190f, 2);
 					bririlin.unity.ui.Font.PopLocalizeSetting();
 				}
@@ -469,15 +469,15 @@ namespace form
 					if (type_ == TYPE_RECONTRACT)
 					{
 						bririlin.unity.ui.Font.PushLocalizeSetting(false);
-						g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 						g.DrawString(MyFormBase.LT("更新料"), 100f, num4, 4);
 						int reContractCost = c.GetReContractCost();
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-						if (!this.apdat_.CheckMoney((long)reContractCost))
+						if (!this.apdat_.CheckMoney(reContractCost))
 						{
 							g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 						}
-						g.DrawString(MyFormBase.YEN((long)reContractCost), 130f, num4);
+						g.DrawString(MyFormBase.YEN(reContractCost), 130f, num4);
 						bririlin.unity.ui.Font.PopLocalizeSetting();
 					}
 				}
@@ -487,7 +487,7 @@ namespace form
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			if (type_ == TYPE_OFFER)
 			{
-				int[] commandRect = this.DrawCommand(g, MyFormBase.LT("雇用する"), TYPE_PARTS_INFO, num4, 2, true, 10, true);
+				int[] commandRect = this.DrawCommand(g, MyFormBase.LT("雇用する"), 120, num4, 2, true, 10, true);
 				surface.GameView.AddTouch(g, 2, commandRect[0], commandRect[1], commandRect[2], commandRect[3]);
 			}
 			else
@@ -537,7 +537,7 @@ namespace form
 				{
 					if (type_ == TYPE_LAYOFF)
 					{
-						int[] commandRect3 = this.DrawCommand(g, MyFormBase.LT("解雇する"), TYPE_PARTS_INFO, num4, 2, true, 10, true, Graphics.GetColorOfRGB(255, 0, 0));
+						int[] commandRect3 = this.DrawCommand(g, MyFormBase.LT("解雇する"), 120, num4, 2, true, 10, true, Graphics.GetColorOfRGB(255, 0, 0));
 						surface.GameView.AddTouch(g, 2, commandRect3[0], commandRect3[1], commandRect3[2], commandRect3[3]);
 					}
 					else
@@ -548,14 +548,14 @@ namespace form
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 							// When the renewal fee cannot be paid the renewal button is greyed,
 							// but its touch area is still added.
-							if (!this.apdat_.CheckMoney((long)reContractCost2))
+							if (!this.apdat_.CheckMoney(reContractCost2))
 							{
-								g.SetColor(Graphics.GetColorOfRGB(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT));
+								g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 							}
-							int[] commandRect4 = this.DrawCommand(g, MyFormBase.LT("再契約する"), TYPE_TUNEUPD_MACHINE, num4, 2, this.select_ == 0, 5, this.select_ == 0);
+							int[] commandRect4 = this.DrawCommand(g, MyFormBase.LT("再契約する"), 70, num4, 2, this.select_ == 0, 5, this.select_ == 0);
 							surface.GameView.AddTouch(g, 2, commandRect4[0], commandRect4[1], commandRect4[2], commandRect4[3], 131072);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-							commandRect4 = this.DrawCommand(g, MyFormBase.LT("契約を解除"), TYPE_FAME_EXPLAIN, num4, 2, this.select_ == 1, 5, this.select_ == 1);
+							commandRect4 = this.DrawCommand(g, MyFormBase.LT("契約を解除"), 170, num4, 2, this.select_ == 1, 5, this.select_ == 1);
 							surface.GameView.AddTouch(g, 2, commandRect4[0], commandRect4[1], commandRect4[2], commandRect4[3], 131073);
 						}
 						else
@@ -563,7 +563,7 @@ namespace form
 							if (type_ == TYPE_DESIGNER_SELECT)
 							{
 								g.SetColor(0, 0, 0);
-								int[] commandRect5 = this.DrawCommand(g, MyFormBase.LT("設計開始"), TYPE_PARTS_INFO, num4, 2, true, 10, true);
+								int[] commandRect5 = this.DrawCommand(g, MyFormBase.LT("設計開始"), 120, num4, 2, true, 10, true);
 								surface.GameView.AddTouch(g, 2, commandRect5[0], commandRect5[1], commandRect5[2], commandRect5[3]);
 							}
 							else
@@ -571,7 +571,7 @@ namespace form
 								if (type_ == 101)
 								{
 									g.SetColor(0, 0, 0);
-									int[] commandRect6 = this.DrawCommand(g, MyFormBase.LT("実験開始"), TYPE_PARTS_INFO, num4, 2, true, 10, true);
+									int[] commandRect6 = this.DrawCommand(g, MyFormBase.LT("実験開始"), 120, num4, 2, true, 10, true);
 									surface.GameView.AddTouch(g, 2, commandRect6[0], commandRect6[1], commandRect6[2], commandRect6[3]);
 								}
 								else
@@ -579,7 +579,7 @@ namespace form
 									if (type_ == 103)
 									{
 										g.SetColor(0, 0, 0);
-										int[] commandRect7 = this.DrawCommand(g, MyFormBase.LT("テスト走行開始"), TYPE_PARTS_INFO, num4, 2, true, 10, true);
+										int[] commandRect7 = this.DrawCommand(g, MyFormBase.LT("テスト走行開始"), 120, num4, 2, true, 10, true);
 										surface.GameView.AddTouch(g, 2, commandRect7[0], commandRect7[1], commandRect7[2], commandRect7[3]);
 									}
 									else
@@ -590,7 +590,7 @@ namespace form
 											{
 												int num17 = a[9];
 												int num18 = a[7] - 28 - num17;
-												this.apdat_.DrawSebGauge(g, num17, num4 + 3, num18, TYPE_SPONSOR_PAY, c.exp_, c.GetNextExp(), 0, 3);
+												this.apdat_.DrawSebGauge(g, num17, num4 + 3, num18, 65, c.exp_, c.GetNextExp(), 0, 3);
 												// qlist1_[0][1] holds the experience the item gave,
 												// shown next to the gauge when positive.
 												int num19 = this.qlist1_[0][1];
@@ -666,11 +666,11 @@ namespace form
 													// button stays active.
 													if (stock <= 0)
 													{
-														g.SetColor(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT);
+														g.SetColor(128, 128, 128);
 													}
-													this.apdat_.DrawIcon(g, (float)(a[9] + 5), (float)(num4 - 2), this.itemData_, true, false);
+													this.apdat_.DrawIcon(g, a[9] + 5, num4 - 2, this.itemData_, true, false);
 													g.DrawString(text2, a[9] + 5 + 20, num4);
-													int num22 = TYPE_BUILD_LIST;
+													int num22 = 135;
 													int[] commandRect8 = this.DrawCommand(g, MyFormBase.LT("使用する"), num22 + (a[7] - num22) / 2, num4, 2, true, 5, true);
 													surface.GameView.AddTouch(g, 2, commandRect8[0], commandRect8[1], commandRect8[2], commandRect8[3]);
 												}
@@ -681,7 +681,7 @@ namespace form
 												int num24 = GetBoxFooterY(a[8]) - 1 + 7;
 												int num25 = x;
 												int num26 = y2 - 18;
-												int num27 = num23 - TYPE_TUNEUPD_MACHINE;
+												int num27 = num23 - 70;
 												int num28 = num24 + (num26 - num24) / 3;
 												int num29 = 10;
 												// For the first 10 frames the item icon flies along
@@ -692,15 +692,15 @@ namespace form
 												if (this.frame3_ < num29)
 												{
 													int[] array6 = bririlin.unity.graph.Graph.Bezier(num23, num24, num27, num28, num25, num26, bririlin.unity.graph.Graph.Easing(0, 4096, num29 - 1, this.frame3_, -20), null);
-													this.apdat_.DrawIcon(g, (float)(array6[0] - 7), (float)(array6[1] - 7), this.itemData_, false, false);
+													this.apdat_.DrawIcon(g, array6[0] - 7, array6[1] - 7, this.itemData_, false, false);
 												}
 												if (this.frame3_ >= num29)
 												{
 													int num30 = this.frame3_ - num29;
-													int num31 = (this.qlist1_.Length == 0) ? TYPE_BUILD_INFO : TYPE_HEAD_SELECT;
+													int num31 = (this.qlist1_.Length == 0) ? 84 : 83;
 													if (num30 < this.apdat_.resCom_.seb[num31].GetMaxFrame())
 													{
-														this.apdat_.resCom_.DrawSeb(g, (float)num25, (float)num26, num31, num30);
+														this.apdat_.resCom_.DrawSeb(g, num25, num26, num31, num30);
 													}
 												}
 											}
@@ -724,12 +724,12 @@ namespace form
 				num = a[1];
 				int num32 = num4 + num9;
 				int boxLeft = a[3];
-				int a2 = boxLeft + TYPE_TRAINING;
-				this.apdat_.resGame_.DrawSeb(g, (float)boxLeft, (float)num7, TYPE_LVUP_SKILL, 0);
-				this.apdat_.resGame_.DrawSeb(g, (float)(num - 10), (float)num7, TYPE_LVUP_SKILL, 2);
-				this.apdat_.DrawSebRepeat(g, this.apdat_.resGame_, (float)(boxLeft + 10), (float)num7, TYPE_LVUP_SKILL, 1, (float)(num - boxLeft - 20));
-				g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
-				g.DrawText(group2.GetMecWorkText(), (float)(a2 + 6), (float)(num7 + 6), (float)(num - a2 - 12), 2);
+				int a2 = boxLeft + 40;
+				this.apdat_.resGame_.DrawSeb(g, boxLeft, num7, 118, 0);
+				this.apdat_.resGame_.DrawSeb(g, num - 10, num7, 118, 2);
+				this.apdat_.DrawSebRepeat(g, this.apdat_.resGame_, boxLeft + 10, num7, 118, 1, num - boxLeft - 20);
+				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+				g.DrawText(group2.GetMecWorkText(), a2 + 6, num7 + 6, num - a2 - 12, 2);
 				num4 = num32 - 20;
 				int skipMedal = group2.GetMecWorkSkipMedal();
 				for (int num33 = 0; num33 < 2; num33++)
@@ -749,7 +749,7 @@ namespace form
 							// Width of the medal count: number of digits times the digit width
 							// times 0.9. The label is capped at 28 pixels so that the group can be
 							// centred in the button.
-							int num39 = (int)((float)main.Util.GetNumFigures((long)skipMedal) * (float)this.apdat_.resCom_.seb[TYPE_CAR_SHOP].GetBoundingRect()[2] * num37);
+							int num39 = (int)(main.Util.GetNumFigures(skipMedal) * (float)this.apdat_.resCom_.seb[92].GetBoundingRect()[2] * num37);
 							int num40 = num38 + num39 + main.AppData.ClampMax(btnG.StringWidth(b), num36);
 							num34 -= num40 / 2;
 							g.PushMatrix(Matrix.ScaleTemporary(0.88f * num37, 0.88f * num37, 0f, 0f));
@@ -757,7 +757,7 @@ namespace form
 							g.PopMatrix();
 							num34 += num38;
 							g.PushMatrix(Matrix.ScaleTemporary(num37, num37, 0f, 0f));
-							this.apdat_.DrawNumImage(g, TYPE_CAR_SHOP, (long)skipMedal, num34, num35 - 2, 0, 0);
+							this.apdat_.DrawNumImage(g, 92, skipMedal, num34, num35 - 2, 0, 0);
 							g.PopMatrix();
 							num34 += num39;
 						}
@@ -766,9 +766,9 @@ namespace form
 							num34 -= btnG.StringWidth(b) / 2;
 						}
 						btnG.SetColor(255, 255, 255);
-						btnG.DrawTextBold(b, num34, num35, btnX + btnW - 2 - num34, Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200), 0);
+						btnG.DrawTextBold(b, num34, num35, btnX + btnW - 2 - num34, Graphics.GetColorOfRGB(60, 100, 200), 0);
 						btnG.PopFont();
-					}, array7[2], num4 - 4, this.apdat_.resGame_.seb[TYPE_ENTRY_RACE], (num33 != 0) ? 3 : 1, TYPE_OFFER, this.view_.CheckTouch(3, 1769472 | num33), 2);
+					}, array7[2], num4 - 4, this.apdat_.resGame_.seb[38], (num33 != 0) ? 3 : 1, 60, this.view_.CheckTouch(3, 1769472 | num33), 2);
 					surface.GameView.AddTouch(g, 3, array8[0], array8[1], array8[2], array8[3], 1769472 | num33, bririlin.unity.surface.TouchOption.Create(1024).Keys(67108864));
 				}
 				// Clip to the panel so the character and job props stay inside the box.
@@ -807,7 +807,7 @@ namespace form
 							if (mecData.type_ == 1)
 							{
 								data.PartsTypeData partsType = mecData.Get<game.Parts>().GetPartsType();
-								this.apdat_.resCom_.DrawSeb(g, (float)num43, (float)(num44 + partsType.offset_ + 2), 8, mecData.Get<game.Parts>().GetData().GetTypeIcon());
+								this.apdat_.resCom_.DrawSeb(g, num43, num44 + partsType.offset_ + 2, 8, mecData.Get<game.Parts>().GetData().GetTypeIcon());
 							}
 							if (mecData.type_ == 9)
 							{
@@ -820,7 +820,7 @@ namespace form
 						game.Human human3 = this.apdat_.SearchCar(group2.car_);
 						if (human3 != null)
 						{
-							this.apdat_.DrawCar(g, (float)(x - 16), (float)(y2 - 8), human3, human3.dir_, 0);
+							this.apdat_.DrawCar(g, x - 16, y2 - 8, human3, human3.dir_, 0);
 						}
 					}
 					int num45 = 14;
