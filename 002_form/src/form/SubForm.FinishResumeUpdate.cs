@@ -633,7 +633,7 @@ namespace form
 							apdat_.AutoSave();
 							return Pop();
 						}
-						else if (thMode_ == 7) //Treasure Sale
+						else if (thMode_ == THMODE_SERVER_UPDATE)
 						{
 							apdat_.AutoSave();
 							DecideRaceEntry(true);
