@@ -856,9 +856,9 @@ namespace form {
 			apdat_.save_.ints[147] = -1;
 			
 			// キャラクターを表現する画像をロードするUIスレッドを行うハンドラ
-			bq race = new bq { azp = this };
+			RaceSetup race = new RaceSetup { form_ = this };
 			app.RunOnUiThread(delegate {
-				race.azr();
+				race.Build();
 			}, true);
 			
 			// WCHAMPION用のウィンドウに進む
