@@ -76,16 +76,22 @@ namespace Program.Tests
             using (GameRun game = NewGame())
             {
                 form.FormManager fm = form.FormManager.GetInstance();
-                surface.GameView view = surface.SurfaceManager.view_;
-                int freeAd = (int)global::game.ui.ShopPanel.Menu.FreeMedal;
                 game.Run("key M", "frames 10");
                 Assert.Contains("免费广告", game.Screen);
-                Wait(() => view.GetComponent(35, freeAd) is var tile && tile != null && tile.x + tile.width <= view.GetGameWidth(), 3000);
-                Tap(game, 35, freeAd);
+                TapPanelTile(game, global::game.ui.ShopPanel.Menu.FreeMedal);
                 game.Run("frames 5");
                 Assert.Same(main.AppData.GetInstance().frmGame_, fm.GetDownForm());
                 Assert.Contains("加载视频广告失败", game.Screen);
             }
+        }
+
+        /// <summary>Waits until the open shop panel's tile of menu lies within the view, then taps
+        /// its middle.</summary>
+        internal static void TapPanelTile(GameRun game, global::game.ui.ShopPanel.Menu menu)
+        {
+            surface.GameView view = surface.SurfaceManager.view_;
+            Wait(() => view.GetComponent(35, (int)menu) is var tile && tile != null && tile.x + tile.width <= view.GetGameWidth(), 3000);
+            Tap(game, 35, (int)menu);
         }
     }
 
@@ -110,12 +116,9 @@ namespace Program.Tests
         {
             using (GameRun game = NewGame())
             {
-                surface.GameView view = surface.SurfaceManager.view_;
-                int back = (int)global::game.ui.ShopPanel.Menu.Back;
                 game.Run("key M", "frames 10");
-                Wait(() => view.GetComponent(35, back) is var tile && tile != null && tile.x + tile.width <= view.GetGameWidth(), 3000);
-                Tap(game, 35, back);
-                Wait(() => view.GetComponent(35, (int)global::game.ui.ShopPanel.Menu.KaroLand) != null, 3000);
+                ShopAdTests.TapPanelTile(game, global::game.ui.ShopPanel.Menu.Back);
+                Wait(() => surface.SurfaceManager.view_.GetComponent(35, (int)global::game.ui.ShopPanel.Menu.KaroLand) != null, 3000);
             }
         }
     }
