@@ -111,7 +111,6 @@ namespace Program.Tests
             using (GameRun game = LoggedIn(out system.BririlinService service))
             {
                 var fm = form.FormManager.GetInstance();
-                game.Run("key Return", "wait 1"); // the title's notice closes
                 Assert.IsType<form.TitleForm>(fm.GetTopForm());
                 // A new game's service data, as the game's load hands it over (AppData.LoadGame
                 // gives the service an empty block).
