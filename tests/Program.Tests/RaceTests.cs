@@ -108,7 +108,10 @@ namespace Program.Tests
                 Run(() => race.state_ == 3, false, 30000);
                 game.Human player = Assert.Single(race.players_);
                 Assert.True(player.goal_);
-                Assert.Equal(3, player.thisLap_);
+                // Collisions wear the car (about half its durability in this race): worn out
+                // before the line, it is wrecked and ranks last; else it has run the three laps.
+                if (player.destroy_) Assert.Equal(race.racerInfo_.Length - 1, player.rank_);
+                else Assert.Equal(3, player.thisLap_);
 
                 // The result's times page, then its prize page: each team's prize, the cup's prize
                 // money times the rate of its rank (1st 100%, 2nd 50%, 3rd 40%); SELECT pays the
