@@ -429,6 +429,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void The_entry_page_pages_through_the_races_of_the_list_without_its_license_row()
+        {
+            main.AppData a = NewGame();
+            int race = a.entryData_.First(e => e != null && e.type_ == data.EntryData.TYPE_FREE).id_;
+            // The race tab as the race list (SubForm TYPE_ENTRY_LIST) hands it on: the license
+            // row (-2) first, while a license is open, and the race chosen below it.
+            var entry = new form.SubForm(form.SubForm.TYPE_ENTRY_RACE);
+            entry.list1_ = new[] { -2, race };
+            entry.page_ = 1;
+            a.frmTitle_.Push(entry);
+            Engine.Step(Dt);
+            Assert.Equal(new[] { race }, entry.list1_);
+            Assert.Equal(0, entry.page_);
+            Input.Press(KeyCode.LeftArrow);
+            Engine.Step(Dt);
+            Assert.Same(entry, form.FormManager.GetInstance().GetTopForm());
+        }
+
+        [Fact]
         public void A_match_race_counts_as_lost_until_won_and_its_result_moves_the_league_points_once()
         {
             main.AppData a = NewGame();

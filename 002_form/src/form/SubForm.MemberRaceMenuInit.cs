@@ -668,13 +668,13 @@ namespace form
         private void TYPE_ENTRY_RACE_Init()
         {
             this.list2_ = new int[this.apdat_.entryData_.Length];
-            if (this.list1_ == null)
+            if (this.list1_ != null)
             {
                 int num = this.list1_[this.page_];
                 List<int> list = new List<int>();
                 for (int i = 0; i < this.list1_.Length; i++)
                 {
-                    if (this.list1_[i] >= 0)
+                    if (this.list1_[i] >= 0 || this.list1_[i] <= -100)
                     {
                         list.Add(this.list1_[i]);
                     }
