@@ -911,7 +911,7 @@ namespace form
                                         if ((this.list1_[i] <= -100) || ((this.list1_[i] >= 0) && (this.apdat_.entryData_[this.list1_[i]].type_ == 6))) {
                                             list.Add(this.list1_[i]);
                                             if (this.select_ == i) {
-                                                page = i;
+                                                page = list.Count - 1;
                                             }
                                         }
                                     }
