@@ -639,7 +639,10 @@ namespace form
 					{
 						for(int i = 0; i < list1_.Length; i++)
 						{
-							apdat_.trainingData_[list1_[i]].new_ = false;
+							if(list1_[i] != -1)
+							{
+								apdat_.trainingData_[list1_[i]].new_ = false;
+							}
 						}
 						return Pop();
 					}
