@@ -448,6 +448,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void The_evolution_page_of_a_car_without_materials_takes_the_material_arrows_as_nothing()
+        {
+            main.AppData a = NewGame();
+            game.Car car = a.MakeSampleCar(new game.DataPack(a.carData_[0]), a.driveData_[0]);
+            // The evolution page as the evolution list (SubForm TYPE_EVOLUTION_SELECT) opens it,
+            // with no car or kit of the same body and grade to use up.
+            var evolution = new form.SubForm(form.SubForm.TYPE_EVOLUTION_WINDOW);
+            evolution.data_ = new game.DataPack(car);
+            a.frmTitle_.Push(evolution);
+            Engine.Step(Dt);
+            Assert.Empty(evolution.dataList_);
+            // The material arrow's key, as its tap gives it.
+            bririlin.unity.ui.Canvas.GetInstance().KeyClick(bririlin.unity.ui.Canvas.KEY_USER3);
+            Engine.Step(Dt);
+            Assert.Same(evolution, form.FormManager.GetInstance().GetTopForm());
+            Assert.Equal(0, evolution.select_);
+        }
+
+        [Fact]
         public void A_match_race_counts_as_lost_until_won_and_its_result_moves_the_league_points_once()
         {
             main.AppData a = NewGame();

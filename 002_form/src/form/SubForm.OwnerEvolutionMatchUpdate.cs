@@ -271,11 +271,11 @@ namespace form
                 this.data_ = (DataPack) this.ary1_.ElementAt(this.page_);
                 this.ResetEvolutionWindow();
             }
-            if (this.canvas_.CheckKeyRepeat(0x4000000))
+            if (this.dataList_.Count > 0 && this.canvas_.CheckKeyRepeat(0x4000000))
             {
                 this.select_ = ((this.select_ - 1) + this.dataList_.Count) % this.dataList_.Count;
             }
-            if (this.canvas_.CheckKeyRepeat(0x8000000))
+            if (this.dataList_.Count > 0 && this.canvas_.CheckKeyRepeat(0x8000000))
             {
                 this.select_ = ((this.select_ + 1) + this.dataList_.Count) % this.dataList_.Count;
             }
