@@ -467,6 +467,38 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void The_evolution_page_of_the_next_car_starts_on_its_first_material()
+        {
+            main.AppData a = NewGame();
+            // Three cars of one body in the garage and two of another: the first has two cars to
+            // use up, the fourth one.
+            game.Car[] cars = new[] { 0, 0, 0, 1, 1 }.Select(body =>
+            {
+                game.Car car = a.MakeSampleCar(new game.DataPack(a.carData_[body]), a.driveData_[0]);
+                car.state_ = game.Car.STATE_NORMAL;
+                a.garage_.Add(car);
+                return car;
+            }).ToArray();
+            // The evolution page as the evolution list (SubForm TYPE_EVOLUTION_SELECT) opens it,
+            // on the first car, with the fourth as its next page.
+            var evolution = new form.SubForm(form.SubForm.TYPE_EVOLUTION_WINDOW);
+            evolution.data_ = new game.DataPack(cars[0]);
+            evolution.ary1_ = new java.util.Vector();
+            evolution.ary1_.Add(evolution.data_);
+            evolution.ary1_.Add(new game.DataPack(cars[3]));
+            a.frmTitle_.Push(evolution);
+            Engine.Step(Dt);
+            Assert.Equal(2, evolution.dataList_.Count);
+            bririlin.unity.ui.Canvas.GetInstance().KeyClick(bririlin.unity.ui.Canvas.KEY_USER3);
+            Engine.Step(Dt);
+            Assert.Equal(1, evolution.select_);
+            Input.Press(KeyCode.RightArrow);
+            Engine.Step(Dt);
+            Assert.Same(cars[4], Assert.Single(evolution.dataList_).Get<game.Car>());
+            Assert.Equal(0, evolution.select_);
+        }
+
+        [Fact]
         public void A_match_race_counts_as_lost_until_won_and_its_result_moves_the_league_points_once()
         {
             main.AppData a = NewGame();

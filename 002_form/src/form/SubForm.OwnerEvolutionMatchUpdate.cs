@@ -270,6 +270,7 @@ namespace form
             {
                 this.data_ = (DataPack) this.ary1_.ElementAt(this.page_);
                 this.ResetEvolutionWindow();
+                this.select_ = 0;
             }
             if (this.dataList_.Count > 0 && this.canvas_.CheckKeyRepeat(0x4000000))
             {
