@@ -152,6 +152,13 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void An_amount_in_units_ends_in_the_unit_it_is_given()
+        {
+            Assert.Equal("1234G", form.MyFormBase.YENU(1234));
+            Assert.Equal("1234pt", form.MyFormBase.YENU(1234, "pt"));
+        }
+
+        [Fact]
         public void Staff_hired_work_in_the_group_and_a_layoff_blocks_them_three_days()
         {
             main.AppData a = NewGame();

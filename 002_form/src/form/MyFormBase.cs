@@ -347,7 +347,7 @@ namespace form {
 			return YENU(value, "G", omit);
 		}
 		public static string YENU(long value, string text) {
-			return YENU(value, "G", false);
+			return YENU(value, text, false);
 		}
 		public static string YENU(long value, string text, bool omit) {
 			long okuV = value / 100000000;
