@@ -489,12 +489,12 @@ namespace form
 							// The rectangle is centred on the cursor cell.
 							int envX=chipCursor.GetXi() + j - aroundRect[2] / 2;
 							int envY=chipCursor.GetYi() + i - aroundRect[3] / 2;
-							MapChip mapChip=apdat_.mapFactory_.mapchips_[envY][envX][0];
 							//見えてなくてもやる
 							if(envY < apdat_.mapFactory_.lot_[1] || apdat_.mapFactory_.lot_[1] + apdat_.mapFactory_.lot_[3] - 1 < envY || envX < apdat_.mapFactory_.lot_[0] || apdat_.mapFactory_.lot_[0] + apdat_.mapFactory_.lot_[2] - 1 < envX)
 							{
 								continue;
 							}
+							MapChip mapChip=apdat_.mapFactory_.mapchips_[envY][envX][0];
 							if(!apdat_.mapFactory_.lotMap_[envY][envX])
 							{
 								continue;
