@@ -9,7 +9,8 @@ namespace Program.Tests
     /// <summary>
     /// The friend screen from the start: a team made on this device (the player, a process of its
     /// own), the game started again, the screen opened from the title's menu and from the grounds'
-    /// System menu; a second device's ID typed there, a wrong one refused.
+    /// System menu; a second device's ID typed there, a wrong one refused; requests of two more
+    /// devices approved in turn.
     /// </summary>
     [Collection("engine")]
     public class FriendTests : IDisposable
@@ -33,7 +34,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Friend_screen_from_the_title_and_the_grounds_shows_the_own_id_and_registers_a_friend_by_id()
+        public void Friend_screen_from_the_title_and_the_grounds_shows_the_own_id_and_registers_a_friend_by_id_and_approves_requests_in_turn()
         {
             using (ServerProcess server = new ServerProcess())
             {
@@ -74,9 +75,15 @@ namespace Program.Tests
                     game.Run("frames 3", "key Return", "frames 2");
                     Wait(() => Top == "FriendForm:5", 5000);
 
-                    // The second device approves; back to the title, Start continues to the grounds,
-                    // whose System menu opens the list: the friend in it.
+                    // The second device approves and two more apply; back to the title, Start continues
+                    // to the grounds, whose System menu opens the list: the friend in it.
                     http.GetStringAsync(cgi + "friend/friend_approve.php?uid=rival-device&friendid=" + own + "&max=40").Wait();
+                    foreach (string name in new[] { "First", "Second" })
+                    {
+                        http.GetStringAsync(cgi + "login.php?uid=" + name).Wait();
+                        http.GetStringAsync(cgi + "friend/regist_friend.php?uid=" + name + "&name=" + name + "&m=5").Wait();
+                        http.GetStringAsync(cgi + "friend/friend_apply.php?uid=" + name + "&friendid=" + own + "&max=40").Wait();
+                    }
                     for (int i = 0; i < 6 && Top != "TitleForm:1"; i++) game.Run("key Backspace", "frames 3");
                     Assert.Equal("TitleForm:1", Top);
                     game.Run("key Return", "frames 2");
@@ -85,6 +92,15 @@ namespace Program.Tests
                         "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key DownArrow", "frames 2", "key Return", "frames 3");
                     WaitList(game);
                     Assert.Contains("Rival", game.Screen);
+
+                    // Its first row opens the first request; approved and its report closed, the
+                    // approval goes on to the second.
+                    game.Run("key Return", "frames 3");
+                    Wait(() => Top == "FriendForm:6" && game.Screen.Contains("First"), 5000);
+                    game.Run("key Return", "frames 2");
+                    Wait(() => Top == "FriendForm:7", 5000);
+                    game.Run("frames 30", "key Return", "frames 3");
+                    Wait(() => Top == "FriendForm:6" && game.Screen.Contains("Second"), 5000);
                 }
             }
         }

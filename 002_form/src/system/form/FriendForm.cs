@@ -1019,7 +1019,6 @@ namespace system.form
 													}
 												    });
 												th_.Start();
-												return this.Pop();
 											}
 											next_ = null;
 											return true;
