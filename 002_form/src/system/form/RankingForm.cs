@@ -222,7 +222,7 @@ namespace system.form
 		public IEnumerator SetAndOpenRankData(String value,String type,String pid)
 	    {
 			if(LoginForm.IsLogined() && "0" != value && string.Empty != value){
-				main_.StartCoroutine(SetRankData(value,type,pid));
+				yield return main_.StartCoroutine(SetRankData(value,type,pid));
 			}
 			main_.StartCoroutine(OpenRankPage(type,pid));
 			
