@@ -216,6 +216,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Stock_added_to_a_part_or_car_on_sale_counts()
+        {
+            main.AppData a = NewGame();
+            // The spanner set sold as a part, then as a car (the packs ItemData's load unpacks
+            // for an item of scripts 9 and 12), restocked as ExecuteScript's AddShopSale does.
+            data.ItemData item = a.itemData_[30];
+            game.DataPack pack = item.datapack_;
+            try
+            {
+                foreach (game.DataPack sold in new[] {
+                    new game.DataPack(new game.Parts(a.partsData_.First(p => p != null))), new game.DataPack(new game.Car(0, -1, 0)) })
+                {
+                    item.datapack_ = sold;
+                    item.AddShopSale(false, 1);
+                    Assert.True(item.shopSale_);
+                    int num = item.saleNum_;
+                    item.AddShopSale(false, 2);
+                    Assert.Equal(num + 2, item.saleNum_);
+                }
+            }
+            finally
+            {
+                item.datapack_ = pack;
+            }
+        }
+
+        [Fact]
         public void Time_passing_adds_play_time_and_fills_the_owner_gauge()
         {
             main.AppData a = NewGame();

@@ -821,7 +821,7 @@ namespace data
 			// 部品データの場合は上位が見つかっていれば載せない
 			if (GetPartsData() != null) {
 				foreach (ItemData di in apdat_.itemData_) {
-					if (di == null || !di.shopSale_) continue;									// ショップに並んでない
+					if (di == null || di == this || !di.shopSale_) continue;									// ショップに並んでない
 					if (di.GetPartsData() == GetPartsData() && di.GetParts().grade_ >= GetParts().grade_) return;	// 上位品が並んでいる
 				}
 			}
@@ -829,7 +829,7 @@ namespace data
 			// 車データの場合は上位が見つかっていれば載せない
 			if (GetCarData() != null) {
 				foreach (ItemData di in apdat_.itemData_) {
-					if (di == null || !di.shopSale_) continue;										// ショップに並んでない
+					if (di == null || di == this || !di.shopSale_) continue;										// ショップに並んでない
 					if (di.GetCarData() == GetCarData() && di.GetCar().grade_ >= GetCar().grade_) return;	// 上位品が並んでいる
 				}
 			}
