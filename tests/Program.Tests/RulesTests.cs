@@ -243,6 +243,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void A_number_pack_is_saved_and_loaded_back_with_its_number()
+        {
+            NewGame();
+            // A number as an element script unpacks it (AppData.UnpackElements), written and read back.
+            var os = new java.io.ByteArrayOutputStream();
+            new game.DataPack(7).Serialize(os);
+            var back = new game.DataPack();
+            game.DataPack.BeginDeserialize();
+            back.Deserialize(new java.io.ByteArrayInputStream(os.ToByteArray()));
+            game.DataPack.EndDeserialize();
+            Assert.Equal(7, back.Get<int>());
+            Assert.Equal("7", back.GetName());
+        }
+
+        [Fact]
         public void Time_passing_adds_play_time_and_fills_the_owner_gauge()
         {
             main.AppData a = NewGame();

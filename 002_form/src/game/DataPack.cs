@@ -528,7 +528,7 @@ namespace game
 				StreamUtil.WriteInt( os, ((CarData)data_).id_ );
 			}
 			if (type_ == TYPE_INTEGER) {
-				StreamUtil.WriteInt( os, ((JInteger)data_).IntValue() );
+				StreamUtil.WriteInt( os, (int)data_ );
 			}
 			if (type_ == TYPE_HUMAN) {
 				StreamUtil.WriteInt( os, apdat.allHumans_.IndexOf(data_));
@@ -647,7 +647,7 @@ namespace game
 				data_ = apdat.carData_[deserialize_];
 			}
 			if (type_ == TYPE_INTEGER) {
-				data_ = new JInteger(deserialize_);
+				data_ = deserialize_;
 			}
 			if (type_ == TYPE_HUMAN) {
 				data_ = apdat.allHumans_.ElementAt(deserialize_);
