@@ -258,6 +258,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void A_laboratory_task_can_be_cancelled_while_it_runs_only()
+        {
+            main.AppData a = NewGame();
+            // As the technology page starts one (SubForm.PartsTechDesignUpdate), then cancelled.
+            var labo = new game.LaboTask();
+            Assert.False(labo.IsCancelable());
+            labo.Init(game.LaboTask.TYPE_TECHNOLOGY, new game.DataPack(a.technologyData_.First(t => t != null)));
+            Assert.True(labo.IsCancelable());
+            labo.Cancel();
+            Assert.False(labo.IsCancelable());
+        }
+
+        [Fact]
         public void Time_passing_adds_play_time_and_fills_the_owner_gauge()
         {
             main.AppData a = NewGame();

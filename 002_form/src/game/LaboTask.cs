@@ -524,8 +524,8 @@ namespace game
 		
 		public bool IsCancelable()
 		{
-			// Only an idle task reports as cancelable.
-			if (type_ == TYPE_NONE)
+			// Only a running task reports as cancelable; Cancel does nothing to an idle one.
+			if (type_ != TYPE_NONE)
 			{
 				return true;
 			}
