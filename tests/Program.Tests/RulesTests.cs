@@ -271,6 +271,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Each_data_table_grown_by_a_load_is_kept_in_its_own_field()
+        {
+            main.AppData a = NewGame();
+            // LoadGame hands SetDataList a table grown to a save's longer table, by the row's slot.
+            object[][] rows = a.GetDataList();
+            for (int i = 0; i < rows.Length; i++)
+            {
+                var table = (data.BaseData[])rows[i][0];
+                if (table == null) continue;
+                var grown = (data.BaseData[])Array.CreateInstance(table.GetType().GetElementType(), table.Length + 1);
+                Array.Copy(table, grown, table.Length);
+                a.SetDataList((int)rows[i][2], grown);
+                Assert.Same(grown, a.GetDataList()[i][0]);
+                a.SetDataList((int)rows[i][2], table);
+            }
+        }
+
+        [Fact]
         public void Time_passing_adds_play_time_and_fills_the_owner_gauge()
         {
             main.AppData a = NewGame();

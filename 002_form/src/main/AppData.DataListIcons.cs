@@ -51,8 +51,7 @@ namespace main
 		}
 
 		/// <summary>
-		/// Maps a GetDataList slot index (the third element of each row) to its field. Slots 21, 22
-		/// and 23 have no case here, so data handed in for them is dropped without error.
+		/// Maps a GetDataList slot index (the third element of each row) to its field.
 		/// </summary>
 		public void SetDataList(int dataListId, BaseData[] data) {
 			switch(dataListId) {
@@ -114,10 +113,19 @@ namespace main
 				bodyStyleData_ = (BodyStyleData[])data;
 				break;
 			case 19:
-				rankBonusData_ = (RankBonusData[])data;
+				partsFeatureData_ = (PartsFeatureData[])data;
 				break;
 			case 20:
+				rankBonusData_ = (RankBonusData[])data;
+				break;
+			case 21:
 				aubBonusData_ = (AubBonusData[])data;
+				break;
+			case 22:
+				lotData_ = (LotData[])data;
+				break;
+			case 23:
+				hintData_ = (HintData[])data;
 				break;
 			case 24:
 				limitedLotData_ = (LimitedLotteryData[])data;
