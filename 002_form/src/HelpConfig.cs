@@ -76,9 +76,9 @@ public class HelpConfig : ConfigBase
 		
 		foreach(HelpObject	mObj in _helpList)
 		{			
-			// Only the first decimal character is compared. mainId 3 matches SecondID 3, 35 and
-			// 301, while a SecondID of -1 matches only a negative mainId.
-			if(mObj.SecondID.ToString().Substring(0,1) == mainId.ToString().Substring(0,1))
+			// A sub topic's ID is its main topic's ID and one digit more (main 1: 11, 12; main 10:
+			// 101); a row with no ID_second (-1) is a main topic.
+			if(mObj.SecondID != -1 && mObj.SecondID / 10 == mainId)
 			{
 				list.Add(mObj);
 			}

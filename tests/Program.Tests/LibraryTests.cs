@@ -130,6 +130,19 @@ namespace Program.Tests
             Assert.Equal(8, (int)src[0]);
             Assert.Equal(7, (int)dst[1]);
         }
+
+        [Fact]
+        public void HelpConfig_lists_the_sub_topics_of_their_main_topic_only()
+        {
+            // Read as the table manager reads HelpConfig.xml.
+            var xml = new Mono.Xml.SecurityParser();
+            xml.LoadXml("<Items><Item ID_main=\"1\" /><Item ID_second=\"11\" />"
+                + "<Item ID_main=\"10\" /><Item ID_second=\"101\" /><Item ID_second=\"102\" /></Items>");
+            var help = new HelpConfig();
+            Assert.True(help.Load(xml.ToXml()));
+            Assert.Equal(new[] { 11 }, help.GetSecondHelpObjList(1).ConvertAll(h => h.SecondID));
+            Assert.Equal(new[] { 101, 102 }, help.GetSecondHelpObjList(10).ConvertAll(h => h.SecondID));
+        }
     }
 
     [Collection("engine")]
