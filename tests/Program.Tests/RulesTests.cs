@@ -223,6 +223,79 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Stock_added_to_a_part_or_car_on_sale_counts()
+        {
+            main.AppData a = NewGame();
+            // The spanner set sold as a part, then as a car (the packs ItemData's load unpacks
+            // for an item of scripts 9 and 12), restocked as ExecuteScript's AddShopSale does.
+            data.ItemData item = a.itemData_[30];
+            game.DataPack pack = item.datapack_;
+            try
+            {
+                foreach (game.DataPack sold in new[] {
+                    new game.DataPack(new game.Parts(a.partsData_.First(p => p != null))), new game.DataPack(new game.Car(0, -1, 0)) })
+                {
+                    item.datapack_ = sold;
+                    item.AddShopSale(false, 1);
+                    Assert.True(item.shopSale_);
+                    int num = item.saleNum_;
+                    item.AddShopSale(false, 2);
+                    Assert.Equal(num + 2, item.saleNum_);
+                }
+            }
+            finally
+            {
+                item.datapack_ = pack;
+            }
+        }
+
+        [Fact]
+        public void A_number_pack_is_saved_and_loaded_back_with_its_number()
+        {
+            NewGame();
+            // A number as an element script unpacks it (AppData.UnpackElements), written and read back.
+            var os = new java.io.ByteArrayOutputStream();
+            new game.DataPack(7).Serialize(os);
+            var back = new game.DataPack();
+            game.DataPack.BeginDeserialize();
+            back.Deserialize(new java.io.ByteArrayInputStream(os.ToByteArray()));
+            game.DataPack.EndDeserialize();
+            Assert.Equal(7, back.Get<int>());
+            Assert.Equal("7", back.GetName());
+        }
+
+        [Fact]
+        public void A_laboratory_task_can_be_cancelled_while_it_runs_only()
+        {
+            main.AppData a = NewGame();
+            // As the technology page starts one (SubForm.PartsTechDesignUpdate), then cancelled.
+            var labo = new game.LaboTask();
+            Assert.False(labo.IsCancelable());
+            labo.Init(game.LaboTask.TYPE_TECHNOLOGY, new game.DataPack(a.technologyData_.First(t => t != null)));
+            Assert.True(labo.IsCancelable());
+            labo.Cancel();
+            Assert.False(labo.IsCancelable());
+        }
+
+        [Fact]
+        public void Each_data_table_grown_by_a_load_is_kept_in_its_own_field()
+        {
+            main.AppData a = NewGame();
+            // LoadGame hands SetDataList a table grown to a save's longer table, by the row's slot.
+            object[][] rows = a.GetDataList();
+            for (int i = 0; i < rows.Length; i++)
+            {
+                var table = (data.BaseData[])rows[i][0];
+                if (table == null) continue;
+                var grown = (data.BaseData[])Array.CreateInstance(table.GetType().GetElementType(), table.Length + 1);
+                Array.Copy(table, grown, table.Length);
+                a.SetDataList((int)rows[i][2], grown);
+                Assert.Same(grown, a.GetDataList()[i][0]);
+                a.SetDataList((int)rows[i][2], table);
+            }
+        }
+
+        [Fact]
         public void Time_passing_adds_play_time_and_fills_the_owner_gauge()
         {
             main.AppData a = NewGame();
