@@ -458,7 +458,7 @@ namespace form
 			int[] mapInfo = this.apdat_.mapInfo_[circuitData.course_][stage];
 			if (mapInfo != null && chart != null)
 			{
-				float scale = AppData.ClampMin(mapInfo[3] / (float)chartWidth, mapInfo[4] / (float)chartHeight);
+				float scale = AppData.ClampMax(chartWidth / (float)mapInfo[3], chartHeight / (float)mapInfo[4]);
 				if (scale > 0.5f)
 				{
 					scale = 0.5f;
