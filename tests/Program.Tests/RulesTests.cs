@@ -477,5 +477,23 @@ namespace Program.Tests
                 rival.onlineTeam_ = null;
             }
         }
+
+        /// <summary>A match race's entry page as the match list opens it for a team found (its
+        /// circuit, money and prizes), with no prize item: drawn to its end, the winning chance.</summary>
+        [Fact]
+        public void A_match_entry_without_a_prize_item_draws_its_page()
+        {
+            main.AppData a = NewGame();
+            data.CircuitData circuit = a.circuitData_.First(c => c != null);
+            var entry = new form.SubForm(form.SubForm.TYPE_RIVALRACE_ENTRY);
+            entry.list1_ = new[] { -100 };
+            entry.matchRaceTeams_ = new System.Collections.Generic.List<game.multiplay.OnlineTeam> { a.defaultOnlineTeams_[0] };
+            entry.matchRaceCircuits_ = new System.Collections.Generic.List<int[]> { new[] { circuit.id_, 1, 0, 20, 0, circuit.lapsMin_, 0, 0 } };
+            entry.matchRacePrizes_ = new System.Collections.Generic.List<game.DataPack[]> { new game.DataPack[0] };
+            entry.matchRaceMonies_ = new System.Collections.Generic.List<int> { 1000 };
+            a.frmTitle_.Push(entry);
+            for (int i = 0; i < 10; i++) Engine.Step(Dt);
+            Assert.Contains("勝 率", Engine.FrameText);
+        }
     }
 }

@@ -648,7 +648,7 @@ namespace form
 						rivalTeam = this.matchRaceTeams_[index];
 						prizes = this.matchRacePrizes_[index];
 						money = this.matchRaceMonies_[index];
-						firstPrize = prizes[0];
+						firstPrize = prizes.Length > 0 ? prizes[0] : null;
 					}
 					if (this.value1_ == -1)
 					{

@@ -569,7 +569,7 @@ namespace form
 						
 						graphX += 25;
 						int limit = graphX+48;
-						game.DataPack item = prizes[0];
+						game.DataPack item = prizes.Length > 0 ? prizes[0] : null;
 						if( item != null ){
 							g.SetColor(textCol);
 							g.PushMatrix( bririlin.unity.ui.Matrix.ScaleTemporary(0.86f, 0.86f, 0f, 0f) );
