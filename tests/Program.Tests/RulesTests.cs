@@ -495,5 +495,30 @@ namespace Program.Tests
             for (int i = 0; i < 10; i++) Engine.Step(Dt);
             Assert.Contains("勝 率", Engine.FrameText);
         }
+
+        /// <summary>The fame grand prix's entry page (a grand prix flagged for the fame cars, as
+        /// the race list opens it): its buttons count the cars that may enter and those in the
+        /// hall of fame, each against the car models acquired.</summary>
+        [Fact]
+        public void The_fame_grand_prix_page_counts_the_cars_on_its_buttons()
+        {
+            main.AppData a = NewGame();
+            data.EntryData fame = a.entryData_.First(e => e != null && e.type_ == 1);
+            long flag = fame.flag_;
+            fame.flag_ |= data.EntryData.FLAG_FAME;
+            try
+            {
+                var page = new form.SubForm(form.SubForm.TYPE_ENTRY_GRANDPRIX);
+                page.list1_ = new[] { fame.id_ };
+                a.frmTitle_.Push(page);
+                for (int i = 0; i < 10; i++) Engine.Step(Dt);
+                int models = a.carData_.Count(c => c != null && c.acquired_);
+                Assert.Contains("ｴﾝﾄﾘｰ済み(0/" + models + "台)殿堂(0/" + models + "台)", Engine.FrameText);
+            }
+            finally
+            {
+                fame.flag_ = flag;
+            }
+        }
     }
 }

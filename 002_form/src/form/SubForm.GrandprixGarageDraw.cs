@@ -121,7 +121,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 				int[] xys = apdat_.GetEvenlyDivisionArea( window[3]+5, window[1]-5, 0, i, 2, true );
 				string text = string.Empty;
 				if( i == 0 ){
-					text = LT( "ｴﾝﾄﾘｰ済み({0}/{1}台)", possible );
+					text = LT( "ｴﾝﾄﾘｰ済み(<0>/<1>台)", possible + "\t" + total );
 				}else if( i == 1 ){
 					text = LT( "殿堂(<0>/<1>台)", fame + "\t" + total );
 				}
