@@ -498,9 +498,10 @@ namespace Program.Tests
 
         /// <summary>The fame grand prix's entry page (a grand prix flagged for the fame cars, as
         /// the race list opens it): its buttons count the cars that may enter and those in the
-        /// hall of fame, each against the car models acquired.</summary>
+        /// hall of fame, each against the car models acquired. Drawn within a clip of its
+        /// caller, the page leaves that clip as it found it.</summary>
         [Fact]
-        public void The_fame_grand_prix_page_counts_the_cars_on_its_buttons()
+        public void The_fame_grand_prix_page_counts_the_cars_on_its_buttons_and_keeps_its_callers_clip()
         {
             main.AppData a = NewGame();
             data.EntryData fame = a.entryData_.First(e => e != null && e.type_ == 1);
@@ -514,6 +515,12 @@ namespace Program.Tests
                 for (int i = 0; i < 10; i++) Engine.Step(Dt);
                 int models = a.carData_.Count(c => c != null && c.acquired_);
                 Assert.Contains("ｴﾝﾄﾘｰ済み(0/" + models + "台)殿堂(0/" + models + "台)", Engine.FrameText);
+
+                var g = new bririlin.unity.ui.Graphics();
+                g.PushClip(0, 0, 120, 120);
+                int[] clip = (int[])g.GetClip().Clone();
+                page.Draw(g);
+                Assert.Equal(clip, g.GetClip());
             }
             finally
             {

@@ -85,7 +85,6 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		apdat_.DrawBox( g, window[9], y, window[7], window[8] );
 		textLay_.Draw( g, window[9] + 3, y + 5 );
 		textLay_.Frame();
-		g.PopClip();
 		if( entry.new_ ){
 			apdat_.resCom_.DrawSeb( g, window[9], window[6] - 1, 16 );
 			list2_[entry.id_]++;
