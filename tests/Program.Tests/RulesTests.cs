@@ -527,5 +527,20 @@ namespace Program.Tests
                 fame.flag_ = flag;
             }
         }
+
+        /// <summary>A gift of three of an item counted in pieces (as an item's use or a staff
+        /// member hands it over): its message names the number.</summary>
+        [Fact]
+        public void A_gift_of_three_items_names_their_number()
+        {
+            main.AppData a = NewGame();
+            data.ItemData item = a.itemData_.First(it => it != null && it.id_ > 5 && string.IsNullOrEmpty(it.unit_));
+            var gift = new form.SubForm(form.SubForm.TYPE_GIFT);
+            gift.data_ = new game.DataPack(item).SetOption(3);
+            gift.chara_ = a.characters_[a.charaNationalStaff_];
+            a.frmTitle_.Push(gift);
+            for (int i = 0; i < 40; i++) Engine.Step(Dt);
+            Assert.Contains(item.name_ + "を" + item.GetNumText(3), Engine.FrameText);
+        }
     }
 }

@@ -455,7 +455,7 @@ namespace form {
 					itemText = "<co=3c64c8><1></co>";
 				}
 				string numText = string.Empty;
-				if (data_.opt_ != null && data_.opt_[0] > 4) {
+				if (data_.opt_ != null && data_.opt_[0] > 1) {
 					if (data_.type_ == 4) {
 						numText = data_.Get<data.ItemData>().GetNumText(data_.opt_[0]);
 					} else {
