@@ -542,5 +542,23 @@ namespace Program.Tests
             for (int i = 0; i < 40; i++) Engine.Step(Dt);
             Assert.Contains(item.name_ + "を" + item.GetNumText(3), Engine.FrameText);
         }
+
+        /// <summary>A race's first entry ended in retirement (the race result marks its record
+        /// -2): the team's history (the team info's last page) tells it.</summary>
+        [Fact]
+        public void A_first_race_retired_from_shows_in_the_team_history()
+        {
+            main.AppData a = NewGame();
+            data.EntryData race = a.entryData_.First(e => e != null && e.type_ == 0);
+            a.history_.Entry(race);
+            a.history_.GetRecord(game.History.RecordType.Entry, race.id_).args_[1] = -2;
+            var info = new form.SubForm(form.SubForm.TYPE_TEAMINFO);
+            a.frmTitle_.Push(info);
+            for (int i = 0; i < 10; i++) Engine.Step(Dt);
+            Input.Press(KeyCode.LeftArrow);
+            for (int i = 0; i < 10; i++) Engine.Step(Dt);
+            Assert.Equal(3, info.page_);
+            Assert.Contains(Engine.FrameText, t => t.StartsWith("初の" + race.name_));
+        }
     }
 }

@@ -458,7 +458,7 @@ namespace form
 									}
 									
 									//マーク
-									if(record.args_[1] != -1 && record.args_[1] < 3)
+									if(record.args_[1] >= 0 && record.args_[1] < 3)
 									{
 										apdat_.resCom_.DrawSeb(g, x, py, 40, record.args_[1]);
 									}
