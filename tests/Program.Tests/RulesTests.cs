@@ -627,5 +627,88 @@ namespace Program.Tests
                 rival.onlineTeam_ = null;
             }
         }
+
+        /// <summary>A match race's entry page as the match list opens it for a team found (its
+        /// circuit, money and prizes), with no prize item: drawn to its end, the winning chance.</summary>
+        [Fact]
+        public void A_match_entry_without_a_prize_item_draws_its_page()
+        {
+            main.AppData a = NewGame();
+            data.CircuitData circuit = a.circuitData_.First(c => c != null);
+            var entry = new form.SubForm(form.SubForm.TYPE_RIVALRACE_ENTRY);
+            entry.list1_ = new[] { -100 };
+            entry.matchRaceTeams_ = new System.Collections.Generic.List<game.multiplay.OnlineTeam> { a.defaultOnlineTeams_[0] };
+            entry.matchRaceCircuits_ = new System.Collections.Generic.List<int[]> { new[] { circuit.id_, 1, 0, 20, 0, circuit.lapsMin_, 0, 0 } };
+            entry.matchRacePrizes_ = new System.Collections.Generic.List<game.DataPack[]> { new game.DataPack[0] };
+            entry.matchRaceMonies_ = new System.Collections.Generic.List<int> { 1000 };
+            a.frmTitle_.Push(entry);
+            for (int i = 0; i < 10; i++) Engine.Step(Dt);
+            Assert.Contains("勝 率", Engine.FrameText);
+        }
+
+        /// <summary>The fame grand prix's entry page (a grand prix flagged for the fame cars, as
+        /// the race list opens it): its buttons count the cars that may enter and those in the
+        /// hall of fame, each against the car models acquired. Drawn within a clip of its
+        /// caller, the page leaves that clip as it found it.</summary>
+        [Fact]
+        public void The_fame_grand_prix_page_counts_the_cars_on_its_buttons_and_keeps_its_callers_clip()
+        {
+            main.AppData a = NewGame();
+            data.EntryData fame = a.entryData_.First(e => e != null && e.type_ == 1);
+            long flag = fame.flag_;
+            fame.flag_ |= data.EntryData.FLAG_FAME;
+            try
+            {
+                var page = new form.SubForm(form.SubForm.TYPE_ENTRY_GRANDPRIX);
+                page.list1_ = new[] { fame.id_ };
+                a.frmTitle_.Push(page);
+                for (int i = 0; i < 10; i++) Engine.Step(Dt);
+                int models = a.carData_.Count(c => c != null && c.acquired_);
+                Assert.Contains("ｴﾝﾄﾘｰ済み(0/" + models + "台)殿堂(0/" + models + "台)", Engine.FrameText);
+
+                var g = new bririlin.unity.ui.Graphics();
+                g.PushClip(0, 0, 120, 120);
+                int[] clip = (int[])g.GetClip().Clone();
+                page.Draw(g);
+                Assert.Equal(clip, g.GetClip());
+            }
+            finally
+            {
+                fame.flag_ = flag;
+            }
+        }
+
+        /// <summary>A gift of three of an item counted in pieces (as an item's use or a staff
+        /// member hands it over): its message names the number.</summary>
+        [Fact]
+        public void A_gift_of_three_items_names_their_number()
+        {
+            main.AppData a = NewGame();
+            data.ItemData item = a.itemData_.First(it => it != null && it.id_ > 5 && string.IsNullOrEmpty(it.unit_));
+            var gift = new form.SubForm(form.SubForm.TYPE_GIFT);
+            gift.data_ = new game.DataPack(item).SetOption(3);
+            gift.chara_ = a.characters_[a.charaNationalStaff_];
+            a.frmTitle_.Push(gift);
+            for (int i = 0; i < 40; i++) Engine.Step(Dt);
+            Assert.Contains(item.name_ + "を" + item.GetNumText(3), Engine.FrameText);
+        }
+
+        /// <summary>A race's first entry ended in retirement (the race result marks its record
+        /// -2): the team's history (the team info's last page) tells it.</summary>
+        [Fact]
+        public void A_first_race_retired_from_shows_in_the_team_history()
+        {
+            main.AppData a = NewGame();
+            data.EntryData race = a.entryData_.First(e => e != null && e.type_ == 0);
+            a.history_.Entry(race);
+            a.history_.GetRecord(game.History.RecordType.Entry, race.id_).args_[1] = -2;
+            var info = new form.SubForm(form.SubForm.TYPE_TEAMINFO);
+            a.frmTitle_.Push(info);
+            for (int i = 0; i < 10; i++) Engine.Step(Dt);
+            Input.Press(KeyCode.LeftArrow);
+            for (int i = 0; i < 10; i++) Engine.Step(Dt);
+            Assert.Equal(3, info.page_);
+            Assert.Contains(Engine.FrameText, t => t.StartsWith("初の" + race.name_));
+        }
     }
 }

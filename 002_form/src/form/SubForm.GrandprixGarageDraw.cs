@@ -85,7 +85,6 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		apdat_.DrawBox( g, window[9], y, window[7], window[8] );
 		textLay_.Draw( g, window[9] + 3, y + 5 );
 		textLay_.Frame();
-		g.PopClip();
 		if( entry.new_ ){
 			apdat_.resCom_.DrawSeb( g, window[9], window[6] - 1, 16 );
 			list2_[entry.id_]++;
@@ -121,7 +120,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 				int[] xys = apdat_.GetEvenlyDivisionArea( window[3]+5, window[1]-5, 0, i, 2, true );
 				string text = string.Empty;
 				if( i == 0 ){
-					text = LT( "ｴﾝﾄﾘｰ済み({0}/{1}台)", possible );
+					text = LT( "ｴﾝﾄﾘｰ済み(<0>/<1>台)", possible + "\t" + total );
 				}else if( i == 1 ){
 					text = LT( "殿堂(<0>/<1>台)", fame + "\t" + total );
 				}
