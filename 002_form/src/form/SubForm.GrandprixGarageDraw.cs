@@ -83,8 +83,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable{
 		// 出場条件など
 		y = fh + fheight + 5;
 		apdat_.DrawBox( g, window[9], y, window[7], window[8] );
+		g.PushClip( window[9], y, window[7] - window[9], window[8] - y );
 		textLay_.Draw( g, window[9] + 3, y + 5 );
 		textLay_.Frame();
+		g.PopClip();
 		if( entry.new_ ){
 			apdat_.resCom_.DrawSeb( g, window[9], window[6] - 1, 16 );
 			list2_[entry.id_]++;
