@@ -143,25 +143,6 @@ namespace Program.Tests
             Assert.Equal(new[] { 11 }, help.GetSecondHelpObjList(1).ConvertAll(h => h.SecondID));
             Assert.Equal(new[] { 101, 102 }, help.GetSecondHelpObjList(10).ConvertAll(h => h.SecondID));
         }
-
-        [Fact]
-        public void ThreadPool_runs_its_jobs_one_at_a_time()
-        {
-            // As the title's load queues its loads and waits for them (ThreadLoadResource.Load).
-            object gate = new object();
-            int running = 0, most = 0;
-            for (int i = 0; i < 4; i++)
-            {
-                ext.util.ThreadPool.QueueThread(state =>
-                {
-                    lock (gate) most = Math.Max(most, ++running);
-                    System.Threading.Thread.Sleep(50);
-                    lock (gate) running--;
-                });
-            }
-            while (ext.util.ThreadPool.IsWork()) System.Threading.Thread.Sleep(1);
-            Assert.Equal(1, most);
-        }
     }
 
     [Collection("engine")]

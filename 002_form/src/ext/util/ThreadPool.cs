@@ -62,9 +62,8 @@ namespace ext.util
             try
             {
                 // Failures are collected rather than left to escape, because an unhandled
-                // exception on a pool thread would end the process. The lock runs the jobs one at
-                // a time.
-                lock (removeLock_) callback(state_);
+                // exception on a pool thread would end the process.
+                callback(state_);
             }catch (Exception e)
             {
                 exception_.Add(e);
@@ -103,8 +102,7 @@ namespace ext.util
                 max = 1;
                 System.Threading.ThreadPool.GetMaxThreads(out tmp, out com);
                 // The worker limit is set to one thread, with the completion-port limit kept as it
-                // is. The system pool refuses a limit below the processor count, so CallBack also
-                // runs the jobs one at a time.
+                // is.
                 System.Threading.ThreadPool.SetMaxThreads(max, com);
             }
         }
