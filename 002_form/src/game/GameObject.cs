@@ -206,7 +206,7 @@ public class GameObject {
 		if( frontClips == null ) {
 			return;
 		}
-		if(Check(TYPE_RQ)==false){
+		if(Check(FLAG_INVISIBLE)==false){
 			Seb seb = GetSeb();
 			int x = GetX();
 			int y = GetY() - GetH();
