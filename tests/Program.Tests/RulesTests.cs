@@ -273,8 +273,11 @@ namespace Program.Tests
             Assert.False(labo.IsCancelable());
             labo.Init(game.LaboTask.TYPE_TECHNOLOGY, new game.DataPack(a.technologyData_.First(t => t != null)));
             Assert.True(labo.IsCancelable());
+            int stock = a.itemData_[200].GetStock();
             labo.Cancel();
             Assert.False(labo.IsCancelable());
+            // Not started, it took no cost, so none comes back.
+            Assert.Equal(stock, a.itemData_[200].GetStock());
         }
 
         [Fact]

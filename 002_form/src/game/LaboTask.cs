@@ -275,8 +275,8 @@ namespace game
 				apdat_.Push(sub);
 			}
 
-			// キャンセル処理
-			if (cancel)
+			// キャンセル処理 (only a started task has taken its materials and cost)
+			if (cancel && start_)
 			{
 				// 素材を返却
 				for (int i = 0; i < workData_.Size(); i++)
