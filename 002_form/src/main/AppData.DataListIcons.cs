@@ -375,7 +375,7 @@ namespace main
 				y2 = _y - s[1] + 16 - s[3] / 2;
 			}
 			if(parts_ != null && parts_.shadowImage_ != -1) {
-				g.PushMatrix(Matrix.ScaleTemporary(0, 0, parts_.shadowSX_ / 100f, parts_.shadowSY_ / 100f));
+				g.PushMatrix(Matrix.ScaleTemporary(parts_.shadowSX_ / 100f, parts_.shadowSY_ / 100f, x2, y2));
 				resCom_.DrawSeb(g, x2, y2, 70, parts_.shadowImage_);
 				g.PopMatrix();
 			}
