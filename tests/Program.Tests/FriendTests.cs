@@ -68,6 +68,21 @@ namespace Program.Tests
                     game.Run("key Return", "frames 3");
                     Assert.Equal("FriendForm:3", Top);
 
+                    // With the web server out of reach the search fails with the connection error,
+                    // not a sent request.
+                    var service = bririlin.unity.system.BririlinBase.GetInstance();
+                    var address = typeof(bririlin.unity.system.BririlinBase).GetField("server_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    object web = address.GetValue(service);
+                    address.SetValue(service, "http://127.0.0.1:1");
+                    game.Run("key Return", "frames 2");
+                    Wait(() => form.FormManager.GetInstance().GetTopForm() is form.SubForm, 10000);
+                    game.Run("frames 3");
+                    Assert.DoesNotContain("已发送!", game.Screen);
+                    Assert.Contains("Transmission failed.", game.Screen);
+                    address.SetValue(service, web);
+                    game.Run("key Return", "frames 3");
+                    Assert.Equal("FriendForm:3", Top);
+
                     // The second device's ID: found, applied for.
                     game.Run("key UpArrow", "frames 2", "key Return", "frames 2", "type " + rival, "frames 2",
                         "key DownArrow", "frames 2", "key Return", "frames 2");

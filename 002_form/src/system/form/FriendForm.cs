@@ -847,7 +847,7 @@ namespace system.form
 														}
 														else
 														{
-															Push(this.MakeErrorDialog("已发送!", null));
+															Push(this.MakeErrorDialog());
 														}
 													}
 												}
