@@ -495,6 +495,7 @@ namespace form
 					j++;
 				}
 			}
+			System.Array.Resize(ref activity_Imgs, j);
 		}
 
 		private void TYPE_MARKET_RIREKI_Init()
