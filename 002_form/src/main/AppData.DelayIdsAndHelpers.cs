@@ -537,9 +537,7 @@ namespace main {
         }
 
         public long IntsToLong(int hi, int lo) {
-            // hi << 0 leaves hi unshifted and sign-extension of lo is not masked, so the result is
-            // just the OR of the two values widened to long.
-            return (long)((hi << 0) | (long)lo);
+            return ((long)hi << 32) | (lo & 0xFFFFFFFFL);
         }
 
         void Post(String url, String file, String index, String date, byte[] data) {
