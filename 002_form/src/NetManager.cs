@@ -231,13 +231,11 @@ public abstract class NetManager : MonoBehaviour
     private void OnEndConnect ( IAsyncResult ar)
     {
         // A refused connect throws here, on the socket's own thread: it is logged, as
-        // BeginConnect's is, and StartConnect sees the socket unconnected.
+        // BeginConnect's is, and StartConnect sees the socket unconnected. The socket is the one
+        // the connect began on (a reconnect may have made another since).
         try
         {
-            if (m_socket != null)
-            {
-                m_socket.EndConnect(ar);
-            }
+            ((Socket)ar.AsyncState).EndConnect(ar);
         } catch (Exception e) {
             Debug.LogError("m_socket.EndConnect Exception:" + e.Message);
         }
@@ -265,7 +263,7 @@ public abstract class NetManager : MonoBehaviour
 
         IAsyncResult ar = null;
 		try {
-	        ar = m_socket.BeginConnect(host, port, new AsyncCallback(OnEndConnect), null);
+	        ar = m_socket.BeginConnect(host, port, new AsyncCallback(OnEndConnect), m_socket);
 		} catch (Exception e) {
 	 		Debug.LogError("m_socket.BeginConnect Exception:" + e.Message);
 	 	}
@@ -387,7 +385,7 @@ public abstract class NetManager : MonoBehaviour
                                 Debug.LogWarning("接收到" + pak.m_packetType + "包 ");
                                 OnPacket(pak);
 
-                                foreach (int i in revCallBackDic.Keys)
+                                foreach (int i in new List<int>(revCallBackDic.Keys))
                                 {
                                     if (i == (int)pak.m_packetType)
                                     {
@@ -453,7 +451,7 @@ public abstract class NetManager : MonoBehaviour
                         {
                             OnPacket(pak);
 
-                            foreach (int i in revCallBackDic.Keys)
+                            foreach (int i in new List<int>(revCallBackDic.Keys))
                             {
                                 if (i == (int)pak.m_packetType)
                                 {
